@@ -1,0 +1,6 @@
+namespace Privizo.Core.Managers
+{
+    public sealed partial class StackManager : BaseManager
+    {
+    }
+}

@@ -1,0 +1,39 @@
+using Privizo.SQLite.DBEntities.Bases;
+
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+
+
+namespace Privizo.SQLite.DBEntities
+{
+	/// <summary>
+	/// 積算資料条件選択値情報テーブルAccessクラス
+	/// </summary>
+	public sealed class YardstickConditionSelectionValueDBEntity : BaseDBEntity
+	{
+		/// <summary>
+		/// 積算資料積算資料コード
+		/// </summary>
+		[Key]
+		[Column(Order = 0)]
+		public string YardstickCode { get; set; }
+		/// <summary>
+		/// 積算資料条件コード
+		/// </summary>
+		[Key]
+		[Column(Order = 1)]
+		public string ConditionCode { get; set; }
+		/// <summary>
+		/// ノード
+		/// </summary>
+		[Key]
+		[Column(Order = 2)]
+		public long Node { get; set; }
+		/// <summary>
+		/// 積算資料条件選択値
+		/// </summary>
+		[Key]
+		[Column(Order = 3)]
+		public string SelectionValue { get; set; }
+	}
+}

@@ -1,0 +1,35 @@
+namespace Privizo.WebAPI.Entities.ConstructionPackages
+{
+    /// <summary>
+    /// 工種パック用共通テーブルエンティティ
+    /// </summary>
+    public class ConstructionPackageCommonTableEntity : CommonColumnEntity
+    {
+        // 工種パック年
+        public string ConstructionPackageYear { get; set; }
+
+        // 工種パック月
+        public string ConstructionPackageMonth { get; set; }
+
+        // 工種パック改定回数
+        public short ConstructionPackageRevision { get; set; }
+
+        // 発注者区分コード
+        public string ConstructionPackageOrdererCategoryCode { get; set; }
+
+        // 積算基準区分コード
+        public string ConstructionPackageStandardCategoryCode { get; set; }
+
+        // 共通テーブルコード
+        public string CommonTableCode { get; set; }
+
+        // 共通テーブル番号
+        public string CommonTableNumber { get; set; }
+
+        // 共通テーブルタイトル
+        public string CommonTableTitle { get; set; }
+
+        // データ表示順
+        public long DisplayOrder { get; set; }
+    }
+}

@@ -1,0 +1,43 @@
+using Privizo.Types;
+
+namespace Privizo.WebAPI.Entities.ConstructionPackages
+{
+    /// <summary>
+    /// 工種パック条件用入力値エンティティ
+    /// </summary>
+    public class ConstructionPackageConditionInputValueEntity : CommonColumnEntity
+    {
+        // 工種パック年
+        public string ConstructionPackageYear { get; set; }
+
+        // 工種パック月
+        public string ConstructionPackageMonth { get; set; }
+
+        // 工種パック改定回数
+        public short ConstructionPackageRevision { get; set; }
+
+        // 発注者区分コード
+        public string ConstructionPackageOrdererCategoryCode { get; set; }
+
+        // 積算基準区分コード
+        public string ConstructionPackageStandardCategoryCode { get; set; }
+
+        // 工種パックコード
+        public string ConstructionPackageCode { get; set; }
+
+        // 条件コード
+        public string ConditionCode { get; set; }
+
+        // 工種パック条件ノード番号
+        public long Node { get; set; }
+
+        // 初期入力値数式
+        public string DefaultInputValueFormula { get; set; }
+
+        // プレースホルダ数式
+        public string PlaceHolderValueFormula { get; set; }
+
+        // 入力値のチェック数式
+        public string InputCheckFormula { get; set; }
+    }
+}

@@ -1,0 +1,33 @@
+namespace Privizo.WebAPI.Entities.ConstructionPackages
+{
+    /// <summary>
+    /// 工種パック用備考エンティティ
+    /// </summary>
+    public class ConstructionPackageRemarksEntity : CommonColumnEntity
+    {
+        // 工種パック年
+        public string ConstructionPackageYear { get; set; }
+
+        // 工種パック月
+        public string ConstructionPackageMonth { get; set; }
+
+        // 工種パック改定回数
+        public short ConstructionPackageRevision { get; set; }
+
+        // 発注者区分コード
+        public string ConstructionPackageOrdererCategoryCode { get; set; }
+
+        // 積算基準区分コード
+        public string ConstructionPackageStandardCategoryCode { get; set; }
+
+        // 工種パックコード
+        public string ConstructionPackageCode { get; set; }
+
+        // 工種パック備考順
+        public short ConstructionPackageRemarksSequence { get; set; }
+
+        // 備考
+        public string Remarks { get; set; }
+
+    }
+}

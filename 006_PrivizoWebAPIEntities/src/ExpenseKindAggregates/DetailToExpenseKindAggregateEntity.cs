@@ -1,0 +1,32 @@
+namespace Privizo.WebAPI.Entities.ExpenseKindAggregates;
+
+/// <summary>
+/// 経費工事費内訳書種類_別冊集計詳細
+/// </summary>
+public class DetailToExpenseKindAggregateEntity
+{
+	/// <summary>
+	/// 経費工事費内訳書種類_年度
+	/// </summary>
+	public string ExpenseKindAggregateYear { get; set; } = default!;
+	
+	/// <summary>
+	/// 経費工事費内訳書種類_月
+	/// </summary>
+	public string ExpenseKindAggregateMonth { get; set; } = default!;
+	
+	/// <summary>
+	/// 経費工事費内訳書種類_リビジョン
+	/// </summary>
+	public short ExpenseKindAggregateRevision { get; set; } = default!;
+	
+	/// <summary>
+	/// 経費工事費内訳書種類_別冊集計コード
+	/// </summary>
+	public string ExpenseKindAggregateCode { get; set; } = default!;
+	
+	/// <summary>
+	/// 経費工事費内訳書種類_別冊集計型
+	/// </summary>
+	public short DefaultSetting { get; set; } = default!;
+}

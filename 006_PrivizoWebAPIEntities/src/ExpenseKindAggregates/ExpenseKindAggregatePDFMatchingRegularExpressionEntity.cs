@@ -1,0 +1,37 @@
+namespace Privizo.WebAPI.Entities.ExpenseKindAggregates;
+
+/// <summary>
+/// 経費工事費内訳書種類_別冊集計PDF編集照合正規表現
+/// </summary>
+public class ExpenseKindAggregatePDFMatchingRegularExpressionEntity : CommonColumnEntity
+{
+	/// <summary>
+	/// 経費工事費内訳書種類_年度
+	/// </summary>
+	public string ExpenseKindAggregateYear { get; set; } = default!;
+	
+	/// <summary>
+	/// 経費工事費内訳書種類_月
+	/// </summary>
+	public string ExpenseKindAggregateMonth { get; set; } = default!;
+	
+	/// <summary>
+	/// 経費工事費内訳書種類_リビジョン
+	/// </summary>
+	public short ExpenseKindAggregateRevision { get; set; } = default!;
+	
+	/// <summary>
+	/// 経費工事費内訳書種類_別冊集計PDF編集照合正規表現順序
+	/// </summary>
+	public short ExpenseKindAggregateRegexSequence { get; set; } = default!;
+	
+	/// <summary>
+	/// 経費工事費内訳書種類_別冊集計PDF編集照合正規表現
+	/// </summary>
+	public string ExpenseKindAggregateRegex { get; set; } = default!;
+	
+	/// <summary>
+	/// 経費工事費内訳書種類_別冊集計コード
+	/// </summary>
+	public string ExpenseKindAggregateCode { get; set; } = default!;
+}

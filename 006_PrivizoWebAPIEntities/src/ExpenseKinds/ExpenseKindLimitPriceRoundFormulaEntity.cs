@@ -1,0 +1,37 @@
+namespace Privizo.WebAPI.Entities.ExpenseKinds;
+
+/// <summary>
+/// 経費工事費内訳書種類_歩切り端数処理
+/// </summary>
+public class ExpenseKindLimitPriceRoundFormulaEntity : CommonColumnEntity
+{
+    /// <summary>
+    /// 経費工事費内訳書種類_年度
+    /// </summary>
+	public string ExpenseKindYear { get; set; } = default!;
+	
+    /// <summary>
+    /// 経費工事費内訳書種類_月
+    /// </summary>
+	public string ExpenseKindMonth { get; set; } = default!;
+    
+	/// <summary>
+    /// 経費工事費内訳書種類_リビジョン
+    /// </summary>
+	public short ExpenseKindRevision { get; set; } = default!;
+	
+	/// <summary>
+	/// 経費工事費内訳書種類_種類分類コード
+	/// </summary>
+	public string ExpenseKindCategoryCode { get; set; } = default!;
+	
+	/// <summary>
+	/// 経費工事費内訳書種類_種類コード
+	/// </summary>
+	public string ExpenseKindCode { get; set; } = default!;
+	
+	/// <summary>
+	/// 歩切り端数処理
+	/// </summary>
+	public string RoundFormula { get; set; } = default!;
+}

@@ -1,0 +1,79 @@
+namespace Privizo.WebAPI.Entities.Yardsticks
+{
+    /// <summary>
+    /// 標準単価表条件継承条件エンティティ
+    /// </summary>
+    public class YardstickConditionInheritedConditionEntity: CommonColumnEntity
+    {
+
+        /// <summary>
+        /// 積算土台_積算年
+        /// </summary>
+        /// <value>The yardstick year.</value>
+        public string YardstickYear { get; set; }
+        /// <summary>
+        /// 積算土台_積算月
+        /// </summary>
+        /// <value>The yardstick month.</value>
+        public string YardstickMonth { get; set; }
+        /// <summary>
+        /// 積算土台_積算改定
+        /// </summary>
+        /// <value>The yardstick revision.</value>
+        public short YardstickRevision { get; set; }
+        /// <summary>
+        /// 積算土台_発注者区分
+        /// </summary>
+        /// <value>The yardstick orderer category code.</value>
+        public string YardstickOrdererCategoryCode { get; set; }
+        /// <summary>
+        /// 積算土台_基準類区分
+        /// </summary>
+        /// <value>The yardstick standard category code.</value>
+        public string YardstickStandardCategoryCode { get; set; }
+        /// <summary>
+        /// 積算基準単価表コード
+        /// </summary>
+        /// <value>The yardstick code.</value>
+        public string YardstickCode { get; set; }
+        /// <summary>
+        /// 条件コード
+        /// </summary>
+        /// <value>The condition code.</value>
+        public string ConditionCode { get; set; }
+        /// <summary>
+        /// 条件項目コード
+        /// </summary>
+        /// <value>The condition item code.</value>
+        public string ConditionItemCode { get; set; }
+        /// <summary>
+        /// 継承単価表区分
+        /// </summary>
+        /// <value>The type of the inherited price table.</value>
+        public string InheritedPriceTableType { get; set; }
+        /// <summary>
+        /// 継承単価表コード
+        /// </summary>
+        /// <value>The inherited price table code.</value>
+        public string InheritedPriceTableCode { get; set; }
+        /// <summary>
+        /// 継承条件コード
+        /// </summary>
+        /// <value>The inherited condition code.</value>
+        public string InheritedConditionCode { get; set; }
+        /// <summary>
+        /// 継承条件項目コード
+        /// </summary>
+        /// <value>The inherited condition item code.</value>
+        public string InheritedConditionItemCode { get; set; }
+
+        // ------------------------------------
+        // コンストラクタ
+        // ------------------------------------
+
+        public YardstickConditionInheritedConditionEntity()
+        {
+
+        }
+    }
+}

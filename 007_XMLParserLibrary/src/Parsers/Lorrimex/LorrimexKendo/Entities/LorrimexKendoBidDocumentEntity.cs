@@ -1,0 +1,9 @@
+/*
+ * Declares an empty entity class with no fields or members.
+ */
+namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendo.Entities
+{
+    class LorrimexKendoBidDocumentEntity
+    {
+    }
+}

@@ -1,0 +1,45 @@
+/*
+ * Describes one aggregate category of basic unit prices: its row number, name, code, a
+ * system-category flag, and reactive status, item count and count visibility for binding. The
+ * private count handler sets visibility true only for a count above zero, so 0 hides it and 2
+ * shows it.
+ */
+using Prism.Mvvm;
+using Reactive.Bindings;
+using Privizo.Function.EditOriginalBasicUnitPrice.Model;
+using Privizo.SQLite.DBEntities;
+
+namespace Privizo.Function.EditOriginalBasicUnitPrice.ViewModel
+{
+    /// <summary>
+    /// Rows hold a reference to one of these objects, and their checks compare it sometimes by
+    /// reference and sometimes by CategoryCode.
+    /// </summary>
+    public class OriginalBasicUnitPriceCategoryViewModel : BindableBase
+    {
+        /// <summary>行番号</summary>
+        public long           Node           { get; }
+        /// <summary>材料集計分類名</summary>
+        public string         CategoryName   { get; }
+        /// <summary>材料集計分類CD</summary>
+        public string         CategoryCode   { get; }
+        /// <summary>システム材料分類判別</summary>
+        public bool           IsSystemCategory { get; }
+        /// <summary>ステータス</summary>
+        public ReactiveProperty<OriginalBasicUnitPriceEditStatusType> RpStatusType { get; }
+        /// <summary>カウント表示判別</summary>
+        public ReactiveProperty<bool> RpIsShowCount { get; }
+        /// <summary>カウント</summary>
+        public ReactiveProperty<int>  RpItemCount  { get; }
+        
+        /// <summary>
+        /// カウント更新
+        /// </summary>
+        /// <param name="newValue">入力値</param>
+        private void ChangedItemCount(int newValue)
+        {
+            // カウント表示判別更新
+            RpIsShowCount.Value = newValue > 0;
+        }
+    }
+}

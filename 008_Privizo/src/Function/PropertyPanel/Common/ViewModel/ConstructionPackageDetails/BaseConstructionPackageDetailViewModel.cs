@@ -1,0 +1,58 @@
+/*
+ * Base view model for construction package detail panels that owns a stack-node view model for the
+ * stack hierarchy selection control. The node view model is built in the constructor from the
+ * selected base stack node and is released when the view model is disposed.
+ */
+using Privizo.Core.Architectures.Dependency;
+using Privizo.Core.Entities.CodeAndNameSet;
+using Privizo.Core.Entities.ConstructionPackageDetailSet;
+using Privizo.Core.Entities.PDFSource;
+using Privizo.Core.Entities.PriceTableSource;
+using Privizo.Core.Entities.StackSource;
+using Privizo.Core.Entities.SystemSetting;
+using Privizo.Core.LogNotifier;
+using Privizo.Core.SelectedServiceAccessor;
+using System.Collections.Generic;
+
+namespace Privizo.Function.PropertyPanel.Common.ViewModel.ConstructionPackageDetails
+{
+    /// <summary>
+    /// 構成部材一式明細用基底ViewModel
+    /// </summary>
+    internal abstract class BaseConstructionPackageDetailViewModel : BaseCommonViewModel
+    {
+        #region トレースノード
+
+        /// <summary>
+        /// スタック階層選択コントロール用
+        /// </summary>
+        public Privizo.Pages.Stack.Common.ViewModels.ConstructionPackageDetailStackNodeViewModel StackNodeVM { get; protected set; }
+
+        #endregion
+
+        public BaseConstructionPackageDetailViewModel() : base()
+        {
+            // The base constructor has already run at this point, so SelectedBaseStackNode is
+            // available.
+            StackNodeVM = new Pages.Stack.Common.ViewModels.ConstructionPackageDetailStackNodeViewModel(SelectedBaseStackNode, false);
+        }
+
+        #region ========== Dispose処理 ==========
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                // StackNodeVM has a protected setter and may be replaced or already cleared, hence
+                // the null check; nulling it keeps a disposed instance from being used again.
+                StackNodeVM?.Dispose();
+                StackNodeVM = null;
+            }
+
+            // Own resources are released before the base class releases its own.
+            base.Dispose(disposing);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,20 @@
+/*
+ * Channel class with only a private parameterless constructor, so the base factory alone creates
+ * its single instance.
+ */
+namespace Privizo.Model.Notifiers.Singletons
+{
+	public sealed class StackAreaNotifierSingleton : NotifierSingleton<StackAreaNotifierSingleton>, INotifierSingleton
+	{
+		#region constructors
+
+		/// <summary>
+		/// シングルトンの封印
+		/// </summary>
+		private StackAreaNotifierSingleton()
+		{
+		}
+
+		#endregion constructors
+	}
+}

@@ -1,0 +1,97 @@
+using Privizo.Common.Calculator.Formulas;
+using System.Collections.Generic;
+
+namespace Privizo.Common.Calculator.Factors
+{
+	/// <summary>
+	/// launren左五六捨め処理ファンクションクラス。<br />
+	/// 有効桁数を指定して左五六捨めする。
+	/// </summary>
+	/// <remarks>
+	/// <pre>
+	/// 使い方：
+	/// [param1]leftround56[param2]
+	///  param1：対象の数値
+	///  param2：有効桁数
+	/// </pre>
+	/// </remarks>
+	/// <create>2016/11/29</create>
+	/// <update>2016/11/29</update>
+	/// <version>0.0.0.1</version>
+	public class FunctionLeftRound56Factor : Factor
+	{
+		/// <summary>
+		/// コンストラクタ<br />
+		/// factor名は'leftround56'、引数の数は２
+		/// </summary>
+		public FunctionLeftRound56Factor() : base("leftround56", 2) { }
+
+		/// <summary>
+		/// leftround56処理
+		/// </summary>
+		/// <param name="stack"></param>
+		/// <param name="variables"></param>
+		/// <param name="formulas"></param>
+		/// <returns></returns>
+		public override bool Eval(Stack<Factor> stack, Dictionary<string, Factor> variables, FormulaSet formulas = null)
+		{
+			// factorの引数をスタックから取得。
+			List<Factor> factors = GetFactors(stack);
+			// factorsがnullの場合、スタックからの取得に失敗したことを意味する。
+			if (factors == null) { return false; }
+
+			NumericFactor factor0 = (NumericFactor)factors[0];
+			NumericFactor factor1 = (NumericFactor)factors[1];
+			// 取得したfactorの値を処理してスタックに返す。
+			stack.Push(factor0.LeftRound56(factor1));
+
+			return true;
+		}
+	}
+
+	/// <summary>
+	/// launren左五六捨め（上限を取る）処理ファンクションクラス。<br />
+	/// 有効桁数を指定して左五六捨めする。
+	/// </summary>
+	/// <remarks>
+	/// <pre>
+	/// 使い方：
+	/// [param1]leftround56m[param2]
+	///  param1：対象の数値
+	///  param2：有効桁数
+	/// </pre>
+	/// </remarks>
+	/// <create>2016/12/17</create>
+	/// <update>2016/12/17</update>
+	/// <version>0.0.0.1</version>
+	public class FunctionLeftRound56MFactor : Factor
+	{
+		/// <summary>
+		/// コンストラクタ<br />
+		/// factor名は'leftround56m'、引数の数は２
+		/// </summary>
+		public FunctionLeftRound56MFactor() : base("leftround56m", 2) { }
+
+		/// <summary>
+		/// leftround56m処理
+		/// </summary>
+		/// <param name="stack"></param>
+		/// <param name="variables"></param>
+		/// <param name="formulas"></param>
+		/// <returns></returns>
+		public override bool Eval(Stack<Factor> stack, Dictionary<string, Factor> variables, FormulaSet formulas = null)
+		{
+			// factorの引数をスタックから取得。
+			List<Factor> factors = GetFactors(stack);
+			// factorsがnullの場合、スタックからの取得に失敗したことを意味する。
+			if (factors == null) { return false; }
+
+			NumericFactor factor0 = (NumericFactor)factors[0];
+			NumericFactor factor1 = (NumericFactor)factors[1];
+			// 取得したfactorの値を処理してスタックに返す。
+			stack.Push(factor0.LeftRound56M(factor1));
+
+			return true;
+		}
+	}
+}

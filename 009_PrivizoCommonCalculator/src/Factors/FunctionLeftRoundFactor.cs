@@ -1,0 +1,51 @@
+using Privizo.Common.Calculator.Formulas;
+using System.Collections.Generic;
+
+namespace Privizo.Common.Calculator.Factors
+{
+	/// <summary>
+	/// round左四捨五入処理ファンクションクラス。<br />
+	/// 有効桁数を指定して左四捨五入する。
+	/// </summary>
+	/// <remarks>
+	/// <pre>
+	/// 使い方：
+	/// [param1]leftround[param2]
+	///  param1：対象の数値
+	///  param2：有効桁数
+	/// </pre>
+	/// </remarks>
+	/// <create>2016/11/29</create>
+	/// <update>2016/11/29</update>
+	/// <version>0.0.0.1</version>
+	public class FunctionLeftRoundFactor : Factor
+	{
+		/// <summary>
+		/// コンストラクタ<br />
+		/// factor名は'leftround'、引数の数は２
+		/// </summary>
+		public FunctionLeftRoundFactor() : base("leftround", 2) { }
+
+		/// <summary>
+		/// leftround処理
+		/// </summary>
+		/// <param name="stack"></param>
+		/// <param name="variables"></param>
+		/// <param name="formulas"></param>
+		/// <returns></returns>
+		public override bool Eval(Stack<Factor> stack, Dictionary<string, Factor> variables, FormulaSet formulas = null)
+		{
+			// factorの引数をスタックから取得。
+			List<Factor> factors = GetFactors(stack);
+			// factorsがnullの場合、スタックからの取得に失敗したことを意味する。
+			if (factors == null) { return false; }
+
+			NumericFactor factor0 = (NumericFactor)factors[0];
+			NumericFactor factor1 = (NumericFactor)factors[1];
+			// 取得したfactorの値を処理してスタックに返す。
+			stack.Push(factor0.LeftRound(factor1));
+
+			return true;
+		}
+	}
+}

@@ -1,0 +1,51 @@
+using Privizo.Common.Calculator.Formulas;
+using System.Collections.Generic;
+
+namespace Privizo.Common.Calculator.Factors
+{
+	/// <summary>
+	/// launren左切り上げ（上限を取る）処理ファンクションクラス。<br />
+	/// 有効桁数を指定して左切り上げする。
+	/// </summary>
+	/// <remarks>
+	/// <pre>
+	/// 使い方：
+	/// [param1]leftroundupm[param2]
+	///  param1：対象の数値
+	///  param2：有効桁数
+	/// </pre>
+	/// </remarks>
+	/// <create>2016/12/17</create>
+	/// <update>2016/12/17</update>
+	/// <version>0.0.0.1</version>
+	public class FunctionLeftRoundUpMFactor : Factor
+	{
+		/// <summary>
+		/// コンストラクタ<br />
+		/// factor名は'leftroundupm'、引数の数は２
+		/// </summary>
+		public FunctionLeftRoundUpMFactor() : base("leftroundupm", 2) { }
+
+		/// <summary>
+		/// leftroundupm処理
+		/// </summary>
+		/// <param name="stack"></param>
+		/// <param name="variables"></param>
+		/// <param name="formulas"></param>
+		/// <returns></returns>
+		public override bool Eval(Stack<Factor> stack, Dictionary<string, Factor> variables, FormulaSet formulas = null)
+		{
+			// factorの引数をスタックから取得。
+			List<Factor> factors = GetFactors(stack);
+			// factorsがnullの場合、スタックからの取得に失敗したことを意味する。
+			if (factors == null) { return false; }
+
+			NumericFactor factor0 = (NumericFactor)factors[0];
+			NumericFactor factor1 = (NumericFactor)factors[1];
+			// 取得したfactorの値を処理してスタックに返す。
+			stack.Push(factor0.LeftRoundUpM(factor1));
+
+			return true;
+		}
+	}
+}

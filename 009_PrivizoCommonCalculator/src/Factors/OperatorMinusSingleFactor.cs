@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+using Privizo.Common.Calculator.Formulas;
+
+namespace Privizo.Common.Calculator.Factors
+{
+    public class OperatorMinusSingleFactor : Factor
+    {
+        public OperatorMinusSingleFactor() : base("-s", 1) { }
+
+        public override bool Eval(Stack<Factor> stack, Dictionary<string, Factor> variables, FormulaSet formulas = null)
+        {
+            var factors = GetFactors(stack);
+            if (factors == null) return false;
+            var left = factors[0] as NumericFactor;
+
+            stack.Push(left.Minus());
+            return true;
+        }
+    }
+}

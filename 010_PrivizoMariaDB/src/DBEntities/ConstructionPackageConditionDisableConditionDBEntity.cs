@@ -1,0 +1,17 @@
+using Privizo.MariaDB.DBEntities.Bases;
+namespace Privizo.MariaDB.DBEntities
+{
+    public class ConstructionPackageConditionDisableConditionDBEntity : CommonColumnDBEntity
+    {
+        public string ConstructionPackageYear { get; set; }
+        public string ConstructionPackageMonth { get; set; }
+        public short ConstructionPackageRevision { get; set; }
+        public string ConstructionPackageOrdererCategoryCode { get; set; }
+        public string ConstructionPackageStandardCategoryCode { get; set; }
+        public string ConstructionPackageCode { get; set; }
+        public short DisableConditionSequence { get; set; }
+        public string DisableConditionFormula { get; set; }
+        public string DisableConditionCode { get; set; }
+        public string DisableConditionItemCode { get; set; }
+    }
+}

@@ -1,0 +1,19 @@
+using Privizo.MariaDB.DBEntities.Bases;
+namespace Privizo.MariaDB.DBEntities
+{
+    public class ConstructionPackageConditionInheritedConditionDBEntity : CommonColumnDBEntity
+    {
+        public string ConstructionPackageYear { get; set; }
+        public string ConstructionPackageMonth { get; set; }
+        public short ConstructionPackageRevision { get; set; }
+        public string ConstructionPackageOrdererCategoryCode { get; set; }
+        public string ConstructionPackageStandardCategoryCode { get; set; }
+        public string ConstructionPackageCode { get; set; }
+        public string ConditionCode { get; set; }
+        public string ConditionItemCode { get; set; }
+        public string InheritedPriceTableType { get; set; }
+        public string InheritedPriceTableCode { get; set; }
+        public string InheritedConditionCode { get; set; }
+        public string InheritedConditionItemCode { get; set; }
+    }
+}

@@ -1,0 +1,24 @@
+using Privizo.MariaDB.DBEntities.Bases;
+
+namespace Privizo.MariaDB.DBEntities
+{
+    public class ConstructionPackagePDFConditionDetailDBEntity : CommonColumnDBEntity
+    {
+        public string ConstructionPackageYear { get; set; }
+
+        public string ConstructionPackageMonth { get; set; }
+
+        public short ConstructionPackageRevision { get; set; }
+
+        public string ConstructionPackageOrdererCategoryCode { get; set; }
+
+        public string ConstructionPackageStandardCategoryCode { get; set; }
+
+        public string ConstructionPackageCode { get; set; }
+
+        public short ConditionSequence { get; set; }
+        public string ConditionCode { get; set; }
+        public string ConditionItemCode { get; set; }
+        public string ConditionTitleRegex { get; set; }
+    }
+}

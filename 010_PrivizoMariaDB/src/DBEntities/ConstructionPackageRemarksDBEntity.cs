@@ -1,0 +1,22 @@
+using Privizo.MariaDB.DBEntities.Bases;
+
+namespace Privizo.MariaDB.DBEntities
+{
+    public class ConstructionPackageRemarksDBEntity : CommonColumnDBEntity
+    {
+        public string ConstructionPackageYear { get; set; }
+
+        public string ConstructionPackageMonth { get; set; }
+
+        public short ConstructionPackageRevision { get; set; }
+
+        public string ConstructionPackageOrdererCategoryCode { get; set; }
+
+        public string ConstructionPackageStandardCategoryCode { get; set; }
+
+        public string ConstructionPackageCode { get; set; }
+
+        public short ConstructionPackageRemarksSequence { get; set; }
+        public string Remarks { get; set; }
+    }
+}

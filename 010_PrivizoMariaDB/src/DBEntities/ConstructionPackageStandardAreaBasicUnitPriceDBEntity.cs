@@ -1,0 +1,21 @@
+using Privizo.MariaDB.DBEntities.Bases;
+
+namespace Privizo.MariaDB.DBEntities
+{
+    public class ConstructionPackageStandardAreaBasicUnitPriceDBEntity : CommonColumnDBEntity
+    {
+        public string ConstructionPackageYear { get; set; }
+
+        public string ConstructionPackageMonth { get; set; }
+
+        public short ConstructionPackageRevision { get; set; }
+
+        public string ConstructionPackageOrdererCategoryCode { get; set; }
+
+        public string ConstructionPackageStandardCategoryCode { get; set; }
+
+        public string StandardAreaBasicUnitPriceCode { get; set; }
+
+        public string StandardAreaBasicUnitPrice { get; set; }
+    }
+}

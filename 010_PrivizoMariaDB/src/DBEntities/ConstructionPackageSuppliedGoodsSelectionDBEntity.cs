@@ -1,0 +1,24 @@
+using Privizo.MariaDB.DBEntities.Bases;
+
+namespace Privizo.MariaDB.DBEntities
+{
+    public class ConstructionPackageSuppliedGoodsSelectionDBEntity : CommonColumnDBEntity
+    {
+        public string ConstructionPackageYear { get; set; }
+
+        public string ConstructionPackageMonth { get; set; }
+
+        public short ConstructionPackageRevision { get; set; }
+
+        public string ConstructionPackageOrdererCategoryCode { get; set; }
+
+        public string ConstructionPackageStandardCategoryCode { get; set; }
+
+        public string ConstructionPackageCode { get; set; }
+
+        public long ConstitutionSequence { get; set; }
+        public string ConstitutionItemKey { get; set; }
+        public string ExpenseKindAggregateCode { get; set; }
+        public string SelectionFormula { get; set; }
+    }
+}

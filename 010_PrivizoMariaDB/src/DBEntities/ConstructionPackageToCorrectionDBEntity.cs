@@ -1,0 +1,23 @@
+using Privizo.MariaDB.DBEntities.Bases;
+
+namespace Privizo.MariaDB.DBEntities
+{
+    public class ConstructionPackageToCorrectionDBEntity : BaseDBEntity
+    {
+        public string ConstructionPackageYear { get; set; }
+
+        public string ConstructionPackageMonth { get; set; }
+
+        public short ConstructionPackageRevision { get; set; }
+
+        public string ConstructionPackageOrdererCategoryCode { get; set; }
+
+        public string ConstructionPackageStandardCategoryCode { get; set; }
+
+        public string ConstructionPackageCode { get; set; }
+
+        public string CorrectionCode { get; set; }
+        public short DefaultSetting { get; set; }
+        public string DefaultSettingValue { get; set; }
+    }
+}

@@ -1,0 +1,17 @@
+using Privizo.MariaDB.DBEntities.Bases;
+
+namespace Privizo.MariaDB.DBEntities
+{
+    public class CorrectionConstantValueDBEntity : CommonColumnDBEntity
+    {
+        public string CorrectionYear { get; set; }
+
+        public string CorrectionMonth { get; set; }
+
+        public short CorrectionRevision { get; set; }
+
+        public string CorrectionCode { get; set; }
+
+        public string ConstantValue { get; set; }
+    }
+}

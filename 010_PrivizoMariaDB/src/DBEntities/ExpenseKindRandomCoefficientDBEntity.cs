@@ -1,0 +1,20 @@
+using Privizo.MariaDB.DBEntities.Bases;
+
+namespace Privizo.MariaDB.DBEntities
+{
+    public class ExpenseKindRandomCoefficientDBEntity : CommonColumnDBEntity
+    {
+        public string ExpenseKindYear { get; set; }
+
+        public string ExpenseKindMonth { get; set; }
+
+        public short ExpenseKindRevision { get; set; }
+
+        public string ExpenseKindCategoryCode { get; set; }
+
+        public string ExpenseKindCode { get; set; }
+        public short CoefficientSequence { get; set; }
+
+        public decimal Coefficient { get; set; }
+    }
+}

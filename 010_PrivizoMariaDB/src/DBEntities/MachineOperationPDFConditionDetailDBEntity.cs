@@ -1,0 +1,21 @@
+using Privizo.MariaDB.DBEntities.Bases;
+using System;
+
+namespace Privizo.MariaDB.DBEntities
+{
+    public class MachineOperationPDFConditionDetailDBEntity : CommonColumnDBEntity
+    {
+        public String MachineOperationYear { get; set; }
+        public String MachineOperationMonth { get; set; }
+        public Int16 MachineOperationRevision { get; set; }
+        public String MachineOperationOrdererCategoryCode { get; set; }
+        public String MachineOperationStandardCategoryCode { get; set; }
+        public String MachineOperationCode { get; set; }
+        public Int16 ConditionSequence { get; set; }
+        public String ConditionCode { get; set; }
+        public String ConditionItemCode { get; set; }
+        public String ConditionTitleRegex { get; set; }
+
+        public MachineOperationPDFConditionDetailDBEntity() : base() { }
+    }
+}

@@ -1,0 +1,20 @@
+using Privizo.MariaDB.DBEntities.Bases;
+using System;
+
+namespace Privizo.MariaDB.DBEntities
+{
+    public class MachineOperationSuppliedGoodsSelectionDBEntity : CommonColumnDBEntity
+    {
+        public String MachineOperationYear { get; set; }
+        public String MachineOperationMonth { get; set; }
+        public Int16 MachineOperationRevision { get; set; }
+        public String MachineOperationOrdererCategoryCode { get; set; }
+        public String MachineOperationStandardCategoryCode { get; set; }
+        public String MachineOperationCode { get; set; }
+        public Int16 ConstitutionSequence { get; set; }
+        public String ExpenseKindAggregateCode { get; set; }
+        public String SelectionFormula { get; set; }
+
+        public MachineOperationSuppliedGoodsSelectionDBEntity() : base() { }
+    }
+}

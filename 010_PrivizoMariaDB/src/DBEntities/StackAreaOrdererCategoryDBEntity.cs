@@ -1,0 +1,45 @@
+using Privizo.MariaDB.DBEntities.Bases;
+using System.Dynamic;
+
+namespace Privizo.MariaDB.DBEntities
+{
+    /// <summary>
+    /// 仮設エリア発注者別選択肢カテゴリテーブルデータエンティティ
+    /// </summary>
+    public class StackAreaOrdererCategoryDBEntity : CommonColumnDBEntity
+    {
+        #region プロパティ
+
+        /// <summary>
+        /// 仮設計算年
+        /// </summary>
+        public string StackAreaYear { get; set; }
+
+        /// <summary>
+        /// 仮設計算月
+        /// </summary>
+        public string StackAreaMonth { get; set; }
+
+        /// <summary>
+        /// 仮設計算版
+        /// </summary>
+        public short StackAreaRevision { get; set; }
+
+        /// <summary>
+        /// 仮設計算発注者カテゴリコード
+        /// </summary>
+        public string StackAreaOrdererCategoryCode { get; set; }
+
+        /// <summary>
+        ///仮設エリア発注者別選択肢カテゴリ名
+        /// </summary>
+        public string StackAreaOrdererCategoryName { get; set; }
+
+        /// <summary>
+        /// 表示順
+        /// </summary>
+        public long DisplayOrder { get; set; }
+
+        #endregion プロパティ
+    }
+}

@@ -1,0 +1,51 @@
+using Dapper;
+using MySql.Data.MySqlClient;
+
+using Privizo.MariaDB.DBEntities.Bases;
+
+namespace Privizo.MariaDB.DBEntities {
+    /// <summary>
+    ///基準共通表備考DBEntity
+    /// </summary>
+    public class YardstickCommonTableRemarksDBEntity : CommonColumnDBEntity {
+        /// <summary>
+        ///基準年度
+        /// </summary>
+        public string YardstickYear { get; set; }
+
+        /// <summary>
+        ///基準月
+        /// </summary>
+        public string YardstickMonth { get; set; }
+
+        /// <summary>
+        ///基準版
+        /// </summary>
+        public short YardstickRevision { get; set; }
+
+        /// <summary>
+        ///発注者区分コード
+        /// </summary>
+        public string YardstickOrdererCategoryCode { get; set; }
+
+        /// <summary>
+        ///基準表区分
+        /// </summary>
+        public string YardstickStandardCategoryCode { get; set; }
+
+        /// <summary>
+        ///共通表コード
+        /// </summary>
+        public string CommonTableCode { get; set; }
+
+        /// <summary>
+        ///備考表番連番
+        /// </summary>
+        public short CommonTableRemarksSequence { get; set; }
+
+        /// <summary>
+        ///備考
+        /// </summary>
+        public string Remarks { get; set; }
+    }
+}

@@ -1,0 +1,55 @@
+using Dapper;
+using MySql.Data.MySqlClient;
+using Privizo.MariaDB.DBEntities.Bases;
+
+namespace Privizo.MariaDB.DBEntities {
+    /// <summary>
+    ///基準に対する補正参照定義テーブルDBEntity
+    /// </summary>
+    public class YardstickToCorrectionDBEntity : BaseDBEntity {
+        /// <summary>
+        ///基準年度
+        /// </summary>
+        public string YardstickYear { get; set; }
+
+        /// <summary>
+        ///基準月
+        /// </summary>
+        public string YardstickMonth { get; set; }
+
+        /// <summary>
+        ///基準版
+        /// </summary>
+        public short YardstickRevision { get; set; }
+
+        /// <summary>
+        ///発注者区分コード
+        /// </summary>
+        public string YardstickOrdererCategoryCode { get; set; }
+
+        /// <summary>
+        ///基準表区分
+        /// </summary>
+        public string YardstickStandardCategoryCode { get; set; }
+
+        /// <summary>
+        ///基準コード
+        /// </summary>
+        public string YardstickCode { get; set; }
+
+        /// <summary>
+        ///補正コード
+        /// </summary>
+        public string CorrectionCode { get; set; }
+
+        /// <summary>
+        ///デフォルト設定
+        /// </summary>
+        public short DefaultSetting { get; set; }
+
+        /// <summary>
+        ///デフォルト設定値
+        /// </summary>
+        public string DefaultSettingValue { get; set; }
+    }
+}

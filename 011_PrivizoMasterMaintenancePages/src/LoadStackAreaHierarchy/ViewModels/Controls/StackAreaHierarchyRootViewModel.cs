@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Privizo.MasterMaintenance.Pages.LoadStackAreaHierarchy.ViewModels.Controls
+{
+    internal class StackAreaHierarchyRootViewModel
+    {
+        public List<StackAreaHierarchyViewModel> Children { get; set; }
+    }
+}
