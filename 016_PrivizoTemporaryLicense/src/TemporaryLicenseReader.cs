@@ -47,7 +47,7 @@ namespace Privizo.TemporaryLicense
                     return new TemporaryLicenseTerm(start, end);
                 }
             }
-            catch (SQLiteException e) when (e.ErrorCode == (int)SQLiteErrorCode.NotADatabase)
+            catch (SQLiteException e) when (e.ErrorCode == (int)SQLiteErrorCode.NotADb)
             {
                 // システムライセンスの有効ファイルをもっていない場合は起こりえます。
                 // 一時ライセンスの取得に失敗したことになります。
