@@ -1,0 +1,6 @@
+// Stand-in for Prism.Wpf's XAML namespace (Prism is not served here): maps http://prismlibrary.com/
+// to the namespaces whose attached properties XAML sets (ViewModelLocator, RegionManager).
+using System.Windows.Markup;
+
+[assembly: XmlnsDefinition("http://prismlibrary.com/", "Prism.Mvvm")]
+[assembly: XmlnsDefinition("http://prismlibrary.com/", "Prism.Regions")]
