@@ -3,6 +3,7 @@
  * updating user's code and the update timestamp; either constructor may build it and all stay
  * settable afterward.
  */
+using MessagePack;
 using System;
 
 namespace Privizo.WebAPI.Entities
@@ -43,14 +44,17 @@ namespace Privizo.WebAPI.Entities
         /// <summary>
         ///無効（false）または有効（true）フラグ
         /// </summary>
+        [IgnoreMember]
         public bool Enabled { get; set; }
         /// <summary>
         /// 更新ユーザＩＤ
         /// </summary>
+        [IgnoreMember]
         public int UpdateUserCode { get; set; }
         /// <summary>
         /// 更新日付
         /// </summary>
+        [IgnoreMember]
         public DateTime UpdateTimestamp { get; set; }
 
         #endregion

@@ -170,7 +170,12 @@ namespace Privizo.WebApi
                 .Select(m => new { Method = m, Arguments = m.GetParameters().Select(p => Argument(p, keys, loaded)).ToArray() })
                 .Where(s => s.Arguments.All(a => a != null))
                 .OrderByDescending(s => s.Arguments.Length).ThenBy(s => s.Method.Name.Length)
-                .First();
+                .FirstOrDefault();
+            if (select == null)
+            {
+                // A parameter that neither the keys nor the rows read before give: there is nothing to read.
+                yield break;
+            }
             var parameters = select.Method.GetParameters();
             var calls = new List<object[]> { new object[parameters.Length] };
             for (var i = 0; i < parameters.Length; i++)
