@@ -43,5 +43,25 @@ namespace Privizo.Types
         /// </summary>
         [System.ComponentModel.DataAnnotations.Display(Name = "施工箇所点在")]
         ScatteredConstructionSites = 0b_0001_0000,
+
+        /// <summary>
+        /// 32:縦に加味（PDF取込の経費）
+        /// </summary>
+        Vertical = 0b_0010_0000,
+
+        /// <summary>
+        /// 64:横に加味（PDF取込の経費）
+        /// </summary>
+        Horizontal = 0b_0100_0000,
+
+        /// <summary>
+        /// 128:一項目ごとの経費情報（PDF取込）
+        /// </summary>
+        EachOneItemInformation = 0b_1000_0000,
+
+        /// <summary>
+        /// 256:区間ごとの経費情報（PDF取込）
+        /// </summary>
+        IntervalExpensesInformation = 0b_1_0000_0000,
     }
 }

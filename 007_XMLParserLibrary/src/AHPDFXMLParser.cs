@@ -7,7 +7,6 @@
  * success point is added to ParsePoint, so the score is the sum over every converter that ran. All
  * work happens inside the constructor, so the properties are final once it returns.
  */
-using Privizo.Common.Converters;
 using Privizo.Types;
 using System;
 using System.Collections.Generic;

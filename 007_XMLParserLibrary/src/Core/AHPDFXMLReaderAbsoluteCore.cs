@@ -22,12 +22,12 @@ namespace XMLParserLibrary.Core
         /// </summary>
         /// <param name="targetXML">AHPDF XML</param>
         /// <param name="xname">タグ名(run)</param>
-        /// <param name="leftPosition">左の座標位置(nullable)</param>
-        /// <param name="topPosition">上の座標位置(nullable)</param>
-        /// <param name="rightPosition">右の座標位置(nullable)</param>
-        /// <param name="bottomPosition">下の座標位置(nullable)</param>
+        /// <param name="l">左の座標位置(nullable)</param>
+        /// <param name="t">上の座標位置(nullable)</param>
+        /// <param name="r">右の座標位置(nullable)</param>
+        /// <param name="b">下の座標位置(nullable)</param>
         /// <returns>IEnumerable<XElement></returns>
-        public static IEnumerable<XElement> GetAbsoluteCoordinates(XElement targetXML, XName xname, double? leftPosition, double? topPosition, double? rightPosition, double? bottomPosition)
+        public static IEnumerable<XElement> GetAbsoluteCoordinates(XElement targetXML, XName xname, double? l = null, double? t = null, double? r = null, double? b = null)
         {
             IEnumerable<XElement> result = null;
             // Null input returns null rather than an empty sequence, so callers must guard the
@@ -52,21 +52,21 @@ namespace XMLParserLibrary.Core
                             // 100, 40) but not a right bound of 70. The attribute text is parsed
                             // with double.Parse on every enumeration.
                             result = targetXML.DescendantsAndSelf(xname);
-                            if (leftPosition.HasValue)
+                            if (l.HasValue)
                             { 
-                                result = result.Where(n => double.Parse(n.Attribute(AHPDFXMLNamespace("l")).Value) >= leftPosition);
+                                result = result.Where(n => double.Parse(n.Attribute(AHPDFXMLNamespace("l")).Value) >= l);
                             }
-                            if (topPosition.HasValue)
+                            if (t.HasValue)
                             {
-                                result = result.Where(n => double.Parse(n.Attribute(AHPDFXMLNamespace("t")).Value) >= topPosition);
+                                result = result.Where(n => double.Parse(n.Attribute(AHPDFXMLNamespace("t")).Value) >= t);
                             }
-                            if (rightPosition.HasValue)
+                            if (r.HasValue)
                             { 
-                                result = result.Where(n => double.Parse(n.Attribute(AHPDFXMLNamespace("r")).Value) <= rightPosition);
+                                result = result.Where(n => double.Parse(n.Attribute(AHPDFXMLNamespace("r")).Value) <= r);
                             }
-                            if (bottomPosition.HasValue)
+                            if (b.HasValue)
                             { 
-                                result = result.Where(n => double.Parse(n.Attribute(AHPDFXMLNamespace("b")).Value) <= bottomPosition);
+                                result = result.Where(n => double.Parse(n.Attribute(AHPDFXMLNamespace("b")).Value) <= b);
                             }
                         }
                     }

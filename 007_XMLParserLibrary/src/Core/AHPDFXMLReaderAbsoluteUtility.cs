@@ -22,11 +22,11 @@ namespace XMLParserLibrary.Core
         /// XML から座標に指定した範囲内の要素を抜き出す。
         /// </summary>
         /// <param name="targetXML_Runs">AHPDF XML</param>
-        /// <param name="leftPosition">左の座標位置(nullable)</param>
-        /// <param name="topPosition">上の座標位置(nullable)</param>
-        /// <param name="rightPosition">右の座標位置(nullable)</param> <param name="bottomPosition">下の座標位置(nullable)</param>
+        /// <param name="left">左の座標位置(nullable)</param>
+        /// <param name="top">上の座標位置(nullable)</param>
+        /// <param name="right">右の座標位置(nullable)</param> <param name="bottom">下の座標位置(nullable)</param>
         /// <returns></returns>
-        public static string GetAbsoluteCoordinatesRun_targetXMLs(IEnumerable<XElement> targetXML_Runs, double? leftPosition, double? topPosition, double? rightPosition, double? bottomPosition)
+        public static string GetAbsoluteCoordinatesRun_targetXMLs(IEnumerable<XElement> targetXML_Runs, double? left = null, double? top = null, double? right = null, double? bottom = null)
         {
             string resultРate = string.Empty;
             // An empty string is returned when the input is null or contains no run at all, before
@@ -41,7 +41,7 @@ namespace XMLParserLibrary.Core
             {
                 // Results from every input element are merged into one list; the null fallback
                 // skips an element that contains no runs.
-                runElements.AddRange(GetAbsoluteCoordinates(e, AHPDFXMLNamespace("run"), leftPosition, topPosition, rightPosition, bottomPosition) ?? Enumerable.Empty<XElement>());
+                runElements.AddRange(GetAbsoluteCoordinates(e, AHPDFXMLNamespace("run"), left, top, right, bottom) ?? Enumerable.Empty<XElement>());
             }
 
             StringBuilder stringBuilder = new StringBuilder();
@@ -63,15 +63,15 @@ namespace XMLParserLibrary.Core
         /// <summary>
         /// XML から座標に指定した範囲内の要素を抜き出す。
         /// </summary>
-        /// <param name="targetXML">AHPDF XML</param>
-        /// <param name="leftPosition">左の座標位置(nullable)</param>
-        /// <param name="topPosition">上の座標位置(nullable)</param>
-        /// <param name="rightPosition">右の座標位置(nullable)</param> <param name="bottomPosition">下の座標位置(nullable)</param>
+        /// <param name="page">AHPDF XML</param>
+        /// <param name="l">左の座標位置(nullable)</param>
+        /// <param name="t">上の座標位置(nullable)</param>
+        /// <param name="r">右の座標位置(nullable)</param> <param name="b">下の座標位置(nullable)</param>
         /// <returns></returns>
-        public static string GetAbsoluteCoordinatesRun_targetXML(XElement targetXML, double? leftPosition, double? topPosition, double? rightPosition, double? bottomPosition)
+        public static string GetAbsoluteCoordinatesRun_targetXML(XElement page, double? l = null, double? t = null, double? r = null, double? b = null)
         {
             string resultРate = string.Empty;
-            if (targetXML == null || !targetXML.DescendantsAndSelf(AHPDFXMLNamespace("run")).Any())
+            if (page == null || !page.DescendantsAndSelf(AHPDFXMLNamespace("run")).Any())
             {
                 return resultРate;
             }
@@ -79,7 +79,7 @@ namespace XMLParserLibrary.Core
             List<XElement> runElements = new List<XElement>();            
             // No null fallback is needed here: the check above ensures a run exists, so
             // GetAbsoluteCoordinates returns a query, not null.
-            runElements.AddRange(GetAbsoluteCoordinates(targetXML, AHPDFXMLNamespace("run"), leftPosition, topPosition, rightPosition, bottomPosition));
+            runElements.AddRange(GetAbsoluteCoordinates(page, AHPDFXMLNamespace("run"), l, t, r, b));
 
 
             StringBuilder stringBuilder = new StringBuilder();
@@ -98,22 +98,22 @@ namespace XMLParserLibrary.Core
         /// <summary>
         /// XML から座標に指定した範囲内の要素を抜き出し、 IEnumerable にStringで返す。
         /// </summary>
-        /// <param name="targetXML">AHPDF XML</param>
-        /// <param name="leftPosition">左の座標位置(nullable)</param>
-        /// <param name="topPosition">上の座標位置(nullable)</param>
-        /// <param name="rightPosition">右の座標位置(nullable)</param> <param name="bottomPosition">下の座標位置(nullable)</param>
+        /// <param name="page">AHPDF XML</param>
+        /// <param name="l">左の座標位置(nullable)</param>
+        /// <param name="t">上の座標位置(nullable)</param>
+        /// <param name="r">右の座標位置(nullable)</param> <param name="b">下の座標位置(nullable)</param>
         /// <returns></returns>
-        public static IEnumerable<string> GetAbsoluteCoordinatesRun_AreaSplit_targetXML(XElement targetXML, double? leftPosition, double? topPosition, double? rightPosition, double? bottomPosition)
+        public static IEnumerable<string> GetAbsoluteCoordinatesRun_AreaSplit_targetXML(XElement page, double? l = null, double? t = null, double? r = null, double? b = null)
         {
             // Returns an empty sequence rather than null for missing input, so callers can
             // enumerate without checking.
-            if (targetXML == null || !targetXML.DescendantsAndSelf(AHPDFXMLNamespace("run")).Any())
+            if (page == null || !page.DescendantsAndSelf(AHPDFXMLNamespace("run")).Any())
             {
                 return Enumerable.Empty<string>();
             }
 
             List<XElement> runElements = new List<XElement>();
-            runElements.AddRange(GetAbsoluteCoordinates(targetXML, AHPDFXMLNamespace("run"), leftPosition, topPosition, rightPosition, bottomPosition));
+            runElements.AddRange(GetAbsoluteCoordinates(page, AHPDFXMLNamespace("run"), l, t, r, b));
             
             if (runElements != null && runElements.DescendantsAndSelf(AHPDFXMLNamespace("run")).Any())
             {

@@ -9,13 +9,11 @@
  */
 using Privizo.Common.Format;
 using Privizo.Elements;
-using Privizo.Elements.Elements;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Xml.Linq;
-using XMLParserLibrary.Attribute;
 
 namespace XMLParserLibrary.Core
 {

@@ -18,7 +18,7 @@ namespace XMLParserLibrary.Entities
         /// constructor below, or from JSON, which uses the parameterless constructor and skips this
         /// check. Lines built through this constructor always have SelectInformation null.
         /// </summary>
-        public LineInformationEntity(LineInformationType lineInformationType, int? syozappiMarkinformation, double? syozappiRituinformation)
+        public LineInformationEntity(LineInformationType lineInformationType, int? syozappiMarkinformation = null, double? syozappiRituinformation = null)
         {
             if (lineInformationType == LineInformationType.RituSentaku)
             {

@@ -15,7 +15,7 @@ namespace XMLParserLibrary.Entities
         /// The empty-string initializers are always overwritten here, so a null argument yields a
         /// null property.
         /// </summary>
-        public PDFConditionEntity(string conditionCode, string conditionName, string conditionInputValue, string conditionValue, bool isSkipMessage, bool isRealNumberInput)
+        public PDFConditionEntity(string conditionCode, string conditionName, string conditionInputValue, string conditionValue, bool isSkipMessage = false, bool isRealNumberInput = false)
         {
             ConditionCode = conditionCode;
             ConditionName = conditionName;

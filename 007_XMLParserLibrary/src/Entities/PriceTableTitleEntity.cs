@@ -21,7 +21,7 @@ namespace XMLParserLibrary.Entities
         /// when omitted, matching the property initializer.
         /// </summary>
         [JsonConstructor]
-        public PriceTableTitleEntity(string pdfSourcePath, int titlePage, int totalLineNumber, int pageLineNumber, string titleNumberCode, string titleCode, string titleName, string titleStandardName, double santeisu, string titleQuantityUnit, string titleBranchNumber, AttachConfirmHoseiInformation attachConfirmHoseiInformation, AttachKanrikuInformationEntity AttachKanrikuInformation, string titleApplicableYearVersion, ApproximateDoubleElemnt titleGoukeikingaku, double? titleTanka, PDFTitleStackKind titleStackKind, bool titleIsSpecial, int keihitaisyouryouiki = -1)
+        public PriceTableTitleEntity(string pdfSourcePath, int titlePage, int totalLineNumber, int pageLineNumber, string titleNumberCode, string titleCode, string titleName, string titleStandardName, double santeisu, string titleQuantityUnit, string titleBranchNumber, AttachConfirmHoseiInformation attachConfirmHoseiInformation, AttachKanrikuInformationEntity AttachKanrikuInformation, string titleApplicableYearVersion, ApproximateDoubleElemnt titleGoukeikingaku = null, double? titleTanka = null, PDFTitleStackKind titleStackKind = PDFTitleStackKind.Default, bool titleIsSpecial = false, int keihitaisyouryouiki = -1)
             : base(pdfSourcePath, titlePage, totalLineNumber, pageLineNumber, titleNumberCode, titleCode, titleName, titleStandardName, santeisu, titleQuantityUnit)
         {
             TitleBranchNumber = titleBranchNumber;

@@ -22,7 +22,7 @@ namespace XMLParserLibrary.Parsers.Common
         /// marks, which goes to Core.Utility.TakeOutInt, and the returned name is "Pipe%". The rate
         /// mark is left in the name.
         /// </summary>
-        internal static (int? KeisanyoSyozappiSyuukeiMark, string Name) GetKeisanyoSyozappiSyuukeiMark_Name(string originalNameString, string syozappiGyouKakuteiMark, string syozappiRituMark)
+        internal static (int? mark, string name) GetKeisanyoSyozappiSyuukeiMark_Name(string originalNameString, string syozappiGyouKakuteiMark, string syozappiRituMark)
         {
             if (string.IsNullOrEmpty(originalNameString))
             {
@@ -48,7 +48,7 @@ namespace XMLParserLibrary.Parsers.Common
             return (null, originalNameString);
         }
 
-        internal static (double? Ritu, string Name) GetSyozappiRitu_Name(string originalName, string syozappiRituMark, string syozappiRituUnitMark)
+        internal static (double? ritu, string name) GetSyozappiRitu_Name(string originalName, string syozappiRituMark, string syozappiRituUnitMark)
         {
             if (string.IsNullOrEmpty(originalName))
             {
@@ -164,7 +164,7 @@ namespace XMLParserLibrary.Parsers.Common
         /// text stripped, but only if text remains. Lines without both marks are kept unchanged,
         /// and empty lines are dropped.
         /// </summary>
-        internal static (int? KeisanyoSyozappiSyuukeiMark, List<string> Summaries) GetKeisanyoSyozappiSyuukeiMark_Summaries(IEnumerable<string> summaries, string syozappiGyouKakuteiMark, string syozappiRituMark)
+        internal static (int? syozappiGyou, List<string> summaries) GetKeisanyoSyozappiSyuukeiMark_Summaries(IEnumerable<string> summaries, string syozappiGyouKakuteiMark, string syozappiRituMark)
         {
             int? keisanyoSyozappiSyuukeiMark = null;
             var newSummaries = new List<string>();
@@ -208,7 +208,7 @@ namespace XMLParserLibrary.Parsers.Common
         /// with null when no number follows the mark, so the last such line decides. The unit mark
         /// divides by 100 as in GetSyozappiRitu_Name.
         /// </summary>
-        internal static (double? SyozappiRitu, List<string> Summaries) GetSyozappiRitu_Summaries(IEnumerable<string> summaries, string syozappiRituMark, string syozappiRituUnitMark)
+        internal static (double? syozappiRitu, List<string> summaries) GetSyozappiRitu_Summaries(IEnumerable<string> summaries, string syozappiRituMark, string syozappiRituUnitMark)
         {
             double? syozappiRitu = null;
             var newSummaries = new List<string>();

@@ -8,9 +8,6 @@
  * matching 「【1.05】」 returns just 「1.05」.
  */
 using Privizo.Common.Format;
-using Privizo.Common.Utilities;
-using Privizo.Types.Converter;
-using System.ComponentModel.DataAnnotations;
 using XMLParserLibrary;
 
 namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendo.Converter

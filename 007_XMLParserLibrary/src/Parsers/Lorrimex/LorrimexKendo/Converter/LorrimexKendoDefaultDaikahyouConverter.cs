@@ -101,24 +101,25 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendo.Converter
                         // text to CostComparisonTable. Only a 単価表 with a non-empty TitleStepInf is
                         // marked approximate-quantity-only.
                         var title = new PriceTableTitleEntity(
-                            originalPath: originalPath,
-                            page: priceTableDocumentElement.TitleContentsElement.Page,
-                            lineCount: tempLinecount,
-                            line: tempLinenumber,
-                            blockCategoryCode: priceTableDocumentElement.TitleContentsElement.TitleNumberCode + priceTableDocumentElement.TitleContentsElement.TitleCategory,
-                            itemName: priceTableDocumentElement.TitleContentsElement.TitleName,
-                            designation: PrivizoFormating.SeparateNumbersUnit(priceTableDocumentElement.TitleContentsElement.TitleSanteisu).Item1 is string sanTeiSuUnit1 && !string.IsNullOrEmpty(sanTeiSuUnit1) && double.TryParse(sanTeiSuUnit1, out double sanTeiSuResult1) ? sanTeiSuResult1 : 0,
-                            resourceCategoryCode: PrivizoFormating.SeparateNumbersUnit(priceTableDocumentElement.TitleContentsElement.TitleSanteisu).Item2,
-                            remarks: string.Empty,
-                            confirmHoseiInformation: new AttachConfirmHoseiInformation(),
-                            attachKikanInformation: new AttachKanrikuInformationEntity(false, string.Empty),
-                            applicableYearVersion: priceTableDocumentElement.TitleContentsElement.TitleApplicableYearVersion,
-                            subTotal: GetTotalPrice(priceTableDocumentElement.GridContentsElements),
-                            unitPrice: GetUnitPrice(priceTableDocumentElement.GridContentsElements),
-                            pDFTitleStackKind: priceTableDocumentElement.TitleContentsElement.TitleCategory == "内訳書" ? PDFTitleStackKind.Breakdown :
+                            pdfSourcePath: originalPath,
+                            titlePage: priceTableDocumentElement.TitleContentsElement.Page,
+                            totalLineNumber: tempLinecount,
+                            pageLineNumber: tempLinenumber,
+                            titleNumberCode: priceTableDocumentElement.TitleContentsElement.TitleNumberCode + priceTableDocumentElement.TitleContentsElement.TitleCategory,
+                            titleName: priceTableDocumentElement.TitleContentsElement.TitleName,
+                            santeisu: PrivizoFormating.SeparateNumbersUnit(priceTableDocumentElement.TitleContentsElement.TitleSanteisu).Item1 is string sanTeiSuUnit1 && !string.IsNullOrEmpty(sanTeiSuUnit1) && double.TryParse(sanTeiSuUnit1, out double sanTeiSuResult1) ? sanTeiSuResult1 : 0,
+                            titleQuantityUnit: PrivizoFormating.SeparateNumbersUnit(priceTableDocumentElement.TitleContentsElement.TitleSanteisu).Item2,
+                            titleStandardName: string.Empty,
+                            titleBranchNumber: string.Empty,
+                            attachConfirmHoseiInformation: new AttachConfirmHoseiInformation(),
+                            AttachKanrikuInformation: new AttachKanrikuInformationEntity(false, string.Empty),
+                            titleApplicableYearVersion: priceTableDocumentElement.TitleContentsElement.TitleApplicableYearVersion,
+                            titleGoukeikingaku: GetTotalPrice(priceTableDocumentElement.GridContentsElements),
+                            titleTanka: GetUnitPrice(priceTableDocumentElement.GridContentsElements),
+                            titleStackKind: priceTableDocumentElement.TitleContentsElement.TitleCategory == "内訳書" ? PDFTitleStackKind.Breakdown :
                                                priceTableDocumentElement.TitleContentsElement.TitleCategory == "下位内訳書" ? PDFTitleStackKind.LowerBreakdown :
                                                priceTableDocumentElement.TitleContentsElement.TitleCategory == "単価表" ? PDFTitleStackKind.UnitCostTable : PDFTitleStackKind.CostComparisonTable,
-                            isApproximateQuantityUseOnly: priceTableDocumentElement.TitleContentsElement.TitleCategory == "単価表" && !string.IsNullOrEmpty(priceTableDocumentElement.TitleContentsElement.TitleStepInf),
+                            titleIsSpecial: priceTableDocumentElement.TitleContentsElement.TitleCategory == "単価表" && !string.IsNullOrEmpty(priceTableDocumentElement.TitleContentsElement.TitleStepInf),
                             titleCode: priceTableDocumentElement.TitleContentsElement.TitleCode);
 
                         // Pairs the title with grid cores built from the table's rows and
@@ -164,22 +165,23 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendo.Converter
                         // always false. The unit price comes from the area unit price of the last
                         // row.
                         var title = new PriceTableTitleEntity(
-                            originalPath: originalPath,
-                            page: priceTableConstructionPackageDocumentElement.TitleContentsElement.Page,
-                            lineCount: tempLinecount,
-                            line: tempLinenumber,
-                            blockCategoryCode: priceTableConstructionPackageDocumentElement.TitleContentsElement.TitleNumberCode + priceTableConstructionPackageDocumentElement.TitleContentsElement.TitleCategory,
-                            itemName: priceTableConstructionPackageDocumentElement.TitleContentsElement.TitleName,
-                            designation: PrivizoFormating.SeparateNumbersUnit(priceTableConstructionPackageDocumentElement.TitleContentsElement.TitleSanteisu).Item1 is string sanTeiSuUnit2 && !string.IsNullOrEmpty(sanTeiSuUnit2) && double.TryParse(sanTeiSuUnit2, out double sanTeiSuResult2) ? sanTeiSuResult2 : 0,
-                            resourceCategoryCode: PrivizoFormating.SeparateNumbersUnit(priceTableConstructionPackageDocumentElement.TitleContentsElement.TitleSanteisu).Item2,
-                            remarks: string.Empty,
-                            confirmHoseiInformation: new AttachConfirmHoseiInformation(),
-                            attachKikanInformation: new AttachKanrikuInformationEntity(false, string.Empty),
-                            applicableYearVersion: priceTableConstructionPackageDocumentElement.TitleContentsElement.TitleApplicableYearVersion,
-                            subTotal: new ApproximateDoubleElemnt(0, false, true),
-                            unitPrice: GetUnitPrice(priceTableConstructionPackageDocumentElement.GridContentsElements),
-                            pDFTitleStackKind: PDFTitleStackKind.UnitCostTable,
-                            isApproximateQuantityUseOnly: false,
+                            pdfSourcePath: originalPath,
+                            titlePage: priceTableConstructionPackageDocumentElement.TitleContentsElement.Page,
+                            totalLineNumber: tempLinecount,
+                            pageLineNumber: tempLinenumber,
+                            titleNumberCode: priceTableConstructionPackageDocumentElement.TitleContentsElement.TitleNumberCode + priceTableConstructionPackageDocumentElement.TitleContentsElement.TitleCategory,
+                            titleName: priceTableConstructionPackageDocumentElement.TitleContentsElement.TitleName,
+                            santeisu: PrivizoFormating.SeparateNumbersUnit(priceTableConstructionPackageDocumentElement.TitleContentsElement.TitleSanteisu).Item1 is string sanTeiSuUnit2 && !string.IsNullOrEmpty(sanTeiSuUnit2) && double.TryParse(sanTeiSuUnit2, out double sanTeiSuResult2) ? sanTeiSuResult2 : 0,
+                            titleQuantityUnit: PrivizoFormating.SeparateNumbersUnit(priceTableConstructionPackageDocumentElement.TitleContentsElement.TitleSanteisu).Item2,
+                            titleStandardName: string.Empty,
+                            titleBranchNumber: string.Empty,
+                            attachConfirmHoseiInformation: new AttachConfirmHoseiInformation(),
+                            AttachKanrikuInformation: new AttachKanrikuInformationEntity(false, string.Empty),
+                            titleApplicableYearVersion: priceTableConstructionPackageDocumentElement.TitleContentsElement.TitleApplicableYearVersion,
+                            titleGoukeikingaku: new ApproximateDoubleElemnt(0, false, true),
+                            titleTanka: GetUnitPrice(priceTableConstructionPackageDocumentElement.GridContentsElements),
+                            titleStackKind: PDFTitleStackKind.UnitCostTable,
+                            titleIsSpecial: false,
                             titleCode: priceTableConstructionPackageDocumentElement.TitleContentsElement.TitleCode);
 
                         // Grid cores here use the construction-package row shape, which carries a

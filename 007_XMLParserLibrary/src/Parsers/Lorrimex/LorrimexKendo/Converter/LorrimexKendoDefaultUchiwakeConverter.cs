@@ -229,8 +229,8 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendo.Converter
             }
 
             uchiwakeElements.Add(new UchiwakeEntity(originalPath_tmp, page, line, pageline, lineInformationType, hoseiLevel, chkHoseiLevel, new AttachConfirmHoseiInformation(),
-                Enumerable.Empty<AttachKanrikuInformationEntity>(), hoseiName, hoseiSummary, quantityUnit: hoseiQuantityUnit, quantity: hoseiQuantity,
-                unitPrice: hoseiUnitPrice, price: hoseiPrice, note: note, summaryList: summary_list));
+                Enumerable.Empty<AttachKanrikuInformationEntity>(), hoseiName, hoseiSummary, surveyUnitPrice: null, surveyQuantity: null, totalPrice: null, quantityUnit: hoseiQuantityUnit, quantity: hoseiQuantity,
+                unitPrice: hoseiUnitPrice, price: hoseiPrice, summary: note, expenseAreaInformations: summary_list));
 
         }
 
@@ -369,8 +369,8 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendo.Converter
             // The note and line number follow the rules of AddClassification; only the level and
             // possibly the name differ in the emitted entity.
             uchiwakeElements.Add(new UchiwakeEntity(originalPath_tmp, page, line, pageline, lineInformationType, hoseiLevel, chkHoseiLevel, new AttachConfirmHoseiInformation(),
-                Enumerable.Empty<AttachKanrikuInformationEntity>(), hoseiName, hoseiSummary, quantityUnit: hoseiQuantityUnit, quantity: hoseiQuantity,
-                unitPrice: hoseiUnitPrice, price: hoseiPrice, note: note, summaryList: summary_list));
+                Enumerable.Empty<AttachKanrikuInformationEntity>(), hoseiName, hoseiSummary, surveyUnitPrice: null, surveyQuantity: null, totalPrice: null, quantityUnit: hoseiQuantityUnit, quantity: hoseiQuantity,
+                unitPrice: hoseiUnitPrice, price: hoseiPrice, summary: note, expenseAreaInformations: summary_list));
         }
 
         /// <summary>

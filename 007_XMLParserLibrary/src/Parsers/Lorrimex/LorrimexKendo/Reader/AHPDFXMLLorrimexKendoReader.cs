@@ -6,10 +6,7 @@
  * leaves the matching properties null. The same readerConf instance goes to the splitter and to
  * every reader.
  */
-using Privizo.Common.AG;
 using Privizo.Common.Format;
-using Privizo.Extensions.Common;
-using Privizo.Extensions.Linq;
 using System.Collections.Generic;
 using System.Xml.Linq;
 using XMLParserLibrary.Core;

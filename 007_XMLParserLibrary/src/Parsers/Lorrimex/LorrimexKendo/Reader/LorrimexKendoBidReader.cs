@@ -3,9 +3,6 @@
  * parameterless constructor and no fields.
  */
 using Privizo.Common.Format;
-using Privizo.Common.Mathmatics;
-using Privizo.Data.DataTable;
-using Privizo.Extensions.Linq;
 using XMLParserLibrary.Core;
 using XMLParserLibrary.Parsers.Lorrimex.LorrimexKendo.Entities;
 

@@ -5,9 +5,6 @@
  * index, its position in the table and nine fields read from eight cells.
  */
 using Privizo.Common.Format;
-using Privizo.Common.Mathmatics;
-using Privizo.Data.DataTable;
-using Privizo.Extensions.Linq;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -9,7 +9,6 @@
  */
 using Newtonsoft.Json;
 using Privizo.Common.Format;
-using Privizo.Types.Strings;
 using System;
 using System.Collections.Generic;
 using System.Linq;

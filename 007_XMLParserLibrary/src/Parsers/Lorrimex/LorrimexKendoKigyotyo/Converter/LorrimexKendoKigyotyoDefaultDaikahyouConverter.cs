@@ -16,7 +16,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using XMLParserLibrary.Elements;
 using XMLParserLibrary.Entities;
-using XMLParserLibrary.Extentions;
 using XMLParserLibrary.Parsers.Common;
 using XMLParserLibrary.Parsers.Lorrimex.LorrimexKendoKigyotyo.Entities;
 using XMLParserLibrary.Parsers.Lorrimex.LorrimexKendoKigyotyo.Reader;

@@ -16,7 +16,6 @@ using System.Text.RegularExpressions;
 using XMLParserLibrary.Core;
 using XMLParserLibrary.Elements;
 using XMLParserLibrary.Entities;
-using XMLParserLibrary.Parsers.Lorrimex.LorrimexKendoKigyotyo.Core;
 using XMLParserLibrary.Parsers.Lorrimex.LorrimexKendoKigyotyo.Entities;
 using XMLParserLibrary.Parsers.Lorrimex.LorrimexKendoKigyotyo.Reader;
 

@@ -1,165 +1,213 @@
 /*
- * Converts the grid rows of individually registered unit prices into TourokutankaEntity records in
- * one pass inside the constructor, so the results are ready once the object exists. Each named row
- * gets a parsed price, a copied summary list, a resource type, and a management-cost entry. The
- * resource type and management-cost entry are chosen by matching the row's resource category
- * against the configured words in a fixed order. Each record also gets an empty correction entity.
- * SuccessConvertPoint counts the records made and IndividualUnitPriceDatas holds them; both are
- * set only here.
+ * Turns the rows of an individual unit-price summary into registered unit-price entities, one per
+ * row that has a name, and does all the work in the constructor so callers only read the two
+ * properties afterward. For each row it builds a unit-price element from the price text and copies
+ * the summary lines. It picks a summary category and a management-cost entry by matching the row's
+ * resource category against eight configured words, and adds an empty correction record. The
+ * entity's final flag is true whenever the row's SiteClosingCorrection text is non-empty.
+ * SuccessConvertPoint ends equal to the number of entities built, because it rises once per added
+ * entity.
  */
+using Newtonsoft.Json;
+using Privizo.Common.Format;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using XMLParserLibrary.Core;
-using XMLParserLibrary.Elements;
 using XMLParserLibrary.Entities;
+using XMLParserLibrary.Elements;
 using XMLParserLibrary.Parsers.Lorrimex.LorrimexKendoKigyotyo.Entities;
-using Privizo.Common.Format;
+using XMLParserLibrary.Parsers.Lorrimex.LorrimexKendoKigyotyo.Reader;
+
 
 namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendoKigyotyo.Converter
 {
-    internal class LorrimexKendoKigyotyoDefaultIndividualUnitPricesConverter
+    class LorrimexKendoKigyotyoDefaultIndividualUnitPricesConverter
     {
         /// <summary>
-        /// Supplies the category words matched below; each converter builds its own instance.
+        /// Supplies the eight resource-category words matched below; each converter creates its own
+        /// instance.
         /// </summary>
-        private LorrimexKendoKigyotyoConverterConf ConverterConf { get; } = new LorrimexKendoKigyotyoConverterConf();
+        LorrimexKendoKigyotyoConverterConf ConverterConf { get; } = new LorrimexKendoKigyotyoConverterConf();
 
         /// <summary>
-        /// A null or empty sequence leaves an empty list and a count of zero.
+        /// A null or empty input sequence still yields an empty list rather than null, and
+        /// SuccessConvertPoint stays at 0.
         /// </summary>
         internal LorrimexKendoKigyotyoDefaultIndividualUnitPricesConverter(string originalPath, IEnumerable<LorrimexKendoKigyotyoIndividualUnitPriceGridEntity> individualUnitPriceGridDocuments)
         {
-            var individualUnitPriceDatas = new List<TourokutankaEntity>();
+            // インスタンス
 
+            var ret = new List<TourokutankaEntity>();
+
+            // 個別単価集計表を登録単価テーブルに変換
             if (individualUnitPriceGridDocuments != null && individualUnitPriceGridDocuments.Any())
             {
-                // Rows whose Name is null or empty are skipped entirely and are not counted.
-                foreach (var data in individualUnitPriceGridDocuments.Where(x => !string.IsNullOrEmpty(x.Name)))
+                // Rows whose Name is null or empty are skipped entirely: no entity is built for
+                // them and they are not counted.
+                foreach (var item in individualUnitPriceGridDocuments.Where(x => !string.IsNullOrEmpty(x.Name)))
                 {
-                    // The price has three outcomes. It takes the parsed number when parsing
-                    // succeeds, Value 0 when the text is present but fails to parse, or IsBlank
-                    // when the text is missing. A blank cell therefore stays distinguishable from
-                    // an unreadable one.
-                    var price = new ApproximateDoubleElemnt();
-                    if (!string.IsNullOrEmpty(data.UnitPrice))
+                    // 単価セット
+                    ApproximateDoubleElemnt unit = new ApproximateDoubleElemnt();
+                    double unitPriceValue = 0;
+
+                    // There are three outcomes: empty text marks the element blank, parsable text
+                    // sets its value, and unparsable text sets the value to 0 without marking it
+                    // blank, so only IsBlank tells a missing price from an unreadable one.
+                    if (!string.IsNullOrEmpty(item.UnitPrice))
                     {
-                        // The text goes through VBReplaceNarrow before TryParse, which parses with
-                        // the current culture.
-                        if (double.TryParse(data.UnitPrice.VBReplaceNarrow(), out var priceTmp))
+                        // The text passes through VBReplaceNarrow before parsing, so the parse
+                        // sees that result rather than the raw cell text.
+                        if (double.TryParse(item.UnitPrice.VBReplaceNarrow(), out unitPriceValue))
                         {
-                            price.Value = priceTmp;
+                            unit.Value = unitPriceValue;
                         }
                         else
                         {
-                            price.Value = 0;
+                            unit.Value = 0;
                         }
                     }
                     else
                     {
-                        price.IsBlank = true;
+                        unit.IsBlank = true;
                     }
 
-                    // The row's summaries are copied one by one into a new list owned by the
-                    // record.
-                    var summaries = new List<string>();
-                    foreach (var summary in data.Summaries)
+                    // 摘要
+                    List<string> summaries = new List<string>();
+
+                    // Copies into a new list, so the entity never holds the row's own collection;
+                    // a null Summaries would throw here.
+                    foreach (var summary in item.Summaries)
                     {
                         summaries.Add(summary);
                     }
 
-                    var kanriku = new List<AttachKanrikuInformationEntity>();
-                    var shigenType = string.Empty;
-                    // The first matching word wins, so order matters: a category containing both
-                    // Word2 and Word7 takes the Word2 branch. Contains is an ordinal substring
-                    // test. Words 1 and 8 always set the flag to true and store the matched word
-                    // itself. Every other branch, including no match, sets the flag only when
-                    // ManagementCostCategory has text and stores that text. No match leaves
-                    // shigenType empty.
-                    if (data.ResourceCategory.Contains(ConverterConf.ResourceCategoryWord1))
+                    // 管理費区分を作る
+                    var managementCostCategory = new List<AttachKanrikuInformationEntity>();
+                    // Stays empty when no configured word matches, so unmatched rows reach the
+                    // entity with an empty category string.
+                    var SummaryCategory = string.Empty;
+
+                    // パターン１
+                    if (item.ResourceCategory.Contains(ConverterConf.ResourceCategoryWord1))
                     {
-                        shigenType = "経費";
-                        kanriku.Add(new AttachKanrikuInformationEntity(true, ConverterConf.ResourceCategoryWord1));
+                        // The branches are tested in order with Contains and the first hit wins,
+                        // so a resource category containing more than one configured word takes
+                        // the earliest pattern; a null ResourceCategory would throw at the first
+                        // test.
+                        SummaryCategory = "経費";
+
+                        // Patterns 1 and 8 always mark the entry as present and store the
+                        // configured word itself, ignoring the row's ManagementCostCategory.
+                        managementCostCategory.Add(new AttachKanrikuInformationEntity(
+                            true, ConverterConf.ResourceCategoryWord1));
                     }
-                    else if (data.ResourceCategory.Contains(ConverterConf.ResourceCategoryWord2))
+                    // パターン２
+                    else if (item.ResourceCategory.Contains(ConverterConf.ResourceCategoryWord2))
                     {
-                        shigenType = "材料";
-                        kanriku.Add(new AttachKanrikuInformationEntity(!string.IsNullOrEmpty(data.ManagementCostCategory), data.ManagementCostCategory));
+                        SummaryCategory = "材料";
+
+                        // Patterns 2 to 7 and the fallback mark the entry as present only when the
+                        // row's ManagementCostCategory is non-empty, and store that text as is.
+                        managementCostCategory.Add(new AttachKanrikuInformationEntity(
+                            !string.IsNullOrEmpty(item.ManagementCostCategory), item.ManagementCostCategory));
                     }
-                    else if (data.ResourceCategory.Contains(ConverterConf.ResourceCategoryWord3))
+                    // パターン３
+                    else if (item.ResourceCategory.Contains(ConverterConf.ResourceCategoryWord3))
                     {
-                        shigenType = "材料";
-                        kanriku.Add(new AttachKanrikuInformationEntity(!string.IsNullOrEmpty(data.ManagementCostCategory), data.ManagementCostCategory));
+                        SummaryCategory = "材料";
+
+                        managementCostCategory.Add(new AttachKanrikuInformationEntity(
+                            !string.IsNullOrEmpty(item.ManagementCostCategory), item.ManagementCostCategory));
                     }
-                    else if (data.ResourceCategory.Contains(ConverterConf.ResourceCategoryWord4))
+                    // パターン４
+                    else if (item.ResourceCategory.Contains(ConverterConf.ResourceCategoryWord4))
                     {
-                        shigenType = "損料";
-                        kanriku.Add(new AttachKanrikuInformationEntity(!string.IsNullOrEmpty(data.ManagementCostCategory), data.ManagementCostCategory));
+                        SummaryCategory = "損料";
+
+                        managementCostCategory.Add(new AttachKanrikuInformationEntity(
+                            !string.IsNullOrEmpty(item.ManagementCostCategory), item.ManagementCostCategory));
                     }
-                    else if (data.ResourceCategory.Contains(ConverterConf.ResourceCategoryWord5))
+                    // パターン５
+                    else if (item.ResourceCategory.Contains(ConverterConf.ResourceCategoryWord5))
                     {
-                        shigenType = "材料";
-                        kanriku.Add(new AttachKanrikuInformationEntity(!string.IsNullOrEmpty(data.ManagementCostCategory), data.ManagementCostCategory));
+                        SummaryCategory = "材料";
+
+                        managementCostCategory.Add(new AttachKanrikuInformationEntity(
+                            !string.IsNullOrEmpty(item.ManagementCostCategory), item.ManagementCostCategory));
                     }
-                    else if (data.ResourceCategory.Contains(ConverterConf.ResourceCategoryWord6))
+                    // パターン６
+                    else if (item.ResourceCategory.Contains(ConverterConf.ResourceCategoryWord6))
                     {
-                        shigenType = "材料";
-                        kanriku.Add(new AttachKanrikuInformationEntity(!string.IsNullOrEmpty(data.ManagementCostCategory), data.ManagementCostCategory));
+                        SummaryCategory = "材料";
+
+                        managementCostCategory.Add(new AttachKanrikuInformationEntity(
+                            !string.IsNullOrEmpty(item.ManagementCostCategory), item.ManagementCostCategory));
                     }
-                    else if (data.ResourceCategory.Contains(ConverterConf.ResourceCategoryWord7))
+                    // パターン７
+                    else if (item.ResourceCategory.Contains(ConverterConf.ResourceCategoryWord7))
                     {
-                        shigenType = "労務";
-                        kanriku.Add(new AttachKanrikuInformationEntity(!string.IsNullOrEmpty(data.ManagementCostCategory), data.ManagementCostCategory));
+                        SummaryCategory = "労務";
+
+                        managementCostCategory.Add(new AttachKanrikuInformationEntity(
+                            !string.IsNullOrEmpty(item.ManagementCostCategory), item.ManagementCostCategory));
                     }
-                    else if (data.ResourceCategory.Contains(ConverterConf.ResourceCategoryWord8))
+                    // パターン８
+                    else if (item.ResourceCategory.Contains(ConverterConf.ResourceCategoryWord8))
                     {
-                        shigenType = "材料";
-                        kanriku.Add(new AttachKanrikuInformationEntity(true, ConverterConf.ResourceCategoryWord8));
+                        SummaryCategory = "材料";
+
+                        managementCostCategory.Add(new AttachKanrikuInformationEntity(
+                            true, ConverterConf.ResourceCategoryWord8));
                     }
+                    // パターンその他
                     else
                     {
-                        kanriku.Add(new AttachKanrikuInformationEntity(!string.IsNullOrEmpty(data.ManagementCostCategory), data.ManagementCostCategory));
+                        // Rows matching none of the words still produce an entity and are counted,
+                        // with an empty summary category and the row's own management-cost text.
+                        managementCostCategory.Add(new AttachKanrikuInformationEntity(
+                            !string.IsNullOrEmpty(item.ManagementCostCategory), item.ManagementCostCategory));
                     }
 
-                    // A default correction entity, since no unit-price correction data is read
-                    // from these rows.
-                    var kojiCosts = new AttachTankaHoseiInformationEntity();
 
-                    // Page and line numbers come straight from the grid row, and the second code
-                    // argument is always empty. The last argument is true whenever
-                    // SiteClosingCorrection has any text.
-                    individualUnitPriceDatas.Add(new TourokutankaEntity(
-                        originalPath,
-                        data.Page,
-                        data.TotalLineNumber,
-                        data.PageLineNumber,
-                        data.Code,
-                        string.Empty,
-                        data.Name,
-                        data.StandardName,
-                        data.QuantityUnit,
-                        price,
-                        shigenType,
-                        kanriku,
-                        summaries,
-                        kojiCosts,
-                        !string.IsNullOrEmpty(data.SiteClosingCorrection)));
-                    // Incremented once per record added, so after the loop the count equals the
-                    // number of named rows.
+                    // 予備項目
+                    AttachTankaHoseiInformationEntity tankaHosei = new AttachTankaHoseiInformationEntity();
+
+                    // インスタンスに追加
+                    ret.Add(new TourokutankaEntity(originalPath,
+                                                    item.Page,
+                                                    item.TotalLineNumber,
+                                                    item.PageLineNumber,
+                                                    item.Code,
+                                                    string.Empty,
+                                                    item.Name,
+                                                    item.StandardName,
+                                                    item.QuantityUnit,
+                                                    unit,
+                                                    SummaryCategory,
+                                                    managementCostCategory,
+                                                    summaries,
+                                                    tankaHosei,
+                                                    !string.IsNullOrEmpty(item.SiteClosingCorrection)));
+
+                    // 成功した変換数を増やす
                     SuccessConvertPoint++;
                 }
             }
 
-            // Assigned even when nothing was converted, so callers get an empty list rather than
-            // null.
-            IndividualUnitPriceDatas = individualUnitPriceDatas;
+            // プロパティにセットする
+            IndividualUnitPriceDatas = ret;
         }
+        /// <summary>
+        ///  成功した項目数
+        /// </summary>
+        public int SuccessConvertPoint { get; private set; } = 0;
 
         /// <summary>
-        /// Counts only records produced; it reflects no price-parse failures.
+        ///  登録単価テーブルに変換した後の値
         /// </summary>
-        public int SuccessConvertPoint { get; private set; }
-
         public IEnumerable<TourokutankaEntity> IndividualUnitPriceDatas { get; private set; }
+
+
     }
 }

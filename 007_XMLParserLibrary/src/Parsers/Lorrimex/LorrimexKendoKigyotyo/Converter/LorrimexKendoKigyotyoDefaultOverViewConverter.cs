@@ -1,11 +1,12 @@
 /*
- * Builds one OverViewEntity inside the constructor from parts the reader already holds: the title
- * pages, the conditions record and the design-money document. Each field takes the first source in
- * its chain that has non-empty text. Where several sources apply, the conditions record comes
- * before the design-money document, and that before the first title page. Every value taken is
- * stamped with the source path and the page it came from. SuccessConvertPoint rises by one for
- * each field filled and once for the IsTenzai flag, measuring how complete the overview is. Slots
- * this layout does not supply are passed as fresh empty elements or null.
+ * Builds one project overview from the reader's title pages, conditions record and design-money
+ * page, all inside the constructor, so OverViewData and SuccessConvertPoint are read afterward.
+ * Each field is filled from a fixed source, or from a ranked list of sources where the first with
+ * non-empty text wins. A filled field copies that text, originalPath, and the page of the source
+ * it came from. SuccessConvertPoint rises by one for the correction flag and for each filled
+ * field, so it ranges from 0 to 10; for example, a reader with only a conditions record holding
+ * number, name and sites gives 3. Fields with no source stay as freshly created empty elements,
+ * and every overview slot this reader cannot supply receives a new empty element or null.
  */
 using System;
 using System.Linq;
@@ -16,201 +17,241 @@ using XMLParserLibrary.Parsers.Lorrimex.LorrimexKendoKigyotyo.Reader;
 
 namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendoKigyotyo.Converter
 {
-    internal class LorrimexKendoKigyotyoDefaultOverViewConverter
+    /// <summary>
+    /// Holds no state beyond the two properties the constructor sets once; a null beforeData throws
+    /// at the first property access, because only its sub-documents are null-checked.
+    /// </summary>
+    class LorrimexKendoKigyotyoDefaultOverViewConverter
     {
+
+
         /// <summary>
-        /// Each part of beforeData may be null and is checked before it is read.
+        /// コンストラクタ
         /// </summary>
         internal LorrimexKendoKigyotyoDefaultOverViewConverter(string originalPath, AHPDFXMLLorrimexKendoKigyotyoReader beforeData)
         {
-            var isTenzai = false;
+            // 訂正の有無
+            bool correctionFlg = false;
 
-            if (beforeData.TitleDocuments != null)
+            // 訂正の有無の判定
+            if (beforeData.TitleDocuments != null && beforeData.TitleDocuments.Any(n => n.IsTenzai))
             {
-                // One title page flagged IsTenzai is enough. The flag adds one to
-                // SuccessConvertPoint however many pages carry it.
-                if (beforeData.TitleDocuments.Any(n => n.IsTenzai))
-                {
-                    isTenzai = true;
-                    SuccessConvertPoint++;
-                }
+                // 一つでも訂正があれば変更
+                correctionFlg = true;
+                // The correction flag counts as a converted item, so a document with any IsTenzai
+                // title page scores one point even when no field is filled.
+                SuccessConvertPoint++;
             }
             else
             {
-                isTenzai = false;
+                // Reached both when TitleDocuments is null and when no title page has IsTenzai
+                // set; neither case adds a point.
+                correctionFlg = false;
             }
 
-            // Elements start empty and keep their defaults unless a source below has text. An
-            // empty element is still handed to the entity.
-            var ConstructionNumber = new PDFStringElement();
-            var ConstructionName = new PDFStringElement();
-            var ConstructionSites = new PDFStringElement();
-
+            // 工事番号セット
+            PDFStringElement constructionNumber = new PDFStringElement();
+            
+            // The construction number has a single source, the conditions record; when that is
+            // missing, the element stays empty.
             if (beforeData.ConditionsRecord != null && !string.IsNullOrEmpty(beforeData.ConditionsRecord.ConstructionNumber))
             {
-                ConstructionNumber.Value = beforeData.ConditionsRecord.ConstructionNumber;
-                ConstructionNumber.PDFSourcePath = originalPath;
-                ConstructionNumber.Page = beforeData.ConditionsRecord.Page;
+                constructionNumber.Value = beforeData.ConditionsRecord.ConstructionNumber;
+                constructionNumber.PDFSourcePath = originalPath;
+                constructionNumber.Page = beforeData.ConditionsRecord.Page;
+                // 成功数追加
                 SuccessConvertPoint++;
             }
 
-            // Only one branch of this chain runs, so the name adds at most one to the count. For
-            // example, if the conditions record has an empty name but the design-money document
-            // has one, the design-money value and its page are used.
+            // 工事名セット
+            PDFStringElement constructionName = new PDFStringElement();
+
+            // The name is taken from the conditions record first, then the design-money page, then
+            // the first title page; only the chosen branch counts, so the name adds at most one
+            // point.
             if (beforeData.ConditionsRecord != null && !string.IsNullOrEmpty(beforeData.ConditionsRecord.ConstructionName))
             {
-                ConstructionName.Value = beforeData.ConditionsRecord.ConstructionName;
-                ConstructionName.PDFSourcePath = originalPath;
-                ConstructionName.Page = beforeData.ConditionsRecord.Page;
+                constructionName.Value = beforeData.ConditionsRecord.ConstructionName;
+                constructionName.PDFSourcePath = originalPath;
+                constructionName.Page = beforeData.ConditionsRecord.Page;
+                // 成功数追加
                 SuccessConvertPoint++;
             }
             else if (beforeData.DesignMoneyDocument != null && !string.IsNullOrEmpty(beforeData.DesignMoneyDocument.ConstructionName))
             {
-                ConstructionName.Value = beforeData.DesignMoneyDocument.ConstructionName;
-                ConstructionName.PDFSourcePath = originalPath;
-                ConstructionName.Page = beforeData.DesignMoneyDocument.Page;
+                constructionName.Value = beforeData.DesignMoneyDocument.ConstructionName;
+                constructionName.PDFSourcePath = originalPath;
+                // Page comes from whichever document supplied the value, so the pages recorded for
+                // different fields can differ.
+                constructionName.Page = beforeData.DesignMoneyDocument.Page;
+                // 成功数追加
                 SuccessConvertPoint++;
             }
-            else if (beforeData.TitleDocuments != null
-                && beforeData.TitleDocuments.Any()
-                && !string.IsNullOrEmpty(beforeData.TitleDocuments.First().TitlePageConstructionName))
+            else if (beforeData.TitleDocuments != null && beforeData.TitleDocuments.Any() && !string.IsNullOrEmpty(beforeData.TitleDocuments.First().TitlePageConstructionName))
             {
-                ConstructionName.Value = beforeData.TitleDocuments.First().TitlePageConstructionName;
-                ConstructionName.PDFSourcePath = originalPath;
-                ConstructionName.Page = beforeData.TitleDocuments.First().Page;
+                // Only the first title page is consulted; a name on a later title page is never
+                // used.
+                constructionName.Value = beforeData.TitleDocuments.First().TitlePageConstructionName;
+                constructionName.PDFSourcePath = originalPath;
+                constructionName.Page = beforeData.TitleDocuments.First().Page;
+                // 成功数追加
                 SuccessConvertPoint++;
             }
 
-            // The site follows the same precedence as the name but has no title-page fallback.
-            // When both sources are empty the element stays empty and uncounted.
+            // 工事場所セット
+            PDFStringElement constructionSites = new PDFStringElement();
+
+            // Sites fall back from the conditions record to the design-money page and have no
+            // title-page source.
             if (beforeData.ConditionsRecord != null && !string.IsNullOrEmpty(beforeData.ConditionsRecord.ConstructionSites))
             {
-                ConstructionSites.Value = beforeData.ConditionsRecord.ConstructionSites;
-                ConstructionSites.PDFSourcePath = originalPath;
-                ConstructionSites.Page = beforeData.ConditionsRecord.Page;
+                constructionSites.Value = beforeData.ConditionsRecord.ConstructionSites;
+                constructionSites.PDFSourcePath = originalPath;
+                constructionSites.Page = beforeData.ConditionsRecord.Page;
+                // 成功数追加
                 SuccessConvertPoint++;
             }
             else if (beforeData.DesignMoneyDocument != null && !string.IsNullOrEmpty(beforeData.DesignMoneyDocument.ConstructionSites))
             {
-                ConstructionSites.Value = beforeData.DesignMoneyDocument.ConstructionSites;
-                ConstructionSites.PDFSourcePath = originalPath;
-                ConstructionSites.Page = beforeData.DesignMoneyDocument.Page;
+                constructionSites.Value = beforeData.DesignMoneyDocument.ConstructionSites;
+                constructionSites.PDFSourcePath = originalPath;
+                constructionSites.Page = beforeData.DesignMoneyDocument.Page;
+                // 成功数追加
                 SuccessConvertPoint++;
             }
 
-            var ConstructionPersonInCharge = new PDFStringElement();
+            // 電話番号セット
+            PDFStringElement telephoneNumber = new PDFStringElement();
 
-            // Only the first title page is consulted. Its telephone number fills the element
-            // passed in the person-in-charge position.
-            if (beforeData.TitleDocuments != null
-                && beforeData.TitleDocuments.Any()
-                && !string.IsNullOrEmpty(beforeData.TitleDocuments.First().TelephoneNumber))
+            // The telephone number comes only from the first title page, even when later title
+            // pages carry one.
+            if (beforeData.TitleDocuments != null && beforeData.TitleDocuments.Any() && !string.IsNullOrEmpty(beforeData.TitleDocuments.First().TelephoneNumber))
             {
-                ConstructionPersonInCharge.Value = beforeData.TitleDocuments.First().TelephoneNumber;
-                ConstructionPersonInCharge.PDFSourcePath = originalPath;
-                ConstructionPersonInCharge.Page = beforeData.TitleDocuments.First().Page;
+                telephoneNumber.Value = beforeData.TitleDocuments.First().TelephoneNumber;
+                telephoneNumber.PDFSourcePath = originalPath;
+                telephoneNumber.Page = beforeData.TitleDocuments.First().Page;
+                // 成功数追加
                 SuccessConvertPoint++;
             }
 
+            // 工期セット
+            PDFStringElement constructionPeriod = new PDFStringElement();
 
-            // Period, cause, outline, price and tax come only from the design-money document, and
-            // all carry its page.
-            var ConstructionPeriod = new PDFStringElement();
+            // Period, reason, summary, amount and tax come only from the design-money page, so a
+            // null DesignMoneyDocument leaves all five of these fields empty.
             if (beforeData.DesignMoneyDocument != null && !string.IsNullOrEmpty(beforeData.DesignMoneyDocument.ConstructionPeriod))
             {
-                ConstructionPeriod.Value = beforeData.DesignMoneyDocument.ConstructionPeriod;
-                ConstructionPeriod.PDFSourcePath = originalPath;
-                ConstructionPeriod.Page = beforeData.DesignMoneyDocument.Page;
+                constructionPeriod.Value = beforeData.DesignMoneyDocument.ConstructionPeriod;
+                constructionPeriod.PDFSourcePath = originalPath;
+                constructionPeriod.Page = beforeData.DesignMoneyDocument.Page;
+                // 成功数追加
                 SuccessConvertPoint++;
             }
 
-            var CauseOfTheConstruction = new PDFStringElement();
+            // 工事理由
+            PDFStringElement constructionReason = new PDFStringElement();
+
             if (beforeData.DesignMoneyDocument != null && !string.IsNullOrEmpty(beforeData.DesignMoneyDocument.ReasonForConstruction))
             {
-                CauseOfTheConstruction.Value = beforeData.DesignMoneyDocument.ReasonForConstruction;
-                CauseOfTheConstruction.PDFSourcePath = originalPath;
-                CauseOfTheConstruction.Page = beforeData.DesignMoneyDocument.Page;
+                constructionReason.Value = beforeData.DesignMoneyDocument.ReasonForConstruction;
+                constructionReason.PDFSourcePath = originalPath;
+                constructionReason.Page = beforeData.DesignMoneyDocument.Page;
+                // 成功数追加
                 SuccessConvertPoint++;
             }
 
-            var OutlineOfTheConstruction = new PDFStringElement();
+            // 工事概要
+            PDFStringElement constructionSummary = new PDFStringElement();
+
             if (beforeData.DesignMoneyDocument != null && !string.IsNullOrEmpty(beforeData.DesignMoneyDocument.ConstructionSummary))
             {
-                OutlineOfTheConstruction.Value = beforeData.DesignMoneyDocument.ConstructionSummary;
-                OutlineOfTheConstruction.PDFSourcePath = originalPath;
-                OutlineOfTheConstruction.Page = beforeData.DesignMoneyDocument.Page;
+                constructionSummary.Value = beforeData.DesignMoneyDocument.ConstructionSummary;
+                constructionSummary.PDFSourcePath = originalPath;
+                constructionSummary.Page = beforeData.DesignMoneyDocument.Page;
+                // 成功数追加
                 SuccessConvertPoint++;
             }
+ 
+            // 設計金額
+            PDFNullableIntElement designAmount = new PDFNullableIntElement();
 
-            var UnitPrice = new PDFNullableIntElement();
             if (beforeData.DesignMoneyDocument != null && !string.IsNullOrEmpty(beforeData.DesignMoneyDocument.DesignMoney))
             {
-                // TakeOutInt turns the money text into the nullable int value; the value is set
-                // only when the text is non-empty.
-                UnitPrice.Value = beforeData.DesignMoneyDocument.DesignMoney.TakeOutInt();
-                UnitPrice.PDFSourcePath = originalPath;
-                UnitPrice.Page = beforeData.DesignMoneyDocument.Page;
+                // The point is counted whenever the text is non-empty, whatever integer
+                // Utility.TakeOutInt returns for it; int.MaxValue is passed as its second
+                // argument.
+                designAmount.Value = Utility.TakeOutInt(beforeData.DesignMoneyDocument.DesignMoney,int.MaxValue);
+                designAmount.PDFSourcePath = originalPath;
+                designAmount.Page = beforeData.DesignMoneyDocument.Page;
+                // 成功数追加
                 SuccessConvertPoint++;
             }
 
-            var ConsumeTax = new PDFNullableIntElement();
+            // 消費税
+            PDFNullableIntElement Tax = new PDFNullableIntElement();
+
             if (beforeData.DesignMoneyDocument != null && !string.IsNullOrEmpty(beforeData.DesignMoneyDocument.ConsumptionTax))
             {
-                // The tax is converted the same way as the price and counts separately.
-                ConsumeTax.Value = beforeData.DesignMoneyDocument.ConsumptionTax.TakeOutInt();
-                ConsumeTax.PDFSourcePath = originalPath;
-                ConsumeTax.Page = beforeData.DesignMoneyDocument.Page;
+                // Handled the same way as the design amount: the count depends only on the tax
+                // text being non-empty.
+                Tax.Value = Utility.TakeOutInt(beforeData.DesignMoneyDocument.ConsumptionTax,int.MaxValue);
+                Tax.PDFSourcePath = originalPath;
+                Tax.Page = beforeData.DesignMoneyDocument.Page;
+                // 成功数追加
                 SuccessConvertPoint++;
             }
 
-            // Argument positions are fixed by the OverViewEntity constructor. The fourth argument
-            // is always false, and SuccessReadPage passes through unchanged. The nulls and fresh
-            // empty elements fill slots that these documents do not provide.
+
+
+            // 何もセット出来ない項目
+
+
             OverViewData = new OverViewEntity(
-                originalPath,
-                beforeData.SuccessReadPage,
-                isTenzai,
-                false,
-                new PDFStringElement(),
-                new PDFStringElement(),
-                new PDFNullableIntElement(),
-                new PDFStringElement(),
-                new PDFStringElement(),
-                new PDFStringElement(),
-                new PDFStringElement(),
-                ConstructionPersonInCharge,
-                ConstructionName,
-                ConstructionSites,
-                new PDFStringElement(),
-                OutlineOfTheConstruction,
-                CauseOfTheConstruction,
-                UnitPrice,
-                new PDFNullableIntElement(),
-                ConsumeTax,
-                null,
-                null,
-                ConstructionPeriod,
-                null,
-                new PDFStringElement(),
-                null,
-                new PDFStringElement(),
-                null,
-                null,
-                new PDFStringElement(),
-                new PDFStringElement(),
-                new PDFStringElement()
-                );
+                                        originalPath,
+                                        beforeData.SuccessReadPage,
+                                        correctionFlg,
+                                        false,
+                                        new PDFStringElement(),
+                                        new PDFStringElement(),
+                                        new PDFNullableIntElement(),
+                                        new PDFStringElement(),
+                                        new PDFStringElement(),
+                                        new PDFStringElement(),
+                                        new PDFStringElement(),
+                                        telephoneNumber,
+                                        constructionName,
+                                        constructionSites,
+                                        new PDFStringElement(),
+                                        constructionSummary,
+                                        constructionReason,
+                                        designAmount,
+                                        new PDFNullableIntElement(),
+                                        Tax,
+                                        null,
+                                        null,
+                                        constructionPeriod,
+                                        null,
+                                        new PDFStringElement(),
+                                        null,
+                                        new PDFStringElement(),
+                                        null,
+                                        null,
+                                        new PDFStringElement(),
+                                        new PDFStringElement(),
+                                        new PDFStringElement());
+
+
         }
 
-        /// <summary>
-        /// Ranges from 0 to 10: one for the IsTenzai flag plus one for each of the nine fields that
-        /// can be filled.
-        /// </summary>
-        public int SuccessConvertPoint { get; private set; }
 
         /// <summary>
-        /// Always set by the constructor, so it is never null afterwards.
+        ///  概要情報の構造体
         /// </summary>
         public OverViewEntity OverViewData { get; private set; }
+
+        /// <summary>
+        ///  成功した項目数
+        /// </summary>
+        public int SuccessConvertPoint { get; private set; } = 0;
     }
 }

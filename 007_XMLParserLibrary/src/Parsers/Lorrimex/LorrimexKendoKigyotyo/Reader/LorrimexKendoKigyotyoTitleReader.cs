@@ -81,10 +81,10 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendoKigyotyo.Reader
                 titleDocumens.Add(new LorrimexKendoKigyotyoTitleDocumentEntity(
                     page: page,
                     isTenzai: isTenzai,
-                    constructionName: constructionName,
-                    nameCode: nameCode,
-                    name: name,
-                    addressCity: addressCity));
+                    titlePageConstructionName: constructionName,
+                    hatyumoto1: nameCode,
+                    hatyumoto2: name,
+                    telephoneNumber: addressCity));
             }
 
             this.TitleDocuments = titleDocumens;

@@ -66,7 +66,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDoboku.Converter
         /// state. Later lines overwrite codeWord and the correction, so only the last of each
         /// survives.
         /// </summary>
-        internal static (List<int>, List<AttachKanrikuInformationEntity>, List<HoseiInformation>, string, List<string>, AttachTankaHoseiInformationEntity) GetSummaryInformations( IEnumerable<string> summaries, string syozappiSyuukeiMark, char syozappiSyuukeiSplitMark, string summaryKanrikuRegexPattern, string summaryCodeWordRegexPattern, string japaneseRegexPattern, string summaryTankaHosei, string syozappiRituMark, string syozappiRituUnitMark, string tankaHoseiDivisionMark )
+        internal static (List<int> deletedSummaryLines, List<AttachKanrikuInformationEntity> kanrikuInformations, List<HoseiInformation> confirmHoseiInformations, string nameSpaceCode, List<string> summaryLines, AttachTankaHoseiInformationEntity attachTankaHoseiInformationEntity) GetSummaryInformations( IEnumerable<string> summaries, string syozappiSyuukeiMark, char syozappiSyuukeiSplitMark, string summaryKanrikuRegexPattern, string summaryCodeWordRegexPattern, string japaneseRegexPattern, string summaryTankaHosei, string syozappiRituMark, string syozappiRituUnitMark, string tankaHoseiDivisionMark )
         {
             var syozappiList = new List<int>();
             var kanrikuList = new List<AttachKanrikuInformationEntity>();

@@ -209,25 +209,27 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDoboku.Converter
             // formatted summary.
             uchiwakeElementDatas.Add(
               new UchiwakeEntity(
-                ImportSource: originalPath,
-                PageNumber: treeDocument.Page,
-                LineNumber: treeDocument.TotalLineNumber,
-                PageLineNumber: treeDocument.PageLineNumber,
-                LineInformation: lineInformation,
+                pdfSourcePath: originalPath,
+                page: treeDocument.Page,
+                totalLineNumber: treeDocument.TotalLineNumber,
+                pageLineNumber: treeDocument.PageLineNumber,
+                lineInformation: lineInformation,
                 // 階層のカウント開始が0だが、Jion時に見出し行の影響を受けないように1を引いて調整する
-                Level: treeDocument.Level - 1,
-                UchiwakeCodeBase: baseUchiwakeCode,
-                AttachKanriku: new AttachConfirmHoseiInformation(),
-                AttachCorrection: System.Linq.Enumerable.Empty<AttachKanrikuInformationEntity>(),
-                UchiwakeName: workName,
-                NyutsuryokuGakou: null,
-                KakuteiGakou: null,
-                Quantity: quantity,
-                UnitPrice: unitPrice,
-                Price: price,
-                QuantityUnit: PrivizoFormating.ReplacePrivizoFormatStringEx(treeDocument.QuantityUnit),
-                AreaName: matchs,
-                ChapterName: treeDocument.Level == 0 || treeDocument.Level == 1 ? string.Empty : PrivizoFormating.ReplacePrivizoFormatStringEx(treeDocument.Summary)));
+                level: treeDocument.Level - 1,
+                keihitaisyouryouiki: baseUchiwakeCode,
+                attachConfirmHoseiInformation: new AttachConfirmHoseiInformation(),
+                attachKanrikuInformations: System.Linq.Enumerable.Empty<AttachKanrikuInformationEntity>(),
+                name: workName,
+                surveyUnitPrice: null,
+                standard: string.Empty,
+                totalPrice: null,
+                surveyQuantity: null,
+                quantity: quantity,
+                unitPrice: unitPrice,
+                price: price,
+                quantityUnit: PrivizoFormating.ReplacePrivizoFormatStringEx(treeDocument.QuantityUnit),
+                expenseAreaInformations: matchs,
+                summary: treeDocument.Level == 0 || treeDocument.Level == 1 ? string.Empty : PrivizoFormating.ReplacePrivizoFormatStringEx(treeDocument.Summary)));
 
             // Incremented once per added row, so SuccessConvertPoint always equals the number of
             // rows.
@@ -324,24 +326,26 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDoboku.Converter
           // to grouped rows.
           uchiwakeElementDatas.Add(
             new UchiwakeEntity(
-              ImportSource: originalPath,
-              PageNumber: treeDocument.Page,
-              LineNumber: treeDocument.TotalLineNumber,
-              PageLineNumber: treeDocument.PageLineNumber,
-              LineInformation: lineInformation,
-              Level: treeDocument.Level,
-              UchiwakeCodeBase: baseUchiwakeCode,
-              AttachKanriku: new AttachConfirmHoseiInformation(),
-              AttachCorrection: System.Linq.Enumerable.Empty<AttachKanrikuInformationEntity>(),
-              UchiwakeName: PrivizoFormating.ReplacePrivizoFormatStringEx(treeDocument.Name),
-              NyutsuryokuGakou: null,
-              KakuteiGakou: null,
-              QuantityUnit: PrivizoFormating.ReplacePrivizoFormatStringEx(treeDocument.QuantityUnit),
-              Quantity: quantity,
-              UnitPrice: unitPrice,
-              Price: price,
-              ChapterName: treeDocument.Level == 0 || treeDocument.Level == 1 ? string.Empty : PrivizoFormating.ReplacePrivizoFormatStringEx(treeDocument.Summary),
-              AreaName: matchs));
+              pdfSourcePath: originalPath,
+              page: treeDocument.Page,
+              totalLineNumber: treeDocument.TotalLineNumber,
+              pageLineNumber: treeDocument.PageLineNumber,
+              lineInformation: lineInformation,
+              level: treeDocument.Level,
+              keihitaisyouryouiki: baseUchiwakeCode,
+              attachConfirmHoseiInformation: new AttachConfirmHoseiInformation(),
+              attachKanrikuInformations: System.Linq.Enumerable.Empty<AttachKanrikuInformationEntity>(),
+              name: PrivizoFormating.ReplacePrivizoFormatStringEx(treeDocument.Name),
+              surveyUnitPrice: null,
+              standard: string.Empty,
+              totalPrice: null,
+              surveyQuantity: null,
+              quantityUnit: PrivizoFormating.ReplacePrivizoFormatStringEx(treeDocument.QuantityUnit),
+              quantity: quantity,
+              unitPrice: unitPrice,
+              price: price,
+              summary: treeDocument.Level == 0 || treeDocument.Level == 1 ? string.Empty : PrivizoFormating.ReplacePrivizoFormatStringEx(treeDocument.Summary),
+              expenseAreaInformations: matchs));
 
           ++SuccessConvertPoint;
         }

@@ -15,19 +15,19 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDoboku.Entities
     {
         /// <summary>
         /// Arguments are stored without copying, so a deferred LINQ query passed in is rerun over
-        /// its source on every later Any() or enumeration. The parameters treeGridPage and
-        /// individualUnitPriceGridPage fill the plural properties TreeGridPages and
+        /// its source on every later Any() or enumeration. The parameters treeGridPages and
+        /// individualUnitPriceGridPages fill the plural properties TreeGridPages and
         /// IndividualUnitPriceGridPages.
         /// </summary>
-        internal MimenixDobokuXMLDesignDocumentsFormEntity (IEnumerable<XElement> bidPages, IEnumerable<XElement> overViewPages, IEnumerable<XElement> designMoneyPages, IEnumerable<XElement> expenseInformationByConstructionSite, IEnumerable<XElement> treeGridPage, IEnumerable<XElement> priceTablePages, IEnumerable<XElement> individualUnitPriceGridPage, IEnumerable<XElement> machineBrazingMaterialSummaryGridPages, IEnumerable<XElement> expensesStatementPages, IEnumerable<XElement> administrativeExpensesClassificationPages)
+        internal MimenixDobokuXMLDesignDocumentsFormEntity (IEnumerable<XElement> bidPages, IEnumerable<XElement> overViewPages, IEnumerable<XElement> designMoneyPages, IEnumerable<XElement> expenseInformationByConstructionSite, IEnumerable<XElement> treeGridPages, IEnumerable<XElement> priceTablePages, IEnumerable<XElement> individualUnitPriceGridPages, IEnumerable<XElement> machineBrazingMaterialSummaryGridPages, IEnumerable<XElement> expensesStatementPages, IEnumerable<XElement> administrativeExpensesClassificationPages)
         {
             this.BidPages = bidPages;
             this.OverViewPages = overViewPages;
             this.DesignMoneyPages = designMoneyPages;
             this.ExpenseInformationByConstructionSite = expenseInformationByConstructionSite;
-            this.TreeGridPages = treeGridPage;
+            this.TreeGridPages = treeGridPages;
             this.PriceTablePages = priceTablePages;
-            this.IndividualUnitPriceGridPages = individualUnitPriceGridPage;
+            this.IndividualUnitPriceGridPages = individualUnitPriceGridPages;
             this.MachineBrazingMaterialSummaryGridPages = machineBrazingMaterialSummaryGridPages;
             this.ExpensesStatementPages = expensesStatementPages;
             this.AdministrativeExpensesClassificationPages = administrativeExpensesClassificationPages;

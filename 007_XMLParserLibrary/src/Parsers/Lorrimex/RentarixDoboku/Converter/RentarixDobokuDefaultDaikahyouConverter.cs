@@ -485,7 +485,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.RentarixDoboku.Converter
                                                             , RentarixDobokuConverterUtility.GetPriceTableAttachConfirmHoseiInformation(priceTable.Title.TitleLaborAdjustmentCoefficient)
                                                             , new AttachKanrikuInformationEntity(false, string.Empty)
                                                             , priceTable.Title.TitleUnitPriceUsedDate
-                                                            , returnTitleStackKind: PDFTitleStackKind.LargeHeading
+                                                            , titleStackKind: PDFTitleStackKind.LargeHeading
                                                             , keihitaisyouryouiki: keihitaisyouryouiki
                                                             );
 

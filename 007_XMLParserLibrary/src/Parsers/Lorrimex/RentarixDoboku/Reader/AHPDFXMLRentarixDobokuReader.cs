@@ -5,13 +5,10 @@
  * the split fails, every property stays null and SuccessReadPage stays 0. Groups with no pages
  * also leave their properties null.
  */
-using Privizo.Elements.PDF;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using XMLParserLibrary.Core;
-using XMLParserLibrary.Exceptions;
-using XMLParserLibrary.Implementation.Notification;
 using XMLParserLibrary.Interfaces;
 using XMLParserLibrary.Parsers.Lorrimex.RentarixDoboku.Entities;
 

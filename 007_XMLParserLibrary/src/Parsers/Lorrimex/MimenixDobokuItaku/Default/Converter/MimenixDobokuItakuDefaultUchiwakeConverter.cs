@@ -1,83 +1,110 @@
 /*
- * Builds breakdown lines (UchiwakeEntity) from the reader's direct-cost rows and common-cost rows,
- * in that order. Direct-cost rows are taken whenever they are named, except the zone-word row.
- * Common-cost rows are kept only if GetKyoutsukasetsuhiKeiGroupLineNumbers places them in a
- * grouped common-cost block. Each kept row is checked for memo status, and its quantity, unit
- * price and price go through the same approximate/blank/parse rules. One running number is shared
- * by both passes. If either page list is null, nothing is built at all.
+ * Builds breakdown line items (UchiwakeEntity) from the direct-cost grid and the overhead grid of
+ * a reader, all within the constructor. Direct-cost rows are all converted except the configured
+ * zone row. Overhead rows are first narrowed by GetKyoutsukasetsuhiKeiGroupLineNumbers to the
+ * marker lines and the deeper rows below them, leaving out skip words. Both passes use the same
+ * memo-line rule and the same approximate, blank or plain parsing of quantity, unit price and
+ * amount, and they share a single running id, so direct items are numbered first and overhead
+ * items follow. UchiwakeElementDatas is set only when both grids are present.
  */
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+
 using Privizo.Common.Format;
+using Format = Privizo.Common.Format;
 using XMLParserLibrary.Elements;
 using XMLParserLibrary.Entities;
-using XMLParserLibrary.Entities.StaticInstances;
 using XMLParserLibrary.Interfaces;
 using XMLParserLibrary.Parsers.Lorrimex.MimenixDoboku.Converter;
-using XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Reader;
 using XMLParserLibrary.Parsers.Lorrimex.MimenixDoboku.Entities;
+using XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Reader;
 
 namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Converter
 {
-
     /// <summary>
-    /// 横浜土木委託-開札書内訳コンバーター
+    /// AH_横浜市土木系工事の構造図、摘要要素エンティティへの変換クラス.
     /// </summary>
-    class MimenixDobokuItakuDefaultUchiwakeConverter : IDefaultDataConverter
+    internal class MimenixDobokuItakuDefaultUchiwakeConverter : IDefaultDataConverter
     {
+        /// <summary>
+        /// 成功した変換エンティティ数を取得する.
+        /// </summary>
+        public int SuccessConvertPoint { get; private set; }
+
+        /// <summary>
+        /// Holds the zone words, memo and approximate patterns, marker word and skip words; a fresh
+        /// instance is created for each converter.
+        /// </summary>
         private MimenixDobokuItakuConverterConf ConverterConf { get; } = new MimenixDobokuItakuConverterConf();
 
         /// <summary>
-        /// The constructor does the whole conversion. Results are read afterwards from
-        /// UchiwakeElementDatas and SuccessConvertPoint.
+        /// 内訳明細書緑ファイル情報からの仮設直接工事の内訳要素取得コンストラクタ,
         /// </summary>
-        internal MimenixDobokuItakuDefaultUchiwakeConverter(string originalPath, AHPDFXMLMimenixDobokuItakuReader beforeData)
+        internal MimenixDobokuItakuDefaultUchiwakeConverter(
+            string originalPath, 
+            AHPDFXMLMimenixDobokuItakuReader beforeData)
         {
+            // Returning here leaves UchiwakeElementDatas null and SuccessConvertPoint at 0, so
+            // callers have to check for null before enumerating.
             if (beforeData.ChokusetuGridPages == null || beforeData.ShokeihiGridPages == null)
             {
-                // Returning here leaves UchiwakeElementDatas null, not empty, and
-                // SuccessConvertPoint at 0, so callers must cope with a null result.
                 return;
             }
+            
+            var subjectItems = new List<UchiwakeEntity>();
 
-            var uchiwakeDatas = new List<UchiwakeEntity>();
-            // The counter carries on across both loops and is stored on each entity in place of
-            // the source line number. For example, three direct-cost lines get 1 to 3, and the
-            // first common-cost line gets 4.
-            int number = 1;
-            // This is a deferred LINQ query. It is re-filtered on every enumeration, including
-            // each FirstOrDefault lookup for the next line.
-            var chokusetuGridDocuments =
-                beforeData.ChokusetuGridPages.Where(n => !String.IsNullOrEmpty(n.Name));
-            foreach (var chokusetu in chokusetuGridDocuments)
+            // One counter runs across both sections: with 40 converted direct rows, the first
+            // overhead row gets id 41.
+            int id = 1;
+
+            #region 直接工事費内訳の解析 
+
+            // This is a deferred query, so it is evaluated again each time it is used, including
+            // in every next-line lookup below. Rows with a blank name are invisible to both the
+            // loop and those lookups.
+            var chokusetuElements = beforeData.ChokusetuGridPages
+                .Where(n => !string.IsNullOrEmpty(n.Name));
+
+            foreach (var chokusetu in chokusetuElements)
             {
-                // ガイドライン項目の場合
-                if (PrivizoFormating.ReplacePrivizoFormatStringEx(chokusetu.Name) == ConverterConf.ChokusetuKeihiZoneWord)
+                // The name is normalized and must equal the zone word exactly; a matching row is
+                // skipped and not counted.
+                if (Format.PrivizoFormating.ReplacePrivizoFormatStringEx(chokusetu.Name) == ConverterConf.ChokusetuKeihiZoneWord)
                 {
                     continue;
                 }
-                // The row level is passed on as the line type. It also decides the default
-                // quantity and the memo test below.
-                var LineType = chokusetu.Level;
+
+                var level = chokusetu.Level;
+
+                var subjectName = chokusetu.Name;
+                var subjectUnit = chokusetu.QuantityUnit;
+
+                #region 行種類 
 
                 LineInformationEntity lineInformation;
-                // 摘要がメモ行なら行情報をメモ行にする
-
+                // A row is a memo-line candidate only when its name matches the memo pattern and
+                // its unit, quantity and unit price are all empty.
                 if (Regex.IsMatch(chokusetu.Name, ConverterConf.MemogyoWord)
-                       && String.IsNullOrEmpty(chokusetu.QuantityUnit) && String.IsNullOrEmpty(chokusetu.Quantity) && String.IsNullOrEmpty(chokusetu.UnitPrice))
+                    && string.IsNullOrEmpty(chokusetu.QuantityUnit)
+                    && string.IsNullOrEmpty(chokusetu.Quantity)
+                    && string.IsNullOrEmpty(chokusetu.UnitPrice))
                 {
-                    var nextLine = chokusetuGridDocuments.FirstOrDefault(x => x.TotalLineNumber == chokusetu.TotalLineNumber + 1);
+                    // The next row is found by TotalLineNumber plus one among the named rows only,
+                    // so when the following row has a blank name it counts as missing.
+                    var nextLineDefinition = chokusetuElements
+                        .FirstOrDefault(x => x.TotalLineNumber == chokusetu.TotalLineNumber + 1);
 
-                    // 次が存在しなかった場合、もしくは次の行がメモ行の場合のみ、メモ行の情報にする（メモ行は同じグループID属性に2行存在することはできないため。）
-                    if (nextLine == null || nextLine.Level == chokusetu.Level)
+                    // When no row follows, or the next row is at the same level, the candidate is
+                    // a memo line. When the level changes, for example a level 1 row followed by a
+                    // level 2 row, it is treated as an ordinary heading row.
+                    if (nextLineDefinition == null || nextLineDefinition.Level == chokusetu.Level)
                     {
                         lineInformation = new LineInformationEntity(LineInformationType.Memogyo);
                     }
                     else
                     {
-                        // memo行での英語とか場合
                         lineInformation = new LineInformationEntity(LineInformationType.Default);
                     }
                 }
@@ -86,188 +113,237 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Converter
                     lineInformation = new LineInformationEntity(LineInformationType.Default);
                 }
 
-                // 数量の取得
-                var quantitiyApprox = new ApproximateDoubleElemnt();
-                if (!String.IsNullOrEmpty(chokusetu.Quantity))
+                #endregion
+
+                #region 数量
+
+                var subjectQuantity = new ApproximateDoubleElemnt();
+                var subjectQuantityValue = 0.0;
+                // Parsing follows the same rule as unit price and amount: a pattern match parses
+                // only the matched text and sets the approximate flag, even if parsing fails with
+                // 0; a plain cell that fails to parse becomes 0 with no flag; an empty cell is
+                // flagged blank.
+                if (!string.IsNullOrEmpty(chokusetu.Quantity))
                 {
-                    // 概算処理ロジック(概算の場合は概算処理を行い)
                     if (Regex.IsMatch(chokusetu.Quantity, ConverterConf.GaisanWord))
                     {
-                        var quantityMatch = double.TryParse(PrivizoFormating.VBReplaceNarrow(
-                            Regex.Match(chokusetu.Quantity, ConverterConf.GaisanWord).Value), out double quantityValue);
-
-                        // 概算の場合は概算Doubleフィールドを埋める
-                        if (quantityMatch)
+                        if (double.TryParse(
+                            Format.PrivizoFormating.VBReplaceNarrow(Regex.Match(
+                                chokusetu.Quantity,
+                                ConverterConf.GaisanWord).Value), out subjectQuantityValue))
                         {
-                            quantitiyApprox.IsApproximate = true;
-                            quantitiyApprox.Value = quantityValue;
+                            subjectQuantity.IsApproximate = true;
+                            subjectQuantity.Value = subjectQuantityValue;
                         }
                         else
                         {
-                            // An approximate marker whose matched text does not parse is still
-                            // recorded as approximate, with value 0.
-                            quantitiyApprox.IsApproximate = true;
-                            quantitiyApprox.Value = 0;
+                            subjectQuantity.IsApproximate = true;
+                            subjectQuantity.Value = 0.0;
                         }
                     }
                     else
                     {
-                        if (double.TryParse(PrivizoFormating.VBReplaceNarrow(chokusetu.Quantity), out double quantityValue))
+                        if (double.TryParse(
+                            Format.PrivizoFormating.VBReplaceNarrow(chokusetu.Quantity), out subjectQuantityValue))
                         {
-                            quantitiyApprox.Value = quantityValue;
+                            subjectQuantity.Value = subjectQuantityValue;
                         }
                         else
                         {
-                            // Non-approximate text that fails to parse becomes 0 and is not marked
-                            // blank. Only an empty cell counts as blank.
-                            quantitiyApprox.Value = 0;
+                            subjectQuantity.Value = 0.0;
                         }
                     }
                 }
-                else if (LineType == 0)
-                {
-                    // 本質行の数量記載がない場合は1を
-                    quantitiyApprox.Value = 1d;
-                }
                 else
                 {
-                    // Rows below level 0 with no quantity are flagged blank, and Value is left at
-                    // its default.
-                    quantitiyApprox.IsBlank = true;
+                    // 数量自体が存在しない場合、かつすべての項目が見出し以下であれば1としておく
+                    if (level == 0)
+                    {
+                        // A level 0 row with no quantity gets quantity 1; deeper rows without a
+                        // quantity are flagged blank instead.
+                        subjectQuantity.Value = 1;
+                    }
+                    else
+                    {
+                        subjectQuantity.IsBlank = true;
+                    }
                 }
 
-                // 単価の取得
-                var unitPriceApprox = new ApproximateDoubleElemnt();
-                // Unit price follows the same three-way rule as quantity, but with no level-0
-                // default: an empty cell is always blank.
-                if (!String.IsNullOrEmpty(chokusetu.UnitPrice))
+                #endregion
+
+                #region 単価
+
+                var subjectUnitPrice = new ApproximateDoubleElemnt();
+                var subjectUnitPriceValue = 0.0;
+                // An empty unit price is flagged blank and its value is left at the element's
+                // default.
+                if (!string.IsNullOrEmpty(chokusetu.UnitPrice))
                 {
-                    // 概算処理ロジック(概算の場合は概算処理を行い)
                     if (Regex.IsMatch(chokusetu.UnitPrice, ConverterConf.GaisanWord))
                     {
-                        var unitPriceMatch = double.TryParse(PrivizoFormating.VBReplaceNarrow(
-                            Regex.Match(chokusetu.UnitPrice, ConverterConf.GaisanWord).Value), out double unitPriceValue);
-                        // 概算の場合は概算単価Doubleフィールドを埋める
-                        if (unitPriceMatch)
+                        if (double.TryParse(
+                            Format.PrivizoFormating.VBReplaceNarrow(Regex.Match(
+                                chokusetu.UnitPrice,
+                                ConverterConf.GaisanWord).Value), out subjectUnitPriceValue))
                         {
-                            unitPriceApprox.IsApproximate = true;
-                            unitPriceApprox.Value = unitPriceValue;
+                            subjectUnitPrice.IsApproximate = true;
+                            subjectUnitPrice.Value = subjectUnitPriceValue;
                         }
                         else
                         {
-                            unitPriceApprox.IsApproximate = true;
-                            unitPriceApprox.Value = 0;
+                            subjectUnitPrice.IsApproximate = true;
+                            subjectUnitPrice.Value = 0.0;
                         }
-
                     }
                     else
                     {
-                        if (double.TryParse(PrivizoFormating.VBReplaceNarrow(chokusetu.UnitPrice), out double unitPriceValue))
+                        if (double.TryParse(
+                            Format.PrivizoFormating.VBReplaceNarrow(chokusetu.UnitPrice), out subjectUnitPriceValue))
                         {
-                            unitPriceApprox.Value = unitPriceValue;
+                            subjectUnitPrice.Value = subjectUnitPriceValue;
                         }
                         else
                         {
-                            unitPriceApprox.Value = 0;
+                            subjectUnitPrice.Value = 0.0;
                         }
                     }
                 }
                 else
                 {
-                    unitPriceApprox.IsBlank = true;
+                    subjectUnitPrice.IsBlank = true;
                 }
+                #endregion
 
-                // 金額の取得
-                var moneyApprox = new ApproximateDoubleElemnt();
+                #region 金額
 
-                // Price uses the same rule: matched approximate text, plain parse with 0 on
-                // failure, or blank when empty.
-                if (!String.IsNullOrEmpty(chokusetu.Price))
+                var subjectPrice = new ApproximateDoubleElemnt();
+                var subjectPriceValue = 0.0;
+                // The amount is read from its own cell and is never computed from quantity times
+                // unit price.
+                if (!string.IsNullOrEmpty(chokusetu.Price))
                 {
-                    // 概算処理ロジック(概算の場合は概算処理を行い)
                     if (Regex.IsMatch(chokusetu.Price, ConverterConf.GaisanWord))
                     {
-                        var priceMatch = double.TryParse(PrivizoFormating.VBReplaceNarrow(
-                            Regex.Match(chokusetu.Price, ConverterConf.GaisanWord).Value), out double priceValue);
-
-                        if (priceMatch)
+                        if (double.TryParse(
+                            Format.PrivizoFormating.VBReplaceNarrow(Regex.Match(
+                                chokusetu.Price,
+                                ConverterConf.GaisanWord).Value), out subjectPriceValue))
                         {
-                            moneyApprox.IsApproximate = true;
-                            moneyApprox.Value = priceValue;
+                            subjectPrice.IsApproximate = true;
+                            subjectPrice.Value = subjectPriceValue;
                         }
                         else
                         {
-                            moneyApprox.IsApproximate = true;
-                            moneyApprox.Value = 0;
+                            subjectPrice.IsApproximate = true;
+                            subjectPrice.Value = 0.0;
                         }
                     }
                     else
                     {
-                        if (double.TryParse(PrivizoFormating.VBReplaceNarrow(chokusetu.Price), out double priceValue))
+                        if (double.TryParse(
+                            Format.PrivizoFormating.VBReplaceNarrow(chokusetu.Price), out subjectPriceValue))
                         {
-                            moneyApprox.Value = priceValue;
+                            subjectPrice.Value = subjectPriceValue;
                         }
                         else
                         {
-                            moneyApprox.Value = 0;
+                            subjectPrice.Value = 0.0;
                         }
                     }
                 }
                 else
                 {
-                    moneyApprox.IsBlank = true;
+                    subjectPrice.IsBlank = true;
                 }
-                
-                // Name, unit and summary are normalised with ReplacePrivizoFormatStringEx before
-                // storing. number++ stores the current value and then advances it for the next
-                // line.
-                uchiwakeDatas.Add(new UchiwakeEntity(originalPath, chokusetu.Page, number++, chokusetu.PageLineNumber, lineInformation, LineType, -1, new AttachConfirmHoseiInformation(),
-                    Enumerable.Empty<AttachKanrikuInformationEntity>(), PrivizoFormating.ReplacePrivizoFormatStringEx(chokusetu.Name),
-                    string.Empty, null, null, null, PrivizoFormating.ReplacePrivizoFormatStringEx(chokusetu.QuantityUnit), quantitiyApprox,
-                    unitPriceApprox, moneyApprox, PrivizoFormating.ReplacePrivizoFormatStringEx(chokusetu.Summary), Enumerable.Empty<string>()));
+                #endregion
 
-                SuccessConvertPoint++;
+                // 要素を追加
+                subjectItems.Add(new UchiwakeEntity(
+                    originalPath,
+                    chokusetu.Page,
+                    id++,
+                    chokusetu.PageLineNumber,
+                    lineInformation,
+                    level,
+                    -1,
+                    new AttachConfirmHoseiInformation(),
+                    Enumerable.Empty<AttachKanrikuInformationEntity>(),
+                    Format.PrivizoFormating.ReplacePrivizoFormatStringEx(subjectName),
+                    string.Empty,
+                    null,
+                    null,
+                    null,
+                    Format.PrivizoFormating.ReplacePrivizoFormatStringEx(subjectUnit),
+                    subjectQuantity,
+                    subjectUnitPrice,
+                    subjectPrice,
+                    Format.PrivizoFormating.ReplacePrivizoFormatStringEx(chokusetu.Summary),
+                    Enumerable.Empty<string>()));
+
+                // Only rows that were added are counted, so skipped zone rows do not raise the
+                // count.
+                this.SuccessConvertPoint++;
             }
 
-            // Another deferred query, this time over named common-cost rows. It is enumerated both
-            // by the grouping method and by the loop below.
-            var shiyoukeihiGridDocuments =
-                beforeData.ShokeihiGridPages.Where(n => !String.IsNullOrEmpty(n.Name));
-            // Group membership is computed once, before the loop. The result is a list of
-            // TotalLineNumber values that the loop tests each row against.
-            IEnumerable<int> kyoutsukasetsuhiLineNumers = GetKyoutsukasetsuhiKeiGroupLineNumbers(shiyoukeihiGridDocuments, ConverterConf);
+            #endregion
 
-            foreach (var shokeihi in shiyoukeihiGridDocuments)
+            #region 諸経費内訳扱いのデータを解析
+
+            // 諸経費内訳扱いのデータを抽出
+            var shokeihiElements = beforeData.ShokeihiGridPages
+                .Where(n => !string.IsNullOrEmpty(n.Name));
+
+            // Computed once before the loop and returned as a list, so each membership test below
+            // is a linear scan. Without a marker line the list is empty, and no overhead row is
+            // converted.
+            var copyToChokusetsuhiData = GetKyoutsukasetsuhiKeiGroupLineNumbers(shokeihiElements, ConverterConf);
+
+            foreach (var shokeihi in shokeihiElements)
             {
-                // ガイドライン項目の場合
-                if (shokeihi.Name.Contains(ConverterConf.SyokeihiKeihiZoneWord) 
-                  || !kyoutsukasetsuhiLineNumers.Any(x => x == shokeihi.TotalLineNumber))
+                // 経費枠の対象文言を除外ける
+                if (shokeihi.Name.Contains(ConverterConf.SyokeihiKeihiZoneWord))
                 {
+                    // This check is a substring test against the raw name, unlike the direct
+                    // section's exact comparison after normalization.
                     continue;
                 }
-                
-                // Level is copied as the line type, as in the direct-cost loop.
-                var LineType = shokeihi.Level;
 
-                LineInformationEntity lineInformation;
-                // 摘要がメモ行なら行情報をメモ行にする
-
-                if (Regex.IsMatch(shokeihi.Name, ConverterConf.MemogyoWord)
-                        && String.IsNullOrEmpty(shokeihi.QuantityUnit) && String.IsNullOrEmpty(shokeihi.Quantity) && String.IsNullOrEmpty(shokeihi.UnitPrice))
+                //処理対象外データの除外
+                if (!copyToChokusetsuhiData.Any(x => x == shokeihi.TotalLineNumber))
                 {
-                    // The neighbour is looked up among all named common-cost rows, not just
-                    // grouped ones. So a following row outside the group still decides the memo
-                    // result.
-                    var nextLine = shiyoukeihiGridDocuments.FirstOrDefault(x => x.TotalLineNumber == shokeihi.TotalLineNumber + 1);
+                    // Rows outside the marker groups are skipped, so only marker lines and their
+                    // surviving child rows become items.
+                    continue;
+                }
 
-                    // 次が存在しなかった場合、もしくは次の行がメモ行の場合のみ、メモ行の情報にする（メモ行は同じグループID属性に2行存在することはできないため。）
-                    if (nextLine == null || nextLine.Level == shokeihi.Level)
+                var level = shokeihi.Level;
+
+                var subjectName = shokeihi.Name;
+                var subjectUnit = shokeihi.QuantityUnit;
+
+                #region 行種類
+
+                // 特例項目を処理
+                LineInformationEntity lineInformation;
+                // The next-line lookup searches all named overhead rows, not just the selected
+                // ones, so the row that decides the memo type may itself be a row that is filtered
+                // out.
+                if (Regex.IsMatch(shokeihi.Name, ConverterConf.MemogyoWord)
+                    && string.IsNullOrEmpty(shokeihi.QuantityUnit)
+                    && string.IsNullOrEmpty(shokeihi.Quantity)
+                    && string.IsNullOrEmpty(shokeihi.UnitPrice))
+                {
+                    // The lookup uses TotalLineNumber plus one, as in the direct section; a
+                    // following row with a blank name counts as absent.
+                    var nextLineDefinition = shokeihiElements
+                        .FirstOrDefault(x => x.TotalLineNumber == shokeihi.TotalLineNumber + 1);
+
+                    if (nextLineDefinition == null || nextLineDefinition.Level == shokeihi.Level)
                     {
                         lineInformation = new LineInformationEntity(LineInformationType.Memogyo);
                     }
                     else
                     {
-                        // memo行での英語とか場合
                         lineInformation = new LineInformationEntity(LineInformationType.Default);
                     }
                 }
@@ -275,199 +351,242 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Converter
                 {
                     lineInformation = new LineInformationEntity(LineInformationType.Default);
                 }
+                #endregion
 
-                // 数量の取得
-                var quantitiyApprox = new ApproximateDoubleElemnt();
-                // Empty quantities here are always blank, whatever the level.
-                if (!String.IsNullOrEmpty(shokeihi.Quantity))
+                #region 数量
+
+                var subjectQuantity = new ApproximateDoubleElemnt();
+                var subjectQuantityValue = 0.0;
+                if (!string.IsNullOrEmpty(shokeihi.Quantity))
                 {
-                    // 概算処理ロジック(概算の場合は概算処理を行い)
                     if (Regex.IsMatch(shokeihi.Quantity, ConverterConf.GaisanWord))
                     {
-                        // Approximate quantities are handled exactly as in the direct-cost loop:
-                        // only the matched text is parsed, and a failure gives an approximate 0.
-                        var quantityMatch = double.TryParse(PrivizoFormating.VBReplaceNarrow(
-                            Regex.Match(shokeihi.Quantity, ConverterConf.GaisanWord).Value), out double quantityValue);
-
-                        // 概算の場合は概算Doubleフィールドを埋める
-                        if (quantityMatch)
+                        if (double.TryParse(
+                            Format.PrivizoFormating.VBReplaceNarrow(Regex.Match(
+                                shokeihi.Quantity,
+                                ConverterConf.GaisanWord).Value), out subjectQuantityValue))
                         {
-                            quantitiyApprox.IsApproximate = true;
-                            quantitiyApprox.Value = quantityValue;
+                            subjectQuantity.IsApproximate = true;
+                            subjectQuantity.Value = subjectQuantityValue;
                         }
                         else
                         {
-                            quantitiyApprox.IsApproximate = true;
-                            quantitiyApprox.Value = 0;
+                            subjectQuantity.IsApproximate = true;
+                            subjectQuantity.Value = 0.0;
                         }
                     }
                     else
                     {
-                        if (double.TryParse(PrivizoFormating.VBReplaceNarrow(shokeihi.Quantity), out double quantityValue))
+                        if (double.TryParse(
+                            Format.PrivizoFormating.VBReplaceNarrow(shokeihi.Quantity), out subjectQuantityValue))
                         {
-                            quantitiyApprox.Value = quantityValue;
+                            subjectQuantity.Value = subjectQuantityValue;
                         }
                         else
                         {
-                            quantitiyApprox.Value = 0;
+                            subjectQuantity.Value = 0.0;
                         }
                     }
                 }
                 else
                 {
-                    quantitiyApprox.IsBlank = true;
+                    // Unlike the direct section there is no level 0 default here: any missing
+                    // overhead quantity is flagged blank.
+                    subjectQuantity.IsBlank = true;
                 }
 
-                // 単価の取得
-                var unitPriceApprox = new ApproximateDoubleElemnt();
-                // Unit price follows the same rule as in the direct-cost loop.
-                if (!String.IsNullOrEmpty(shokeihi.UnitPrice))
+                #endregion
+
+                #region 単価
+
+                var subjectUnitPrice = new ApproximateDoubleElemnt();
+                var subjectUnitPriceValue = 0.0;
+                if (!string.IsNullOrEmpty(shokeihi.UnitPrice))
                 {
-                    // 概算処理ロジック(概算の場合は概算処理を行い)
                     if (Regex.IsMatch(shokeihi.UnitPrice, ConverterConf.GaisanWord))
                     {
-                        var unitPriceMatch = double.TryParse(PrivizoFormating.VBReplaceNarrow(
-                            Regex.Match(shokeihi.UnitPrice, ConverterConf.GaisanWord).Value), out double unitPriceValue);
-                        // 概算の場合は概算単価Doubleフィールドを埋める
-                        if (unitPriceMatch)
+                        if (double.TryParse(
+                            Format.PrivizoFormating.VBReplaceNarrow(Regex.Match(
+                                shokeihi.UnitPrice,
+                                ConverterConf.GaisanWord).Value), out subjectUnitPriceValue))
                         {
-                            unitPriceApprox.IsApproximate = true;
-                            unitPriceApprox.Value = unitPriceValue;
+                            subjectUnitPrice.IsApproximate = true;
+                            subjectUnitPrice.Value = subjectUnitPriceValue;
                         }
                         else
                         {
-                            unitPriceApprox.IsApproximate = true;
-                            unitPriceApprox.Value = 0;
+                            subjectUnitPrice.IsApproximate = true;
+                            subjectUnitPrice.Value = 0.0;
                         }
-
                     }
                     else
                     {
-                        if (double.TryParse(PrivizoFormating.VBReplaceNarrow(shokeihi.UnitPrice), out double unitPriceValue))
+                        if (double.TryParse(
+                            Format.PrivizoFormating.VBReplaceNarrow(shokeihi.UnitPrice), out subjectUnitPriceValue))
                         {
-                            unitPriceApprox.Value = unitPriceValue;
+                            subjectUnitPrice.Value = subjectUnitPriceValue;
                         }
                         else
                         {
-                            unitPriceApprox.Value = 0;
+                            subjectUnitPrice.Value = 0.0;
                         }
                     }
                 }
                 else
                 {
-                    unitPriceApprox.IsBlank = true;
+                    subjectUnitPrice.IsBlank = true;
                 }
+                #endregion
 
-                // 金額の取得
-                var moneyApprox = new ApproximateDoubleElemnt();
+                #region 金額
 
-                // Price follows the same rule as in the direct-cost loop.
-                if (!String.IsNullOrEmpty(shokeihi.Price))
+                var subjectPrice = new ApproximateDoubleElemnt();
+                var subjectPriceValue = 0.0;
+                // The amount is parsed independently of quantity and unit price under the same
+                // approximate, blank or plain rule.
+                if (!string.IsNullOrEmpty(shokeihi.Price))
                 {
-                    // 概算処理ロジック(概算の場合は概算処理を行い)
                     if (Regex.IsMatch(shokeihi.Price, ConverterConf.GaisanWord))
                     {
-                        var priceMatch = double.TryParse(PrivizoFormating.VBReplaceNarrow(
-                            Regex.Match(shokeihi.Price, ConverterConf.GaisanWord).Value), out double priceValue);
-
-                        if (priceMatch)
+                        if (double.TryParse(
+                            Format.PrivizoFormating.VBReplaceNarrow(Regex.Match(
+                                shokeihi.Price,
+                                ConverterConf.GaisanWord).Value), out subjectPriceValue))
                         {
-                            moneyApprox.IsApproximate = true;
-                            moneyApprox.Value = priceValue;
+                            subjectPrice.IsApproximate = true;
+                            subjectPrice.Value = subjectPriceValue;
                         }
                         else
                         {
-                            moneyApprox.IsApproximate = true;
-                            moneyApprox.Value = 0;
+                            subjectPrice.IsApproximate = true;
+                            subjectPrice.Value = 0.0;
                         }
                     }
                     else
                     {
-                        if (double.TryParse(PrivizoFormating.VBReplaceNarrow(shokeihi.Price), out double priceValue))
+                        if (double.TryParse(
+                            Format.PrivizoFormating.VBReplaceNarrow(shokeihi.Price), out subjectPriceValue))
                         {
-                            moneyApprox.Value = priceValue;
+                            subjectPrice.Value = subjectPriceValue;
                         }
                         else
                         {
-                            moneyApprox.Value = 0;
+                            subjectPrice.Value = 0.0;
                         }
                     }
                 }
                 else
                 {
-                    moneyApprox.IsBlank = true;
+                    subjectPrice.IsBlank = true;
                 }
+                #endregion
 
-                // Same entity shape as the direct-cost lines, with the shared counter continuing
-                // from where that loop stopped.
-                uchiwakeDatas.Add(new UchiwakeEntity(originalPath, shokeihi.Page, number++, shokeihi.PageLineNumber, lineInformation, LineType, -1, new AttachConfirmHoseiInformation(),
-                    Enumerable.Empty<AttachKanrikuInformationEntity>(), PrivizoFormating.ReplacePrivizoFormatStringEx(shokeihi.Name),
-                    string.Empty, null, null, null, PrivizoFormating.ReplacePrivizoFormatStringEx(shokeihi.QuantityUnit), quantitiyApprox,
-                    unitPriceApprox, moneyApprox, PrivizoFormating.ReplacePrivizoFormatStringEx(shokeihi.Summary), Enumerable.Empty<string>()));
+                // 要素を追加
+                subjectItems.Add(new UchiwakeEntity(
+                    originalPath,
+                    shokeihi.Page,
+                    id++,
+                    shokeihi.PageLineNumber,
+                    lineInformation,
+                    level,
+                    -1,
+                    new AttachConfirmHoseiInformation(),
+                    Enumerable.Empty<AttachKanrikuInformationEntity>(),
+                    Format.PrivizoFormating.ReplacePrivizoFormatStringEx(subjectName),
+                    string.Empty,
+                    null,
+                    null,
+                    null,
+                    Format.PrivizoFormating.ReplacePrivizoFormatStringEx(subjectUnit),
+                    subjectQuantity,
+                    subjectUnitPrice,
+                    subjectPrice,
+                    Format.PrivizoFormating.ReplacePrivizoFormatStringEx(shokeihi.Summary),
+                    Enumerable.Empty<string>()));
 
-                SuccessConvertPoint++;
+                // Counted after the add, so SuccessConvertPoint covers the rows of both sections.
+                this.SuccessConvertPoint++;
             }
-            // Reached only when both page lists were non-null, so it is then always a list,
-            // possibly empty.
-            UchiwakeElementDatas = uchiwakeDatas;
+            #endregion
+
+            // Direct items come first and overhead items after them, in source order within each
+            // section.
+            this.UchiwakeElementDatas = subjectItems;
         }
 
-        private IEnumerable<int> GetKyoutsukasetsuhiKeiGroupLineNumbers(IEnumerable<MimenixDobokuTreeDocumentEntity> treeDocumentElements, MimenixDobokuItakuConverterConf converterConf)
-        {
-            var lineNumbers = new List<int>();
+        /// <summary>
+        /// 取得した内訳要素を取得する.
+        /// </summary>
+        public IEnumerable<UchiwakeEntity> UchiwakeElementDatas { get; private set; }
 
-            // With no header row, the method returns an empty list.
+        /// <summary>
+        /// 取得すべき、対象の行番号を取得する.
+        /// </summary>
+        /// <param name="treeDocumentElements">抽出対象のツリー要素.</param>
+        /// <param name="converterConf">変換クラスで利用している変換設定.</param>
+        IEnumerable<int> GetKyoutsukasetsuhiKeiGroupLineNumbers(IEnumerable<MimenixDobokuTreeDocumentEntity> treeDocumentElements, MimenixDobokuItakuConverterConf converterConf)
+        {
+            var resultTotalLineNumbers = new List<int>();
+            // The raw row name is searched for the normalized marker word; the same test runs
+            // again on the next line to select the marker rows.
             if (treeDocumentElements.Any(n => n.Name.Contains(PrivizoFormating.ReplacePrivizoFormatStringEx(converterConf.KyoutsukasetsuhiKei))))
             {
-                var kshurukuhiKeis = treeDocumentElements.Where(n => n.Name.Contains(PrivizoFormating.ReplacePrivizoFormatStringEx(converterConf.KyoutsukasetsuhiKei)));
-
-                foreach (var KyoutsukasetsuhiKeiLine in kshurukuhiKeis)
+                // 共通仮設費%を含む項目を処理対象として判定
+                var kyotsukashestsuhiLines = treeDocumentElements
+                    .Where(n => n.Name.Contains(PrivizoFormating.ReplacePrivizoFormatStringEx(converterConf.KyoutsukasetsuhiKei)));
+                // Each marker takes the rows up to the next marker, so groups never overlap and no
+                // line number is added twice.
+                foreach (var KyoutsukasetsuhiKeiLine in kyotsukashestsuhiLines)
                 {
-                    // Headers further down the document. The nearest one bounds the current group.
-                    var matchLineNumbers = kshurukuhiKeis.Where(x => x.TotalLineNumber > KyoutsukasetsuhiKeiLine.TotalLineNumber);
+                    // 次の共通仮設費%までを取得
+                    var nextKyoutsukasetsuhiCandidates = kyotsukashestsuhiLines
+                        .Where(x => x.TotalLineNumber > KyoutsukasetsuhiKeiLine.TotalLineNumber);
 
-                    IEnumerable<MimenixDobokuTreeDocumentEntity> sameGroupElements;
-                    if (matchLineNumbers != null && matchLineNumbers.Any())
+                    IEnumerable<MimenixDobokuTreeDocumentEntity> copyCandidates;
+                    // The last marker has no upper bound, so every deeper row after it up to the
+                    // end of the sheet falls into its group.
+                    if (nextKyoutsukasetsuhiCandidates != null && nextKyoutsukasetsuhiCandidates.Any())
                     {
-                        // Min picks the next header below the current one, so the group cannot
-                        // reach past it.
-                        var nextKyoutsukasetsuhiTotalLineNumber = matchLineNumbers.Min(x => x.TotalLineNumber);
-                        sameGroupElements = treeDocumentElements.Where(n => n.Level > KyoutsukasetsuhiKeiLine.Level && n.TotalLineNumber > KyoutsukasetsuhiKeiLine.TotalLineNumber
-                            && n.TotalLineNumber < nextKyoutsukasetsuhiTotalLineNumber);
+                        // 次の共通仮設費%がある場合、対象の範囲を設定
+                        var nextKyoutsukasetsuhiTotalLineNumber = nextKyoutsukasetsuhiCandidates
+                            .Min(x => x.TotalLineNumber);
 
-                    } else
-                    {
-                        // The last header has no upper bound, so every deeper row after it, up to
-                        // the end of the rows, belongs to its group.
-                        sameGroupElements = treeDocumentElements.Where(n => n.Level > KyoutsukasetsuhiKeiLine.Level && n.TotalLineNumber > KyoutsukasetsuhiKeiLine.TotalLineNumber);
+                        // Only rows deeper than the marker are taken. A row at the marker's level
+                        // or shallower inside the range is left out, but it does not end the
+                        // range.
+                        copyCandidates = treeDocumentElements
+                            .Where(n => n.Level > KyoutsukasetsuhiKeiLine.Level
+                                && n.TotalLineNumber > KyoutsukasetsuhiKeiLine.TotalLineNumber
+                                && n.TotalLineNumber < nextKyoutsukasetsuhiTotalLineNumber);
                     }
-                    if (sameGroupElements != null && sameGroupElements.Any())
+                    else
                     {
-                        // Each skip word is normalised, then tested with Contains against the raw
-                        // row name. A row is dropped if any skip word appears in it.
-                        var filteredElements = sameGroupElements.Where(x => !converterConf.SkipWord.Select(m => PrivizoFormating.ReplacePrivizoFormatStringEx(m)).Any(n => x.Name.Contains(n)));
-                        if (filteredElements != null && filteredElements.Any())
+                        // 次の共通仮設費%がない場合、以後の直接工事費項目の子要素として利用可能とする
+                        copyCandidates = treeDocumentElements
+                            .Where(n => n.Level > KyoutsukasetsuhiKeiLine.Level
+                                && n.TotalLineNumber > KyoutsukasetsuhiKeiLine.TotalLineNumber);
+                    }
+
+                    // Rows whose raw name contains any normalized skip word are removed from the
+                    // group.
+                    if (copyCandidates != null && copyCandidates.Any())
+                    {
+                        // 対象が存在する場合、更にスキップワードを除去する
+                        var copyResultCandidates = copyCandidates.Where(x => !converterConf.SkipWord
+                            .Select(m => PrivizoFormating.ReplacePrivizoFormatStringEx(m)).Any(n => x.Name.Contains(n)));
+
+                        if (copyResultCandidates != null && copyResultCandidates.Any())
                         {
-                            // The header is added only when at least one member survives the
-                            // filter. A header whose group is empty or all skip rows is left out
-                            // together with its rows.
-                            lineNumbers.Add(KyoutsukasetsuhiKeiLine.TotalLineNumber);
-                            lineNumbers.AddRange(filteredElements.Select(n => n.TotalLineNumber));
+                            // A marker line is kept only if at least one child survives the
+                            // skip-word filter; otherwise neither the marker nor anything in its
+                            // group is returned.
+                            resultTotalLineNumbers.Add(KyoutsukasetsuhiKeiLine.TotalLineNumber);
+                            resultTotalLineNumbers.AddRange(copyResultCandidates.Select(n => n.TotalLineNumber));
                         }
                     }
                 }
             }
-            return lineNumbers;
+            return resultTotalLineNumbers;
         }
-
-        /// <summary>
-        /// Counts lines added across both loops.
-        /// </summary>
-        public int SuccessConvertPoint { get; private set; } = 0;
-
-        /// <summary>
-        /// Stays null when the constructor returns early because a page list is null.
-        /// </summary>
-        public IEnumerable<UchiwakeEntity> UchiwakeElementDatas { get; private set; }
     }
 }

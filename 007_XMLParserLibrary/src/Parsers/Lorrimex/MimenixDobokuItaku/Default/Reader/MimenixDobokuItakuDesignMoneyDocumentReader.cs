@@ -12,7 +12,7 @@ using System.Linq;
 using System.Xml.Linq;
 using XMLParserLibrary.Core;
 using XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Entities;
-using static Privizo.Common.Format.PrivizoFormating;
+using Privizo.Common.Format;
 
 /*
  *業務内容文書リーダ 
@@ -74,7 +74,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Reader
                     // Runs are grouped by their parsed "t" attribute, so only runs with exactly
                     // the same top value form one line; their texts are joined in document order
                     // and passed through ReplacePrivizoFormatStringEx before keyword matching.
-                    string lineString = ReplacePrivizoFormatStringEx(string.Join(string.Empty, line.Select((x) => x.Value)));
+                    string lineString = PrivizoFormating.ReplacePrivizoFormatStringEx(string.Join(string.Empty, line.Select((x) => x.Value)));
 
                     //前払金取得
                     if (lineString.Contains(conf.PrepaidWord))
@@ -135,7 +135,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Reader
                     foreach (XElement row in GridLineRows)
                     {
                         //フォーマット済みのRun文字列
-                        string formattedLineRun = ReplacePrivizoFormatStringEx
+                        string formattedLineRun = PrivizoFormating.ReplacePrivizoFormatStringEx
                                 (AHPDFXMLReaderGridCore.GetRowOrCellRun(row));
                         //グリッド内シグネチャ文字列＆開始位置
                         if (formattedLineRun.Contains(conf.GyoumunaiyouDocumentsSignRuns[0]))
@@ -167,7 +167,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Reader
                                 // Non-empty right-hand cells are compared by position with
                                 // GyoumunaiyouDocumentsSignRuns, so that array must have at least
                                 // as many entries as there are such cells, or the indexing throws.
-                                string s = ReplacePrivizoFormatStringEx(strSigns[i]);
+                                string s = PrivizoFormating.ReplacePrivizoFormatStringEx(strSigns[i]);
                                 if (!(string.IsNullOrEmpty(s)) && !s.Contains(conf.GyoumunaiyouDocumentsSignRuns[i]))
                                     isNormalSign = false;
                             }
@@ -217,7 +217,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Reader
                             // dropped.
                             for (int i = 0; i < LongArray.Count(); i++)
                             {
-                                string s = ReplacePrivizoFormatStringEx(LongArray[i]);
+                                string s = PrivizoFormating.ReplacePrivizoFormatStringEx(LongArray[i]);
                                 if (!string.IsNullOrEmpty(s))
                                 {
                                     switch (i)

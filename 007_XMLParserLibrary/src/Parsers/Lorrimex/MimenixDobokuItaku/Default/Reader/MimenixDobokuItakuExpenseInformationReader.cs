@@ -9,7 +9,7 @@ using System.Linq;
 using System.Xml.Linq;
 using XMLParserLibrary.Core;
 using XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Entities;
-using static Privizo.Common.Format.PrivizoFormating;
+using Privizo.Common.Format;
 
 /*
  *経費内訳リーダ 
@@ -62,7 +62,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Reader
                     // leftmost cell has text.
                     foreach (XElement gridLineR in gridLinRuns)
                     {
-                        var formattedLineRun = ReplacePrivizoFormatStringEx(AHPDFXMLReaderGridCore.GetRowOrCellRun(gridLineR));
+                        var formattedLineRun = PrivizoFormating.ReplacePrivizoFormatStringEx(AHPDFXMLReaderGridCore.GetRowOrCellRun(gridLineR));
                         var Lcells = gridLineR.Descendants(AHPDFXMLReaderCore.AHPDFXMLNamespace("cell"));
                         // Each row must contain at least one cell, because Min over an empty
                         // sequence throws InvalidOperationException.
@@ -70,7 +70,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Reader
                         // If several cells share the smallest left coordinate, the first in
                         // document order is used.
                         var firstLeftLineRun = Lcells.Where(x => double.Parse(x.Attribute(AHPDFXMLReaderCore.AHPDFXMLNamespace("l")).Value) == minLeft).FirstOrDefault();
-                        var formattedLeftLineRun = ReplacePrivizoFormatStringEx(AHPDFXMLReaderGridCore.GetRowOrCellRun(firstLeftLineRun));
+                        var formattedLeftLineRun = PrivizoFormating.ReplacePrivizoFormatStringEx(AHPDFXMLReaderGridCore.GetRowOrCellRun(firstLeftLineRun));
                         // Rows with an empty label are skipped, but a row with a label and an
                         // empty amount is still added.
                         if (!string.IsNullOrEmpty(formattedLeftLineRun))
@@ -78,7 +78,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Reader
                             var lineItemString = formattedLeftLineRun;
                             // RightCellMove from the label cell within the same row supplies the
                             // amount text.
-                            var moneyString = ReplacePrivizoFormatStringEx(AHPDFXMLReaderGridCore.GetRowOrCellRun(AHPDFXMLReaderGridCore.RightCellMove(firstLeftLineRun, gridLineR)));
+                            var moneyString = PrivizoFormating.ReplacePrivizoFormatStringEx(AHPDFXMLReaderGridCore.GetRowOrCellRun(AHPDFXMLReaderGridCore.RightCellMove(firstLeftLineRun, gridLineR)));
                             experisegridlines.Add(new ExpenseGridConditionEntity(lineItemString, moneyString));
                         }
                     }

@@ -13,7 +13,7 @@ using System.Xml.Linq;
 using XMLParserLibrary.Core;
 using XMLParserLibrary.Parsers.Lorrimex.MimenixDoboku.Entities;
 using XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Interfaces;
-using static Privizo.Common.Format.PrivizoFormating;
+using Privizo.Common.Format;
 
 namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Reader
 {
@@ -84,7 +84,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Reader
                     {
                         // Header cell text is normalized once, and each configured title is
                         // normalized the same way before comparison.
-                        string ValStringEx = ReplacePrivizoFormatStringEx(AHPDFXMLReaderGridCore.GetRowOrCellRun(titleCell));
+                        string ValStringEx = PrivizoFormating.ReplacePrivizoFormatStringEx(AHPDFXMLReaderGridCore.GetRowOrCellRun(titleCell));
 
                         // An empty header cell assigns nothing, but the cursor still advances
                         // below so later columns stay aligned.
@@ -94,25 +94,25 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Reader
                             // titles need an exact match except the name, which only needs to be
                             // contained in the header text.
                             if (ValStringEx ==
-                                ReplacePrivizoFormatStringEx(conf.IndividualUnitPriceGridTitle_Code))
-                                sCode = ReplacePrivizoFormatStringEx(AHPDFXMLReaderGridCore.GetRowOrCellRun(firstLineRow)) ?? string.Empty;
+                                PrivizoFormating.ReplacePrivizoFormatStringEx(conf.IndividualUnitPriceGridTitle_Code))
+                                sCode = PrivizoFormating.ReplacePrivizoFormatStringEx(AHPDFXMLReaderGridCore.GetRowOrCellRun(firstLineRow)) ?? string.Empty;
                             else if (ValStringEx.Contains(
-                                ReplacePrivizoFormatStringEx(conf.IndividualUnitPriceGridTitle_InnerName)))
-                                sName = ReplacePrivizoFormatStringEx(AHPDFXMLReaderGridCore.GetRowOrCellRun(firstLineRow)) ?? string.Empty;
+                                PrivizoFormating.ReplacePrivizoFormatStringEx(conf.IndividualUnitPriceGridTitle_InnerName)))
+                                sName = PrivizoFormating.ReplacePrivizoFormatStringEx(AHPDFXMLReaderGridCore.GetRowOrCellRun(firstLineRow)) ?? string.Empty;
                             else if (ValStringEx ==
-                                ReplacePrivizoFormatStringEx(conf.IndividualUnitPriceGridTitle_Unit))
-                                sUnit = ReplacePrivizoFormatStringEx(AHPDFXMLReaderGridCore.GetRowOrCellRun(firstLineRow)) ?? string.Empty;
+                                PrivizoFormating.ReplacePrivizoFormatStringEx(conf.IndividualUnitPriceGridTitle_Unit))
+                                sUnit = PrivizoFormating.ReplacePrivizoFormatStringEx(AHPDFXMLReaderGridCore.GetRowOrCellRun(firstLineRow)) ?? string.Empty;
                             else if (ValStringEx ==
-                                ReplacePrivizoFormatStringEx(conf.IndividualUnitPriceGridTitle_Year))
-                                sYear = ReplacePrivizoFormatStringEx(AHPDFXMLReaderGridCore.GetRowOrCellRun(firstLineRow)) ?? string.Empty;
+                                PrivizoFormating.ReplacePrivizoFormatStringEx(conf.IndividualUnitPriceGridTitle_Year))
+                                sYear = PrivizoFormating.ReplacePrivizoFormatStringEx(AHPDFXMLReaderGridCore.GetRowOrCellRun(firstLineRow)) ?? string.Empty;
                             else if (ValStringEx ==
-                                ReplacePrivizoFormatStringEx(conf.IndividualUnitPriceGridTitle_Month))
-                                sMonth = ReplacePrivizoFormatStringEx(AHPDFXMLReaderGridCore.GetRowOrCellRun(firstLineRow)) ?? string.Empty;
+                                PrivizoFormating.ReplacePrivizoFormatStringEx(conf.IndividualUnitPriceGridTitle_Month))
+                                sMonth = PrivizoFormating.ReplacePrivizoFormatStringEx(AHPDFXMLReaderGridCore.GetRowOrCellRun(firstLineRow)) ?? string.Empty;
                             else if (ValStringEx ==
-                                ReplacePrivizoFormatStringEx(conf.IndividualUnitPriceGridTitle_UnitPrice))
-                                sUnitPrice = ReplacePrivizoFormatStringEx(AHPDFXMLReaderGridCore.GetRowOrCellRun(firstLineRow)) ?? string.Empty;
+                                PrivizoFormating.ReplacePrivizoFormatStringEx(conf.IndividualUnitPriceGridTitle_UnitPrice))
+                                sUnitPrice = PrivizoFormating.ReplacePrivizoFormatStringEx(AHPDFXMLReaderGridCore.GetRowOrCellRun(firstLineRow)) ?? string.Empty;
                             else if (ValStringEx ==
-                                ReplacePrivizoFormatStringEx(conf.IndividualUnitPriceGridTitle_Remarks))
+                                PrivizoFormating.ReplacePrivizoFormatStringEx(conf.IndividualUnitPriceGridTitle_Remarks))
                                 sRemarks = AHPDFXMLReaderGridCore.GetCellRun_AreaSplit(firstLineRow, 1);
                         }
                         // The cursor moves right once per header cell, so the header cells must be

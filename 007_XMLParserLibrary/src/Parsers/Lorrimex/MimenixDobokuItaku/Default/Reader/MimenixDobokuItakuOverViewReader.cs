@@ -115,7 +115,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Reader
                             // the label's top. For example, a label with r=80 and t=300 and a next
                             // label at t=320 gives l=81, t=300 and hight=319, so the next label's
                             // line is left out.
-                            tDesignElement = AHPDFXMLReaderAbsoluteCore.GetAbsoluteCoordinates(tableXElement, AHPDFXMLReaderCore.AHPDFXMLNamespace("run"), l: (double.Parse(otherType.Attribute(AHPDFXMLReaderCore.AHPDFXMLNamespace("r")).Value) + 1), t: double.Parse(otherType.Attribute(AHPDFXMLReaderCore.AHPDFXMLNamespace("t")).Value), hight: double.Parse(nextOtherType.Attribute(AHPDFXMLReaderCore.AHPDFXMLNamespace("t")).Value) - 1);
+                            tDesignElement = AHPDFXMLReaderAbsoluteCore.GetAbsoluteCoordinates(tableXElement, AHPDFXMLReaderCore.AHPDFXMLNamespace("run"), l: (double.Parse(otherType.Attribute(AHPDFXMLReaderCore.AHPDFXMLNamespace("r")).Value) + 1), t: double.Parse(otherType.Attribute(AHPDFXMLReaderCore.AHPDFXMLNamespace("t")).Value), b: double.Parse(nextOtherType.Attribute(AHPDFXMLReaderCore.AHPDFXMLNamespace("t")).Value) - 1);
                         }
                         else
                         {

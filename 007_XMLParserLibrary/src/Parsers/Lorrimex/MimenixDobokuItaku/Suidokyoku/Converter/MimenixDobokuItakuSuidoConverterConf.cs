@@ -3,7 +3,6 @@
  * match against extracted page text. Every property is a get-only constant except
  * LinkCodeWordRegexPattern, which passes on a shared pattern from PrivizoFormating.
  */
-using Privizo.Common.Enums;
 using Privizo.Common.Format;
 using System;
 

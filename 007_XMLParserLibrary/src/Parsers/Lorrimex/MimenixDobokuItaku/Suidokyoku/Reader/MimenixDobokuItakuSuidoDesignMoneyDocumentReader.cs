@@ -14,10 +14,7 @@ using XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Entities;
 using XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Suidokyoku.Entities;
 using XMLParserLibrary;
 using XMLParserLibrary.Parsers.Common;
-using Privizo.Common.Extension;
 using Privizo.Common.Format;
-using Privizo.Types.ExtensionMethod;
-using XMLParserLibrary.Parsers.Common.Entities;
 
 namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Suidokyoku.Reader
 {

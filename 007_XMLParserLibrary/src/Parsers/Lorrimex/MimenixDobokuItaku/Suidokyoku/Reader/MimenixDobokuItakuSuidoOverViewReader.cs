@@ -234,7 +234,6 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Suidokyoku.Reader
                     year,
                     receiptNumber,
                     department,
-                    commissioner,
                     staffs,
                     telephoneNumber,
                     constructionName,

@@ -14,7 +14,6 @@ using XMLParserLibrary.Core;
 using XMLParserLibrary.Parsers.Common;
 using XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Suidokyoku.Entities;
 using Privizo.Common.Format;
-using Privizo.Common.Extension;
 
 namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Suidokyoku.Reader
 {

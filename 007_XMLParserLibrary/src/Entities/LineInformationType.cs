@@ -1,0 +1,24 @@
+namespace XMLParserLibrary.Entities
+{
+    /// <summary>
+    /// 明細行の種類（率・丸め・メモ行など）
+    /// </summary>
+    public enum LineInformationType
+    {
+        Default,
+        None,
+        Normal,
+        Ritu,
+        RituMarume,
+        RituOrRituMarume,
+        RituSentaku,
+        Marume,
+        Memogyo,
+        SummaryOrMemo,
+        KoujitankaUchiwakeKoushu,
+        TokubetuKisotanka,
+        Jigyosonsitu,
+        Kasetuhi,
+        Kumiawase,
+    }
+}
