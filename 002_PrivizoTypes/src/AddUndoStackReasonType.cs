@@ -220,6 +220,27 @@ namespace Privizo.Types
         /// </summary>
         [System.ComponentModel.DataAnnotations.Display(Name = "下位内訳状態変更")]
         LowerClassification,
+
+        // Members added for the callers of 003/007/008/011/013 (see the gap list); aliases share the value, the other numbers are new.
+        /// <summary>None の別名（003）</summary>
+        [System.ComponentModel.DataAnnotations.Display(Name = "")]
+        Undefined = None,
+        [System.ComponentModel.DataAnnotations.Display(Name = "分類変更")]
+        ChangeClassification = 100,
+        [System.ComponentModel.DataAnnotations.Display(Name = "分類間の摘要統合")]
+        MergeBetweenClassificationSummary = 101,
+        [System.ComponentModel.DataAnnotations.Display(Name = "積上挿入")]
+        StackInsert = 102,
+        [System.ComponentModel.DataAnnotations.Display(Name = "積上削除")]
+        StackRemove = 103,
+        [System.ComponentModel.DataAnnotations.Display(Name = "積上置換")]
+        StackReplace = 104,
+        [System.ComponentModel.DataAnnotations.Display(Name = "分類同期")]
+        SynchronizeClassification = 105,
+        [System.ComponentModel.DataAnnotations.Display(Name = "基礎単価の追加・入替")]
+        AddOrExchangeBasicUnitPrice = 106,
+        [System.ComponentModel.DataAnnotations.Display(Name = "基礎単価グループの追加・入替")]
+        AddOrExchangeBasicUnitPriceGroup = 107,
     }
 
 }

@@ -13,6 +13,8 @@ namespace Privizo.Types
         /// <summary>
         /// 消去のみ
         /// </summary>
-        DeleteOnly
+        DeleteOnly,
+        /// <summary>DeleteOnly の別名（005 UnitPriceYearsRestorer）</summary>
+        DELETE = DeleteOnly,
     }
 }

@@ -19,5 +19,19 @@ namespace Privizo.Types
         /// オリジナル情報
         /// </summary>
         OriginalBasicUnitPrice = 2,
+
+        // Members added for the callers of 003/007/008/011/013 (see the gap list); aliases share the value, the other numbers are new.
+        /// <summary>RegistrationBasicUnitPrice の別名</summary>
+        REGISTRATION = RegistrationBasicUnitPrice,
+        /// <summary>OriginalBasicUnitPrice の別名</summary>
+        ORIGINAL = OriginalBasicUnitPrice,
+        /// <summary>工事情報</summary>
+        CONSTRUCTION = 3,
+        /// <summary>集計</summary>
+        Aggregate = 4,
+        /// <summary>基礎単価</summary>
+        BasicUnitPrice = 5,
+        /// <summary>材料単価</summary>
+        MaterialUnitPrice = 6,
     }
 }

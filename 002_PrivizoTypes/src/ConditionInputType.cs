@@ -29,5 +29,13 @@ namespace Privizo.Types
         /// 参照数量入力
         /// </summary>
         ReferenceQuantityInput = 31,
+
+        // Members added for the callers of 003/007/008/011/013 (see the gap list); aliases share the value, the other numbers are new.
+        /// <summary>未設定（003）</summary>
+        NotSet = -1,
+        /// <summary>NotSet の別名（008）</summary>
+        None = -1,
+        /// <summary>文字列（003）</summary>
+        String = 40,
     }
 }

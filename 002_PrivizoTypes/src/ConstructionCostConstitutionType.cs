@@ -33,5 +33,21 @@ namespace Privizo.Types
         /// 7040:下限金額
         /// </summary>
         LimitPriceMin = 7040,
+
+        // Members added for the callers of 003/007/008/011/013 (see the gap list); aliases share the value, the other numbers are new.
+        /// <summary>None の別名（003: 未設定 = 0）</summary>
+        Normal = None,
+        /// <summary>工事価格(単位)</summary>
+        ConstructionPriceUnit = 3,
+        /// <summary>経費率</summary>
+        ExpenseRadio = 4,
+        /// <summary>N_KJSI</summary>
+        N_KJSI = 5,
+        /// <summary>N_Taxi</summary>
+        N_Taxi = 6,
+        /// <summary>その他</summary>
+        Others = 7,
+        /// <summary>工事価格合計</summary>
+        TotalConstructionPrice = 8,
     }
 }

@@ -94,5 +94,51 @@ namespace Privizo.Types
 
         [System.ComponentModel.DataAnnotations.Display(Name = "市場単価（S）")]
         S = 15,
+
+        // Members added for the callers of 003/007/008/011/013 (see the gap list); aliases share the value, the other numbers are new. 0-15 are the detail codes of the master (P, K, K1 ... S); 100 and up are the client-side rows and formula targets of 003/008.
+        [System.ComponentModel.DataAnnotations.Display(Name = "標準単価")]
+        StandardUnitPrice = 100,
+        /// <summary>StandardUnitPrice の別名（003）</summary>
+        [System.ComponentModel.DataAnnotations.Display(Name = "標準単価")]
+        標準単価 = StandardUnitPrice,
+        [System.ComponentModel.DataAnnotations.Display(Name = "労務費")]
+        LaborCost = 101,
+        [System.ComponentModel.DataAnnotations.Display(Name = "副材料")]
+        SubMaterial = 102,
+        [System.ComponentModel.DataAnnotations.Display(Name = "支給材料")]
+        SupplyMaterial = 103,
+        LaborCostFourNotation = 104,
+        LaborCostFiveNotation = 105,
+        LaborCostSixNotation = 106,
+        SubMaterialFourNotation = 107,
+        SubMaterialFiveNotation = 108,
+        SubMaterialSixNotation = 109,
+        SupplyMaterialFiveNotation = 110,
+        SupplyMaterialSixNotation = 111,
+        NormalDetailEstimateAreaUnitPricesLaborCost = 112,
+        NormalDetailEstimateAreaUnitPricesLoss = 113,
+        NormalDetailEstimateAreaUnitPricesMaterial = 114,
+        PureLaborExpensesDetailEstimateAreaUnitPricesLaborCost = 115,
+        PureLaborExpensesDetailEstimateAreaUnitPricesMetrial = 116,
+        SpecialDetailEstimateAreaUnitPricesLaborCost = 117,
+        SpecialDetailEstimateAreaUnitPricesLoss = 118,
+        SpecialDetailEstimateAreaUnitPricesMaterial = 119,
+        UnitPriceBasedDetailEstimateAreaUnitPricesLaborCost = 120,
+        UnitPriceBasedDetailEstimateAreaUnitPricesLoss = 121,
+        UnitPriceBasedDetailEstimateAreaUnitPricesMaterial = 122,
+        ConstructEquipmentCost = 123,
+        ConstructionCostIncludeProfitTarget = 124,
+        ExpenseKindAggregate = 125,
+        ExpensesRateTarget = 126,
+        GeneralExpenseRateTarget = 127,
+        GeneralExpensesRate = 128,
+        NewLaborProductivity = 129,
+        OthersExpensesRateTarget = 130,
+        OthersFreightRateTarget = 131,
+        OthersIndirectCostRate = 132,
+        ProfitRateTarget = 133,
+        SiteManagementFeeRateTarget = 134,
+        UnitIndirectConstructionCostTarget = 135,
+        UnitUnitCostRateTarget = 136,
     }
 }

@@ -7,7 +7,7 @@ namespace Privizo.Types
     /// </summary>
     public static class ConstructionPackageDetailTypeExtension
     {
-        public static ConstructionPackageDetailType ToConstructionPackageDetailType(string value)
+        public static ConstructionPackageDetailType ToConstructionPackageDetailType(this string value)
         {
             switch (value)
             {

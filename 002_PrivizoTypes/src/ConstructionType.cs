@@ -18,5 +18,13 @@ namespace Privizo.Types
         /// </summary>
         [System.ComponentModel.DataAnnotations.Display(Name = "合併")]
         Merger = 1,
+
+        // Members added for the callers of 003/007/008/011/013 (see the gap list); aliases share the value, the other numbers are new.
+        [System.ComponentModel.DataAnnotations.Display(Name = "通常")]
+        Normal = 2,
+        [System.ComponentModel.DataAnnotations.Display(Name = "委託")]
+        Outsource = 3,
+        [System.ComponentModel.DataAnnotations.Display(Name = "単価表")]
+        TankaHyo = 4,
     }
 }

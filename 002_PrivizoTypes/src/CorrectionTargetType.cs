@@ -22,5 +22,16 @@ namespace Privizo.Types
         /// </summary>
         [System.ComponentModel.DataAnnotations.Display(Name = "金額")]
         Price = 2,
+
+        // Members added for the callers of 003/007/008/011/013 (see the gap list); aliases share the value, the other numbers are new.
+        /// <summary>未設定（011）</summary>
+        [System.ComponentModel.DataAnnotations.Display(Name = "")]
+        None = -1,
+        /// <summary>None の別名（003）</summary>
+        [System.ComponentModel.DataAnnotations.Display(Name = "")]
+        NotSet = -1,
+        /// <summary>UnitPrice の別名（011）</summary>
+        [System.ComponentModel.DataAnnotations.Display(Name = "単価")]
+        Base = UnitPrice,
     }
 }

@@ -46,5 +46,19 @@ namespace Privizo.Types
         /// </summary>
         [System.ComponentModel.DataAnnotations.Display(Name = "加算率")]
         AdditionRate = 70,
+
+        // Members added for the callers of 003/007/008/011/013 (see the gap list); aliases share the value, the other numbers are new.
+        /// <summary>未設定（008/011）</summary>
+        [System.ComponentModel.DataAnnotations.Display(Name = "")]
+        None = 0,
+        /// <summary>None の別名（003）</summary>
+        [System.ComponentModel.DataAnnotations.Display(Name = "")]
+        NotSet = 0,
+        [System.ComponentModel.DataAnnotations.Display(Name = "直接")]
+        Direct = 80,
+        [System.ComponentModel.DataAnnotations.Display(Name = "夜間")]
+        NightTime = 90,
+        [System.ComponentModel.DataAnnotations.Display(Name = "率補正")]
+        PercentageAdjustment = 100,
     }
 }

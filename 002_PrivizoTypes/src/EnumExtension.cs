@@ -18,9 +18,22 @@ namespace Privizo.Types
         {
             string getName(System.Enum k)
             {
+                string displayName(System.Reflection.FieldInfo field) =>
+                    (field?.GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false).FirstOrDefault()
+                        as System.ComponentModel.DataAnnotations.DisplayAttribute)?.Name;
+
                 var valueFieldInfo = k.GetType().GetField(k.ToString());
-                var arribute = valueFieldInfo?.GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false).FirstOrDefault();
-                var name = (arribute as System.ComponentModel.DataAnnotations.DisplayAttribute)?.Name;
+                var name = displayName(valueFieldInfo);
+                if (name == null && valueFieldInfo != null)
+                {
+                    // An alias (another member with the same value) may be the one that carries
+                    // the Display attribute; ToString picks any one of the names of a value.
+                    name = k.GetType()
+                        .GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static)
+                        .Where(f => Equals(f.GetValue(null), k))
+                        .Select(displayName)
+                        .FirstOrDefault(n => n != null);
+                }
                 return name ?? k.ToString();
             }
 

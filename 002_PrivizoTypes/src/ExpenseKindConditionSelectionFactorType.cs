@@ -44,5 +44,13 @@ namespace Privizo.Types
         /// </summary>
         [System.ComponentModel.DataAnnotations.Display(Name = "積算設定で選択")]
         StackSeting,
+
+        // Members added for the callers of 003/007/008/011/013 (see the gap list); aliases share the value, the other numbers are new.
+        /// <summary>Default の別名（003）</summary>
+        [System.ComponentModel.DataAnnotations.Display(Name = "")]
+        Unspecified = Default,
+        /// <summary>Default の別名（008）</summary>
+        [System.ComponentModel.DataAnnotations.Display(Name = "")]
+        None = Default,
     }
 }

@@ -33,6 +33,8 @@ namespace Privizo.Types
         /// 調整サポート
         /// </summary>
         [System.ComponentModel.Description("調整サポート")]
-        AdjustmentSupport = 4
+        AdjustmentSupport = 4,
+        /// <summary>ExpenseDetail の別名（008 の綴り）</summary>
+        ExpenceDetail = ExpenseDetail,
     }
 }

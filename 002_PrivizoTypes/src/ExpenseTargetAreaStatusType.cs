@@ -23,5 +23,13 @@ namespace Privizo.Types
         /// </summary>
         [System.ComponentModel.DataAnnotations.Display(Name = "未使用")]
         NotUsed = 2,
+
+        // Members added for the callers of 003/007/008/011/013 (see the gap list); aliases share the value, the other numbers are new.
+        /// <summary>警告（003）</summary>
+        Warn = 3,
+        /// <summary>エラー（003）</summary>
+        Error = 4,
+        /// <summary>不確定（003）</summary>
+        Uncertain = 5,
     }
 }

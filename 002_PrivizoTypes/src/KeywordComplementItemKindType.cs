@@ -59,5 +59,15 @@ namespace Privizo.Types
         /// 10:市場単価
         /// </summary>
         SYSTEM_UNIT_PRICE = 10,
+
+        // Members added for the callers of 003/007/008/011/013 (see the gap list); aliases share the value, the other numbers are new.
+        /// <summary>DEFAULT の別名（003）</summary>
+        Other = DEFAULT,
+        /// <summary>BASIC_UNIT_PRICE の別名（003）</summary>
+        BasicUnitPrice = BASIC_UNIT_PRICE,
+        /// <summary>集計（003）</summary>
+        Aggregate = 11,
+        /// <summary>標準集計基礎単価（003）</summary>
+        StandardAggregateBasicUnitPrice = 12,
     }
 }

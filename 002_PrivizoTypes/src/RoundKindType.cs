@@ -24,6 +24,20 @@ namespace Privizo.Types
             /// 2:個別に端数設定する
             /// </summary>
             IndividualSettings,
+
+            // 009 spells the kinds its own way: aliases.
+            /// <summary>None の別名（009 RoundFormulaParser）</summary>
+            SET_NONE = None,
+            /// <summary>None の別名（009 PartialFormula）</summary>
+            ROUNDKIND_NONE = None,
+            /// <summary>InheritOverallSettings の別名（009）</summary>
+            APPLY_GLOBAL_SETTING = InheritOverallSettings,
+            /// <summary>InheritOverallSettings の別名（009: 往復計算しない）</summary>
+            ROUNDKIND_RESERVED = InheritOverallSettings,
+            /// <summary>IndividualSettings の別名（009）</summary>
+            SET_INDIVIDUAL = IndividualSettings,
+            /// <summary>IndividualSettings の別名（009: 個別の端数処理）</summary>
+            ROUNDKIND_ROUND = IndividualSettings,
         }
     }
 }
