@@ -41,7 +41,7 @@ namespace Privizo.SQLite.DBLibraries
         /// Select Expense Kind Application Types.
         /// </summary>
         /// <param name="expenseKindCode">諸経費コード Expense kind Code</param>
-        public IEnumerable<ExpenseKindApplicationTypesDBEntity> Select (string expenseKindCode)
+        public IEnumerable<ExpenseKindApplicationTypeDBEntity> Select (string expenseKindCode)
         {
             ExpenseKindApplicationTypesDao dao = new ExpenseKindApplicationTypesDao (this.Connection);
             // The code is forwarded unchanged, and the DAO's rows are returned as it gives them.

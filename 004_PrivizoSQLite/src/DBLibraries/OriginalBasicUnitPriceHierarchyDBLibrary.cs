@@ -75,7 +75,7 @@ namespace Privizo.SQLite.DBLibraries
                 {
                     Node = registData.Count + 1,
                     ParentNode = 0,
-                    ElementType = (short)BasicUnitPriceHierarchyDBEntity.BasicUnitPriceHierarchyElementType.Category,
+                    ElementType = (short)BasicUnitPriceHierarchyDBEntity.ElementTypes.Category,
                     CategoryCode = aggregate.BasicUnitPriceAggregateCategoryCode,
                     CategoryName = aggregate.BasicUnitPriceAggregateCategoryName,
                     BasicUnitPriceCode = null,

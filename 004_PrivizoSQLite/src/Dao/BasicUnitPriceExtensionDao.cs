@@ -9,7 +9,6 @@ using System;
 using System.Data.SQLite;
 using System.Linq;
 using Dapper;
-using Privizo.SQLite.Common;
 using Privizo.SQLite.DBEntities;
 using Privizo.SQLite.Dao.Bases;
 using System.Text;

@@ -29,7 +29,7 @@ namespace Privizo.SQLite.Dao
         /// </summary>
         /// <param name="basicUnitPriceCode">単価計算式コード。</param>
         /// <returns>エンティティリスト。</returns>
-        public IEnumerable<BasicUnitPriceRateDetailDBEntity> SelectList(string basicUnitPriceCode)
+        public IEnumerable<RateDetailDBEntity> SelectList(string basicUnitPriceCode)
         {
             // SELECT * maps every column by name onto the entity, and Dapper ignores columns with
             // no matching property. Only rows whose BasicUnitPriceSequence is 1 are returned,
@@ -47,7 +47,7 @@ namespace Privizo.SQLite.Dao
             };
 
             // An unknown code yields an empty list, not null.
-            return this.Connection.Query<BasicUnitPriceRateDetailDBEntity>(sql, param);
+            return this.Connection.Query<RateDetailDBEntity>(sql, param);
         }
     }
 }

@@ -6,7 +6,6 @@
  * class's Transaction.
  */
 using Dapper;
-using Privizo.Common;
 using Privizo.SQLite.DBEntities;
 using System.Collections.Generic;
 using System.Data.SQLite;

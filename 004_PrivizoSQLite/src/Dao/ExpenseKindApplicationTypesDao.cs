@@ -28,7 +28,7 @@ namespace Privizo.SQLite.Dao
         /// </summary>
         /// <param name="expenseKindCode"> ExpenseKindCode. </param>
         /// <returns> Entities. </returns>
-        public IEnumerable<ExpenseKindApplicationTypesDBEntity> Select(string expenseKindCode)
+        public IEnumerable<ExpenseKindApplicationTypeDBEntity> Select(string expenseKindCode)
         {
             var sql = new StringBuilder();
 
@@ -47,7 +47,7 @@ namespace Privizo.SQLite.Dao
                 ExpenseKindCode = expenseKindCode,
             };
 
-            return Connection.Query<ExpenseKindApplicationTypesDBEntity>(sql.ToString(), param);
+            return Connection.Query<ExpenseKindApplicationTypeDBEntity>(sql.ToString(), param);
         }
     }
 }

@@ -38,7 +38,7 @@ namespace Privizo.SQLite.Dao
             builder.Append(" CommonTableCellValue");
             builder.Append(" FROM M_MachineOperationCommonTableCells");
 
-            return Connection.Query<MachineOperationCommonTableCellDBEntity>(builder.ToString(), null, null, true);
+            return Connection.Query<MachineOperationCommonTableCellDBEntity>(builder.ToString(), param: null, transaction: null, buffered: true);
         }
 
         public Task<int> Insert(IList<MachineOperationCommonTableCellDBEntity> entities, CancellationToken cancellationToken)

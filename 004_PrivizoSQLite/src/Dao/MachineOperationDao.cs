@@ -14,7 +14,6 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Data.SQLite;
-using Privizo.Common;
 using Privizo.SQLite.Dao.Bases;
 
 namespace Privizo.SQLite.Dao

@@ -13,7 +13,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Data.SQLite;
 using Privizo.SQLite.Dao.Bases;
-using Privizo.Common;
 
 namespace Privizo.SQLite.Dao
 {

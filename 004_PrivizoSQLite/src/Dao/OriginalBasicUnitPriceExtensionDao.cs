@@ -11,7 +11,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Privizo.Common.Log;
 using Privizo.SQLite.Dao.Bases;
 using Privizo.SQLite.DBEntities;
 using System.Data.SQLite;

@@ -9,7 +9,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Privizo.Common.Log;
 using Privizo.SQLite.Dao.Bases;
 using Privizo.SQLite.DBEntities;
 using System.Data.SQLite;

@@ -35,7 +35,7 @@ namespace Privizo.Function.PropertyPanel.SystemKisotanka.ViewModel
         /// Null when the database query in GetRateDetails throws, so bindings must tolerate a
         /// missing list.
         /// </summary>
-        public IEnumerable<BasicUnitPriceRateDetailDBEntity> RateDetails { get; }
+        public IEnumerable<RateDetailDBEntity> RateDetails { get; }
 
         /// <summary>公害防止経費への計上対象</summary>
         public SundryExpenseTargetViewModel SundryExpenseTarget { get; }
@@ -98,16 +98,16 @@ namespace Privizo.Function.PropertyPanel.SystemKisotanka.ViewModel
             this.SetSundryExpenseExpenseNumbersItems();
         }
 
-        private IEnumerable<BasicUnitPriceRateDetailDBEntity> GetRateDetails(RateDetailStackEntity stack)
+        private IEnumerable<RateDetailDBEntity> GetRateDetails(RateDetailStackEntity stack)
         {
             // The library is keyed by the stack's year, month, revision and category code and then
             // queried by its price code. The using block disposes it whether the query returns or
             // throws.
-            using (var BasicUnitPriceRateDetailDBLibrary = new BasicUnitPriceRateDetailDBLibrary(stack.BasicUnitPriceYear.Value, stack.BasicUnitPriceMonth.Value, stack.BasicUnitPriceRevision.Value, stack.BasicUnitPriceCategoryCode.Value))
+            using (var BasicUnitPriceRateDetailDBLibrary = new RateDetailDBLibrary(stack.BasicUnitPriceYear.Value, stack.BasicUnitPriceMonth.Value, stack.BasicUnitPriceRevision.Value, stack.BasicUnitPriceCategoryCode.Value))
             {
                 try
                 {
-                    return BasicUnitPriceRateDetailDBLibrary.SelectList(stack.BasicUnitPriceCode.Value);
+                    return BasicUnitPriceRateDetailDBLibrary.Select(stack.BasicUnitPriceCode.Value);
                 }
                 catch (Exception)
                 {

@@ -1,0 +1,16 @@
+/*
+ * Row of a SQLite master or user table (or of a query over one); Dapper maps its columns by name.
+ */
+using Privizo.SQLite.DBEntities.Bases;
+
+namespace Privizo.SQLite.DBEntities
+{
+    public sealed class ConstructionPackagePDFConditionDetailDBEntity : BaseDBEntity
+    {
+        public string ConstructionPackageCode { get; set; }
+        public short ConditionSequence { get; set; }
+        public string ConditionCode { get; set; }
+        public string ConditionItemCode { get; set; }
+        public string ConditionTitleRegex { get; set; }
+    }
+}

@@ -1,0 +1,16 @@
+/*
+ * Row of a SQLite master or user table (or of a query over one); Dapper maps its columns by name.
+ */
+using Privizo.SQLite.DBEntities.Bases;
+
+namespace Privizo.SQLite.DBEntities
+{
+    public sealed class CorrectionTableSelectionValueDBEntity : BaseDBEntity
+    {
+        public string CorrectionCode { get; set; }
+        public string Cell { get; set; }
+        public short CellType { get; set; }
+        public string CellValue { get; set; }
+        public string CellIconFileName { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+/*
+ * Row of a SQLite master or user table (or of a query over one); Dapper maps its columns by name.
+ */
+using Privizo.SQLite.DBEntities.Bases;
+
+namespace Privizo.SQLite.DBEntities
+{
+    public sealed class ExpenseKindAggregateSettingDBEntity : BaseDBEntity
+    {
+        public string ExpenseKindAggregateCode { get; set; }
+        public short DefaultSetting { get; set; }
+    }
+}

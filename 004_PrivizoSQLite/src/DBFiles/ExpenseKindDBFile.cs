@@ -1,0 +1,18 @@
+/*
+ * Full path of a master database file under SQLite:InitialDirectory.
+ */
+using System.IO;
+using Privizo.SQLite.Configurations;
+
+namespace Privizo.SQLite.DBFiles
+{
+    public class ExpenseKindDBFile
+    {
+        public ExpenseKindDBFile(string expenseKindYear, string expenseKindMonth, short expenseKindRevision, string expenseKindCategoryCode)
+        {
+            this.DatabaseFilePath = Path.Combine(SQLiteConfiguration.InitialDirectory, DBFilePath.GetExpenseKind(expenseKindYear, expenseKindMonth, expenseKindRevision, expenseKindCategoryCode));
+        }
+
+        public string DatabaseFilePath { get; }
+    }
+}

@@ -1,0 +1,13 @@
+/*
+ * Full path of a user database file under SQLite:InitialUserDirectory.
+ */
+using System.IO;
+using Privizo.SQLite.Configurations;
+
+namespace Privizo.SQLite.DBFiles
+{
+    public static class OriginalMaterialDBFile
+    {
+        public static string DatabaseFilePath => Path.Combine(SQLiteConfiguration.InitialUserDirectory, "OriginalMaterial.sqlite3");
+    }
+}
