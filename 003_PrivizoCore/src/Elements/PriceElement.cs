@@ -3,7 +3,6 @@
  */
 using Privizo.Common.Utility;
 using Privizo.Entities;
-using Privizo.Entities.DataBase;
 
 namespace Privizo.Core.Elements
 {

@@ -14,7 +14,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using XMLParserLibrary;
 using Privizo.Types;
-using Privizo.Common.Enums;
 using Privizo.Common.Format;
 using Privizo.Core.Entities;
 using Privizo.Core.Entities.Expenses;

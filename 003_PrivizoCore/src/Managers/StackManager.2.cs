@@ -11,7 +11,6 @@
 using Newtonsoft.Json;
 using Prism.Mvvm;
 using Privizo.Common;
-using Privizo.Common.ExtensionMethods;
 using Privizo.Core.Conditions;
 using Privizo.Core.Elements;
 using Privizo.Core.Entities;
@@ -26,11 +25,9 @@ using Privizo.Core.Models;
 using Privizo.Core.Models.Formats.CompanyModels.SubcontractAnalysisIndirectCost2;
 using Privizo.Core.UndoRedo;
 using Privizo.Core.UndoRedo.UndoRedoHistoryAction;
-using Privizo.Element.Base;
 using Privizo.Elements;
 using Privizo.Entities;
 using Privizo.Types;
-using Privizo.ValueMember;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -40,14 +37,6 @@ using Privizo.Core.Datas.ClassificationSummaryExcelDatas;
 using Privizo.Core.Interfaces.Stack;
 using Privizo.Core.Managers.AmbassadorPacks;
 using Privizo.Core.Managers.ConstructionModels;
-using Privizo.Element;
-using Privizo.Entities.Complex;
-using Privizo.Entities.EntitySetInterfaces;
-using Privizo.Entities.EntitySetInterfaces.ForPull;
-using Privizo.Entities.RelationalEntitySet;
-using Privizo.LINQLikeToSQL;
-using Privizo.Misc;
-using Privizo.MyEntity.Interface;
 
 namespace Privizo.Core.Managers
 {

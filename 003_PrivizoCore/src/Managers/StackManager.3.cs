@@ -9,7 +9,6 @@
  * night, snow and time corrections and by the current site-closing accomplish code.
  */
 using Microsoft.VisualBasic.FileIO;
-using Privizo.Common.Extensions;
 using Privizo.Common.Utility;
 using Privizo.Core.CalculationModels;
 using Privizo.Core.CalculationModels.AdjustmentFactor;
@@ -47,10 +46,6 @@ using Privizo.Core.RoundSettings;
 using Privizo.Core.UndoRedo.UndoRedoHistoryAction;
 using Privizo.Elements;
 using Privizo.Entities;
-using Privizo.Entities.Extensions;
-using Privizo.Parser;
-using Privizo.Parser.ParsedObject;
-using Privizo.Parser.XML.Prototype;
 using Privizo.Types;
 using System;
 using System.Collections.Generic;

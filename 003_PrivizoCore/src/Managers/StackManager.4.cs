@@ -35,7 +35,6 @@ using Privizo.Core.DBEntityConverters.Project;
 using Privizo.Core.Elements;
 using Privizo.Core.UndoRedo;
 using Privizo.Core.UndoRedo.UndoRedoHistoryAction;
-using Privizo.Entities.ExcelReportStack;
 using Privizo.Types;
 using Privizo.SQLite;
 using Prism.Mvvm;

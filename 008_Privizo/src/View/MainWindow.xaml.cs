@@ -18,7 +18,6 @@ using ActiproSoftware.Windows.Controls;
 using ActiproSoftware.Windows.Controls.Docking;
 using Prism.Regions;
 using Privizo.Common;
-using Privizo.Common.Log;
 using Privizo.Common.Windows;
 using Privizo.Function.AutoDownloadSetting.View;
 using Privizo.Function.DaikaHyouSentaku.View;

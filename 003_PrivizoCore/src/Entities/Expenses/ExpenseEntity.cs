@@ -16,7 +16,6 @@ using System.Linq;
 using System.Runtime.Serialization;
 using Newtonsoft.Json;
 using Privizo.Common;
-using Privizo.Common.Parameters;
 using Privizo.Common.Utility;
 using Privizo.Core.Elements;
 using Privizo.Core.Entities.Construction;

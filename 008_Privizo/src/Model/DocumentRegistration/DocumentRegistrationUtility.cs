@@ -12,14 +12,6 @@
 using Microsoft.Practices.ServiceLocation;
 using Prism.Unity;
 using Privizo.Common;
-using Privizo.Common.Dialog.Construction.BasicUnitPrice;
-using Privizo.Common.Dialog.Construction.BasicUnitPrice.DetailPane;
-using Privizo.Common.Dialog.Construction.ConstructionPackage;
-using Privizo.Common.Dialog.Construction.MachineOperation;
-using Privizo.Common.Dialog.Construction.UnitPriceCorrection;
-using Privizo.Common.Dialog.Construction.UnitPriceCorrection.TemporarySet;
-using Privizo.Common.Dialog.Construction.Yardstick;
-using Privizo.Common.Dialog.PriceTable.ConditionLink;
 using Privizo.Core.Cache;
 using Privizo.Core.Elements;
 using Privizo.Core.Entities;

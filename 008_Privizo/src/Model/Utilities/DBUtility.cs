@@ -9,7 +9,6 @@
  * methods follow the same standard-versus-user-defined split.
  */
 using System.Linq;
-using Privizo.Common.Interfaces;
 using Privizo.Core.Entities.Construction;
 using Privizo.Core.Entities.Stack;
 using Privizo.Core.Interfaces.Stack;

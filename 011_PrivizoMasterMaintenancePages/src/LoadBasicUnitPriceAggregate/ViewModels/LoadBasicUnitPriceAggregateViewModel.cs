@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reactive.Linq;
 using Prism.Regions;
 using Reactive.Bindings;
-using Privizo.Elements.Extentions.Namespace;
 using Privizo.MasterMaintenance.Models;
 using Privizo.MasterMaintenance.Pages.Common.ViewModels.Controls;
 using Privizo.MasterMaintenance.Windows.MessageBox.Views;

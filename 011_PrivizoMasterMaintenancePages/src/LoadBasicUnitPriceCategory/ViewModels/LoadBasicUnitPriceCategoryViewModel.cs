@@ -1,6 +1,5 @@
 using Prism.Regions;
 using Reactive.Bindings;
-using Privizo.Elements.Extentions.Namespace;
 using Privizo.MasterMaintenance.Models;
 using Privizo.MasterMaintenance.Pages.Common.ViewModels.Controls;
 using Privizo.MasterMaintenance.Windows.CreateYears.Views;

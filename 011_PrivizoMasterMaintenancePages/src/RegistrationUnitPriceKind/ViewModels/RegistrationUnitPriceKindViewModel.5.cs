@@ -1,5 +1,4 @@
 using Reactive.Bindings;
-using Privizo.Common.Utilities;
 using Privizo.MasterMaintenance.Models;
 using Privizo.MasterMaintenance.Models.DuplicateChecks;
 using Privizo.MasterMaintenance.Pages.Common.ViewModels.Bases;

@@ -5,7 +5,6 @@
 using System;
 using Prism.Mvvm;
 using Privizo.Common;
-using Privizo.Common.Converter.DateTimeCommon;
 
 using Real = Reactive.Bindings;
 using Reactive = System.Reactive;

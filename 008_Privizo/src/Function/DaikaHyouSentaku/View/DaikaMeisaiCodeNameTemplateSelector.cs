@@ -8,8 +8,6 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using Privizo.Common.Controls.ActiproToken;
-using Privizo.Entities.Tokens;
 using Prism.Mvvm;
 using Privizo.Types;
 using Privizo.Function.DaikaHyouSentaku.ViewModel.Details;

@@ -7,9 +7,6 @@
  */
 using ActiproSoftware.Windows.Controls.Navigation;
 using Reactive.Bindings;
-using Privizo.Common.AppFramework.Launch;
-using Privizo.Common.DependencyInformation;
-using Privizo.Common.ExceptionManagement;
 using Privizo.Core;
 using Privizo.Core.Elements;
 using Privizo.Core.Interfaces.Stack;
@@ -41,7 +38,6 @@ using Privizo.Types;
 using System;
 using System.ComponentModel;
 using System.Windows;
-using static Privizo.Common.ExceptionManagement.ExceptionHandler;
 
 namespace Privizo.Function.DaikaHyouSentaku.ViewModel
 {

@@ -42,7 +42,6 @@ using Privizo.Model.OriginalPriceTables;
 using Privizo.Model.RecentStackOrders;
 using Privizo.Model.UnitPriceKindDB;
 using Privizo.Types;
-using Privizo.UtilityKit.ExcelExport;
 
 namespace Privizo.Function.DaikaHyouSentaku.ViewModel
 {

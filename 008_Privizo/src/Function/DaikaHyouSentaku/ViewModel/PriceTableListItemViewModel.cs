@@ -15,7 +15,6 @@ using Privizo.Core.StackData;
 using Privizo.Core.Entities;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities.ScreenSources;
 using System.Windows;
-using Privizo.Common.ExImplementation;
 using Privizo.Function.DaikaHyouSentaku.Model.Exceptions;
 using Privizo.Types;
 using Privizo.Common.Converter;

@@ -17,7 +17,6 @@ using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Prism.Mvvm;
 using Reactive.Bindings;
-using Privizo.Common.Basis;
 using Privizo.WebAPI.Entities.Licenses;
 using Privizo.WebAPI.Entities.PriceTables;
 using Privizo.WebClient;

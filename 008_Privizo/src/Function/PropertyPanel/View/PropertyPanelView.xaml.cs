@@ -8,7 +8,6 @@
  */
 using Prism.Events;
 using Prism.Unity;
-using Privizo.Common.Events;
 using Privizo.Function.PropertyPanel.Bugakari.View;
 using Privizo.Function.PropertyPanel.Common.Interfaces;
 using Privizo.Function.PropertyPanel.Kikai.View;

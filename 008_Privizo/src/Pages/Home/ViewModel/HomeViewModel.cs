@@ -16,13 +16,11 @@ using Privizo.Pages.Stack.Detail.ViewModel;
 using Prism.Interactivity.InteractionRequest;
 using Privizo.Types;
 using System.Reactive.Disposables;
-using Privizo.Entities.Notifiers.Singletons;
 using Privizo.Function.Common.ViewModel;
 using Privizo.Common;
 using Privizo.Pages.Stack.Common.ViewModels;
 using Privizo.Core.UndoRedo;
 using Prism.Regions;
-using Privizo.Entities.Notifiers;
 using Privizo.Model.Notifiers;
 using Privizo.Model.Notifiers.Singletons;
 

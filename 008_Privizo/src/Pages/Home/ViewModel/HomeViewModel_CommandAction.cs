@@ -13,8 +13,6 @@ using Privizo.Common;
 using Privizo.Core;
 using Privizo.Core.Elements;
 using Privizo.Core.UndoRedo;
-using Privizo.Entities.Notifiers;
-using Privizo.Entities.Notifiers.Singletons;
 using Privizo.Function.Common.ViewModel;
 using Privizo.Model.Notifiers;
 using Privizo.Model.Notifiers.Singletons;

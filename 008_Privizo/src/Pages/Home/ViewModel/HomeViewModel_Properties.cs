@@ -10,8 +10,6 @@ using Privizo.Common;
 using Privizo.Core;
 using Privizo.Core.Entities.Construction;
 using Privizo.Core.UndoRedo;
-using Privizo.Entities.Notifiers;
-using Privizo.Entities.Notifiers.Singletons;
 using Privizo.Function.Common.ViewModel;
 using Privizo.Pages.Stack.Common.ViewModels;
 using Privizo.Types;

@@ -10,7 +10,6 @@ using ActiproSoftware.Windows.Controls.DataGrid.Cells;
 using ActiproSoftware.Windows.Controls.Editors;
 using Privizo.Common;
 using Privizo.Core.Entities.Expenses;
-using Privizo.Elements.HamburgerButton.ViewModel;
 using Privizo.Function.Common.View;
 using Privizo.Pages.ExpenseDetails.ViewModel;
 using Privizo.Pages.ReportExpenseDetails.ViewModel;

@@ -5,7 +5,6 @@
  */
 using Prism.Mvvm;
 using Reactive.Bindings;
-using Privizo.Common.Provider.IDProvider;
 using Privizo.Core.Entities.Construction;
 using Privizo.Core.Entities.Expenses;
 using Privizo.Pages.ExpenseDetails.ViewModel;

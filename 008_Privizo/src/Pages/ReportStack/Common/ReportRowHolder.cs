@@ -20,7 +20,6 @@ using System.ComponentModel;
 using Privizo.Types;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
-using Privizo.Common.Themes;
 
 namespace Privizo.Pages.ReportStack.Common
 {

@@ -9,7 +9,6 @@
  * is hidden.
  */
 using Privizo.Constructions;
-using Privizo.Elements.Reflections;
 using Privizo.Files;
 using Privizo.Function.Backup.View;
 using Privizo.Function.DataCollect.Views;

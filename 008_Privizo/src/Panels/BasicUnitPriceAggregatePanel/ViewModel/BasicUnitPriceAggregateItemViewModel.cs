@@ -15,7 +15,6 @@ using Reactive.Bindings;
 using Prism.Mvvm;
 using Privizo.Core.Entities.EntityLogic;
 using Privizo.Core.Util;
-using Privizo.Entities.Constructions;
 using Privizo.Core.Managers;
 using Privizo.Core.Entities.BasicUnitPriceAggregates;
 using Privizo.Core;

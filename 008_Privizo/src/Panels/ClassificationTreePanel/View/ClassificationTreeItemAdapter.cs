@@ -25,7 +25,6 @@ using Privizo.Model.DocumentRegistration;
 using Privizo.Pages.Stack.Common.ViewModels;
 using Privizo.Panels.ClassificationTreePanel.ViewModel;
 using Privizo.Types;
-using Privizo.Utilities.Settings;
 using System;
 using System.Collections;
 using System.Collections.Concurrent;

@@ -8,7 +8,6 @@
  * dispatcher so new item containers exist before focus moves.
  */
 using ActiproSoftware.Windows.Controls.Editors;
-using Privizo.Common.Utilities;
 using Privizo.Common.Windows;
 using Privizo.Elements;
 using Privizo.Panels.ExpenseKindSettingPanel.Controls.ConditionListBox.Views;

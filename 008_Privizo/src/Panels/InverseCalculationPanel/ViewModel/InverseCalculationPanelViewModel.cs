@@ -26,7 +26,6 @@ using Privizo.Core.Excel.Entities.InverseCalculations;
 using Privizo.Core.Excel.Entities.PanelIndividualInformations;
 using Privizo.Core.Extensions;
 using Privizo.Core.Managers.StackManager;
-using Privizo.Elements.ExpenseDetails;
 using Privizo.Model.Notifiers;
 using Privizo.Model.Notifiers.Singletons;
 using Privizo.Pages.ExpenseDetails.ViewModel;

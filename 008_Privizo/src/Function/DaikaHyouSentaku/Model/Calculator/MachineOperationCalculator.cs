@@ -16,7 +16,6 @@ using Privizo.Core.Entities.Master;
 using Privizo.Core.Enum;
 using Privizo.Core.MasterTables.Entities.Data;
 using Privizo.Entities;
-using Privizo.Entities.Function.DaikaHyou;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails;
 using Privizo.Function.DaikaHyouSentaku.Model.Calculator.CalculationEntities;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities;

@@ -7,7 +7,6 @@
  * writes a stack round setting built from YardstickRoundSetting onto the header. The three steps
  * share only the data set, the ErrorManager and the inherited ConditionManager.
  */
-using Privizo.Common.ReactivePropertyHelper.Common;
 using Privizo.Function.DaikaHyouSentaku.Common.Utilities;
 using Privizo.Function.DaikaHyouSentaku.Model.Common.Managers;
 using Privizo.Function.DaikaHyouSentaku.Model.Managers;
@@ -23,7 +22,6 @@ using Privizo.Function.DaikaHyouSentaku.ViewModel.DaikaHyouDetailEditor.Correcti
 using Privizo.Function.DaikaHyouSentaku.ViewModel.DaikaHyouDetailEditor.Common;
 using Privizo.Function.DaikaHyouSentaku.ViewModel.DaikaHyouDetailEditor.Common.Utility;
 using Privizo.Function.DaikaHyouSentaku.Model.Elements.ReactiveCollection;
-using Privizo.Common.Constants;
 using Privizo.Core.Components;
 using Privizo.Core.Constants;
 using Privizo.Core.Entities.SelectionItem;
@@ -36,11 +34,6 @@ using Privizo.Core.Services;
 using Privizo.Core.ViewModel;
 using Privizo.Core.Utility;
 using Privizo.Entities;
-using Privizo.Entities.Function.DaikaHyou;
-using Privizo.Entities.Function.DaikaHyou.MachineOperationElement;
-using Privizo.Entities.Function.DaikaHyou.OriginalTableElement;
-using Privizo.Entities.Function.DaikaHyou.YardstickElement;
-using Privizo.Entities.Function.DaikaHyou.YardstickElement.Bases;
 
 
 using Privizo.Function.DaikaHyouSentaku.Model.Calculator;
@@ -53,9 +46,6 @@ using System.Linq;
 using Privizo.Core.Extensions;
 using Privizo.Core.Enum;
 using Privizo.Entities;
-using Privizo.Entities.Function.DaikaHyou;
-using Privizo.Entities.Function.DaikaHyou.MachineOperationElement;
-using Privizo.Entities.Function.DaikaHyou.YardstickElement;
 
 using Privizo.Function.DaikaHyouSentaku.Common.Utilities.ErrorCheck;
 using Privizo.Function.DaikaHyouSentaku.Model.Common.Managers;

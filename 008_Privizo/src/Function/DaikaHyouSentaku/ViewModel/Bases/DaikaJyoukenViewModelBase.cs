@@ -20,7 +20,6 @@ using Privizo.Core.Entities.Conditions;
 using Privizo.Core.Entities.Construction;
 using Privizo.Core.Entities.Stack;
 using Privizo.Core.Interfaces.Stack;
-using Privizo.Elements.Entities.Application;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities.Conditions;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities.ScreenSources;

@@ -18,11 +18,9 @@ namespace Privizo.Function.Popup.Correction.ViewModel
     using Privizo.Core.MessageBoxViewModels;
     using Privizo.Core.UndoRedo;
     using Privizo.Function.Popup.Bases.ViewModel;
-    using Privizo.Extensions.String;
     using Privizo.Function.MainWindows.ViewModel.Settings.Corrections.Additions;
     using Privizo.Function.MainWindows.ViewModel.Settings.Corrections.Horizontals;
     using Privizo.Function.MainWindows.ViewModel.Settings.Corrections.Verticals;
-    using Privizo.DataModelControls.Correction;
     using Privizo.Model.Notifiers;
     using System;
     using System.Collections.Generic;

@@ -30,7 +30,6 @@ using Privizo.Core.Linkage;
 using Privizo.Core.StackData;
 using Privizo.Core.Strings;
 using Privizo.Core.UndoRedo;
-using Privizo.Entities.DefaultValue;
 using Privizo.Function.Popup.KeywordComplement.View;
 using Privizo.Model;
 using Privizo.Model.ClassificationPriceTable;

@@ -9,7 +9,6 @@
  * a user edit.
  */
 using Privizo.Common.Converter;
-using Privizo.Common.ReferenceLimit;
 using Privizo.Core.Entities.PDFSource;
 using Privizo.Core.Entities.PriceTable;
 using Privizo.Core.Entities.QParam;

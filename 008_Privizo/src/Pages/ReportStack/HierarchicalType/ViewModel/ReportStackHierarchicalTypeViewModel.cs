@@ -27,7 +27,6 @@ using Privizo.Pages.ReportStack.Common;
 using Privizo.Core.Elements;
 using Privizo.Function.ReportSetting.View;
 using Privizo.Types;
-using Privizo.Common.Themes;
 using System.ComponentModel;
 
 namespace Privizo.Pages.ReportStack.HierarchicalType.ViewModel

@@ -14,7 +14,6 @@ using System.Collections.Generic;
 using Privizo.Types;
 using Privizo.Model;
 using Privizo.Core.Elements;
-using Privizo.Common.WPF.Controls;
 using Privizo.Core.Obselete.Stack;
 using Privizo.Core.Entities.Prices;
 using Privizo.Core.Entities.Stack;

@@ -19,7 +19,6 @@ using Privizo.Core;
 using Privizo.Core.Elements;
 using Privizo.Types;
 using Privizo.Model.Duplicate;
-using Privizo.Common.Buttons;
 using Privizo.Common;
 using Privizo.Sefiro;
 using Privizo.Core.Obselete.ReactiveEvents;

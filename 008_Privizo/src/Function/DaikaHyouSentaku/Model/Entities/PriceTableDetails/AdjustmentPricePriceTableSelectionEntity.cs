@@ -9,7 +9,6 @@ using Privizo.Core.Entities;
 using Privizo.Core.Entities.Stack;
 using Privizo.Core.Inheritences;
 using Privizo.Core.Interfaces.Stack;
-using Privizo.Entities.DBEntities;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails.Bases;
 using Privizo.Function.DaikaHyouSentaku.Model.Managers;

@@ -13,7 +13,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Privizo.Common.Calculator.Entities;
-using Privizo.Common.Macro.Replacer.Helpers;
 using Privizo.Elements;
 using Privizo.Entities;
 using Privizo.Function.DaikaHyouSentaku.Model.Calculator.CalculationResults;

@@ -5,7 +5,6 @@
  * which clears the first-border focusable flag. The owner must set these members after
  * construction, because ViewModelObj is created by InitializeComponent.
  */
-using Privizo.Elements.GridView;
 using Privizo.Function.Popup.Correction.ViewModel;
 using Privizo.Function.Popup.Correction.ViewModel.Items;
 using System;

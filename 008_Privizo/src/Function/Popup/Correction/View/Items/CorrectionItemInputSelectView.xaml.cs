@@ -6,7 +6,6 @@
  * outside the popup. A change of RpContent resets the typed value, and Dispose removes the
  * subscription made in the constructor.
  */
-using Privizo.Elements.GridView;
 using Privizo.Function.Popup.Correction.ViewModel;
 using Privizo.Function.Popup.Correction.ViewModel.Items;
 using System;

@@ -5,7 +5,6 @@
  * value to its display form and updates undo when the item is not in the popup. Dispose removes
  * the forwarding handler in case the control goes away while it still has focus.
  */
-using Privizo.Elements.GridView;
 using Privizo.Function.Popup.Correction.ViewModel;
 using Privizo.Function.Popup.Correction.ViewModel.Items;
 using System;

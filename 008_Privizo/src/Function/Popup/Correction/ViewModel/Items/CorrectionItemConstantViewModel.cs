@@ -18,7 +18,6 @@ namespace Privizo.Function.Popup.Correction.ViewModel.Items
     using Privizo.Core.Managers;
     using Privizo.Core.Utility.Calculators;
     using Privizo.Function.MainWindows.ViewModel.Settings.Corrections;
-    using Privizo.DataModelControls.Correction;
     using Privizo.Function.MainWindows.ViewModel.Settings.Corrections.Menues;
     using Privizo.Function.Popup.Bases.ViewModel;
     using Privizo.Types;

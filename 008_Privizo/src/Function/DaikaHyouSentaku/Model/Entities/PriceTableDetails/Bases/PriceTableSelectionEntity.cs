@@ -9,7 +9,6 @@
  */
 using Prism.Events;
 using Privizo.Common;
-using Privizo.Common.Sqlite;
 using Privizo.Core.Appliers;
 using Privizo.Core.Decorators;
 using Privizo.Core.Elements;
