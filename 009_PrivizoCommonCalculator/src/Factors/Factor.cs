@@ -38,6 +38,13 @@ namespace Privizo.Common.Calculator.Factors
             return Name;
         }
 
+        // 数値以外のファクター（エラーなど）は 0 / false として扱う
+        public virtual decimal ToDecimal() { return 0m; }
+
+        public virtual int ToInt() { return 0; }
+
+        public virtual bool ToBool() { return false; }
+
         public virtual Factor Concat(Factor o)
         {
             return new StringFactor(ToString() + o.ToString(), false);

@@ -27,7 +27,7 @@ namespace Privizo.Common.Calculator.Factors
 		/// decimalへの変換
 		/// </summary>
 		/// <returns></returns>
-		public abstract decimal ToDecimal();
+		public abstract override decimal ToDecimal();
 
 		/// <summary>
 		/// doubleへの変換
@@ -39,13 +39,13 @@ namespace Privizo.Common.Calculator.Factors
 		/// intへの変換
 		/// </summary>
 		/// <returns></returns>
-		public abstract int ToInt();
+		public abstract override int ToInt();
 
 		/// <summary>
 		/// boolへの変換
 		/// </summary>
 		/// <returns></returns>
-		public abstract bool ToBool();
+		public abstract override bool ToBool();
 
 		/// <summary>
 		/// 四捨五入を実行する

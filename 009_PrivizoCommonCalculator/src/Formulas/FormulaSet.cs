@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Privizo.Common.Calculator.Factors;
@@ -7,7 +8,7 @@ namespace Privizo.Common.Calculator.Formulas
     /// <summary>
     /// PartialFormulaのセット。
     /// </summary>
-    public class FormulaSet
+    public class FormulaSet : IEnumerable<PartialFormula>
     {
         private Dictionary<string, PartialFormula> _formulas = new Dictionary<string, PartialFormula>();
 
@@ -15,6 +16,8 @@ namespace Privizo.Common.Calculator.Formulas
         public IEnumerable<string> Names { get { return _formulas.Keys.ToArray(); } }
         /// <summary>内包するPartialFormulaの一覧</summary>
         public IEnumerable<PartialFormula> Formulas { get { return _formulas.Values.ToArray(); } }
+        /// <summary>内包するPartialFormulaの数</summary>
+        public int Count { get { return _formulas.Count; } }
         /// <summary>内包するPartialFormulaが空かどうか</summary>
         public bool IsEmpty { get { return !_formulas.Any(); } }
         /// <summary>式の中で利用している変数</summary>
@@ -105,6 +108,10 @@ namespace Privizo.Common.Calculator.Formulas
                 return new ErrorFactor(-1, "no name", 0);
             }
         }
+
+        public IEnumerator<PartialFormula> GetEnumerator() { return _formulas.Values.GetEnumerator(); }
+
+        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
 
         /// <summary>計算結果をクリアする</summary>
         public void ClearResult()

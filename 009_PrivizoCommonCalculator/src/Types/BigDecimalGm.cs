@@ -309,14 +309,14 @@ namespace Privizo.Common.Calculator.Types
         }
 
         /// <summary>
-        /// Each comparison operator returns false when either operand is null, before any value is
-        /// compared.
+        /// With a null operand, == and != tell whether both are null; the ordering operators
+        /// return false, before any value is compared.
         /// </summary>
         public static bool operator ==(BigDecimalGm bd1, BigDecimalGm bd2)
         {
             if ((object)bd1 == null || (object)bd2 == null)
             {
-                return false;
+                return (object)bd1 == (object)bd2;
             }
             return ParseBigDecimal(bd1).CompareTo(ParseBigDecimal(bd2)) == 0;
         }
@@ -324,7 +324,7 @@ namespace Privizo.Common.Calculator.Types
         {
             if ((object)bd1 == null || (object)bd2 == null)
             {
-                return false;
+                return (object)bd1 != (object)bd2;
             }
             return ParseBigDecimal(bd1).CompareTo(ParseBigDecimal(bd2)) != 0;
         }
@@ -721,8 +721,13 @@ namespace Privizo.Common.Calculator.Types
 
         object IConvertible.ToType(Type conversionType, IFormatProvider provider)
         {
-            // Hands the conversion to Convert.ChangeType; a null result becomes
-            // InvalidCastException.
+            // Hands the conversion to Convert.ChangeType, which calls the members below for the
+            // built-in types; any other type would come back here, so it is refused first. A null
+            // result becomes InvalidCastException.
+            if (Type.GetTypeCode(conversionType) == TypeCode.Object && !conversionType.IsInstanceOfType(this))
+            {
+                throw new InvalidCastException($"Cannot cast BigDecimal to {conversionType}");
+            }
             return Convert.ChangeType(this, conversionType) ?? throw new InvalidCastException();
         }
         TypeCode IConvertible.GetTypeCode()
@@ -732,11 +737,11 @@ namespace Privizo.Common.Calculator.Types
         }
         Boolean IConvertible.ToBoolean(IFormatProvider provider)
         {
-            return Convert.ToBoolean(this);
+            return (Boolean)this;
         }
         Byte IConvertible.ToByte(IFormatProvider provider)
         {
-            return Convert.ToByte(this);
+            return (Byte)this;
         }
         Char IConvertible.ToChar(IFormatProvider provider)
         {
@@ -750,48 +755,48 @@ namespace Privizo.Common.Calculator.Types
         }
         Decimal IConvertible.ToDecimal(IFormatProvider provider)
         {
-            return Convert.ToDecimal(this);
+            return (Decimal)this;
         }
         Double IConvertible.ToDouble(IFormatProvider provider)
         {
-            return Convert.ToDouble(this);
+            return (Double)this;
         }
         Int16 IConvertible.ToInt16(IFormatProvider provider)
         {
-            return Convert.ToInt16(this);
+            return (Int16)this;
         }
         Int32 IConvertible.ToInt32(IFormatProvider provider)
         {
-            return Convert.ToInt32(this);
+            return (Int32)this;
         }
         Int64 IConvertible.ToInt64(IFormatProvider provider)
         {
-            return Convert.ToInt64(this);
+            return (Int64)this;
         }
         SByte IConvertible.ToSByte(IFormatProvider provider)
         {
-            return Convert.ToSByte(this);
+            return (SByte)this;
         }
         Single IConvertible.ToSingle(IFormatProvider provider)
         {
-            return Convert.ToSingle(this);
+            return (Single)this;
         }
         String IConvertible.ToString(IFormatProvider provider)
         {
-            // Ignores the provider argument and always uses the invariant culture.
-            return Convert.ToString(this, CultureInfo.InvariantCulture);
+            // Ignores the provider argument: the plain digits, which do not depend on culture.
+            return this.ToString();
         }
         UInt16 IConvertible.ToUInt16(IFormatProvider provider)
         {
-            return Convert.ToUInt16(this);
+            return (UInt16)(int)this;
         }
         UInt32 IConvertible.ToUInt32(IFormatProvider provider)
         {
-            return Convert.ToUInt32(this);
+            return (UInt32)this;
         }
         UInt64 IConvertible.ToUInt64(IFormatProvider provider)
         {
-            return Convert.ToUInt64(this);
+            return (UInt64)this;
         }
         #endregion
 

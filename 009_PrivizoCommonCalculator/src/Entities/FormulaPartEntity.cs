@@ -1,6 +1,6 @@
 using Privizo.Elements;
 
-namespace Privizo.Entities
+namespace Privizo.Common.Calculator.Entities
 {
     /// <summary>
     /// 式を分割した一片と、元の式の中の位置です。
