@@ -1,0 +1,17 @@
+/*
+ * Wire copy of a master row: the same properties as Privizo.MariaDB.DBEntities.ConstructionPackageToExpenseKindAggregateDBEntity,
+ * so AutoMapper maps it by name onto the client's SQLite entity.
+ */
+namespace Privizo.WebAPI.Entities.ConstructionPackages;
+
+public class ConstructionPackageToExpenseKindAggregateEntity
+{
+    public string ConstructionPackageYear { get; set; } = null!;
+    public string ConstructionPackageMonth { get; set; } = null!;
+    public short ConstructionPackageRevision { get; set; }
+    public string ConstructionPackageOrdererCategoryCode { get; set; } = null!;
+    public string ConstructionPackageStandardCategoryCode { get; set; } = null!;
+    public string ConstructionPackageCode { get; set; } = null!;
+    public string ExpenseKindAggregateCode { get; set; } = null!;
+    public short DefaultSetting { get; set; }
+}
