@@ -1,4 +1,6 @@
 using System.IO;
+using System.Linq;
+using XMLParserLibrary.Entities;
 using XMLParserLibrary;
 using XMLParserLibrary.FormatCheckers;
 using Xunit;
@@ -28,6 +30,37 @@ namespace XMLParserLibrary.Tests
             Assert.Equal(FormatKind.FormatKinds.UNKNOWN, parser.FormatKind);
             Assert.Equal(0, parser.ParsePoint);
             Assert.Null(parser.OverViewData);
+        }
+
+        [Fact]
+        public void RentarixDobokuDocumentGivesEstimateData()
+        {
+            var parser = new AHPDFXMLParser("rentarix.pdf", DataPath("rentarix.xml"), AllKinds);
+
+            Assert.Equal(FormatKind.FormatKinds.LORRIMEX_RENTARIX_DOBOKU_RENTARIXDOBOKU_2024, parser.FormatKind);
+            Assert.True(parser.ParsePoint > 0);
+            Assert.Equal("下小田中道路改良工事", parser.OverViewData.ConstructionName.Value);
+            Assert.Equal("川崎市中原区", parser.OverViewData.ConstructionPlace.Value);
+
+            var expense = Assert.Single(parser.Expenses);
+            Assert.Equal("本工事", expense.ExpenseAreaName);
+            Assert.Equal(new int?[] { 7, 3, 31 }, new[] { expense.ConstructionPeriodEndYear.Value, expense.ConstructionPeriodEndMonth.Value, expense.ConstructionPeriodEndDay.Value });
+
+            Assert.Equal(new[] { "道路改良工事", "舗装工", "表層工" }, parser.UchiwakeDatas.Select(x => x.Name));
+            Assert.Equal(new[] { 0, 1, 2 }, parser.UchiwakeDatas.Select(x => x.Level));
+            Assert.Equal(6000, parser.UchiwakeDatas.Last().UnitPrice.Value);
+
+            var priceTable = Assert.Single(parser.DaikahyouDatas);
+            Assert.Equal("表層工", priceTable.PriceTableTitleEntity.TitleName);
+            var rows = priceTable.GridContentsEntity.GridContentsCoreEntities.Cast<GridContentsCoreEntity>().ToList();
+            Assert.Equal(new[] { "アスファルト混合物", "普通作業員" }, rows.Select(x => x.Name));
+            Assert.Equal(new[] { "材料", "夜間" }, rows[0].NameSpaceConditions.Select(x => x.ConditionValue));
+            Assert.Equal(120000, rows[0].Price.Value);
+
+            var unitPrice = Assert.Single(parser.TourokutankaDatas);
+            Assert.Equal("A001", unitPrice.Code);
+            Assert.Equal("生コンクリート", unitPrice.Name);
+            Assert.Equal(15000, unitPrice.UnitPrice.Value);
         }
     }
 }
