@@ -51,15 +51,15 @@ namespace Privizo.MasterMaintenance.Excels
 				return false;
 			}
 
-			using (var ws = workbook.Worksheet(1))
 			{
+				var ws = workbook.Worksheet(1);
 				SheetNameChecker(ws, "基礎単価分類");
 
 				FormatChecker(ws.Cell("A1"), "基礎単価分類コード");
 				FormatChecker(ws.Cell("B1"), "基礎単価分類名称");
 			}
-			using (var ws = workbook.Worksheet(2))
 			{
+				var ws = workbook.Worksheet(2);
 				SheetNameChecker(ws, "バージョン");
 
 				FormatChecker(ws.Cell("A1"), "名称");
@@ -76,8 +76,8 @@ namespace Privizo.MasterMaintenance.Excels
 
 		private void ReadBasicUnitPriceCategorySheet(XLWorkbook workbook)
 		{
-			using (var ws = workbook.Worksheet("基礎単価分類"))
 			{
+				var ws = workbook.Worksheet("基礎単価分類");
 				for (int i = 1; i <= ws.LastRowUsed().RowNumber(); i++)
 				{
 					if (i == 1)

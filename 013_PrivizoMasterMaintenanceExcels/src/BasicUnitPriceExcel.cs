@@ -13,7 +13,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Privizo.MasterMaintenance.ExcelVersions;
-using static Privizo.MasterMaintenance.Excels.Bases.IVersionValidate;
 using Privizo.Elements;
 using Privizo.MasterMaintenance.Excels.RoundSetting.Entities;
 using Privizo.Types;
@@ -374,8 +373,8 @@ namespace Privizo.MasterMaintenance.Excels
             // passes.
             if ( !IsValidSheetCount( workbook, 10 ) ) return false;
 
-            using (var worksheet = workbook.Worksheet( 1 ) )
             {
+                var worksheet = workbook.Worksheet( 1 );
                 SheetNameChecker( worksheet, "基礎単価" );
 
                 // Headers A to O sit in row 1 and line up with the column numbers 1 to 15 that
@@ -398,8 +397,8 @@ namespace Privizo.MasterMaintenance.Excels
                 FormatChecker( worksheet.Cell( "O" + row ), "備考"                           );
             }
 
-            using (var worksheet = workbook.Worksheet( 2 ) )
             {
+                var worksheet = workbook.Worksheet( 2 );
                 SheetNameChecker( worksheet, "端数処理" );
 
                 // This sheet has a two-row header. Row 1 holds the group labels (円止め at B, 有効数字 at
@@ -427,8 +426,8 @@ namespace Privizo.MasterMaintenance.Excels
                 FormatChecker( worksheet.Cell( "I" + row ), "方法" );
             }
 
-            using (var worksheet = workbook.Worksheet( 3 ) )
             {
+                var worksheet = workbook.Worksheet( 3 );
                 SheetNameChecker( worksheet, "単位変換" );
 
                 row = 1;
@@ -441,8 +440,8 @@ namespace Privizo.MasterMaintenance.Excels
                 FormatChecker( worksheet.Cell( "D" + row ), "端数処理"           );
             }
 
-            using (var worksheet = workbook.Worksheet( 4 ) )
             {
+                var worksheet = workbook.Worksheet( 4 );
                 // Addition rates are read from columns A to D, with data starting at row 2.
                 SheetNameChecker( worksheet, "加算率" );
 
@@ -453,8 +452,8 @@ namespace Privizo.MasterMaintenance.Excels
                 FormatChecker( worksheet.Cell( "D" + row ), "加算率(%)"          );
             }
 
-            using (var worksheet = workbook.Worksheet( 5 ) )
             {
+                var worksheet = workbook.Worksheet( 5 );
                 SheetNameChecker( worksheet, "補正係数" );
 
                 row = 1;
@@ -466,8 +465,8 @@ namespace Privizo.MasterMaintenance.Excels
                 FormatChecker( worksheet.Cell( "D" + row ), "補正係数"                 );
             }
 
-            using (var worksheet = workbook.Worksheet( 6 ) )
             {
+                var worksheet = workbook.Worksheet( 6 );
                 // Sheet 6 holds the coefficient table and sheet 7 holds the per-price assignments
                 // that name its codes. Both are checked only for layout here.
                 SheetNameChecker( worksheet, "市場単価用_現場閉所補正係数表" );
@@ -480,8 +479,8 @@ namespace Privizo.MasterMaintenance.Excels
                 FormatChecker( worksheet.Cell( "E" + row ), "補正係数"                       );
             }
 
-            using (var worksheet = workbook.Worksheet( 7 ) )
             {
+                var worksheet = workbook.Worksheet( 7 );
                 SheetNameChecker( worksheet, "市場単価_現場閉所補正設定" );
 
                 row = 1;
@@ -491,8 +490,8 @@ namespace Privizo.MasterMaintenance.Excels
 
             // Columns B to D hold the night, snow and time-constraint labels that
             // ReadStandardUnitPriceSheet maps onto EnumNightType, EnumSnowType and EnumTimeType.
-            using (var worksheet = workbook.Worksheet( 8 ) )
             {
+                var worksheet = workbook.Worksheet( 8 );
                 SheetNameChecker( worksheet, "土木工事標準単価" );
 
                 row = 1;
@@ -507,8 +506,8 @@ namespace Privizo.MasterMaintenance.Excels
 
             // The version sheet and the Master sheet are part of the required layout, but this
             // class never reads them into any list.
-            using (var worksheet = workbook.Worksheet( 9 ) )
             {
+                var worksheet = workbook.Worksheet( 9 );
                 SheetNameChecker( worksheet, "バージョン" );
 
                 row = 1;
@@ -516,7 +515,7 @@ namespace Privizo.MasterMaintenance.Excels
             }
 
             // Only the name of the tenth sheet is checked; its cells are not inspected.
-            using ( var worksheet = workbook.Worksheet( 10 ) ) SheetNameChecker( worksheet, "Master" );
+            { var worksheet = workbook.Worksheet( 10 ); SheetNameChecker( worksheet, "Master" ); }
 
             // Returns false when any header or name check recorded a problem, so the constructor
             // throws before reading data.
@@ -531,8 +530,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// </summary>
         void ReadBasicUnitPriceSheet( XLWorkbook workbook )
         {
-            using ( var worksheet = workbook.Worksheet( "基礎単価" ))
             {
+                var worksheet = workbook.Worksheet( "基礎単価" );
                 // LastRowUsed is read on each pass, and row 1 is skipped by the check below, so
                 // data runs from row 2 to the last used row. Blank rows in between are read as
                 // rows of empty strings.
@@ -598,8 +597,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// </summary>
         void ReadBasicUnitPriceRoundSettingSheet(XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("端数処理"))
             {
+                var worksheet = workbook.Worksheet("端数処理");
                 for (int row = 1; row <= worksheet.LastRowUsed().RowNumber(); row++)
                 {
                     // Rows 1 and 2 are the two-row header checked in IsValidFormat, so data starts
@@ -743,8 +742,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// </summary>
         void ReadBasicUnitPriceUnitConversionSheet( XLWorkbook workbook )
         {
-            using ( var worksheet = workbook.Worksheet( "単位変換" ) )
             {
+                var worksheet = workbook.Worksheet( "単位変換" );
                 for ( int row = 1; row <= worksheet.LastRowUsed().RowNumber(); row++ )
                 {
                     if (row <= 1) continue;
@@ -788,8 +787,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// </summary>
         void ReadBasicUnitPriceAdditionRateSheet( XLWorkbook workbook )
         {
-            using ( var ws = workbook.Worksheet( "加算率" ) )
             {
+                var ws = workbook.Worksheet( "加算率" );
                 for ( int row = 2; row <= ws.LastRowUsed().RowNumber(); row++ )
                 {
                     string basicUnitPriceCode = ( ws.Cell( row, 1 ).Value ).ToString().Trim();
@@ -833,8 +832,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// </summary>
         void ReadBasicUnitPriceCoefficientSheet( XLWorkbook workbook )
         {
-            using ( var ws = workbook.Worksheet( "補正係数" ) )
             {
+                var ws = workbook.Worksheet( "補正係数" );
                 for ( int row = 2; row <= ws.LastRowUsed().RowNumber(); row++ )
                 {
                     string basicUnitPriceCode = ( ws.Cell( row, 1 ).Value ).ToString().Trim();
@@ -900,8 +899,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// </summary>
         void ReadMarketUnitPriceSiteClosingCoefficientSheet( XLWorkbook workbook )
         {
-            using ( var ws = workbook.Worksheet( "市場単価用_現場閉所補正係数表" ) )
             {
+                var ws = workbook.Worksheet( "市場単価用_現場閉所補正係数表" );
                 for ( int row = 2; row <= ws.LastRowUsed().RowNumber(); row++ )
                 {
                     string coefficientCode = ( ws.Cell( row, 1 ).Value ).ToString().Trim();
@@ -935,8 +934,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// </summary>
         void ReadMarketUnitPriceSiteClosingCorrectionSheet( XLWorkbook workbook )
         {
-            using ( var ws = workbook.Worksheet( "市場単価_現場閉所補正設定" ) )
             {
+                var ws = workbook.Worksheet( "市場単価_現場閉所補正設定" );
                 for ( int row = 2; row <= ws.LastRowUsed().RowNumber(); row++ )
                 {
                     string basicUnitPriceCode = ( ws.Cell( row, 1 ).Value ).ToString().Trim();
@@ -962,8 +961,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// </summary>
         void ReadStandardUnitPriceSheet( XLWorkbook workbook )
         {
-            using ( var ws = workbook.Worksheet( "土木工事標準単価" ) )
             {
+                var ws = workbook.Worksheet( "土木工事標準単価" );
                 for ( int row = 2; row <= ws.LastRowUsed().RowNumber(); row++ )
                 {
                     string basicUnitPriceCode = ( ws.Cell( row, 1 ).Value ).ToString().Trim();

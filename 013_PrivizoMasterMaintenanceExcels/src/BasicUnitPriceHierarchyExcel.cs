@@ -49,8 +49,8 @@ public class BasicUnitPriceHierarchyExcel : BaseExcel
             return false;
         }
 
-        using (var worksheet = workbook.Worksheet(1))
         {
+            var worksheet = workbook.Worksheet(1);
             SheetNameChecker(worksheet, "基礎単価階層");
             FormatChecker(worksheet.Cell("A1"), "要素タイプ");
 
@@ -60,16 +60,16 @@ public class BasicUnitPriceHierarchyExcel : BaseExcel
             }
         }
 
-        using (var worksheet = workbook.Worksheet(2))
         {
+            var worksheet = workbook.Worksheet(2);
             SheetNameChecker(worksheet, "バージョン");
 
             FormatChecker(worksheet.Cell("A1"), "名称");
             FormatChecker(worksheet.Cell("A2"), "バージョン");
         }
 
-        using (var worksheet = workbook.Worksheet(3))
         {
+            var worksheet = workbook.Worksheet(3);
             SheetNameChecker(worksheet, "Master");
         }
 
@@ -82,8 +82,8 @@ public class BasicUnitPriceHierarchyExcel : BaseExcel
 
     private void ReadBasicUnitPriceHierarchySheet(XLWorkbook workbook)
     {
-        using (var worksheet = workbook.Worksheet("基礎単価階層"))
         {
+            var worksheet = workbook.Worksheet("基礎単価階層");
             var converter = new ClosedXmlRangeConverter<HierarchyRow>(worksheet, 2);
             var records = converter.ToList();
             // parentNodeCache maps a hierarchy level (column index 1 to 11) to the node last

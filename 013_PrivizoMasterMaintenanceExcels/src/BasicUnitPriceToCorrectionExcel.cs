@@ -43,8 +43,8 @@ public class BasicUnitPriceToCorrectionExcel : CorrectionBaseExcel
 		{
 			return false;
 		}
-		using (IXLWorksheet worksheet = workbook.Worksheet(1))
 		{
+			IXLWorksheet worksheet = workbook.Worksheet(1);
 			SheetNameChecker(worksheet, "基礎単価 - 補正");
 			FormatChecker(worksheet.Cell("A1"), "基礎単価コード");
 			FormatChecker(worksheet.Cell("B1"), "基礎単価名称");
@@ -58,14 +58,14 @@ public class BasicUnitPriceToCorrectionExcel : CorrectionBaseExcel
 			FormatChecker(worksheet.Cell("F3"), "設定値");
 			FormatChecker(worksheet.Cell("G3"), "無効化設定");
 		}
-		using (IXLWorksheet worksheet2 = workbook.Worksheet(2))
 		{
+			IXLWorksheet worksheet2 = workbook.Worksheet(2);
 			SheetNameChecker(worksheet2, "バージョン");
 			FormatChecker(worksheet2.Cell("A1"), "名称");
 			FormatChecker(worksheet2.Cell("A2"), "バージョン");
 		}
-		using (IXLWorksheet worksheet3 = workbook.Worksheet(3))
 		{
+			IXLWorksheet worksheet3 = workbook.Worksheet(3);
 			SheetNameChecker(worksheet3, "Master");
 		}
 		if (FormatErrors.Any())
@@ -77,8 +77,8 @@ public class BasicUnitPriceToCorrectionExcel : CorrectionBaseExcel
 
 	private void ReadExcel(XLWorkbook workbook)
 	{
-		using (IXLWorksheet ws = workbook.Worksheet("基礎単価 - 補正"))
 		{
+			IXLWorksheet ws = workbook.Worksheet("基礎単価 - 補正");
 			// The last used cell bounds both rows and columns, so every row is cut to the same
 			// width and empty cells inside it become empty fields.
 			var address = ws.LastCellUsed()!.Address;

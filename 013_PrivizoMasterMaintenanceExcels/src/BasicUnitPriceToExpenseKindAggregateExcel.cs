@@ -45,8 +45,8 @@ public class BasicUnitPriceToExpenseKindAggregateExcel : ExpenseKindAggregateBas
 		{
 			return false;
 		}
-		using (IXLWorksheet worksheet = workbook.Worksheet(1))
 		{
+			IXLWorksheet worksheet = workbook.Worksheet(1);
 			SheetNameChecker(worksheet, "基礎単価 - 経費区分集計");
 			FormatChecker(worksheet.Cell("A1"), "基礎単価コード");
 			FormatChecker(worksheet.Cell("B1"), "基礎単価名称");
@@ -58,14 +58,14 @@ public class BasicUnitPriceToExpenseKindAggregateExcel : ExpenseKindAggregateBas
 			// into Rows with the data.
 			FormatChecker(worksheet.Cell("E3"), "設定");
 		}
-		using (IXLWorksheet worksheet2 = workbook.Worksheet(2))
 		{
+			IXLWorksheet worksheet2 = workbook.Worksheet(2);
 			SheetNameChecker(worksheet2, "バージョン");
 			FormatChecker(worksheet2.Cell("A1"), "名称");
 			FormatChecker(worksheet2.Cell("A2"), "バージョン");
 		}
-		using (IXLWorksheet worksheet3 = workbook.Worksheet(3))
 		{
+			IXLWorksheet worksheet3 = workbook.Worksheet(3);
 			SheetNameChecker(worksheet3, "Master");
 		}
 		if (FormatErrors.Any())
@@ -77,8 +77,8 @@ public class BasicUnitPriceToExpenseKindAggregateExcel : ExpenseKindAggregateBas
 
 	private void ReadExcel(XLWorkbook workbook)
 	{
-		using (IXLWorksheet ws = workbook.Worksheet("基礎単価 - 経費区分集計"))
 		{
+			IXLWorksheet ws = workbook.Worksheet("基礎単価 - 経費区分集計");
 			// Every row spans columns 1 to the last used column, so short rows get trailing empty
 			// fields.
 			var address = ws.LastCellUsed()!.Address;

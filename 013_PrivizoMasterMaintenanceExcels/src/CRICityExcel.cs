@@ -43,16 +43,16 @@ namespace Privizo.MasterMaintenance.Excels
             {
                 return false;
             }
-            using (var worksheet = workbook.Worksheet(1))
             {
+                var worksheet = workbook.Worksheet(1);
                 //シート名の確認
                 SheetNameChecker(worksheet, "都市");
                 //フォーマットの確認
                 FormatChecker(worksheet.Cell("A1"), "都市コード");
                 FormatChecker(worksheet.Cell("B1"), "都市名称");
             }
-            using (var worksheet = workbook.Worksheet(2))
             {
+                var worksheet = workbook.Worksheet(2);
                 //シート名の確認
                 SheetNameChecker(worksheet, "バージョン");
                 FormatChecker(worksheet.Cell("A1"), "名称");
@@ -66,8 +66,8 @@ namespace Privizo.MasterMaintenance.Excels
         }
         private void ReadCitySheet(XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("都市"))
             {
+                var worksheet = workbook.Worksheet("都市");
                 for (int r = 1; r <= worksheet.LastRowUsed().RowNumber(); r++)
                 {
                     if (r > 1)

@@ -43,16 +43,16 @@ namespace Privizo.MasterMaintenance.Excels
             {
                 return false;
             }
-            using (var worksheet = workbook.Worksheet(1))
             {
+                var worksheet = workbook.Worksheet(1);
                 //シート名の確認
                 SheetNameChecker(worksheet, "単位");
                 //フォーマットの確認
                 FormatChecker(worksheet.Cell("A1"), "単位コード");
                 FormatChecker(worksheet.Cell("B1"), "単位名称");
             }
-            using (var worksheet = workbook.Worksheet(2))
             {
+                var worksheet = workbook.Worksheet(2);
                 //シート名の確認
                 SheetNameChecker(worksheet, "バージョン");
                 FormatChecker(worksheet.Cell("A1"), "名称");
@@ -66,8 +66,8 @@ namespace Privizo.MasterMaintenance.Excels
         }
         private void ReadUnitSheet(XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("単位"))
             {
+                var worksheet = workbook.Worksheet("単位");
                 for (int r = 1; r <= worksheet.LastRowUsed().RowNumber(); r++)
                 {
                     if (r > 1)

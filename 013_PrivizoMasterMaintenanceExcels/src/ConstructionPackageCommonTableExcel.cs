@@ -97,28 +97,28 @@ namespace Privizo.MasterMaintenance.Excels
         {
             if (!IsValidSheetCount(workbook, 4)) return false;
 
-            using (var ws = workbook.Worksheet(1))
             {
+                var ws = workbook.Worksheet(1);
                 SheetNameChecker(ws, "共通表基本情報");
                 FormatChecker(ws.Cell("A1"), "表コード（内部用）");
                 FormatChecker(ws.Cell("A2"), "表番");
                 FormatChecker(ws.Cell("A3"), "表題");
             }
 
-            using (var ws = workbook.Worksheet(2))
             {
+                var ws = workbook.Worksheet(2);
                 SheetNameChecker(ws, "共通表備考");
                 FormatChecker(ws.Cell("A1"), "番号");
                 FormatChecker(ws.Cell("B1"), "備考");
             }
 
-            using (var ws = workbook.Worksheet(3))
             {
+                var ws = workbook.Worksheet(3);
                 SheetNameChecker(ws, "共通表");
             }
 
-            using (var ws = workbook.Worksheet(4))
             {
+                var ws = workbook.Worksheet(4);
                 SheetNameChecker(ws, "バージョン");
                 FormatChecker(ws.Cell("A1"), "名称");
                 FormatChecker(ws.Cell("A2"), "バージョン");
@@ -137,8 +137,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// <param name="workbook"></param>
         private void ReadCommonTableBaseInformationSheet(XLWorkbook workbook)
         {
-            using (var ws = workbook.Worksheet("共通表基本情報"))
             {
+                var ws = workbook.Worksheet("共通表基本情報");
                 var commonTable = new ConstructionPackageCommonTableStruct
                 {
                     CommonTableCode = ws.Cell(1, 2).Value.ToString(),
@@ -155,8 +155,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// <param name="workbook"></param>
         private void ReadCommonTableRemarksSheet(XLWorkbook workbook)
         {
-            using (var ws = workbook.Worksheet("共通表備考"))
             {
+                var ws = workbook.Worksheet("共通表備考");
                 for (int row = 1; row <= ws.LastRowUsed().RowNumber(); row++)
                 {
                     // ヘッダーの場合は次の行へ
@@ -196,8 +196,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// <param name="workbook"></param>
         private void ReadCommonTableSheet(XLWorkbook workbook)
         {
-            using (var ws = workbook.Worksheet("共通表"))
             {
+                var ws = workbook.Worksheet("共通表");
                 for (int row = 1; row <= ws.LastRowUsed().RowNumber(); row++)
                 {
                     for (int column = 1; column <= ws.LastColumnUsed().ColumnNumber(); column++)

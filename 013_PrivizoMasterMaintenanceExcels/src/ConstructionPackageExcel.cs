@@ -291,8 +291,8 @@ namespace Privizo.MasterMaintenance.Excels
             if(!IsValidSheetCount(workbook, 14)) { return false; }
            
             // 基本情報
-            using (var worksheet = workbook.Worksheet(1))
             {
+                var worksheet = workbook.Worksheet(1);
                 SheetNameChecker(worksheet, "基本情報");
                 FormatChecker(worksheet.Cell("A1"), "施工パッケージコード（内部用）");
                 FormatChecker(worksheet.Cell("A2"), "施工パッケージコード（表示用）");
@@ -308,15 +308,15 @@ namespace Privizo.MasterMaintenance.Excels
             }
 
             // 備考
-            using (var worksheet = workbook.Worksheet(2))
             {
+                var worksheet = workbook.Worksheet(2);
                 SheetNameChecker(worksheet, "備考");
                 FormatChecker(worksheet.Cell("A1"), "番号");
                 FormatChecker(worksheet.Cell("B1"), "備考");
             }
             // 条件
-            using (var worksheet = workbook.Worksheet(3))
             {
+                var worksheet = workbook.Worksheet(3);
                 SheetNameChecker(worksheet, "条件");
                 FormatChecker(worksheet.Cell("A1"), "条件\nコード");
                 FormatChecker(worksheet.Cell("B1"), "条件項目\nコード");
@@ -336,16 +336,16 @@ namespace Privizo.MasterMaintenance.Excels
                 FormatChecker(worksheet.Cell("P1"), "注記");
             }
             // 条件非表示
-            using (var worksheet = workbook.Worksheet(4))
             {
+                var worksheet = workbook.Worksheet(4);
                 SheetNameChecker(worksheet, "非表示条件");
                 FormatChecker(worksheet.Cell("A1"), "条件\nコード");
                 FormatChecker(worksheet.Cell("B1"), "条件項目\nコード");
                 FormatChecker(worksheet.Cell("C1"), "条件式");
             }
             // 継承条件
-            using (var worksheet = workbook.Worksheet(5))
             {
+                var worksheet = workbook.Worksheet(5);
                 SheetNameChecker(worksheet, "継承条件");
                 FormatChecker(worksheet.Cell("A1"), "継承元\n条件コード");
                 FormatChecker(worksheet.Cell("B1"), "継承元\n条件項目コード");
@@ -355,8 +355,8 @@ namespace Privizo.MasterMaintenance.Excels
                 FormatChecker(worksheet.Cell("F1"), "継承先\n条件項目コード");
             }
             // 材料選択条件
-            using (var worksheet = workbook.Worksheet(6))
             {
+                var worksheet = workbook.Worksheet(6);
                 SheetNameChecker(worksheet, "材料選択");
                 FormatChecker(worksheet.Cell("A1"), "条件\nコード");
                 FormatChecker(worksheet.Cell("B1"), "条件項目\nコード");
@@ -365,8 +365,8 @@ namespace Privizo.MasterMaintenance.Excels
                 FormatChecker(worksheet.Cell("E1"), "備考");
             }
             // 補正条件
-            using (var worksheet = workbook.Worksheet(7))
             {
+                var worksheet = workbook.Worksheet(7);
                 SheetNameChecker(worksheet, "補正条件");
                 FormatChecker(worksheet.Cell("A1"), "構成項目");
                 FormatChecker(worksheet.Cell("B1"), "補正対象基礎単価コード計算式");
@@ -374,8 +374,8 @@ namespace Privizo.MasterMaintenance.Excels
                 FormatChecker(worksheet.Cell("D1"), "補正値計算式");
             }
             // 構成比表
-            using (var worksheet = workbook.Worksheet(8))
             {
+                var worksheet = workbook.Worksheet(8);
                 int[] optionalOffset = { 0, worksheet.LastColumnUsed().ColumnNumber() - RATE_TABLE_SHEET_DEFAULT_COLUMN_COUNT };
 
                 SheetNameChecker(worksheet, "構成比表");
@@ -475,8 +475,8 @@ namespace Privizo.MasterMaintenance.Excels
                 FormatChecker(worksheet.Cell("BR4"), "分母", optionalOffset);
             }
             // 代表機労材規格
-            using (var worksheet = workbook.Worksheet(9))
             {
+                var worksheet = workbook.Worksheet(9);
                 SheetNameChecker(worksheet, "代表機労材規格");
                 FormatChecker(worksheet.Cell("A1"), "構成項目キー");
                 FormatChecker(worksheet.Cell("B1"), "代表機労材規格");
@@ -495,8 +495,8 @@ namespace Privizo.MasterMaintenance.Excels
                 FormatChecker(worksheet.Cell("K2"), "選択状態計算式");
             }
             // 無償貸付機械評価額
-            using (var worksheet = workbook.Worksheet(10))
             {
+                var worksheet = workbook.Worksheet(10);
                 SheetNameChecker(worksheet, "無償貸付機械等評価額");
                 FormatChecker(worksheet.Cell("A1"), "構成項目キー");
                 FormatChecker(worksheet.Cell("B1"), "代表機労材規格");
@@ -506,8 +506,8 @@ namespace Privizo.MasterMaintenance.Excels
                 FormatChecker(worksheet.Cell("F1"), "端数計算式");
             }
             // 支給品費
-            using (var worksheet = workbook.Worksheet(11))
             {
+                var worksheet = workbook.Worksheet(11);
                 SheetNameChecker(worksheet, "支給品費");
                 FormatChecker(worksheet.Cell("A1"), "構成項目キー");
                 FormatChecker(worksheet.Cell("B1"), "代表機労材規格");
@@ -515,8 +515,8 @@ namespace Privizo.MasterMaintenance.Excels
                 FormatChecker(worksheet.Cell("D1"), "選択状態計算式");
             }
             // 子代価表条件
-            using (var worksheet = workbook.Worksheet(12))
             {
+                var worksheet = workbook.Worksheet(12);
                 SheetNameChecker(worksheet, "子代価表条件");
                 FormatChecker(worksheet.Cell("A1"), "子代価表\n代価表コード");
                 FormatChecker(worksheet.Cell("B1"), "子代価表\nタイプ");
@@ -531,15 +531,15 @@ namespace Privizo.MasterMaintenance.Excels
                 FormatChecker(worksheet.Cell("K1"), "基礎単価\n単価");
             }
             // バージョン
-            using (var worksheet = workbook.Worksheet(13))
             {
+                var worksheet = workbook.Worksheet(13);
                 SheetNameChecker(worksheet, "バージョン");
                 FormatChecker(worksheet.Cell("A1"), "名称");
                 FormatChecker(worksheet.Cell("A2"), "バージョン");
             }
             // Master
-            using (var worksheet = workbook.Worksheet(14))
             {
+                var worksheet = workbook.Worksheet(14);
                 SheetNameChecker(worksheet, "Master");
             }
             
@@ -553,8 +553,8 @@ namespace Privizo.MasterMaintenance.Excels
         private void ReadBaseInformationSheet(XLWorkbook workbook)
         {
             // 基本情報
-            using (var worksheet = workbook.Worksheet("基本情報"))
             {
+                var worksheet = workbook.Worksheet("基本情報");
                 var rate = new ConstructionPackageStruct();
 
                 rate.ConstructionPackageCode = worksheet.Cell(1, 2).Value.ToString();
@@ -580,8 +580,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// <param name="workbook"></param>
         private void ReadRemarksSheet(XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("備考"))
             {
+                var worksheet = workbook.Worksheet("備考");
                 for (int i = 1; i <= worksheet.LastRowUsed().RowNumber(); i++)
                 {
                     if (i == 1) continue;
@@ -617,8 +617,8 @@ namespace Privizo.MasterMaintenance.Excels
 
         private void ReadConditionSheet(XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("条件"))
             {
+                var worksheet = workbook.Worksheet("条件");
                 for (int i = 1; i <= worksheet.LastRowUsed().RowNumber(); i++)
                 {
                     if (i == 1) continue;
@@ -676,8 +676,8 @@ namespace Privizo.MasterMaintenance.Excels
 
         private void ReadConditionDisableConditionSheet(XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("非表示条件"))
             {
+                var worksheet = workbook.Worksheet("非表示条件");
                 for (int i = 1; i <= worksheet.LastRowUsed().RowNumber(); i++)
                 {
                     if (i == 1) continue;
@@ -701,8 +701,8 @@ namespace Privizo.MasterMaintenance.Excels
 
         private void ReadInheritedConditionSheet(XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("継承条件"))
             {
+                var worksheet = workbook.Worksheet("継承条件");
                 for (int i = 1; i <= worksheet.LastRowUsed().RowNumber(); i++)
                 {
                     if (i == 1) continue;
@@ -747,8 +747,8 @@ namespace Privizo.MasterMaintenance.Excels
 
         private void ReadMaterialSelectionSheet(XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("材料選択"))
             {
+                var worksheet = workbook.Worksheet("材料選択");
                 for (int i = 1; i <= worksheet.LastRowUsed().RowNumber(); i++)
                 {
                     if (i == 1) continue;
@@ -783,8 +783,8 @@ namespace Privizo.MasterMaintenance.Excels
 
         private void ReadCorrectionConditionSheet(XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("補正条件"))
             {
+                var worksheet = workbook.Worksheet("補正条件");
                 for (int i = 1; i <= worksheet.LastRowUsed().RowNumber(); i++)
                 {
                     if (i == 1) continue;
@@ -831,8 +831,8 @@ namespace Privizo.MasterMaintenance.Excels
 
         private void ReadContitutionRateTableSheet(XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("構成比表"))
             {
+                var worksheet = workbook.Worksheet("構成比表");
                 int conditionCount = worksheet.LastColumnUsed().ColumnNumber() - 61;
 
 
@@ -992,8 +992,8 @@ namespace Privizo.MasterMaintenance.Excels
 
         private void ReadRepresentativeMachineLaborMaterialStandardSheet(XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("代表機労材規格"))
             {
+                var worksheet = workbook.Worksheet("代表機労材規格");
                 for (int i = 1; i <= worksheet.LastRowUsed().RowNumber(); i++)
                 {
                     if (i <= 2) continue;
@@ -1040,8 +1040,8 @@ namespace Privizo.MasterMaintenance.Excels
 
         private void ReadFreeLoanMachineValuationSheet(XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("無償貸付機械等評価額"))
             {
+                var worksheet = workbook.Worksheet("無償貸付機械等評価額");
                 // 結合セルを行コピー対応
                 string machineLaborMaterialKey = "";
                 string machineLaborMaterialTitle = "";
@@ -1099,8 +1099,8 @@ namespace Privizo.MasterMaintenance.Excels
 
         private void ReadSuppliedGoodsSelectionSheet(XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("支給品費"))
             {
+                var worksheet = workbook.Worksheet("支給品費");
                 for (int i = 1; i <= worksheet.LastRowUsed().RowNumber(); i++)
                 {
                     if (i == 1) continue;
@@ -1121,8 +1121,8 @@ namespace Privizo.MasterMaintenance.Excels
                 return;
             }
 
-            using (var worksheet = workbook.Worksheet("子代価表条件"))
             {
+                var worksheet = workbook.Worksheet("子代価表条件");
                 for (int i = 1; i <= worksheet.LastRowUsed().RowNumber(); i++)
                 {
                     if (i == 1) continue;

@@ -79,8 +79,8 @@ namespace Privizo.MasterMaintenance.Excels
             }
 
             // 基本情報シート
-            using (var sheet = workbook.Worksheet(1))
             {
+                var sheet = workbook.Worksheet(1);
                 SheetNameChecker(sheet, "基本情報");
 
                 FormatChecker(sheet.Cell("A1"), "計算式タイプ");
@@ -90,8 +90,8 @@ namespace Privizo.MasterMaintenance.Excels
             }
 
             // 計算式シート
-            using (var sheet = workbook.Worksheet(2))
             {
+                var sheet = workbook.Worksheet(2);
                 SheetNameChecker(sheet, "計算式");
 
                 FormatChecker(sheet.Cell("A1"), "計算式シーケンス");
@@ -101,8 +101,8 @@ namespace Privizo.MasterMaintenance.Excels
             }
 
             // バージョンシート
-            using (var sheet = workbook.Worksheet(3))
             {
+                var sheet = workbook.Worksheet(3);
                 SheetNameChecker(sheet, "バージョン");
 
                 FormatChecker(sheet.Cell("A1"), "名称");
@@ -110,8 +110,8 @@ namespace Privizo.MasterMaintenance.Excels
             }
 
             // Master
-            using (var sheet = workbook.Worksheet(4))
             {
+                var sheet = workbook.Worksheet(4);
                 SheetNameChecker(sheet, "Master");
             }
 
@@ -126,8 +126,8 @@ namespace Privizo.MasterMaintenance.Excels
 
         private void ReadBaseInformationSheet(ClosedXML.Excel.XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("基本情報"))
             {
+                var worksheet = workbook.Worksheet("基本情報");
                 var constructionPackageFormulaType = new ConstructionPackageFormulaTypeStruct();
 
                 constructionPackageFormulaType.FormulaType = worksheet.Cell(1, 2).Value.ToString() switch
@@ -156,8 +156,8 @@ namespace Privizo.MasterMaintenance.Excels
 
         private void ReadFormulaSheet(ClosedXML.Excel.XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("計算式"))
             {
+                var worksheet = workbook.Worksheet("計算式");
                 for (var row = 1; row <= worksheet.LastRowUsed().RowNumber(); row++)
                 {
                     if (row > 1)

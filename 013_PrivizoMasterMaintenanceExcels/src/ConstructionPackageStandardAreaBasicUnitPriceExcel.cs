@@ -56,8 +56,8 @@ namespace Privizo.MasterMaintenance.Excels
             }
 
             // 標準地区基礎単価シート
-            using (var sheet = workbook.Worksheet(1))
             {
+                var sheet = workbook.Worksheet(1);
                 SheetNameChecker(sheet, "標準地区基礎単価");
 
                 FormatChecker(sheet.Cell("A1"), "基礎単価コード");
@@ -65,8 +65,8 @@ namespace Privizo.MasterMaintenance.Excels
             }
 
             // バージョンシート
-            using (var sheet = workbook.Worksheet(2))
             {
+                var sheet = workbook.Worksheet(2);
                 SheetNameChecker(sheet, "バージョン");
 
                 FormatChecker(sheet.Cell("A1"), "名称");
@@ -74,8 +74,8 @@ namespace Privizo.MasterMaintenance.Excels
             }
 
             // Master
-            using (var sheet = workbook.Worksheet(3))
             {
+                var sheet = workbook.Worksheet(3);
                 SheetNameChecker(sheet, "Master");
             }
 
@@ -90,8 +90,8 @@ namespace Privizo.MasterMaintenance.Excels
 
         private void ReadStandardAreaBasicUnitPriceSheet(ClosedXML.Excel.XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("標準地区基礎単価"))
             {
+                var worksheet = workbook.Worksheet("標準地区基礎単価");
                 for (var row = 1; row <= worksheet.LastRowUsed().RowNumber(); row++)
                 {
                     if (row > 1)

@@ -53,8 +53,8 @@ namespace Privizo.MasterMaintenance.Excels
 			// otherwise ask for sheets that may not exist.
 			if (!IsValidSheetCount(workbook, 3)) return false;
 
-			using (var sheet = workbook.Worksheet(1))
 			{ // 施工パッケージ - 補正シート
+				var sheet = workbook.Worksheet(1);
 				SheetNameChecker(sheet, "施工パッケージ - 補正");
 				FormatChecker(sheet.Cell("A1"), "施工パッケージコード");
 				FormatChecker(sheet.Cell("B1"), "施工パッケージ名称");
@@ -65,14 +65,14 @@ namespace Privizo.MasterMaintenance.Excels
 				FormatChecker(sheet.Cell("E3"), "設定");
 				FormatChecker(sheet.Cell("F3"), "設定値");
 			}
-			using (var sheet = workbook.Worksheet(2))
 			{ // バージョンシート
+				var sheet = workbook.Worksheet(2);
 				SheetNameChecker(sheet, "バージョン");
 				FormatChecker(sheet.Cell("A1"), "名称");
 				FormatChecker(sheet.Cell("A2"), "バージョン");
 			}
-			using (var sheet = workbook.Worksheet(3))
 			{ // "Master" シート
+				var sheet = workbook.Worksheet(3);
 				SheetNameChecker(sheet, "Master");
 			}
 			// The checkers return nothing, so the result depends only on whether FormatErrors has
@@ -87,8 +87,8 @@ namespace Privizo.MasterMaintenance.Excels
 		/// <param name="workbook">Excelファイルのワークブック</param>
 		private void ReadExcel(XLWorkbook workbook)
 		{
-			using (var sheet = workbook.Worksheet("施工パッケージ - 補正"))
 			{ // 施工パッケージ - 補正シート
+				var sheet = workbook.Worksheet("施工パッケージ - 補正");
 				var lastCellAddress = sheet.LastCellUsed().Address;
 				// Every row from 1 to the last used row is taken, header rows included, across
 				// columns 1 to the last used cell's column. Check marks become 0 or 1, and commas

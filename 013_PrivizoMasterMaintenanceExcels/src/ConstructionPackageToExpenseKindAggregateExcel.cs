@@ -52,8 +52,8 @@ namespace Privizo.MasterMaintenance.Excels
 			// Returns before any indexed sheet lookup, so a workbook with the wrong sheet count
 			// never reaches Worksheet(2).
 			if (!IsValidSheetCount(workbook, 2)) return false;
-			using (var sheet = workbook.Worksheet(1))
 			{ // 施工パッケージ - 経費区分集計シート
+				var sheet = workbook.Worksheet(1);
 				SheetNameChecker(sheet, "施工パッケージ - 経費区分集計");
 				FormatChecker(sheet.Cell("A1"), "施工パッケージコード");
 				FormatChecker(sheet.Cell("B1"), "施工パッケージ名称");
@@ -63,8 +63,8 @@ namespace Privizo.MasterMaintenance.Excels
 				FormatChecker(sheet.Cell("C2"), "64桁");
 				FormatChecker(sheet.Cell("E3"), "設定");
 			}
-			using (var sheet = workbook.Worksheet(2))
 			{ // バージョンシート
+				var sheet = workbook.Worksheet(2);
 				SheetNameChecker(sheet, "バージョン");
 				FormatChecker(sheet.Cell("A1"), "名称");
 				FormatChecker(sheet.Cell("A2"), "バージョン");
@@ -80,8 +80,8 @@ namespace Privizo.MasterMaintenance.Excels
 		/// <param name="workbook">Excelファイルのワークブック</param>
 		private void ReadExcel(XLWorkbook workbook)
 		{
-			using (var sheet = workbook.Worksheet("施工パッケージ - 経費区分集計"))
 			{ // 施工パッケージ - 経費区分集計シート
+				var sheet = workbook.Worksheet("施工パッケージ - 経費区分集計");
 				var lastCellAddress = sheet.LastCellUsed().Address;
 				// Takes rows 1 through the last used row, header rows included, limited to the
 				// last used cell's column. Check marks become 0 or 1 and commas are removed, so
@@ -89,7 +89,7 @@ namespace Privizo.MasterMaintenance.Excels
 				Rows = sheet.Rows(1, lastCellAddress.RowNumber)
 					.Select(row => string.Join(",", row.Cells(1, lastCellAddress.ColumnNumber)
 						.Select(cell => cell.GetValue<string>().Replace("チェック無", "0").Replace("チェック有", "1").Replace(",", "")))
-					);
+					).ToArray();
 			}
 		}
 	}

@@ -92,8 +92,8 @@ namespace Privizo.MasterMaintenance.Excels
             }
 
             // マスタシート
-            using (var sheet = workbook.Worksheet(1))
             {
+                var sheet = workbook.Worksheet(1);
                 SheetNameChecker(sheet, "補正コードマスタ");
 
                 FormatChecker(sheet.Cell("A1"), "補正コード");
@@ -107,8 +107,8 @@ namespace Privizo.MasterMaintenance.Excels
             }
 
             // 補正対象シート
-            using (var sheet = workbook.Worksheet(2))
             {
+                var sheet = workbook.Worksheet(2);
                 SheetNameChecker(sheet, "補正対象");
 
                 FormatChecker(sheet.Cell("A1"), "補正コード");
@@ -117,8 +117,8 @@ namespace Privizo.MasterMaintenance.Excels
 
 
             // バージョンシート
-            using (var sheet = workbook.Worksheet(3))
             {
+                var sheet = workbook.Worksheet(3);
                 SheetNameChecker(sheet, "バージョン");
 
                 FormatChecker(sheet.Cell("A1"), "名称");
@@ -126,8 +126,8 @@ namespace Privizo.MasterMaintenance.Excels
             }
 
             // Master
-            using (var sheet = workbook.Worksheet(4))
             {
+                var sheet = workbook.Worksheet(4);
                 SheetNameChecker(sheet, "Master");
             }
 
@@ -142,8 +142,8 @@ namespace Privizo.MasterMaintenance.Excels
 
         private void ReadCorrectionCodeSheet(ClosedXML.Excel.XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("補正コードマスタ"))
             {
+                var worksheet = workbook.Worksheet("補正コードマスタ");
                 for (var row = 2; row <= worksheet.LastRowUsed().RowNumber(); row++)
                 {
                     var correctionCode = worksheet.Cell(row, 1).Value.ToString().Trim();
@@ -213,8 +213,8 @@ namespace Privizo.MasterMaintenance.Excels
 
         private void ReadCorrectionTargetBasicUnitPriceTypeSheet(ClosedXML.Excel.XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("補正対象"))
             {
+                var worksheet = workbook.Worksheet("補正対象");
                 for (var row = 2; row <= worksheet.LastRowUsed().RowNumber(); row++)
                 {
                     var correctionCode = worksheet.Cell(row, 1).Value.ToString().Trim();

@@ -87,15 +87,15 @@ namespace Privizo.MasterMaintenance.Excels
             {
                 return false;
             }
-            using (var worksheet = workbook.Worksheet(1))
             {
+                var worksheet = workbook.Worksheet(1);
                 //シート名の確認
                 SheetNameChecker(worksheet,"基本情報");
                 //フォーマットの確認
                 FormatChecker(worksheet.Cell("A1"), "補正コード");
             }
-            using (var worksheet = workbook.Worksheet(2))
             {
+                var worksheet = workbook.Worksheet(2);
                 //シート名の確認
                 SheetNameChecker(worksheet,"端数処理");
                 //フォーマットの確認
@@ -111,15 +111,15 @@ namespace Privizo.MasterMaintenance.Excels
                 FormatChecker(worksheet.Cell("H2"), "桁数");
                 FormatChecker(worksheet.Cell("I2"), "方法");
             }
-            using (var worksheet = workbook.Worksheet(3))
             {
+                var worksheet = workbook.Worksheet(3);
                 //シート名の確認
                 SheetNameChecker(worksheet,"定数値");
                 //フォーマットの確認
                 FormatChecker(worksheet.Cell("A1"), "定数値");
             }
-            using (var worksheet = workbook.Worksheet(4))
             {
+                var worksheet = workbook.Worksheet(4);
                 //シート名の確認
                 SheetNameChecker(worksheet, "入力値");
                 //フォーマットの確認
@@ -127,8 +127,8 @@ namespace Privizo.MasterMaintenance.Excels
                 FormatChecker(worksheet.Cell("A2"), "参考値");
                 FormatChecker(worksheet.Cell("A3"), "入力チェック計算式");
             }
-            using (var worksheet = workbook.Worksheet(5))
             {
+                var worksheet = workbook.Worksheet(5);
                 //シート名の確認
                 SheetNameChecker(worksheet,"選択値");
                 //フォーマットの確認
@@ -136,23 +136,23 @@ namespace Privizo.MasterMaintenance.Excels
                 FormatChecker(worksheet.Cell("B1"), "選択表示値");
                 FormatChecker(worksheet.Cell("C1"), "選択時アイコンファイル名称");
             }
-            using (var worksheet = workbook.Worksheet(6))
             {
+                var worksheet = workbook.Worksheet(6);
                 //シート名の確認
                 SheetNameChecker(worksheet, "表選択値");
                 //フォーマットの確認
                 //※何もなし
             }
-            using (var worksheet = workbook.Worksheet(7))
             {
+                var worksheet = workbook.Worksheet(7);
                 //シート名の確認
                 SheetNameChecker(worksheet, "表選択値アイコン設定");
                 //フォーマットの確認
                 FormatChecker(worksheet.Cell("A1"), "選択セル");
                 FormatChecker(worksheet.Cell("B1"), "選択時アイコンファイル名称");
             }
-            using (var worksheet = workbook.Worksheet(8))
             {
+                var worksheet = workbook.Worksheet(8);
                 //シート名の確認
                 SheetNameChecker(worksheet,"バージョン");
                 //フォーマットの確認
@@ -213,8 +213,8 @@ namespace Privizo.MasterMaintenance.Excels
         }
         private void ReadBaseInformationSheet(XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("基本情報"))
             {
+                var worksheet = workbook.Worksheet("基本情報");
                 Correction = new CorrectionStruct
                 {
                     CorrectionCode = worksheet.Cell(1, 2).Value.ToString()
@@ -223,8 +223,8 @@ namespace Privizo.MasterMaintenance.Excels
         }
         private void ReadRoundSettingSheet(XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("端数処理"))
             {
+                var worksheet = workbook.Worksheet("端数処理");
                 CorrectionRoundSetting = new CorrectionRoundSettingStruct
                 {
                     YenStop = new YenStopEntity
@@ -315,8 +315,8 @@ namespace Privizo.MasterMaintenance.Excels
         }
         private void ReadConstantValueSheet(XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("定数値"))
             {
+                var worksheet = workbook.Worksheet("定数値");
                 CorrectionConstantValue = new CorrectionConstantValueStruct
                 {
                     ConstantValue = worksheet.Cell(1, 2).Value.ToString()
@@ -325,8 +325,8 @@ namespace Privizo.MasterMaintenance.Excels
         }
         private void ReadInputValueSheet(XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("入力値"))
             {
+                var worksheet = workbook.Worksheet("入力値");
                 CorrectionInputValue = new CorrectionInputValueStruct
                 {
                     DefaultInputValue = worksheet.Cell(1, 2).Value.ToString(),
@@ -337,8 +337,8 @@ namespace Privizo.MasterMaintenance.Excels
         }
         private void ReadSelectionValueSheet(XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("選択値"))
             {
+                var worksheet = workbook.Worksheet("選択値");
                 for (int r = 1; r <= worksheet.LastRowUsed().RowNumber(); r++)
                 {
                     if (r == 1)
@@ -362,8 +362,8 @@ namespace Privizo.MasterMaintenance.Excels
         }
         private void ReadTableSelectionValueSheet(XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("表選択値"))
             {
+                var worksheet = workbook.Worksheet("表選択値");
                 if ((worksheet.LastRowUsed() == null) || (worksheet.LastColumnUsed() == null))
                 {
                     //--表選択なしの場合は読み込まない(ここで終了)
@@ -405,8 +405,8 @@ namespace Privizo.MasterMaintenance.Excels
         }
         private void ReadTableSelectionValueIconFileSettingSheet(XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("表選択値アイコン設定"))
             {
+                var worksheet = workbook.Worksheet("表選択値アイコン設定");
                 for (int r = 1; r <= worksheet.LastRowUsed().RowNumber(); r++)
                 {
                     if (r == 1)

@@ -56,19 +56,22 @@ namespace Privizo.MasterMaintenance.Excels {
                 return false;
             }
 
-            using (var sheetDetail = workbook.Worksheet(1)) {
+            {
+                var sheetDetail = workbook.Worksheet(1);
                 SheetNameChecker(sheetDetail, "内訳 - 補正");
                 FormatChecker(sheetDetail.Cell("A3"), "設定");
                 FormatChecker(sheetDetail.Cell("B3"), "設定値");
             }
 
-            using (var sheetVer = workbook.Worksheet(2)) {
+            {
+                var sheetVer = workbook.Worksheet(2);
                 SheetNameChecker(sheetVer, "バージョン");
                 FormatChecker(sheetVer.Cell("A1"), "名称");
                 FormatChecker(sheetVer.Cell("A2"), "バージョン");
             }
 
-            using (var sheetMeta = workbook.Worksheet(3)) {
+            {
+                var sheetMeta = workbook.Worksheet(3);
                 SheetNameChecker(sheetMeta, "Master");
             }
 
@@ -85,7 +88,8 @@ namespace Privizo.MasterMaintenance.Excels {
         /// エクセルファイルの読み取り
         /// </summary>
         private void ReadExcel(XLWorkbook workbook) {
-            using (IXLWorksheet worksheet = workbook.Worksheet("内訳 - 補正")) {
+            {
+                IXLWorksheet worksheet = workbook.Worksheet("内訳 - 補正");
                 // The last used cell fixes both spans, so every line has the same field count,
                 // with blank cells as empty strings.
                 var lastCellAddress = worksheet.LastCellUsed().Address;
@@ -100,7 +104,7 @@ namespace Privizo.MasterMaintenance.Excels {
                                 .Replace("チェック無", "0")
                                 .Replace("チェック有", "1")
                                 .Replace(",", "")))
-                    );
+                    ).ToArray();
             }
         }
     }

@@ -55,13 +55,15 @@ namespace Privizo.MasterMaintenance.Excels {
                 return false;
             }
 
-            using (var sheetDetail = workbook.Worksheet(1)) {
+            {
+                var sheetDetail = workbook.Worksheet(1);
                 SheetNameChecker(sheetDetail, "内訳 - 経費区分集計");
                 // Only A3 is checked on this sheet; B3 is not compared.
                 FormatChecker(sheetDetail.Cell("A3"), "設定");
             }
 
-            using (var sheetVer = workbook.Worksheet(2)) {
+            {
+                var sheetVer = workbook.Worksheet(2);
                 SheetNameChecker(sheetVer, "バージョン");
                 FormatChecker(sheetVer.Cell("A1"), "名称");
                 FormatChecker(sheetVer.Cell("A2"), "バージョン");
@@ -80,7 +82,8 @@ namespace Privizo.MasterMaintenance.Excels {
         /// エクセルファイルの読み取り
         /// </summary>
         private void ReadExcel(XLWorkbook workbook) {
-            using (IXLWorksheet worksheet = workbook.Worksheet("内訳 - 経費区分集計")) {
+            {
+                IXLWorksheet worksheet = workbook.Worksheet("内訳 - 経費区分集計");
                 // Row span and column span both end at the last used cell, so rows shorter than
                 // that span are padded with empty fields.
                 var lastCellAddress = worksheet.LastCellUsed().Address;
@@ -95,7 +98,7 @@ namespace Privizo.MasterMaintenance.Excels {
                                 .Replace("チェック無", "0")
                                 .Replace("チェック有", "1")
                                 .Replace(",", "")))
-                    );
+                    ).ToArray();
             }
         }
     }

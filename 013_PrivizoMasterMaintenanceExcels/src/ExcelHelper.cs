@@ -12,8 +12,8 @@ namespace Privizo.MasterMaintenance.Excels
     {
       using (var workbook = new XLWorkbook(excelFilePath))
       {
-        using (var sheet = workbook.Worksheet(sheetPosition))
         {
+            var sheet = workbook.Worksheet(sheetPosition);
           return ConvertToCSV(sheet, headerCount);
         }
       }
@@ -22,8 +22,8 @@ namespace Privizo.MasterMaintenance.Excels
     {
       using (var workbook = new XLWorkbook(excelFilePath))
       {
-        using (var sheet = workbook.Worksheet(sheetName))
         {
+            var sheet = workbook.Worksheet(sheetName);
           return ConvertToCSV(sheet, headerCount);
         }
       }

@@ -51,8 +51,8 @@ namespace Privizo.MasterMaintenance.Excels
     {
       if (!IsValidSheetCount(workbook, 4)) return false;
 
-      using (var sheet = workbook.Worksheet(1))
       {
+          var sheet = workbook.Worksheet(1);
         SheetNameChecker(sheet, "経費区分集計");
         FormatChecker(sheet.Cell("A1"), "経費区分集計コード");
         FormatChecker(sheet.Cell("B1"), "経費区分集計名称");
@@ -60,22 +60,22 @@ namespace Privizo.MasterMaintenance.Excels
         FormatChecker(sheet.Cell("D1"), "経費区分集計種別");
       }
 
-      using (var sheet = workbook.Worksheet(2))
       {
+          var sheet = workbook.Worksheet(2);
         SheetNameChecker(sheet, "PDF照合正規表現");
         FormatChecker(sheet.Cell("A1"), "照合正規表現");
         FormatChecker(sheet.Cell("B1"), "経費区分集計コード");
       }
 
-      using (var sheet = workbook.Worksheet(3))
       {
+          var sheet = workbook.Worksheet(3);
         SheetNameChecker(sheet, "バージョン");
         FormatChecker(sheet.Cell("A1"), "名称");
         FormatChecker(sheet.Cell("A2"), "バージョン");
       }
 
-      using (var sheet = workbook.Worksheet(4))
       {
+          var sheet = workbook.Worksheet(4);
         SheetNameChecker(sheet, "Master");
       }
 
@@ -91,8 +91,8 @@ namespace Privizo.MasterMaintenance.Excels
 
     private void ReadExpenseKindAggregateSheet(XLWorkbook workbook)
     {
-      using (var sheet = workbook.Worksheet("経費区分集計"))
       {
+          var sheet = workbook.Worksheet("経費区分集計");
 
         for (var rowIndex = 1; rowIndex <= sheet.LastRowUsed().RowNumber(); rowIndex++)
         {
@@ -124,8 +124,8 @@ namespace Privizo.MasterMaintenance.Excels
 
     private void ReadExpenseKindAggregatePDFMatchingRegularExpressionSheet(XLWorkbook workbook)
     {
-      using (var sheet = workbook.Worksheet("PDF照合正規表現"))
       {
+          var sheet = workbook.Worksheet("PDF照合正規表現");
         short index = 0;
         for (var rowIndex = 2; rowIndex <= sheet.LastRowUsed().RowNumber(); rowIndex++)
         {

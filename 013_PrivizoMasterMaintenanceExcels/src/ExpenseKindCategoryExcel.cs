@@ -42,15 +42,15 @@ namespace Privizo.MasterMaintenance.Excels
     {
       if (!IsValidSheetCount(workbook, 2)) return false;
 
-      using (var sheet = workbook.Worksheet(1))
       {
+          var sheet = workbook.Worksheet(1);
         SheetNameChecker(sheet, "経費区分分類");
         FormatChecker(sheet.Cell("A1"), "経費区分分類コード");
         FormatChecker(sheet.Cell("B1"), "経費区分分類名称");
       }
 
-      using (var sheet = workbook.Worksheet(2))
       {
+          var sheet = workbook.Worksheet(2);
         SheetNameChecker(sheet, "バージョン");
         FormatChecker(sheet.Cell("A1"), "名称");
         FormatChecker(sheet.Cell("A2"), "バージョン");
@@ -68,8 +68,8 @@ namespace Privizo.MasterMaintenance.Excels
 
     private void ReadExpenseKindCategorySheet(XLWorkbook workbook)
     {
-      using (var sheet = workbook.Worksheet("経費区分分類"))
       {
+          var sheet = workbook.Worksheet("経費区分分類");
 
         for (var rowIndex = 1; rowIndex <= sheet.LastRowUsed().RowNumber(); rowIndex++)
         {

@@ -56,28 +56,28 @@ namespace Privizo.MasterMaintenance.Excels
     {
       if (!IsValidSheetCount(workbook, 4)) return false;
 
-      using (var sheet = workbook.Worksheet(1))
       {
+          var sheet = workbook.Worksheet(1);
         SheetNameChecker(sheet, "共通表基本情報");
         FormatChecker(sheet.Cell("A1"), "表コード（内部用）");
         FormatChecker(sheet.Cell("A2"), "表番");
         FormatChecker(sheet.Cell("A3"), "表題");
       }
 
-      using (var sheet = workbook.Worksheet(2))
       {
+          var sheet = workbook.Worksheet(2);
         SheetNameChecker(sheet, "共通表備考");
         FormatChecker(sheet.Cell("A1"), "番号");
         FormatChecker(sheet.Cell("B1"), "備考");
       }
 
-      using (var sheet = workbook.Worksheet(3))
       {
+          var sheet = workbook.Worksheet(3);
         SheetNameChecker(sheet, "共通表");
       }
 
-      using (var sheet = workbook.Worksheet(4))
       {
+          var sheet = workbook.Worksheet(4);
         SheetNameChecker(sheet, "バージョン");
         FormatChecker(sheet.Cell("A1"), "名称");
         FormatChecker(sheet.Cell("A2"), "バージョン");
@@ -95,8 +95,8 @@ namespace Privizo.MasterMaintenance.Excels
 
     private void ReadCommonTableBaseInformationSheet(XLWorkbook workbook)
     {
-      using (var sheet = workbook.Worksheet("共通表基本情報"))
       {
+          var sheet = workbook.Worksheet("共通表基本情報");
         var expenseKindCommonTable = new ExpenseKindCommonTableStruct();
 
         expenseKindCommonTable.CommonTableCode = sheet.Cell(1, 2).Value.ToString();
@@ -109,8 +109,8 @@ namespace Privizo.MasterMaintenance.Excels
 
     private void ReadCommonTableRemarksSheet(XLWorkbook workbook)
     {
-      using (var sheet = workbook.Worksheet("共通表備考"))
       {
+          var sheet = workbook.Worksheet("共通表備考");
         for (var rowIndex = 1; rowIndex <= sheet.LastRowUsed().RowNumber(); rowIndex++)
         {
           if (rowIndex == 1) continue;
@@ -138,8 +138,8 @@ namespace Privizo.MasterMaintenance.Excels
 
     private void ReadCommonTableSheet(XLWorkbook workbook)
     {
-      using (var sheet = workbook.Worksheet("共通表"))
       {
+          var sheet = workbook.Worksheet("共通表");
         for (var rowIndex = 1; rowIndex <= sheet.LastRowUsed().RowNumber(); rowIndex++)
         {
           for (var colIndex = 1; colIndex <= sheet.LastColumnUsed().ColumnNumber(); colIndex++)

@@ -291,8 +291,8 @@ namespace Privizo.MasterMaintenance.Excels
                 return false;
             }
 
-            using (var sheet = workbook.Worksheet(1))
             {
+                var sheet = workbook.Worksheet(1);
                 SheetNameChecker(sheet, "基本情報");
 
                 this.FormatChecker(sheet.Cell("A1"), "経費区分コード（内部用）");
@@ -310,15 +310,15 @@ namespace Privizo.MasterMaintenance.Excels
                 this.FormatChecker(sheet.Cell("A13"), "発注元付随情報特定文字列");
             }
 
-            using (var sheet = workbook.Worksheet(2))
             {
+                var sheet = workbook.Worksheet(2);
                 SheetNameChecker(sheet, "備考");
                 this.FormatChecker(sheet.Cell("A1"), "番号");
                 this.FormatChecker(sheet.Cell("B1"), "備考");
             }
 
-            using (var sheet = workbook.Worksheet(3))
             {
+                var sheet = workbook.Worksheet(3);
                 SheetNameChecker(sheet, "条件");
                 this.FormatChecker(sheet.Cell("A1"), "条件\nコード");
                 this.FormatChecker(sheet.Cell("B1"), "条件項目\nコード");
@@ -337,16 +337,16 @@ namespace Privizo.MasterMaintenance.Excels
                 this.FormatChecker(sheet.Cell("O1"), "注記");
             }
 
-            using (var sheet = workbook.Worksheet(4))
             {
+                var sheet = workbook.Worksheet(4);
                 SheetNameChecker(sheet, "非表示条件");
                 this.FormatChecker(sheet.Cell("A1"), "条件\nコード");
                 this.FormatChecker(sheet.Cell("B1"), "条件項目\nコード");
                 this.FormatChecker(sheet.Cell("C1"), "条件式");
             }
 
-            using (var sheet = workbook.Worksheet(5))
             {
+                var sheet = workbook.Worksheet(5);
                 SheetNameChecker(sheet, "構成");
                 this.FormatChecker(sheet.Cell("A1"), "項目番号");
                 this.FormatChecker(sheet.Cell("B1"), "項目コード");
@@ -372,15 +372,15 @@ namespace Privizo.MasterMaintenance.Excels
                 this.FormatChecker(sheet.Cell("V1"), "備考");
             }
 
-            using (var sheet = workbook.Worksheet(6))
             {
+                var sheet = workbook.Worksheet(6);
                 SheetNameChecker(sheet, "経費区分集計");
                 this.FormatChecker(sheet.Cell("A1"), "経費区分集計\nコード");
                 this.FormatChecker(sheet.Cell("B1"), "経費区分集計\n名称");
             }
 
-            using (var sheet = workbook.Worksheet(7))
             {
+                var sheet = workbook.Worksheet(7);
                 SheetNameChecker(sheet, "工事費構成分類");
                 this.FormatChecker(sheet.Cell("A1"), "コード");
                 this.FormatChecker(sheet.Cell("B1"), "工事費構成分類名");
@@ -408,33 +408,33 @@ namespace Privizo.MasterMaintenance.Excels
                 this.FormatChecker(sheet.Cell("C7"), "0または1");
             }
 
-            using (var sheet = workbook.Worksheet(8))
             {
+                var sheet = workbook.Worksheet(8);
                 SheetNameChecker(sheet, "適用工種一覧");
                 this.FormatChecker(sheet.Cell("A1"), "工種名称（PDF）");
             }
 
-            using (var sheet = workbook.Worksheet(9))
             {
+                var sheet = workbook.Worksheet(9);
                 SheetNameChecker(sheet, "ランダム係数リスト");
                 this.FormatChecker(sheet.Cell("A1"), "ランダム係数");
             }
 
-            using (var sheet = workbook.Worksheet(10))
             {
+                var sheet = workbook.Worksheet(10);
                 SheetNameChecker(sheet, "最低制限価格端数処理設定");
                 this.FormatChecker(sheet.Cell("A1"), "端数計算式");
             }
 
-            using (var sheet = workbook.Worksheet(11))
             {
+                var sheet = workbook.Worksheet(11);
                 SheetNameChecker(sheet, "バージョン");
                 this.FormatChecker(sheet.Cell("A1"), "名称");
                 this.FormatChecker(sheet.Cell("A2"), "バージョン");
             }
 
-            using (var sheet = workbook.Worksheet(12))
             {
+                var sheet = workbook.Worksheet(12);
                 SheetNameChecker(sheet, "Master");
             }
 
@@ -445,8 +445,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// <param name="workbook">Excelワークブック</param>
         private void ReadBaseInformationSheet(XLWorkbook workbook)
         {
-            using (var sheet = workbook.Worksheet("基本情報"))
             {
+                var sheet = workbook.Worksheet("基本情報");
                 var expenseKind = new ExpenseKindStruct();
 
                 expenseKind.ExpenseKindCode = sheet.Cell(1, 2).Value.ToString();
@@ -494,8 +494,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// <param name="workbook">Excelワークブック</param>
         private void ReadRemarksSheet(XLWorkbook workbook)
         {
-            using (var sheet = workbook.Worksheet("備考"))
             {
+                var sheet = workbook.Worksheet("備考");
                 for (var rowIndex = 1; rowIndex <= sheet.LastRowUsed().RowNumber(); rowIndex++)
                 {
                     if (rowIndex == 1)
@@ -534,8 +534,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// <param name="workbook">Excelワークブック</param>
         private void ReadConditionSheet(XLWorkbook workbook)
         {
-            using (var sheet = workbook.Worksheet("条件"))
             {
+                var sheet = workbook.Worksheet("条件");
                 for (var rowIndex = 1; rowIndex <= sheet.LastRowUsed().RowNumber(); rowIndex++)
                 {
                     if (rowIndex == 1)
@@ -601,8 +601,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// <param name="workbook">Excelワークブック</param>
         private void ReadConditionDisableConditionSheet(XLWorkbook workbook)
         {
-            using (var sheet = workbook.Worksheet("非表示条件"))
             {
+                var sheet = workbook.Worksheet("非表示条件");
                 for (var rowIndex = 1; rowIndex <= sheet.LastRowUsed().RowNumber(); rowIndex++)
                 {
                     if (rowIndex == 1)
@@ -632,8 +632,8 @@ namespace Privizo.MasterMaintenance.Excels
         private static IDictionary<string, (int code, string withOutPolicy)> ReadConstitutionTypeSheet(XLWorkbook workbook, List<string> err)
         {
             var d = new Dictionary<string, (int code, string withOutPolicy)>();
-            using (var sheet = workbook.Worksheet("工事費構成分類"))
             {
+                var sheet = workbook.Worksheet("工事費構成分類");
                 for (var rowIndex = 2; rowIndex <= sheet.LastRowUsed().RowNumber(); rowIndex++)
                 {
                     var (code, name, policy) = (
@@ -659,8 +659,8 @@ namespace Privizo.MasterMaintenance.Excels
                 "未設定",
                 (0, "0以上"));
 
-            using (var sheet = workbook.Worksheet("構成"))
             {
+                var sheet = workbook.Worksheet("構成");
                 for (var rowIndex = 2; rowIndex <= sheet.LastRowUsed().RowNumber(); rowIndex++)
                 {
                     var expenseKindConstitution = new ExpenseKindConstitutionStruct();
@@ -793,8 +793,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// <param name="workbook">Excelワークブック</param>
         private void ReadExpenseKindAggregateSheet(XLWorkbook workbook)
         {
-            using (var sheet = workbook.Worksheet("経費区分集計"))
             {
+                var sheet = workbook.Worksheet("経費区分集計");
                 for (var rowIndex = 1; rowIndex <= sheet.LastRowUsed().RowNumber(); rowIndex++)
                 {
                     if (rowIndex == 1)
@@ -821,8 +821,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// <param name="workbook">Excelワークブック</param>
         private void ReadExpenseKindApplicationTypeSheet(XLWorkbook workbook)
         {
-            using (var sheet = workbook.Worksheet("適用工種一覧"))
             {
+                var sheet = workbook.Worksheet("適用工種一覧");
                 for (var rowIndex = 1; rowIndex <= sheet.LastRowUsed().RowNumber(); rowIndex++)
                 {
                     if (rowIndex == 1)
@@ -843,8 +843,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// <param name="workbook">Excelワークブック</param>
         private void ReadExpenseKindRandomCoefficientSheet(XLWorkbook workbook)
         {
-            using (var sheet = workbook.Worksheet("ランダム係数リスト"))
             {
+                var sheet = workbook.Worksheet("ランダム係数リスト");
                 var lastRowNumber = sheet.LastRowUsed().RowNumber();
                 if (lastRowNumber < 2)
                 {
@@ -891,8 +891,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// <param name="workbook">Excelワークブック</param>
         private void ReadExpenseKindLimitPriceRoundFormulaSheet(XLWorkbook workbook)
         {
-            using (var sheet = workbook.Worksheet("最低制限価格端数処理設定"))
             {
+                var sheet = workbook.Worksheet("最低制限価格端数処理設定");
                 var roundFormula = sheet.Cell(1, 2).Value.ToString();
                 if (!string.IsNullOrEmpty(roundFormula))
                 {

@@ -62,8 +62,8 @@ namespace Privizo.MasterMaintenance.Excels
                 return false;
             }
 
-            using (IXLWorksheet expenseKindHierarchySheet = workbook.Worksheet(1))
             {
+                IXLWorksheet expenseKindHierarchySheet = workbook.Worksheet(1);
                 SheetNameChecker(expenseKindHierarchySheet, "経費区分階層");
 
                 FormatChecker(expenseKindHierarchySheet.Cell("A1"), "要素タイプ");
@@ -79,15 +79,15 @@ namespace Privizo.MasterMaintenance.Excels
                 FormatChecker(expenseKindHierarchySheet.Cell("K1"), "階層構造");
             }
 
-            using (IXLWorksheet developmentBusinessTable1InformationSheet = workbook.Worksheet(2))
             {
+                IXLWorksheet developmentBusinessTable1InformationSheet = workbook.Worksheet(2);
                 SheetNameChecker(developmentBusinessTable1InformationSheet, "バージョン");
                 FormatChecker(developmentBusinessTable1InformationSheet.Cell("A1"), "名称");
                 FormatChecker(developmentBusinessTable1InformationSheet.Cell("A2"), "バージョン");
             }
 
-            using (IXLWorksheet developmentBusinessTable1Sheet = workbook.Worksheet(3))
             {
+                IXLWorksheet developmentBusinessTable1Sheet = workbook.Worksheet(3);
                 SheetNameChecker(developmentBusinessTable1Sheet, "Master");
             }
 
@@ -103,8 +103,8 @@ namespace Privizo.MasterMaintenance.Excels
         #region Read Sheet
         private void ReadExpenseKindHierarchySheet(XLWorkbook workbook)
         {
-            using (IXLWorksheet sheet = workbook.Worksheet("経費区分階層"))
             {
+                IXLWorksheet sheet = workbook.Worksheet("経費区分階層");
                 Dictionary<long, long> parentNodes = new Dictionary<long, long>();
                 Dictionary<long, long> displayOrders = new Dictionary<long, long>();
 

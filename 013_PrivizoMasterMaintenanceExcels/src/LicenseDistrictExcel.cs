@@ -58,8 +58,8 @@ namespace Privizo.MasterMaintenance.Excels
                 return false;
             }
 
-            using (IXLWorksheet machineLossCategorySheet = workbook.Worksheet(1))
             {
+                IXLWorksheet machineLossCategorySheet = workbook.Worksheet(1);
                 SheetNameChecker(machineLossCategorySheet, "ライセンス地域");
 
                 FormatChecker(machineLossCategorySheet.Cell("A1"), "事業区分");
@@ -67,15 +67,15 @@ namespace Privizo.MasterMaintenance.Excels
                 FormatChecker(machineLossCategorySheet.Cell("C1"), "ライセンス地域名称");
             }
 
-            using (IXLWorksheet versionSheet = workbook.Worksheet(2))
             {
+                IXLWorksheet versionSheet = workbook.Worksheet(2);
                 SheetNameChecker(versionSheet, "バージョン");
                 FormatChecker(versionSheet.Cell("A1"), "名称");
                 FormatChecker(versionSheet.Cell("A2"), "バージョン");
             }
 
-            using (IXLWorksheet masterSheet = workbook.Worksheet(3))
             {
+                IXLWorksheet masterSheet = workbook.Worksheet(3);
                 SheetNameChecker(masterSheet, "Master");
             }
 
@@ -91,8 +91,8 @@ namespace Privizo.MasterMaintenance.Excels
         #region Read Sheet
         private void ReadLicenseDistrictSheet(XLWorkbook workbook)
         {
-            using (IXLWorksheet sheet = workbook.Worksheet("ライセンス地域"))
             {
+                IXLWorksheet sheet = workbook.Worksheet("ライセンス地域");
                 for (int rowNumber = 1; rowNumber <= sheet.LastRowUsed().RowNumber(); rowNumber++)
                 {
                     if (rowNumber > 1)

@@ -61,16 +61,16 @@ namespace Privizo.MasterMaintenance.Excels
                 return false;
             }
 
-            using (IXLWorksheet machineLossCategorySheet = workbook.Worksheet(1))
             {
+                IXLWorksheet machineLossCategorySheet = workbook.Worksheet(1);
                 SheetNameChecker(machineLossCategorySheet, "機械損料分類");
 
                 FormatChecker(machineLossCategorySheet.Cell("A1"), "機械損料分類コード");
                 FormatChecker(machineLossCategorySheet.Cell("B1"), "機械損料分類名称");
             }
 
-            using (IXLWorksheet versionSheet = workbook.Worksheet(2))
             {
+                IXLWorksheet versionSheet = workbook.Worksheet(2);
                 SheetNameChecker(versionSheet, "バージョン");
                 FormatChecker(versionSheet.Cell("A1"), "名称");
                 FormatChecker(versionSheet.Cell("A2"), "バージョン");
@@ -88,8 +88,8 @@ namespace Privizo.MasterMaintenance.Excels
         #region Read Sheet
         private void ReadMachineLossCategorySheet(XLWorkbook workbook)
         {
-            using (IXLWorksheet sheet = workbook.Worksheet("機械損料分類"))
             {
+                IXLWorksheet sheet = workbook.Worksheet("機械損料分類");
                 for (int rowNumber = 1; rowNumber <= sheet.LastRowUsed().RowNumber(); rowNumber++)
                 {
                     if (rowNumber > 1)

@@ -72,8 +72,8 @@ namespace Privizo.MasterMaintenance.Excels
                 return false;
             }
 
-            using (IXLWorksheet commonTableBaseInformationSheet = workbook.Worksheet(1))
             {
+                IXLWorksheet commonTableBaseInformationSheet = workbook.Worksheet(1);
                 SheetNameChecker(commonTableBaseInformationSheet, "共通表基本情報");
 
                 FormatChecker(commonTableBaseInformationSheet.Cell("A1"), "表コード（内部用）");
@@ -81,22 +81,22 @@ namespace Privizo.MasterMaintenance.Excels
                 FormatChecker(commonTableBaseInformationSheet.Cell("A3"), "表題");
             }
 
-            using (IXLWorksheet commonTableRemarksSheet = workbook.Worksheet(2))
             {
+                IXLWorksheet commonTableRemarksSheet = workbook.Worksheet(2);
                 SheetNameChecker(commonTableRemarksSheet, "共通表備考");
 
                 FormatChecker(commonTableRemarksSheet.Cell("A1"), "番号");
                 FormatChecker(commonTableRemarksSheet.Cell("B1"), "備考");
             }
 
-            using (IXLWorksheet commonTableSheet = workbook.Worksheet(3))
             {
+                IXLWorksheet commonTableSheet = workbook.Worksheet(3);
                 SheetNameChecker(commonTableSheet, "共通表");
                 //ヘッダーが別途存在しないため対象外
             }
 
-            using (IXLWorksheet versionSheet = workbook.Worksheet(4))
             {
+                IXLWorksheet versionSheet = workbook.Worksheet(4);
                 SheetNameChecker(versionSheet, "バージョン");
                 FormatChecker(versionSheet.Cell("A1"), "名称");
                 FormatChecker(versionSheet.Cell("A2"), "バージョン");
@@ -114,8 +114,8 @@ namespace Privizo.MasterMaintenance.Excels
         #region Read Sheet
         private void ReadCommonTableBaseInformationSheet(XLWorkbook workbook)
         {
-            using (IXLWorksheet sheet = workbook.Worksheet("共通表基本情報"))
             {
+                IXLWorksheet sheet = workbook.Worksheet("共通表基本情報");
                 MachineOperationCommonTableStruct machineOperationCommonTable = new MachineOperationCommonTableStruct();
                 machineOperationCommonTable.CommonTableCode = sheet.Cell(1, 2).Value.ToString();
                 machineOperationCommonTable.CommonTableNumber = sheet.Cell(2, 2).Value.ToString();
@@ -127,8 +127,8 @@ namespace Privizo.MasterMaintenance.Excels
 
         private void ReadCommonTableRemarksSheet(XLWorkbook workbook)
         {
-            using (IXLWorksheet sheet = workbook.Worksheet("共通表備考"))
             {
+                IXLWorksheet sheet = workbook.Worksheet("共通表備考");
                 for (int rowNumber = 1; rowNumber <= sheet.LastRowUsed().RowNumber(); rowNumber++)
                 {
                     if (rowNumber != 1)
@@ -161,8 +161,8 @@ namespace Privizo.MasterMaintenance.Excels
 
         private void ReadCommonTableSheet(XLWorkbook workbook)
         {
-            using (IXLWorksheet sheet = workbook.Worksheet("共通表"))
             {
+                IXLWorksheet sheet = workbook.Worksheet("共通表");
                 for (int rowNumber = 1; rowNumber <= sheet.LastRowUsed().RowNumber(); rowNumber++)
                 {
                     for (int columnNumber = 1; columnNumber <= sheet.LastColumnUsed().ColumnNumber(); columnNumber++)

@@ -150,8 +150,8 @@ namespace Privizo.MasterMaintenance.Excels
             // check
             #region Sheet1
 
-            using (var worksheet = workbook.Worksheet(1))
             {
+                var worksheet = workbook.Worksheet(1);
                 // Sheets are checked by position (ClosedXML numbers them from 1), while the
                 // readers later look them up by name. The name check at each position is what ties
                 // the two together. The labels on this sheet run down column A, rows 1 to 13, and
@@ -175,8 +175,8 @@ namespace Privizo.MasterMaintenance.Excels
 
             #region Sheet2
 
-            using (var worksheet = workbook.Worksheet(2))
             {
+                var worksheet = workbook.Worksheet(2);
                 // The remarks sheet has only two headings: the number goes in column A and the
                 // text in column B.
                 SheetNameChecker(worksheet, "備考");
@@ -187,8 +187,8 @@ namespace Privizo.MasterMaintenance.Excels
 
             #region Sheet3
 
-            using (var worksheet = workbook.Worksheet(3))
             {
+                var worksheet = workbook.Worksheet(3);
                 // Heading texts that contain "\n" must match the cell text including the line
                 // break inside the cell. The same literal with a space or no break counts as a
                 // different heading.
@@ -214,8 +214,8 @@ namespace Privizo.MasterMaintenance.Excels
 
             #region Sheet4
 
-            using (var worksheet = workbook.Worksheet(4))
             {
+                var worksheet = workbook.Worksheet(4);
                 // The three headings here match the three columns that
                 // ReadConditionDisableConditionSheet uses both in its blank-row test and when it
                 // fills each struct.
@@ -228,8 +228,8 @@ namespace Privizo.MasterMaintenance.Excels
 
             #region Sheet5
 
-            using (var worksheet = workbook.Worksheet(5))
             {
+                var worksheet = workbook.Worksheet(5);
                 // The six headings match the six columns that must all be blank before
                 // ReadInheritedConditionSheet skips a row.
                 SheetNameChecker(worksheet, "継承条件");
@@ -244,8 +244,8 @@ namespace Privizo.MasterMaintenance.Excels
 
             #region Sheet6
 
-            using (var worksheet = workbook.Worksheet(6))
             {
+                var worksheet = workbook.Worksheet(6);
                 // Columns A to E line up with the five fields that ReadMaterialSelectionSheet
                 // reads by column index 1 to 5.
                 SheetNameChecker(worksheet, "材料選択");
@@ -259,8 +259,8 @@ namespace Privizo.MasterMaintenance.Excels
 
             #region Sheet7
 
-            using (var worksheet = workbook.Worksheet(7))
             {
+                var worksheet = workbook.Worksheet(7);
                 // Column A holds the price table line number that a correction refers to. The
                 // reader accepts it as a short or as an empty cell, which becomes 0.
                 SheetNameChecker(worksheet, "補正条件");
@@ -273,8 +273,8 @@ namespace Privizo.MasterMaintenance.Excels
 
             #region Sheet8
 
-            using (var worksheet = workbook.Worksheet(8))
             {
+                var worksheet = workbook.Worksheet(8);
                 // The headings A to AD line up with columns 1 to 30 of ReadUnitPriceTableSheet.
                 // The six aggregate flags at AF to AK are read as columns 32 to 37.
                 SheetNameChecker(worksheet, "単価表");
@@ -319,8 +319,8 @@ namespace Privizo.MasterMaintenance.Excels
 
             #region Sheet9
 
-            using (var worksheet = workbook.Worksheet(9))
             {
+                var worksheet = workbook.Worksheet(9);
                 // Column A holds a price table line number, which is converted to a short when the
                 // sheet is read.
                 SheetNameChecker(worksheet, "支給品費");
@@ -332,8 +332,8 @@ namespace Privizo.MasterMaintenance.Excels
 
             #region Sheet10
 
-            using (var worksheet = workbook.Worksheet(10))
             {
+                var worksheet = workbook.Worksheet(10);
                 // This sheet is required here by position and name, even though
                 // ReadConditionDeploymentSheet also handles a workbook without a sheet of this
                 // name.
@@ -354,8 +354,8 @@ namespace Privizo.MasterMaintenance.Excels
 
             #region Sheet11
 
-            using (var worksheet = workbook.Worksheet(11))
             {
+                var worksheet = workbook.Worksheet(11);
                 // Only the labels in A1 and A2 are compared, and this class never reads this
                 // sheet.
                 SheetNameChecker(worksheet, "バージョン");
@@ -366,8 +366,8 @@ namespace Privizo.MasterMaintenance.Excels
 
             #region Sheet12
 
-            using (var worksheet = workbook.Worksheet(12))
             {
+                var worksheet = workbook.Worksheet(12);
                 // Only the name of the last sheet is checked; none of its cells are compared.
                 SheetNameChecker(worksheet, lastCheckSheetName);
             }
@@ -391,8 +391,8 @@ namespace Privizo.MasterMaintenance.Excels
         {
             // The sheet is looked up by name. This matches the positional sheet 1 because the
             // format check has already confirmed that name at that position.
-            using (var worksheet = workbook.Worksheet("基本情報"))
             {
+                var worksheet = workbook.Worksheet("基本情報");
                 MachineOperationStruct value = new MachineOperationStruct();
                 // Cell(row, column) uses 1-based numbers, so column 2 is the value column B next
                 // to each label that was checked in column A.
@@ -451,8 +451,8 @@ namespace Privizo.MasterMaintenance.Excels
         private void ReadRemarksSheet(XLWorkbook workbook)
         {
             // Rows run from 2 to the last used row; row 1 is the heading row.
-            using (var worksheet = workbook.Worksheet("備考"))
             {
+                var worksheet = workbook.Worksheet("備考");
                 // LastRowUsed is evaluated again on every pass. That is harmless, because the loop
                 // only reads and never changes the sheet.
                 for (int r = 1; r <= worksheet.LastRowUsed().RowNumber(); r++)
@@ -499,8 +499,8 @@ namespace Privizo.MasterMaintenance.Excels
         {
             // Unlike the other readers, this one has no blank-row test. Every row from 2 to the
             // last used row becomes a condition, including rows whose cells are all empty.
-            using (var worksheet = workbook.Worksheet("条件"))
             {
+                var worksheet = workbook.Worksheet("条件");
                 for (int r = 1; r <= worksheet.LastRowUsed().RowNumber(); r++)
                 {
                     if (r == 1) { continue; }
@@ -599,8 +599,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// <param name="workbook"></param>
         private void ReadConditionDisableConditionSheet(XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("非表示条件"))
             {
+                var worksheet = workbook.Worksheet("非表示条件");
                 for (int r = 1; r <= worksheet.LastRowUsed().RowNumber(); r++)
                 {
                     if (r == 1) { continue; }
@@ -637,8 +637,8 @@ namespace Privizo.MasterMaintenance.Excels
         {
             #region Sheet5
 
-            using (var worksheet = workbook.Worksheet("継承条件"))
             {
+                var worksheet = workbook.Worksheet("継承条件");
                 for (int r = 1; r <= worksheet.LastRowUsed().RowNumber(); r++)
                 {
                     if (r == 1) { continue; }
@@ -718,8 +718,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// <param name="workbook"></param>
         private void ReadMaterialSelectionSheet(XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("材料選択"))
             {
+                var worksheet = workbook.Worksheet("材料選択");
                 for (int r = 1; r <= worksheet.LastRowUsed().RowNumber(); r++)
                 {
                     if (r == 1) { continue; }
@@ -772,8 +772,8 @@ namespace Privizo.MasterMaintenance.Excels
         {
             #region Sheet7
 
-            using (var worksheet = workbook.Worksheet("補正条件"))
             {
+                var worksheet = workbook.Worksheet("補正条件");
                 for (int r = 1; r <= worksheet.LastRowUsed().RowNumber(); r++)
                 {
                     if (r == 1) { continue; }
@@ -837,8 +837,8 @@ namespace Privizo.MasterMaintenance.Excels
         {
             // There is no blank-row skip here. Every row up to the last used row must carry the
             // next line number.
-            using (var worksheet = workbook.Worksheet("単価表"))
             {
+                var worksheet = workbook.Worksheet("単価表");
                 // Holds the last expected line number. The comparison below increments it in place
                 // before comparing, so the first data row must be 1.
                 short constitutionSequence = 0;
@@ -1069,8 +1069,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// <param name="workbook"></param>
         private void ReadSuppliedGoodsSelectionSheet(XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("支給品費"))
             {
+                var worksheet = workbook.Worksheet("支給品費");
                 for (int r = 1; r <= worksheet.LastRowUsed().RowNumber(); r++)
                 {
                     // There is no blank-row skip. Every row after the heading becomes an entry,
@@ -1103,8 +1103,8 @@ namespace Privizo.MasterMaintenance.Excels
                 return;
             }
 
-            using (var worksheet = workbook.Worksheet("子代価表条件"))
             {
+                var worksheet = workbook.Worksheet("子代価表条件");
                 // Each row is checked field by field, and a problem adds a message without
                 // skipping the row. One row can therefore add up to four messages and still be
                 // appended.

@@ -51,8 +51,8 @@ namespace Privizo.MasterMaintenance.Excels
                 return false;
             }
 
-            using (var sheet = workbook.Worksheet(1))
             {
+                var sheet = workbook.Worksheet(1);
                 // シート名
                 SheetNameChecker(sheet, "機械運転 - 補正");
 
@@ -71,8 +71,8 @@ namespace Privizo.MasterMaintenance.Excels
                 FormatChecker(sheet.Cell("F3"), "設定値");
             }
 
-            using (var sheet = workbook.Worksheet(2))
             {
+                var sheet = workbook.Worksheet(2);
                 // シート名
                 SheetNameChecker(sheet, "バージョン");
 
@@ -81,8 +81,8 @@ namespace Privizo.MasterMaintenance.Excels
                 FormatChecker(sheet.Cell("A2"), "バージョン");
             }
 
-            using (var sheet = workbook.Worksheet(3))
             {
+                var sheet = workbook.Worksheet(3);
                 // シート名
                 SheetNameChecker(sheet, "Master");
             }
@@ -93,8 +93,8 @@ namespace Privizo.MasterMaintenance.Excels
 
         private void ReadExcel(ClosedXML.Excel.XLWorkbook workbook)
         {
-            using (var sheet = workbook.Worksheet("機械運転 - 補正"))
             {
+                var sheet = workbook.Worksheet("機械運転 - 補正");
                 // The last used cell bounds the read. Every row from 1 down to its row gets the
                 // same number of cells, so blanks become empty fields and the heading and length
                 // rows are included.

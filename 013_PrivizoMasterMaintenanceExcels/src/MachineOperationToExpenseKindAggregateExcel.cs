@@ -50,8 +50,8 @@ namespace Privizo.MasterMaintenance.Excels
                 return false;
             }
 
-            using (var sheet = workbook.Worksheet(1))
             {
+                var sheet = workbook.Worksheet(1);
                 // シート名
                 SheetNameChecker(sheet, "機械運転 - 経費区分集計");
 
@@ -69,8 +69,8 @@ namespace Privizo.MasterMaintenance.Excels
                 FormatChecker(sheet.Cell("E3"), "設定");
             }
 
-            using (var sheet = workbook.Worksheet(2))
             {
+                var sheet = workbook.Worksheet(2);
                 // シート名
                 SheetNameChecker(sheet, "バージョン");
 
@@ -85,15 +85,15 @@ namespace Privizo.MasterMaintenance.Excels
 
         private void ReadExcel(ClosedXML.Excel.XLWorkbook workbook)
         {
-            using (var sheet = workbook.Worksheet("機械運転 - 経費区分集計"))
             {
+                var sheet = workbook.Worksheet("機械運転 - 経費区分集計");
                 // Rows run from 1 to the last used row and columns from 1 to the last used column,
                 // so the heading and length rows are included and blank cells give empty fields.
                 var address = sheet.LastCellUsed().Address;
                 // チェック無 becomes 0 and チェック有 becomes 1, and commas are removed. For example, cells
                 // "M01", "", "チェック無" give M01,,0.
                 this.Rows = sheet.Rows(1, address.RowNumber).Select(
-                    row => string.Join(",", row.Cells(1, address.ColumnNumber).Select(cell => cell.GetValue<string>().Replace("チェック無", "0").Replace("チェック有", "1").Replace(",", ""))));
+                    row => string.Join(",", row.Cells(1, address.ColumnNumber).Select(cell => cell.GetValue<string>().Replace("チェック無", "0").Replace("チェック有", "1").Replace(",", "")))).ToArray();
             }
         }
     }

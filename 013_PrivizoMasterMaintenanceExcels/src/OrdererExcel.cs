@@ -50,8 +50,8 @@ namespace Privizo.MasterMaintenance.Excels
                 return false;
             }
 
-            using (var worksheet = workbook.Worksheet(1))
             {
+                var worksheet = workbook.Worksheet(1);
                 //発注元 シート
                 SheetNameChecker(worksheet, "発注元");
                 //列:A1, 形式:発注元コード
@@ -65,8 +65,8 @@ namespace Privizo.MasterMaintenance.Excels
                 //列:F1, 形式:ライセンス地区
                 FormatChecker(worksheet.Cell("F1"), "ライセンス地区");
             }
-            using (var worksheet = workbook.Worksheet(2))
             {
+                var worksheet = workbook.Worksheet(2);
                 //バージョン　シート
                 SheetNameChecker(worksheet, "バージョン");
                 //列:A1, 形式:名称
@@ -74,8 +74,8 @@ namespace Privizo.MasterMaintenance.Excels
                 //列:A2, 形式:バージョン
                 FormatChecker(worksheet.Cell("A2"), "バージョン");
             }
-            using (var worksheet = workbook.Worksheet(3))
             {
+                var worksheet = workbook.Worksheet(3);
                 //Master　シート
                 SheetNameChecker(worksheet, "Master");
             }
@@ -94,8 +94,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// <param name="workbook">Excelワークブック</param>
         void ReadOrdererSheet(XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("発注元"))
             {
+                var worksheet = workbook.Worksheet("発注元");
                 int GetDefaultStackViewType(int row)
                 {
                     int result;

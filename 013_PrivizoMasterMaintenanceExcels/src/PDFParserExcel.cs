@@ -50,8 +50,8 @@ namespace Privizo.MasterMaintenance.Excels
                 return false;
             }
 
-            using (var worksheet = workbook.Worksheet(1))
             {
+                var worksheet = workbook.Worksheet(1);
                 //PDFパーサー　シート
                 SheetNameChecker(worksheet, "PDFパーサー");
                 //列:A1, 形式:PDFパーサータイプ
@@ -64,8 +64,8 @@ namespace Privizo.MasterMaintenance.Excels
                 FormatChecker(worksheet.Cell("E1"), "発注元");
             }
 
-            using (var worksheet = workbook.Worksheet(2))
             {
+                var worksheet = workbook.Worksheet(2);
                 //バージョン　シート
                 SheetNameChecker(worksheet, "バージョン");
                 //列:A1, 形式:名称
@@ -88,8 +88,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// <param name="workbook">Excelワークブック</param>
         void ReadPDFParserSheet(XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("PDFパーサー"))
             {
+                var worksheet = workbook.Worksheet("PDFパーサー");
                 //Rowは1から
                 for (var RowIdx = 1; RowIdx <= worksheet.LastRowUsed().RowNumber(); RowIdx++)
                 {

@@ -52,8 +52,8 @@ namespace Privizo.MasterMaintenance.Excels
                 return false;
             }
 
-            using (var worksheet = workbook.Worksheet(1))
             {
+                var worksheet = workbook.Worksheet(1);
                 //代価表階層 シート
                 SheetNameChecker(worksheet, "代価表階層");
                 //両方有り
@@ -69,8 +69,8 @@ namespace Privizo.MasterMaintenance.Excels
                 FormatChecker(worksheet.Cell("J1"), "階層構造");
                 FormatChecker(worksheet.Cell("K1"), "階層構造");
             }
-            using (var worksheet = workbook.Worksheet(2))
             {
+                var worksheet = workbook.Worksheet(2);
                 //バージョン　シート
                 SheetNameChecker(worksheet, "バージョン");
                 //列:A1, 形式:名称
@@ -78,8 +78,8 @@ namespace Privizo.MasterMaintenance.Excels
                 //列:A2, 形式:バージョン
                 FormatChecker(worksheet.Cell("A2"), "バージョン");
             }
-            using (var worksheet = workbook.Worksheet(3))
             {
+                var worksheet = workbook.Worksheet(3);
                 //Master　シート
                 SheetNameChecker(worksheet, "Master");
             }
@@ -98,8 +98,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// <param name="workbook">Excelワークブック</param>
         void ReadPriceTableHierarchySheet(XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("代価表階層"))
             {
+                var worksheet = workbook.Worksheet("代価表階層");
                 var DicParent = new Dictionary<long, long>();
                 var DicDisOrder = new Dictionary<long, long>();
 

@@ -52,8 +52,8 @@ namespace Privizo.MasterMaintenance.Excels
                 return false;
             }
 
-            using (var worksheet = workbook.Worksheet(1))
             {
+                var worksheet = workbook.Worksheet(1);
                 //発注元分類 シート
                 SheetNameChecker(worksheet, "発注元分類");
                 //列:A1, 形式:記述1 発注元分類コード
@@ -61,8 +61,8 @@ namespace Privizo.MasterMaintenance.Excels
                 //列:B1, 形式:記述1 発注元分類名称
                 FormatChecker(worksheet.Cell("B1"), "発注元分類名称");
             }
-            using (var worksheet = workbook.Worksheet(2))
             {
+                var worksheet = workbook.Worksheet(2);
                 //バージョン　シート
                 SheetNameChecker(worksheet, "バージョン");
                 //列:A1, 形式:名称
@@ -85,8 +85,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// <param name="workbook">Excelワークブック</param>
         void ReadPriceTableOrdererCategorySheet(XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("発注元分類"))
             {
+                var worksheet = workbook.Worksheet("発注元分類");
                 //Rowは1から
                 for (var RowIdx = 1; RowIdx <= worksheet.LastRowUsed().RowNumber(); RowIdx++)
                 {

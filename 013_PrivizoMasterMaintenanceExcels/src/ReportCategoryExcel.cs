@@ -50,8 +50,8 @@ namespace Privizo.MasterMaintenance.Excels
                 return false;
             }
 
-            using (var worksheet = workbook.Worksheet(1))
             {
+                var worksheet = workbook.Worksheet(1);
                 //帳票分類 シート
                 SheetNameChecker(worksheet, "帳票分類");
                 //列:A1, 形式:記述1 帳票分類コード
@@ -60,8 +60,8 @@ namespace Privizo.MasterMaintenance.Excels
                 FormatChecker(worksheet.Cell("B1"), "帳票分類名称");
             }
 
-            using (var worksheet = workbook.Worksheet(2))
             {
+                var worksheet = workbook.Worksheet(2);
                 //バージョン　シート
                 SheetNameChecker(worksheet, "バージョン");
                 //列:A1, 形式:名称
@@ -84,8 +84,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// <param name="workbook">Excelワークブック</param>
         void ReadReportCategorySheet(XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("帳票分類"))
             {
+                var worksheet = workbook.Worksheet("帳票分類");
                 //Rowは2から
                 for (var RowIdx = 2; RowIdx <= worksheet.LastRowUsed().RowNumber(); RowIdx++)
                 {

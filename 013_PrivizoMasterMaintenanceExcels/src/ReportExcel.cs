@@ -73,23 +73,23 @@ namespace Privizo.MasterMaintenance.Excels
             }
 
             //1.帳票シートチェック
-            using (IXLWorksheet worksheet = workbook.Worksheet(1))
             {
+                IXLWorksheet worksheet = workbook.Worksheet(1);
                 SheetNameChecker(worksheet, "基本情報");
                 FormatChecker(worksheet.Cell("A1"), "帳票コード（内部用）");
                 FormatChecker(worksheet.Cell("A2"), "帳票名称");
             }
 
             //2.帳票構成シートチェック
-            using (IXLWorksheet worksheet = workbook.Worksheet(2))
             {
+                IXLWorksheet worksheet = workbook.Worksheet(2);
                 SheetNameChecker(worksheet, "構成");
                 FormatChecker(worksheet.Cell("A1"), "テンプレートコード");
             }
 
             //3.バージョンシートチェック
-            using (IXLWorksheet worksheet = workbook.Worksheet(3))
             {
+                IXLWorksheet worksheet = workbook.Worksheet(3);
                 SheetNameChecker(worksheet, "バージョン");
                 FormatChecker(worksheet.Cell("A1"), "名称");
                 FormatChecker(worksheet.Cell("A2"), "バージョン");
@@ -109,8 +109,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// <param name="workbook">ワークブック</param>
         private void ReadReportSheet(XLWorkbook workbook)
         {
-            using (IXLWorksheet worksheet = workbook.Worksheet("基本情報"))
             {
+                IXLWorksheet worksheet = workbook.Worksheet("基本情報");
                 var report = new ReportStruct()
                 {
                     ReportCode = worksheet.Cell(1, 2).Value.ToString(),
@@ -126,8 +126,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// <param name="workbook">ワークブック</param>
         private void ReadReportConstitutionSheet(XLWorkbook workbook)
         {
-            using (IXLWorksheet worksheet = workbook.Worksheet("構成"))
             {
+                IXLWorksheet worksheet = workbook.Worksheet("構成");
                 for (int i = 2; i <= worksheet.LastRowUsed().RowNumber(); i++)
                 {
                     ReportDetails.Add(new ReportConstitutionStruct

@@ -65,8 +65,8 @@ namespace Privizo.MasterMaintenance.Excels
             }
 
             //1.帳票テンプレートシートチェック
-            using (IXLWorksheet worksheet = workbook.Worksheet(1))
             {
+                IXLWorksheet worksheet = workbook.Worksheet(1);
                 SheetNameChecker(worksheet, "帳票テンプレート");
                 FormatChecker(worksheet.Cell("A1"), "帳票テンプレートコード");
                 FormatChecker(worksheet.Cell("B1"), "帳票テンプレート名称");
@@ -74,16 +74,16 @@ namespace Privizo.MasterMaintenance.Excels
             }
 
             //2.バージョンシートチェック
-            using (IXLWorksheet worksheet = workbook.Worksheet(2))
             {
+                IXLWorksheet worksheet = workbook.Worksheet(2);
                 SheetNameChecker(worksheet, "バージョン");
                 FormatChecker(worksheet.Cell("A1"), "名称");
                 FormatChecker(worksheet.Cell("A2"), "バージョン");
             }
 
             //3.Masterシートチェック
-            using (IXLWorksheet worksheet = workbook.Worksheet(3))
             {
+                IXLWorksheet worksheet = workbook.Worksheet(3);
                 SheetNameChecker(worksheet, "Master");
             }
 
@@ -101,8 +101,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// <param name="workbook">ワークブック</param>
         private void ReadReportTemplateSheet(XLWorkbook workbook)
         {
-            using (IXLWorksheet worksheet = workbook.Worksheet("帳票テンプレート"))
             {
+                IXLWorksheet worksheet = workbook.Worksheet("帳票テンプレート");
                 //帳票テンプレートシートは、2行からの開始
                 for (int i = 2; i <= worksheet.LastRowUsed().RowNumber(); i++)
                 {

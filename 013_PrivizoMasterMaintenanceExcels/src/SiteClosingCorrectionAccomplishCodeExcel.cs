@@ -65,8 +65,8 @@ namespace Privizo.MasterMaintenance.Excels
             }
 
             //1.達成種別コードシートチェック
-            using (IXLWorksheet worksheet = workbook.Worksheet(1))
             {
+                IXLWorksheet worksheet = workbook.Worksheet(1);
                 SheetNameChecker(worksheet, "達成種別コード");
                 FormatChecker(worksheet.Cell("A1"), "達成種別コード");
                 FormatChecker(worksheet.Cell("B1"), "国土交通省準拠名称");
@@ -74,8 +74,8 @@ namespace Privizo.MasterMaintenance.Excels
             }
 
             //2.バージョンシートチェック
-            using (IXLWorksheet worksheet = workbook.Worksheet(2))
             {
+                IXLWorksheet worksheet = workbook.Worksheet(2);
                 SheetNameChecker(worksheet, "バージョン");
                 FormatChecker(worksheet.Cell("A1"), "名称");
                 FormatChecker(worksheet.Cell("A2"), "バージョン");
@@ -95,8 +95,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// <param name="workbook">ワークブック</param>
         private void ReadSiteClosingCorrectionAccomplishCodeSheet(XLWorkbook workbook)
         {
-            using (IXLWorksheet worksheet = workbook.Worksheet("達成種別コード"))
             {
+                IXLWorksheet worksheet = workbook.Worksheet("達成種別コード");
                 for (int i = 2; i <= worksheet.LastRowUsed().RowNumber(); i++)
                 {
                     var accomplishCode = worksheet.Cell(i, 1).Value.ToString().Trim();

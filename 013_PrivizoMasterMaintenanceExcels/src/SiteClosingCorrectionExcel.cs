@@ -93,8 +93,8 @@ namespace Privizo.MasterMaintenance.Excels
             }
 
             //1.現場閉所区分シートチェック
-            using (IXLWorksheet worksheet = workbook.Worksheet(1))
             {
+                IXLWorksheet worksheet = workbook.Worksheet(1);
                 SheetNameChecker(worksheet, "現場閉所区分");
                 FormatChecker(worksheet.Cell("A1"), "現場閉所区分");
                 FormatChecker(worksheet.Cell("A2"), "市場単価補正表示名称 64文字");
@@ -104,8 +104,8 @@ namespace Privizo.MasterMaintenance.Excels
             }
 
             //2.現場閉所補正シートチェック
-            using (IXLWorksheet worksheet = workbook.Worksheet(2))
             {
+                IXLWorksheet worksheet = workbook.Worksheet(2);
                 SheetNameChecker(worksheet, "現場閉所補正");
 
                 FormatChecker(worksheet.Cell("G1"), "達成種別コード→");
@@ -128,16 +128,16 @@ namespace Privizo.MasterMaintenance.Excels
             }
 
             //3.バージョンシートチェック
-            using (IXLWorksheet worksheet = workbook.Worksheet(3))
             {
+                IXLWorksheet worksheet = workbook.Worksheet(3);
                 SheetNameChecker(worksheet, "バージョン");
                 FormatChecker(worksheet.Cell("A1"), "名称");
                 FormatChecker(worksheet.Cell("A2"), "バージョン");
             }
 
             //4.Masterシートチェック
-            using (IXLWorksheet worksheet = workbook.Worksheet(4))
             {
+                IXLWorksheet worksheet = workbook.Worksheet(4);
                 SheetNameChecker(worksheet, "Master");
             }
 
@@ -176,8 +176,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// <param name="workbook">ワークブック</param>
         private void ReadSiteClosingSectionSheet(XLWorkbook workbook)
         {
-            using (IXLWorksheet worksheet = workbook.Worksheet("現場閉所区分"))
             {
+                IXLWorksheet worksheet = workbook.Worksheet("現場閉所区分");
                 short CorrectionKindSequence()
                 {
                     var section = worksheet.Cell(1, 2).Value.ToString();
@@ -221,7 +221,6 @@ namespace Privizo.MasterMaintenance.Excels
 
             //対象のシート
             IXLWorksheet worksheet = workbook.Worksheet("現場閉所補正");
-            using (worksheet)
             {
                 var lastRowNumber = worksheet.LastRowUsed().RowNumber();
                 var lastColNumber = worksheet.LastColumnUsed().ColumnNumber();

@@ -65,8 +65,8 @@ namespace Privizo.MasterMaintenance.Excels
             }
 
             //1.発注元分類シートチェック
-            using (IXLWorksheet worksheet = workbook.Worksheet(1))
             {
+                IXLWorksheet worksheet = workbook.Worksheet(1);
                 SheetNameChecker(worksheet, "発注元分類");
                 FormatChecker(worksheet.Cell("A1"), "発注元分類コード");
                 FormatChecker(worksheet.Cell("B1"), "発注元分類名称");
@@ -74,16 +74,16 @@ namespace Privizo.MasterMaintenance.Excels
             }
 
             //2.バージョンシートチェック
-            using (IXLWorksheet worksheet = workbook.Worksheet(2))
             {
+                IXLWorksheet worksheet = workbook.Worksheet(2);
                 SheetNameChecker(worksheet, "バージョン");
                 FormatChecker(worksheet.Cell("A1"), "名称");
                 FormatChecker(worksheet.Cell("A2"), "バージョン");
             }
 
             //3.Masterシートチェック
-            using (IXLWorksheet worksheet = workbook.Worksheet(3))
             {
+                IXLWorksheet worksheet = workbook.Worksheet(3);
                 SheetNameChecker(worksheet, "Master");
             }
 
@@ -101,8 +101,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// <param name="workbook">ワークブック</param>
         private void ReadSiteClosingCorrectionOrdererCategorySheet(XLWorkbook workbook)
         {
-            using (IXLWorksheet worksheet = workbook.Worksheet("発注元分類"))
             {
+                IXLWorksheet worksheet = workbook.Worksheet("発注元分類");
                 for (int i = 2; i <= worksheet.LastRowUsed().RowNumber(); i++)
                 {
                     var siteClosingCorrectionOrdererCategoryCode = worksheet.Cell(i, 1).Value.ToString().Trim();

@@ -46,15 +46,15 @@ namespace Privizo.MasterMaintenance.Excels
         private bool IsValidFormat(XLWorkbook workbook)
         {
             if (IsValidSheetCount(workbook, 2) == false) return false;
-            using (var sheet = workbook.Worksheet(1))
             {
+                var sheet = workbook.Worksheet(1);
                 SheetNameChecker(sheet, "積上領域");
                 FormatChecker(sheet.Cell("A1"), "積上領域コード");
                 FormatChecker(sheet.Cell("B1"), "直接工事費");
                 FormatChecker(sheet.Cell("C1"), "積上領域名称");
             }
-            using (var sheet = workbook.Worksheet(2))
             {
+                var sheet = workbook.Worksheet(2);
                 SheetNameChecker(sheet, "バージョン");
                 FormatChecker(sheet.Cell("A1"), "名称");
                 FormatChecker(sheet.Cell("A2"), "バージョン");
@@ -72,8 +72,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// <param name="workbook"></param>
         private void ReadStackAreaSheet(XLWorkbook workbook)
         {
-            using (var sheet = workbook.Worksheet("積上領域"))
             {
+                var sheet = workbook.Worksheet("積上領域");
                 var nodeTable = new Dictionary<long, long>();
                 var sortOrderTable = new Dictionary<long, long>();
 

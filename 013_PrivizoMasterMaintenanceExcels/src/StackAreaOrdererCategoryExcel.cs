@@ -42,14 +42,14 @@ namespace Privizo.MasterMaintenance.Excels
         private bool IsValidFormat(XLWorkbook workbook)
         {
             if (IsValidSheetCount(workbook, 2) == false) return false;
-            using (var sheet = workbook.Worksheet(1))
             {
+                var sheet = workbook.Worksheet(1);
                 SheetNameChecker(sheet, "発注元分類");
                 FormatChecker(sheet.Cell("A1"), "発注元分類コード");
                 FormatChecker(sheet.Cell("B1"), "発注元分類名称");
             }
-            using (var sheet = workbook.Worksheet(2))
             {
+                var sheet = workbook.Worksheet(2);
                 SheetNameChecker(sheet, "バージョン");
                 FormatChecker(sheet.Cell("A1"), "名称");
                 FormatChecker(sheet.Cell("A2"), "バージョン");
@@ -67,8 +67,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// <param name="workbook"></param>
         private void ReadStackAreaOrdererCategorySheet(XLWorkbook workbook)
         {
-            using (var sheet = workbook.Worksheet("発注元分類"))
             {
+                var sheet = workbook.Worksheet("発注元分類");
                 // 行は 2 から
                 for (var row = 1; row <= sheet.LastRowUsed().RowNumber(); row += 1)
                 {

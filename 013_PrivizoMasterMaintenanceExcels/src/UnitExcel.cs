@@ -27,8 +27,8 @@ namespace Privizo.MasterMaintenance.Excels
         {
             using (var workbook = new XLWorkbook(ExcelFilePath.Value))
             {
-                using (var sheet = workbook.Worksheet("単位"))
                 {
+                    var sheet = workbook.Worksheet("単位");
                     if (IsValidFormat(workbook) == false)
                     {
                         throw new Exception(GetFormatErrorString());
@@ -62,19 +62,19 @@ namespace Privizo.MasterMaintenance.Excels
         private bool IsValidFormat(XLWorkbook workbook)
         {
             if (IsValidSheetCount(workbook, 3) == false) return false;
-            using (var sheet = workbook.Worksheet(1))
             {
+                var sheet = workbook.Worksheet(1);
                 SheetNameChecker(sheet, "単位");
                 FormatChecker(sheet.Cell("A1"), "単位");
             }
-            using (var sheet = workbook.Worksheet(2))
             {
+                var sheet = workbook.Worksheet(2);
                 SheetNameChecker(sheet, "バージョン");
                 FormatChecker(sheet.Cell("A1"), "名称");
                 FormatChecker(sheet.Cell("A2"), "バージョン");
             }
-            using (var sheet = workbook.Worksheet(3))
             {
+                var sheet = workbook.Worksheet(3);
                 SheetNameChecker(sheet, "Master");
             }
             if (FormatErrors.Any())

@@ -50,16 +50,16 @@ namespace Privizo.MasterMaintenance.Excels
         private bool IsValidFormat(XLWorkbook workbook)
         {
             if (IsValidSheetCount(workbook, 2) == false) return false;
-            using (var sheet = workbook.Worksheet(1))
             {
+                var sheet = workbook.Worksheet(1);
                 SheetNameChecker(sheet, "単価地区");
                 FormatChecker(sheet.Cell("A1"), "単価地区コード");
                 FormatChecker(sheet.Cell("B1"), "単価地区名称");
                 FormatChecker(sheet.Cell("D1"), "発注元");
             }
 
-            using (var sheet = workbook.Worksheet(2))
             {
+                var sheet = workbook.Worksheet(2);
                 SheetNameChecker(sheet, "バージョン");
                 FormatChecker(sheet.Cell("A1"), "名称");
                 FormatChecker(sheet.Cell("A2"), "バージョン");
@@ -73,8 +73,8 @@ namespace Privizo.MasterMaintenance.Excels
 
         private void ReadUnitPriceDistrictSheet(XLWorkbook workbook)
         {
-            using (var sheet = workbook.Worksheet("単価地区"))
             {
+                var sheet = workbook.Worksheet("単価地区");
                 // 行は 4 から
                 for (var row = 1; row <= sheet.LastRowUsed().RowNumber(); row += 1)
                 {

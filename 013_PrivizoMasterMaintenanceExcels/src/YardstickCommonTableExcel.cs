@@ -59,25 +59,25 @@ namespace Privizo.MasterMaintenance.Excels
         private bool IsValidFormat(XLWorkbook workbook)
         {
             if (IsValidSheetCount(workbook, 4) == false) return false;
-            using (var sheet = workbook.Worksheet(1))
             {
+                var sheet = workbook.Worksheet(1);
                 SheetNameChecker(sheet, "共通表基本情報");
                 FormatChecker(sheet.Cell("A1"), "表コード（内部用）");
                 FormatChecker(sheet.Cell("A2"), "表番");
                 FormatChecker(sheet.Cell("A3"), "表題");
             }
-            using (var sheet = workbook.Worksheet(2))
             {
+                var sheet = workbook.Worksheet(2);
                 SheetNameChecker(sheet, "共通表備考");
                 FormatChecker(sheet.Cell("A1"), "番号");
                 FormatChecker(sheet.Cell("B1"), "備考");
             }
-            using (var sheet = workbook.Worksheet(3))
             {
+                var sheet = workbook.Worksheet(3);
                 SheetNameChecker(sheet, "共通表");
             }
-            using (var sheet = workbook.Worksheet(4))
             {
+                var sheet = workbook.Worksheet(4);
                 SheetNameChecker(sheet, "バージョン");
                 FormatChecker(sheet.Cell("A1"), "名称");
                 FormatChecker(sheet.Cell("A2"), "バージョン");
@@ -91,8 +91,8 @@ namespace Privizo.MasterMaintenance.Excels
 
         private void ReadCommonTableBaseInformationSheet(XLWorkbook workbook)
         {
-            using (var sheet = workbook.Worksheet("共通表基本情報"))
             {
+                var sheet = workbook.Worksheet("共通表基本情報");
                 var item = new YardstickCommonTableStruct();
                 item.CommonTableCode = sheet.Cell(1, 2).Value.ToString();  // 共通表コード
                 item.CommonTableNumber = sheet.Cell(2, 2).Value.ToString(); // 共通表番
@@ -104,8 +104,8 @@ namespace Privizo.MasterMaintenance.Excels
 
         private void ReadCommonTableRemarksSheet(XLWorkbook workbook)
         {
-            using (var sheet = workbook.Worksheet("共通表備考"))
             {
+                var sheet = workbook.Worksheet("共通表備考");
                 // 行は 2 から
                 for (var row = 1; row <= sheet.LastRowUsed().RowNumber(); row += 1)
                 {
@@ -138,8 +138,8 @@ namespace Privizo.MasterMaintenance.Excels
 
         private void ReadCommonTableSheet(XLWorkbook workbook)
         {
-            using (var sheet = workbook.Worksheet("共通表"))
             {
+                var sheet = workbook.Worksheet("共通表");
                 for (var row = 1; row <= sheet.LastRowUsed().RowNumber(); row += 1)
                 {
                     for (var column = 1; column <= sheet.LastColumnUsed().ColumnNumber(); column += 1)

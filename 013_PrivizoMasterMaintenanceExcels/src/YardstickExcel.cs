@@ -583,8 +583,8 @@ namespace Privizo.MasterMaintenance.Excels
 
             // This check addresses sheets by position, while the readers later look them up by
             // name. This step is what pairs each expected name with its place in the workbook.
-            using (var sheet = workbook.Worksheet(1)) // 1つ目のワークシート
             {
+                var sheet = workbook.Worksheet(1);// 1つ目のワークシート
                 this.SheetNameChecker(sheet, "基本情報");                           // シート名
                 // The 基本情報 sheet is a vertical form: labels run down column A, rows 1 to 12, and
                 // the reader takes the values beside them in column B.
@@ -604,15 +604,15 @@ namespace Privizo.MasterMaintenance.Excels
 
             // A two-column list sheet. Row 1 holds the headers checked here, and the reader takes
             // data from row 2 down.
-            using (var sheet = workbook.Worksheet(2)) // 2つ目のワークシート
             {
+                var sheet = workbook.Worksheet(2);// 2つ目のワークシート
                 this.SheetNameChecker(sheet, "備考");                           // シート名
                 this.FormatChecker(sheet.Cell("A1"), "番号");
                 this.FormatChecker(sheet.Cell("B1"), "備考");
             }
 
-            using (var sheet = workbook.Worksheet(3)) // 3つ目のワークシート
             {
+                var sheet = workbook.Worksheet(3);// 3つ目のワークシート
                 this.SheetNameChecker(sheet, "条件");                          　// シート名
                 // Several header strings contain \n, so the cell must hold that exact line break
                 // to match. A header typed on one line differs from the expected text.
@@ -634,8 +634,8 @@ namespace Privizo.MasterMaintenance.Excels
                 this.FormatChecker(sheet.Cell("P1"), "注記");
             }
 
-            using (var sheet = workbook.Worksheet(4)) // 4つ目のワークシート
             {
+                var sheet = workbook.Worksheet(4);// 4つ目のワークシート
                 // Only columns A to C carry headers, matching the three fields the reader takes
                 // from each row.
                 this.SheetNameChecker(sheet, "非表示条件");                      // シート名
@@ -644,8 +644,8 @@ namespace Privizo.MasterMaintenance.Excels
                 this.FormatChecker(sheet.Cell("C1"), "条件式");
             }
 
-            using (var sheet = workbook.Worksheet(5)) // 5つ目のワークシート
             {
+                var sheet = workbook.Worksheet(5);// 5つ目のワークシート
                 this.SheetNameChecker(sheet, "継承条件");                      // シート名
                 // The source code pair comes first, then the destination type, table code and
                 // condition codes, in the column order the reader uses.
@@ -657,8 +657,8 @@ namespace Privizo.MasterMaintenance.Excels
                 this.FormatChecker(sheet.Cell("F1"), "継承先\n条件項目コード");
             }
 
-            using (var sheet = workbook.Worksheet(6)) // 6つ目のワークシート
             {
+                var sheet = workbook.Worksheet(6);// 6つ目のワークシート
                 this.SheetNameChecker(sheet, "材料選択");                      // シート名
                 this.FormatChecker(sheet.Cell("A1"), "条件\nコード");
                 this.FormatChecker(sheet.Cell("B1"), "条件項目\nコード");
@@ -667,8 +667,8 @@ namespace Privizo.MasterMaintenance.Excels
                 this.FormatChecker(sheet.Cell("E1"), "備考");
             }
 
-            using (var sheet = workbook.Worksheet(7)) // 7つ目のワークシート
             {
+                var sheet = workbook.Worksheet(7);// 7つ目のワークシート
                 this.SheetNameChecker(sheet, "補正条件");                      // シート名
                 // Column A holds a 単価表 row number, which the reader parses as a short; the formula
                 // columns B to D are kept as raw text.
@@ -678,8 +678,8 @@ namespace Privizo.MasterMaintenance.Excels
                 this.FormatChecker(sheet.Cell("D1"), "補正値計算式");
             }
 
-            using (var sheet = workbook.Worksheet(8)) // 8つ目のワークシート
             {
+                var sheet = workbook.Worksheet(8);// 8つ目のワークシート
                 // Another vertical form like 基本情報: labels in A1 to A3, with the values read from
                 // column B.
                 this.SheetNameChecker(sheet, "単価表基本情報");                      // シート名
@@ -688,8 +688,8 @@ namespace Privizo.MasterMaintenance.Excels
                 this.FormatChecker(sheet.Cell("A3"), "施工単位");
             }
 
-            using (var sheet = workbook.Worksheet(9)) // 9つ目のワークシート
             {
+                var sheet = workbook.Worksheet(9);// 9つ目のワークシート
                 this.SheetNameChecker(sheet, "単価表");                      // シート名
                 // The widest sheet. It has 35 headed columns from A to AJ, mapped onto
                 // YardstickUnitPriceTableConstitutionStruct and its nested blocks.
@@ -732,15 +732,15 @@ namespace Privizo.MasterMaintenance.Excels
                 this.FormatChecker(sheet.Cell("AJ1"), "集計6\n対象");
             }
 
-            using (var sheet = workbook.Worksheet(10)) // 10つ目のワークシート
             {
+                var sheet = workbook.Worksheet(10);// 10つ目のワークシート
                 this.SheetNameChecker(sheet, "単価表備考");                      // シート名
                 this.FormatChecker(sheet.Cell("A1"), "番号");
                 this.FormatChecker(sheet.Cell("B1"), "備考");
             }
 
-            using (var sheet = workbook.Worksheet(11)) // 11つ目のワークシート
             {
+                var sheet = workbook.Worksheet(11);// 11つ目のワークシート
                 this.SheetNameChecker(sheet, "支給品費");                      // シート名
                 // Column A holds a 単価表 row number, stored as ConstitutionSequence in the
                 // supplied-goods entries.
@@ -749,8 +749,8 @@ namespace Privizo.MasterMaintenance.Excels
                 this.FormatChecker(sheet.Cell("C1"), "支給品費\n選択状態計算式");
             }
 
-            using (var sheet = workbook.Worksheet(12)) // 12つ目のワークシート
             {
+                var sheet = workbook.Worksheet(12);// 12つ目のワークシート
                 // The 子代価表条件 sheet is checked here by position, and its reader also looks for it
                 // by name before reading.
                 this.SheetNameChecker(sheet, "子代価表条件");                      // シート名
@@ -767,8 +767,8 @@ namespace Privizo.MasterMaintenance.Excels
                 this.FormatChecker(sheet.Cell("K1"), "基礎単価\n単価");
             }
 
-            using (var sheet = workbook.Worksheet(13)) // 13つ目のワークシート
             {
+                var sheet = workbook.Worksheet(13);// 13つ目のワークシート
                 // The バージョン sheet is checked for layout only; none of the readers takes values
                 // from it.
                 this.SheetNameChecker(sheet, "バージョン");                      // シート名
@@ -776,8 +776,8 @@ namespace Privizo.MasterMaintenance.Excels
                 this.FormatChecker(sheet.Cell("A2"), "バージョン");
             }
 
-            using (var sheet = workbook.Worksheet(14)) // 14つ目のワークシート
             {
+                var sheet = workbook.Worksheet(14);// 14つ目のワークシート
                 // The last sheet is checked for its name only, with no header cells, and no reader
                 // uses it.
                 this.SheetNameChecker(sheet, "Master");
@@ -802,8 +802,8 @@ namespace Privizo.MasterMaintenance.Excels
         {
             // The sheet is found by name; the format check has already compared this name with the
             // first sheet.
-            using (var sheet = workbook.Worksheet("基本情報"))// 1つ目のワークシートを取得する
             {
+                var sheet = workbook.Worksheet("基本情報");// 1つ目のワークシートを取得する
                 // Cell text is taken as it stands, except for the type row, the rounding formula
                 // and the two dates. PriceTableType is 1 for exactly 農水, 2 for exactly 上水, and 0
                 // for anything else, including an empty cell or extra spaces. B9 and B10 go
@@ -839,8 +839,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// </summary>
         private void ReadRemarksSheet(XLWorkbook workbook)
         {
-            using (var sheet = workbook.Worksheet("備考"))// 2つ目のワークシートを取得する
             {
+                var sheet = workbook.Worksheet("備考");// 2つ目のワークシートを取得する
                 // LastRowUsed is read once per sheet. When only the header is filled, rowsUsed is
                 // 1 and no row is read.
                 var rowsUsed = sheet.LastRowUsed().RowNumber();　// 最終行取得
@@ -892,8 +892,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// </summary>
         private void ReadConditionSheet(XLWorkbook workbook)
         {
-            using (var sheet = workbook.Worksheet("条件"))// 3つ目のワークシートを取得する
             {
+                var sheet = workbook.Worksheet("条件");// 3つ目のワークシートを取得する
                 var rowsUsed = sheet.LastRowUsed().RowNumber();　// 最終行取得
                 for (int i = 1; i <= rowsUsed; i++) // 2行目から最終行まで
                 {
@@ -948,8 +948,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// </summary>
         private void ReadConditionDisableConditionSheet(XLWorkbook workbook)
         {
-            using (var sheet = workbook.Worksheet("非表示条件"))// 4つ目のワークシートを取得する
             {
+                var sheet = workbook.Worksheet("非表示条件");// 4つ目のワークシートを取得する
                 var rowsUsed = sheet.LastRowUsed().RowNumber();　// 最終行取得
                 for (int i = 1; i <= rowsUsed; i++) // 2行目から最終行まで
                 {
@@ -988,8 +988,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// </summary>
         private void ReadInheritedConditionSheet(XLWorkbook workbook)
         {
-            using (var sheet = workbook.Worksheet("継承条件"))// 5つ目のワークシートを取得する
             {
+                var sheet = workbook.Worksheet("継承条件");// 5つ目のワークシートを取得する
                 var rowsUsed = sheet.LastRowUsed().RowNumber();　// 最終行取得
                 for (int i = 1; i <= rowsUsed; i++) // 2行目から最終行まで
                 {
@@ -1034,8 +1034,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// </summary>
         private void ReadMaterialSelectionSheet(XLWorkbook workbook)
         {
-            using (var sheet = workbook.Worksheet("材料選択"))// 6つ目のワークシートを取得する
             {
+                var sheet = workbook.Worksheet("材料選択");// 6つ目のワークシートを取得する
                 var rowsUsed = sheet.LastRowUsed().RowNumber();　// 最終行取得
                 for (int i = 1; i <= rowsUsed; i++) // 2行目から最終行まで
                 {
@@ -1075,8 +1075,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// </summary>
         private void ReadCorrectionConditionSheet(XLWorkbook workbook)
         {
-            using (var sheet = workbook.Worksheet("補正条件"))// 7つ目のワークシートを取得する
             {
+                var sheet = workbook.Worksheet("補正条件");// 7つ目のワークシートを取得する
                 var rowsUsed = sheet.LastRowUsed().RowNumber();　// 最終行取得
                 for (int i = 1; i <= rowsUsed; i++) // 2行目から最終行まで
                 {
@@ -1146,8 +1146,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// </summary>
         private void ReadUnitPriceTableBaseInformationSheet(XLWorkbook workbook)
         {
-            using (var sheet = workbook.Worksheet("単価表基本情報"))// 8つ目のワークシートを取得する
             {
+                var sheet = workbook.Worksheet("単価表基本情報");// 8つ目のワークシートを取得する
                 YardstickUnitPriceTable = new YardstickUnitPriceTableStruct
                 {
                     UnitPriceTableName = sheet.Cell(1, 2).Value.ToString(),                                 // B1 単価表名称
@@ -1170,8 +1170,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// </summary>
         private void ReadUnitPriceTableSheet(XLWorkbook workbook)
         {
-            using (var sheet = workbook.Worksheet("単価表"))// 9つ目のワークシートを取得する
             {
+                var sheet = workbook.Worksheet("単価表");// 9つ目のワークシートを取得する
                 // Holds the last accepted number. It is incremented before each comparison, so row
                 // 2 must hold 1, row 3 must hold 2, and so on.
                 short num = 0;　// 連番チェック用
@@ -1291,8 +1291,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// </summary>
         private void ReadUnitPriceTableRemarksSheet(XLWorkbook workbook)
         {
-            using (var sheet = workbook.Worksheet("単価表備考"))// 10つ目のワークシートを取得する
             {
+                var sheet = workbook.Worksheet("単価表備考");// 10つ目のワークシートを取得する
                 var rowsUsed = sheet.LastRowUsed().RowNumber();　// 最終行取得
                 for (int i = 1; i <= rowsUsed; i++) // 2行目から最終行まで
                 {
@@ -1340,8 +1340,8 @@ namespace Privizo.MasterMaintenance.Excels
         /// </summary>
         private void ReadSuppliedGoodsSelectionSheet(XLWorkbook workbook)
         {
-            using (var sheet = workbook.Worksheet("支給品費"))// 11つ目のワークシートを取得する
             {
+                var sheet = workbook.Worksheet("支給品費");// 11つ目のワークシートを取得する
                 var rowsUsed = sheet.LastRowUsed().RowNumber();　// 最終行取得
                 for (int i = 1; i <= rowsUsed; i++) // 2行目から最終行まで
                 {
@@ -1393,8 +1393,8 @@ namespace Privizo.MasterMaintenance.Excels
                 return;
             }
 
-            using (var sheet = workbook.Worksheet("子代価表条件")) 
             {
+                var sheet = workbook.Worksheet("子代価表条件");
                 var rowsUsed = sheet.LastRowUsed().RowNumber();　// 最終行取得
                 for (int i = 1; i <= rowsUsed; i++) // 2行目から最終行まで
                 {

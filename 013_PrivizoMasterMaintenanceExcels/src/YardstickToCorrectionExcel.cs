@@ -76,8 +76,8 @@ namespace Privizo.MasterMaintenance.Excels
 			}
 
 
-			using (var worksheet = workbook.Worksheet(1))
 			{
+				var worksheet = workbook.Worksheet(1);
 				// The checkers' results are unused here and FormatErrors is tested at the end, so
 				// every wrong sheet name or header is collected before the method decides.
 				this.SheetNameChecker(worksheet, "歩掛 - 補正");
@@ -94,16 +94,16 @@ namespace Privizo.MasterMaintenance.Excels
 				this.FormatChecker(worksheet.Cell("F3"), "設定値");
 			}
 
-			using (var worksheet = workbook.Worksheet(2))
 			{
+				var worksheet = workbook.Worksheet(2);
 				this.SheetNameChecker(worksheet, "バージョン");
 
 				this.FormatChecker(worksheet.Cell("A1"), "名称");
 				this.FormatChecker(worksheet.Cell("A2"), "バージョン");
 			}
 
-			using (var worksheet = workbook.Worksheet(3))
 			{
+				var worksheet = workbook.Worksheet(3);
 				this.SheetNameChecker(worksheet, "Master");
 			}
 
@@ -123,8 +123,8 @@ namespace Privizo.MasterMaintenance.Excels
 		/// <param name="workbook">Excel</param>
 		private void ReadExcel(XLWorkbook workbook)
 		{
-			using (var worksheet = workbook.Worksheet("歩掛 - 補正"))
 			{
+				var worksheet = workbook.Worksheet("歩掛 - 補正");
 				// The last used cell sets both the range of rows and the number of columns read
 				// for every row.
 				var lastCellAddress = worksheet.LastCellUsed().Address;

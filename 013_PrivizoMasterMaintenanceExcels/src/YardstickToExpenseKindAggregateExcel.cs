@@ -76,8 +76,8 @@ namespace Privizo.MasterMaintenance.Excels
 			}
 
 
-			using (var worksheet = workbook.Worksheet(1))
 			{
+				var worksheet = workbook.Worksheet(1);
 				// The checkers' results are unused here and FormatErrors is tested at the end, so
 				// every mismatch is gathered before the method decides.
 				this.SheetNameChecker(worksheet, "歩掛 - 経費区分集計");
@@ -94,8 +94,8 @@ namespace Privizo.MasterMaintenance.Excels
 				this.FormatChecker(worksheet.Cell("E3"), "設定");
 			}
 
-			using (var worksheet = workbook.Worksheet(2))
 			{
+				var worksheet = workbook.Worksheet(2);
 				this.SheetNameChecker(worksheet, "バージョン");
 
 				this.FormatChecker(worksheet.Cell("A1"), "名称");
@@ -118,8 +118,8 @@ namespace Privizo.MasterMaintenance.Excels
 		/// <param name="workbook">Excel</param>
 		private void ReadExcel(XLWorkbook workbook)
 		{
-			using (var worksheet = workbook.Worksheet("歩掛 - 経費区分集計"))
 			{
+				var worksheet = workbook.Worksheet("歩掛 - 経費区分集計");
 				var lastCellAddress = worksheet.LastCellUsed().Address;
 
 				this.Rows = worksheet.Rows(1, lastCellAddress.RowNumber)
@@ -131,7 +131,7 @@ namespace Privizo.MasterMaintenance.Excels
 						return string.Join(",", row.Cells(1, lastCellAddress.ColumnNumber)
 							.Select(cell => cell.GetValue<string>().Replace("チェック無", "0").Replace("チェック有", "1").Replace(",", ""))
 						);
-					});
+					}).ToArray();
 			}
 		}
 		#endregion

@@ -157,8 +157,6 @@ namespace Privizo.MasterMaintenance.Excels.Bases
                         {
                             FileErrors.Add("バージョンが取得できません。");
                         }
-
-                        sheet?.Dispose();
                     }
                     else
                     {
@@ -184,11 +182,11 @@ namespace Privizo.MasterMaintenance.Excels.Bases
         /// <summary>
         /// シート数のチェック
         /// </summary>
-        protected bool IsValidSheetCount(IXLWorkbook book, int correct)
+        protected bool IsValidSheetCount(IXLWorkbook book, int sheetExpected)
         {
-            if (book.Worksheets.Count != correct)
+            if (book.Worksheets.Count != sheetExpected)
             {
-                FormatErrors.Add($"シートの数は{correct}です。");
+                FormatErrors.Add($"シートの数は{sheetExpected}です。");
 
                 return false;
             }
@@ -214,27 +212,8 @@ namespace Privizo.MasterMaintenance.Excels.Bases
                 cell = cell.Worksheet.Cell(cell.Address.RowNumber + offset[0], cell.Address.ColumnNumber + offset[1]);
             }
 
-            // 文字列に「\r」を含む場合は
-            // 改行コードを修正するエクセルファイルを保存
-            if (cell.Value.ToString().Contains("\r"))
-            {
-                cell.Value = cell.Value.ToString().Replace("\r\n", "\r").Replace("\r", "\n");
-
-                try
-                {
-                    cell.Worksheet.Workbook.SaveAs(ExcelFilePath.Value);
-                }
-                catch (Exception ex)
-                {
-                    throw new Exception(
-                        "改行コードの修正に失敗しました。" +
-                        Environment.NewLine +
-                        ex.Message
-                    );
-                }
-            }
-
-            if (!cell.Value.ToString().Contains(correct))
+            // 改行コード「\r\n」「\r」は「\n」とみなして比較する（エクセルファイルは変更しない）
+            if (!cell.Value.ToString().Replace("\r\n", "\r").Replace("\r", "\n").Contains(correct))
             {
                 FormatErrors.Add($"シート「{cell.Worksheet.Name}」のセル{cell.Address.ColumnLetter}{cell.Address.RowNumber.ToString()}は「{correct.Replace("\r", @"\r").Replace("\n", @"\n")}」です。");
             }
@@ -288,29 +267,29 @@ namespace Privizo.MasterMaintenance.Excels.Bases
             switch (input)
             {
                 case "基礎単価":
-                    return (short)BasicUnitPriceType.Basic;
+                    return (short)BasicUnitPriceType.BasicUnitPrice;
                 case "諸雑費（率）":
-                    return (short)BasicUnitPriceType.Discount;
+                    return (short)BasicUnitPriceType.SundryExpenseRate;
                 case "諸雑費（率＋まるめ）":
-                    return (short)BasicUnitPriceType.DiscountRound;
+                    return (short)BasicUnitPriceType.SundryExpenseRateRound;
                 case "諸雑費（まるめ）":
-                    return (short)BasicUnitPriceType.Round;
+                    return (short)BasicUnitPriceType.SundryExpenseRound;
                 case "メモ行":
                     return (short)BasicUnitPriceType.Memo;
                 case "事業損失防止施設費":
                     return (short)BasicUnitPriceType.BusinessLossPrevention;
                 case "仮設費率詳細":
-                    return (short)BasicUnitPriceType.HoldingExpenseDetails;
+                    return (short)BasicUnitPriceType.TemporaryCost;
                 case "損耗費":
-                    return (short)BasicUnitPriceType.Wear;
+                    return (short)BasicUnitPriceType.Loss;
                 case "労務費":
-                    return (short)BasicUnitPriceType.Labor;
+                    return (short)BasicUnitPriceType.LaborCost;
                 case "賃料（機械）":
-                    return (short)BasicUnitPriceType.MachineRent;
+                    return (short)BasicUnitPriceType.RentMachine;
                 case "賃料（材料）":
-                    return (short)BasicUnitPriceType.MaterialRent;
+                    return (short)BasicUnitPriceType.RentMaterial;
                 case "損料":
-                    return (short)BasicUnitPriceType.SubjectToUsage;
+                    return (short)BasicUnitPriceType.MachineLoss;
                 case "材料費":
                     return (short)BasicUnitPriceType.Material;
                 default:

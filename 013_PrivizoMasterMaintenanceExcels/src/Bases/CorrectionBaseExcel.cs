@@ -60,12 +60,12 @@ namespace Privizo.MasterMaintenance.Excels.Bases
                         remarks,
                         string.IsNullOrEmpty(logical) ? "0" : logical
                     );
-                    text.AppendLine(value);
+                    text.Append(value).Append("\r\n");
                 }
             }
-            using (var writeStream = new StreamWriter(CSVFilePath.Value, false))
+            using (var writeStream = new StreamWriter(CSVFilePath.Value, false, Encoding.GetEncoding("Shift_JIS")))
             {
-                // Trim drops the line break that the last AppendLine leaves, so the file does not
+                // Trim drops the line break that the last line leaves, so the file does not
                 // end with an empty line.
                 writeStream.Write(text.ToString().Trim());
             }

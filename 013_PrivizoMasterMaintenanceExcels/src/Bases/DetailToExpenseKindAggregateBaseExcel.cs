@@ -25,7 +25,7 @@ namespace Privizo.MasterMaintenance.Excels.Bases
         protected void ConvertExcelToCSV()
         {
             var header = GetHeader();
-            using (var writeStream = new StreamWriter(CSVFilePath.Value, false))
+            using (var writeStream = new StreamWriter(CSVFilePath.Value, false, System.Text.Encoding.GetEncoding("Shift_JIS")) { NewLine = "\r\n" })
             {
                 var i = 0;
                 foreach (var row in Rows)

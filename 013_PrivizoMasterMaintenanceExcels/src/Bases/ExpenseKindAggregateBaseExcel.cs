@@ -3,12 +3,12 @@
  * value. A derived class must fill Rows before calling ConvertExcelToCSV, since the first row is
  * split by GetHeader into headers that are looked up by column index.
  */
-using Privizo.Common.Csv.Files;
 using Privizo.Elements;
 using Privizo.MasterMaintenance.ExcelVersions;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
 
 namespace Privizo.MasterMaintenance.Excels.Bases
 {
@@ -23,7 +23,7 @@ namespace Privizo.MasterMaintenance.Excels.Bases
         {
             var headers = GetHeader();
             // Passing false overwrites any existing CSV file instead of appending.
-            using (var writer = new StreamWriter(CSVFilePath.Value, false))
+            using (var writer = new StreamWriter(CSVFilePath.Value, false, Encoding.GetEncoding("Shift_JIS")) { NewLine = "\r\n" })
             {
                 var count = 0;
                 foreach (var item in Rows)

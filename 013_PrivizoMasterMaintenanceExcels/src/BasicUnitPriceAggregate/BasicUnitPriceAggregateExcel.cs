@@ -56,8 +56,8 @@ namespace Privizo.MasterMaintenance.Excels.BasicUnitPriceAggregate
             }
 
             // 基礎単価集計分類シートのチェック
-            using (var sheet = workbook.Worksheet(1))
             {
+                var sheet = workbook.Worksheet(1);
                 // シート名チェック
                 SheetNameChecker(sheet, "基礎単価集計分類");
 
@@ -67,8 +67,8 @@ namespace Privizo.MasterMaintenance.Excels.BasicUnitPriceAggregate
             }
 
             // オリジナル基礎単価集計分類シートのチェック
-            using (var sheet = workbook.Worksheet(2))
             {
+                var sheet = workbook.Worksheet(2);
                 // シート名チェック
                 SheetNameChecker(sheet, "オリジナル基礎単価集計分類");
 
@@ -77,8 +77,8 @@ namespace Privizo.MasterMaintenance.Excels.BasicUnitPriceAggregate
             }
 
             // バージョンシートのチェック
-            using (var sheet = workbook.Worksheet(3))
             {
+                var sheet = workbook.Worksheet(3);
                 // シート名チェック
                 SheetNameChecker(sheet, "バージョン");
 
@@ -88,8 +88,8 @@ namespace Privizo.MasterMaintenance.Excels.BasicUnitPriceAggregate
             }
             
             // Masterシートのチェック
-            using (var sheet = workbook.Worksheet(4))
             {
+                var sheet = workbook.Worksheet(4);
                 // シート名チェック
                 SheetNameChecker(sheet, "Master");
             }
@@ -113,8 +113,8 @@ namespace Privizo.MasterMaintenance.Excels.BasicUnitPriceAggregate
             var basicUnitPriceAggregates = new List<BasicUnitPriceAggregateEntity>();
 
             // 「基礎単価集計分類」シート
-            using (var sheet = workbook.Worksheet("基礎単価集計分類"))
             {
+                var sheet = workbook.Worksheet("基礎単価集計分類");
                 for (int i = 2; i <= sheet.LastRowUsed().RowNumber(); i++)
                 {
                     // 基礎単価集計分類コードのチェック
@@ -157,8 +157,8 @@ namespace Privizo.MasterMaintenance.Excels.BasicUnitPriceAggregate
             var originalBasicUnitPricesToAggregates = new List<OriginalBasicUnitPriceToAggregateEntity>();
 
             // 「オリジナル基礎単価集計分類」シート
-            using (var sheet = workbook.Worksheet("オリジナル基礎単価集計分類"))
             {
+                var sheet = workbook.Worksheet("オリジナル基礎単価集計分類");
                 for (int i = 2; i <= sheet.LastRowUsed().RowNumber(); i++)
                 {
                     // 基礎単価集計分類コードのチェック

@@ -58,8 +58,8 @@ namespace Privizo.MasterMaintenance.Excels.BasicUnitPriceMemo
             }
 
             // 基本情報シートのチェック
-            using (var sheet = workbook.Worksheet(1))
             {
+                var sheet = workbook.Worksheet(1);
                 // シート名チェック
                 SheetNameChecker(sheet, "基本情報");
 
@@ -75,8 +75,8 @@ namespace Privizo.MasterMaintenance.Excels.BasicUnitPriceMemo
             }
 
             // バージョンシートのチェック
-            using (var sheet = workbook.Worksheet(2))
             {
+                var sheet = workbook.Worksheet(2);
                 // シート名チェック
                 SheetNameChecker(sheet, "バージョン");
 
@@ -101,8 +101,8 @@ namespace Privizo.MasterMaintenance.Excels.BasicUnitPriceMemo
         /// </summary>
         private void ReadBasicInformationSheet(IXLWorkbook workbook)
         {
-            using (var sheet = workbook.Worksheet("基本情報"))
             {
+                var sheet = workbook.Worksheet("基本情報");
                 string basicUnitPriceCode = sheet.Cell(1, 2).Value.ToString();
                 if (string.IsNullOrEmpty(basicUnitPriceCode))
                 {

@@ -53,8 +53,8 @@ namespace Privizo.MasterMaintenance.Excels.BasicUnitPriceRateDetail
                 return false;
             }
 
-            using (var basicInformationWorksheet = workbook.Worksheet(1))
             {
+                var basicInformationWorksheet = workbook.Worksheet(1);
                 SheetNameChecker(basicInformationWorksheet, "基本情報");
                 FormatChecker(basicInformationWorksheet.Cell("A1"), "基礎単価コード");
                 FormatChecker(basicInformationWorksheet.Cell("A2"), "基礎単価表示コード");
@@ -68,8 +68,8 @@ namespace Privizo.MasterMaintenance.Excels.BasicUnitPriceRateDetail
                 FormatChecker(basicInformationWorksheet.Cell("A10"), "備考");
             }
 
-            using (var rateDetailWorksheet = workbook.Worksheet(2))
             {
+                var rateDetailWorksheet = workbook.Worksheet(2);
                 SheetNameChecker(rateDetailWorksheet, "率詳細");
                 FormatChecker(rateDetailWorksheet.Cell("A1"), "表示用名称");
                 FormatChecker(rateDetailWorksheet.Cell("B1"), "最小値");
@@ -78,15 +78,15 @@ namespace Privizo.MasterMaintenance.Excels.BasicUnitPriceRateDetail
                 FormatChecker(rateDetailWorksheet.Cell("E1"), "率計算式");
             }
 
-            using (var versionWorksheet = workbook.Worksheet(3))
             {
+                var versionWorksheet = workbook.Worksheet(3);
                 SheetNameChecker(versionWorksheet, "バージョン");
                 FormatChecker(versionWorksheet.Cell("A1"), "名称");
                 FormatChecker(versionWorksheet.Cell("A2"), "バージョン");
             }
 
-            using (var masterWorksheet = workbook.Worksheet(4))
             {
+                var masterWorksheet = workbook.Worksheet(4);
                 // Masterシート名チェック
                 SheetNameChecker(masterWorksheet, "Master");
             }
@@ -105,8 +105,8 @@ namespace Privizo.MasterMaintenance.Excels.BasicUnitPriceRateDetail
         /// <param name="workbook">XLWorkbook</param>
         private void ReadBasicInformationSheet(XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("基本情報"))
             {
+                var worksheet = workbook.Worksheet("基本情報");
                 // 基礎単価コードチェック
                 var basicUnitPriceCodeValue = worksheet.Cell(1, 2).Value.ToString();
                 if (string.IsNullOrEmpty(basicUnitPriceCodeValue))
@@ -170,8 +170,8 @@ namespace Privizo.MasterMaintenance.Excels.BasicUnitPriceRateDetail
         /// <param name="workbook">XLWorkbook</param>
         private void ReadRateDetailSheet(XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("率詳細"))
             {
+                var worksheet = workbook.Worksheet("率詳細");
                 // ヘッダー部以外にデータが無かったら空データの設定不備エラー
                 var lastRowNumber = worksheet.LastRowUsed().RowNumber();
                 if (lastRowNumber < 2)
@@ -231,10 +231,10 @@ namespace Privizo.MasterMaintenance.Excels.BasicUnitPriceRateDetail
             switch (value)
             {
                 case "事業損失防止施設費":
-                    basicUnitPriceType = BasicUnitPriceType.BUSINESS_LOSS_PREVENTION_EQUIPMENT;
+                    basicUnitPriceType = BasicUnitPriceType.BusinessLossPrevention;
                     break;
                 case "仮設費率詳細":
-                    basicUnitPriceType = BasicUnitPriceType.OUTBUILDING_RATE_DETAIL;
+                    basicUnitPriceType = BasicUnitPriceType.TemporaryCost;
                     break;
             }
 

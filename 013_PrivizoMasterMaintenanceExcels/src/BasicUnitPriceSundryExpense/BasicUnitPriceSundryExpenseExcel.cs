@@ -52,8 +52,8 @@ namespace Privizo.MasterMaintenance.Excels.BasicUnitPriceSundryExpense
                 return false;
             }
 
-            using (var basicInformationWorksheet = workbook.Worksheet(1))
             {
+                var basicInformationWorksheet = workbook.Worksheet(1);
                 SheetNameChecker(basicInformationWorksheet, "基本情報");
                 FormatChecker(basicInformationWorksheet.Cell("A1"), "基礎単価コード");
                 FormatChecker(basicInformationWorksheet.Cell("A2"), "基礎単価表示コード");
@@ -67,21 +67,21 @@ namespace Privizo.MasterMaintenance.Excels.BasicUnitPriceSundryExpense
                 FormatChecker(basicInformationWorksheet.Cell("A10"), "備考");
             }
 
-            using (var basicInformationWorksheet = workbook.Worksheet(2))
             {
+                var basicInformationWorksheet = workbook.Worksheet(2);
                 SheetNameChecker(basicInformationWorksheet, "率");
                 FormatChecker(basicInformationWorksheet.Cell("A1"), "率");
             }
 
-            using (var versionWorksheet = workbook.Worksheet(3))
             {
+                var versionWorksheet = workbook.Worksheet(3);
                 SheetNameChecker(versionWorksheet, "バージョン");
                 FormatChecker(versionWorksheet.Cell("A1"), "名称");
                 FormatChecker(versionWorksheet.Cell("A2"), "バージョン");
             }
 
-            using (var masterWorksheet = workbook.Worksheet(4))
             {
+                var masterWorksheet = workbook.Worksheet(4);
                 // Masterシート名チェック
                 SheetNameChecker(masterWorksheet, "Master");
             }
@@ -101,8 +101,8 @@ namespace Privizo.MasterMaintenance.Excels.BasicUnitPriceSundryExpense
         /// <returns>基本情報のEntityクラス</returns>
         private BasicInformationEntity ReadBasicInformationSheet(XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("基本情報"))
             {
+                var worksheet = workbook.Worksheet("基本情報");
                 // 基礎単価コードチェック
                 var basicUnitPriceCodeValue = worksheet.Cell(1, 2).Value.ToString();
                 if (string.IsNullOrEmpty(basicUnitPriceCodeValue))
@@ -162,11 +162,11 @@ namespace Privizo.MasterMaintenance.Excels.BasicUnitPriceSundryExpense
         /// <returns>率のEntityクラス</returns>
         private SundryExpenseRateEntity ReadRateSheet(XLWorkbook workbook)
         {
-            using (var worksheet = workbook.Worksheet("率"))
             {
+                var worksheet = workbook.Worksheet("率");
                 var rateCodeValue = worksheet.Cell(1, 2).Value.ToString();
                 // 率に値が設定されていて「基礎単価タイプ」が「諸雑費（まるめ）」だったらエラー
-                if (!string.IsNullOrEmpty(rateCodeValue) && BasicInformation.BasicUnitPriceType.Value == BasicUnitPriceType.SUNDRY_EXPENSE_ROUND)
+                if (!string.IsNullOrEmpty(rateCodeValue) && BasicInformation.BasicUnitPriceType.Value == BasicUnitPriceType.SundryExpenseRound)
                 {
                     DataErrors.Add($"諸雑費（まるめ）に率が設定されています： {worksheet.Name}");
                 }
@@ -178,8 +178,8 @@ namespace Privizo.MasterMaintenance.Excels.BasicUnitPriceSundryExpense
                 }
 
                 // 基礎単価タイプが「諸雑費（率）」または「諸雑費（率＋まるめ）」の場合はEntityを保持する。
-                if (BasicInformation.BasicUnitPriceType.Value == BasicUnitPriceType.SUNDRY_EXPENSE_RATE ||
-                    BasicInformation.BasicUnitPriceType.Value == BasicUnitPriceType.SUNDRY_EXPENSE_RATE_ROUND)
+                if (BasicInformation.BasicUnitPriceType.Value == BasicUnitPriceType.SundryExpenseRate ||
+                    BasicInformation.BasicUnitPriceType.Value == BasicUnitPriceType.SundryExpenseRateRound)
                 {
                     return new SundryExpenseRateEntity(new SundryExpenseRateElement(result));
                 }
@@ -199,13 +199,13 @@ namespace Privizo.MasterMaintenance.Excels.BasicUnitPriceSundryExpense
             switch (value)
             {
                 case "諸雑費（率）":
-                    basicUnitPriceType = BasicUnitPriceType.SUNDRY_EXPENSE_RATE;
+                    basicUnitPriceType = BasicUnitPriceType.SundryExpenseRate;
                     break;
                 case "諸雑費（率＋まるめ）":
-                    basicUnitPriceType = BasicUnitPriceType.SUNDRY_EXPENSE_RATE_ROUND;
+                    basicUnitPriceType = BasicUnitPriceType.SundryExpenseRateRound;
                     break;
                 case "諸雑費（まるめ）":
-                    basicUnitPriceType = BasicUnitPriceType.SUNDRY_EXPENSE_ROUND;
+                    basicUnitPriceType = BasicUnitPriceType.SundryExpenseRound;
                     break;
             }
 

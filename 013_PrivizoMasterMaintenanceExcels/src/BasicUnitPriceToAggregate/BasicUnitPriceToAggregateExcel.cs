@@ -41,22 +41,22 @@ namespace Privizo.MasterMaintenance.Excels.BasicUnitPriceToAggregate
                 return false;
             }
 
-            using (var basicInformationWorksheet = workbook.Worksheet(1))
             {
+                var basicInformationWorksheet = workbook.Worksheet(1);
                 SheetNameChecker(basicInformationWorksheet, "基礎単価集計分類");
                 FormatChecker(basicInformationWorksheet.Cell("A1"), "基礎単価集計分類コード");
                 FormatChecker(basicInformationWorksheet.Cell("B1"), "デフォルト");
             }
 
-            using (var versionWorksheet = workbook.Worksheet(2))
             {
+                var versionWorksheet = workbook.Worksheet(2);
                 SheetNameChecker(versionWorksheet, "バージョン");
                 FormatChecker(versionWorksheet.Cell("A1"), "名称");
                 FormatChecker(versionWorksheet.Cell("A2"), "バージョン");
             }
 
-            using (var masterWorksheet = workbook.Worksheet(3))
             {
+                var masterWorksheet = workbook.Worksheet(3);
                 // Masterシート名チェック
                 SheetNameChecker(masterWorksheet, "Master");
             }
@@ -78,8 +78,8 @@ namespace Privizo.MasterMaintenance.Excels.BasicUnitPriceToAggregate
         {
             var basicUnitPricesToAggregateEntityList = new List<BasicUnitPriceToAggregateEntity>();
 
-            using (var worksheet = workbook.Worksheet("基礎単価集計分類"))
             {
+                var worksheet = workbook.Worksheet("基礎単価集計分類");
                 for (var rowNumber = 2; rowNumber <= worksheet.LastRowUsed().RowNumber(); rowNumber++)
                 {
                     // 基礎単価集計分類コードチェック

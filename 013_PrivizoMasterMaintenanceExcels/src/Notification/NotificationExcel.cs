@@ -67,8 +67,8 @@ namespace Privizo.MasterMaintenance.Excels.Notification
                 return false;
             }
 
-            using (var sheet = workbook.Worksheet(1))
             {
+                var sheet = workbook.Worksheet(1);
                 SheetNameChecker(sheet, "基本情報");
                 FormatChecker(sheet.Cell("A1"), "お知らせコード");
                 FormatChecker(sheet.Cell("A2"), "表示日付");
@@ -77,21 +77,21 @@ namespace Privizo.MasterMaintenance.Excels.Notification
                 FormatChecker(sheet.Cell("A5"), "件名");
             }
 
-            using (var sheet = workbook.Worksheet(2))
             {
+                var sheet = workbook.Worksheet(2);
                 SheetNameChecker(sheet, "内容");
                 FormatChecker(sheet.Cell("A1"), "内容");
             }
 
-            using (var sheet = workbook.Worksheet(3))
             {
+                var sheet = workbook.Worksheet(3);
                 SheetNameChecker(sheet, "バージョン");
                 FormatChecker(sheet.Cell("A1"), "名称");
                 FormatChecker(sheet.Cell("A2"), "バージョン");
             }
 
-            using (var sheet = workbook.Worksheet(4))
             {
+                var sheet = workbook.Worksheet(4);
                 SheetNameChecker(sheet, "Master");
             }
 
@@ -110,8 +110,8 @@ namespace Privizo.MasterMaintenance.Excels.Notification
         /// </summary>
         private bool IsValidData(XLWorkbook workbook)
         {
-            using (var sheet = workbook.Worksheet("基本情報"))
             {
+                var sheet = workbook.Worksheet("基本情報");
                 if (string.IsNullOrEmpty(sheet.Cell(1, 2).Value.ToString()))
                 {
                     DataErrors.Add("お知らせコードを入力してください。");
@@ -153,8 +153,8 @@ namespace Privizo.MasterMaintenance.Excels.Notification
                 }
             }
 
-            using (var sheet = workbook.Worksheet("内容"))
             {
+                var sheet = workbook.Worksheet("内容");
                 StringBuilder sb = new StringBuilder();
                 for (int row = 1; row <= sheet.LastRowUsed().RowNumber(); row++)
                 {
@@ -189,8 +189,8 @@ namespace Privizo.MasterMaintenance.Excels.Notification
         /// </summary>
         private void ReadBasicInformationSheet(XLWorkbook workbook)
         {
-            using (var sheet = workbook.Worksheet("基本情報"))
             {
+                var sheet = workbook.Worksheet("基本情報");
                 BasicInformation = new BasicInformationEntity(
                     sheet.Cell(1, 2).Value.ToString(),
                     DateTime.Parse(sheet.Cell(2, 2).Value.ToString()),
@@ -202,8 +202,8 @@ namespace Privizo.MasterMaintenance.Excels.Notification
 
         private void ReadContentsSheet(XLWorkbook workbook)
         {
-            using (var sheet = workbook.Worksheet("内容"))
             {
+                var sheet = workbook.Worksheet("内容");
                 StringBuilder sb = new StringBuilder();
                 // isFirst places a newline between rows, never before the first or after the last.
                 // Blank rows inside the range still add an empty line, so rows 2 to 4 holding "a",

@@ -65,16 +65,16 @@ namespace Privizo.MasterMaintenance.Excels.OrdererRoundSetting
                 return false;
             }
 
-            using (var sheet = workbook.Worksheet(1))
             {
+                var sheet = workbook.Worksheet(1);
                 SheetNameChecker(sheet, "発注元端数設定");
                 FormatChecker(sheet.Cell("A1"), "端数設定コード");
                 FormatChecker(sheet.Cell("B1"), "端数設定名称");
                 FormatChecker(sheet.Cell("D1"), "発注元");
             }
 
-            using (var sheet = workbook.Worksheet(2))
             {
+                var sheet = workbook.Worksheet(2);
                 SheetNameChecker(sheet, "バージョン");
                 FormatChecker(sheet.Cell("A1"), "名称");
                 FormatChecker(sheet.Cell("A2"), "バージョン");
@@ -92,8 +92,8 @@ namespace Privizo.MasterMaintenance.Excels.OrdererRoundSetting
 
         private void ReadOrdererRoundSettingSheet(XLWorkbook workbook)
         {
-            using (var sheet = workbook.Worksheet("発注元端数設定"))
             {
+                var sheet = workbook.Worksheet("発注元端数設定");
                 List<OrdererRoundSettingEntity> entities = new List<OrdererRoundSettingEntity>();
 
                 for (int row = 1; row <= sheet.LastRowUsed().RowNumber(); row++)

@@ -2,7 +2,6 @@ using ClosedXML.Excel;
 using Privizo.Elements;
 using Privizo.Elements.Bases;
 using Privizo.MasterMaintenance.ExcelVersions;
-using Privizo.MasterMaintenance.ExcelVersions.RoundSettings;
 using Privizo.MasterMaintenance.Excels.Bases;
 using Privizo.MasterMaintenance.Excels.RoundSetting.Entities;
 using Privizo.Types;
@@ -84,8 +83,8 @@ namespace Privizo.MasterMaintenance.Excels.RoundSetting
 			}
 
 			// 1シート目 基本情報
-			using (IXLWorksheet worksheetBasicInformation = workbook.Worksheet(1))
 			{
+				IXLWorksheet worksheetBasicInformation = workbook.Worksheet(1);
 				SheetNameChecker(worksheetBasicInformation, "基本情報");
 				FormatChecker(worksheetBasicInformation.Cell("A1"), "端数設定コード");
 				FormatChecker(worksheetBasicInformation.Cell("A2"), "端数設定名称");
@@ -94,8 +93,8 @@ namespace Privizo.MasterMaintenance.Excels.RoundSetting
 			}
 
 			// 2シート目 内訳
-			using (IXLWorksheet worksheetClassification = workbook.Worksheet(2))
 			{
+				IXLWorksheet worksheetClassification = workbook.Worksheet(2);
 				SheetNameChecker(worksheetClassification, "内訳");
 				FormatChecker(worksheetClassification.Cell("A2"), "分割レベル有無");
 				FormatChecker(worksheetClassification.Cell("A3"), "直接工事費 分割レベル");
@@ -141,8 +140,8 @@ namespace Privizo.MasterMaintenance.Excels.RoundSetting
 			}
 
 			// 3シート目 歩掛
-			using (IXLWorksheet worksheetYardstick = workbook.Worksheet(3))
 			{
+				IXLWorksheet worksheetYardstick = workbook.Worksheet(3);
 				SheetNameChecker(worksheetYardstick, "歩掛");
 				FormatChecker(worksheetYardstick.Cell("A1"), "代価表タイプ");
 				FormatChecker(worksheetYardstick.Cell("D1"), "円止め");
@@ -186,8 +185,8 @@ namespace Privizo.MasterMaintenance.Excels.RoundSetting
 			}
 
 			// 4シート目 機械運転単価表
-			using (IXLWorksheet worksheetMachineOperation = workbook.Worksheet(4))
 			{
+				IXLWorksheet worksheetMachineOperation = workbook.Worksheet(4);
 				SheetNameChecker(worksheetMachineOperation, "機械運転単価表");
 				FormatChecker(worksheetMachineOperation.Cell("A1"), "代価表タイプ");
 				FormatChecker(worksheetMachineOperation.Cell("E1"), "円止め");
@@ -243,8 +242,8 @@ namespace Privizo.MasterMaintenance.Excels.RoundSetting
 			}
 
 			// 5シート目 施工パッケージ
-			using (IXLWorksheet worksheetConstructionPackage = workbook.Worksheet(5))
 			{
+				IXLWorksheet worksheetConstructionPackage = workbook.Worksheet(5);
 				SheetNameChecker(worksheetConstructionPackage, "施工パッケージ");
 				FormatChecker(worksheetConstructionPackage.Cell("B1"), "円止め");
 				FormatChecker(worksheetConstructionPackage.Cell("E1"), "有効数字");
@@ -307,8 +306,8 @@ namespace Privizo.MasterMaintenance.Excels.RoundSetting
 			}
 
 			// 6シート目 市場単価
-			using (IXLWorksheet worksheetMarketUnitPrice = workbook.Worksheet(6))
 			{
+				IXLWorksheet worksheetMarketUnitPrice = workbook.Worksheet(6);
 				SheetNameChecker(worksheetMarketUnitPrice, "市場単価");
 				FormatChecker(worksheetMarketUnitPrice.Cell("B1"), "円止め");
 				FormatChecker(worksheetMarketUnitPrice.Cell("E1"), "有効数字");
@@ -326,8 +325,8 @@ namespace Privizo.MasterMaintenance.Excels.RoundSetting
 			}
 
 			// 7シート目 単価補正
-			using (IXLWorksheet worksheetUnitPriceCorrection = workbook.Worksheet(7))
 			{
+				IXLWorksheet worksheetUnitPriceCorrection = workbook.Worksheet(7);
 				SheetNameChecker(worksheetUnitPriceCorrection, "単価補正");
 				FormatChecker(worksheetUnitPriceCorrection.Cell("B1"), "円止め");
 				FormatChecker(worksheetUnitPriceCorrection.Cell("E1"), "有効数字");
@@ -344,8 +343,8 @@ namespace Privizo.MasterMaintenance.Excels.RoundSetting
 			}
 
 			// 8シート目 その他
-			using (IXLWorksheet worksheetOther = workbook.Worksheet(8))
 			{
+				IXLWorksheet worksheetOther = workbook.Worksheet(8);
 				SheetNameChecker(worksheetOther, "その他");
 				FormatChecker(worksheetOther.Cell("A1"), "1円未満の場合、1円で計上する");
 				FormatChecker(worksheetOther.Cell("A2"), "諸雑費が決まった率の場合、率のみで計算する");
@@ -355,16 +354,16 @@ namespace Privizo.MasterMaintenance.Excels.RoundSetting
 
 
 			// 9シート目 バージョン
-			using (IXLWorksheet worksheetVersion = workbook.Worksheet(9))
 			{
+				IXLWorksheet worksheetVersion = workbook.Worksheet(9);
 				SheetNameChecker(worksheetVersion, "バージョン");
 				FormatChecker(worksheetVersion.Cell("A1"), "名称");
 				FormatChecker(worksheetVersion.Cell("A2"), "バージョン");
 			}
 
 			// 10シート目 Master
-			using (IXLWorksheet worksheetMaster = workbook.Worksheet(10))
 			{
+				IXLWorksheet worksheetMaster = workbook.Worksheet(10);
 				SheetNameChecker(worksheetMaster, "Master");
 			}
 
@@ -384,8 +383,8 @@ namespace Privizo.MasterMaintenance.Excels.RoundSetting
 		/// <returns></returns>
 		private BasicInformationEntity ReadBasicInformationSheet(XLWorkbook workbook)
 		{
-			using (IXLWorksheet worksheet = workbook.Worksheet("基本情報"))
 			{
+				IXLWorksheet worksheet = workbook.Worksheet("基本情報");
 				return new BasicInformationEntity(
 					new RoundSettingCodeElement(worksheet.Cell(1, 2).Value.ToString()),
 					new RoundSettingNameElement(worksheet.Cell(2, 2).Value.ToString()),
@@ -400,8 +399,8 @@ namespace Privizo.MasterMaintenance.Excels.RoundSetting
 		/// </summary>
 		private ClassificationEntity ReadClassificationSheet(XLWorkbook workbook)
 		{
-			using (IXLWorksheet worksheet = workbook.Worksheet("内訳"))
 			{
+				IXLWorksheet worksheet = workbook.Worksheet("内訳");
 				// 分割レベルの読込み
 				bool isDivideLevel = false;
 				if (worksheet.Cell(2, 2).Value.ToString() == "有")
@@ -511,8 +510,8 @@ namespace Privizo.MasterMaintenance.Excels.RoundSetting
 		/// </summary>
 		private YardstickEntity ReadYardstickSheet(XLWorkbook workbook)
 		{
-			using (IXLWorksheet worksheet = workbook.Worksheet("歩掛"))
 			{
+				IXLWorksheet worksheet = workbook.Worksheet("歩掛");
 				// エントリの読込み
 				List<YardstickRoundSettingEntity> yardstickRoundSettings = new List<YardstickRoundSettingEntity>();
 
@@ -583,8 +582,8 @@ namespace Privizo.MasterMaintenance.Excels.RoundSetting
 		/// </summary>
 		private MachineOperationEntity ReadMachineOperationSheet(XLWorkbook workbook)
 		{
-			using (IXLWorksheet worksheet = workbook.Worksheet("機械運転単価表"))
 			{
+				IXLWorksheet worksheet = workbook.Worksheet("機械運転単価表");
 				// エントリの読込み
 				List<MachineOperationRoundSettingEntity> machineOperationRoundSettings = new List<MachineOperationRoundSettingEntity>();
 
@@ -665,8 +664,8 @@ namespace Privizo.MasterMaintenance.Excels.RoundSetting
 		/// </summary>
 		private ConstructionPackageEntity ReadConstructionPackageSheet(XLWorkbook workbook)
 		{
-			using (IXLWorksheet worksheet = workbook.Worksheet("施工パッケージ"))
 			{
+				IXLWorksheet worksheet = workbook.Worksheet("施工パッケージ");
 				// エントリの読込み
 				List<ConstructionPackageRoundSettingEntity> constructionPackageRoundSettings = new List<ConstructionPackageRoundSettingEntity>();
 
@@ -720,8 +719,8 @@ namespace Privizo.MasterMaintenance.Excels.RoundSetting
 		/// </summary>
 		private MarketUnitPriceEntity ReadMarketUnitPriceSheet(XLWorkbook workbook)
 		{
-			using (IXLWorksheet worksheet = workbook.Worksheet("市場単価"))
 			{
+				IXLWorksheet worksheet = workbook.Worksheet("市場単価");
 				// エントリの読込み
 				List<MarketUnitPriceRoundSettingEntity> marketUnitPriceRoundSettings = new List<MarketUnitPriceRoundSettingEntity>();
 
@@ -774,8 +773,8 @@ namespace Privizo.MasterMaintenance.Excels.RoundSetting
 		/// </summary>
 		private UnitPriceCorrectionRoundSettingEntity ReadUnitPriceCorrectionSheet(XLWorkbook workbook)
 		{
-			using (IXLWorksheet worksheet = workbook.Worksheet("単価補正"))
 			{
+				IXLWorksheet worksheet = workbook.Worksheet("単価補正");
 				string category00 = "6";
 				var yenStop = new YenStopEntity(
 					new IsYenStopElement(worksheet.Cell(3, 2).Value.ToString() == "有"),
@@ -806,8 +805,8 @@ namespace Privizo.MasterMaintenance.Excels.RoundSetting
 		/// </summary>
 		private OtherEntity ReadOtherSheet(XLWorkbook workbook)
 		{
-			using (IXLWorksheet worksheet = workbook.Worksheet("その他"))
 			{
+				IXLWorksheet worksheet = workbook.Worksheet("その他");
 				return new OtherEntity(
 					new IsAddUp1YenElement(worksheet.Cell(1, 2).Value.ToString() == "する"),
 					new IsRateOnlyCalculationElement(worksheet.Cell(2, 2).Value.ToString() == "する"),

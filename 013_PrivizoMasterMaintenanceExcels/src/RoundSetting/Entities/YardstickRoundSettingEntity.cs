@@ -1,0 +1,35 @@
+using Privizo.Elements;
+
+namespace Privizo.MasterMaintenance.Excels.RoundSetting.Entities
+{
+    /// <summary>
+    /// 歩掛の端数設定
+    /// </summary>
+    public sealed class YardstickRoundSettingEntity
+    {
+        public CategoryElement Category00 { get; }
+
+        public CategoryElement Category02 { get; }
+
+        public CategoryElement Category03 { get; }
+
+        public CategoryElement Category07 { get; }
+
+        public YenStopEntity YenStop { get; }
+
+        public SignificantDigitsEntity SignificantDigits { get; }
+
+        public RoundEntity Round { get; }
+
+        public YardstickRoundSettingEntity(CategoryElement category00, CategoryElement category02, CategoryElement category03, CategoryElement category07, YenStopEntity yenStop, SignificantDigitsEntity significantDigits, RoundEntity round)
+        {
+            Category00 = category00;
+            Category02 = category02;
+            Category03 = category03;
+            Category07 = category07;
+            YenStop = yenStop;
+            SignificantDigits = significantDigits;
+            Round = round;
+        }
+    }
+}

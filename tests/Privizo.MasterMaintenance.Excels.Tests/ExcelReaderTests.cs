@@ -1,0 +1,80 @@
+using Privizo.MasterMaintenance.Excels.Bases;
+using Privizo.MasterMaintenance.ExcelVersions;
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Xunit;
+
+namespace Privizo.MasterMaintenance.Excels.Tests
+{
+    public class ExcelReaderTests
+    {
+        public static System.Collections.Generic.IEnumerable<object[]> Readers => Book.Readers;
+
+        [Theory]
+        [MemberData(nameof(Readers))]
+        public void ReaderGivesTheDataOfAWellFormedWorkbook(string reader)
+        {
+            var dump = Book.Dump(Book.Read(reader, Book.Write(reader)));
+
+            Assert.All(Book.Expected(reader), value => Assert.Contains(value, dump));
+        }
+
+        [Theory]
+        [InlineData("バージョン | B2=2", "実際のテンプレート：0001_単位 ver.2")]
+        [InlineData("-バージョン", "バージョンシートがありません。")]
+        [InlineData("-Master", "シートの数は3です。")]
+        [InlineData("単位 | A1=単価", "シート「単位」のセルA1は「単位」です。")]
+        [InlineData("単位 | A3= | A4=t", "3行目が空です。")]
+        public void ReaderRejectsAWorkbookOutOfItsLayout(string change, string error)
+        {
+            var ex = Assert.ThrowsAny<Exception>(() => Book.Read("UnitExcel", Book.Write("UnitExcel", change)));
+
+            Assert.Contains(error, ex.Message);
+        }
+
+        [Theory]
+        [InlineData("YardstickPDFConditionExcel", "基本情報 | B2=明日", "更新日の値が不正です：基本情報 B2")]
+        [InlineData("YardstickPDFConditionExcel", "PDF条件 | C2=(", "条件タイトル正規表現が不正です：PDF条件 C2")]
+        public void ReaderNamesTheCellOfAWrongValue(string reader, string change, string error)
+        {
+            var ex = Assert.ThrowsAny<Exception>(() => Book.Read(reader, Book.Write(reader, change)));
+
+            Assert.Contains(error, ex.Message);
+        }
+
+        [Theory]
+        [InlineData("BasicUnitPriceToCorrectionExcel")]
+        [InlineData("BasicUnitPriceToExpenseKindAggregateExcel")]
+        public void CsvForTheLoaderIsShiftJisWithCrLf(string reader)
+        {
+            var excel = (ConvertCSVBaseExcel)Book.Read(reader, Book.Write(reader));
+
+            var bytes = File.ReadAllBytes(excel.CSVFilePath.Value);
+            var text = Encoding.GetEncoding("Shift_JIS").GetString(bytes);
+            Assert.Equal(bytes, Encoding.GetEncoding("Shift_JIS").GetBytes(text));
+            Assert.Contains("\r\n", text);
+            Assert.DoesNotContain("\n", text.Replace("\r\n", ""));
+        }
+
+        [Fact]
+        public void VersionIsReadFromItsTemplate()
+        {
+            var name = new UnitExcelVersion().Name;
+            Book.WriteTemplate(name, "x");
+            try
+            {
+                Assert.True(new UnitExcelVersion().HasError);
+            }
+            finally
+            {
+                Book.WriteTemplate(name, "1");
+            }
+
+            var version = new UnitExcelVersion();
+            Assert.False(version.HasError);
+            Assert.Equal("0001_単位 ver.1", version.DisplayString);
+        }
+    }
+}
