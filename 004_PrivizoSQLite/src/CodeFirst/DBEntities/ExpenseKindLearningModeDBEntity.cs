@@ -1,0 +1,40 @@
+/*
+ * Row of M_ExpenseKindLearningModes in a user store (Entity Framework).
+ */
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+using Privizo.SQLite.CodeFirst.DBEntities.Bases;
+
+namespace Privizo.SQLite.CodeFirst.DBEntities
+{
+    [Table("M_ExpenseKindLearningModes")]
+    public class ExpenseKindLearningModeDBEntity : BaseDBEntity
+    {
+        [Key]
+        [Column(Order = 0)]
+        public string ExpenseKindYear { get; set; }
+
+        [Key]
+        [Column(Order = 1)]
+        public string ExpenseKindMonth { get; set; }
+
+        [Key]
+        [DatabaseGenerated(DatabaseGeneratedOption.None)]
+        [Column(Order = 2)]
+        public short ExpenseKindRevision { get; set; }
+
+        [Key]
+        [Column(Order = 3)]
+        public string ExpenseKindCategoryCode { get; set; }
+
+        [Key]
+        [Column(Order = 4)]
+        public string ExpenseKindCode { get; set; }
+
+        public int Mode { get; set; }
+
+        public int RecommendMode { get; set; }
+
+        public string UpdateDate { get; set; }
+    }
+}
