@@ -82,45 +82,45 @@ namespace Privizo.Common.Format
         }
 
         /// <summary>
-        /// 先頭から見て最初に現れる整数を返します。例 "Upgrade29" は 29、"第12号" は 12。無ければ null。
+        /// 先頭から見て最初に現れる整数（全角数字も）を返します。例 "Upgrade29" は 29、"第１２号" は 12。無ければ null。
         /// </summary>
         public static int? FromTheBeginningNumbers(this string text)
         {
-            var match = Regex.Match(text ?? string.Empty, "[0-9]+");
+            var match = Regex.Match(VBReplaceNarrow(text) ?? string.Empty, "[0-9]+");
             return match.Success && int.TryParse(match.Value, NumberStyles.None, CultureInfo.InvariantCulture, out var value) ? value : (int?)null;
         }
 
         /// <summary>
-        /// 先頭から見て最初に現れる数値（小数を含む）を返します。例 "数量 12.5m" は 12.5。無ければ null。
+        /// 先頭から見て最初に現れる数値（小数を含む、全角数字も）を返します。例 "数量 12.5m" は 12.5。無ければ null。
         /// </summary>
         public static double? FromTheBeginningDoubleNumbers(this string text)
         {
-            var match = Regex.Match(text ?? string.Empty, @"-?[0-9][0-9,]*(\.[0-9]+)?");
+            var match = Regex.Match(VBReplaceNarrow(text) ?? string.Empty, @"-?[0-9][0-9,]*(\.[0-9]+)?");
             return match.Success && double.TryParse(match.Value.Replace(",", string.Empty), NumberStyles.Float, CultureInfo.InvariantCulture, out var value) ? value : (double?)null;
         }
 
         /// <summary>
-        /// 数字だけを取り出します。例 "金額 ¥1,234円" は "1234"。
+        /// 数字だけを（半角で）取り出します。例 "金額 ¥1,234円" は "1234"。
         /// </summary>
         public static string ExtractOnlyTheNumbers(this string text)
         {
-            return Regex.Replace(text ?? string.Empty, "[^0-9]", string.Empty);
+            return Regex.Replace(VBReplaceNarrow(text) ?? string.Empty, "[^0-9]", string.Empty);
         }
 
         /// <summary>
-        /// 数字と英字だけを取り出します。
+        /// 数字と英字だけを（半角で）取り出します。
         /// </summary>
         public static string ExtractOnlyTheNumbersOrAlphabet(this string text)
         {
-            return Regex.Replace(text ?? string.Empty, "[^0-9A-Za-z]", string.Empty);
+            return Regex.Replace(VBReplaceNarrow(text) ?? string.Empty, "[^0-9A-Za-z]", string.Empty);
         }
 
         /// <summary>
-        /// 数字だけを取り除きます。
+        /// 数字（全角も）だけを取り除きます。
         /// </summary>
         public static string RemoveOnlyTheNumbers(this string text)
         {
-            return Regex.Replace(text ?? string.Empty, "[0-9]", string.Empty);
+            return Regex.Replace(text ?? string.Empty, "[0-9０-９]", string.Empty);
         }
 
         /// <summary>
