@@ -57,6 +57,21 @@ namespace Privizo.Common.Calculator.Tests
         }
 
         [Fact]
+        public void EvaluateFormulasStoresResultsOnTheFormulas()
+        {
+            var formulas = new FormulaSet
+            {
+                new PartialFormula("[1]", "[P]*0.1", "{2:3:0}"),
+                new PartialFormula("[2]", "[P]+[1]", "{0}"),
+            };
+            Calculator.Calculators.Calculator.EvaluateFormulas("run([2])", formulas, new Dictionary<string, string> { { "[P]", "12345" } }, true);
+
+            Assert.Equal(2, formulas.Count);
+            Assert.Equal(1234m, formulas.Get("[1]").Result.ToDecimal());
+            Assert.Equal(13579m, formulas.Get("[2]").Result.ToDecimal());
+        }
+
+        [Fact]
         public void ExecutorReportsTheFailingFormulaWithItsPosition()
         {
             var executor = new Executor
