@@ -62,5 +62,26 @@ namespace XMLParserLibrary.Tests
             Assert.Equal("生コンクリート", unitPrice.Name);
             Assert.Equal(15000, unitPrice.UnitPrice.Value);
         }
+
+        [Fact]
+        public void LorrimexKendoKigyotyoDocumentGivesEstimateData()
+        {
+            var parser = new AHPDFXMLParser("lkk.pdf", DataPath("lkk.xml"), AllKinds);
+
+            Assert.Equal(FormatKind.FormatKinds.LORRIMEX_LORRIMEX_DOBOKU_LORRIMEXKENDOKIGYOTYO_2023, parser.FormatKind);
+            Assert.True(parser.ParsePoint > 0);
+            Assert.Equal("県道改良工事", parser.OverViewData.ConstructionName.Value);
+            Assert.Equal(12345000, parser.OverViewData.TotalDesignMoney.Value);
+            Assert.Equal(1234500, parser.OverViewData.TotalConsumptionTax.Value);
+
+            var expense = Assert.Single(parser.Expenses);
+            Assert.Equal(new[] { "週休2日補正", "施工地域", "工事区分" }, expense.ExpenseKindRootConditions.Select(x => x.RootText));
+            Assert.Equal(new int?[] { 7, 3, 31 }, new[] { expense.ConstructionPeriodEndYear.Value, expense.ConstructionPeriodEndMonth.Value, expense.ConstructionPeriodEndDay.Value });
+
+            Assert.Equal(new[] { "道路改良工事", "舗装工", "表層工" }, parser.UchiwakeDatas.Select(x => x.Name));
+            Assert.Equal(new[] { 0, 1, 2 }, parser.UchiwakeDatas.Select(x => x.Level));
+            Assert.Equal("車道部", parser.UchiwakeDatas.ElementAt(1).Standard);
+            Assert.Equal(600000, parser.UchiwakeDatas.Last().Price.Value);
+        }
     }
 }
