@@ -8,7 +8,7 @@ namespace Privizo.Types
     public static class CorrectionTypeExtension
     {
 
-        public static CorrectionType ToCorrectionType(string value)
+        public static CorrectionType ToCorrectionType(this string value)
         {
             switch(value)
             {

@@ -284,7 +284,7 @@ namespace Privizo.MasterMaintenance.Excels
                 case "四捨五入":
                     return RoundMethodType.Round;
                 case "五捨六入":
-                    return RoundMethodType.Shichiji;
+                    return RoundMethodType.Round56;
                 case "切り捨て":
                     return RoundMethodType.Floor;
                 case "切り上げ":
@@ -302,7 +302,7 @@ namespace Privizo.MasterMaintenance.Excels
                 case "四捨五入":
                     return RoundMethodType.Round;
                 case "五捨六入":
-                    return RoundMethodType.Shichiji;
+                    return RoundMethodType.Round56;
                 case "切り捨て":
                     return RoundMethodType.Floor;
                 case "切り上げ":

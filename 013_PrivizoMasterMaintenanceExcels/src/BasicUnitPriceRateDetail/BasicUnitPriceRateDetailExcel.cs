@@ -227,7 +227,7 @@ namespace Privizo.MasterMaintenance.Excels.BasicUnitPriceRateDetail
         /// <returns>BasicUnitPriceType</returns>
         private BasicUnitPriceType ConvertToBasicUnitPriceType(string value)
         {
-            var basicUnitPriceType = BasicUnitPriceType.NONE;
+            var basicUnitPriceType = BasicUnitPriceType.None;
             switch (value)
             {
                 case "事業損失防止施設費":

@@ -195,7 +195,7 @@ namespace Privizo.MasterMaintenance.Excels.BasicUnitPriceSundryExpense
         /// <returns>BasicUnitPriceType</returns>
         private static BasicUnitPriceType ConvertToBasicUnitPriceType(string value)
         {
-            var basicUnitPriceType = BasicUnitPriceType.NONE;
+            var basicUnitPriceType = BasicUnitPriceType.None;
             switch (value)
             {
                 case "諸雑費（率）":
