@@ -4,12 +4,7 @@ using System.Text;
 using MySql.Data.MySqlClient;
 using Dapper;
 using Privizo.MariaDB.Dao.Bases;
-using Privizo.MariaDB.Dao.Criterias;
-using Privizo.MariaDB.Dao.Gateways.Bases;
-using Privizo.MariaDB.Dao.Gateways.Conditions;
-using Privizo.MariaDB.Entities;
 using Privizo.Types;
-using Privizo.MariaDB.Exceptions;
 
 namespace Privizo.MariaDB.Dao
 {

@@ -5,12 +5,7 @@ using System.Text;
 using MySql.Data.MySqlClient;
 using Dapper;
 using Privizo.MariaDB.Dao.Bases;
-using Privizo.MariaDB.Dao.Criterias;
-using Privizo.MariaDB.Dao.Gateways.Bases;
-using Privizo.MariaDB.Dao.Gateways.Conditions;
-using Privizo.MariaDB.Entities;
 using Privizo.Types;
-using Privizo.MariaDB.Exceptions;
 using Privizo.MariaDB.Commons;
 
 namespace Privizo.MariaDB.Dao

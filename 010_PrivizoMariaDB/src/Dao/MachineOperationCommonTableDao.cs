@@ -1,6 +1,4 @@
 using Dapper;
-using Privizo.Extensions.System;
-using Privizo.Extensions.System.Collections.Generic;
 using Privizo.MariaDB.Dao.Bases;
 using Privizo.MariaDB.DBEntities;
 using MySql.Data.MySqlClient;

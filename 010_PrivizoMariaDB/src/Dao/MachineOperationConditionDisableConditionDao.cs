@@ -5,8 +5,6 @@ using System.Text;
 using System.Collections.Generic;
 using Dapper;
 using System.Linq;
-using Privizo.MariaDB.Utils;
-using Privizo.MariaDB.DBEntities.InheritedConditionEntities;
 
 namespace Privizo.MariaDB.Dao
 

@@ -1,0 +1,13 @@
+using System.Data;
+
+namespace Privizo.MariaDB
+{
+    public interface IConnectionFactory
+    {
+        string ConnectionString { get; }
+
+        IDbConnection CreateConnection();
+
+        IDbConnection OpenConnection();
+    }
+}
