@@ -4,23 +4,23 @@
 -- the others carry a unique key over their identifying columns.
 
 CREATE TABLE C_BasicUnitPricesToAggregates (
-  BasicUnitPriceYear VARCHAR(50) NOT NULL,
-  BasicUnitPriceMonth VARCHAR(50) NOT NULL,
+  BasicUnitPriceYear VARCHAR(10) NOT NULL,
+  BasicUnitPriceMonth VARCHAR(10) NOT NULL,
   BasicUnitPriceRevision SMALLINT NOT NULL,
-  BasicUnitPriceCategoryCode VARCHAR(50) NOT NULL,
-  BasicUnitPriceAggregateCategoryCode VARCHAR(50),
+  BasicUnitPriceCategoryCode VARCHAR(64) NOT NULL,
+  BasicUnitPriceAggregateCategoryCode VARCHAR(64),
   DefaultSetting BOOLEAN,
   DisplayOrder BIGINT,
   UNIQUE KEY UK_C_BasicUnitPricesToAggregates (BasicUnitPriceYear, BasicUnitPriceMonth, BasicUnitPriceRevision, BasicUnitPriceCategoryCode, BasicUnitPriceAggregateCategoryCode)
 );
 
 CREATE TABLE C_BasicUnitPricesToCorrections (
-  BasicUnitPriceYear VARCHAR(50) NOT NULL,
-  BasicUnitPriceMonth VARCHAR(50) NOT NULL,
+  BasicUnitPriceYear VARCHAR(10) NOT NULL,
+  BasicUnitPriceMonth VARCHAR(10) NOT NULL,
   BasicUnitPriceRevision SMALLINT NOT NULL,
-  BasicUnitPriceCategoryCode VARCHAR(50) NOT NULL,
-  BasicUnitPriceCode VARCHAR(50) NOT NULL,
-  CorrectionCode VARCHAR(50) NOT NULL,
+  BasicUnitPriceCategoryCode VARCHAR(64) NOT NULL,
+  BasicUnitPriceCode VARCHAR(64) NOT NULL,
+  CorrectionCode VARCHAR(64) NOT NULL,
   DefaultSetting SMALLINT,
   DefaultSettingValue TEXT,
   DefaultInvalidSetting SMALLINT,
@@ -28,306 +28,306 @@ CREATE TABLE C_BasicUnitPricesToCorrections (
 );
 
 CREATE TABLE C_BasicUnitPricesToExpenseKindAggregates (
-  BasicUnitPriceYear VARCHAR(50) NOT NULL,
-  BasicUnitPriceMonth VARCHAR(50) NOT NULL,
+  BasicUnitPriceYear VARCHAR(10) NOT NULL,
+  BasicUnitPriceMonth VARCHAR(10) NOT NULL,
   BasicUnitPriceRevision SMALLINT NOT NULL,
-  BasicUnitPriceCategoryCode VARCHAR(50) NOT NULL,
-  BasicUnitPriceCode VARCHAR(50) NOT NULL,
-  ExpenseKindAggregateCode VARCHAR(50) NOT NULL,
+  BasicUnitPriceCategoryCode VARCHAR(64) NOT NULL,
+  BasicUnitPriceCode VARCHAR(64) NOT NULL,
+  ExpenseKindAggregateCode VARCHAR(64) NOT NULL,
   DefaultSetting SMALLINT,
   UNIQUE KEY UK_C_BasicUnitPricesToExpenseKindAggregates (BasicUnitPriceYear, BasicUnitPriceMonth, BasicUnitPriceRevision, BasicUnitPriceCategoryCode, BasicUnitPriceCode, ExpenseKindAggregateCode)
 );
 
 CREATE TABLE C_ConstructionPackagesToCorrections (
-  ConstructionPackageYear VARCHAR(50) NOT NULL,
-  ConstructionPackageMonth VARCHAR(50) NOT NULL,
+  ConstructionPackageYear VARCHAR(10) NOT NULL,
+  ConstructionPackageMonth VARCHAR(10) NOT NULL,
   ConstructionPackageRevision SMALLINT NOT NULL,
-  ConstructionPackageOrdererCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageStandardCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageCode VARCHAR(50) NOT NULL,
-  CorrectionCode VARCHAR(50) NOT NULL,
+  ConstructionPackageOrdererCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageStandardCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageCode VARCHAR(64) NOT NULL,
+  CorrectionCode VARCHAR(64) NOT NULL,
   DefaultSetting SMALLINT,
   DefaultSettingValue TEXT,
   UNIQUE KEY UK_C_ConstructionPackagesToCorrections (ConstructionPackageYear, ConstructionPackageMonth, ConstructionPackageRevision, ConstructionPackageOrdererCategoryCode, ConstructionPackageStandardCategoryCode, ConstructionPackageCode, CorrectionCode)
 );
 
 CREATE TABLE C_ConstructionPackagesToExpenseKindAggregates (
-  ConstructionPackageYear VARCHAR(50) NOT NULL,
-  ConstructionPackageMonth VARCHAR(50) NOT NULL,
+  ConstructionPackageYear VARCHAR(10) NOT NULL,
+  ConstructionPackageMonth VARCHAR(10) NOT NULL,
   ConstructionPackageRevision SMALLINT NOT NULL,
-  ConstructionPackageOrdererCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageStandardCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageCode VARCHAR(50) NOT NULL,
-  ExpenseKindAggregateCode VARCHAR(50) NOT NULL,
+  ConstructionPackageOrdererCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageStandardCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageCode VARCHAR(64) NOT NULL,
+  ExpenseKindAggregateCode VARCHAR(64) NOT NULL,
   DefaultSetting SMALLINT,
   UNIQUE KEY UK_C_ConstructionPackagesToExpenseKindAggregates (ConstructionPackageYear, ConstructionPackageMonth, ConstructionPackageRevision, ConstructionPackageOrdererCategoryCode, ConstructionPackageStandardCategoryCode, ConstructionPackageCode, ExpenseKindAggregateCode)
 );
 
 CREATE TABLE C_DetailsToCorrections (
-  CorrectionYear VARCHAR(50) NOT NULL,
-  CorrectionMonth VARCHAR(50) NOT NULL,
+  CorrectionYear VARCHAR(10) NOT NULL,
+  CorrectionMonth VARCHAR(10) NOT NULL,
   CorrectionRevision SMALLINT NOT NULL,
-  CorrectionCode VARCHAR(50) NOT NULL,
+  CorrectionCode VARCHAR(64) NOT NULL,
   DefaultSetting SMALLINT,
   DefaultSettingValue TEXT,
   UNIQUE KEY UK_C_DetailsToCorrections (CorrectionYear, CorrectionMonth, CorrectionRevision, CorrectionCode)
 );
 
 CREATE TABLE C_DetailsToExpenseKindAggregates (
-  ExpenseKindAggregateYear VARCHAR(50) NOT NULL,
-  ExpenseKindAggregateMonth VARCHAR(50) NOT NULL,
+  ExpenseKindAggregateYear VARCHAR(10) NOT NULL,
+  ExpenseKindAggregateMonth VARCHAR(10) NOT NULL,
   ExpenseKindAggregateRevision SMALLINT NOT NULL,
-  ExpenseKindAggregateCode VARCHAR(50) NOT NULL,
+  ExpenseKindAggregateCode VARCHAR(64) NOT NULL,
   DefaultSetting SMALLINT,
   UNIQUE KEY UK_C_DetailsToExpenseKindAggregates (ExpenseKindAggregateYear, ExpenseKindAggregateMonth, ExpenseKindAggregateRevision, ExpenseKindAggregateCode)
 );
 
 CREATE TABLE C_ExpenseKindsToExpenseKindAggregates (
-  ExpenseKindYear VARCHAR(50) NOT NULL,
-  ExpenseKindMonth VARCHAR(50) NOT NULL,
+  ExpenseKindYear VARCHAR(10) NOT NULL,
+  ExpenseKindMonth VARCHAR(10) NOT NULL,
   ExpenseKindRevision SMALLINT NOT NULL,
-  ExpenseKindCategoryCode VARCHAR(50) NOT NULL,
-  ExpenseKindCode VARCHAR(50) NOT NULL,
-  ExpenseKindAggregateCode VARCHAR(50) NOT NULL,
+  ExpenseKindCategoryCode VARCHAR(64) NOT NULL,
+  ExpenseKindCode VARCHAR(64) NOT NULL,
+  ExpenseKindAggregateCode VARCHAR(64) NOT NULL,
   UNIQUE KEY UK_C_ExpenseKindsToExpenseKindAggregates (ExpenseKindYear, ExpenseKindMonth, ExpenseKindRevision, ExpenseKindCategoryCode, ExpenseKindCode, ExpenseKindAggregateCode)
 );
 
 CREATE TABLE C_LicenseDistrictsToOrderers (
-  LicenseDistrictCode VARCHAR(50) NOT NULL,
-  OrdererCode VARCHAR(50) NOT NULL,
+  LicenseDistrictCode VARCHAR(64) NOT NULL,
+  OrdererCode VARCHAR(64) NOT NULL,
   UNIQUE KEY UK_C_LicenseDistrictsToOrderers (LicenseDistrictCode, OrdererCode)
 );
 
 CREATE TABLE C_LicensesToLicenseDistricts (
-  ProductKey VARCHAR(50) NOT NULL,
-  LicenseDistrictCode VARCHAR(50) NOT NULL,
+  ProductKey VARCHAR(64) NOT NULL,
+  LicenseDistrictCode VARCHAR(64) NOT NULL,
   UNIQUE KEY UK_C_LicensesToLicenseDistricts (ProductKey, LicenseDistrictCode)
 );
 
 CREATE TABLE C_MachineOperationsToCorrections (
-  MachineOperationYear VARCHAR(50) NOT NULL,
-  MachineOperationMonth VARCHAR(50) NOT NULL,
+  MachineOperationYear VARCHAR(10) NOT NULL,
+  MachineOperationMonth VARCHAR(10) NOT NULL,
   MachineOperationRevision SMALLINT NOT NULL,
-  MachineOperationOrdererCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationStandardCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationCode VARCHAR(50) NOT NULL,
-  CorrectionCode VARCHAR(50) NOT NULL,
+  MachineOperationOrdererCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationStandardCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationCode VARCHAR(64) NOT NULL,
+  CorrectionCode VARCHAR(64) NOT NULL,
   DefaultSetting SMALLINT,
   DefaultSettingValue TEXT,
   UNIQUE KEY UK_C_MachineOperationsToCorrections (MachineOperationYear, MachineOperationMonth, MachineOperationRevision, MachineOperationOrdererCategoryCode, MachineOperationStandardCategoryCode, MachineOperationCode, CorrectionCode)
 );
 
 CREATE TABLE C_MachineOperationsToExpenseKindAggregates (
-  MachineOperationYear VARCHAR(50) NOT NULL,
-  MachineOperationMonth VARCHAR(50) NOT NULL,
+  MachineOperationYear VARCHAR(10) NOT NULL,
+  MachineOperationMonth VARCHAR(10) NOT NULL,
   MachineOperationRevision SMALLINT NOT NULL,
-  MachineOperationOrdererCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationStandardCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationCode VARCHAR(50) NOT NULL,
-  ExpenseKindAggregateCode VARCHAR(50) NOT NULL,
+  MachineOperationOrdererCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationStandardCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationCode VARCHAR(64) NOT NULL,
+  ExpenseKindAggregateCode VARCHAR(64) NOT NULL,
   DefaultSetting SMALLINT,
   UNIQUE KEY UK_C_MachineOperationsToExpenseKindAggregates (MachineOperationYear, MachineOperationMonth, MachineOperationRevision, MachineOperationOrdererCategoryCode, MachineOperationStandardCategoryCode, MachineOperationCode, ExpenseKindAggregateCode)
 );
 
 CREATE TABLE C_NotificationsToLicenses (
-  NotificationCode VARCHAR(50) NOT NULL,
-  ProductKey VARCHAR(50) NOT NULL,
+  NotificationCode VARCHAR(64) NOT NULL,
+  ProductKey VARCHAR(64) NOT NULL,
   UNIQUE KEY UK_C_NotificationsToLicenses (NotificationCode, ProductKey)
 );
 
 CREATE TABLE C_OrderersToPDFParsers (
-  OrdererCode VARCHAR(50) NOT NULL,
+  OrdererCode VARCHAR(64) NOT NULL,
   PDFParserType INT,
   UNIQUE KEY UK_C_OrderersToPDFParsers (OrdererCode, PDFParserType)
 );
 
 CREATE TABLE C_OrderersToRoundSettings (
-  OrdererCode VARCHAR(50) NOT NULL,
-  RoundSettingCode VARCHAR(50) NOT NULL,
+  OrdererCode VARCHAR(64) NOT NULL,
+  RoundSettingCode VARCHAR(64) NOT NULL,
   UNIQUE KEY UK_C_OrderersToRoundSettings (OrdererCode, RoundSettingCode)
 );
 
 CREATE TABLE C_OrderersToUnitPriceDistricts (
-  OrdererCode VARCHAR(50) NOT NULL,
-  UnitPriceDistrictCode VARCHAR(50) NOT NULL,
+  OrdererCode VARCHAR(64) NOT NULL,
+  UnitPriceDistrictCode VARCHAR(64) NOT NULL,
   UNIQUE KEY UK_C_OrderersToUnitPriceDistricts (OrdererCode, UnitPriceDistrictCode)
 );
 
 CREATE TABLE C_OriginalBasicUnitPricesToAggregates (
-  BasicUnitPriceAggregateCategoryCode VARCHAR(50),
+  BasicUnitPriceAggregateCategoryCode VARCHAR(64),
   DefaultSetting BOOLEAN,
   DisplayOrder BIGINT,
   UNIQUE KEY UK_C_OriginalBasicUnitPricesToAggregates (BasicUnitPriceAggregateCategoryCode)
 );
 
 CREATE TABLE C_PriceTableStandardYearsToPriceTableKinds (
-  PriceTableStandardYear VARCHAR(50) NOT NULL,
-  PriceTableStandardMonth VARCHAR(50) NOT NULL,
+  PriceTableStandardYear VARCHAR(10) NOT NULL,
+  PriceTableStandardMonth VARCHAR(10) NOT NULL,
   PriceTableStandardRevision SMALLINT NOT NULL,
-  PriceTableYear VARCHAR(50) NOT NULL,
-  PriceTableMonth VARCHAR(50) NOT NULL,
+  PriceTableYear VARCHAR(10) NOT NULL,
+  PriceTableMonth VARCHAR(10) NOT NULL,
   PriceTableRevision SMALLINT NOT NULL,
-  PriceTableOrdererCategoryCode VARCHAR(50) NOT NULL,
+  PriceTableOrdererCategoryCode VARCHAR(64) NOT NULL,
   UNIQUE KEY UK_C_PriceTableStandardYearsToPriceTableKinds (PriceTableStandardYear, PriceTableStandardMonth, PriceTableStandardRevision, PriceTableYear, PriceTableMonth, PriceTableRevision, PriceTableOrdererCategoryCode)
 );
 
 CREATE TABLE C_UnitPriceKindsToBasicUnitPrices (
-  UnitPriceDistrictCode VARCHAR(50) NOT NULL,
-  UnitPriceYear VARCHAR(50) NOT NULL,
-  UnitPriceMonth VARCHAR(50) NOT NULL,
+  UnitPriceDistrictCode VARCHAR(64) NOT NULL,
+  UnitPriceYear VARCHAR(10) NOT NULL,
+  UnitPriceMonth VARCHAR(10) NOT NULL,
   UnitPriceRevision SMALLINT NOT NULL,
-  BasicUnitPriceYear VARCHAR(50) NOT NULL,
-  BasicUnitPriceMonth VARCHAR(50) NOT NULL,
+  BasicUnitPriceYear VARCHAR(10) NOT NULL,
+  BasicUnitPriceMonth VARCHAR(10) NOT NULL,
   BasicUnitPriceRevision SMALLINT NOT NULL,
-  BasicUnitPriceCategoryCode VARCHAR(50) NOT NULL,
+  BasicUnitPriceCategoryCode VARCHAR(64) NOT NULL,
   Priority SMALLINT,
   UNIQUE KEY UK_C_UnitPriceKindsToBasicUnitPrices (UnitPriceDistrictCode, UnitPriceYear, UnitPriceMonth, UnitPriceRevision, BasicUnitPriceYear, BasicUnitPriceMonth, BasicUnitPriceRevision, BasicUnitPriceCategoryCode)
 );
 
 CREATE TABLE C_UnitPriceKindsToCorrections (
-  UnitPriceDistrictCode VARCHAR(50) NOT NULL,
-  UnitPriceYear VARCHAR(50) NOT NULL,
-  UnitPriceMonth VARCHAR(50) NOT NULL,
+  UnitPriceDistrictCode VARCHAR(64) NOT NULL,
+  UnitPriceYear VARCHAR(10) NOT NULL,
+  UnitPriceMonth VARCHAR(10) NOT NULL,
   UnitPriceRevision SMALLINT NOT NULL,
-  CorrectionYear VARCHAR(50) NOT NULL,
-  CorrectionMonth VARCHAR(50) NOT NULL,
+  CorrectionYear VARCHAR(10) NOT NULL,
+  CorrectionMonth VARCHAR(10) NOT NULL,
   CorrectionRevision SMALLINT NOT NULL,
   UNIQUE KEY UK_C_UnitPriceKindsToCorrections (UnitPriceDistrictCode, UnitPriceYear, UnitPriceMonth, UnitPriceRevision, CorrectionYear, CorrectionMonth, CorrectionRevision)
 );
 
 CREATE TABLE C_UnitPriceKindsToExpenseKindAggregates (
-  UnitPriceDistrictCode VARCHAR(50) NOT NULL,
-  UnitPriceYear VARCHAR(50) NOT NULL,
-  UnitPriceMonth VARCHAR(50) NOT NULL,
+  UnitPriceDistrictCode VARCHAR(64) NOT NULL,
+  UnitPriceYear VARCHAR(10) NOT NULL,
+  UnitPriceMonth VARCHAR(10) NOT NULL,
   UnitPriceRevision SMALLINT NOT NULL,
-  ExpenseKindAggregateYear VARCHAR(50) NOT NULL,
-  ExpenseKindAggregateMonth VARCHAR(50) NOT NULL,
+  ExpenseKindAggregateYear VARCHAR(10) NOT NULL,
+  ExpenseKindAggregateMonth VARCHAR(10) NOT NULL,
   ExpenseKindAggregateRevision SMALLINT NOT NULL,
   UNIQUE KEY UK_C_UnitPriceKindsToExpenseKindAggregates (UnitPriceDistrictCode, UnitPriceYear, UnitPriceMonth, UnitPriceRevision, ExpenseKindAggregateYear, ExpenseKindAggregateMonth, ExpenseKindAggregateRevision)
 );
 
 CREATE TABLE C_UnitPriceKindsToExpenseKinds (
-  UnitPriceDistrictCode VARCHAR(50) NOT NULL,
-  UnitPriceYear VARCHAR(50) NOT NULL,
-  UnitPriceMonth VARCHAR(50) NOT NULL,
+  UnitPriceDistrictCode VARCHAR(64) NOT NULL,
+  UnitPriceYear VARCHAR(10) NOT NULL,
+  UnitPriceMonth VARCHAR(10) NOT NULL,
   UnitPriceRevision SMALLINT NOT NULL,
-  ExpenseKindYear VARCHAR(50) NOT NULL,
-  ExpenseKindMonth VARCHAR(50) NOT NULL,
+  ExpenseKindYear VARCHAR(10) NOT NULL,
+  ExpenseKindMonth VARCHAR(10) NOT NULL,
   ExpenseKindRevision SMALLINT NOT NULL,
-  ExpenseKindCategoryCode VARCHAR(50) NOT NULL,
+  ExpenseKindCategoryCode VARCHAR(64) NOT NULL,
   IsDefault BOOLEAN,
   UNIQUE KEY UK_C_UnitPriceKindsToExpenseKinds (UnitPriceDistrictCode, UnitPriceYear, UnitPriceMonth, UnitPriceRevision, ExpenseKindYear, ExpenseKindMonth, ExpenseKindRevision, ExpenseKindCategoryCode)
 );
 
 CREATE TABLE C_UnitPriceKindsToMachineLosses (
-  UnitPriceDistrictCode VARCHAR(50) NOT NULL,
-  UnitPriceYear VARCHAR(50) NOT NULL,
-  UnitPriceMonth VARCHAR(50) NOT NULL,
+  UnitPriceDistrictCode VARCHAR(64) NOT NULL,
+  UnitPriceYear VARCHAR(10) NOT NULL,
+  UnitPriceMonth VARCHAR(10) NOT NULL,
   UnitPriceRevision SMALLINT NOT NULL,
-  MachineLossYear VARCHAR(50) NOT NULL,
-  MachineLossMonth VARCHAR(50) NOT NULL,
+  MachineLossYear VARCHAR(10) NOT NULL,
+  MachineLossMonth VARCHAR(10) NOT NULL,
   MachineLossRevision SMALLINT NOT NULL,
-  MachineLossCategoryCode VARCHAR(50) NOT NULL,
+  MachineLossCategoryCode VARCHAR(64) NOT NULL,
   UNIQUE KEY UK_C_UnitPriceKindsToMachineLosses (UnitPriceDistrictCode, UnitPriceYear, UnitPriceMonth, UnitPriceRevision, MachineLossYear, MachineLossMonth, MachineLossRevision, MachineLossCategoryCode)
 );
 
 CREATE TABLE C_UnitPriceKindsToPriceTableStandards (
-  UnitPriceDistrictCode VARCHAR(50) NOT NULL,
-  UnitPriceYear VARCHAR(50) NOT NULL,
-  UnitPriceMonth VARCHAR(50) NOT NULL,
+  UnitPriceDistrictCode VARCHAR(64) NOT NULL,
+  UnitPriceYear VARCHAR(10) NOT NULL,
+  UnitPriceMonth VARCHAR(10) NOT NULL,
   UnitPriceRevision SMALLINT NOT NULL,
-  PriceTableStandardYear VARCHAR(50) NOT NULL,
-  PriceTableStandardMonth VARCHAR(50) NOT NULL,
+  PriceTableStandardYear VARCHAR(10) NOT NULL,
+  PriceTableStandardMonth VARCHAR(10) NOT NULL,
   PriceTableStandardRevision SMALLINT NOT NULL,
   IsDefault BOOLEAN,
   UNIQUE KEY UK_C_UnitPriceKindsToPriceTableStandards (UnitPriceDistrictCode, UnitPriceYear, UnitPriceMonth, UnitPriceRevision, PriceTableStandardYear, PriceTableStandardMonth, PriceTableStandardRevision)
 );
 
 CREATE TABLE C_UnitPriceKindsToPriceTables (
-  UnitPriceDistrictCode VARCHAR(50) NOT NULL,
-  UnitPriceYear VARCHAR(50) NOT NULL,
-  UnitPriceMonth VARCHAR(50) NOT NULL,
+  UnitPriceDistrictCode VARCHAR(64) NOT NULL,
+  UnitPriceYear VARCHAR(10) NOT NULL,
+  UnitPriceMonth VARCHAR(10) NOT NULL,
   UnitPriceRevision SMALLINT NOT NULL,
-  PriceTableStandardYear VARCHAR(50) NOT NULL,
-  PriceTableStandardMonth VARCHAR(50) NOT NULL,
+  PriceTableStandardYear VARCHAR(10) NOT NULL,
+  PriceTableStandardMonth VARCHAR(10) NOT NULL,
   PriceTableStandardRevision SMALLINT NOT NULL,
-  PriceTableYear VARCHAR(50) NOT NULL,
-  PriceTableMonth VARCHAR(50) NOT NULL,
+  PriceTableYear VARCHAR(10) NOT NULL,
+  PriceTableMonth VARCHAR(10) NOT NULL,
   PriceTableRevision SMALLINT NOT NULL,
-  PriceTableOrdererCategoryCode VARCHAR(50) NOT NULL,
+  PriceTableOrdererCategoryCode VARCHAR(64) NOT NULL,
   DisplayOrder BIGINT,
   UNIQUE KEY UK_C_UnitPriceKindsToPriceTables (UnitPriceDistrictCode, UnitPriceYear, UnitPriceMonth, UnitPriceRevision, PriceTableStandardYear, PriceTableStandardMonth, PriceTableStandardRevision, PriceTableYear, PriceTableMonth, PriceTableRevision, PriceTableOrdererCategoryCode)
 );
 
 CREATE TABLE C_UnitPriceKindsToReports (
-  UnitPriceDistrictCode VARCHAR(50) NOT NULL,
-  UnitPriceYear VARCHAR(50) NOT NULL,
-  UnitPriceMonth VARCHAR(50) NOT NULL,
+  UnitPriceDistrictCode VARCHAR(64) NOT NULL,
+  UnitPriceYear VARCHAR(10) NOT NULL,
+  UnitPriceMonth VARCHAR(10) NOT NULL,
   UnitPriceRevision SMALLINT NOT NULL,
-  ReportYear VARCHAR(50) NOT NULL,
-  ReportMonth VARCHAR(50) NOT NULL,
+  ReportYear VARCHAR(10) NOT NULL,
+  ReportMonth VARCHAR(10) NOT NULL,
   ReportRevision SMALLINT NOT NULL,
-  ReportCategoryCode VARCHAR(50) NOT NULL,
+  ReportCategoryCode VARCHAR(64) NOT NULL,
   Priority SMALLINT,
   UNIQUE KEY UK_C_UnitPriceKindsToReports (UnitPriceDistrictCode, UnitPriceYear, UnitPriceMonth, UnitPriceRevision, ReportYear, ReportMonth, ReportRevision, ReportCategoryCode)
 );
 
 CREATE TABLE C_UnitPriceKindsToSiteClosingCorrections (
-  UnitPriceDistrictCode VARCHAR(50) NOT NULL,
-  UnitPriceYear VARCHAR(50) NOT NULL,
-  UnitPriceMonth VARCHAR(50) NOT NULL,
+  UnitPriceDistrictCode VARCHAR(64) NOT NULL,
+  UnitPriceYear VARCHAR(10) NOT NULL,
+  UnitPriceMonth VARCHAR(10) NOT NULL,
   UnitPriceRevision SMALLINT NOT NULL,
-  SiteClosingCorrectionYear VARCHAR(50) NOT NULL,
-  SiteClosingCorrectionMonth VARCHAR(50) NOT NULL,
+  SiteClosingCorrectionYear VARCHAR(10) NOT NULL,
+  SiteClosingCorrectionMonth VARCHAR(10) NOT NULL,
   SiteClosingCorrectionRevision SMALLINT NOT NULL,
-  SiteClosingCorrectionOrdererCategoryCode VARCHAR(50) NOT NULL,
+  SiteClosingCorrectionOrdererCategoryCode VARCHAR(64) NOT NULL,
   SiteClosingCorrectionOrdererCategoryName TEXT,
   UNIQUE KEY UK_C_UnitPriceKindsToSiteClosingCorrections (UnitPriceDistrictCode, UnitPriceYear, UnitPriceMonth, UnitPriceRevision, SiteClosingCorrectionYear, SiteClosingCorrectionMonth, SiteClosingCorrectionRevision, SiteClosingCorrectionOrdererCategoryCode)
 );
 
 CREATE TABLE C_UnitPriceKindsToStackAreas (
-  UnitPriceDistrictCode VARCHAR(50) NOT NULL,
-  UnitPriceYear VARCHAR(50) NOT NULL,
-  UnitPriceMonth VARCHAR(50) NOT NULL,
+  UnitPriceDistrictCode VARCHAR(64) NOT NULL,
+  UnitPriceYear VARCHAR(10) NOT NULL,
+  UnitPriceMonth VARCHAR(10) NOT NULL,
   UnitPriceRevision SMALLINT NOT NULL,
-  StackAreaYear VARCHAR(50) NOT NULL,
-  StackAreaMonth VARCHAR(50) NOT NULL,
+  StackAreaYear VARCHAR(10) NOT NULL,
+  StackAreaMonth VARCHAR(10) NOT NULL,
   StackAreaRevision SMALLINT NOT NULL,
-  StackAreaOrdererCategoryCode VARCHAR(50) NOT NULL,
+  StackAreaOrdererCategoryCode VARCHAR(64) NOT NULL,
   UNIQUE KEY UK_C_UnitPriceKindsToStackAreas (UnitPriceDistrictCode, UnitPriceYear, UnitPriceMonth, UnitPriceRevision, StackAreaYear, StackAreaMonth, StackAreaRevision, StackAreaOrdererCategoryCode)
 );
 
 CREATE TABLE C_YardsticksToCorrections (
-  YardstickYear VARCHAR(50) NOT NULL,
-  YardstickMonth VARCHAR(50) NOT NULL,
+  YardstickYear VARCHAR(10) NOT NULL,
+  YardstickMonth VARCHAR(10) NOT NULL,
   YardstickRevision SMALLINT NOT NULL,
-  YardstickOrdererCategoryCode VARCHAR(50) NOT NULL,
-  YardstickStandardCategoryCode VARCHAR(50) NOT NULL,
-  YardstickCode VARCHAR(50) NOT NULL,
-  CorrectionCode VARCHAR(50) NOT NULL,
+  YardstickOrdererCategoryCode VARCHAR(64) NOT NULL,
+  YardstickStandardCategoryCode VARCHAR(64) NOT NULL,
+  YardstickCode VARCHAR(64) NOT NULL,
+  CorrectionCode VARCHAR(64) NOT NULL,
   DefaultSetting SMALLINT,
   DefaultSettingValue TEXT,
   UNIQUE KEY UK_C_YardsticksToCorrections (YardstickYear, YardstickMonth, YardstickRevision, YardstickOrdererCategoryCode, YardstickStandardCategoryCode, YardstickCode, CorrectionCode)
 );
 
 CREATE TABLE C_YardsticksToExpenseKindAggregates (
-  YardstickYear VARCHAR(50) NOT NULL,
-  YardstickMonth VARCHAR(50) NOT NULL,
+  YardstickYear VARCHAR(10) NOT NULL,
+  YardstickMonth VARCHAR(10) NOT NULL,
   YardstickRevision SMALLINT NOT NULL,
-  YardstickOrdererCategoryCode VARCHAR(50) NOT NULL,
-  YardstickStandardCategoryCode VARCHAR(50) NOT NULL,
-  YardstickCode VARCHAR(50) NOT NULL,
-  ExpenseKindAggregateCode VARCHAR(50) NOT NULL,
+  YardstickOrdererCategoryCode VARCHAR(64) NOT NULL,
+  YardstickStandardCategoryCode VARCHAR(64) NOT NULL,
+  YardstickCode VARCHAR(64) NOT NULL,
+  ExpenseKindAggregateCode VARCHAR(64) NOT NULL,
   DefaultSetting SMALLINT,
   UNIQUE KEY UK_C_YardsticksToExpenseKindAggregates (YardstickYear, YardstickMonth, YardstickRevision, YardstickOrdererCategoryCode, YardstickStandardCategoryCode, YardstickCode, ExpenseKindAggregateCode)
 );
 
 CREATE TABLE M_BasicUnitPriceAdditionRates (
-  BasicUnitPriceYear VARCHAR(50) NOT NULL,
-  BasicUnitPriceMonth VARCHAR(50) NOT NULL,
+  BasicUnitPriceYear VARCHAR(10) NOT NULL,
+  BasicUnitPriceMonth VARCHAR(10) NOT NULL,
   BasicUnitPriceRevision SMALLINT NOT NULL,
-  BasicUnitPriceCategoryCode VARCHAR(50) NOT NULL,
-  BasicUnitPriceCode VARCHAR(50) NOT NULL,
+  BasicUnitPriceCategoryCode VARCHAR(64) NOT NULL,
+  BasicUnitPriceCode VARCHAR(64) NOT NULL,
   BasicUnitPriceSequence SMALLINT NOT NULL,
   AdditionSymbol TEXT,
   AdditionName TEXT,
@@ -339,7 +339,7 @@ CREATE TABLE M_BasicUnitPriceAdditionRates (
 );
 
 CREATE TABLE M_BasicUnitPriceAggregates (
-  BasicUnitPriceAggregateCategoryCode VARCHAR(50),
+  BasicUnitPriceAggregateCategoryCode VARCHAR(64),
   BasicUnitPriceAggregateCategoryName TEXT,
   BasicUnitPriceType SMALLINT,
   DisplayOrder BIGINT,
@@ -350,10 +350,10 @@ CREATE TABLE M_BasicUnitPriceAggregates (
 );
 
 CREATE TABLE M_BasicUnitPriceCategories (
-  BasicUnitPriceYear VARCHAR(50) NOT NULL,
-  BasicUnitPriceMonth VARCHAR(50) NOT NULL,
+  BasicUnitPriceYear VARCHAR(10) NOT NULL,
+  BasicUnitPriceMonth VARCHAR(10) NOT NULL,
   BasicUnitPriceRevision SMALLINT NOT NULL,
-  BasicUnitPriceCategoryCode VARCHAR(50) NOT NULL,
+  BasicUnitPriceCategoryCode VARCHAR(64) NOT NULL,
   BasicUnitPriceCategoryName TEXT,
   DisplayOrder BIGINT,
   Enabled BOOLEAN,
@@ -363,11 +363,11 @@ CREATE TABLE M_BasicUnitPriceCategories (
 );
 
 CREATE TABLE M_BasicUnitPriceCoefficients (
-  BasicUnitPriceYear VARCHAR(50) NOT NULL,
-  BasicUnitPriceMonth VARCHAR(50) NOT NULL,
+  BasicUnitPriceYear VARCHAR(10) NOT NULL,
+  BasicUnitPriceMonth VARCHAR(10) NOT NULL,
   BasicUnitPriceRevision SMALLINT NOT NULL,
-  BasicUnitPriceCategoryCode VARCHAR(50) NOT NULL,
-  BasicUnitPriceCode VARCHAR(50) NOT NULL,
+  BasicUnitPriceCategoryCode VARCHAR(64) NOT NULL,
+  BasicUnitPriceCode VARCHAR(64) NOT NULL,
   BasicUnitPriceSequence SMALLINT NOT NULL,
   CoefficientSymbol TEXT,
   CoefficientName TEXT,
@@ -379,11 +379,11 @@ CREATE TABLE M_BasicUnitPriceCoefficients (
 );
 
 CREATE TABLE M_BasicUnitPriceDetails (
-  BasicUnitPriceYear VARCHAR(50) NOT NULL,
-  BasicUnitPriceMonth VARCHAR(50) NOT NULL,
+  BasicUnitPriceYear VARCHAR(10) NOT NULL,
+  BasicUnitPriceMonth VARCHAR(10) NOT NULL,
   BasicUnitPriceRevision SMALLINT NOT NULL,
-  BasicUnitPriceCategoryCode VARCHAR(50) NOT NULL,
-  BasicUnitPriceCode VARCHAR(50) NOT NULL,
+  BasicUnitPriceCategoryCode VARCHAR(64) NOT NULL,
+  BasicUnitPriceCode VARCHAR(64) NOT NULL,
   BasicUnitPriceSequence SMALLINT NOT NULL,
   BasicUnitPriceType SMALLINT,
   Unit TEXT,
@@ -401,16 +401,16 @@ CREATE TABLE M_BasicUnitPriceDetails (
 );
 
 CREATE TABLE M_BasicUnitPriceHierarchies (
-  BasicUnitPriceYear VARCHAR(50) NOT NULL,
-  BasicUnitPriceMonth VARCHAR(50) NOT NULL,
+  BasicUnitPriceYear VARCHAR(10) NOT NULL,
+  BasicUnitPriceMonth VARCHAR(10) NOT NULL,
   BasicUnitPriceRevision SMALLINT NOT NULL,
-  BasicUnitPriceCategoryCode VARCHAR(50) NOT NULL,
+  BasicUnitPriceCategoryCode VARCHAR(64) NOT NULL,
   Node BIGINT,
   ParentNode BIGINT,
   ElementType SMALLINT,
-  CategoryCode VARCHAR(50),
+  CategoryCode VARCHAR(64),
   CategoryName TEXT,
-  BasicUnitPriceCode VARCHAR(50),
+  BasicUnitPriceCode VARCHAR(64),
   DisplayOrder BIGINT,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -419,11 +419,11 @@ CREATE TABLE M_BasicUnitPriceHierarchies (
 );
 
 CREATE TABLE M_BasicUnitPriceRoundSettings (
-  BasicUnitPriceYear VARCHAR(50) NOT NULL,
-  BasicUnitPriceMonth VARCHAR(50) NOT NULL,
+  BasicUnitPriceYear VARCHAR(10) NOT NULL,
+  BasicUnitPriceMonth VARCHAR(10) NOT NULL,
   BasicUnitPriceRevision SMALLINT NOT NULL,
-  BasicUnitPriceCategoryCode VARCHAR(50) NOT NULL,
-  BasicUnitPriceCode VARCHAR(50) NOT NULL,
+  BasicUnitPriceCategoryCode VARCHAR(64) NOT NULL,
+  BasicUnitPriceCode VARCHAR(64) NOT NULL,
   IsYenStop INT,
   YenStopLength INT,
   YenStopMethod INT,
@@ -439,13 +439,13 @@ CREATE TABLE M_BasicUnitPriceRoundSettings (
 );
 
 CREATE TABLE M_BasicUnitPriceUnitConversions (
-  BasicUnitPriceYear VARCHAR(50) NOT NULL,
-  BasicUnitPriceMonth VARCHAR(50) NOT NULL,
+  BasicUnitPriceYear VARCHAR(10) NOT NULL,
+  BasicUnitPriceMonth VARCHAR(10) NOT NULL,
   BasicUnitPriceRevision SMALLINT NOT NULL,
-  BasicUnitPriceCategoryCode VARCHAR(50) NOT NULL,
-  BasicUnitPriceCode VARCHAR(50) NOT NULL,
+  BasicUnitPriceCategoryCode VARCHAR(64) NOT NULL,
+  BasicUnitPriceCode VARCHAR(64) NOT NULL,
   BasicUnitPriceUnitSequence SMALLINT NOT NULL,
-  Unit VARCHAR(50),
+  Unit VARCHAR(64),
   Factor DECIMAL(38,10),
   RoundFormula TEXT,
   Enabled BOOLEAN,
@@ -455,8 +455,8 @@ CREATE TABLE M_BasicUnitPriceUnitConversions (
 );
 
 CREATE TABLE M_BasicUnitPriceYears (
-  BasicUnitPriceYear VARCHAR(50) NOT NULL,
-  BasicUnitPriceMonth VARCHAR(50) NOT NULL,
+  BasicUnitPriceYear VARCHAR(10) NOT NULL,
+  BasicUnitPriceMonth VARCHAR(10) NOT NULL,
   BasicUnitPriceRevision SMALLINT NOT NULL,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -465,11 +465,11 @@ CREATE TABLE M_BasicUnitPriceYears (
 );
 
 CREATE TABLE M_BasicUnitPrices (
-  BasicUnitPriceYear VARCHAR(50) NOT NULL,
-  BasicUnitPriceMonth VARCHAR(50) NOT NULL,
+  BasicUnitPriceYear VARCHAR(10) NOT NULL,
+  BasicUnitPriceMonth VARCHAR(10) NOT NULL,
   BasicUnitPriceRevision SMALLINT NOT NULL,
-  BasicUnitPriceCategoryCode VARCHAR(50) NOT NULL,
-  BasicUnitPriceCode VARCHAR(50) NOT NULL,
+  BasicUnitPriceCategoryCode VARCHAR(64) NOT NULL,
+  BasicUnitPriceCode VARCHAR(64) NOT NULL,
   BasicUnitPriceDisplayCode TEXT,
   BasicUnitPriceName TEXT,
   BasicUnitPriceNameKana TEXT,
@@ -484,11 +484,11 @@ CREATE TABLE M_BasicUnitPrices (
 );
 
 CREATE TABLE M_CRIBasicUnitPriceCategories1 (
-  CRIBasicUnitPriceYear VARCHAR(50) NOT NULL,
-  CRIBasicUnitPriceMonth VARCHAR(50) NOT NULL,
+  CRIBasicUnitPriceYear VARCHAR(10) NOT NULL,
+  CRIBasicUnitPriceMonth VARCHAR(10) NOT NULL,
   CRIBasicUnitPriceRevision SMALLINT NOT NULL,
-  CRIBasicUnitPriceDistrictCode VARCHAR(50) NOT NULL,
-  CRICategory1Code VARCHAR(50) NOT NULL,
+  CRIBasicUnitPriceDistrictCode VARCHAR(64) NOT NULL,
+  CRICategory1Code VARCHAR(64) NOT NULL,
   CRICategory1Name TEXT,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -497,12 +497,12 @@ CREATE TABLE M_CRIBasicUnitPriceCategories1 (
 );
 
 CREATE TABLE M_CRIBasicUnitPriceCategories2 (
-  CRIBasicUnitPriceYear VARCHAR(50) NOT NULL,
-  CRIBasicUnitPriceMonth VARCHAR(50) NOT NULL,
+  CRIBasicUnitPriceYear VARCHAR(10) NOT NULL,
+  CRIBasicUnitPriceMonth VARCHAR(10) NOT NULL,
   CRIBasicUnitPriceRevision SMALLINT NOT NULL,
-  CRIBasicUnitPriceDistrictCode VARCHAR(50) NOT NULL,
-  CRICategory1Code VARCHAR(50) NOT NULL,
-  CRICategory2Code VARCHAR(50) NOT NULL,
+  CRIBasicUnitPriceDistrictCode VARCHAR(64) NOT NULL,
+  CRICategory1Code VARCHAR(64) NOT NULL,
+  CRICategory2Code VARCHAR(64) NOT NULL,
   CRICategory2Name TEXT,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -511,13 +511,13 @@ CREATE TABLE M_CRIBasicUnitPriceCategories2 (
 );
 
 CREATE TABLE M_CRIBasicUnitPriceCategories3 (
-  CRIBasicUnitPriceYear VARCHAR(50) NOT NULL,
-  CRIBasicUnitPriceMonth VARCHAR(50) NOT NULL,
+  CRIBasicUnitPriceYear VARCHAR(10) NOT NULL,
+  CRIBasicUnitPriceMonth VARCHAR(10) NOT NULL,
   CRIBasicUnitPriceRevision SMALLINT NOT NULL,
-  CRIBasicUnitPriceDistrictCode VARCHAR(50) NOT NULL,
-  CRICategory1Code VARCHAR(50) NOT NULL,
-  CRICategory2Code VARCHAR(50) NOT NULL,
-  CRICategory3Code VARCHAR(50) NOT NULL,
+  CRIBasicUnitPriceDistrictCode VARCHAR(64) NOT NULL,
+  CRICategory1Code VARCHAR(64) NOT NULL,
+  CRICategory2Code VARCHAR(64) NOT NULL,
+  CRICategory3Code VARCHAR(64) NOT NULL,
   CRICategory3Name TEXT,
   CRICategory3ShortName TEXT,
   Enabled BOOLEAN,
@@ -527,11 +527,11 @@ CREATE TABLE M_CRIBasicUnitPriceCategories3 (
 );
 
 CREATE TABLE M_CRIBasicUnitPriceCities (
-  CRIBasicUnitPriceYear VARCHAR(50) NOT NULL,
-  CRIBasicUnitPriceMonth VARCHAR(50) NOT NULL,
+  CRIBasicUnitPriceYear VARCHAR(10) NOT NULL,
+  CRIBasicUnitPriceMonth VARCHAR(10) NOT NULL,
   CRIBasicUnitPriceRevision SMALLINT NOT NULL,
-  CRIBasicUnitPriceDistrictCode VARCHAR(50) NOT NULL,
-  CRICityCode VARCHAR(50) NOT NULL,
+  CRIBasicUnitPriceDistrictCode VARCHAR(64) NOT NULL,
+  CRICityCode VARCHAR(64) NOT NULL,
   CRICityName TEXT,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -540,10 +540,10 @@ CREATE TABLE M_CRIBasicUnitPriceCities (
 );
 
 CREATE TABLE M_CRIBasicUnitPriceDistricts (
-  CRIBasicUnitPriceYear VARCHAR(50) NOT NULL,
-  CRIBasicUnitPriceMonth VARCHAR(50) NOT NULL,
+  CRIBasicUnitPriceYear VARCHAR(10) NOT NULL,
+  CRIBasicUnitPriceMonth VARCHAR(10) NOT NULL,
   CRIBasicUnitPriceRevision SMALLINT NOT NULL,
-  CRIBasicUnitPriceDistrictCode VARCHAR(50) NOT NULL,
+  CRIBasicUnitPriceDistrictCode VARCHAR(64) NOT NULL,
   CRIBasicUnitPriceDistrictName TEXT,
   DisplayOrder BIGINT,
   Enabled BOOLEAN,
@@ -553,11 +553,11 @@ CREATE TABLE M_CRIBasicUnitPriceDistricts (
 );
 
 CREATE TABLE M_CRIBasicUnitPriceUnits (
-  CRIBasicUnitPriceYear VARCHAR(50) NOT NULL,
-  CRIBasicUnitPriceMonth VARCHAR(50) NOT NULL,
+  CRIBasicUnitPriceYear VARCHAR(10) NOT NULL,
+  CRIBasicUnitPriceMonth VARCHAR(10) NOT NULL,
   CRIBasicUnitPriceRevision SMALLINT NOT NULL,
-  CRIBasicUnitPriceDistrictCode VARCHAR(50) NOT NULL,
-  CRIUnitCode VARCHAR(50) NOT NULL,
+  CRIBasicUnitPriceDistrictCode VARCHAR(64) NOT NULL,
+  CRIUnitCode VARCHAR(64) NOT NULL,
   CRIUnitName TEXT,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -566,8 +566,8 @@ CREATE TABLE M_CRIBasicUnitPriceUnits (
 );
 
 CREATE TABLE M_CRIBasicUnitPriceYears (
-  CRIBasicUnitPriceYear VARCHAR(50) NOT NULL,
-  CRIBasicUnitPriceMonth VARCHAR(50) NOT NULL,
+  CRIBasicUnitPriceYear VARCHAR(10) NOT NULL,
+  CRIBasicUnitPriceMonth VARCHAR(10) NOT NULL,
   CRIBasicUnitPriceRevision SMALLINT NOT NULL,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -576,27 +576,27 @@ CREATE TABLE M_CRIBasicUnitPriceYears (
 );
 
 CREATE TABLE M_CRIBasicUnitPrices (
-  CRIBasicUnitPriceYear VARCHAR(50) NOT NULL,
-  CRIBasicUnitPriceMonth VARCHAR(50) NOT NULL,
+  CRIBasicUnitPriceYear VARCHAR(10) NOT NULL,
+  CRIBasicUnitPriceMonth VARCHAR(10) NOT NULL,
   CRIBasicUnitPriceRevision SMALLINT NOT NULL,
-  CRIBasicUnitPriceDistrictCode VARCHAR(50) NOT NULL,
-  CRICategory1Code VARCHAR(50) NOT NULL,
-  CRICategory2Code VARCHAR(50) NOT NULL,
-  CRICategory3Code VARCHAR(50) NOT NULL,
-  CRICategory4Code VARCHAR(50) NOT NULL,
+  CRIBasicUnitPriceDistrictCode VARCHAR(64) NOT NULL,
+  CRICategory1Code VARCHAR(64) NOT NULL,
+  CRICategory2Code VARCHAR(64) NOT NULL,
+  CRICategory3Code VARCHAR(64) NOT NULL,
+  CRICategory4Code VARCHAR(64) NOT NULL,
   CRIItemName TEXT,
   CRIStandardName TEXT,
-  CRIDistributionStageCode VARCHAR(50),
-  CRITransactionKindCode VARCHAR(50),
-  CRIHandoverCode VARCHAR(50),
-  CRIUnitCode VARCHAR(50),
-  CRICityCode VARCHAR(50),
+  CRIDistributionStageCode VARCHAR(64),
+  CRITransactionKindCode VARCHAR(64),
+  CRIHandoverCode VARCHAR(64),
+  CRIUnitCode VARCHAR(64),
+  CRICityCode VARCHAR(64),
   CRIUnitPriceType TEXT,
   CRIUnitPrice TEXT,
   CRIPostedPage TEXT,
   CRIExplanatoryNote TEXT,
   CRIOperationYears TEXT,
-  CRIProvidedCityCode VARCHAR(50),
+  CRIProvidedCityCode VARCHAR(64),
   Enabled BOOLEAN,
   UpdateUserCode INT,
   UpdateTimestamp DATETIME,
@@ -604,13 +604,13 @@ CREATE TABLE M_CRIBasicUnitPrices (
 );
 
 CREATE TABLE M_ConstructionPackageCommonTableCells (
-  ConstructionPackageYear VARCHAR(50) NOT NULL,
-  ConstructionPackageMonth VARCHAR(50) NOT NULL,
+  ConstructionPackageYear VARCHAR(10) NOT NULL,
+  ConstructionPackageMonth VARCHAR(10) NOT NULL,
   ConstructionPackageRevision SMALLINT NOT NULL,
-  ConstructionPackageOrdererCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageStandardCategoryCode VARCHAR(50) NOT NULL,
-  CommonTableCode VARCHAR(50) NOT NULL,
-  CommonTableCell VARCHAR(50) NOT NULL,
+  ConstructionPackageOrdererCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageStandardCategoryCode VARCHAR(64) NOT NULL,
+  CommonTableCode VARCHAR(64) NOT NULL,
+  CommonTableCell VARCHAR(64) NOT NULL,
   CommonTableCellType SMALLINT,
   CommonTableCellValue TEXT,
   Enabled BOOLEAN,
@@ -620,12 +620,12 @@ CREATE TABLE M_ConstructionPackageCommonTableCells (
 );
 
 CREATE TABLE M_ConstructionPackageCommonTableRemarks (
-  ConstructionPackageYear VARCHAR(50) NOT NULL,
-  ConstructionPackageMonth VARCHAR(50) NOT NULL,
+  ConstructionPackageYear VARCHAR(10) NOT NULL,
+  ConstructionPackageMonth VARCHAR(10) NOT NULL,
   ConstructionPackageRevision SMALLINT NOT NULL,
-  ConstructionPackageOrdererCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageStandardCategoryCode VARCHAR(50) NOT NULL,
-  CommonTableCode VARCHAR(50) NOT NULL,
+  ConstructionPackageOrdererCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageStandardCategoryCode VARCHAR(64) NOT NULL,
+  CommonTableCode VARCHAR(64) NOT NULL,
   CommonTableRemarksSequence SMALLINT NOT NULL,
   Remarks TEXT,
   Enabled BOOLEAN,
@@ -635,12 +635,12 @@ CREATE TABLE M_ConstructionPackageCommonTableRemarks (
 );
 
 CREATE TABLE M_ConstructionPackageCommonTables (
-  ConstructionPackageYear VARCHAR(50) NOT NULL,
-  ConstructionPackageMonth VARCHAR(50) NOT NULL,
+  ConstructionPackageYear VARCHAR(10) NOT NULL,
+  ConstructionPackageMonth VARCHAR(10) NOT NULL,
   ConstructionPackageRevision SMALLINT NOT NULL,
-  ConstructionPackageOrdererCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageStandardCategoryCode VARCHAR(50) NOT NULL,
-  CommonTableCode VARCHAR(50) NOT NULL,
+  ConstructionPackageOrdererCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageStandardCategoryCode VARCHAR(64) NOT NULL,
+  CommonTableCode VARCHAR(64) NOT NULL,
   CommonTableNumber TEXT,
   CommonTableTitle TEXT,
   DisplayOrder BIGINT,
@@ -651,21 +651,21 @@ CREATE TABLE M_ConstructionPackageCommonTables (
 );
 
 CREATE TABLE M_ConstructionPackageConditionDeployments (
-  ConstructionPackageYear VARCHAR(50) NOT NULL,
-  ConstructionPackageMonth VARCHAR(50) NOT NULL,
+  ConstructionPackageYear VARCHAR(10) NOT NULL,
+  ConstructionPackageMonth VARCHAR(10) NOT NULL,
   ConstructionPackageRevision SMALLINT NOT NULL,
-  ConstructionPackageOrdererCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageStandardCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageCode VARCHAR(50) NOT NULL,
-  TargetPriceTableCode VARCHAR(50) NOT NULL,
+  ConstructionPackageOrdererCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageStandardCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageCode VARCHAR(64) NOT NULL,
+  TargetPriceTableCode VARCHAR(64) NOT NULL,
   TargetPriceTableType TEXT,
-  TargetConditionCode VARCHAR(50),
-  TargetConditionItemCode VARCHAR(50),
+  TargetConditionCode VARCHAR(64),
+  TargetConditionItemCode VARCHAR(64),
   TextInputValue TEXT,
-  BasicUnitPriceCode VARCHAR(50),
+  BasicUnitPriceCode VARCHAR(64),
   Name TEXT,
   StandardName TEXT,
-  Unit VARCHAR(50),
+  Unit VARCHAR(64),
   Quantity DECIMAL(38,10),
   UnitPrice DECIMAL(38,10),
   Enabled BOOLEAN,
@@ -675,16 +675,16 @@ CREATE TABLE M_ConstructionPackageConditionDeployments (
 );
 
 CREATE TABLE M_ConstructionPackageConditionDisableConditions (
-  ConstructionPackageYear VARCHAR(50) NOT NULL,
-  ConstructionPackageMonth VARCHAR(50) NOT NULL,
+  ConstructionPackageYear VARCHAR(10) NOT NULL,
+  ConstructionPackageMonth VARCHAR(10) NOT NULL,
   ConstructionPackageRevision SMALLINT NOT NULL,
-  ConstructionPackageOrdererCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageStandardCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageCode VARCHAR(50) NOT NULL,
+  ConstructionPackageOrdererCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageStandardCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageCode VARCHAR(64) NOT NULL,
   DisableConditionSequence SMALLINT NOT NULL,
   DisableConditionFormula TEXT,
-  DisableConditionCode VARCHAR(50),
-  DisableConditionItemCode VARCHAR(50),
+  DisableConditionCode VARCHAR(64),
+  DisableConditionItemCode VARCHAR(64),
   Enabled BOOLEAN,
   UpdateUserCode INT,
   UpdateTimestamp DATETIME,
@@ -692,18 +692,18 @@ CREATE TABLE M_ConstructionPackageConditionDisableConditions (
 );
 
 CREATE TABLE M_ConstructionPackageConditionInheritedConditions (
-  ConstructionPackageYear VARCHAR(50) NOT NULL,
-  ConstructionPackageMonth VARCHAR(50) NOT NULL,
+  ConstructionPackageYear VARCHAR(10) NOT NULL,
+  ConstructionPackageMonth VARCHAR(10) NOT NULL,
   ConstructionPackageRevision SMALLINT NOT NULL,
-  ConstructionPackageOrdererCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageStandardCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageCode VARCHAR(50) NOT NULL,
-  ConditionCode VARCHAR(50) NOT NULL,
-  ConditionItemCode VARCHAR(50),
+  ConstructionPackageOrdererCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageStandardCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageCode VARCHAR(64) NOT NULL,
+  ConditionCode VARCHAR(64) NOT NULL,
+  ConditionItemCode VARCHAR(64),
   InheritedPriceTableType TEXT,
-  InheritedPriceTableCode VARCHAR(50),
-  InheritedConditionCode VARCHAR(50),
-  InheritedConditionItemCode VARCHAR(50),
+  InheritedPriceTableCode VARCHAR(64),
+  InheritedConditionCode VARCHAR(64),
+  InheritedConditionItemCode VARCHAR(64),
   Enabled BOOLEAN,
   UpdateUserCode INT,
   UpdateTimestamp DATETIME,
@@ -711,13 +711,13 @@ CREATE TABLE M_ConstructionPackageConditionInheritedConditions (
 );
 
 CREATE TABLE M_ConstructionPackageConditionInputValues (
-  ConstructionPackageYear VARCHAR(50) NOT NULL,
-  ConstructionPackageMonth VARCHAR(50) NOT NULL,
+  ConstructionPackageYear VARCHAR(10) NOT NULL,
+  ConstructionPackageMonth VARCHAR(10) NOT NULL,
   ConstructionPackageRevision SMALLINT NOT NULL,
-  ConstructionPackageOrdererCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageStandardCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageCode VARCHAR(50) NOT NULL,
-  ConditionCode VARCHAR(50) NOT NULL,
+  ConstructionPackageOrdererCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageStandardCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageCode VARCHAR(64) NOT NULL,
+  ConditionCode VARCHAR(64) NOT NULL,
   Node BIGINT,
   DefaultInputValueFormula TEXT,
   PlaceHolderValueFormula TEXT,
@@ -729,15 +729,15 @@ CREATE TABLE M_ConstructionPackageConditionInputValues (
 );
 
 CREATE TABLE M_ConstructionPackageConditionMaterialSelections (
-  ConstructionPackageYear VARCHAR(50) NOT NULL,
-  ConstructionPackageMonth VARCHAR(50) NOT NULL,
+  ConstructionPackageYear VARCHAR(10) NOT NULL,
+  ConstructionPackageMonth VARCHAR(10) NOT NULL,
   ConstructionPackageRevision SMALLINT NOT NULL,
-  ConstructionPackageOrdererCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageStandardCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageCode VARCHAR(50) NOT NULL,
-  ConditionCode VARCHAR(50) NOT NULL,
-  ConditionItemCode VARCHAR(50),
-  BasicUnitPriceCode VARCHAR(50),
+  ConstructionPackageOrdererCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageStandardCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageCode VARCHAR(64) NOT NULL,
+  ConditionCode VARCHAR(64) NOT NULL,
+  ConditionItemCode VARCHAR(64),
+  BasicUnitPriceCode VARCHAR(64),
   RecommendFormula TEXT,
   Remarks TEXT,
   DisplayOrder BIGINT,
@@ -748,13 +748,13 @@ CREATE TABLE M_ConstructionPackageConditionMaterialSelections (
 );
 
 CREATE TABLE M_ConstructionPackageConditionPathValids (
-  ConstructionPackageYear VARCHAR(50) NOT NULL,
-  ConstructionPackageMonth VARCHAR(50) NOT NULL,
+  ConstructionPackageYear VARCHAR(10) NOT NULL,
+  ConstructionPackageMonth VARCHAR(10) NOT NULL,
   ConstructionPackageRevision SMALLINT NOT NULL,
-  ConstructionPackageOrdererCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageStandardCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageCode VARCHAR(50) NOT NULL,
-  ConditionCode VARCHAR(50) NOT NULL,
+  ConstructionPackageOrdererCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageStandardCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageCode VARCHAR(64) NOT NULL,
+  ConditionCode VARCHAR(64) NOT NULL,
   Enabled BOOLEAN,
   UpdateUserCode INT,
   UpdateTimestamp DATETIME,
@@ -762,16 +762,16 @@ CREATE TABLE M_ConstructionPackageConditionPathValids (
 );
 
 CREATE TABLE M_ConstructionPackageConditionPaths (
-  ConstructionPackageYear VARCHAR(50) NOT NULL,
-  ConstructionPackageMonth VARCHAR(50) NOT NULL,
+  ConstructionPackageYear VARCHAR(10) NOT NULL,
+  ConstructionPackageMonth VARCHAR(10) NOT NULL,
   ConstructionPackageRevision SMALLINT NOT NULL,
-  ConstructionPackageOrdererCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageStandardCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageCode VARCHAR(50) NOT NULL,
+  ConstructionPackageOrdererCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageStandardCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageCode VARCHAR(64) NOT NULL,
   ConstitutionSequence BIGINT NOT NULL,
   ConditionSequence BIGINT NOT NULL,
-  ConditionCode VARCHAR(50) NOT NULL,
-  ConditionItemCode VARCHAR(50),
+  ConditionCode VARCHAR(64) NOT NULL,
+  ConditionItemCode VARCHAR(64),
   Enabled BOOLEAN,
   UpdateUserCode INT,
   UpdateTimestamp DATETIME,
@@ -779,13 +779,13 @@ CREATE TABLE M_ConstructionPackageConditionPaths (
 );
 
 CREATE TABLE M_ConstructionPackageConditionSelectionValues (
-  ConstructionPackageYear VARCHAR(50) NOT NULL,
-  ConstructionPackageMonth VARCHAR(50) NOT NULL,
+  ConstructionPackageYear VARCHAR(10) NOT NULL,
+  ConstructionPackageMonth VARCHAR(10) NOT NULL,
   ConstructionPackageRevision SMALLINT NOT NULL,
-  ConstructionPackageOrdererCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageStandardCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageCode VARCHAR(50) NOT NULL,
-  ConditionCode VARCHAR(50) NOT NULL,
+  ConstructionPackageOrdererCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageStandardCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageCode VARCHAR(64) NOT NULL,
+  ConditionCode VARCHAR(64) NOT NULL,
   Node BIGINT,
   SelectionValue TEXT,
   Enabled BOOLEAN,
@@ -795,17 +795,17 @@ CREATE TABLE M_ConstructionPackageConditionSelectionValues (
 );
 
 CREATE TABLE M_ConstructionPackageConditions (
-  ConstructionPackageYear VARCHAR(50) NOT NULL,
-  ConstructionPackageMonth VARCHAR(50) NOT NULL,
+  ConstructionPackageYear VARCHAR(10) NOT NULL,
+  ConstructionPackageMonth VARCHAR(10) NOT NULL,
   ConstructionPackageRevision SMALLINT NOT NULL,
-  ConstructionPackageOrdererCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageStandardCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageCode VARCHAR(50) NOT NULL,
-  ConditionCode VARCHAR(50) NOT NULL,
+  ConstructionPackageOrdererCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageStandardCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageCode VARCHAR(64) NOT NULL,
+  ConditionCode VARCHAR(64) NOT NULL,
   Node BIGINT,
   ParentNode BIGINT,
   ConditionItemDisplayCode TEXT,
-  ConditionItemCode VARCHAR(50),
+  ConditionItemCode VARCHAR(64),
   ConditionTitle TEXT,
   ConditionTitleAlias TEXT,
   InputType TEXT,
@@ -821,14 +821,14 @@ CREATE TABLE M_ConstructionPackageConditions (
 );
 
 CREATE TABLE M_ConstructionPackageContitutionRateItems (
-  ConstructionPackageYear VARCHAR(50) NOT NULL,
-  ConstructionPackageMonth VARCHAR(50) NOT NULL,
+  ConstructionPackageYear VARCHAR(10) NOT NULL,
+  ConstructionPackageMonth VARCHAR(10) NOT NULL,
   ConstructionPackageRevision SMALLINT NOT NULL,
-  ConstructionPackageOrdererCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageStandardCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageCode VARCHAR(50) NOT NULL,
+  ConstructionPackageOrdererCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageStandardCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageCode VARCHAR(64) NOT NULL,
   ConstitutionSequence BIGINT NOT NULL,
-  ConstitutionItemKey VARCHAR(50) NOT NULL,
+  ConstitutionItemKey VARCHAR(64) NOT NULL,
   MachineLaborMaterialConstitutionRate TEXT,
   ReferenceType TEXT,
   StandardAreaReferenceCodeFormula TEXT,
@@ -848,12 +848,12 @@ CREATE TABLE M_ConstructionPackageContitutionRateItems (
 );
 
 CREATE TABLE M_ConstructionPackageContitutionRateTables (
-  ConstructionPackageYear VARCHAR(50) NOT NULL,
-  ConstructionPackageMonth VARCHAR(50) NOT NULL,
+  ConstructionPackageYear VARCHAR(10) NOT NULL,
+  ConstructionPackageMonth VARCHAR(10) NOT NULL,
   ConstructionPackageRevision SMALLINT NOT NULL,
-  ConstructionPackageOrdererCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageStandardCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageCode VARCHAR(50) NOT NULL,
+  ConstructionPackageOrdererCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageStandardCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageCode VARCHAR(64) NOT NULL,
   ConstitutionSequence BIGINT NOT NULL,
   StandardUnitPrice TEXT,
   AdjustmentNumerator DECIMAL(38,10),
@@ -867,12 +867,12 @@ CREATE TABLE M_ConstructionPackageContitutionRateTables (
 );
 
 CREATE TABLE M_ConstructionPackageCorrectionConditions (
-  ConstructionPackageYear VARCHAR(50) NOT NULL,
-  ConstructionPackageMonth VARCHAR(50) NOT NULL,
+  ConstructionPackageYear VARCHAR(10) NOT NULL,
+  ConstructionPackageMonth VARCHAR(10) NOT NULL,
   ConstructionPackageRevision SMALLINT NOT NULL,
-  ConstructionPackageOrdererCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageStandardCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageCode VARCHAR(50) NOT NULL,
+  ConstructionPackageOrdererCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageStandardCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageCode VARCHAR(64) NOT NULL,
   CorrectionConditionSequence SMALLINT NOT NULL,
   CorrectionTargetConstitutionSequence SMALLINT NOT NULL,
   CorrectionTargetBasicUnitPriceCodeFormula TEXT,
@@ -885,11 +885,11 @@ CREATE TABLE M_ConstructionPackageCorrectionConditions (
 );
 
 CREATE TABLE M_ConstructionPackageFormulaTypes (
-  ConstructionPackageYear VARCHAR(50) NOT NULL,
-  ConstructionPackageMonth VARCHAR(50) NOT NULL,
+  ConstructionPackageYear VARCHAR(10) NOT NULL,
+  ConstructionPackageMonth VARCHAR(10) NOT NULL,
   ConstructionPackageRevision SMALLINT NOT NULL,
-  ConstructionPackageOrdererCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageStandardCategoryCode VARCHAR(50) NOT NULL,
+  ConstructionPackageOrdererCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageStandardCategoryCode VARCHAR(64) NOT NULL,
   FormulaType SMALLINT NOT NULL,
   FormulaTypeName TEXT,
   DisplayFormula TEXT,
@@ -902,11 +902,11 @@ CREATE TABLE M_ConstructionPackageFormulaTypes (
 );
 
 CREATE TABLE M_ConstructionPackageFormulas (
-  ConstructionPackageYear VARCHAR(50) NOT NULL,
-  ConstructionPackageMonth VARCHAR(50) NOT NULL,
+  ConstructionPackageYear VARCHAR(10) NOT NULL,
+  ConstructionPackageMonth VARCHAR(10) NOT NULL,
   ConstructionPackageRevision SMALLINT NOT NULL,
-  ConstructionPackageOrdererCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageStandardCategoryCode VARCHAR(50) NOT NULL,
+  ConstructionPackageOrdererCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageStandardCategoryCode VARCHAR(64) NOT NULL,
   FormulaType SMALLINT,
   FormulaSequence BIGINT,
   Formula TEXT,
@@ -919,15 +919,15 @@ CREATE TABLE M_ConstructionPackageFormulas (
 );
 
 CREATE TABLE M_ConstructionPackageFreeLoanMachineSelections (
-  ConstructionPackageYear VARCHAR(50) NOT NULL,
-  ConstructionPackageMonth VARCHAR(50) NOT NULL,
+  ConstructionPackageYear VARCHAR(10) NOT NULL,
+  ConstructionPackageMonth VARCHAR(10) NOT NULL,
   ConstructionPackageRevision SMALLINT NOT NULL,
-  ConstructionPackageOrdererCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageStandardCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageCode VARCHAR(50) NOT NULL,
+  ConstructionPackageOrdererCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageStandardCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageCode VARCHAR(64) NOT NULL,
   ConstitutionSequence BIGINT NOT NULL,
-  ConstitutionItemKey VARCHAR(50) NOT NULL,
-  ExpenseKindAggregateCode VARCHAR(50) NOT NULL,
+  ConstitutionItemKey VARCHAR(64) NOT NULL,
+  ExpenseKindAggregateCode VARCHAR(64) NOT NULL,
   SelectionFormula TEXT,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -936,14 +936,14 @@ CREATE TABLE M_ConstructionPackageFreeLoanMachineSelections (
 );
 
 CREATE TABLE M_ConstructionPackageFreeLoanMachineValuations (
-  ConstructionPackageYear VARCHAR(50) NOT NULL,
-  ConstructionPackageMonth VARCHAR(50) NOT NULL,
+  ConstructionPackageYear VARCHAR(10) NOT NULL,
+  ConstructionPackageMonth VARCHAR(10) NOT NULL,
   ConstructionPackageRevision SMALLINT NOT NULL,
-  ConstructionPackageOrdererCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageStandardCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageCode VARCHAR(50) NOT NULL,
+  ConstructionPackageOrdererCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageStandardCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageCode VARCHAR(64) NOT NULL,
   ConstitutionSequence BIGINT NOT NULL,
-  ConstitutionItemKey VARCHAR(50) NOT NULL,
+  ConstitutionItemKey VARCHAR(64) NOT NULL,
   FormulaType SMALLINT,
   FormulaSequence BIGINT,
   Formula TEXT,
@@ -955,10 +955,10 @@ CREATE TABLE M_ConstructionPackageFreeLoanMachineValuations (
 );
 
 CREATE TABLE M_ConstructionPackageOrdererCategories (
-  ConstructionPackageYear VARCHAR(50) NOT NULL,
-  ConstructionPackageMonth VARCHAR(50) NOT NULL,
+  ConstructionPackageYear VARCHAR(10) NOT NULL,
+  ConstructionPackageMonth VARCHAR(10) NOT NULL,
   ConstructionPackageRevision SMALLINT NOT NULL,
-  ConstructionPackageOrdererCategoryCode VARCHAR(50) NOT NULL,
+  ConstructionPackageOrdererCategoryCode VARCHAR(64) NOT NULL,
   ConstructionPackageOrdererCategoryName TEXT,
   DisplayOrder BIGINT,
   Enabled BOOLEAN,
@@ -968,15 +968,15 @@ CREATE TABLE M_ConstructionPackageOrdererCategories (
 );
 
 CREATE TABLE M_ConstructionPackagePDFConditionDetails (
-  ConstructionPackageYear VARCHAR(50) NOT NULL,
-  ConstructionPackageMonth VARCHAR(50) NOT NULL,
+  ConstructionPackageYear VARCHAR(10) NOT NULL,
+  ConstructionPackageMonth VARCHAR(10) NOT NULL,
   ConstructionPackageRevision SMALLINT NOT NULL,
-  ConstructionPackageOrdererCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageStandardCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageCode VARCHAR(50) NOT NULL,
+  ConstructionPackageOrdererCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageStandardCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageCode VARCHAR(64) NOT NULL,
   ConditionSequence SMALLINT NOT NULL,
-  ConditionCode VARCHAR(50) NOT NULL,
-  ConditionItemCode VARCHAR(50),
+  ConditionCode VARCHAR(64) NOT NULL,
+  ConditionItemCode VARCHAR(64),
   ConditionTitleRegex TEXT,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -985,12 +985,12 @@ CREATE TABLE M_ConstructionPackagePDFConditionDetails (
 );
 
 CREATE TABLE M_ConstructionPackagePDFConditions (
-  ConstructionPackageYear VARCHAR(50) NOT NULL,
-  ConstructionPackageMonth VARCHAR(50) NOT NULL,
+  ConstructionPackageYear VARCHAR(10) NOT NULL,
+  ConstructionPackageMonth VARCHAR(10) NOT NULL,
   ConstructionPackageRevision SMALLINT NOT NULL,
-  ConstructionPackageOrdererCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageStandardCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageCode VARCHAR(50) NOT NULL,
+  ConstructionPackageOrdererCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageStandardCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageCode VARCHAR(64) NOT NULL,
   UpdateDate DATETIME,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -999,12 +999,12 @@ CREATE TABLE M_ConstructionPackagePDFConditions (
 );
 
 CREATE TABLE M_ConstructionPackageRemarks (
-  ConstructionPackageYear VARCHAR(50) NOT NULL,
-  ConstructionPackageMonth VARCHAR(50) NOT NULL,
+  ConstructionPackageYear VARCHAR(10) NOT NULL,
+  ConstructionPackageMonth VARCHAR(10) NOT NULL,
   ConstructionPackageRevision SMALLINT NOT NULL,
-  ConstructionPackageOrdererCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageStandardCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageCode VARCHAR(50) NOT NULL,
+  ConstructionPackageOrdererCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageStandardCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageCode VARCHAR(64) NOT NULL,
   ConstructionPackageRemarksSequence SMALLINT NOT NULL,
   Remarks TEXT,
   Enabled BOOLEAN,
@@ -1014,12 +1014,12 @@ CREATE TABLE M_ConstructionPackageRemarks (
 );
 
 CREATE TABLE M_ConstructionPackageStandardAreaBasicUnitPrices (
-  ConstructionPackageYear VARCHAR(50) NOT NULL,
-  ConstructionPackageMonth VARCHAR(50) NOT NULL,
+  ConstructionPackageYear VARCHAR(10) NOT NULL,
+  ConstructionPackageMonth VARCHAR(10) NOT NULL,
   ConstructionPackageRevision SMALLINT NOT NULL,
-  ConstructionPackageOrdererCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageStandardCategoryCode VARCHAR(50) NOT NULL,
-  StandardAreaBasicUnitPriceCode VARCHAR(50) NOT NULL,
+  ConstructionPackageOrdererCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageStandardCategoryCode VARCHAR(64) NOT NULL,
+  StandardAreaBasicUnitPriceCode VARCHAR(64) NOT NULL,
   StandardAreaBasicUnitPrice TEXT,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -1028,11 +1028,11 @@ CREATE TABLE M_ConstructionPackageStandardAreaBasicUnitPrices (
 );
 
 CREATE TABLE M_ConstructionPackageStandardCategories (
-  ConstructionPackageYear VARCHAR(50) NOT NULL,
-  ConstructionPackageMonth VARCHAR(50) NOT NULL,
+  ConstructionPackageYear VARCHAR(10) NOT NULL,
+  ConstructionPackageMonth VARCHAR(10) NOT NULL,
   ConstructionPackageRevision SMALLINT NOT NULL,
-  ConstructionPackageOrdererCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageStandardCategoryCode VARCHAR(50) NOT NULL,
+  ConstructionPackageOrdererCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageStandardCategoryCode VARCHAR(64) NOT NULL,
   ConstructionPackageStandardCategoryName TEXT,
   DisplayOrder BIGINT,
   Enabled BOOLEAN,
@@ -1042,15 +1042,15 @@ CREATE TABLE M_ConstructionPackageStandardCategories (
 );
 
 CREATE TABLE M_ConstructionPackageSuppliedGoodsSelections (
-  ConstructionPackageYear VARCHAR(50) NOT NULL,
-  ConstructionPackageMonth VARCHAR(50) NOT NULL,
+  ConstructionPackageYear VARCHAR(10) NOT NULL,
+  ConstructionPackageMonth VARCHAR(10) NOT NULL,
   ConstructionPackageRevision SMALLINT NOT NULL,
-  ConstructionPackageOrdererCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageStandardCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageCode VARCHAR(50) NOT NULL,
+  ConstructionPackageOrdererCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageStandardCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageCode VARCHAR(64) NOT NULL,
   ConstitutionSequence BIGINT NOT NULL,
-  ConstitutionItemKey VARCHAR(50) NOT NULL,
-  ExpenseKindAggregateCode VARCHAR(50) NOT NULL,
+  ConstitutionItemKey VARCHAR(64) NOT NULL,
+  ExpenseKindAggregateCode VARCHAR(64) NOT NULL,
   SelectionFormula TEXT,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -1059,8 +1059,8 @@ CREATE TABLE M_ConstructionPackageSuppliedGoodsSelections (
 );
 
 CREATE TABLE M_ConstructionPackageYears (
-  ConstructionPackageYear VARCHAR(50) NOT NULL,
-  ConstructionPackageMonth VARCHAR(50) NOT NULL,
+  ConstructionPackageYear VARCHAR(10) NOT NULL,
+  ConstructionPackageMonth VARCHAR(10) NOT NULL,
   ConstructionPackageRevision SMALLINT NOT NULL,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -1069,12 +1069,12 @@ CREATE TABLE M_ConstructionPackageYears (
 );
 
 CREATE TABLE M_ConstructionPackages (
-  ConstructionPackageYear VARCHAR(50) NOT NULL,
-  ConstructionPackageMonth VARCHAR(50) NOT NULL,
+  ConstructionPackageYear VARCHAR(10) NOT NULL,
+  ConstructionPackageMonth VARCHAR(10) NOT NULL,
   ConstructionPackageRevision SMALLINT NOT NULL,
-  ConstructionPackageOrdererCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageStandardCategoryCode VARCHAR(50) NOT NULL,
-  ConstructionPackageCode VARCHAR(50) NOT NULL,
+  ConstructionPackageOrdererCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageStandardCategoryCode VARCHAR(64) NOT NULL,
+  ConstructionPackageCode VARCHAR(64) NOT NULL,
   ConstructionPackageDisplayCode TEXT,
   ConstructionPackageName TEXT,
   ConstructionPackageNameKana TEXT,
@@ -1094,7 +1094,7 @@ CREATE TABLE M_ConstructionPackages (
 );
 
 CREATE TABLE M_CorrectionCodes (
-  CorrectionCode VARCHAR(50) NOT NULL,
+  CorrectionCode VARCHAR(64) NOT NULL,
   CorrectionName TEXT,
   CorrectionIconFileName TEXT,
   CorrectionType TEXT,
@@ -1110,10 +1110,10 @@ CREATE TABLE M_CorrectionCodes (
 );
 
 CREATE TABLE M_CorrectionConstantValues (
-  CorrectionYear VARCHAR(50) NOT NULL,
-  CorrectionMonth VARCHAR(50) NOT NULL,
+  CorrectionYear VARCHAR(10) NOT NULL,
+  CorrectionMonth VARCHAR(10) NOT NULL,
   CorrectionRevision SMALLINT NOT NULL,
-  CorrectionCode VARCHAR(50) NOT NULL,
+  CorrectionCode VARCHAR(64) NOT NULL,
   ConstantValue TEXT,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -1122,10 +1122,10 @@ CREATE TABLE M_CorrectionConstantValues (
 );
 
 CREATE TABLE M_CorrectionInputValues (
-  CorrectionYear VARCHAR(50) NOT NULL,
-  CorrectionMonth VARCHAR(50) NOT NULL,
+  CorrectionYear VARCHAR(10) NOT NULL,
+  CorrectionMonth VARCHAR(10) NOT NULL,
   CorrectionRevision SMALLINT NOT NULL,
-  CorrectionCode VARCHAR(50) NOT NULL,
+  CorrectionCode VARCHAR(64) NOT NULL,
   DefaultInputValue TEXT,
   PlaceHolderValue TEXT,
   InputCheckFormula TEXT,
@@ -1136,10 +1136,10 @@ CREATE TABLE M_CorrectionInputValues (
 );
 
 CREATE TABLE M_CorrectionRoundSettings (
-  CorrectionYear VARCHAR(50) NOT NULL,
-  CorrectionMonth VARCHAR(50) NOT NULL,
+  CorrectionYear VARCHAR(10) NOT NULL,
+  CorrectionMonth VARCHAR(10) NOT NULL,
   CorrectionRevision SMALLINT NOT NULL,
-  CorrectionCode VARCHAR(50) NOT NULL,
+  CorrectionCode VARCHAR(64) NOT NULL,
   IsYenStop INT,
   YenStopLength INT,
   YenStopMethod INT,
@@ -1155,10 +1155,10 @@ CREATE TABLE M_CorrectionRoundSettings (
 );
 
 CREATE TABLE M_CorrectionSelectionValues (
-  CorrectionYear VARCHAR(50) NOT NULL,
-  CorrectionMonth VARCHAR(50) NOT NULL,
+  CorrectionYear VARCHAR(10) NOT NULL,
+  CorrectionMonth VARCHAR(10) NOT NULL,
   CorrectionRevision SMALLINT NOT NULL,
-  CorrectionCode VARCHAR(50) NOT NULL,
+  CorrectionCode VARCHAR(64) NOT NULL,
   SelectionSequence SMALLINT NOT NULL,
   SelectionValue TEXT,
   SelectionDisplayValue TEXT,
@@ -1171,11 +1171,11 @@ CREATE TABLE M_CorrectionSelectionValues (
 );
 
 CREATE TABLE M_CorrectionTableSelectionValues (
-  CorrectionYear VARCHAR(50) NOT NULL,
-  CorrectionMonth VARCHAR(50) NOT NULL,
+  CorrectionYear VARCHAR(10) NOT NULL,
+  CorrectionMonth VARCHAR(10) NOT NULL,
   CorrectionRevision SMALLINT NOT NULL,
-  CorrectionCode VARCHAR(50) NOT NULL,
-  Cell VARCHAR(50) NOT NULL,
+  CorrectionCode VARCHAR(64) NOT NULL,
+  Cell VARCHAR(64) NOT NULL,
   CellType SMALLINT,
   CellValue TEXT,
   CellIconFileName TEXT,
@@ -1186,7 +1186,7 @@ CREATE TABLE M_CorrectionTableSelectionValues (
 );
 
 CREATE TABLE M_CorrectionTargetBasicUnitPriceTypes (
-  CorrectionCode VARCHAR(50) NOT NULL,
+  CorrectionCode VARCHAR(64) NOT NULL,
   TargetBasicUnitPriceTypeSequence SMALLINT NOT NULL,
   TargetBasicUnitPriceType SMALLINT,
   Enabled BOOLEAN,
@@ -1196,8 +1196,8 @@ CREATE TABLE M_CorrectionTargetBasicUnitPriceTypes (
 );
 
 CREATE TABLE M_CorrectionYears (
-  CorrectionYear VARCHAR(50) NOT NULL,
-  CorrectionMonth VARCHAR(50) NOT NULL,
+  CorrectionYear VARCHAR(10) NOT NULL,
+  CorrectionMonth VARCHAR(10) NOT NULL,
   CorrectionRevision SMALLINT NOT NULL,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -1206,10 +1206,10 @@ CREATE TABLE M_CorrectionYears (
 );
 
 CREATE TABLE M_Corrections (
-  CorrectionYear VARCHAR(50) NOT NULL,
-  CorrectionMonth VARCHAR(50) NOT NULL,
+  CorrectionYear VARCHAR(10) NOT NULL,
+  CorrectionMonth VARCHAR(10) NOT NULL,
   CorrectionRevision SMALLINT NOT NULL,
-  CorrectionCode VARCHAR(50) NOT NULL,
+  CorrectionCode VARCHAR(64) NOT NULL,
   Priority BIGINT,
   DisplayOrder BIGINT,
   Enabled BOOLEAN,
@@ -1219,14 +1219,14 @@ CREATE TABLE M_Corrections (
 );
 
 CREATE TABLE M_ERABasicUnitPriceCategories (
-  ERABasicUnitPriceYear VARCHAR(50) NOT NULL,
-  ERABasicUnitPriceMonth VARCHAR(50) NOT NULL,
+  ERABasicUnitPriceYear VARCHAR(10) NOT NULL,
+  ERABasicUnitPriceMonth VARCHAR(10) NOT NULL,
   ERABasicUnitPriceRevision SMALLINT NOT NULL,
-  ERABasicUnitPriceDistrictCode VARCHAR(50) NOT NULL,
-  ERAMagazineCode VARCHAR(50) NOT NULL,
-  ERACategory1Code VARCHAR(50) NOT NULL,
-  ERACategory2Code VARCHAR(50) NOT NULL,
-  ERATableCode VARCHAR(50) NOT NULL,
+  ERABasicUnitPriceDistrictCode VARCHAR(64) NOT NULL,
+  ERAMagazineCode VARCHAR(64) NOT NULL,
+  ERACategory1Code VARCHAR(64) NOT NULL,
+  ERACategory2Code VARCHAR(64) NOT NULL,
+  ERATableCode VARCHAR(64) NOT NULL,
   ERAHierarchyFlag TEXT,
   ERACategoryName TEXT,
   Enabled BOOLEAN,
@@ -1236,10 +1236,10 @@ CREATE TABLE M_ERABasicUnitPriceCategories (
 );
 
 CREATE TABLE M_ERABasicUnitPriceDistricts (
-  ERABasicUnitPriceYear VARCHAR(50) NOT NULL,
-  ERABasicUnitPriceMonth VARCHAR(50) NOT NULL,
+  ERABasicUnitPriceYear VARCHAR(10) NOT NULL,
+  ERABasicUnitPriceMonth VARCHAR(10) NOT NULL,
   ERABasicUnitPriceRevision SMALLINT NOT NULL,
-  ERABasicUnitPriceDistrictCode VARCHAR(50) NOT NULL,
+  ERABasicUnitPriceDistrictCode VARCHAR(64) NOT NULL,
   ERABasicUnitPriceDistrictName TEXT,
   DisplayOrder BIGINT,
   Enabled BOOLEAN,
@@ -1249,8 +1249,8 @@ CREATE TABLE M_ERABasicUnitPriceDistricts (
 );
 
 CREATE TABLE M_ERABasicUnitPriceYears (
-  ERABasicUnitPriceYear VARCHAR(50) NOT NULL,
-  ERABasicUnitPriceMonth VARCHAR(50) NOT NULL,
+  ERABasicUnitPriceYear VARCHAR(10) NOT NULL,
+  ERABasicUnitPriceMonth VARCHAR(10) NOT NULL,
   ERABasicUnitPriceRevision SMALLINT NOT NULL,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -1259,11 +1259,11 @@ CREATE TABLE M_ERABasicUnitPriceYears (
 );
 
 CREATE TABLE M_ERABasicUnitPrices (
-  ERABasicUnitPriceYear VARCHAR(50) NOT NULL,
-  ERABasicUnitPriceMonth VARCHAR(50) NOT NULL,
+  ERABasicUnitPriceYear VARCHAR(10) NOT NULL,
+  ERABasicUnitPriceMonth VARCHAR(10) NOT NULL,
   ERABasicUnitPriceRevision SMALLINT NOT NULL,
-  ERABasicUnitPriceDistrictCode VARCHAR(50) NOT NULL,
-  ERAMaterialCode VARCHAR(50) NOT NULL,
+  ERABasicUnitPriceDistrictCode VARCHAR(64) NOT NULL,
+  ERAMaterialCode VARCHAR(64) NOT NULL,
   ERATargetCityName TEXT,
   ERAIssue TEXT,
   ERAItemName TEXT,
@@ -1273,15 +1273,15 @@ CREATE TABLE M_ERABasicUnitPrices (
   ERARemarks TEXT,
   ERAPostedPage TEXT,
   ERAPublishingCityName TEXT,
-  ERAUnitCode VARCHAR(50),
-  ERACityCode VARCHAR(50),
-  ERAInvestigationStageCode VARCHAR(50),
-  ERATransactionQuantityCode VARCHAR(50),
-  ERAHandoverCode VARCHAR(50),
-  ERAMagazineCode VARCHAR(50),
-  ERACategory1Code VARCHAR(50),
-  ERACategory2Code VARCHAR(50),
-  ERATableCode VARCHAR(50),
+  ERAUnitCode VARCHAR(64),
+  ERACityCode VARCHAR(64),
+  ERAInvestigationStageCode VARCHAR(64),
+  ERATransactionQuantityCode VARCHAR(64),
+  ERAHandoverCode VARCHAR(64),
+  ERAMagazineCode VARCHAR(64),
+  ERACategory1Code VARCHAR(64),
+  ERACategory2Code VARCHAR(64),
+  ERATableCode VARCHAR(64),
   Enabled BOOLEAN,
   UpdateUserCode INT,
   UpdateTimestamp DATETIME,
@@ -1289,15 +1289,15 @@ CREATE TABLE M_ERABasicUnitPrices (
 );
 
 CREATE TABLE M_ERAMachineLossCategories (
-  ERAMachineLossYear VARCHAR(50) NOT NULL,
-  ERAMachineLossMonth VARCHAR(50) NOT NULL,
+  ERAMachineLossYear VARCHAR(10) NOT NULL,
+  ERAMachineLossMonth VARCHAR(10) NOT NULL,
   ERAMachineLossRevision SMALLINT NOT NULL,
-  ERAMachineLossDistrictCode VARCHAR(50) NOT NULL,
+  ERAMachineLossDistrictCode VARCHAR(64) NOT NULL,
   ERAHierarchyFlag TEXT,
-  ERACategory1Code VARCHAR(50),
-  ERACategory2Code VARCHAR(50),
-  ERACategory3Code VARCHAR(50),
-  ERACategory4Code VARCHAR(50),
+  ERACategory1Code VARCHAR(64),
+  ERACategory2Code VARCHAR(64),
+  ERACategory3Code VARCHAR(64),
+  ERACategory4Code VARCHAR(64),
   ERACategoryName TEXT,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -1306,17 +1306,17 @@ CREATE TABLE M_ERAMachineLossCategories (
 );
 
 CREATE TABLE M_ERAMachineLossDetails (
-  ERAMachineLossYear VARCHAR(50) NOT NULL,
-  ERAMachineLossMonth VARCHAR(50) NOT NULL,
+  ERAMachineLossYear VARCHAR(10) NOT NULL,
+  ERAMachineLossMonth VARCHAR(10) NOT NULL,
   ERAMachineLossRevision SMALLINT NOT NULL,
-  ERAMachineLossDistrictCode VARCHAR(50) NOT NULL,
-  ERACategory1Code VARCHAR(50) NOT NULL,
-  ERACategory2Code VARCHAR(50) NOT NULL,
-  ERACategory3Code VARCHAR(50) NOT NULL,
-  ERACategory4Code VARCHAR(50) NOT NULL,
-  ERACategory5Code VARCHAR(50) NOT NULL,
+  ERAMachineLossDistrictCode VARCHAR(64) NOT NULL,
+  ERACategory1Code VARCHAR(64) NOT NULL,
+  ERACategory2Code VARCHAR(64) NOT NULL,
+  ERACategory3Code VARCHAR(64) NOT NULL,
+  ERACategory4Code VARCHAR(64) NOT NULL,
+  ERACategory5Code VARCHAR(64) NOT NULL,
   ERAMainPartAccessoryPartKind TEXT,
-  ERASequence VARCHAR(50),
+  ERASequence VARCHAR(64),
   ERARowName TEXT,
   ERAEngineOutput TEXT,
   ERAMachineWeight TEXT,
@@ -1353,10 +1353,10 @@ CREATE TABLE M_ERAMachineLossDetails (
 );
 
 CREATE TABLE M_ERAMachineLossDistricts (
-  ERAMachineLossYear VARCHAR(50) NOT NULL,
-  ERAMachineLossMonth VARCHAR(50) NOT NULL,
+  ERAMachineLossYear VARCHAR(10) NOT NULL,
+  ERAMachineLossMonth VARCHAR(10) NOT NULL,
   ERAMachineLossRevision SMALLINT NOT NULL,
-  ERAMachineLossDistrictCode VARCHAR(50) NOT NULL,
+  ERAMachineLossDistrictCode VARCHAR(64) NOT NULL,
   ERAMachineLossDistrictName TEXT,
   DisplayOrder BIGINT,
   Enabled BOOLEAN,
@@ -1366,8 +1366,8 @@ CREATE TABLE M_ERAMachineLossDistricts (
 );
 
 CREATE TABLE M_ERAMachineLossYears (
-  ERAMachineLossYear VARCHAR(50) NOT NULL,
-  ERAMachineLossMonth VARCHAR(50) NOT NULL,
+  ERAMachineLossYear VARCHAR(10) NOT NULL,
+  ERAMachineLossMonth VARCHAR(10) NOT NULL,
   ERAMachineLossRevision SMALLINT NOT NULL,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -1376,17 +1376,17 @@ CREATE TABLE M_ERAMachineLossYears (
 );
 
 CREATE TABLE M_ERAMachineLosses (
-  ERAMachineLossYear VARCHAR(50) NOT NULL,
-  ERAMachineLossMonth VARCHAR(50) NOT NULL,
+  ERAMachineLossYear VARCHAR(10) NOT NULL,
+  ERAMachineLossMonth VARCHAR(10) NOT NULL,
   ERAMachineLossRevision SMALLINT NOT NULL,
-  ERAMachineLossDistrictCode VARCHAR(50) NOT NULL,
-  ERACategory1Code VARCHAR(50) NOT NULL,
-  ERACategory2Code VARCHAR(50) NOT NULL,
-  ERACategory3Code VARCHAR(50) NOT NULL,
-  ERACategory4Code VARCHAR(50) NOT NULL,
-  ERACategory5Code VARCHAR(50) NOT NULL,
+  ERAMachineLossDistrictCode VARCHAR(64) NOT NULL,
+  ERACategory1Code VARCHAR(64) NOT NULL,
+  ERACategory2Code VARCHAR(64) NOT NULL,
+  ERACategory3Code VARCHAR(64) NOT NULL,
+  ERACategory4Code VARCHAR(64) NOT NULL,
+  ERACategory5Code VARCHAR(64) NOT NULL,
   ERAMainPartAccessoryPartKind TEXT,
-  ERAMachineCode VARCHAR(50),
+  ERAMachineCode VARCHAR(64),
   ERAPostedPage TEXT,
   ERAName TEXT,
   ERAStandardName TEXT,
@@ -1395,17 +1395,17 @@ CREATE TABLE M_ERAMachineLosses (
   Enabled BOOLEAN,
   UpdateUserCode INT,
   UpdateTimestamp DATETIME,
-  BasicUnitPriceAggregateCategoryCode VARCHAR(50),
+  BasicUnitPriceAggregateCategoryCode VARCHAR(64),
   UNIQUE KEY UK_M_ERAMachineLosses (ERAMachineLossYear, ERAMachineLossMonth, ERAMachineLossRevision, ERAMachineLossDistrictCode, ERACategory1Code, ERACategory2Code, ERACategory3Code, ERACategory4Code, ERACategory5Code, ERAMachineCode, BasicUnitPriceAggregateCategoryCode)
 );
 
 CREATE TABLE M_ExpenseKindAggregatePDFMatchingRegularExpressions (
-  ExpenseKindAggregateYear VARCHAR(50) NOT NULL,
-  ExpenseKindAggregateMonth VARCHAR(50) NOT NULL,
+  ExpenseKindAggregateYear VARCHAR(10) NOT NULL,
+  ExpenseKindAggregateMonth VARCHAR(10) NOT NULL,
   ExpenseKindAggregateRevision SMALLINT NOT NULL,
   ExpenseKindAggregateRegexSequence SMALLINT NOT NULL,
   ExpenseKindAggregateRegex TEXT,
-  ExpenseKindAggregateCode VARCHAR(50),
+  ExpenseKindAggregateCode VARCHAR(64),
   Enabled BOOLEAN,
   UpdateUserCode INT,
   UpdateTimestamp DATETIME,
@@ -1413,8 +1413,8 @@ CREATE TABLE M_ExpenseKindAggregatePDFMatchingRegularExpressions (
 );
 
 CREATE TABLE M_ExpenseKindAggregateYears (
-  ExpenseKindAggregateYear VARCHAR(50) NOT NULL,
-  ExpenseKindAggregateMonth VARCHAR(50) NOT NULL,
+  ExpenseKindAggregateYear VARCHAR(10) NOT NULL,
+  ExpenseKindAggregateMonth VARCHAR(10) NOT NULL,
   ExpenseKindAggregateRevision SMALLINT NOT NULL,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -1423,10 +1423,10 @@ CREATE TABLE M_ExpenseKindAggregateYears (
 );
 
 CREATE TABLE M_ExpenseKindAggregates (
-  ExpenseKindAggregateYear VARCHAR(50) NOT NULL,
-  ExpenseKindAggregateMonth VARCHAR(50) NOT NULL,
+  ExpenseKindAggregateYear VARCHAR(10) NOT NULL,
+  ExpenseKindAggregateMonth VARCHAR(10) NOT NULL,
   ExpenseKindAggregateRevision SMALLINT NOT NULL,
-  ExpenseKindAggregateCode VARCHAR(50) NOT NULL,
+  ExpenseKindAggregateCode VARCHAR(64) NOT NULL,
   ExpenseKindAggregateName TEXT,
   Remarks TEXT,
   DisplayOrder BIGINT,
@@ -1438,11 +1438,11 @@ CREATE TABLE M_ExpenseKindAggregates (
 );
 
 CREATE TABLE M_ExpenseKindApplicationTypes (
-  ExpenseKindYear VARCHAR(50) NOT NULL,
-  ExpenseKindMonth VARCHAR(50) NOT NULL,
+  ExpenseKindYear VARCHAR(10) NOT NULL,
+  ExpenseKindMonth VARCHAR(10) NOT NULL,
   ExpenseKindRevision SMALLINT NOT NULL,
-  ExpenseKindCategoryCode VARCHAR(50) NOT NULL,
-  ExpenseKindCode VARCHAR(50) NOT NULL,
+  ExpenseKindCategoryCode VARCHAR(64) NOT NULL,
+  ExpenseKindCode VARCHAR(64) NOT NULL,
   Sequence SMALLINT NOT NULL,
   ApplicationTypeName TEXT,
   Enabled BOOLEAN,
@@ -1452,10 +1452,10 @@ CREATE TABLE M_ExpenseKindApplicationTypes (
 );
 
 CREATE TABLE M_ExpenseKindCategories (
-  ExpenseKindYear VARCHAR(50) NOT NULL,
-  ExpenseKindMonth VARCHAR(50) NOT NULL,
+  ExpenseKindYear VARCHAR(10) NOT NULL,
+  ExpenseKindMonth VARCHAR(10) NOT NULL,
   ExpenseKindRevision SMALLINT NOT NULL,
-  ExpenseKindCategoryCode VARCHAR(50) NOT NULL,
+  ExpenseKindCategoryCode VARCHAR(64) NOT NULL,
   ExpenseKindCategoryName TEXT,
   DisplayOrder BIGINT,
   Enabled BOOLEAN,
@@ -1465,12 +1465,12 @@ CREATE TABLE M_ExpenseKindCategories (
 );
 
 CREATE TABLE M_ExpenseKindCommonTableCells (
-  ExpenseKindYear VARCHAR(50) NOT NULL,
-  ExpenseKindMonth VARCHAR(50) NOT NULL,
+  ExpenseKindYear VARCHAR(10) NOT NULL,
+  ExpenseKindMonth VARCHAR(10) NOT NULL,
   ExpenseKindRevision SMALLINT NOT NULL,
-  ExpenseKindCategoryCode VARCHAR(50) NOT NULL,
-  CommonTableCode VARCHAR(50) NOT NULL,
-  CommonTableCell VARCHAR(50) NOT NULL,
+  ExpenseKindCategoryCode VARCHAR(64) NOT NULL,
+  CommonTableCode VARCHAR(64) NOT NULL,
+  CommonTableCell VARCHAR(64) NOT NULL,
   CommonTableCellType SMALLINT,
   CommonTableCellValue TEXT,
   Enabled BOOLEAN,
@@ -1480,11 +1480,11 @@ CREATE TABLE M_ExpenseKindCommonTableCells (
 );
 
 CREATE TABLE M_ExpenseKindCommonTableRemarks (
-  ExpenseKindYear VARCHAR(50) NOT NULL,
-  ExpenseKindMonth VARCHAR(50) NOT NULL,
+  ExpenseKindYear VARCHAR(10) NOT NULL,
+  ExpenseKindMonth VARCHAR(10) NOT NULL,
   ExpenseKindRevision SMALLINT NOT NULL,
-  ExpenseKindCategoryCode VARCHAR(50) NOT NULL,
-  CommonTableCode VARCHAR(50) NOT NULL,
+  ExpenseKindCategoryCode VARCHAR(64) NOT NULL,
+  CommonTableCode VARCHAR(64) NOT NULL,
   CommonTableRemarksSequence SMALLINT NOT NULL,
   Remarks TEXT,
   Enabled BOOLEAN,
@@ -1494,11 +1494,11 @@ CREATE TABLE M_ExpenseKindCommonTableRemarks (
 );
 
 CREATE TABLE M_ExpenseKindCommonTables (
-  ExpenseKindYear VARCHAR(50) NOT NULL,
-  ExpenseKindMonth VARCHAR(50) NOT NULL,
+  ExpenseKindYear VARCHAR(10) NOT NULL,
+  ExpenseKindMonth VARCHAR(10) NOT NULL,
   ExpenseKindRevision SMALLINT NOT NULL,
-  ExpenseKindCategoryCode VARCHAR(50) NOT NULL,
-  CommonTableCode VARCHAR(50) NOT NULL,
+  ExpenseKindCategoryCode VARCHAR(64) NOT NULL,
+  CommonTableCode VARCHAR(64) NOT NULL,
   CommonTableNumber TEXT,
   CommonTableTitle TEXT,
   DisplayOrder BIGINT,
@@ -1509,15 +1509,15 @@ CREATE TABLE M_ExpenseKindCommonTables (
 );
 
 CREATE TABLE M_ExpenseKindConditionDisableConditions (
-  ExpenseKindYear VARCHAR(50) NOT NULL,
-  ExpenseKindMonth VARCHAR(50) NOT NULL,
+  ExpenseKindYear VARCHAR(10) NOT NULL,
+  ExpenseKindMonth VARCHAR(10) NOT NULL,
   ExpenseKindRevision SMALLINT NOT NULL,
-  ExpenseKindCategoryCode VARCHAR(50) NOT NULL,
-  ExpenseKindCode VARCHAR(50) NOT NULL,
+  ExpenseKindCategoryCode VARCHAR(64) NOT NULL,
+  ExpenseKindCode VARCHAR(64) NOT NULL,
   DisableConditionSequence SMALLINT NOT NULL,
   DisableConditionFormula TEXT,
-  DisableConditionCode VARCHAR(50),
-  DisableConditionItemCode VARCHAR(50),
+  DisableConditionCode VARCHAR(64),
+  DisableConditionItemCode VARCHAR(64),
   Enabled BOOLEAN,
   UpdateUserCode INT,
   UpdateTimestamp DATETIME,
@@ -1525,12 +1525,12 @@ CREATE TABLE M_ExpenseKindConditionDisableConditions (
 );
 
 CREATE TABLE M_ExpenseKindConditionInputValues (
-  ExpenseKindYear VARCHAR(50) NOT NULL,
-  ExpenseKindMonth VARCHAR(50) NOT NULL,
+  ExpenseKindYear VARCHAR(10) NOT NULL,
+  ExpenseKindMonth VARCHAR(10) NOT NULL,
   ExpenseKindRevision SMALLINT NOT NULL,
-  ExpenseKindCategoryCode VARCHAR(50) NOT NULL,
-  ExpenseKindCode VARCHAR(50) NOT NULL,
-  ConditionCode VARCHAR(50) NOT NULL,
+  ExpenseKindCategoryCode VARCHAR(64) NOT NULL,
+  ExpenseKindCode VARCHAR(64) NOT NULL,
+  ConditionCode VARCHAR(64) NOT NULL,
   Node BIGINT,
   DefaultInputValueFormula TEXT,
   PlaceHolderValueFormula TEXT,
@@ -1542,12 +1542,12 @@ CREATE TABLE M_ExpenseKindConditionInputValues (
 );
 
 CREATE TABLE M_ExpenseKindConditionSelectionValues (
-  ExpenseKindYear VARCHAR(50) NOT NULL,
-  ExpenseKindMonth VARCHAR(50) NOT NULL,
+  ExpenseKindYear VARCHAR(10) NOT NULL,
+  ExpenseKindMonth VARCHAR(10) NOT NULL,
   ExpenseKindRevision SMALLINT NOT NULL,
-  ExpenseKindCategoryCode VARCHAR(50) NOT NULL,
-  ExpenseKindCode VARCHAR(50) NOT NULL,
-  ConditionCode VARCHAR(50) NOT NULL,
+  ExpenseKindCategoryCode VARCHAR(64) NOT NULL,
+  ExpenseKindCode VARCHAR(64) NOT NULL,
+  ConditionCode VARCHAR(64) NOT NULL,
   Node BIGINT,
   SelectionValue TEXT,
   Enabled BOOLEAN,
@@ -1557,15 +1557,15 @@ CREATE TABLE M_ExpenseKindConditionSelectionValues (
 );
 
 CREATE TABLE M_ExpenseKindConditions (
-  ExpenseKindYear VARCHAR(50) NOT NULL,
-  ExpenseKindMonth VARCHAR(50) NOT NULL,
+  ExpenseKindYear VARCHAR(10) NOT NULL,
+  ExpenseKindMonth VARCHAR(10) NOT NULL,
   ExpenseKindRevision SMALLINT NOT NULL,
-  ExpenseKindCategoryCode VARCHAR(50) NOT NULL,
-  ExpenseKindCode VARCHAR(50) NOT NULL,
-  ConditionCode VARCHAR(50) NOT NULL,
+  ExpenseKindCategoryCode VARCHAR(64) NOT NULL,
+  ExpenseKindCode VARCHAR(64) NOT NULL,
+  ConditionCode VARCHAR(64) NOT NULL,
   Node BIGINT,
   ParentNode BIGINT,
-  ConditionItemCode VARCHAR(50),
+  ConditionItemCode VARCHAR(64),
   ConditionTitle TEXT,
   ConditionTitleAlias TEXT,
   ConditionTitleRegex TEXT,
@@ -1581,13 +1581,13 @@ CREATE TABLE M_ExpenseKindConditions (
 );
 
 CREATE TABLE M_ExpenseKindConstitutions (
-  ExpenseKindYear VARCHAR(50) NOT NULL,
-  ExpenseKindMonth VARCHAR(50) NOT NULL,
+  ExpenseKindYear VARCHAR(10) NOT NULL,
+  ExpenseKindMonth VARCHAR(10) NOT NULL,
   ExpenseKindRevision SMALLINT NOT NULL,
-  ExpenseKindCategoryCode VARCHAR(50) NOT NULL,
-  ExpenseKindCode VARCHAR(50) NOT NULL,
+  ExpenseKindCategoryCode VARCHAR(64) NOT NULL,
+  ExpenseKindCode VARCHAR(64) NOT NULL,
   ConstitutionSequence SMALLINT NOT NULL,
-  ExpenseKindItemCode VARCHAR(50),
+  ExpenseKindItemCode VARCHAR(64),
   ExpenseKindItemLevel SMALLINT,
   ExpenseKindItemName TEXT,
   ConstructionCostConstitutionType SMALLINT,
@@ -1613,16 +1613,16 @@ CREATE TABLE M_ExpenseKindConstitutions (
 );
 
 CREATE TABLE M_ExpenseKindHierarchies (
-  ExpenseKindYear VARCHAR(50) NOT NULL,
-  ExpenseKindMonth VARCHAR(50) NOT NULL,
+  ExpenseKindYear VARCHAR(10) NOT NULL,
+  ExpenseKindMonth VARCHAR(10) NOT NULL,
   ExpenseKindRevision SMALLINT NOT NULL,
-  ExpenseKindCategoryCode VARCHAR(50) NOT NULL,
+  ExpenseKindCategoryCode VARCHAR(64) NOT NULL,
   Node BIGINT,
   ParentNode BIGINT,
   ElementType SMALLINT,
-  CategoryCode VARCHAR(50),
+  CategoryCode VARCHAR(64),
   CategoryName TEXT,
-  ExpenseKindCode VARCHAR(50),
+  ExpenseKindCode VARCHAR(64),
   DisplayOrder BIGINT,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -1631,11 +1631,11 @@ CREATE TABLE M_ExpenseKindHierarchies (
 );
 
 CREATE TABLE M_ExpenseKindLimitPriceRoundFormulas (
-  ExpenseKindYear VARCHAR(50) NOT NULL,
-  ExpenseKindMonth VARCHAR(50) NOT NULL,
+  ExpenseKindYear VARCHAR(10) NOT NULL,
+  ExpenseKindMonth VARCHAR(10) NOT NULL,
   ExpenseKindRevision SMALLINT NOT NULL,
-  ExpenseKindCategoryCode VARCHAR(50) NOT NULL,
-  ExpenseKindCode VARCHAR(50) NOT NULL,
+  ExpenseKindCategoryCode VARCHAR(64) NOT NULL,
+  ExpenseKindCode VARCHAR(64) NOT NULL,
   RoundFormula TEXT,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -1644,11 +1644,11 @@ CREATE TABLE M_ExpenseKindLimitPriceRoundFormulas (
 );
 
 CREATE TABLE M_ExpenseKindRandomCoefficients (
-  ExpenseKindYear VARCHAR(50) NOT NULL,
-  ExpenseKindMonth VARCHAR(50) NOT NULL,
+  ExpenseKindYear VARCHAR(10) NOT NULL,
+  ExpenseKindMonth VARCHAR(10) NOT NULL,
   ExpenseKindRevision SMALLINT NOT NULL,
-  ExpenseKindCategoryCode VARCHAR(50) NOT NULL,
-  ExpenseKindCode VARCHAR(50) NOT NULL,
+  ExpenseKindCategoryCode VARCHAR(64) NOT NULL,
+  ExpenseKindCode VARCHAR(64) NOT NULL,
   CoefficientSequence SMALLINT NOT NULL,
   Coefficient DECIMAL(38,10),
   Enabled BOOLEAN,
@@ -1658,11 +1658,11 @@ CREATE TABLE M_ExpenseKindRandomCoefficients (
 );
 
 CREATE TABLE M_ExpenseKindRemarks (
-  ExpenseKindYear VARCHAR(50) NOT NULL,
-  ExpenseKindMonth VARCHAR(50) NOT NULL,
+  ExpenseKindYear VARCHAR(10) NOT NULL,
+  ExpenseKindMonth VARCHAR(10) NOT NULL,
   ExpenseKindRevision SMALLINT NOT NULL,
-  ExpenseKindCategoryCode VARCHAR(50) NOT NULL,
-  ExpenseKindCode VARCHAR(50) NOT NULL,
+  ExpenseKindCategoryCode VARCHAR(64) NOT NULL,
+  ExpenseKindCode VARCHAR(64) NOT NULL,
   ExpenseKindRemarksSequence SMALLINT NOT NULL,
   Remarks TEXT,
   Enabled BOOLEAN,
@@ -1672,8 +1672,8 @@ CREATE TABLE M_ExpenseKindRemarks (
 );
 
 CREATE TABLE M_ExpenseKindYears (
-  ExpenseKindYear VARCHAR(50) NOT NULL,
-  ExpenseKindMonth VARCHAR(50) NOT NULL,
+  ExpenseKindYear VARCHAR(10) NOT NULL,
+  ExpenseKindMonth VARCHAR(10) NOT NULL,
   ExpenseKindRevision SMALLINT NOT NULL,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -1682,11 +1682,11 @@ CREATE TABLE M_ExpenseKindYears (
 );
 
 CREATE TABLE M_ExpenseKinds (
-  ExpenseKindYear VARCHAR(50) NOT NULL,
-  ExpenseKindMonth VARCHAR(50) NOT NULL,
+  ExpenseKindYear VARCHAR(10) NOT NULL,
+  ExpenseKindMonth VARCHAR(10) NOT NULL,
   ExpenseKindRevision SMALLINT NOT NULL,
-  ExpenseKindCategoryCode VARCHAR(50) NOT NULL,
-  ExpenseKindCode VARCHAR(50) NOT NULL,
+  ExpenseKindCategoryCode VARCHAR(64) NOT NULL,
+  ExpenseKindCode VARCHAR(64) NOT NULL,
   ExpenseKindName TEXT,
   ExpenseKindNameKana TEXT,
   ExpenseKindNameAlias TEXT,
@@ -1707,7 +1707,7 @@ CREATE TABLE M_ExpenseKinds (
 );
 
 CREATE TABLE M_LicenseDistricts (
-  LicenseDistrictCode VARCHAR(50) NOT NULL,
+  LicenseDistrictCode VARCHAR(64) NOT NULL,
   LicenseDistrictName TEXT,
   ProjectKindCode SMALLINT,
   DisplayOrder BIGINT,
@@ -1718,10 +1718,10 @@ CREATE TABLE M_LicenseDistricts (
 );
 
 CREATE TABLE M_MachineLossCategories (
-  MachineLossYear VARCHAR(50) NOT NULL,
-  MachineLossMonth VARCHAR(50) NOT NULL,
+  MachineLossYear VARCHAR(10) NOT NULL,
+  MachineLossMonth VARCHAR(10) NOT NULL,
   MachineLossRevision SMALLINT NOT NULL,
-  MachineLossCategoryCode VARCHAR(50) NOT NULL,
+  MachineLossCategoryCode VARCHAR(64) NOT NULL,
   MachineLossCategoryName TEXT,
   DisplayOrder BIGINT,
   Enabled BOOLEAN,
@@ -1731,11 +1731,11 @@ CREATE TABLE M_MachineLossCategories (
 );
 
 CREATE TABLE M_MachineLossDetails (
-  MachineLossYear VARCHAR(50) NOT NULL,
-  MachineLossMonth VARCHAR(50) NOT NULL,
+  MachineLossYear VARCHAR(10) NOT NULL,
+  MachineLossMonth VARCHAR(10) NOT NULL,
   MachineLossRevision SMALLINT NOT NULL,
-  MachineLossCategoryCode VARCHAR(50) NOT NULL,
-  MachineLossCode VARCHAR(50) NOT NULL,
+  MachineLossCategoryCode VARCHAR(64) NOT NULL,
+  MachineLossCode VARCHAR(64) NOT NULL,
   MachineLossSequence SMALLINT NOT NULL,
   RowName TEXT,
   EngineOutput TEXT,
@@ -1773,16 +1773,16 @@ CREATE TABLE M_MachineLossDetails (
 );
 
 CREATE TABLE M_MachineLossHierarchies (
-  MachineLossYear VARCHAR(50) NOT NULL,
-  MachineLossMonth VARCHAR(50) NOT NULL,
+  MachineLossYear VARCHAR(10) NOT NULL,
+  MachineLossMonth VARCHAR(10) NOT NULL,
   MachineLossRevision SMALLINT NOT NULL,
-  MachineLossCategoryCode VARCHAR(50) NOT NULL,
+  MachineLossCategoryCode VARCHAR(64) NOT NULL,
   Node BIGINT,
   ParentNode BIGINT,
   ElementType SMALLINT,
-  CategoryCode VARCHAR(50),
+  CategoryCode VARCHAR(64),
   CategoryName TEXT,
-  MachineLossCode VARCHAR(50),
+  MachineLossCode VARCHAR(64),
   DisplayOrder BIGINT,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -1791,8 +1791,8 @@ CREATE TABLE M_MachineLossHierarchies (
 );
 
 CREATE TABLE M_MachineLossYears (
-  MachineLossYear VARCHAR(50) NOT NULL,
-  MachineLossMonth VARCHAR(50) NOT NULL,
+  MachineLossYear VARCHAR(10) NOT NULL,
+  MachineLossMonth VARCHAR(10) NOT NULL,
   MachineLossRevision SMALLINT NOT NULL,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -1801,11 +1801,11 @@ CREATE TABLE M_MachineLossYears (
 );
 
 CREATE TABLE M_MachineLosses (
-  MachineLossYear VARCHAR(50) NOT NULL,
-  MachineLossMonth VARCHAR(50) NOT NULL,
+  MachineLossYear VARCHAR(10) NOT NULL,
+  MachineLossMonth VARCHAR(10) NOT NULL,
   MachineLossRevision SMALLINT NOT NULL,
-  MachineLossCategoryCode VARCHAR(50) NOT NULL,
-  MachineLossCode VARCHAR(50) NOT NULL,
+  MachineLossCategoryCode VARCHAR(64) NOT NULL,
+  MachineLossCode VARCHAR(64) NOT NULL,
   MachineLossName TEXT,
   MachineLossStandardName TEXT,
   DisplayOrder BIGINT,
@@ -1816,13 +1816,13 @@ CREATE TABLE M_MachineLosses (
 );
 
 CREATE TABLE M_MachineOperationCommonTableCells (
-  MachineOperationYear VARCHAR(50) NOT NULL,
-  MachineOperationMonth VARCHAR(50) NOT NULL,
+  MachineOperationYear VARCHAR(10) NOT NULL,
+  MachineOperationMonth VARCHAR(10) NOT NULL,
   MachineOperationRevision SMALLINT NOT NULL,
-  MachineOperationOrdererCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationStandardCategoryCode VARCHAR(50) NOT NULL,
-  CommonTableCode VARCHAR(50) NOT NULL,
-  CommonTableCell VARCHAR(50) NOT NULL,
+  MachineOperationOrdererCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationStandardCategoryCode VARCHAR(64) NOT NULL,
+  CommonTableCode VARCHAR(64) NOT NULL,
+  CommonTableCell VARCHAR(64) NOT NULL,
   CommonTableCellType SMALLINT,
   CommonTableCellValue TEXT,
   Enabled BOOLEAN,
@@ -1832,12 +1832,12 @@ CREATE TABLE M_MachineOperationCommonTableCells (
 );
 
 CREATE TABLE M_MachineOperationCommonTableRemarks (
-  MachineOperationYear VARCHAR(50) NOT NULL,
-  MachineOperationMonth VARCHAR(50) NOT NULL,
+  MachineOperationYear VARCHAR(10) NOT NULL,
+  MachineOperationMonth VARCHAR(10) NOT NULL,
   MachineOperationRevision SMALLINT NOT NULL,
-  MachineOperationOrdererCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationStandardCategoryCode VARCHAR(50) NOT NULL,
-  CommonTableCode VARCHAR(50) NOT NULL,
+  MachineOperationOrdererCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationStandardCategoryCode VARCHAR(64) NOT NULL,
+  CommonTableCode VARCHAR(64) NOT NULL,
   CommonTableRemarksSequence SMALLINT NOT NULL,
   Remarks TEXT,
   Enabled BOOLEAN,
@@ -1847,12 +1847,12 @@ CREATE TABLE M_MachineOperationCommonTableRemarks (
 );
 
 CREATE TABLE M_MachineOperationCommonTables (
-  MachineOperationYear VARCHAR(50) NOT NULL,
-  MachineOperationMonth VARCHAR(50) NOT NULL,
+  MachineOperationYear VARCHAR(10) NOT NULL,
+  MachineOperationMonth VARCHAR(10) NOT NULL,
   MachineOperationRevision SMALLINT NOT NULL,
-  MachineOperationOrdererCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationStandardCategoryCode VARCHAR(50) NOT NULL,
-  CommonTableCode VARCHAR(50) NOT NULL,
+  MachineOperationOrdererCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationStandardCategoryCode VARCHAR(64) NOT NULL,
+  CommonTableCode VARCHAR(64) NOT NULL,
   CommonTableNumber TEXT,
   CommonTableTitle TEXT,
   DisplayOrder BIGINT,
@@ -1863,21 +1863,21 @@ CREATE TABLE M_MachineOperationCommonTables (
 );
 
 CREATE TABLE M_MachineOperationConditionDeployments (
-  MachineOperationYear VARCHAR(50) NOT NULL,
-  MachineOperationMonth VARCHAR(50) NOT NULL,
+  MachineOperationYear VARCHAR(10) NOT NULL,
+  MachineOperationMonth VARCHAR(10) NOT NULL,
   MachineOperationRevision SMALLINT NOT NULL,
-  MachineOperationOrdererCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationStandardCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationCode VARCHAR(50) NOT NULL,
-  TargetPriceTableCode VARCHAR(50) NOT NULL,
+  MachineOperationOrdererCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationStandardCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationCode VARCHAR(64) NOT NULL,
+  TargetPriceTableCode VARCHAR(64) NOT NULL,
   TargetPriceTableType TEXT,
-  TargetConditionCode VARCHAR(50),
-  TargetConditionItemCode VARCHAR(50),
+  TargetConditionCode VARCHAR(64),
+  TargetConditionItemCode VARCHAR(64),
   TextInputValue TEXT,
-  BasicUnitPriceCode VARCHAR(50),
+  BasicUnitPriceCode VARCHAR(64),
   Name TEXT,
   StandardName TEXT,
-  Unit VARCHAR(50),
+  Unit VARCHAR(64),
   Quantity DECIMAL(38,10),
   UnitPrice DECIMAL(38,10),
   Enabled BOOLEAN,
@@ -1887,16 +1887,16 @@ CREATE TABLE M_MachineOperationConditionDeployments (
 );
 
 CREATE TABLE M_MachineOperationConditionDisableConditions (
-  MachineOperationYear VARCHAR(50) NOT NULL,
-  MachineOperationMonth VARCHAR(50) NOT NULL,
+  MachineOperationYear VARCHAR(10) NOT NULL,
+  MachineOperationMonth VARCHAR(10) NOT NULL,
   MachineOperationRevision SMALLINT NOT NULL,
-  MachineOperationOrdererCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationStandardCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationCode VARCHAR(50) NOT NULL,
+  MachineOperationOrdererCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationStandardCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationCode VARCHAR(64) NOT NULL,
   DisableConditionSequence SMALLINT NOT NULL,
   DisableConditionFormula TEXT,
-  DisableConditionCode VARCHAR(50),
-  DisableConditionItemCode VARCHAR(50),
+  DisableConditionCode VARCHAR(64),
+  DisableConditionItemCode VARCHAR(64),
   Enabled BOOLEAN,
   UpdateUserCode INT,
   UpdateTimestamp DATETIME,
@@ -1904,18 +1904,18 @@ CREATE TABLE M_MachineOperationConditionDisableConditions (
 );
 
 CREATE TABLE M_MachineOperationConditionInheritedConditions (
-  MachineOperationYear VARCHAR(50) NOT NULL,
-  MachineOperationMonth VARCHAR(50) NOT NULL,
+  MachineOperationYear VARCHAR(10) NOT NULL,
+  MachineOperationMonth VARCHAR(10) NOT NULL,
   MachineOperationRevision SMALLINT NOT NULL,
-  MachineOperationOrdererCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationStandardCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationCode VARCHAR(50) NOT NULL,
-  ConditionCode VARCHAR(50) NOT NULL,
-  ConditionItemCode VARCHAR(50),
+  MachineOperationOrdererCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationStandardCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationCode VARCHAR(64) NOT NULL,
+  ConditionCode VARCHAR(64) NOT NULL,
+  ConditionItemCode VARCHAR(64),
   InheritedPriceTableType TEXT,
-  InheritedPriceTableCode VARCHAR(50),
-  InheritedConditionCode VARCHAR(50),
-  InheritedConditionItemCode VARCHAR(50),
+  InheritedPriceTableCode VARCHAR(64),
+  InheritedConditionCode VARCHAR(64),
+  InheritedConditionItemCode VARCHAR(64),
   Enabled BOOLEAN,
   UpdateUserCode INT,
   UpdateTimestamp DATETIME,
@@ -1923,13 +1923,13 @@ CREATE TABLE M_MachineOperationConditionInheritedConditions (
 );
 
 CREATE TABLE M_MachineOperationConditionInputValues (
-  MachineOperationYear VARCHAR(50) NOT NULL,
-  MachineOperationMonth VARCHAR(50) NOT NULL,
+  MachineOperationYear VARCHAR(10) NOT NULL,
+  MachineOperationMonth VARCHAR(10) NOT NULL,
   MachineOperationRevision SMALLINT NOT NULL,
-  MachineOperationOrdererCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationStandardCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationCode VARCHAR(50) NOT NULL,
-  ConditionCode VARCHAR(50) NOT NULL,
+  MachineOperationOrdererCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationStandardCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationCode VARCHAR(64) NOT NULL,
+  ConditionCode VARCHAR(64) NOT NULL,
   Node BIGINT,
   DefaultInputValueFormula TEXT,
   PlaceHolderValueFormula TEXT,
@@ -1941,15 +1941,15 @@ CREATE TABLE M_MachineOperationConditionInputValues (
 );
 
 CREATE TABLE M_MachineOperationConditionMaterialSelections (
-  MachineOperationYear VARCHAR(50) NOT NULL,
-  MachineOperationMonth VARCHAR(50) NOT NULL,
+  MachineOperationYear VARCHAR(10) NOT NULL,
+  MachineOperationMonth VARCHAR(10) NOT NULL,
   MachineOperationRevision SMALLINT NOT NULL,
-  MachineOperationOrdererCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationStandardCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationCode VARCHAR(50) NOT NULL,
-  ConditionCode VARCHAR(50) NOT NULL,
-  ConditionItemCode VARCHAR(50),
-  BasicUnitPriceCode VARCHAR(50),
+  MachineOperationOrdererCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationStandardCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationCode VARCHAR(64) NOT NULL,
+  ConditionCode VARCHAR(64) NOT NULL,
+  ConditionItemCode VARCHAR(64),
+  BasicUnitPriceCode VARCHAR(64),
   RecommendFormula TEXT,
   Remarks TEXT,
   DisplayOrder BIGINT,
@@ -1960,13 +1960,13 @@ CREATE TABLE M_MachineOperationConditionMaterialSelections (
 );
 
 CREATE TABLE M_MachineOperationConditionSelectionValues (
-  MachineOperationYear VARCHAR(50) NOT NULL,
-  MachineOperationMonth VARCHAR(50) NOT NULL,
+  MachineOperationYear VARCHAR(10) NOT NULL,
+  MachineOperationMonth VARCHAR(10) NOT NULL,
   MachineOperationRevision SMALLINT NOT NULL,
-  MachineOperationOrdererCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationStandardCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationCode VARCHAR(50) NOT NULL,
-  ConditionCode VARCHAR(50) NOT NULL,
+  MachineOperationOrdererCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationStandardCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationCode VARCHAR(64) NOT NULL,
+  ConditionCode VARCHAR(64) NOT NULL,
   Node BIGINT,
   SelectionValue TEXT,
   Enabled BOOLEAN,
@@ -1976,17 +1976,17 @@ CREATE TABLE M_MachineOperationConditionSelectionValues (
 );
 
 CREATE TABLE M_MachineOperationConditions (
-  MachineOperationYear VARCHAR(50) NOT NULL,
-  MachineOperationMonth VARCHAR(50) NOT NULL,
+  MachineOperationYear VARCHAR(10) NOT NULL,
+  MachineOperationMonth VARCHAR(10) NOT NULL,
   MachineOperationRevision SMALLINT NOT NULL,
-  MachineOperationOrdererCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationStandardCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationCode VARCHAR(50) NOT NULL,
-  ConditionCode VARCHAR(50) NOT NULL,
+  MachineOperationOrdererCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationStandardCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationCode VARCHAR(64) NOT NULL,
+  ConditionCode VARCHAR(64) NOT NULL,
   Node BIGINT,
   ParentNode BIGINT,
   ConditionItemDisplayCode TEXT,
-  ConditionItemCode VARCHAR(50),
+  ConditionItemCode VARCHAR(64),
   ConditionTitle TEXT,
   ConditionTitleAlias TEXT,
   InputType TEXT,
@@ -2002,12 +2002,12 @@ CREATE TABLE M_MachineOperationConditions (
 );
 
 CREATE TABLE M_MachineOperationCorrectionConditions (
-  MachineOperationYear VARCHAR(50) NOT NULL,
-  MachineOperationMonth VARCHAR(50) NOT NULL,
+  MachineOperationYear VARCHAR(10) NOT NULL,
+  MachineOperationMonth VARCHAR(10) NOT NULL,
   MachineOperationRevision SMALLINT NOT NULL,
-  MachineOperationOrdererCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationStandardCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationCode VARCHAR(50) NOT NULL,
+  MachineOperationOrdererCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationStandardCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationCode VARCHAR(64) NOT NULL,
   CorrectionConditionSequence SMALLINT NOT NULL,
   CorrectionTargetConstitutionSequence SMALLINT NOT NULL,
   CorrectionTargetBasicUnitPriceCodeFormula TEXT,
@@ -2020,14 +2020,14 @@ CREATE TABLE M_MachineOperationCorrectionConditions (
 );
 
 CREATE TABLE M_MachineOperationFreeLoanMachinePrices (
-  MachineOperationYear VARCHAR(50) NOT NULL,
-  MachineOperationMonth VARCHAR(50) NOT NULL,
+  MachineOperationYear VARCHAR(10) NOT NULL,
+  MachineOperationMonth VARCHAR(10) NOT NULL,
   MachineOperationRevision SMALLINT NOT NULL,
-  MachineOperationOrdererCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationStandardCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationCode VARCHAR(50) NOT NULL,
+  MachineOperationOrdererCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationStandardCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationCode VARCHAR(64) NOT NULL,
   ConstitutionSequence SMALLINT NOT NULL,
-  ExpenseKindAggregateCode VARCHAR(50) NOT NULL,
+  ExpenseKindAggregateCode VARCHAR(64) NOT NULL,
   SelectionFormula TEXT,
   InputType TEXT,
   Formula TEXT,
@@ -2039,10 +2039,10 @@ CREATE TABLE M_MachineOperationFreeLoanMachinePrices (
 );
 
 CREATE TABLE M_MachineOperationOrdererCategories (
-  MachineOperationYear VARCHAR(50) NOT NULL,
-  MachineOperationMonth VARCHAR(50) NOT NULL,
+  MachineOperationYear VARCHAR(10) NOT NULL,
+  MachineOperationMonth VARCHAR(10) NOT NULL,
   MachineOperationRevision SMALLINT NOT NULL,
-  MachineOperationOrdererCategoryCode VARCHAR(50) NOT NULL,
+  MachineOperationOrdererCategoryCode VARCHAR(64) NOT NULL,
   MachineOperationOrdererCategoryName TEXT,
   DisplayOrder BIGINT,
   Enabled BOOLEAN,
@@ -2052,15 +2052,15 @@ CREATE TABLE M_MachineOperationOrdererCategories (
 );
 
 CREATE TABLE M_MachineOperationPDFConditionDetails (
-  MachineOperationYear VARCHAR(50) NOT NULL,
-  MachineOperationMonth VARCHAR(50) NOT NULL,
+  MachineOperationYear VARCHAR(10) NOT NULL,
+  MachineOperationMonth VARCHAR(10) NOT NULL,
   MachineOperationRevision SMALLINT NOT NULL,
-  MachineOperationOrdererCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationStandardCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationCode VARCHAR(50) NOT NULL,
+  MachineOperationOrdererCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationStandardCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationCode VARCHAR(64) NOT NULL,
   ConditionSequence SMALLINT NOT NULL,
-  ConditionCode VARCHAR(50) NOT NULL,
-  ConditionItemCode VARCHAR(50),
+  ConditionCode VARCHAR(64) NOT NULL,
+  ConditionItemCode VARCHAR(64),
   ConditionTitleRegex TEXT,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -2069,12 +2069,12 @@ CREATE TABLE M_MachineOperationPDFConditionDetails (
 );
 
 CREATE TABLE M_MachineOperationPDFConditions (
-  MachineOperationYear VARCHAR(50) NOT NULL,
-  MachineOperationMonth VARCHAR(50) NOT NULL,
+  MachineOperationYear VARCHAR(10) NOT NULL,
+  MachineOperationMonth VARCHAR(10) NOT NULL,
   MachineOperationRevision SMALLINT NOT NULL,
-  MachineOperationOrdererCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationStandardCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationCode VARCHAR(50) NOT NULL,
+  MachineOperationOrdererCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationStandardCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationCode VARCHAR(64) NOT NULL,
   UpdateDate DATETIME,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -2083,12 +2083,12 @@ CREATE TABLE M_MachineOperationPDFConditions (
 );
 
 CREATE TABLE M_MachineOperationRemarks (
-  MachineOperationYear VARCHAR(50) NOT NULL,
-  MachineOperationMonth VARCHAR(50) NOT NULL,
+  MachineOperationYear VARCHAR(10) NOT NULL,
+  MachineOperationMonth VARCHAR(10) NOT NULL,
   MachineOperationRevision SMALLINT NOT NULL,
-  MachineOperationOrdererCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationStandardCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationCode VARCHAR(50) NOT NULL,
+  MachineOperationOrdererCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationStandardCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationCode VARCHAR(64) NOT NULL,
   MachineOperationRemarksSequence SMALLINT NOT NULL,
   Remarks TEXT,
   Enabled BOOLEAN,
@@ -2098,11 +2098,11 @@ CREATE TABLE M_MachineOperationRemarks (
 );
 
 CREATE TABLE M_MachineOperationStandardCategories (
-  MachineOperationYear VARCHAR(50) NOT NULL,
-  MachineOperationMonth VARCHAR(50) NOT NULL,
+  MachineOperationYear VARCHAR(10) NOT NULL,
+  MachineOperationMonth VARCHAR(10) NOT NULL,
   MachineOperationRevision SMALLINT NOT NULL,
-  MachineOperationOrdererCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationStandardCategoryCode VARCHAR(50) NOT NULL,
+  MachineOperationOrdererCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationStandardCategoryCode VARCHAR(64) NOT NULL,
   MachineOperationStandardCategoryName TEXT,
   DisplayOrder BIGINT,
   Enabled BOOLEAN,
@@ -2112,14 +2112,14 @@ CREATE TABLE M_MachineOperationStandardCategories (
 );
 
 CREATE TABLE M_MachineOperationSuppliedGoodsSelections (
-  MachineOperationYear VARCHAR(50) NOT NULL,
-  MachineOperationMonth VARCHAR(50) NOT NULL,
+  MachineOperationYear VARCHAR(10) NOT NULL,
+  MachineOperationMonth VARCHAR(10) NOT NULL,
   MachineOperationRevision SMALLINT NOT NULL,
-  MachineOperationOrdererCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationStandardCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationCode VARCHAR(50) NOT NULL,
+  MachineOperationOrdererCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationStandardCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationCode VARCHAR(64) NOT NULL,
   ConstitutionSequence SMALLINT NOT NULL,
-  ExpenseKindAggregateCode VARCHAR(50) NOT NULL,
+  ExpenseKindAggregateCode VARCHAR(64) NOT NULL,
   SelectionFormula TEXT,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -2128,12 +2128,12 @@ CREATE TABLE M_MachineOperationSuppliedGoodsSelections (
 );
 
 CREATE TABLE M_MachineOperationUnitPriceTableConstitutionAggregates (
-  MachineOperationYear VARCHAR(50) NOT NULL,
-  MachineOperationMonth VARCHAR(50) NOT NULL,
+  MachineOperationYear VARCHAR(10) NOT NULL,
+  MachineOperationMonth VARCHAR(10) NOT NULL,
   MachineOperationRevision SMALLINT NOT NULL,
-  MachineOperationOrdererCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationStandardCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationCode VARCHAR(50) NOT NULL,
+  MachineOperationOrdererCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationStandardCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationCode VARCHAR(64) NOT NULL,
   ConstitutionAggregateSequence SMALLINT NOT NULL,
   ConstitutionSequence SMALLINT NOT NULL,
   Enabled BOOLEAN,
@@ -2143,12 +2143,12 @@ CREATE TABLE M_MachineOperationUnitPriceTableConstitutionAggregates (
 );
 
 CREATE TABLE M_MachineOperationUnitPriceTableConstitutionPrices (
-  MachineOperationYear VARCHAR(50) NOT NULL,
-  MachineOperationMonth VARCHAR(50) NOT NULL,
+  MachineOperationYear VARCHAR(10) NOT NULL,
+  MachineOperationMonth VARCHAR(10) NOT NULL,
   MachineOperationRevision SMALLINT NOT NULL,
-  MachineOperationOrdererCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationStandardCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationCode VARCHAR(50) NOT NULL,
+  MachineOperationOrdererCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationStandardCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationCode VARCHAR(64) NOT NULL,
   ConstitutionSequence SMALLINT NOT NULL,
   InputType TEXT,
   Formula TEXT,
@@ -2160,12 +2160,12 @@ CREATE TABLE M_MachineOperationUnitPriceTableConstitutionPrices (
 );
 
 CREATE TABLE M_MachineOperationUnitPriceTableConstitutionQuantities (
-  MachineOperationYear VARCHAR(50) NOT NULL,
-  MachineOperationMonth VARCHAR(50) NOT NULL,
+  MachineOperationYear VARCHAR(10) NOT NULL,
+  MachineOperationMonth VARCHAR(10) NOT NULL,
   MachineOperationRevision SMALLINT NOT NULL,
-  MachineOperationOrdererCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationStandardCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationCode VARCHAR(50) NOT NULL,
+  MachineOperationOrdererCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationStandardCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationCode VARCHAR(64) NOT NULL,
   ConstitutionSequence SMALLINT NOT NULL,
   InputType TEXT,
   Formula TEXT,
@@ -2178,12 +2178,12 @@ CREATE TABLE M_MachineOperationUnitPriceTableConstitutionQuantities (
 );
 
 CREATE TABLE M_MachineOperationUnitPriceTableConstitutionRates (
-  MachineOperationYear VARCHAR(50) NOT NULL,
-  MachineOperationMonth VARCHAR(50) NOT NULL,
+  MachineOperationYear VARCHAR(10) NOT NULL,
+  MachineOperationMonth VARCHAR(10) NOT NULL,
   MachineOperationRevision SMALLINT NOT NULL,
-  MachineOperationOrdererCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationStandardCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationCode VARCHAR(50) NOT NULL,
+  MachineOperationOrdererCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationStandardCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationCode VARCHAR(64) NOT NULL,
   ConstitutionSequence SMALLINT NOT NULL,
   InputType TEXT,
   Formula TEXT,
@@ -2195,12 +2195,12 @@ CREATE TABLE M_MachineOperationUnitPriceTableConstitutionRates (
 );
 
 CREATE TABLE M_MachineOperationUnitPriceTableConstitutionUnitPrices (
-  MachineOperationYear VARCHAR(50) NOT NULL,
-  MachineOperationMonth VARCHAR(50) NOT NULL,
+  MachineOperationYear VARCHAR(10) NOT NULL,
+  MachineOperationMonth VARCHAR(10) NOT NULL,
   MachineOperationRevision SMALLINT NOT NULL,
-  MachineOperationOrdererCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationStandardCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationCode VARCHAR(50) NOT NULL,
+  MachineOperationOrdererCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationStandardCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationCode VARCHAR(64) NOT NULL,
   ConstitutionSequence SMALLINT NOT NULL,
   InputType TEXT,
   Formula TEXT,
@@ -2212,16 +2212,16 @@ CREATE TABLE M_MachineOperationUnitPriceTableConstitutionUnitPrices (
 );
 
 CREATE TABLE M_MachineOperationUnitPriceTableConstitutions (
-  MachineOperationYear VARCHAR(50) NOT NULL,
-  MachineOperationMonth VARCHAR(50) NOT NULL,
+  MachineOperationYear VARCHAR(10) NOT NULL,
+  MachineOperationMonth VARCHAR(10) NOT NULL,
   MachineOperationRevision SMALLINT NOT NULL,
-  MachineOperationOrdererCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationStandardCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationCode VARCHAR(50) NOT NULL,
+  MachineOperationOrdererCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationStandardCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationCode VARCHAR(64) NOT NULL,
   ConstitutionSequence SMALLINT NOT NULL,
   ConstitutionName TEXT,
   ConstitutionStandardName TEXT,
-  Unit VARCHAR(50),
+  Unit VARCHAR(64),
   Quantity TEXT,
   Summary TEXT,
   ReferenceType TEXT,
@@ -2238,8 +2238,8 @@ CREATE TABLE M_MachineOperationUnitPriceTableConstitutions (
 );
 
 CREATE TABLE M_MachineOperationYears (
-  MachineOperationYear VARCHAR(50) NOT NULL,
-  MachineOperationMonth VARCHAR(50) NOT NULL,
+  MachineOperationYear VARCHAR(10) NOT NULL,
+  MachineOperationMonth VARCHAR(10) NOT NULL,
   MachineOperationRevision SMALLINT NOT NULL,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -2248,12 +2248,12 @@ CREATE TABLE M_MachineOperationYears (
 );
 
 CREATE TABLE M_MachineOperations (
-  MachineOperationYear VARCHAR(50) NOT NULL,
-  MachineOperationMonth VARCHAR(50) NOT NULL,
+  MachineOperationYear VARCHAR(10) NOT NULL,
+  MachineOperationMonth VARCHAR(10) NOT NULL,
   MachineOperationRevision SMALLINT NOT NULL,
-  MachineOperationOrdererCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationStandardCategoryCode VARCHAR(50) NOT NULL,
-  MachineOperationCode VARCHAR(50) NOT NULL,
+  MachineOperationOrdererCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationStandardCategoryCode VARCHAR(64) NOT NULL,
+  MachineOperationCode VARCHAR(64) NOT NULL,
   MachineOperationDisplayCode TEXT,
   MachineOperationName TEXT,
   MachineOperationNameKana TEXT,
@@ -2286,7 +2286,7 @@ CREATE TABLE M_ManagementUserSalts (
 
 CREATE TABLE M_ManagementUsers (
   ManagementUserCode INT NOT NULL,
-  ManagementUserId VARCHAR(50) NOT NULL,
+  ManagementUserId VARCHAR(64) NOT NULL,
   ManagementUserName TEXT,
   HashedPassword TEXT,
   DisplayOrder BIGINT,
@@ -2298,12 +2298,12 @@ CREATE TABLE M_ManagementUsers (
 );
 
 CREATE TABLE M_MarketUnitPriceSiteClosingCoefficients (
-  BasicUnitPriceYear VARCHAR(50) NOT NULL,
-  BasicUnitPriceMonth VARCHAR(50) NOT NULL,
+  BasicUnitPriceYear VARCHAR(10) NOT NULL,
+  BasicUnitPriceMonth VARCHAR(10) NOT NULL,
   BasicUnitPriceRevision SMALLINT NOT NULL,
-  BasicUnitPriceCategoryCode VARCHAR(50) NOT NULL,
-  CoefficientCode VARCHAR(50) NOT NULL,
-  AccomplishCode VARCHAR(50) NOT NULL,
+  BasicUnitPriceCategoryCode VARCHAR(64) NOT NULL,
+  CoefficientCode VARCHAR(64) NOT NULL,
+  AccomplishCode VARCHAR(64) NOT NULL,
   CoefficientName TEXT,
   CoefficientSection TEXT,
   Coefficient DECIMAL(38,10),
@@ -2314,13 +2314,13 @@ CREATE TABLE M_MarketUnitPriceSiteClosingCoefficients (
 );
 
 CREATE TABLE M_MarketUnitPriceSiteClosingCorrections (
-  BasicUnitPriceYear VARCHAR(50) NOT NULL,
-  BasicUnitPriceMonth VARCHAR(50) NOT NULL,
+  BasicUnitPriceYear VARCHAR(10) NOT NULL,
+  BasicUnitPriceMonth VARCHAR(10) NOT NULL,
   BasicUnitPriceRevision SMALLINT NOT NULL,
-  BasicUnitPriceCategoryCode VARCHAR(50) NOT NULL,
-  BasicUnitPriceCode VARCHAR(50) NOT NULL,
+  BasicUnitPriceCategoryCode VARCHAR(64) NOT NULL,
+  BasicUnitPriceCode VARCHAR(64) NOT NULL,
   BasicUnitPriceSequence SMALLINT NOT NULL,
-  CoefficientCode VARCHAR(50) NOT NULL,
+  CoefficientCode VARCHAR(64) NOT NULL,
   Enabled BOOLEAN,
   UpdateUserCode INT,
   UpdateTimestamp DATETIME,
@@ -2328,17 +2328,17 @@ CREATE TABLE M_MarketUnitPriceSiteClosingCorrections (
 );
 
 CREATE TABLE M_MatchCRIAndERABasicUnitPrices (
-  BasicUnitPriceYear VARCHAR(50) NOT NULL,
-  BasicUnitPriceMonth VARCHAR(50) NOT NULL,
+  BasicUnitPriceYear VARCHAR(10) NOT NULL,
+  BasicUnitPriceMonth VARCHAR(10) NOT NULL,
   BasicUnitPriceRevision SMALLINT NOT NULL,
-  BasicUnitPriceCode VARCHAR(50) NOT NULL,
+  BasicUnitPriceCode VARCHAR(64) NOT NULL,
   BasicUnitPriceName TEXT,
   BasicUnitPriceStandardName TEXT,
-  CRICategory1Code VARCHAR(50),
-  CRICategory2Code VARCHAR(50),
-  CRICategory3Code VARCHAR(50),
-  CRICategory4Code VARCHAR(50),
-  ERAMaterialCode VARCHAR(50),
+  CRICategory1Code VARCHAR(64),
+  CRICategory2Code VARCHAR(64),
+  CRICategory3Code VARCHAR(64),
+  CRICategory4Code VARCHAR(64),
+  ERAMaterialCode VARCHAR(64),
   Enabled BOOLEAN,
   UpdateUserCode INT,
   UpdateTimestamp DATETIME,
@@ -2346,7 +2346,7 @@ CREATE TABLE M_MatchCRIAndERABasicUnitPrices (
 );
 
 CREATE TABLE M_Notifications (
-  NotificationCode VARCHAR(50) NOT NULL,
+  NotificationCode VARCHAR(64) NOT NULL,
   DisplayDate DATETIME,
   PublicationStartDate DATETIME,
   PublicationEndDate DATETIME,
@@ -2360,7 +2360,7 @@ CREATE TABLE M_Notifications (
 );
 
 CREATE TABLE M_Orderers (
-  OrdererCode VARCHAR(50) NOT NULL,
+  OrdererCode VARCHAR(64) NOT NULL,
   OrdererName TEXT,
   DefaultStackViewType INT,
   DefaultStackFixLevel INT,
@@ -2383,17 +2383,17 @@ CREATE TABLE M_PDFParsers (
 );
 
 CREATE TABLE M_PriceTableHierarchies (
-  PriceTableYear VARCHAR(50) NOT NULL,
-  PriceTableMonth VARCHAR(50) NOT NULL,
+  PriceTableYear VARCHAR(10) NOT NULL,
+  PriceTableMonth VARCHAR(10) NOT NULL,
   PriceTableRevision SMALLINT NOT NULL,
-  PriceTableOrdererCategoryCode VARCHAR(50) NOT NULL,
-  PriceTableStandardCategoryCode VARCHAR(50) NOT NULL,
+  PriceTableOrdererCategoryCode VARCHAR(64) NOT NULL,
+  PriceTableStandardCategoryCode VARCHAR(64) NOT NULL,
   Node BIGINT,
   ParentNode BIGINT,
   ElementType SMALLINT,
-  CategoryCode VARCHAR(50),
+  CategoryCode VARCHAR(64),
   CategoryName TEXT,
-  PriceTableCode VARCHAR(50),
+  PriceTableCode VARCHAR(64),
   DisplayOrder BIGINT,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -2402,15 +2402,15 @@ CREATE TABLE M_PriceTableHierarchies (
 );
 
 CREATE TABLE M_PriceTableKinds (
-  PriceTableYear VARCHAR(50) NOT NULL,
-  PriceTableMonth VARCHAR(50) NOT NULL,
+  PriceTableYear VARCHAR(10) NOT NULL,
+  PriceTableMonth VARCHAR(10) NOT NULL,
   PriceTableRevision SMALLINT NOT NULL,
-  PriceTableOrdererCategoryCode VARCHAR(50) NOT NULL,
-  YardstickYear VARCHAR(50) NOT NULL,
-  YardstickMonth VARCHAR(50) NOT NULL,
+  PriceTableOrdererCategoryCode VARCHAR(64) NOT NULL,
+  YardstickYear VARCHAR(10) NOT NULL,
+  YardstickMonth VARCHAR(10) NOT NULL,
   YardstickRevision SMALLINT NOT NULL,
-  ConstructionPackageYear VARCHAR(50) NOT NULL,
-  ConstructionPackageMonth VARCHAR(50) NOT NULL,
+  ConstructionPackageYear VARCHAR(10) NOT NULL,
+  ConstructionPackageMonth VARCHAR(10) NOT NULL,
   ConstructionPackageRevision SMALLINT NOT NULL,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -2419,10 +2419,10 @@ CREATE TABLE M_PriceTableKinds (
 );
 
 CREATE TABLE M_PriceTableOrdererCategories (
-  PriceTableYear VARCHAR(50) NOT NULL,
-  PriceTableMonth VARCHAR(50) NOT NULL,
+  PriceTableYear VARCHAR(10) NOT NULL,
+  PriceTableMonth VARCHAR(10) NOT NULL,
   PriceTableRevision SMALLINT NOT NULL,
-  PriceTableOrdererCategoryCode VARCHAR(50) NOT NULL,
+  PriceTableOrdererCategoryCode VARCHAR(64) NOT NULL,
   PriceTableOrdererCategoryName TEXT,
   DisplayOrder BIGINT,
   Enabled BOOLEAN,
@@ -2432,11 +2432,11 @@ CREATE TABLE M_PriceTableOrdererCategories (
 );
 
 CREATE TABLE M_PriceTableStandardCategories (
-  PriceTableYear VARCHAR(50) NOT NULL,
-  PriceTableMonth VARCHAR(50) NOT NULL,
+  PriceTableYear VARCHAR(10) NOT NULL,
+  PriceTableMonth VARCHAR(10) NOT NULL,
   PriceTableRevision SMALLINT NOT NULL,
-  PriceTableOrdererCategoryCode VARCHAR(50) NOT NULL,
-  PriceTableStandardCategoryCode VARCHAR(50) NOT NULL,
+  PriceTableOrdererCategoryCode VARCHAR(64) NOT NULL,
+  PriceTableStandardCategoryCode VARCHAR(64) NOT NULL,
   PriceTableStandardCategoryName TEXT,
   DisplayOrder BIGINT,
   Enabled BOOLEAN,
@@ -2446,8 +2446,8 @@ CREATE TABLE M_PriceTableStandardCategories (
 );
 
 CREATE TABLE M_PriceTableStandardYears (
-  PriceTableStandardYear VARCHAR(50) NOT NULL,
-  PriceTableStandardMonth VARCHAR(50) NOT NULL,
+  PriceTableStandardYear VARCHAR(10) NOT NULL,
+  PriceTableStandardMonth VARCHAR(10) NOT NULL,
   PriceTableStandardRevision SMALLINT NOT NULL,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -2456,8 +2456,8 @@ CREATE TABLE M_PriceTableStandardYears (
 );
 
 CREATE TABLE M_PriceTableYears (
-  PriceTableYear VARCHAR(50) NOT NULL,
-  PriceTableMonth VARCHAR(50) NOT NULL,
+  PriceTableYear VARCHAR(10) NOT NULL,
+  PriceTableMonth VARCHAR(10) NOT NULL,
   PriceTableRevision SMALLINT NOT NULL,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -2466,11 +2466,11 @@ CREATE TABLE M_PriceTableYears (
 );
 
 CREATE TABLE M_RateDetails (
-  BasicUnitPriceYear VARCHAR(50) NOT NULL,
-  BasicUnitPriceMonth VARCHAR(50) NOT NULL,
+  BasicUnitPriceYear VARCHAR(10) NOT NULL,
+  BasicUnitPriceMonth VARCHAR(10) NOT NULL,
   BasicUnitPriceRevision SMALLINT NOT NULL,
-  BasicUnitPriceCategoryCode VARCHAR(50) NOT NULL,
-  BasicUnitPriceCode VARCHAR(50) NOT NULL,
+  BasicUnitPriceCategoryCode VARCHAR(64) NOT NULL,
+  BasicUnitPriceCode VARCHAR(64) NOT NULL,
   BasicUnitPriceSequence SMALLINT NOT NULL,
   RateSequence SMALLINT NOT NULL,
   DisplayName TEXT,
@@ -2485,10 +2485,10 @@ CREATE TABLE M_RateDetails (
 );
 
 CREATE TABLE M_ReportCategories (
-  ReportYear VARCHAR(50) NOT NULL,
-  ReportMonth VARCHAR(50) NOT NULL,
+  ReportYear VARCHAR(10) NOT NULL,
+  ReportMonth VARCHAR(10) NOT NULL,
   ReportRevision SMALLINT NOT NULL,
-  ReportCategoryCode VARCHAR(50) NOT NULL,
+  ReportCategoryCode VARCHAR(64) NOT NULL,
   ReportCategoryName TEXT,
   DisplayOrder BIGINT,
   Enabled BOOLEAN,
@@ -2498,12 +2498,12 @@ CREATE TABLE M_ReportCategories (
 );
 
 CREATE TABLE M_ReportConstitutions (
-  ReportYear VARCHAR(50) NOT NULL,
-  ReportMonth VARCHAR(50) NOT NULL,
+  ReportYear VARCHAR(10) NOT NULL,
+  ReportMonth VARCHAR(10) NOT NULL,
   ReportRevision SMALLINT NOT NULL,
-  ReportCategoryCode VARCHAR(50) NOT NULL,
-  ReportCode VARCHAR(50) NOT NULL,
-  ReportTemplateCode VARCHAR(50),
+  ReportCategoryCode VARCHAR(64) NOT NULL,
+  ReportCode VARCHAR(64) NOT NULL,
+  ReportTemplateCode VARCHAR(64),
   ConstitutionSequence SMALLINT,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -2512,7 +2512,7 @@ CREATE TABLE M_ReportConstitutions (
 );
 
 CREATE TABLE M_ReportTemplates (
-  ReportTemplateCode VARCHAR(50) NOT NULL,
+  ReportTemplateCode VARCHAR(64) NOT NULL,
   ReportTemplateName TEXT,
   ReportTemplateType SMALLINT,
   ReportTemplateData LONGTEXT,
@@ -2523,8 +2523,8 @@ CREATE TABLE M_ReportTemplates (
 );
 
 CREATE TABLE M_ReportYears (
-  ReportYear VARCHAR(50) NOT NULL,
-  ReportMonth VARCHAR(50) NOT NULL,
+  ReportYear VARCHAR(10) NOT NULL,
+  ReportMonth VARCHAR(10) NOT NULL,
   ReportRevision SMALLINT NOT NULL,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -2533,11 +2533,11 @@ CREATE TABLE M_ReportYears (
 );
 
 CREATE TABLE M_Reports (
-  ReportYear VARCHAR(50) NOT NULL,
-  ReportMonth VARCHAR(50) NOT NULL,
+  ReportYear VARCHAR(10) NOT NULL,
+  ReportMonth VARCHAR(10) NOT NULL,
   ReportRevision SMALLINT NOT NULL,
-  ReportCategoryCode VARCHAR(50) NOT NULL,
-  ReportCode VARCHAR(50) NOT NULL,
+  ReportCategoryCode VARCHAR(64) NOT NULL,
+  ReportCode VARCHAR(64) NOT NULL,
   ReportName TEXT,
   DisplayOrder BIGINT,
   Enabled BOOLEAN,
@@ -2547,7 +2547,7 @@ CREATE TABLE M_Reports (
 );
 
 CREATE TABLE M_RoundSettingDetails (
-  RoundSettingCode VARCHAR(50) NOT NULL,
+  RoundSettingCode VARCHAR(64) NOT NULL,
   Category01 TEXT,
   Category02 TEXT,
   Category03 TEXT,
@@ -2572,7 +2572,7 @@ CREATE TABLE M_RoundSettingDetails (
 );
 
 CREATE TABLE M_RoundSettings (
-  RoundSettingCode VARCHAR(50) NOT NULL,
+  RoundSettingCode VARCHAR(64) NOT NULL,
   RoundSettingName TEXT,
   IsAdvancedSetting INT,
   IsDivideLevel INT,
@@ -2589,10 +2589,10 @@ CREATE TABLE M_RoundSettings (
 );
 
 CREATE TABLE M_SiteClosingBasicUnitPriceCorrections (
-  SiteClosingCorrectionYear VARCHAR(50) NOT NULL,
-  SiteClosingCorrectionMonth VARCHAR(50) NOT NULL,
+  SiteClosingCorrectionYear VARCHAR(10) NOT NULL,
+  SiteClosingCorrectionMonth VARCHAR(10) NOT NULL,
   SiteClosingCorrectionRevision SMALLINT NOT NULL,
-  SiteClosingCorrectionOrdererCategoryCode VARCHAR(50) NOT NULL,
+  SiteClosingCorrectionOrdererCategoryCode VARCHAR(64) NOT NULL,
   SiteClosingSection SMALLINT,
   CorrectionKindSequence SMALLINT,
   TargetBasicUnitPriceType SMALLINT,
@@ -2607,7 +2607,7 @@ CREATE TABLE M_SiteClosingBasicUnitPriceCorrections (
 );
 
 CREATE TABLE M_SiteClosingCorrectionAccomplishCodes (
-  AccomplishCode VARCHAR(50) NOT NULL,
+  AccomplishCode VARCHAR(64) NOT NULL,
   AccomplishName TEXT,
   Remarks TEXT,
   Enabled BOOLEAN,
@@ -2617,12 +2617,12 @@ CREATE TABLE M_SiteClosingCorrectionAccomplishCodes (
 );
 
 CREATE TABLE M_SiteClosingCorrectionAccomplishes (
-  SiteClosingCorrectionYear VARCHAR(50) NOT NULL,
-  SiteClosingCorrectionMonth VARCHAR(50) NOT NULL,
+  SiteClosingCorrectionYear VARCHAR(10) NOT NULL,
+  SiteClosingCorrectionMonth VARCHAR(10) NOT NULL,
   SiteClosingCorrectionRevision SMALLINT NOT NULL,
-  SiteClosingCorrectionOrdererCategoryCode VARCHAR(50) NOT NULL,
+  SiteClosingCorrectionOrdererCategoryCode VARCHAR(64) NOT NULL,
   SiteClosingSection SMALLINT,
-  AccomplishCode VARCHAR(50),
+  AccomplishCode VARCHAR(64),
   AccomplishOrder SMALLINT,
   LocalAccomplishName TEXT,
   DefaultSetting SMALLINT,
@@ -2633,10 +2633,10 @@ CREATE TABLE M_SiteClosingCorrectionAccomplishes (
 );
 
 CREATE TABLE M_SiteClosingCorrectionKinds (
-  SiteClosingCorrectionYear VARCHAR(50) NOT NULL,
-  SiteClosingCorrectionMonth VARCHAR(50) NOT NULL,
+  SiteClosingCorrectionYear VARCHAR(10) NOT NULL,
+  SiteClosingCorrectionMonth VARCHAR(10) NOT NULL,
   SiteClosingCorrectionRevision SMALLINT NOT NULL,
-  SiteClosingCorrectionOrdererCategoryCode VARCHAR(50) NOT NULL,
+  SiteClosingCorrectionOrdererCategoryCode VARCHAR(64) NOT NULL,
   SiteClosingSection SMALLINT,
   CorrectionKindSequence SMALLINT,
   CorrectionKindName TEXT,
@@ -2647,10 +2647,10 @@ CREATE TABLE M_SiteClosingCorrectionKinds (
 );
 
 CREATE TABLE M_SiteClosingCorrectionOrdererCategories (
-  SiteClosingCorrectionYear VARCHAR(50) NOT NULL,
-  SiteClosingCorrectionMonth VARCHAR(50) NOT NULL,
+  SiteClosingCorrectionYear VARCHAR(10) NOT NULL,
+  SiteClosingCorrectionMonth VARCHAR(10) NOT NULL,
   SiteClosingCorrectionRevision SMALLINT NOT NULL,
-  SiteClosingCorrectionOrdererCategoryCode VARCHAR(50) NOT NULL,
+  SiteClosingCorrectionOrdererCategoryCode VARCHAR(64) NOT NULL,
   SiteClosingCorrectionOrdererCategoryName TEXT,
   EstimateAreaEnabled SMALLINT,
   Enabled BOOLEAN,
@@ -2660,12 +2660,12 @@ CREATE TABLE M_SiteClosingCorrectionOrdererCategories (
 );
 
 CREATE TABLE M_SiteClosingCorrectionRates (
-  SiteClosingCorrectionYear VARCHAR(50) NOT NULL,
-  SiteClosingCorrectionMonth VARCHAR(50) NOT NULL,
+  SiteClosingCorrectionYear VARCHAR(10) NOT NULL,
+  SiteClosingCorrectionMonth VARCHAR(10) NOT NULL,
   SiteClosingCorrectionRevision SMALLINT NOT NULL,
-  SiteClosingCorrectionOrdererCategoryCode VARCHAR(50) NOT NULL,
+  SiteClosingCorrectionOrdererCategoryCode VARCHAR(64) NOT NULL,
   SiteClosingSection SMALLINT,
-  AccomplishCode VARCHAR(50),
+  AccomplishCode VARCHAR(64),
   CorrectionKindSequence SMALLINT,
   CorrectionRate DECIMAL(38,10),
   Enabled BOOLEAN,
@@ -2675,8 +2675,8 @@ CREATE TABLE M_SiteClosingCorrectionRates (
 );
 
 CREATE TABLE M_SiteClosingCorrectionYears (
-  SiteClosingCorrectionYear VARCHAR(50) NOT NULL,
-  SiteClosingCorrectionMonth VARCHAR(50) NOT NULL,
+  SiteClosingCorrectionYear VARCHAR(10) NOT NULL,
+  SiteClosingCorrectionMonth VARCHAR(10) NOT NULL,
   SiteClosingCorrectionRevision SMALLINT NOT NULL,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -2685,10 +2685,10 @@ CREATE TABLE M_SiteClosingCorrectionYears (
 );
 
 CREATE TABLE M_SiteClosingCorrections (
-  SiteClosingCorrectionYear VARCHAR(50) NOT NULL,
-  SiteClosingCorrectionMonth VARCHAR(50) NOT NULL,
+  SiteClosingCorrectionYear VARCHAR(10) NOT NULL,
+  SiteClosingCorrectionMonth VARCHAR(10) NOT NULL,
   SiteClosingCorrectionRevision SMALLINT NOT NULL,
-  SiteClosingCorrectionOrdererCategoryCode VARCHAR(50) NOT NULL,
+  SiteClosingCorrectionOrdererCategoryCode VARCHAR(64) NOT NULL,
   SiteClosingSection SMALLINT,
   MarketUnitPriceCorrectionDisplayName TEXT,
   MarketUnitPriceCorrectionIconFileName TEXT,
@@ -2701,10 +2701,10 @@ CREATE TABLE M_SiteClosingCorrections (
 );
 
 CREATE TABLE M_SiteClosingExpenseCorrections (
-  SiteClosingCorrectionYear VARCHAR(50) NOT NULL,
-  SiteClosingCorrectionMonth VARCHAR(50) NOT NULL,
+  SiteClosingCorrectionYear VARCHAR(10) NOT NULL,
+  SiteClosingCorrectionMonth VARCHAR(10) NOT NULL,
   SiteClosingCorrectionRevision SMALLINT NOT NULL,
-  SiteClosingCorrectionOrdererCategoryCode VARCHAR(50) NOT NULL,
+  SiteClosingCorrectionOrdererCategoryCode VARCHAR(64) NOT NULL,
   SiteClosingSection SMALLINT,
   CorrectionKindSequence SMALLINT,
   FormulaParameter TEXT,
@@ -2715,13 +2715,13 @@ CREATE TABLE M_SiteClosingExpenseCorrections (
 );
 
 CREATE TABLE M_StackAreaHierarchies (
-  StackAreaYear VARCHAR(50) NOT NULL,
-  StackAreaMonth VARCHAR(50) NOT NULL,
+  StackAreaYear VARCHAR(10) NOT NULL,
+  StackAreaMonth VARCHAR(10) NOT NULL,
   StackAreaRevision SMALLINT NOT NULL,
-  StackAreaOrdererCategoryCode VARCHAR(50) NOT NULL,
+  StackAreaOrdererCategoryCode VARCHAR(64) NOT NULL,
   Node BIGINT,
   ParentNode BIGINT,
-  StackAreaCode VARCHAR(50),
+  StackAreaCode VARCHAR(64),
   DisplayOrder BIGINT,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -2730,10 +2730,10 @@ CREATE TABLE M_StackAreaHierarchies (
 );
 
 CREATE TABLE M_StackAreaOrdererCategories (
-  StackAreaYear VARCHAR(50) NOT NULL,
-  StackAreaMonth VARCHAR(50) NOT NULL,
+  StackAreaYear VARCHAR(10) NOT NULL,
+  StackAreaMonth VARCHAR(10) NOT NULL,
   StackAreaRevision SMALLINT NOT NULL,
-  StackAreaOrdererCategoryCode VARCHAR(50) NOT NULL,
+  StackAreaOrdererCategoryCode VARCHAR(64) NOT NULL,
   StackAreaOrdererCategoryName TEXT,
   DisplayOrder BIGINT,
   Enabled BOOLEAN,
@@ -2743,8 +2743,8 @@ CREATE TABLE M_StackAreaOrdererCategories (
 );
 
 CREATE TABLE M_StackAreaYears (
-  StackAreaYear VARCHAR(50) NOT NULL,
-  StackAreaMonth VARCHAR(50) NOT NULL,
+  StackAreaYear VARCHAR(10) NOT NULL,
+  StackAreaMonth VARCHAR(10) NOT NULL,
   StackAreaRevision SMALLINT NOT NULL,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -2753,11 +2753,11 @@ CREATE TABLE M_StackAreaYears (
 );
 
 CREATE TABLE M_StackAreas (
-  StackAreaYear VARCHAR(50) NOT NULL,
-  StackAreaMonth VARCHAR(50) NOT NULL,
+  StackAreaYear VARCHAR(10) NOT NULL,
+  StackAreaMonth VARCHAR(10) NOT NULL,
   StackAreaRevision SMALLINT NOT NULL,
-  StackAreaOrdererCategoryCode VARCHAR(50) NOT NULL,
-  StackAreaCode VARCHAR(50) NOT NULL,
+  StackAreaOrdererCategoryCode VARCHAR(64) NOT NULL,
+  StackAreaCode VARCHAR(64) NOT NULL,
   StackAreaName TEXT,
   StackAreaType INT,
   Enabled BOOLEAN,
@@ -2767,17 +2767,17 @@ CREATE TABLE M_StackAreas (
 );
 
 CREATE TABLE M_StandardUnitPrices (
-  BasicUnitPriceYear VARCHAR(50) NOT NULL,
-  BasicUnitPriceMonth VARCHAR(50) NOT NULL,
+  BasicUnitPriceYear VARCHAR(10) NOT NULL,
+  BasicUnitPriceMonth VARCHAR(10) NOT NULL,
   BasicUnitPriceRevision SMALLINT NOT NULL,
-  BasicUnitPriceCategoryCode VARCHAR(50) NOT NULL,
-  BasicUnitPriceCode VARCHAR(50) NOT NULL,
+  BasicUnitPriceCategoryCode VARCHAR(64) NOT NULL,
+  BasicUnitPriceCode VARCHAR(64) NOT NULL,
   BasicUnitPriceSequence SMALLINT NOT NULL,
   StandardUnitPriceSequence SMALLINT NOT NULL,
   NightCorrectionState SMALLINT,
   SnowCorrectionState SMALLINT,
   TimeConstraintCorrectionState SMALLINT,
-  AccomplishCode VARCHAR(50),
+  AccomplishCode VARCHAR(64),
   UnitPrice DECIMAL(38,10),
   Document TEXT,
   Enabled BOOLEAN,
@@ -2787,11 +2787,11 @@ CREATE TABLE M_StandardUnitPrices (
 );
 
 CREATE TABLE M_SundryExpenseRates (
-  BasicUnitPriceYear VARCHAR(50) NOT NULL,
-  BasicUnitPriceMonth VARCHAR(50) NOT NULL,
+  BasicUnitPriceYear VARCHAR(10) NOT NULL,
+  BasicUnitPriceMonth VARCHAR(10) NOT NULL,
   BasicUnitPriceRevision SMALLINT NOT NULL,
-  BasicUnitPriceCategoryCode VARCHAR(50) NOT NULL,
-  BasicUnitPriceCode VARCHAR(50) NOT NULL,
+  BasicUnitPriceCategoryCode VARCHAR(64) NOT NULL,
+  BasicUnitPriceCode VARCHAR(64) NOT NULL,
   BasicUnitPriceSequence SMALLINT NOT NULL,
   Rate DECIMAL(38,10),
   Enabled BOOLEAN,
@@ -2801,7 +2801,7 @@ CREATE TABLE M_SundryExpenseRates (
 );
 
 CREATE TABLE M_UnitPriceDistricts (
-  UnitPriceDistrictCode VARCHAR(50) NOT NULL,
+  UnitPriceDistrictCode VARCHAR(64) NOT NULL,
   UnitPriceDistrictName TEXT,
   DisplayOrder BIGINT,
   Enabled BOOLEAN,
@@ -2811,9 +2811,9 @@ CREATE TABLE M_UnitPriceDistricts (
 );
 
 CREATE TABLE M_UnitPriceYears (
-  UnitPriceDistrictCode VARCHAR(50) NOT NULL,
-  UnitPriceYear VARCHAR(50) NOT NULL,
-  UnitPriceMonth VARCHAR(50) NOT NULL,
+  UnitPriceDistrictCode VARCHAR(64) NOT NULL,
+  UnitPriceYear VARCHAR(10) NOT NULL,
+  UnitPriceMonth VARCHAR(10) NOT NULL,
   UnitPriceRevision SMALLINT NOT NULL,
   IsDownloadTarget BOOLEAN,
   Enabled BOOLEAN,
@@ -2823,7 +2823,7 @@ CREATE TABLE M_UnitPriceYears (
 );
 
 CREATE TABLE M_Units (
-  Unit VARCHAR(50),
+  Unit VARCHAR(64),
   DisplayOrder BIGINT,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -2832,7 +2832,7 @@ CREATE TABLE M_Units (
 );
 
 CREATE TABLE M_Versions (
-  FileName VARCHAR(50),
+  FileName VARCHAR(255),
   Version BIGINT,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -2841,13 +2841,13 @@ CREATE TABLE M_Versions (
 );
 
 CREATE TABLE M_YardstickCommonTableCells (
-  YardstickYear VARCHAR(50) NOT NULL,
-  YardstickMonth VARCHAR(50) NOT NULL,
+  YardstickYear VARCHAR(10) NOT NULL,
+  YardstickMonth VARCHAR(10) NOT NULL,
   YardstickRevision SMALLINT NOT NULL,
-  YardstickOrdererCategoryCode VARCHAR(50) NOT NULL,
-  YardstickStandardCategoryCode VARCHAR(50) NOT NULL,
-  CommonTableCode VARCHAR(50) NOT NULL,
-  CommonTableCell VARCHAR(50) NOT NULL,
+  YardstickOrdererCategoryCode VARCHAR(64) NOT NULL,
+  YardstickStandardCategoryCode VARCHAR(64) NOT NULL,
+  CommonTableCode VARCHAR(64) NOT NULL,
+  CommonTableCell VARCHAR(64) NOT NULL,
   CommonTableCellType SMALLINT,
   CommonTableCellValue TEXT,
   Enabled BOOLEAN,
@@ -2857,12 +2857,12 @@ CREATE TABLE M_YardstickCommonTableCells (
 );
 
 CREATE TABLE M_YardstickCommonTableRemarks (
-  YardstickYear VARCHAR(50) NOT NULL,
-  YardstickMonth VARCHAR(50) NOT NULL,
+  YardstickYear VARCHAR(10) NOT NULL,
+  YardstickMonth VARCHAR(10) NOT NULL,
   YardstickRevision SMALLINT NOT NULL,
-  YardstickOrdererCategoryCode VARCHAR(50) NOT NULL,
-  YardstickStandardCategoryCode VARCHAR(50) NOT NULL,
-  CommonTableCode VARCHAR(50) NOT NULL,
+  YardstickOrdererCategoryCode VARCHAR(64) NOT NULL,
+  YardstickStandardCategoryCode VARCHAR(64) NOT NULL,
+  CommonTableCode VARCHAR(64) NOT NULL,
   CommonTableRemarksSequence SMALLINT NOT NULL,
   Remarks TEXT,
   Enabled BOOLEAN,
@@ -2872,12 +2872,12 @@ CREATE TABLE M_YardstickCommonTableRemarks (
 );
 
 CREATE TABLE M_YardstickCommonTables (
-  YardstickYear VARCHAR(50) NOT NULL,
-  YardstickMonth VARCHAR(50) NOT NULL,
+  YardstickYear VARCHAR(10) NOT NULL,
+  YardstickMonth VARCHAR(10) NOT NULL,
   YardstickRevision SMALLINT NOT NULL,
-  YardstickOrdererCategoryCode VARCHAR(50) NOT NULL,
-  YardstickStandardCategoryCode VARCHAR(50) NOT NULL,
-  CommonTableCode VARCHAR(50) NOT NULL,
+  YardstickOrdererCategoryCode VARCHAR(64) NOT NULL,
+  YardstickStandardCategoryCode VARCHAR(64) NOT NULL,
+  CommonTableCode VARCHAR(64) NOT NULL,
   CommonTableNumber TEXT,
   CommonTableTitle TEXT,
   DisplayOrder BIGINT,
@@ -2888,21 +2888,21 @@ CREATE TABLE M_YardstickCommonTables (
 );
 
 CREATE TABLE M_YardstickConditionDeployments (
-  YardstickYear VARCHAR(50) NOT NULL,
-  YardstickMonth VARCHAR(50) NOT NULL,
+  YardstickYear VARCHAR(10) NOT NULL,
+  YardstickMonth VARCHAR(10) NOT NULL,
   YardstickRevision SMALLINT NOT NULL,
-  YardstickOrdererCategoryCode VARCHAR(50) NOT NULL,
-  YardstickStandardCategoryCode VARCHAR(50) NOT NULL,
-  YardstickCode VARCHAR(50) NOT NULL,
-  TargetPriceTableCode VARCHAR(50) NOT NULL,
+  YardstickOrdererCategoryCode VARCHAR(64) NOT NULL,
+  YardstickStandardCategoryCode VARCHAR(64) NOT NULL,
+  YardstickCode VARCHAR(64) NOT NULL,
+  TargetPriceTableCode VARCHAR(64) NOT NULL,
   TargetPriceTableType TEXT,
-  TargetConditionCode VARCHAR(50),
-  TargetConditionItemCode VARCHAR(50),
+  TargetConditionCode VARCHAR(64),
+  TargetConditionItemCode VARCHAR(64),
   TextInputValue TEXT,
-  BasicUnitPriceCode VARCHAR(50),
+  BasicUnitPriceCode VARCHAR(64),
   Name TEXT,
   StandardName TEXT,
-  Unit VARCHAR(50),
+  Unit VARCHAR(64),
   Quantity DECIMAL(38,10),
   UnitPrice DECIMAL(38,10),
   Enabled BOOLEAN,
@@ -2912,16 +2912,16 @@ CREATE TABLE M_YardstickConditionDeployments (
 );
 
 CREATE TABLE M_YardstickConditionDisableConditions (
-  YardstickYear VARCHAR(50) NOT NULL,
-  YardstickMonth VARCHAR(50) NOT NULL,
+  YardstickYear VARCHAR(10) NOT NULL,
+  YardstickMonth VARCHAR(10) NOT NULL,
   YardstickRevision SMALLINT NOT NULL,
-  YardstickOrdererCategoryCode VARCHAR(50) NOT NULL,
-  YardstickStandardCategoryCode VARCHAR(50) NOT NULL,
-  YardstickCode VARCHAR(50) NOT NULL,
+  YardstickOrdererCategoryCode VARCHAR(64) NOT NULL,
+  YardstickStandardCategoryCode VARCHAR(64) NOT NULL,
+  YardstickCode VARCHAR(64) NOT NULL,
   DisableConditionSequence SMALLINT NOT NULL,
   DisableConditionFormula TEXT,
-  DisableConditionCode VARCHAR(50),
-  DisableConditionItemCode VARCHAR(50),
+  DisableConditionCode VARCHAR(64),
+  DisableConditionItemCode VARCHAR(64),
   Enabled BOOLEAN,
   UpdateUserCode INT,
   UpdateTimestamp DATETIME,
@@ -2929,18 +2929,18 @@ CREATE TABLE M_YardstickConditionDisableConditions (
 );
 
 CREATE TABLE M_YardstickConditionInheritedConditions (
-  YardstickYear VARCHAR(50) NOT NULL,
-  YardstickMonth VARCHAR(50) NOT NULL,
+  YardstickYear VARCHAR(10) NOT NULL,
+  YardstickMonth VARCHAR(10) NOT NULL,
   YardstickRevision SMALLINT NOT NULL,
-  YardstickOrdererCategoryCode VARCHAR(50) NOT NULL,
-  YardstickStandardCategoryCode VARCHAR(50) NOT NULL,
-  YardstickCode VARCHAR(50) NOT NULL,
-  ConditionCode VARCHAR(50) NOT NULL,
-  ConditionItemCode VARCHAR(50),
+  YardstickOrdererCategoryCode VARCHAR(64) NOT NULL,
+  YardstickStandardCategoryCode VARCHAR(64) NOT NULL,
+  YardstickCode VARCHAR(64) NOT NULL,
+  ConditionCode VARCHAR(64) NOT NULL,
+  ConditionItemCode VARCHAR(64),
   InheritedPriceTableType TEXT,
-  InheritedPriceTableCode VARCHAR(50),
-  InheritedConditionCode VARCHAR(50),
-  InheritedConditionItemCode VARCHAR(50),
+  InheritedPriceTableCode VARCHAR(64),
+  InheritedConditionCode VARCHAR(64),
+  InheritedConditionItemCode VARCHAR(64),
   Enabled BOOLEAN,
   UpdateUserCode INT,
   UpdateTimestamp DATETIME,
@@ -2948,13 +2948,13 @@ CREATE TABLE M_YardstickConditionInheritedConditions (
 );
 
 CREATE TABLE M_YardstickConditionInputValues (
-  YardstickYear VARCHAR(50) NOT NULL,
-  YardstickMonth VARCHAR(50) NOT NULL,
+  YardstickYear VARCHAR(10) NOT NULL,
+  YardstickMonth VARCHAR(10) NOT NULL,
   YardstickRevision SMALLINT NOT NULL,
-  YardstickOrdererCategoryCode VARCHAR(50) NOT NULL,
-  YardstickStandardCategoryCode VARCHAR(50) NOT NULL,
-  YardstickCode VARCHAR(50) NOT NULL,
-  ConditionCode VARCHAR(50) NOT NULL,
+  YardstickOrdererCategoryCode VARCHAR(64) NOT NULL,
+  YardstickStandardCategoryCode VARCHAR(64) NOT NULL,
+  YardstickCode VARCHAR(64) NOT NULL,
+  ConditionCode VARCHAR(64) NOT NULL,
   Node BIGINT,
   DefaultInputValueFormula TEXT,
   PlaceHolderValueFormula TEXT,
@@ -2966,15 +2966,15 @@ CREATE TABLE M_YardstickConditionInputValues (
 );
 
 CREATE TABLE M_YardstickConditionMaterialSelections (
-  YardstickYear VARCHAR(50) NOT NULL,
-  YardstickMonth VARCHAR(50) NOT NULL,
+  YardstickYear VARCHAR(10) NOT NULL,
+  YardstickMonth VARCHAR(10) NOT NULL,
   YardstickRevision SMALLINT NOT NULL,
-  YardstickOrdererCategoryCode VARCHAR(50) NOT NULL,
-  YardstickStandardCategoryCode VARCHAR(50) NOT NULL,
-  YardstickCode VARCHAR(50) NOT NULL,
-  ConditionCode VARCHAR(50) NOT NULL,
-  ConditionItemCode VARCHAR(50),
-  BasicUnitPriceCode VARCHAR(50),
+  YardstickOrdererCategoryCode VARCHAR(64) NOT NULL,
+  YardstickStandardCategoryCode VARCHAR(64) NOT NULL,
+  YardstickCode VARCHAR(64) NOT NULL,
+  ConditionCode VARCHAR(64) NOT NULL,
+  ConditionItemCode VARCHAR(64),
+  BasicUnitPriceCode VARCHAR(64),
   RecommendFormula TEXT,
   Remarks TEXT,
   DisplayOrder BIGINT,
@@ -2985,13 +2985,13 @@ CREATE TABLE M_YardstickConditionMaterialSelections (
 );
 
 CREATE TABLE M_YardstickConditionSelectionValues (
-  YardstickYear VARCHAR(50) NOT NULL,
-  YardstickMonth VARCHAR(50) NOT NULL,
+  YardstickYear VARCHAR(10) NOT NULL,
+  YardstickMonth VARCHAR(10) NOT NULL,
   YardstickRevision SMALLINT NOT NULL,
-  YardstickOrdererCategoryCode VARCHAR(50) NOT NULL,
-  YardstickStandardCategoryCode VARCHAR(50) NOT NULL,
-  YardstickCode VARCHAR(50) NOT NULL,
-  ConditionCode VARCHAR(50) NOT NULL,
+  YardstickOrdererCategoryCode VARCHAR(64) NOT NULL,
+  YardstickStandardCategoryCode VARCHAR(64) NOT NULL,
+  YardstickCode VARCHAR(64) NOT NULL,
+  ConditionCode VARCHAR(64) NOT NULL,
   Node BIGINT,
   SelectionValue TEXT,
   Enabled BOOLEAN,
@@ -3001,17 +3001,17 @@ CREATE TABLE M_YardstickConditionSelectionValues (
 );
 
 CREATE TABLE M_YardstickConditions (
-  YardstickYear VARCHAR(50) NOT NULL,
-  YardstickMonth VARCHAR(50) NOT NULL,
+  YardstickYear VARCHAR(10) NOT NULL,
+  YardstickMonth VARCHAR(10) NOT NULL,
   YardstickRevision SMALLINT NOT NULL,
-  YardstickOrdererCategoryCode VARCHAR(50) NOT NULL,
-  YardstickStandardCategoryCode VARCHAR(50) NOT NULL,
-  YardstickCode VARCHAR(50) NOT NULL,
-  ConditionCode VARCHAR(50) NOT NULL,
+  YardstickOrdererCategoryCode VARCHAR(64) NOT NULL,
+  YardstickStandardCategoryCode VARCHAR(64) NOT NULL,
+  YardstickCode VARCHAR(64) NOT NULL,
+  ConditionCode VARCHAR(64) NOT NULL,
   Node BIGINT,
   ParentNode BIGINT,
   ConditionItemDisplayCode TEXT,
-  ConditionItemCode VARCHAR(50),
+  ConditionItemCode VARCHAR(64),
   ConditionTitle TEXT,
   ConditionTitleAlias TEXT,
   InputType TEXT,
@@ -3027,12 +3027,12 @@ CREATE TABLE M_YardstickConditions (
 );
 
 CREATE TABLE M_YardstickCorrectionConditions (
-  YardstickYear VARCHAR(50) NOT NULL,
-  YardstickMonth VARCHAR(50) NOT NULL,
+  YardstickYear VARCHAR(10) NOT NULL,
+  YardstickMonth VARCHAR(10) NOT NULL,
   YardstickRevision SMALLINT NOT NULL,
-  YardstickOrdererCategoryCode VARCHAR(50) NOT NULL,
-  YardstickStandardCategoryCode VARCHAR(50) NOT NULL,
-  YardstickCode VARCHAR(50) NOT NULL,
+  YardstickOrdererCategoryCode VARCHAR(64) NOT NULL,
+  YardstickStandardCategoryCode VARCHAR(64) NOT NULL,
+  YardstickCode VARCHAR(64) NOT NULL,
   CorrectionConditionSequence SMALLINT NOT NULL,
   CorrectionTargetConstitutionSequence SMALLINT NOT NULL,
   CorrectionTargetBasicUnitPriceCodeFormula TEXT,
@@ -3045,14 +3045,14 @@ CREATE TABLE M_YardstickCorrectionConditions (
 );
 
 CREATE TABLE M_YardstickFreeLoanMachinePrices (
-  YardstickYear VARCHAR(50) NOT NULL,
-  YardstickMonth VARCHAR(50) NOT NULL,
+  YardstickYear VARCHAR(10) NOT NULL,
+  YardstickMonth VARCHAR(10) NOT NULL,
   YardstickRevision SMALLINT NOT NULL,
-  YardstickOrdererCategoryCode VARCHAR(50) NOT NULL,
-  YardstickStandardCategoryCode VARCHAR(50) NOT NULL,
-  YardstickCode VARCHAR(50) NOT NULL,
+  YardstickOrdererCategoryCode VARCHAR(64) NOT NULL,
+  YardstickStandardCategoryCode VARCHAR(64) NOT NULL,
+  YardstickCode VARCHAR(64) NOT NULL,
   ConstitutionSequence SMALLINT NOT NULL,
-  ExpenseKindAggregateCode VARCHAR(50) NOT NULL,
+  ExpenseKindAggregateCode VARCHAR(64) NOT NULL,
   SelectionFormula TEXT,
   InputType TEXT,
   Formula TEXT,
@@ -3064,10 +3064,10 @@ CREATE TABLE M_YardstickFreeLoanMachinePrices (
 );
 
 CREATE TABLE M_YardstickOrdererCategories (
-  YardstickYear VARCHAR(50) NOT NULL,
-  YardstickMonth VARCHAR(50) NOT NULL,
+  YardstickYear VARCHAR(10) NOT NULL,
+  YardstickMonth VARCHAR(10) NOT NULL,
   YardstickRevision SMALLINT NOT NULL,
-  YardstickOrdererCategoryCode VARCHAR(50) NOT NULL,
+  YardstickOrdererCategoryCode VARCHAR(64) NOT NULL,
   YardstickOrdererCategoryName TEXT,
   DisplayOrder BIGINT,
   Enabled BOOLEAN,
@@ -3077,15 +3077,15 @@ CREATE TABLE M_YardstickOrdererCategories (
 );
 
 CREATE TABLE M_YardstickPDFConditionDetails (
-  YardstickYear VARCHAR(50) NOT NULL,
-  YardstickMonth VARCHAR(50) NOT NULL,
+  YardstickYear VARCHAR(10) NOT NULL,
+  YardstickMonth VARCHAR(10) NOT NULL,
   YardstickRevision SMALLINT NOT NULL,
-  YardstickOrdererCategoryCode VARCHAR(50) NOT NULL,
-  YardstickStandardCategoryCode VARCHAR(50) NOT NULL,
-  YardstickCode VARCHAR(50) NOT NULL,
+  YardstickOrdererCategoryCode VARCHAR(64) NOT NULL,
+  YardstickStandardCategoryCode VARCHAR(64) NOT NULL,
+  YardstickCode VARCHAR(64) NOT NULL,
   ConditionSequence SMALLINT NOT NULL,
-  ConditionCode VARCHAR(50) NOT NULL,
-  ConditionItemCode VARCHAR(50),
+  ConditionCode VARCHAR(64) NOT NULL,
+  ConditionItemCode VARCHAR(64),
   ConditionTitleRegex TEXT,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -3094,12 +3094,12 @@ CREATE TABLE M_YardstickPDFConditionDetails (
 );
 
 CREATE TABLE M_YardstickPDFConditions (
-  YardstickYear VARCHAR(50) NOT NULL,
-  YardstickMonth VARCHAR(50) NOT NULL,
+  YardstickYear VARCHAR(10) NOT NULL,
+  YardstickMonth VARCHAR(10) NOT NULL,
   YardstickRevision SMALLINT NOT NULL,
-  YardstickOrdererCategoryCode VARCHAR(50) NOT NULL,
-  YardstickStandardCategoryCode VARCHAR(50) NOT NULL,
-  YardstickCode VARCHAR(50) NOT NULL,
+  YardstickOrdererCategoryCode VARCHAR(64) NOT NULL,
+  YardstickStandardCategoryCode VARCHAR(64) NOT NULL,
+  YardstickCode VARCHAR(64) NOT NULL,
   UpdateDate DATETIME,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -3108,12 +3108,12 @@ CREATE TABLE M_YardstickPDFConditions (
 );
 
 CREATE TABLE M_YardstickRemarks (
-  YardstickYear VARCHAR(50) NOT NULL,
-  YardstickMonth VARCHAR(50) NOT NULL,
+  YardstickYear VARCHAR(10) NOT NULL,
+  YardstickMonth VARCHAR(10) NOT NULL,
   YardstickRevision SMALLINT NOT NULL,
-  YardstickOrdererCategoryCode VARCHAR(50) NOT NULL,
-  YardstickStandardCategoryCode VARCHAR(50) NOT NULL,
-  YardstickCode VARCHAR(50) NOT NULL,
+  YardstickOrdererCategoryCode VARCHAR(64) NOT NULL,
+  YardstickStandardCategoryCode VARCHAR(64) NOT NULL,
+  YardstickCode VARCHAR(64) NOT NULL,
   YardstickRemarksSequence SMALLINT NOT NULL,
   Remarks TEXT,
   Enabled BOOLEAN,
@@ -3123,11 +3123,11 @@ CREATE TABLE M_YardstickRemarks (
 );
 
 CREATE TABLE M_YardstickStandardCategories (
-  YardstickYear VARCHAR(50) NOT NULL,
-  YardstickMonth VARCHAR(50) NOT NULL,
+  YardstickYear VARCHAR(10) NOT NULL,
+  YardstickMonth VARCHAR(10) NOT NULL,
   YardstickRevision SMALLINT NOT NULL,
-  YardstickOrdererCategoryCode VARCHAR(50) NOT NULL,
-  YardstickStandardCategoryCode VARCHAR(50) NOT NULL,
+  YardstickOrdererCategoryCode VARCHAR(64) NOT NULL,
+  YardstickStandardCategoryCode VARCHAR(64) NOT NULL,
   YardstickStandardCategoryName TEXT,
   DisplayOrder BIGINT,
   Enabled BOOLEAN,
@@ -3137,14 +3137,14 @@ CREATE TABLE M_YardstickStandardCategories (
 );
 
 CREATE TABLE M_YardstickSuppliedGoodsSelections (
-  YardstickYear VARCHAR(50) NOT NULL,
-  YardstickMonth VARCHAR(50) NOT NULL,
+  YardstickYear VARCHAR(10) NOT NULL,
+  YardstickMonth VARCHAR(10) NOT NULL,
   YardstickRevision SMALLINT NOT NULL,
-  YardstickOrdererCategoryCode VARCHAR(50) NOT NULL,
-  YardstickStandardCategoryCode VARCHAR(50) NOT NULL,
-  YardstickCode VARCHAR(50) NOT NULL,
+  YardstickOrdererCategoryCode VARCHAR(64) NOT NULL,
+  YardstickStandardCategoryCode VARCHAR(64) NOT NULL,
+  YardstickCode VARCHAR(64) NOT NULL,
   ConstitutionSequence SMALLINT NOT NULL,
-  ExpenseKindAggregateCode VARCHAR(50) NOT NULL,
+  ExpenseKindAggregateCode VARCHAR(64) NOT NULL,
   SelectionFormula TEXT,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -3153,12 +3153,12 @@ CREATE TABLE M_YardstickSuppliedGoodsSelections (
 );
 
 CREATE TABLE M_YardstickUnitPriceTableConstitutionAggregates (
-  YardstickYear VARCHAR(50) NOT NULL,
-  YardstickMonth VARCHAR(50) NOT NULL,
+  YardstickYear VARCHAR(10) NOT NULL,
+  YardstickMonth VARCHAR(10) NOT NULL,
   YardstickRevision SMALLINT NOT NULL,
-  YardstickOrdererCategoryCode VARCHAR(50) NOT NULL,
-  YardstickStandardCategoryCode VARCHAR(50) NOT NULL,
-  YardstickCode VARCHAR(50) NOT NULL,
+  YardstickOrdererCategoryCode VARCHAR(64) NOT NULL,
+  YardstickStandardCategoryCode VARCHAR(64) NOT NULL,
+  YardstickCode VARCHAR(64) NOT NULL,
   ConstitutionAggregateSequence SMALLINT NOT NULL,
   ConstitutionSequence SMALLINT NOT NULL,
   Enabled BOOLEAN,
@@ -3168,12 +3168,12 @@ CREATE TABLE M_YardstickUnitPriceTableConstitutionAggregates (
 );
 
 CREATE TABLE M_YardstickUnitPriceTableConstitutionPrices (
-  YardstickYear VARCHAR(50) NOT NULL,
-  YardstickMonth VARCHAR(50) NOT NULL,
+  YardstickYear VARCHAR(10) NOT NULL,
+  YardstickMonth VARCHAR(10) NOT NULL,
   YardstickRevision SMALLINT NOT NULL,
-  YardstickOrdererCategoryCode VARCHAR(50) NOT NULL,
-  YardstickStandardCategoryCode VARCHAR(50) NOT NULL,
-  YardstickCode VARCHAR(50) NOT NULL,
+  YardstickOrdererCategoryCode VARCHAR(64) NOT NULL,
+  YardstickStandardCategoryCode VARCHAR(64) NOT NULL,
+  YardstickCode VARCHAR(64) NOT NULL,
   ConstitutionSequence SMALLINT NOT NULL,
   InputType TEXT,
   Formula TEXT,
@@ -3185,12 +3185,12 @@ CREATE TABLE M_YardstickUnitPriceTableConstitutionPrices (
 );
 
 CREATE TABLE M_YardstickUnitPriceTableConstitutionQuantities (
-  YardstickYear VARCHAR(50) NOT NULL,
-  YardstickMonth VARCHAR(50) NOT NULL,
+  YardstickYear VARCHAR(10) NOT NULL,
+  YardstickMonth VARCHAR(10) NOT NULL,
   YardstickRevision SMALLINT NOT NULL,
-  YardstickOrdererCategoryCode VARCHAR(50) NOT NULL,
-  YardstickStandardCategoryCode VARCHAR(50) NOT NULL,
-  YardstickCode VARCHAR(50) NOT NULL,
+  YardstickOrdererCategoryCode VARCHAR(64) NOT NULL,
+  YardstickStandardCategoryCode VARCHAR(64) NOT NULL,
+  YardstickCode VARCHAR(64) NOT NULL,
   ConstitutionSequence SMALLINT NOT NULL,
   InputType TEXT,
   Formula TEXT,
@@ -3202,12 +3202,12 @@ CREATE TABLE M_YardstickUnitPriceTableConstitutionQuantities (
 );
 
 CREATE TABLE M_YardstickUnitPriceTableConstitutionRates (
-  YardstickYear VARCHAR(50) NOT NULL,
-  YardstickMonth VARCHAR(50) NOT NULL,
+  YardstickYear VARCHAR(10) NOT NULL,
+  YardstickMonth VARCHAR(10) NOT NULL,
   YardstickRevision SMALLINT NOT NULL,
-  YardstickOrdererCategoryCode VARCHAR(50) NOT NULL,
-  YardstickStandardCategoryCode VARCHAR(50) NOT NULL,
-  YardstickCode VARCHAR(50) NOT NULL,
+  YardstickOrdererCategoryCode VARCHAR(64) NOT NULL,
+  YardstickStandardCategoryCode VARCHAR(64) NOT NULL,
+  YardstickCode VARCHAR(64) NOT NULL,
   ConstitutionSequence SMALLINT NOT NULL,
   InputType TEXT,
   Formula TEXT,
@@ -3219,12 +3219,12 @@ CREATE TABLE M_YardstickUnitPriceTableConstitutionRates (
 );
 
 CREATE TABLE M_YardstickUnitPriceTableConstitutionUnitPrices (
-  YardstickYear VARCHAR(50) NOT NULL,
-  YardstickMonth VARCHAR(50) NOT NULL,
+  YardstickYear VARCHAR(10) NOT NULL,
+  YardstickMonth VARCHAR(10) NOT NULL,
   YardstickRevision SMALLINT NOT NULL,
-  YardstickOrdererCategoryCode VARCHAR(50) NOT NULL,
-  YardstickStandardCategoryCode VARCHAR(50) NOT NULL,
-  YardstickCode VARCHAR(50) NOT NULL,
+  YardstickOrdererCategoryCode VARCHAR(64) NOT NULL,
+  YardstickStandardCategoryCode VARCHAR(64) NOT NULL,
+  YardstickCode VARCHAR(64) NOT NULL,
   ConstitutionSequence SMALLINT NOT NULL,
   InputType TEXT,
   Formula TEXT,
@@ -3236,16 +3236,16 @@ CREATE TABLE M_YardstickUnitPriceTableConstitutionUnitPrices (
 );
 
 CREATE TABLE M_YardstickUnitPriceTableConstitutions (
-  YardstickYear VARCHAR(50) NOT NULL,
-  YardstickMonth VARCHAR(50) NOT NULL,
+  YardstickYear VARCHAR(10) NOT NULL,
+  YardstickMonth VARCHAR(10) NOT NULL,
   YardstickRevision SMALLINT NOT NULL,
-  YardstickOrdererCategoryCode VARCHAR(50) NOT NULL,
-  YardstickStandardCategoryCode VARCHAR(50) NOT NULL,
-  YardstickCode VARCHAR(50) NOT NULL,
+  YardstickOrdererCategoryCode VARCHAR(64) NOT NULL,
+  YardstickStandardCategoryCode VARCHAR(64) NOT NULL,
+  YardstickCode VARCHAR(64) NOT NULL,
   ConstitutionSequence SMALLINT NOT NULL,
   ConstitutionName TEXT,
   ConstitutionStandardName TEXT,
-  Unit VARCHAR(50),
+  Unit VARCHAR(64),
   Quantity TEXT,
   Summary TEXT,
   ReferenceType TEXT,
@@ -3262,12 +3262,12 @@ CREATE TABLE M_YardstickUnitPriceTableConstitutions (
 );
 
 CREATE TABLE M_YardstickUnitPriceTableRemarks (
-  YardstickYear VARCHAR(50) NOT NULL,
-  YardstickMonth VARCHAR(50) NOT NULL,
+  YardstickYear VARCHAR(10) NOT NULL,
+  YardstickMonth VARCHAR(10) NOT NULL,
   YardstickRevision SMALLINT NOT NULL,
-  YardstickOrdererCategoryCode VARCHAR(50) NOT NULL,
-  YardstickStandardCategoryCode VARCHAR(50) NOT NULL,
-  YardstickCode VARCHAR(50) NOT NULL,
+  YardstickOrdererCategoryCode VARCHAR(64) NOT NULL,
+  YardstickStandardCategoryCode VARCHAR(64) NOT NULL,
+  YardstickCode VARCHAR(64) NOT NULL,
   YardstickUnitPriceTableRemarksSequence SMALLINT NOT NULL,
   Remarks TEXT,
   Enabled BOOLEAN,
@@ -3277,15 +3277,15 @@ CREATE TABLE M_YardstickUnitPriceTableRemarks (
 );
 
 CREATE TABLE M_YardstickUnitPriceTables (
-  YardstickYear VARCHAR(50) NOT NULL,
-  YardstickMonth VARCHAR(50) NOT NULL,
+  YardstickYear VARCHAR(10) NOT NULL,
+  YardstickMonth VARCHAR(10) NOT NULL,
   YardstickRevision SMALLINT NOT NULL,
-  YardstickOrdererCategoryCode VARCHAR(50) NOT NULL,
-  YardstickStandardCategoryCode VARCHAR(50) NOT NULL,
-  YardstickCode VARCHAR(50) NOT NULL,
+  YardstickOrdererCategoryCode VARCHAR(64) NOT NULL,
+  YardstickStandardCategoryCode VARCHAR(64) NOT NULL,
+  YardstickCode VARCHAR(64) NOT NULL,
   UnitPriceTableName TEXT,
   QuantitySurveyFormula TEXT,
-  Unit VARCHAR(50),
+  Unit VARCHAR(64),
   Enabled BOOLEAN,
   UpdateUserCode INT,
   UpdateTimestamp DATETIME,
@@ -3293,8 +3293,8 @@ CREATE TABLE M_YardstickUnitPriceTables (
 );
 
 CREATE TABLE M_YardstickYears (
-  YardstickYear VARCHAR(50) NOT NULL,
-  YardstickMonth VARCHAR(50) NOT NULL,
+  YardstickYear VARCHAR(10) NOT NULL,
+  YardstickMonth VARCHAR(10) NOT NULL,
   YardstickRevision SMALLINT NOT NULL,
   Enabled BOOLEAN,
   UpdateUserCode INT,
@@ -3303,12 +3303,12 @@ CREATE TABLE M_YardstickYears (
 );
 
 CREATE TABLE M_Yardsticks (
-  YardstickYear VARCHAR(50) NOT NULL,
-  YardstickMonth VARCHAR(50) NOT NULL,
+  YardstickYear VARCHAR(10) NOT NULL,
+  YardstickMonth VARCHAR(10) NOT NULL,
   YardstickRevision SMALLINT NOT NULL,
-  YardstickOrdererCategoryCode VARCHAR(50) NOT NULL,
-  YardstickStandardCategoryCode VARCHAR(50) NOT NULL,
-  YardstickCode VARCHAR(50) NOT NULL,
+  YardstickOrdererCategoryCode VARCHAR(64) NOT NULL,
+  YardstickStandardCategoryCode VARCHAR(64) NOT NULL,
+  YardstickCode VARCHAR(64) NOT NULL,
   YardstickDisplayCode TEXT,
   YardstickName TEXT,
   YardstickNameKana TEXT,
@@ -3329,7 +3329,7 @@ CREATE TABLE M_Yardsticks (
 );
 
 CREATE TABLE LicenseUsers (
-  ProductKey VARCHAR(50) NOT NULL,
+  ProductKey VARCHAR(64) NOT NULL,
   LicenseKind SMALLINT,
   Remarks TEXT,
   Enabled BOOLEAN,
