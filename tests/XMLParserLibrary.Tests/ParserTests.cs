@@ -82,6 +82,16 @@ namespace XMLParserLibrary.Tests
             Assert.Equal(new[] { 0, 1, 2 }, parser.UchiwakeDatas.Select(x => x.Level));
             Assert.Equal("車道部", parser.UchiwakeDatas.ElementAt(1).Standard);
             Assert.Equal(600000, parser.UchiwakeDatas.Last().Price.Value);
+
+            var priceTable = Assert.Single(parser.DaikahyouDatas);
+            Assert.Equal("表層工", priceTable.PriceTableTitleEntity.TitleName);
+            Assert.Equal(new[] { "幅3m", "厚5cm" }, priceTable.GridContentsEntity.ConditionEntities.Select(x => x.ConditionValue));
+            Assert.Equal(new[] { "アスファルト混合物", "普通作業員" }, priceTable.GridContentsEntity.GridContentsCoreEntities.Select(x => x.Name));
+
+            var unitPrice = Assert.Single(parser.TourokutankaDatas);
+            Assert.Equal("生コンクリート", unitPrice.Name);
+            Assert.Equal("18-8-40", unitPrice.Standard);
+            Assert.Equal(15000, unitPrice.UnitPrice.Value);
         }
     }
 }
