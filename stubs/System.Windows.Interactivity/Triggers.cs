@@ -4,9 +4,11 @@
 using System;
 using System.Reflection;
 using System.Windows.Input;
+using System.Windows.Markup;
 
 namespace System.Windows.Interactivity
 {
+    [ContentProperty("Actions")]
     public abstract class TriggerBase : AttachedObjectBase
     {
         private static readonly DependencyPropertyKey ActionsPropertyKey =
