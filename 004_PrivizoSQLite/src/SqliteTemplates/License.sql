@@ -9,17 +9,20 @@ CREATE TABLE M_UnitPriceYears (
 CREATE TABLE M_LicenseDistricts (
     LicenseDistrictCode TEXT,
     LicenseDistrictName TEXT,
-    ProjectKindCode INTEGER
+    ProjectKindCode INTEGER,
+    DisplayOrder INTEGER
 );
 CREATE TABLE M_Orderers (
     OrdererCode TEXT,
     OrdererName TEXT,
     DefaultStackViewType INTEGER,
-    DefaultStackFixLevel INTEGER
+    DefaultStackFixLevel INTEGER,
+    DisplayOrder INTEGER
 );
 CREATE TABLE M_UnitPriceDistricts (
     UnitPriceDistrictCode TEXT,
-    UnitPriceDistrictName TEXT
+    UnitPriceDistrictName TEXT,
+    DisplayOrder INTEGER
 );
 CREATE TABLE C_LicenseDistrictsToOrderers (
     LicenseDistrictCode TEXT,
