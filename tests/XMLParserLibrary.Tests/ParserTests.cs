@@ -93,5 +93,35 @@ namespace XMLParserLibrary.Tests
             Assert.Equal("18-8-40", unitPrice.Standard);
             Assert.Equal(15000, unitPrice.UnitPrice.Value);
         }
+
+        [Fact]
+        public void LorrimexKendoDocumentGivesEstimateData()
+        {
+            var parser = new AHPDFXMLParser("lk.pdf", DataPath("lk.xml"), AllKinds);
+
+            Assert.Equal(FormatKind.FormatKinds.LORRIMEX_LORRIMEX_DOBOKU_LORRIMEXKENDO_2023, parser.FormatKind);
+            Assert.True(parser.ParsePoint > 0);
+            Assert.Equal("県道舗装補修工事", parser.OverViewData.ConstructionName.Value);
+            Assert.Equal("横須賀土木事務所", parser.OverViewData.SectionName.Value);
+
+            var expense = Assert.Single(parser.Expenses);
+            Assert.Equal("横須賀土木事務所", expense.Hattyumoto2.Value);
+
+            Assert.Equal(new[] { "道路改良工事", "舗装工", "表層工" }, parser.UchiwakeDatas.Select(x => x.Name));
+            Assert.Equal(new[] { 0, 1, 2 }, parser.UchiwakeDatas.Select(x => x.Level));
+            Assert.Equal(6000, parser.UchiwakeDatas.Last().UnitPrice.Value);
+
+            var priceTable = Assert.Single(parser.DaikahyouDatas);
+            Assert.Equal("表層工", priceTable.PriceTableTitleEntity.TitleName);
+            Assert.Equal(new[] { "5cm以上", "DID地区" }, priceTable.GridContentsEntity.ConditionEntities.Select(x => x.ConditionValue));
+            var rows = priceTable.GridContentsEntity.GridContentsCoreEntities.Cast<GridContentsCoreEntity>().ToList();
+            Assert.Equal(new[] { "アスファルト混合物", "普通作業員" }, rows.Select(x => x.Name));
+            Assert.Equal(12, rows[0].Quantity.Value);
+
+            var unitPrice = Assert.Single(parser.TourokutankaDatas);
+            Assert.Equal("生コンクリート", unitPrice.Name);
+            Assert.Equal("18-8-40", unitPrice.Standard);
+            Assert.Equal(15000, unitPrice.UnitPrice.Value);
+        }
     }
 }
