@@ -105,8 +105,9 @@ namespace System.Windows.Interactivity
         private void Rehook()
         {
             Unhook();
-            var source = SourceObject ?? AssociatedObject;
-            if (source == null || string.IsNullOrEmpty(EventName))
+            // A SourceObject that is set (a binding that has no value yet included) is the source, not the element.
+            var source = ReadLocalValue(SourceObjectProperty) == DependencyProperty.UnsetValue ? AssociatedObject : SourceObject;
+            if (AssociatedObject == null || source == null || string.IsNullOrEmpty(EventName))
             {
                 return;
             }
