@@ -37,6 +37,10 @@ namespace Privizo.MasterMaintenance.Excels.Tests
         [Theory]
         [InlineData("YardstickPDFConditionExcel", "基本情報 | B2=明日", "更新日の値が不正です：基本情報 B2")]
         [InlineData("YardstickPDFConditionExcel", "PDF条件 | C2=(", "条件タイトル正規表現が不正です：PDF条件 C2")]
+        [InlineData("BasicUnitPriceExcel", "加算率 | A2=B500 | B2=AD1 | C2=加算 | D2=多め", "加算率シート2行目 入力された加算率が数値ではありません。 (多め)")]
+        [InlineData("SiteClosingCorrectionExcel", "現場閉所補正 | I7=高め", "補正率の入力値が不正です。 シート：現場閉所補正, 行：7, 列：9, 入力値：高め")]
+        [InlineData("OrdererExcel", "発注元 | D4=深い", "4行目：階層形式のレベル固定・初期値の値が正しくありません。")]
+        [InlineData("ExpenseKindAggregateExcel", "PDF照合正規表現 | A2=[", "照合正規表現エラー：[  PDF照合正規表現シート 2行目")]
         public void ReaderNamesTheCellOfAWrongValue(string reader, string change, string error)
         {
             var ex = Assert.ThrowsAny<Exception>(() => Book.Read(reader, Book.Write(reader, change)));
