@@ -15,13 +15,10 @@ using Privizo.Core.Elements;
 using Privizo.Core.Entities.BasicUnitPriceAggregates;
 using Privizo.Core.Entities.Construction;
 using Privizo.Core.Entities.Stack;
-using Privizo.Core.Extentions;
 using Privizo.Core.Interfaces.Stack;
-using Privizo.Core.Models.Stack;
 using Privizo.Core.UndoRedo;
-using Privizo.Core.UndoRedo.UndoRedoHistoryAction;
+using static Privizo.Core.UndoRedo.UndoRedoHistoryAction;
 using Privizo.Core.Util;
-using Privizo.Core.ViewModels;
 using Privizo.Types;
 using static Privizo.Core.UndoRedo.UndoRedoHistoryAction.RecordableAction;
 

@@ -10,9 +10,7 @@
 using Privizo.Core.Elements;
 using Privizo.Core.Entities;
 using Privizo.Core.Entities.Construction;
-using Privizo.Core.Entities.Stack.Calculation;
 using Privizo.Core.Util;
-using Privizo.Core.ViewModels;
 using Privizo.Types;
 using System;
 

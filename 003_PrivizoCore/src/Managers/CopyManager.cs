@@ -11,7 +11,7 @@ using Privizo.Core.Entities.Stack;
 using Privizo.Core.Interfaces.Stack;
 using Privizo.Core.Managers;
 using Privizo.Types;
-using Privizo.Types.CopyType;
+using static Privizo.Types.CopyType;
 using System;
 using System.Collections.Generic;
 using System.Linq;

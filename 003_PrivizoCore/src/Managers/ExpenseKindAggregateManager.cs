@@ -18,7 +18,7 @@ using Privizo.Core.Entities.Master.ExpenseKindAggregates;
 using Privizo.Core.Entities.Stack;
 using Privizo.Core.Interfaces.Stack;
 using Privizo.Core.UndoRedo;
-using Privizo.Core.UndoRedo.UndoRedoHistoryAction;
+using static Privizo.Core.UndoRedo.UndoRedoHistoryAction;
 using Privizo.SQLite.DBEntities;
 using Privizo.Types;
 using System;

@@ -7,7 +7,6 @@
  * and current label, so the order in which they are called decides the page numbers.
  */
 using Privizo.Core.Entities.Master;
-using Privizo.Core.Entities.Master.BasicUnitPrice;
 using Privizo.Core.Entities.Master.BasicUnitPriceAggregates;
 using Privizo.Core.Entities.Report;
 using Privizo.Core.Entities.Report.Setting;

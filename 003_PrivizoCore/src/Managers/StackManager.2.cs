@@ -11,20 +11,13 @@
 using Newtonsoft.Json;
 using Prism.Mvvm;
 using Privizo.Common;
-using Privizo.Core.Conditions;
 using Privizo.Core.Elements;
 using Privizo.Core.Entities;
-using Privizo.Core.Entities.Base;
 using Privizo.Core.Entities.ClassificationSummary;
-using Privizo.Core.Entities.FreeBalance;
 using Privizo.Core.Entities.Stack;
 using Privizo.Core.Inheritences;
-using Privizo.Core.Managers.Converters;
-using Privizo.Core.Managers.Parsers;
-using Privizo.Core.Models;
-using Privizo.Core.Models.Formats.CompanyModels.SubcontractAnalysisIndirectCost2;
 using Privizo.Core.UndoRedo;
-using Privizo.Core.UndoRedo.UndoRedoHistoryAction;
+using static Privizo.Core.UndoRedo.UndoRedoHistoryAction;
 using Privizo.Elements;
 using Privizo.Entities;
 using Privizo.Types;
@@ -33,10 +26,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using NPOI.HSSF.UserModel;
-using Privizo.Core.Datas.ClassificationSummaryExcelDatas;
 using Privizo.Core.Interfaces.Stack;
-using Privizo.Core.Managers.AmbassadorPacks;
-using Privizo.Core.Managers.ConstructionModels;
 
 namespace Privizo.Core.Managers
 {

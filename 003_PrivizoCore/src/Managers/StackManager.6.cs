@@ -8,16 +8,11 @@
  * change with UndoRedo.AddUndo so it can be reverted.
  */
 using Prism.Mvvm;
-using Privizo.Core.CalculationModels.Rank;
-using Privizo.Core.Common;
 using Privizo.Core.Elements;
-using Privizo.Core.Enumerations;
-using Privizo.Core.Extensions;
 using Privizo.Core.UndoRedo;
-using Privizo.Core.UndoRedo.UndoRedoHistoryAction;
+using static Privizo.Core.UndoRedo.UndoRedoHistoryAction;
 using Privizo.Core.Util;
 using Privizo.Entities;
-using Privizo.Core.Configuration.Create;
 using Privizo.Common.Utility;
 using Privizo.Types;
 using System;
@@ -26,27 +21,13 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows;
-using System.Windows.Controls;
 using Privizo.Core.Entities.Stack;
-using Privizo.Core.Nodes;
-using Privizo.Core.Mappers;
-using Privizo.Core.Attributes;
-using Privizo.Core.Interfaces.Entities;
 using Privizo.Common.Converter;
 using Privizo.Core.CalculationModels.SundryExpense;
-using Privizo.Core.Entities.Comparer;
-using Privizo.Core.Common.Bindings;
 using Privizo.Core.Interfaces.Stack;
-using Privizo.Core.Configuration.Manage;
-using Privizo.Core.FileOwnership;
-using Privizo.Core.Repository;
 using Privizo.SQLite;
-using Privizo.Core.Entities.Repository;
-using Privizo.Core.Cells;
 using Privizo.Core.CalculationModels.RateDetail;
-using Privizo.Core.CalculationModels.Bundles;
 using Privizo.Core.Entities.ClassificationSummary;
-using Privizo.Core.Util.File;
 using Privizo.Common.Utility;
 
 namespace Privizo.Core.Managers

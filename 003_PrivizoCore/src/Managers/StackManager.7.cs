@@ -13,7 +13,6 @@ using Privizo.Core.Entities;
 using Privizo.Core.Entities.Stack;
 using Privizo.Core.Entities.ClassificationSummary;
 using Privizo.Core.Elements;
-using Privizo.Core.Extensions;
 using Privizo.Core.Interfaces.Stack;
 using Privizo.Types;
 using System;

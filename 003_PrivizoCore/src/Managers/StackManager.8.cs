@@ -10,25 +10,10 @@
  */
 using Privizo.Core.Elements;
 using Privizo.Core.Entities;
-using Privizo.Core.Entities.ChildBank;
 using Privizo.Core.Entities.ClassificationSummary;
-using Privizo.Core.Entities.ConstructionCalculation;
 using Privizo.Core.Entities.Expenses;
-using Privizo.Core.Entities.FilterList;
-using Privizo.Core.Entities.Histories;
 using Privizo.Core.Entities.PDFSource;
-using Privizo.Core.Entities.ProductInformation;
 using Privizo.Core.Entities.Stack;
-using Privizo.Core.Entities.Stack.ResultViewer;
-using Privizo.Core.Entities.Stack.StackSummaryViewer;
-using Privizo.Core.Entities.Tender;
-using Privizo.Core.Entities.Upload;
-using Privizo.Core.Entities.Yoryo;
-using Privizo.Core.EventArgsClasses;
-using Privizo.Core.Factories;
-using Privizo.Core.Interfaces;
-using Privizo.Core.Interfaces.Carrier;
-using Privizo.Core.Interfaces.Hierarchy;
 using Privizo.Core.Interfaces.PDFSource;
 using Privizo.Core.Interfaces.Stack;
 using Privizo.Core.UndoRedo;

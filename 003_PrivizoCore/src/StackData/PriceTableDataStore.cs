@@ -11,7 +11,6 @@
  */
 using NPOI.POIFS.Crypt.Agile;
 using NPOI.POIFS.FileSystem;
-using Privizo.Core.Common;
 using Privizo.Core.Entities;
 using Privizo.Core.Entities.Construction;
 using Privizo.Core.Entities.UnitPriceKind;

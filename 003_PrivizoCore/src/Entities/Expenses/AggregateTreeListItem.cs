@@ -9,7 +9,7 @@ using Newtonsoft.Json;
 using Privizo.Common;
 using Privizo.Core.Elements;
 using Privizo.Core.UndoRedo;
-using Privizo.Core.UndoRedo.UndoRedoHistoryAction;
+using static Privizo.Core.UndoRedo.UndoRedoHistoryAction;
 using Privizo.Entities;
 using Privizo.Types;
 using System;

@@ -24,10 +24,9 @@ using Privizo.Common.Utility;
 using Privizo.Core.Elements;
 using Privizo.Core.Entities.Master.Corrections;
 using Privizo.Core.Entities.Expenses;
-using Privizo.Core.Interfaces;
 using Privizo.Core.Interfaces.Stack;
 using Privizo.Core.UndoRedo;
-using Privizo.Core.UndoRedo.UndoRedoHistoryAction;
+using static Privizo.Core.UndoRedo.UndoRedoHistoryAction;
 using Privizo.Types;
 
 namespace Privizo.Core.Entities.Stack
