@@ -123,5 +123,33 @@ namespace XMLParserLibrary.Tests
             Assert.Equal("18-8-40", unitPrice.Standard);
             Assert.Equal(15000, unitPrice.UnitPrice.Value);
         }
+
+        [Fact]
+        public void MimenixDobokuItakuDocumentGivesEstimateData()
+        {
+            var parser = new AHPDFXMLParser("mdi.pdf", DataPath("mdi.xml"), AllKinds);
+
+            Assert.Equal(FormatKind.FormatKinds.LORRIMEX_MIMENIX_DOBOKU_MIMENIXDOBOKUITAKU_2021, parser.FormatKind);
+            Assert.True(parser.ParsePoint > 0);
+            Assert.Equal("道路設計委託", parser.OverViewData.ConstructionName.Value);
+            Assert.Equal("道路課", parser.OverViewData.SectionName.Value);
+            Assert.Equal(1100000, parser.OverViewData.TotalDesignMoney.Value);
+
+            var expense = Assert.Single(parser.Expenses);
+            Assert.Contains(expense.ExpenseKindRootConditions, x => x.RootText == "施工地域・工事場所区分" && x.Conditions.Single() == "市街地");
+
+            Assert.Equal(new[] { "道路設計", "詳細設計", "図面作成" }, parser.UchiwakeDatas.Select(x => x.Name));
+            Assert.Equal(new[] { 0, 1, 2 }, parser.UchiwakeDatas.Select(x => x.Level));
+            Assert.Equal(10, parser.UchiwakeDatas.Last().Quantity.Value);
+
+            var priceTable = Assert.Single(parser.DaikahyouDatas);
+            Assert.Equal("図面作成", priceTable.PriceTableTitleEntity.TitleName);
+            Assert.Equal(new[] { "A1判" }, priceTable.GridContentsEntity.ConditionEntities.Select(x => x.ConditionValue));
+            Assert.Equal(new[] { "設計技師", "技術員" }, priceTable.GridContentsEntity.GridContentsCoreEntities.Select(x => x.Name));
+
+            var unitPrice = Assert.Single(parser.TourokutankaDatas);
+            Assert.Equal("生コンクリート", unitPrice.Name);
+            Assert.Equal(15000, unitPrice.UnitPrice.Value);
+        }
     }
 }
