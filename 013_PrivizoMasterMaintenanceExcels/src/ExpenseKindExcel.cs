@@ -682,7 +682,7 @@ namespace Privizo.MasterMaintenance.Excels
                         this.DataErrors.Add($"工事費構成分類シートに定義されていない工事費構成分類タイプがあります。行={rowIndex} 工事費構成分類タイプ={tname}");
                     }
 
-                    CombineType combineType = CombineType.Empty;
+                    CombineType combineType = CombineType.None;
 
                     void AddCombineType(CombineType type)
                     {
@@ -692,9 +692,9 @@ namespace Privizo.MasterMaintenance.Excels
                         }
                     }
 
-                    AddCombineType(CombineType.ApportionTarget);
-                    AddCombineType(CombineType.SimpleCalculationTarget);
-                    AddCombineType(CombineType.CrossoverLineTarget);
+                    AddCombineType(CombineType.NoProrate);
+                    AddCombineType(CombineType.Prorate);
+                    AddCombineType(CombineType.Addition);
                     expenseKindConstitution.CombineAdditionTargetType = combineType;
 
                     if (sheet.Cell(rowIndex, columnIndex++).Value.ToString() == "○")
@@ -715,7 +715,7 @@ namespace Privizo.MasterMaintenance.Excels
                         expenseKindConstitution.IsReferSingleColumn = false;
                     }
 
-                    ExpenseItemEditableType editableType = ExpenseItemEditableType.Empty;
+                    ExpenseItemEditableType editableType = ExpenseItemEditableType.None;
 
                     void AddEditableType(ExpenseItemEditableType type)
                     {
@@ -725,8 +725,8 @@ namespace Privizo.MasterMaintenance.Excels
                         }
                     }
 
-                    AddEditableType(ExpenseItemEditableType.Format);
-                    AddEditableType(ExpenseItemEditableType.Detailed);
+                    AddEditableType(ExpenseItemEditableType.ExpenseDetails);
+                    AddEditableType(ExpenseItemEditableType.InverseCalculation);
                     expenseKindConstitution.EditableType = editableType;
 
                     if (sheet.Cell(rowIndex, columnIndex++).Value.ToString() == "○")
