@@ -151,5 +151,31 @@ namespace XMLParserLibrary.Tests
             Assert.Equal("生コンクリート", unitPrice.Name);
             Assert.Equal(15000, unitPrice.UnitPrice.Value);
         }
+
+        [Fact]
+        public void MimenixDobokuItakuSuidoDocumentGivesEstimateData()
+        {
+            var parser = new AHPDFXMLParser("suido.pdf", DataPath("suido.xml"), AllKinds);
+
+            Assert.Equal(FormatKind.FormatKinds.LORRIMEX_MIMENIX_DOBOKU_MIMENIXDOBOKUITAKUSUIDO_2023, parser.FormatKind);
+            Assert.True(parser.ParsePoint > 0);
+            Assert.Equal("配水管布設設計委託", parser.OverViewData.ConstructionName.Value);
+            Assert.Equal("横浜市西区", parser.OverViewData.ConstructionPlace.Value);
+
+            var expense = Assert.Single(parser.Expenses);
+            Assert.Equal("横浜市水道局", expense.Hattyumoto1.Value);
+
+            Assert.Equal(new[] { "配水管設計", "実施設計", "管路設計", "諸経費" }, parser.UchiwakeDatas.Select(x => x.Name));
+            Assert.Equal(new[] { 0, 1, 2, 0 }, parser.UchiwakeDatas.Select(x => x.Level));
+
+            var priceTable = Assert.Single(parser.DaikahyouDatas);
+            Assert.Equal("管路設計", priceTable.PriceTableTitleEntity.TitleName);
+            Assert.Equal(new[] { "φ150mm" }, priceTable.GridContentsEntity.ConditionEntities.Select(x => x.ConditionValue));
+            Assert.Equal("設計技師", Assert.Single(priceTable.GridContentsEntity.GridContentsCoreEntities).Name);
+
+            var unitPrice = Assert.Single(parser.TourokutankaDatas);
+            Assert.Equal("ダクタイル鋳鉄管", unitPrice.Name);
+            Assert.Equal(12000, unitPrice.UnitPrice.Value);
+        }
     }
 }
