@@ -31,5 +31,7 @@ namespace Privizo.Types
         Error = 4,
         /// <summary>不確定（003）</summary>
         Uncertain = 5,
+        /// <summary>Normal の別名（008 SimulationPanelView: 出力できる状態の領域）</summary>
+        At_binder_sheet = Normal,
     }
 }

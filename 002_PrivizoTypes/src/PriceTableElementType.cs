@@ -17,12 +17,21 @@ namespace Privizo.Types
         ConstructionPackage = 4,
         [System.ComponentModel.DataAnnotations.Display(Name = "オリジナル歩掛")]
         OriginalYardstick = 5,
+        /// <summary>OriginalYardstick の別名（003 PriceTableDataStore）</summary>
+        [System.ComponentModel.DataAnnotations.Display(Name = "オリジナル歩掛")]
+        ロッド = OriginalYardstick,
         [System.ComponentModel.DataAnnotations.Display(Name = "オリジナル機械運転単価表")]
         OriginalMachineOperation = 6,
+        /// <summary>OriginalMachineOperation の別名（003 PriceTableDataStore）</summary>
+        [System.ComponentModel.DataAnnotations.Display(Name = "オリジナル機械運転単価表")]
+        鉄筋 = OriginalMachineOperation,
         [System.ComponentModel.DataAnnotations.Display(Name = "オリジナル機械運転単価表(規格)")]
         OriginalMachineOperationStandard = 7,
         [System.ComponentModel.DataAnnotations.Display(Name = "オリジナル施工パッケージ")]
         OriginalConstructionPackage = 8,
+        /// <summary>OriginalConstructionPackage の別名（003 PriceTableDataStore）</summary>
+        [System.ComponentModel.DataAnnotations.Display(Name = "オリジナル施工パッケージ")]
+        溶接 = OriginalConstructionPackage,
         [System.ComponentModel.DataAnnotations.Display(Name = "特別歩掛")]
         SpecialYardstick = 9,
         [System.ComponentModel.DataAnnotations.Display(Name = "特別機械運転単価表")]

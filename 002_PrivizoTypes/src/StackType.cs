@@ -91,6 +91,9 @@ namespace Privizo.Types
         ORIGINAL_BASIC_UNIT_PRICE = OriginalBasicUnitPrice,
         [System.ComponentModel.DataAnnotations.Display(Name = "オリジナル施工パッケージ")]
         OriginalConstructionPackage = 67,
+        /// <summary>OriginalConstructionPackage の別名（003 PriceTableDataStore: 独自施工パッケージの組）</summary>
+        [System.ComponentModel.DataAnnotations.Display(Name = "オリジナル施工パッケージ")]
+        溶接 = OriginalConstructionPackage,
         OriginalConstructionPackagePriceTable = 68,
         OriginalCustomerMaterial = 69,
         OriginalDefaultKnockdownRateBasicUnitPrice = 70,
@@ -99,12 +102,21 @@ namespace Privizo.Types
         OriginalLabor = 73,
         [System.ComponentModel.DataAnnotations.Display(Name = "オリジナル機械運転単価表")]
         OriginalMachineOperation = 74,
+        /// <summary>OriginalMachineOperation の別名（003 PriceTableDataStore: 独自機械運転単価表の組）</summary>
+        [System.ComponentModel.DataAnnotations.Display(Name = "オリジナル機械運転単価表")]
+        鉄筋 = OriginalMachineOperation,
+        /// <summary>OriginalMachineOperation の別名（008 MachineOperationDBUtility: 独自代価表の機械経費）</summary>
+        [System.ComponentModel.DataAnnotations.Display(Name = "オリジナル機械運転単価表")]
+        原価積上_機械経費 = OriginalMachineOperation,
         OriginalMachineOperationStandard = 75,
         OriginalMachineSet = 76,
         OriginalSpecialConstructionPackagePriceTable = 77,
         OriginalUnitPriceGroup = 78,
         [System.ComponentModel.DataAnnotations.Display(Name = "オリジナル歩掛")]
         OriginalYardstick = 79,
+        /// <summary>OriginalYardstick の別名（003 PriceTableDataStore: 独自歩掛の組）</summary>
+        [System.ComponentModel.DataAnnotations.Display(Name = "オリジナル歩掛")]
+        ロッド = OriginalYardstick,
         OverseasEstimateUnitPrice = 80,
         PlanAreaNameStack = 81,
         PlanAreaUnitPriceStack = 82,
@@ -134,6 +146,9 @@ namespace Privizo.Types
         SpecialItems = 98,
         [System.ComponentModel.DataAnnotations.Display(Name = "特別機械運転単価表")]
         SpecialMachineOperation = 99,
+        /// <summary>SpecialMachineOperation の別名（008 MachineOperationDBUtility: isSpecial の機械経費）</summary>
+        [System.ComponentModel.DataAnnotations.Display(Name = "特別機械運転単価表")]
+        原価積上_独自_機械経費 = SpecialMachineOperation,
         SpecialMachineSet = 100,
         SpecialMemo = 101,
         SpecialOriginalBook = 102,

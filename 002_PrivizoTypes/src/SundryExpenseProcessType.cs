@@ -28,6 +28,9 @@ namespace Privizo.Types
         Cost = 8,
         [System.ComponentModel.DataAnnotations.Display(Name = "経費")]
         Expense = 9,
+        /// <summary>Expense の別名（008 StackTextBoxBehavior: 単価を持つ諸経費行）</summary>
+        [System.ComponentModel.DataAnnotations.Display(Name = "経費")]
+        単価 = Expense,
         [System.ComponentModel.DataAnnotations.Display(Name = "機器率")]
         EquipmentRate = 10,
         [System.ComponentModel.DataAnnotations.Display(Name = "材料率")]
