@@ -59,6 +59,7 @@ namespace Privizo.SQLite.DBLibraries
         {
             var dao = new OriginalBasicUnitPriceDao(Connection);
             dao.CreateTable();
+            new OriginalBasicUnitPriceRoundSettingsDao(Connection).CreateTable();
         }
 
         /// <summary>

@@ -45,11 +45,17 @@ namespace Privizo.SQLite.DBLibraries.Bases
         }
 
         /// <summary>
-        /// true: puts the drive-GUID password on a new file. false: re-keys an existing file that
-        /// could not be read with the drive GUID, opening it without a password first.
+        /// Only when passwords are used. true: puts the drive-GUID password on a new file. false:
+        /// re-keys an existing file that could not be read with the drive GUID, opening it without
+        /// a password first.
         /// </summary>
         public void SetDatabasePassword(bool useHardwareId)
         {
+            if (!SQLiteConfiguration.UsePassword)
+            {
+                return;
+            }
+
             if (!useHardwareId)
             {
                 var builder = new SQLiteConnectionStringBuilder(this.Connection.ConnectionString) { Password = null };
