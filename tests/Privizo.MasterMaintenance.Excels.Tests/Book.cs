@@ -22,11 +22,15 @@ namespace Privizo.MasterMaintenance.Excels.Tests
     /// </summary>
     internal static class Book
     {
-        private static readonly string Folder = Path.Combine(Path.GetTempPath(), "excels-tests-" + Guid.NewGuid().ToString("N"));
+        private static readonly string Folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "workbooks");
         private static readonly Dictionary<string, List<string>> Layouts = new Dictionary<string, List<string>>();
 
         static Book()
         {
+            if (Directory.Exists(Folder))
+            {
+                Directory.Delete(Folder, true);
+            }
             Directory.CreateDirectory(Folder);
             Directory.CreateDirectory(BaseExcelVersion.TemplateDirectory);
             foreach (var type in typeof(BaseExcelVersion).Assembly.GetTypes().Where(t => !t.IsAbstract && t.IsSubclassOf(typeof(BaseExcelVersion))))
