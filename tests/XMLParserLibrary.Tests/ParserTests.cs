@@ -177,5 +177,32 @@ namespace XMLParserLibrary.Tests
             Assert.Equal("ダクタイル鋳鉄管", unitPrice.Name);
             Assert.Equal(12000, unitPrice.UnitPrice.Value);
         }
+
+        [Fact]
+        public void MimenixDobokuDocumentGivesEstimateData()
+        {
+            var parser = new AHPDFXMLParser("md.pdf", DataPath("md.xml"), AllKinds);
+
+            Assert.Equal(FormatKind.FormatKinds.LORRIMEX_MIMENIX_DOBOKU_MIMENIXDOBOKU_2017, parser.FormatKind);
+            Assert.True(parser.ParsePoint > 0);
+            Assert.Equal("市道改良工事", parser.OverViewData.ConstructionName.Value);
+            Assert.Equal("路面劣化のため", parser.OverViewData.ConstructionReason.Value);
+            Assert.Equal(1000000, parser.OverViewData.TotalConstructionPrice.Value);
+
+            var expense = Assert.Single(parser.Expenses);
+            Assert.Contains(expense.ExpenseKindRootConditions, x => x.RootText == "施工地域" && x.Conditions.Single() == "市街地");
+
+            Assert.Equal(new[] { "道路改良", "舗装工", "表層工" }, parser.UchiwakeDatas.Select(x => x.Name));
+            Assert.Equal(new[] { 0, 1, 2 }, parser.UchiwakeDatas.Select(x => x.Level));
+
+            var priceTable = Assert.Single(parser.DaikahyouDatas);
+            Assert.Equal("表層工", priceTable.PriceTableTitleEntity.TitleName);
+            Assert.Equal(new[] { "5cm" }, priceTable.GridContentsEntity.ConditionEntities.Select(x => x.ConditionValue));
+            Assert.Equal("アスファルト混合物", Assert.Single(priceTable.GridContentsEntity.GridContentsCoreEntities).Name);
+
+            var unitPrice = Assert.Single(parser.TourokutankaDatas);
+            Assert.Equal("生コンクリート", unitPrice.Name);
+            Assert.Equal(15000, unitPrice.UnitPrice.Value);
+        }
     }
 }
