@@ -14,7 +14,6 @@ using Privizo.MasterMaintenance.Models;
 using Privizo.MasterMaintenance.Pages.Common.ViewModels.Controls;
 using Privizo.MasterMaintenance.Windows.CreateYears.Views;
 using Privizo.MasterMaintenance.Windows.MessageBox.Views;
-using Privizo.MasterMaintenance.Windows.SelectPath.Views;
 using Privizo.Types;
 using System;
 using System.Collections.Generic;

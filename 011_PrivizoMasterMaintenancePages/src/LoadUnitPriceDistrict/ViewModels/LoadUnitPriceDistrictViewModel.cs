@@ -15,7 +15,6 @@ using System.Linq;
 using System.Reactive.Linq;
 using System.Windows.Forms;
 using Privizo.MasterMaintenance.Windows.MessageBox.Views;
-using Privizo.MasterMaintenance.Pages.Common.ViewModels.Events;
 using Privizo.MasterMaintenance.ExcelVersions;
 using Privizo.MasterMaintenance.Configurations;
 

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using Privizo.MasterMaintenance.Models;
+using Privizo.MasterMaintenance.Pages.Login.ViewModels;
 using Privizo.MasterMaintenance.Windows.MessageBox.Views;
 
 using Settings = Privizo.MasterMaintenance.Properties.Settings;
@@ -34,6 +34,14 @@ namespace Privizo.MasterMaintenance.Pages.Login.Views
                     this.txtUserPassword.Focus();
                 }
             };
+        }
+
+        /// <summary>
+        /// パスワードをビューモデルに渡す
+        /// </summary>
+        private void OnPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ((LoginViewModel)DataContext).Password.Value = this.txtUserPassword.Password;
         }
     }
 }

@@ -33,7 +33,7 @@ namespace Privizo.MasterMaintenance
                     includeDynamicAssemblies: false,
                     skipOnError: true)
                     // Views名前空間にあるクラスが対象
-                    .Where((type) => type.Namespace.EndsWith(".Views")),
+                    .Where((type) => type.Namespace?.EndsWith(".Views") == true),
                 (_) => new[] { typeof(object) },
                 WithName.TypeName);
 

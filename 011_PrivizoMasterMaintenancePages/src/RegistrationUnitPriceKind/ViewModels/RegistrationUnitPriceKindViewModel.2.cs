@@ -1,25 +1,15 @@
 namespace Privizo.MasterMaintenance.Pages.RegistrationUnitPriceKind.ViewModels
 {
     using Controls;
-    using Common.Constants;
-    using Common.Controllers;
-    using Common.Enums;
-    using Common.Models;
     using Common.ViewModels.Bases;
     using Common.ViewModels.Controls;
-    using Extensions;
     using Prism.Regions;
     using Reactive.Bindings;
-    using Privizo.MasterMaintenance.Pages.Common.ViewModels.Interfaces;
-    using Privizo.MasterMaintenance.Pages.RegistrationUnitPriceKind.Services;
     using System;
     using System.Collections.ObjectModel;
     using System.Linq;
     using System.Reactive.Disposables;
     using System.Reactive.Linq;
-    using static Models.Enums;
-    using ZS = ZoneSeparates;
-    using RU = ReportUnits;
 
     /// <summary>
     /// 単価区分登録画面のViewModel

@@ -1,17 +1,9 @@
 using Microsoft.Practices.Unity;
 using Prism.Services.Dialogs;
 using Reactive.Bindings;
-using Privizo.MasterMaintenance.Common.Enums;
 using Privizo.MasterMaintenance.Configurations;
-using Privizo.MasterMaintenance.DataOperations.Models.DB;
 using Privizo.MasterMaintenance.Entities;
-using Privizo.MasterMaintenance.Image;
-using Privizo.MasterMaintenance.Mediators;
-using Privizo.MasterMaintenance.Models.Models.View.RegistrationUnitPriceKind;
 using Privizo.MasterMaintenance.Pages.Common.ViewModels.Bases;
-using Privizo.MasterMaintenance.Pages.DialogTexts.Views;
-using Privizo.MasterMaintenance.Pages.Menu.Interfaces;
-using Privizo.MasterMaintenance.Pages.RegistrationUnitPriceKindList.Interfaces;
 using Privizo.Types;
 using System.Collections.ObjectModel;
 using System.Reactive.Linq;
@@ -21,18 +13,6 @@ namespace Privizo.MasterMaintenance.Pages.RegistrationUnitPriceKind.ViewModels
 {
     partial class RegistrationUnitPriceKindViewModel : BaseViewModel
     {
-        private struct CopyDatasStruct
-        {
-            public ObservableCollection<BasicUnitPriceKindDataModel> BasicUnitPriceKind;
-            public ObservableCollection<DataModels.WriteModels.DB.MachineLossDataModel> MachineLoss;
-            public ObservableCollection<PriceTableStandardDataModel> PriceTable;
-            public ObservableCollection<ExpenseKindDataModel> ExpenseKind;
-            public ObservableCollection<StackAreaDataModel> StackArea;
-            public ObservableCollection<CorrectionDataModel> Correction;
-            public ObservableCollection<SiteClosingCorrectionDataModel> SiteClosingCorrection;
-            public ObservableCollection<ExpenseKindAggregateDataModel> ExpenseKindAggregate;
-            public ObservableCollection<ReportDataModel> Report;
-        }
         private CopyDatasStruct CopyDatas;
         /// <summary>戻るボタン押下処理</summary>
         public ReactiveCommand ReturnCommand
