@@ -44,43 +44,43 @@ namespace Privizo.Types
         [System.ComponentModel.DataAnnotations.Display(Name = "施工箇所点在")]
         ScatteredConstructionSites = 0b_0001_0000,
 
-        // Members added for the callers of 003/007/008/011/013 (see the gap list); aliases share the value, the other numbers are new.
+        // 003's combine modes (ExpenseEntity.Calculate), aliases of the columns above by what 003 does
+        // with them: the three ratio modes filter the master rows by the flags 案分なし, 案分あり and
+        // 単純足算 in that order (WithRatio3 makes no rebate, as a simple addition), the fixed-line
+        // mode uses the deemed lines of 施工箇所点在, and WithFull is recalculated in neither way.
         /// <summary>None の別名（003/008）</summary>
         Normal = None,
-        /// <summary>None の別名（013）</summary>
-        Empty = None,
-        /// <summary>NoProrate の別名（013: 単純計算対象）</summary>
-        SimpleCalculationTarget = NoProrate,
-        /// <summary>Prorate の別名（013: 按分対象）</summary>
-        ApportionTarget = Prorate,
-        /// <summary>Addition の別名（013: 渡り線対象）</summary>
-        CrossoverLineTarget = Addition,
         /// <summary>NoProrate の別名（003）</summary>
-        WithFull = NoProrate,
+        WithRatio1 = NoProrate,
         /// <summary>Prorate の別名（003）</summary>
-        WithRatio1 = Prorate,
-        /// <summary>Addition の別名（003: みなし渡り線）</summary>
-        WithFixedLine = Addition,
+        WithRatio2 = Prorate,
+        /// <summary>Addition の別名（003）</summary>
+        WithRatio3 = Addition,
         /// <summary>HouseRepair の別名（003）</summary>
-        WithRatio2 = HouseRepair,
-        /// <summary>ScatteredConstructionSites の別名（003）</summary>
-        WithRatio3 = ScatteredConstructionSites,
+        WithFull = HouseRepair,
+        /// <summary>ScatteredConstructionSites の別名（003: みなし採用行）</summary>
+        WithFixedLine = ScatteredConstructionSites,
+
         /// <summary>
         /// 32:縦に加味（PDF取込の経費）
         /// </summary>
         Vertical = 0b_0010_0000,
+
         /// <summary>
         /// 64:横に加味（PDF取込の経費）
         /// </summary>
         Horizontal = 0b_0100_0000,
+
         /// <summary>
         /// 128:一項目ごとの経費情報（PDF取込）
         /// </summary>
         EachOneItemInformation = 0b_1000_0000,
+
         /// <summary>
         /// 256:区間ごとの経費情報（PDF取込）
         /// </summary>
         IntervalExpensesInformation = 0b_1_0000_0000,
+
         /// <summary>008: 引数による合算</summary>
         ArgumentBased = 0b_0010_0000_0000,
     }

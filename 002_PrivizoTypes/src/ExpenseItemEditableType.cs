@@ -26,15 +26,5 @@ namespace Privizo.Types
         [System.ComponentModel.DataAnnotations.Display(Name = "逆計算")]
         InverseCalculation = 0b_0000_0010,
 
-        // Members added for the callers of 003/007/008/011/013 (see the gap list); aliases share the value, the other numbers are new.
-        /// <summary>None の別名（013）</summary>
-        [System.ComponentModel.DataAnnotations.Display(Name = "")]
-        Empty = None,
-        /// <summary>ExpenseDetails の別名（013: 詳細）</summary>
-        [System.ComponentModel.DataAnnotations.Display(Name = "経費詳細")]
-        Detailed = ExpenseDetails,
-        /// <summary>013: 書式</summary>
-        [System.ComponentModel.DataAnnotations.Display(Name = "書式")]
-        Format = 0b_0000_0100,
     }
 }
