@@ -52,12 +52,12 @@ namespace Privizo.Core.CalculationModels.ActualQuantity
             // Rows run in order and each can use the earlier ones: [1] is TQ/SQ, [2] copies it and
             // [3] multiplies it by Q. With TQ 30, SQ 40 and Q 100, this gives 0.75, 0.75 and 75.
             var formulaSet = new FormulaSet {
-                new PartialFormula("[1]", "[TQ]/[SQ]", OutputFormat: "{0}", IsBase: true, IsInteriorDivisionPoint: false),
-                new PartialFormula("[2]", "[1]", OutputFormat: "{0}", IsBase: true, IsInteriorDivisionPoint: false),
-                new PartialFormula("[3]", "[2]*[Q]", OutputFormat: "{0}", IsBase: true, IsInteriorDivisionPoint: false),
+                new PartialFormula("[1]", "[TQ]/[SQ]", "{0}"),
+                new PartialFormula("[2]", "[1]", "{0}"),
+                new PartialFormula("[3]", "[2]*[Q]", "{0}"),
             };
 
-            var executor = new CalculateExecutor(variables, formulaSet, round: true);
+            var executor = new CalculateExecutor(variables, formulaSet);
 
             // A missing result set, any error row, a missing row or a non-numeric last result
             // throws. Otherwise the pattern binds numericFactor for the next step.

@@ -79,13 +79,13 @@ namespace Privizo.Core.CalculationModels.ActualQuantity
             // and 0.25, then 10000×0.25×0.00005×1.1 = 0.1375 before the executor's output
             // formatting.
             var formulaSet = new FormulaSet {
-                new PartialFormula("[1]", "[CIEAUP]/[EAUP]", OutputFormat: "{2:1:6}", IsBase: true, IsInteriorDivisionPoint: false),
-                new PartialFormula("[2]", "1/[SAUP]", OutputFormat: "{2:1:6}", IsBase: true, IsInteriorDivisionPoint: false),
-                new PartialFormula("[3]", "[CR]/100", OutputFormat: "{2:1:6}", IsBase: true, IsInteriorDivisionPoint: false),
-                new PartialFormula("[4]", "[CPSUP]*[3]*[2]*[1]", OutputFormat: "{2:3:4}", IsBase: true, IsInteriorDivisionPoint: false),
+                new PartialFormula("[1]", "[CIEAUP]/[EAUP]", "{2:1:6}"),
+                new PartialFormula("[2]", "1/[SAUP]", "{2:1:6}"),
+                new PartialFormula("[3]", "[CR]/100", "{2:1:6}"),
+                new PartialFormula("[4]", "[CPSUP]*[3]*[2]*[1]", "{2:3:4}"),
             };
 
-            var executor = new CalculateExecutor(variables, formulaSet, round: true);
+            var executor = new CalculateExecutor(variables, formulaSet);
 
             // Any error, a missing row or a non-numeric final result throws, so nothing is
             // returned from a partial evaluation.

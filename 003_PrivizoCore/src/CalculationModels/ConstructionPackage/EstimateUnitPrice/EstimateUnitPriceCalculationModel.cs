@@ -134,8 +134,8 @@ namespace Privizo.Core.CalculationModels.ConstructionPackage.EstimateUnitPrice
                 Formulas = CalculationData.Formulas
             };
 
-            // round: true is passed so the executor evaluates with its rounding enabled.
-            executor.Execute(round: true);
+            // The executor evaluates each formula with its round formula.
+            executor.Execute();
 
             // Any error the executor reports aborts construction with a general Exception, and no
             // partial Result is kept.

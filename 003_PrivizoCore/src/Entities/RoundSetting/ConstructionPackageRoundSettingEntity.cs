@@ -1,0 +1,20 @@
+/*
+ * Rounding rule of one constitution item of the construction packages, from the round setting master.
+ */
+using Privizo.Core.Elements;
+
+namespace Privizo.Core.Entities.RoundSetting
+{
+    public class ConstructionPackageRoundSettingEntity
+    {
+        public ConstitutionItemKeyElement ConstitutionItemKey { get; }
+        public PriceRoundSettingEntity ConstitutionItemRoundSetting { get; }
+
+        [Newtonsoft.Json.JsonConstructor]
+        public ConstructionPackageRoundSettingEntity(ConstitutionItemKeyElement constitutionItemKey, PriceRoundSettingEntity constitutionItemRoundSetting)
+        {
+            ConstitutionItemKey = constitutionItemKey;
+            ConstitutionItemRoundSetting = constitutionItemRoundSetting;
+        }
+    }
+}

@@ -1,0 +1,74 @@
+/*
+ * One price rounding rule from the round setting master: rounding to RoundLength decimals, then to
+ * SignificantDigitsLength significant digits, then the yen stop. ToString gives the rule as the
+ * calculator's round formula: "{0}" for none, "{2:method:length}" for one step,
+ * "{2:(method:length),(method:length)...}" for several.
+ */
+using Newtonsoft.Json;
+using Privizo.Common;
+using Privizo.Core.Elements;
+using Privizo.Types;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Privizo.Core.Entities.RoundSetting
+{
+    public class PriceRoundSettingEntity : ICloneable<PriceRoundSettingEntity>
+    {
+        public IsYenStopElement IsYenStop { get; }
+        public YenStopLengthElement YenStopLength { get; }
+        public YenStopMethodElement YenStopMethod { get; }
+        public IsSignificantDigitsElement IsSignificantDigits { get; }
+        public SignificantDigitsLengthElement SignificantDigitsLength { get; }
+        public SignificantDigitsMethodElement SignificantDigitsMethod { get; }
+        public RoundLengthElement RoundLength { get; }
+        public RoundMethodElement RoundMethod { get; }
+
+        [JsonConstructor]
+        public PriceRoundSettingEntity(IsYenStopElement isYenStop, YenStopLengthElement yenStopLength, YenStopMethodElement yenStopMethod,
+            IsSignificantDigitsElement isSignificantDigits, SignificantDigitsLengthElement significantDigitsLength, SignificantDigitsMethodElement significantDigitsMethod,
+            RoundLengthElement roundLength, RoundMethodElement roundMethod)
+        {
+            IsYenStop = isYenStop;
+            YenStopLength = yenStopLength;
+            YenStopMethod = yenStopMethod;
+            IsSignificantDigits = isSignificantDigits;
+            SignificantDigitsLength = significantDigitsLength;
+            SignificantDigitsMethod = significantDigitsMethod;
+            RoundLength = roundLength;
+            RoundMethod = roundMethod;
+        }
+
+        public PriceRoundSettingEntity Clone() => new PriceRoundSettingEntity(IsYenStop.Clone(), YenStopLength.Clone(), YenStopMethod.Clone(),
+            IsSignificantDigits.Clone(), SignificantDigitsLength.Clone(), SignificantDigitsMethod.Clone(), RoundLength.Clone(), RoundMethod.Clone());
+
+        public override string ToString() => ToRoundFormula(IsYenStop.Value, YenStopLength.Value, YenStopMethod.Value,
+            IsSignificantDigits.Value, SignificantDigitsLength.Value, SignificantDigitsMethod.Value, RoundLength.Value, RoundMethod.Value);
+
+        internal static string ToRoundFormula(bool isYenStop, YenStopLengthType yenStopLength, RoundMethodType yenStopMethod,
+            bool isSignificantDigits, int significantDigitsLength, RoundMethodType significantDigitsMethod, int roundLength, RoundMethodType roundMethod)
+        {
+            var steps = new List<string>();
+            if (roundMethod != RoundMethodType.None)
+            {
+                steps.Add($"{(int)roundMethod}:{roundLength}");
+            }
+            if (isSignificantDigits && significantDigitsMethod != RoundMethodType.None)
+            {
+                // Significant digits count from the left: the plain methods take their left-hand kind.
+                var method = (int)significantDigitsMethod <= (int)RoundMethodType.RoundJIS ? (int)significantDigitsMethod + 5 : (int)significantDigitsMethod;
+                steps.Add($"{method}:{significantDigitsLength}");
+            }
+            if (isYenStop && yenStopLength != YenStopLengthType.None && yenStopMethod != RoundMethodType.None)
+            {
+                // 1 yen stop rounds to 0 decimals, 10 yen to -1, and so on.
+                steps.Add($"{(int)yenStopMethod}:{1 - (int)yenStopLength}");
+            }
+            if (steps.Count == 0)
+            {
+                return "{0}";
+            }
+            return steps.Count == 1 ? "{2:" + steps[0] + "}" : "{2:" + string.Join(",", steps.Select(x => "(" + x + ")")) + "}";
+        }
+    }
+}
