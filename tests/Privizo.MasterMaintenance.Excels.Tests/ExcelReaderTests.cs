@@ -51,6 +51,8 @@ namespace Privizo.MasterMaintenance.Excels.Tests
         [Theory]
         [InlineData("BasicUnitPriceToCorrectionExcel")]
         [InlineData("BasicUnitPriceToExpenseKindAggregateExcel")]
+        [InlineData("DetailToCorrectionExcel")]
+        [InlineData("DetailToExpenseKindAggregateExcel")]
         public void CsvForTheLoaderIsShiftJisWithCrLf(string reader)
         {
             var excel = (ConvertCSVBaseExcel)Book.Read(reader, Book.Write(reader));
