@@ -20,6 +20,8 @@ namespace Privizo.Files
         public static ConstructionEntity Deserialize(string text, params JsonConverter[] converters) =>
             constructionSerializer.Deserialize(text, converters);
 
+        public static int ReadVersion(Newtonsoft.Json.Linq.JObject jobj) => JsonSerializer<ConstructionEntity>.ReadVersion(jobj);
+
         /// <summary>
         /// jsonテキストをファイルパスに保存する(ファイル暗号化に対応)
         /// </summary>

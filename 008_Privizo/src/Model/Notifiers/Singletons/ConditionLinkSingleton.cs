@@ -4,7 +4,7 @@
  */
 namespace Privizo.Model.Notifiers.Singletons
 {
-	public sealed class ConditionLinkSingleton : NotifierSingleton<RoundSettingSingleton>, INotifierSingleton
+	public sealed class ConditionLinkSingleton : NotifierSingleton<ConditionLinkSingleton>, INotifierSingleton
 	{
 		#region constructors
 

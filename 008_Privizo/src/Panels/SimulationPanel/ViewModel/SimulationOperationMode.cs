@@ -1,0 +1,9 @@
+namespace Privizo.Panels.SimulationPanel.ViewModel
+{
+    public enum SimulationOperationMode
+    {
+        ExpenseKindSetting,
+        NeedImporting,
+        Result,
+    }
+}
