@@ -2,8 +2,8 @@
 -- Column order follows the positional INSERTs of the DAOs; types follow the DB entities.
 -- Tables that a DAO upserts (ON DUPLICATE KEY UPDATE) have the primary key that upsert needs;
 -- the others carry a unique key over their identifying columns.
--- Not here: the stored procedures Insert*From{CRI,ERA}* that BasicUnitPrice{,Detail,Hierarchy}Dao and
--- MachineLoss{,Detail,Hierarchy}Dao call; no text of them exists.
+-- The stored procedures Insert*From{CRI,ERA}* that BasicUnitPrice{,Detail,Hierarchy}Dao and
+-- MachineLoss{,Detail,Hierarchy}Dao call are in procedures.sql beside this file, loaded after it.
 
 CREATE TABLE C_BasicUnitPricesToAggregates (
   BasicUnitPriceYear VARCHAR(10) NOT NULL,
