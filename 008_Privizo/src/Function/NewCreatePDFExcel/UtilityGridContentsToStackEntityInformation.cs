@@ -15,6 +15,7 @@ using Privizo.Core.Entities.Stack;
 using Privizo.Core.Interfaces.Stack;
 using Privizo.Core.Managers;
 using Privizo.Types;
+using Privizo.Function.NewCreatePDFExcel.Model;
 using System.Linq;
 using System.Collections.Generic;
 using XMLParserLibrary.Entities;

@@ -15,12 +15,9 @@ using Reactive = System.Reactive;
 
 using Privizo.Core;
 using Privizo.Core.Entities.Stack;
-using Privizo.Core.Entities.Workbook;
 using Privizo.Core.UndoRedo;
-using Privizo.Core.UndoRedo.UndoRedoHistoryAction;
+using static Privizo.Core.UndoRedo.UndoRedoHistoryAction;
 
-using Privizo.Function.Common.Enums;
-using Privizo.Function.Common.ViewModel.Abstract;
 
 namespace Privizo.Function.Common.ViewModel
 {

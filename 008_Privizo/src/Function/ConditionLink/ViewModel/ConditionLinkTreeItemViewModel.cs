@@ -18,7 +18,7 @@ using Privizo.Core.StackData;
 using Privizo.Function.Common.Model;
 using Privizo.Function.ConditionLink.Model.Manager;
 using Privizo.Types;
-using Privizo.Types.StatusType;
+using static Privizo.Types.StatusType;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;

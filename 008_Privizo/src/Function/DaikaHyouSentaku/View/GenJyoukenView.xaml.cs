@@ -11,7 +11,6 @@ using System.Windows.Controls.Primitives;
 using Prism.Ioc;
 
 using Privizo.Common;
-using Privizo.Function.DaikaHyouSentaku.Model.Accessors.Entities;
 using Privizo.Function.DaikaHyouSentaku.Model.Managers.Conditions;
 using Privizo.Function.DaikaHyouSentaku.ViewModel;
 

@@ -28,19 +28,15 @@ using Reactive.Bindings.Extensions;
 using Privizo.Core;
 using Privizo.Core.Entities;
 using Privizo.Core.Entities.UnitPriceKind;
-using Privizo.Core.ExtensionMethod;
 using Privizo.Core.StackData;
 using Privizo.Function.Common.ViewModel;
 using Privizo.Function.DaikaHyouSentaku.Model;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities;
-using Privizo.Function.DaikaHyouSentaku.Properties;
-using Privizo.Model.Estimate;
 using Privizo.Model.Location;
 using Privizo.Model.Location.Entities;
 using Privizo.Model.Location.Utilities;
 using Privizo.Model.OriginalPriceTables;
 using Privizo.Model.RecentStackOrders;
-using Privizo.Model.UnitPriceKindDB;
 using Privizo.Types;
 
 namespace Privizo.Function.DaikaHyouSentaku.ViewModel

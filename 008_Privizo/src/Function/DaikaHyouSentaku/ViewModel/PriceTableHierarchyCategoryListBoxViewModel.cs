@@ -4,7 +4,6 @@ using Privizo.Core;
 using Privizo.Core.Entities;
 using Privizo.Core.Entities.Location;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities;
-using Privizo.Function.DaikaHyouSentaku.Model.Entities.Screens;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities.ScreenSources;
 using Privizo.Function.DaikaHyouSentaku.Model.Managers;
 using Privizo.Model.Location.Utilities;

@@ -15,14 +15,12 @@ using Privizo.Core.StackData;
 using Privizo.Core.Entities;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities.ScreenSources;
 using System.Windows;
-using Privizo.Function.DaikaHyouSentaku.Model.Exceptions;
 using Privizo.Types;
 using Privizo.Common.Converter;
 using static Privizo.Function.DaikaHyouSentaku.ViewModel.Utilities.BreadCrumbsUtility;
 using ActiproSoftware.Windows.Controls;
 using System.Windows.Controls;
 using Privizo.Function.DaikaHyouSentaku.Model.Managers;
-using Privizo.Function.DaikaHyouSentaku.Model.Entities.Screens;
 
 namespace Privizo.Function.DaikaHyouSentaku.ViewModel
 {

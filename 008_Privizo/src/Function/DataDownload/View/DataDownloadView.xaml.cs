@@ -18,7 +18,7 @@ namespace Privizo.Function.DataDownload.View
             // A cancelled close leaves the window open, so nothing is saved.
             if (!e.Cancel)
             {
-                var settings = new Common.Windows.WindowSettings();
+                var settings = new Privizo.Common.Windows.WindowSettings();
                 settings.Save(this);
                 Properties.Settings.Default.DataDownloadViewSetting = settings;
                 Properties.Settings.Default.Save();

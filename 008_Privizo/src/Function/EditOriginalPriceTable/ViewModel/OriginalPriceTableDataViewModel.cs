@@ -9,11 +9,9 @@
  */
 using Reactive.Bindings;
 using Privizo.Common;
-using Privizo.Core.Entities.TemporarySavedFiles;
 using Privizo.Function.EditOriginalPriceTable.Model;
 using Privizo.SQLite.CodeFirst.DBEntities;
 using Privizo.Types;
-using Privizo.Windows.Controls.Models;
 using System;
 using System.Diagnostics.CodeAnalysis;
 

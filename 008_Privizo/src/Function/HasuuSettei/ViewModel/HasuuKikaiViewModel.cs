@@ -9,7 +9,6 @@
 using Reactive.Bindings;
 using Privizo.Common;
 using Privizo.Core.Entities.RoundSetting;
-using Privizo.Core.Extensions;
 using Privizo.Core.Interfaces.RoundSetting;
 using Privizo.Core.Interfaces.Stack;
 using Privizo.Function.HasuuSettei.Model;

@@ -8,7 +8,6 @@
 using Reactive.Bindings;
 using Privizo.Common;
 using Privizo.Core.Entities.RoundSetting;
-using Privizo.Core.Extensions;
 using Privizo.Function.HasuuSettei.Model;
 using System;
 

@@ -12,7 +12,7 @@ using Privizo.Common;
 using Privizo.Core.Entities.RoundSetting;
 using Privizo.Core.Interfaces.Stack;
 using Privizo.Core.UndoRedo;
-using Privizo.Core.UndoRedo.UndoRedoHistoryAction;
+using static Privizo.Core.UndoRedo.UndoRedoHistoryAction;
 using Privizo.Function.HasuuSettei.Model;
 using System;
 using System.Collections.Generic;

@@ -10,8 +10,6 @@ using Reactive.Bindings.Extensions;
 using Privizo.Core.Entities;
 using Privizo.Function.HasuuSettei.Model;
 using Privizo.Function.HasuuSettei.View;
-using Privizo.Function.TorihikisakiTaikei.Model;
-using Privizo.Function.TorihikisakiTaikei.View;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -46,82 +46,82 @@ namespace Privizo.Function.HasuuSettei.ViewModel
     /// Typed as HasuuEndomeType, so the Endome position is chosen from that enum, not entered as a
     /// number like the Yuukouketa and Marume positions.
     /// </summary>
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuEndomeType> RpDirectLowerTitleTankaEndomeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuEndomeType>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpDirectLowerTitleTankaEndomeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuEndomeType> RpDirectLowerTitleTankaEndomeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuEndomeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpDirectLowerTitleTankaEndomeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
     public Reactive.Bindings.ReactiveProperty<bool> RpIsDirectLowerTitleTankaYuukouketa { get; } = new Reactive.Bindings.ReactiveProperty<bool>();
     /// <summary>
     /// Plain int position for the Yuukouketa step. Nothing in this class limits its range, so
     /// whatever the view accepts is stored and written back unchanged.
     /// </summary>
     public Reactive.Bindings.ReactiveProperty<int> RpDirectLowerTitleTankaYuukouketaRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<int>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpDirectLowerTitleTankaYuukouketaRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpDirectLowerTitleTankaYuukouketaRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
     /// <summary>
     /// The Marume pair has no on/off property in any of the twelve sets, unlike the Endome and
     /// Yuukouketa steps.
     /// </summary>
     public Reactive.Bindings.ReactiveProperty<int> RpDirectLowerTitleTankaMarumeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<int>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpDirectLowerTitleTankaMarumeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpDirectLowerTitleTankaMarumeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
     /// <summary>
     /// Eight properties for the direct lower sundry expense round rule. Unlike the higher and
     /// common sets, these names have no Title word, so a search for DirectLowerTitleSundry finds
     /// nothing here, though the group fields built from them do include Title.
     /// </summary>
     public Reactive.Bindings.ReactiveProperty<bool> RpIsDirectLowerSundryExpenseRoundEndome { get; } = new Reactive.Bindings.ReactiveProperty<bool>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuEndomeType> RpDirectLowerSundryExpenseRoundEndomeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuEndomeType>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpDirectLowerSundryExpenseRoundEndomeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuEndomeType> RpDirectLowerSundryExpenseRoundEndomeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuEndomeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpDirectLowerSundryExpenseRoundEndomeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
     public Reactive.Bindings.ReactiveProperty<bool> RpIsDirectLowerSundryExpenseRoundYuukouketa { get; } = new Reactive.Bindings.ReactiveProperty<bool>();
     public Reactive.Bindings.ReactiveProperty<int> RpDirectLowerSundryExpenseRoundYuukouketaRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<int>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpDirectLowerSundryExpenseRoundYuukouketaRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpDirectLowerSundryExpenseRoundYuukouketaRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
     public Reactive.Bindings.ReactiveProperty<int> RpDirectLowerSundryExpenseRoundMarumeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<int>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpDirectLowerSundryExpenseRoundMarumeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpDirectLowerSundryExpenseRoundMarumeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
     /// <summary>
     /// Direct lower sundry expense rate round rule, with the same order and the same naming without
     /// Title as the set above.
     /// </summary>
     public Reactive.Bindings.ReactiveProperty<bool> RpIsDirectLowerSundryExpenseRateRoundEndome { get; } = new Reactive.Bindings.ReactiveProperty<bool>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuEndomeType> RpDirectLowerSundryExpenseRateRoundEndomeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuEndomeType>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpDirectLowerSundryExpenseRateRoundEndomeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuEndomeType> RpDirectLowerSundryExpenseRateRoundEndomeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuEndomeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpDirectLowerSundryExpenseRateRoundEndomeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
     public Reactive.Bindings.ReactiveProperty<bool> RpIsDirectLowerSundryExpenseRateRoundYuukouketa { get; } = new Reactive.Bindings.ReactiveProperty<bool>();
     public Reactive.Bindings.ReactiveProperty<int> RpDirectLowerSundryExpenseRateRoundYuukouketaRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<int>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpDirectLowerSundryExpenseRateRoundYuukouketaRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpDirectLowerSundryExpenseRateRoundYuukouketaRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
     public Reactive.Bindings.ReactiveProperty<int> RpDirectLowerSundryExpenseRateRoundMarumeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<int>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpDirectLowerSundryExpenseRateRoundMarumeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpDirectLowerSundryExpenseRateRoundMarumeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
     /// <summary>
     /// The direct higher sets start here. They hold the same three rules in the same eight-property
     /// order, apply to direct stacks deeper than RpDirectDivideLevel, and are loaded from and saved
     /// to the GreaterThanDivideLevel settings.
     /// </summary>
     public Reactive.Bindings.ReactiveProperty<bool> RpIsDirectHigherTitleTankaEndome { get; } = new Reactive.Bindings.ReactiveProperty<bool>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuEndomeType> RpDirectHigherTitleTankaEndomeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuEndomeType>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpDirectHigherTitleTankaEndomeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuEndomeType> RpDirectHigherTitleTankaEndomeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuEndomeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpDirectHigherTitleTankaEndomeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
     public Reactive.Bindings.ReactiveProperty<bool> RpIsDirectHigherTitleTankaYuukouketa { get; } = new Reactive.Bindings.ReactiveProperty<bool>();
     public Reactive.Bindings.ReactiveProperty<int> RpDirectHigherTitleTankaYuukouketaRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<int>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpDirectHigherTitleTankaYuukouketaRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpDirectHigherTitleTankaYuukouketaRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
     public Reactive.Bindings.ReactiveProperty<int> RpDirectHigherTitleTankaMarumeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<int>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpDirectHigherTitleTankaMarumeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpDirectHigherTitleTankaMarumeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
     /// <summary>
     /// Direct higher sundry expense round rule. Here the names do include Title, unlike the
     /// matching direct lower set.
     /// </summary>
     public Reactive.Bindings.ReactiveProperty<bool> RpIsDirectHigherTitleSundryExpenseRoundEndome { get; } = new Reactive.Bindings.ReactiveProperty<bool>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuEndomeType> RpDirectHigherTitleSundryExpenseRoundEndomeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuEndomeType>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpDirectHigherTitleSundryExpenseRoundEndomeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuEndomeType> RpDirectHigherTitleSundryExpenseRoundEndomeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuEndomeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpDirectHigherTitleSundryExpenseRoundEndomeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
     public Reactive.Bindings.ReactiveProperty<bool> RpIsDirectHigherTitleSundryExpenseRoundYuukouketa { get; } = new Reactive.Bindings.ReactiveProperty<bool>();
     public Reactive.Bindings.ReactiveProperty<int> RpDirectHigherTitleSundryExpenseRoundYuukouketaRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<int>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpDirectHigherTitleSundryExpenseRoundYuukouketaRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpDirectHigherTitleSundryExpenseRoundYuukouketaRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
     public Reactive.Bindings.ReactiveProperty<int> RpDirectHigherTitleSundryExpenseRoundMarumeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<int>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpDirectHigherTitleSundryExpenseRoundMarumeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpDirectHigherTitleSundryExpenseRoundMarumeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
     /// <summary>
     /// Direct higher sundry expense rate round rule, the last of the six direct sets.
     /// </summary>
     public Reactive.Bindings.ReactiveProperty<bool> RpIsDirectHigherTitleSundryExpenseRateRoundEndome { get; } = new Reactive.Bindings.ReactiveProperty<bool>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuEndomeType> RpDirectHigherTitleSundryExpenseRateRoundEndomeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuEndomeType>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpDirectHigherTitleSundryExpenseRateRoundEndomeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuEndomeType> RpDirectHigherTitleSundryExpenseRateRoundEndomeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuEndomeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpDirectHigherTitleSundryExpenseRateRoundEndomeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
     public Reactive.Bindings.ReactiveProperty<bool> RpIsDirectHigherTitleSundryExpenseRateRoundYuukouketa { get; } = new Reactive.Bindings.ReactiveProperty<bool>();
     public Reactive.Bindings.ReactiveProperty<int> RpDirectHigherTitleSundryExpenseRateRoundYuukouketaRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<int>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpDirectHigherTitleSundryExpenseRateRoundYuukouketaRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpDirectHigherTitleSundryExpenseRateRoundYuukouketaRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
     public Reactive.Bindings.ReactiveProperty<int> RpDirectHigherTitleSundryExpenseRateRoundMarumeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<int>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpDirectHigherTitleSundryExpenseRateRoundMarumeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpDirectHigherTitleSundryExpenseRateRoundMarumeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
     /// <summary>
     /// Divide level for every stack whose area type is not DirectConstructionCost. The same
     /// less-than-or-equal test as for RpDirectDivideLevel decides lower or higher, but with its own
@@ -134,70 +134,70 @@ namespace Privizo.Function.HasuuSettei.ViewModel
     /// pattern, so a search for names starting RpIsCommonLower misses these three.
     /// </summary>
     public Reactive.Bindings.ReactiveProperty<bool> RpCommonLowerIsTitleTankaEndome { get; } = new Reactive.Bindings.ReactiveProperty<bool>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuEndomeType> RpCommonLowerTitleTankaEndomeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuEndomeType>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpCommonLowerTitleTankaEndomeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuEndomeType> RpCommonLowerTitleTankaEndomeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuEndomeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpCommonLowerTitleTankaEndomeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
     public Reactive.Bindings.ReactiveProperty<bool> RpIsCommonLowerTitleTankaYuukouketa { get; } = new Reactive.Bindings.ReactiveProperty<bool>();
     public Reactive.Bindings.ReactiveProperty<int> RpCommonLowerTitleTankaYuukouketaRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<int>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpCommonLowerTitleTankaYuukouketaRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpCommonLowerTitleTankaYuukouketaRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
     public Reactive.Bindings.ReactiveProperty<int> RpCommonLowerTitleTankaMarumeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<int>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpCommonLowerTitleTankaMarumeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpCommonLowerTitleTankaMarumeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
     /// <summary>
     /// Common lower sundry expense round rule. Its Endome flag again puts Is after CommonLower,
     /// while its Yuukouketa flag starts with RpIs.
     /// </summary>
     public Reactive.Bindings.ReactiveProperty<bool> RpCommonLowerIsTitleSundryExpenseRoundEndome { get; } = new Reactive.Bindings.ReactiveProperty<bool>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuEndomeType> RpCommonLowerTitleSundryExpenseRoundEndomeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuEndomeType>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpCommonLowerTitleSundryExpenseRoundEndomeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuEndomeType> RpCommonLowerTitleSundryExpenseRoundEndomeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuEndomeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpCommonLowerTitleSundryExpenseRoundEndomeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
     public Reactive.Bindings.ReactiveProperty<bool> RpIsCommonLowerTitleSundryExpenseRoundYuukouketa { get; } = new Reactive.Bindings.ReactiveProperty<bool>();
     public Reactive.Bindings.ReactiveProperty<int> RpCommonLowerTitleSundryExpenseRoundYuukouketaRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<int>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpCommonLowerTitleSundryExpenseRoundYuukouketaRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpCommonLowerTitleSundryExpenseRoundYuukouketaRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
     public Reactive.Bindings.ReactiveProperty<int> RpCommonLowerTitleSundryExpenseRoundMarumeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<int>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpCommonLowerTitleSundryExpenseRoundMarumeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpCommonLowerTitleSundryExpenseRoundMarumeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
     /// <summary>
     /// Common lower sundry expense rate round rule, with the same flag naming as the set above.
     /// </summary>
     public Reactive.Bindings.ReactiveProperty<bool> RpCommonLowerIsTitleSundryExpenseRateRoundEndome { get; } = new Reactive.Bindings.ReactiveProperty<bool>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuEndomeType> RpCommonLowerTitleSundryExpenseRateRoundEndomeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuEndomeType>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpCommonLowerTitleSundryExpenseRateRoundEndomeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuEndomeType> RpCommonLowerTitleSundryExpenseRateRoundEndomeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuEndomeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpCommonLowerTitleSundryExpenseRateRoundEndomeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
     public Reactive.Bindings.ReactiveProperty<bool> RpIsCommonLowerTitleSundryExpenseRateRoundYuukouketa { get; } = new Reactive.Bindings.ReactiveProperty<bool>();
     public Reactive.Bindings.ReactiveProperty<int> RpCommonLowerTitleSundryExpenseRateRoundYuukouketaRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<int>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpCommonLowerTitleSundryExpenseRateRoundYuukouketaRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpCommonLowerTitleSundryExpenseRateRoundYuukouketaRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
     public Reactive.Bindings.ReactiveProperty<int> RpCommonLowerTitleSundryExpenseRateRoundMarumeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<int>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpCommonLowerTitleSundryExpenseRateRoundMarumeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpCommonLowerTitleSundryExpenseRateRoundMarumeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
     /// <summary>
     /// The common higher sets start here: three rules for non-direct stacks deeper than
     /// RpCommonDivideLevel, with all flag names in the usual RpIs order.
     /// </summary>
     public Reactive.Bindings.ReactiveProperty<bool> RpIsCommonHigherTitleTankaEndome { get; } = new Reactive.Bindings.ReactiveProperty<bool>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuEndomeType> RpCommonHigherTitleTankaEndomeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuEndomeType>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpCommonHigherTitleTankaEndomeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuEndomeType> RpCommonHigherTitleTankaEndomeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuEndomeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpCommonHigherTitleTankaEndomeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
     public Reactive.Bindings.ReactiveProperty<bool> RpIsCommonHigherTitleTankaYuukouketa { get; } = new Reactive.Bindings.ReactiveProperty<bool>();
     public Reactive.Bindings.ReactiveProperty<int> RpCommonHigherTitleTankaYuukouketaRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<int>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpCommonHigherTitleTankaYuukouketaRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpCommonHigherTitleTankaYuukouketaRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
     public Reactive.Bindings.ReactiveProperty<int> RpCommonHigherTitleTankaMarumeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<int>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpCommonHigherTitleTankaMarumeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpCommonHigherTitleTankaMarumeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
     /// <summary>
     /// Common higher sundry expense round rule.
     /// </summary>
     public Reactive.Bindings.ReactiveProperty<bool> RpIsCommonHigherTitleSundryExpenseRoundEndome { get; } = new Reactive.Bindings.ReactiveProperty<bool>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuEndomeType> RpCommonHigherTitleSundryExpenseRoundEndomeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuEndomeType>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpCommonHigherTitleSundryExpenseRoundEndomeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuEndomeType> RpCommonHigherTitleSundryExpenseRoundEndomeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuEndomeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpCommonHigherTitleSundryExpenseRoundEndomeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
     public Reactive.Bindings.ReactiveProperty<bool> RpIsCommonHigherTitleSundryExpenseRoundYuukouketa { get; } = new Reactive.Bindings.ReactiveProperty<bool>();
     public Reactive.Bindings.ReactiveProperty<int> RpCommonHigherTitleSundryExpenseRoundYuukouketaRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<int>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpCommonHigherTitleSundryExpenseRoundYuukouketaRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpCommonHigherTitleSundryExpenseRoundYuukouketaRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
     public Reactive.Bindings.ReactiveProperty<int> RpCommonHigherTitleSundryExpenseRoundMarumeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<int>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpCommonHigherTitleSundryExpenseRoundMarumeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpCommonHigherTitleSundryExpenseRoundMarumeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
     /// <summary>
     /// Common higher sundry expense rate round rule, the last of the twelve sets.
     /// </summary>
     public Reactive.Bindings.ReactiveProperty<bool> RpIsCommonHigherTitleSundryExpenseRateRoundEndome { get; } = new Reactive.Bindings.ReactiveProperty<bool>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuEndomeType> RpCommonHigherTitleSundryExpenseRateRoundEndomeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuEndomeType>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpCommonHigherTitleSundryExpenseRateRoundEndomeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuEndomeType> RpCommonHigherTitleSundryExpenseRateRoundEndomeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuEndomeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpCommonHigherTitleSundryExpenseRateRoundEndomeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
     public Reactive.Bindings.ReactiveProperty<bool> RpIsCommonHigherTitleSundryExpenseRateRoundYuukouketa { get; } = new Reactive.Bindings.ReactiveProperty<bool>();
     public Reactive.Bindings.ReactiveProperty<int> RpCommonHigherTitleSundryExpenseRateRoundYuukouketaRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<int>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpCommonHigherTitleSundryExpenseRateRoundYuukouketaRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpCommonHigherTitleSundryExpenseRateRoundYuukouketaRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
     public Reactive.Bindings.ReactiveProperty<int> RpCommonHigherTitleSundryExpenseRateRoundMarumeRoundPosition { get; } = new Reactive.Bindings.ReactiveProperty<int>();
-    public Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType> RpCommonHigherTitleSundryExpenseRateRoundMarumeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Common.HasuuMarumeType>();
+    public Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType> RpCommonHigherTitleSundryExpenseRateRoundMarumeRoundType { get; } = new Reactive.Bindings.ReactiveProperty<Privizo.Common.HasuuMarumeType>();
 
         /// <summary>
         /// Twelve groups: two areas, times two sides of the divide level, times three rule kinds.

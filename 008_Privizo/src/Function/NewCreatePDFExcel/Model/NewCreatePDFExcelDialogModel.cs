@@ -45,7 +45,7 @@ namespace Privizo.Function.NewCreatePDFExcel.Model
             var tmpKouzimei = "";
             foreach (var xmlExcelParse in
                 addFilesViewModel.DialogViewModel.XMLParses.Where(
-                    n => n.PDFExcelImportPath.Result == PDFImportResult.成功 && n.ParseData != null && n.ParseData.ParsePoint > 0))
+                    n => n.PDFExcelImportPath.Result == 0 && n.ParseData != null && n.ParseData.ParsePoint > 0))
             {
                 // While the joined text is still empty, the next name is taken as it is, even when
                 // empty, so an empty name never leaves a leading separator. Example: names "",

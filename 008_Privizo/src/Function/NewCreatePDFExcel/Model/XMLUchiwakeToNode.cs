@@ -8,7 +8,6 @@
  */
 using System;
 using System.Collections.Generic;
-using Privizo.Core.Navigators;
 using Privizo.Core.Entities.Stack;
 using System.Linq;
 using Privizo.Core.StackData;
@@ -17,7 +16,6 @@ using Privizo.Core.Entities.Expenses;
 using Privizo.Common;
 using Privizo.Core.Managers;
 using Privizo.Core.Entities.PDFSource;
-using Privizo.Core.Entities.Setting;
 using Privizo.Core.Entities;
 using Privizo.Core.Elements;
 using Privizo.Types;

@@ -115,7 +115,7 @@ namespace Privizo.Function.NewCreatePDFExcel.ViewModel
                 }
                 //成功したものがあれば
                 else if (addFilesViewModel.DialogViewModel.XMLParses.Any(n => n.PDFExcelImportPath.Result == 0
-                && n.ParseResult == XMLParseResult.TumiageParsed
+                && n.ParseResult == XMLExcelParseResultType.Success
                 && n.ParseData.ParsePoint > 0))
                 {
                     //ページ分割群の設定

@@ -17,7 +17,7 @@ namespace Privizo.Function.OldDataDownload.View
         Privizo.Function.OldDataDownload.ViewModel.OldDataDownloadViewModel VM => this.DataContext as Privizo.Function.OldDataDownload.ViewModel.OldDataDownloadViewModel ;
         private Privizo.Function.OldDataDownload.ViewModel.OldDataDownloadSelectionViewModel OldDataDownloadSelectionVM { get; }
         private Privizo.Function.OldDataDownload.ViewModel.OldDataDownloadProgressBarViewModel OldDataDownloadProgressBarVM { get; }
-        public Privizo.Model.Notifiers.DataDownloadCancelCompletedNotifier DataDownloadCancelCompletedNotifier { get; } = new Model.Notifiers.DataDownloadCancelCompletedNotifier();
+        public Privizo.Model.Notifiers.DataDownloadCancelCompletedNotifier DataDownloadCancelCompletedNotifier { get; } = new Privizo.Model.Notifiers.DataDownloadCancelCompletedNotifier();
         private System.Reactive.Disposables.CompositeDisposable Disposable { get; } = new System.Reactive.Disposables.CompositeDisposable();
         public OldDataDownloadView()
         {

@@ -23,7 +23,6 @@ using System.Runtime.CompilerServices;
 using System.Data;
 using Privizo.WebClient;
 using Privizo.Updater;
-using Privizo.Model.Infomations;
 using Privizo.SQLite.DBLibraries;
 using Privizo.SQLite.DBFiles;
 using Privizo.SQLite.Configurations;

@@ -22,7 +22,7 @@ using Privizo.WebAPI.Entities.PriceTables;
 using Privizo.WebClient;
 using Privizo.SQLite.DBLibraries;
 using Privizo.Types;
-using Privizo.Pages.Start.ViewModel.LicenseManager;
+using static Privizo.Pages.Start.ViewModel.LicenseManager;
 using Privizo.Function.Common.Utility;
 using Privizo.Function.Common.ViewModel;
 using Privizo.Function.OldDataDownload.Model;

@@ -13,7 +13,7 @@ using Privizo.Core.Entities.Stack;
 using Privizo.Core.Interfaces.Stack;
 using Privizo.Core.Managers;
 using Privizo.Core.UndoRedo;
-using Privizo.Core.UndoRedo.UndoRedoHistoryAction;
+using static Privizo.Core.UndoRedo.UndoRedoHistoryAction;
 using Privizo.Function.Popup.KeywordComplement.View;
 using Privizo.Function.Popup.KeywordComplement.ViewModel;
 using Privizo.Function.Popup.Wrapper.Bases;

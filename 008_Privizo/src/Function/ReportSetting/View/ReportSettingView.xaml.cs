@@ -29,7 +29,7 @@ namespace Privizo.Function.ReportSetting.View {
 			// Placement is saved only if no Closing handler cancelled; base.OnClosing runs first
 			// so those handlers have already run.
 			if ( !e.Cancel ) {
-				var settings = new Common.Windows.WindowSettings();
+				var settings = new Privizo.Common.Windows.WindowSettings();
 				settings.Save( this );
 				Properties.Settings.Default.ReportSettingViewSetting = settings;
 				Properties.Settings.Default.Save();

@@ -19,7 +19,6 @@ using Privizo.Core.Entities.Construction;
 using Privizo.Core.Entities.Master.BasicUnitPriceAggregates;
 using Privizo.Core.Entities.Stack;
 using Privizo.Core.Interfaces.Stack;
-using Privizo.Function.StackSetting.Model;
 using Privizo.SQLite.DBEntities;
 using Privizo.SQLite.DBLibraries;
 using Privizo.Types;

@@ -19,7 +19,7 @@ using Privizo.Core;
 using Privizo.Core.Entities.Construction;
 using Privizo.Core.Entities.Master.SiteClosingCorrections;
 using Privizo.Core.UndoRedo;
-using Privizo.Core.UndoRedo.UndoRedoHistoryAction;
+using static Privizo.Core.UndoRedo.UndoRedoHistoryAction;
 using Privizo.Model.Notifiers;
 using Privizo.Types;
 

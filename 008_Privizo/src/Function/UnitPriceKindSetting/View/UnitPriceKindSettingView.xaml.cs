@@ -12,14 +12,12 @@ using System.Windows;
 using Privizo.Common;
 using Privizo.Elements;
 using Privizo.Types;
-using Privizo.Core.CoreContext;
+using static Privizo.Core.CoreContext;
 using Privizo.Core.UndoRedo;
 using Privizo.Core.Entities;
 using Privizo.Core.Elements;
 
-using Privizo.Model.Constructions;
 using Privizo.Model.Utilities;
-using Privizo.UI.Shared.Util;
 using Privizo.Function.UnitPriceKindSetting.Model;
 using Privizo.Function.UnitPriceKindSetting.ViewModel;
 

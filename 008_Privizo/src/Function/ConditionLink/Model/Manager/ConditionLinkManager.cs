@@ -10,7 +10,6 @@
  */
 using Privizo.Core.Entities.PDFSource;
 using Privizo.Core.Entities.Stack;
-using Privizo.Core.Extensions;
 using Privizo.Core.Managers;
 using Privizo.Core.UndoRedo;
 using Privizo.Function.DaikaHyouSentaku.Model.Managers;

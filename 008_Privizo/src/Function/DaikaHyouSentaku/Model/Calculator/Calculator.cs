@@ -18,13 +18,13 @@ using System.Text.RegularExpressions;
 
 namespace Privizo.Function.DaikaHyouSentaku.Model.Calculator
 {
-    public class Calculator : Common.Calculator.Interfaces.ICalculation, Common.Calculator.Interfaces.ICalculationResult
+    public class Calculator : Privizo.Common.Calculator.Interfaces.ICalculation, Privizo.Common.Calculator.Interfaces.ICalculationResult
     {
         public IEnumerable<VariableEntity> Variables { get; private set; }
 
         public IEnumerable<FormulaEntity> Formulas { get; private set; }
 
-        public IEnumerable<Common.Calculator.Entities.CalculationResultEntity> CalculationResults { get; private set; }
+        public IEnumerable<Privizo.Common.Calculator.Entities.CalculationResultEntity> CalculationResults { get; private set; }
 
         /// <summary>
         /// True as soon as any reference was recorded as an error, even though every failed
@@ -57,7 +57,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Calculator
             // machine-rental variables.
             GetReferenceDataMachineLosses();
 
-            var executor = new Common.Calculator.Executor(this, isLogEnabled);
+            var executor = new Privizo.Common.Calculator.Executor(this, isLogEnabled);
             this.CalculationResults = executor.CalculationResults;
         }
 

@@ -13,23 +13,15 @@ using System.Linq;
 
 
 using Privizo.Core.Entities.Master;
-using Privizo.Core.Enum;
-using Privizo.Core.MasterTables.Entities.Data;
 using Privizo.Entities;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails;
 using Privizo.Function.DaikaHyouSentaku.Model.Calculator.CalculationEntities;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails.Bases;
-using Privizo.Function.DaikaHyouSentaku.Model.Elements.ReactiveCollection;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails.Utility;
 using Privizo.Common.Calculator.Entities;
-using Privizo.Core.Entities.Function.DaikaHyou;
-using Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails.CommonCalculator;
 using Privizo.Core.Elements;
 using Privizo.Function.DaikaHyouSentaku.Model.Calculator.SystemUnitPrice;
-using Privizo.Core.CalculationModels.SystemUnit;
-using Privizo.Function.DaikaHyouSentaku.Model.Calculator.Bases;
-using Privizo.Core.Entities.VariableModel;
 using Privizo.Core.Entities.RoundSetting;
 using Privizo.Core.Entities.StackRoundSetting;
 using Privizo.Core.Utility;

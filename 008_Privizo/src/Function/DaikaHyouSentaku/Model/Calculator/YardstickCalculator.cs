@@ -7,73 +7,30 @@
  * writes a stack round setting built from YardstickRoundSetting onto the header. The three steps
  * share only the data set, the ErrorManager and the inherited ConditionManager.
  */
-using Privizo.Function.DaikaHyouSentaku.Common.Utilities;
-using Privizo.Function.DaikaHyouSentaku.Model.Common.Managers;
 using Privizo.Function.DaikaHyouSentaku.Model.Managers;
-using Privizo.Function.DaikaHyouSentaku.ViewModel.DaikaHyouDetailEditor.SusolRegistrationImporter;
-using Privizo.Function.DaikaHyouSentaku.ViewModel.DaikaHyouDetailEditor.BasicUnitPriceAddition;
-using Privizo.Function.DaikaHyouSentaku.ViewModel.DaikaHyouDetailEditor.ConstitutionElementRegistration;
-using Privizo.Function.DaikaHyouSentaku.ViewModel.DaikaHyouDetailEditor.ConstitutionElementRegistration.Factories;
-using Privizo.Function.DaikaHyouSentaku.ViewModel.DaikaHyouDetailEditor.ConstitutionElementRegistration.Villages;
-using Privizo.Function.DaikaHyouSentaku.ViewModel.DaikaHyouDetailEditor.ConstitutionElementRegistration.Villages.ChildrenSelectorList;
-using Privizo.Function.DaikaHyouSentaku.ViewModel.DaikaHyouDetailEditor.ConstitutionElementRegistration.Villages.Sundries;
-using Privizo.Function.DaikaHyouSentaku.ViewModel.DaikaHyouDetailEditor.SusolRegistrationImporter.Common;
-using Privizo.Function.DaikaHyouSentaku.ViewModel.DaikaHyouDetailEditor.CorrectionRateAddtion;
-using Privizo.Function.DaikaHyouSentaku.ViewModel.DaikaHyouDetailEditor.Common;
-using Privizo.Function.DaikaHyouSentaku.ViewModel.DaikaHyouDetailEditor.Common.Utility;
-using Privizo.Function.DaikaHyouSentaku.Model.Elements.ReactiveCollection;
-using Privizo.Core.Components;
-using Privizo.Core.Constants;
-using Privizo.Core.Entities.SelectionItem;
-using Privizo.Core.Entities.VariableModel;
-using Privizo.Core.MasterTables;
-using Privizo.Core.MasterTables.Entities.Data;
-using Privizo.Core.Enum;
-using Privizo.Core.Extensions;
-using Privizo.Core.Services;
-using Privizo.Core.ViewModel;
 using Privizo.Core.Utility;
 using Privizo.Entities;
 
 
 using Privizo.Function.DaikaHyouSentaku.Model.Calculator;
-using Privizo.Core.MasterTables.Entities.Data;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 
-using Privizo.Core.Extensions;
-using Privizo.Core.Enum;
 using Privizo.Entities;
 
-using Privizo.Function.DaikaHyouSentaku.Common.Utilities.ErrorCheck;
-using Privizo.Function.DaikaHyouSentaku.Model.Common.Managers;
 using Privizo.Function.DaikaHyouSentaku.Model.Managers;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails.Bases;
-using Privizo.Function.DaikaHyouSentaku.Model.Elements.ReactiveCollection;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails.Utility;
 using Privizo.Function.DaikaHyouSentaku.Model.Calculator.CalculationEntities;
-using Privizo.Function.DaikaHyouSentaku.ViewModel.DaikaHyouDetailEditor.SusolRegistrationImporter;
-using Privizo.Function.DaikaHyouSentaku.ViewModel.DaikaHyouDetailEditor.Common;
-using Privizo.Function.DaikaHyouSentaku.ViewModel.DaikaHyouDetailEditor.Common.Utility;
-using Privizo.Function.DaikaHyouSentaku.ViewModel.DaikaHyouDetailEditor.SusolRegistrationImporter.Common;
-using Privizo.Function.DaikaHyouSentaku.ViewModel.DaikaHyouDetailEditor.ConstitutionElementRegistration.Villages.ChildrenSelectorList;
-using Privizo.Function.DaikaHyouSentaku.ViewModel.DaikaHyouDetailEditor.ConstitutionElementRegistration.Factories;
-using Privizo.Function.DaikaHyouSentaku.ViewModel.DaikaHyouDetailEditor.ConstitutionElementRegistration.Villages;
-using Privizo.Function.DaikaHyouSentaku.ViewModel.DaikaHyouDetailEditor.ConstitutionElementRegistration.Villages.Sundries;
 using Privizo.Core.Entities.Master;
-using Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails.CommonCalculator;
 using Privizo.Core.Elements;
 using Privizo.Function.DaikaHyouSentaku.Model.Calculator.SystemUnitPrice;
-using Privizo.Core.Entities.Function.DaikaHyou;
-using Privizo.Core.CalculationModels.SystemUnit;
-using Privizo.Function.DaikaHyouSentaku.Model.Calculator.Bases;
 using Privizo.Core.Entities.StackRoundSetting;
 using Privizo.Core.Entities.RoundSetting;
-using Privizo.Core.Entities.VariableModel;
 
 namespace Privizo.Function.DaikaHyouSentaku.Model.Calculator
 {

@@ -7,7 +7,7 @@
  */
 using Privizo.Core.Elements;
 using Privizo.Core.Entities;
-using Privizo.Types.StatusType;
+using static Privizo.Types.StatusType;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

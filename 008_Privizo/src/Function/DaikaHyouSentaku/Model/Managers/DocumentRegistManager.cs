@@ -23,8 +23,6 @@ using Privizo.Core.UndoRedo;
 using Privizo.Core.Managers;
 using Privizo.Core.Elements;
 using Privizo.Core.StackData;
-using Privizo.Core.Dockings.ToolWindows;
-using Privizo.Function.ConstructionCalculation.Calculator;
 
 using Privizo.Core.Inheritences;
 using Privizo.Core.Interfaces.Stack;
@@ -32,13 +30,9 @@ using Privizo.Core.Interfaces.Stack;
 using Privizo.Core.Entities.Stack;
 using Privizo.Core.Entities.ClassificationSummary;
 
-using Privizo.Function.DaikaHyouSentaku.Model.Lists;
-using Privizo.Function.DaikaHyouSentaku.Model.Elements;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails.Nodes;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails.Bases;
-using Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails.StandardPriceTables;
-using Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails.PriceTableSubstituteds;
 using Privizo.Function.ConditionLink.Model.Manager;
 using Privizo.Core.Entities.Construction;
 using Privizo.Model.DocumentRegistration;

@@ -16,7 +16,6 @@ using Reactive.Bindings;
 using Privizo.Common.Format;
 using Privizo.Core;
 using Privizo.Core.Elements;
-using Privizo.Core.Entities.Conditions;
 using Privizo.Core.Entities.Construction;
 using Privizo.Core.Entities.Stack;
 using Privizo.Core.Interfaces.Stack;

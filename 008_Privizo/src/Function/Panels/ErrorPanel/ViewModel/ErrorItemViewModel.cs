@@ -15,7 +15,7 @@ using Privizo.Core.Entities;
 using Privizo.Core.Entities.Stack;
 using Privizo.Function.Common.ViewModel;
 using Privizo.Types;
-using Privizo.Types.StatusType;
+using static Privizo.Types.StatusType;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;

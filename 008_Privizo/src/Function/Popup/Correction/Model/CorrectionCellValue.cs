@@ -4,7 +4,7 @@
  */
 using System;
 using Privizo.Core.Entities.Master.Corrections;
-using Privizo.Types.CellType;
+using static Privizo.Types.CellType;
 
 namespace Privizo.Function.Popup.Correction.Model
 {

@@ -15,12 +15,8 @@ namespace Privizo.Function.Popup.Correction.ViewModel
     using Privizo.Core.Entities.Stack;
     using Privizo.Core.Inheritences;
     using Privizo.Core.Interfaces.Stack;
-    using Privizo.Core.MessageBoxViewModels;
     using Privizo.Core.UndoRedo;
     using Privizo.Function.Popup.Bases.ViewModel;
-    using Privizo.Function.MainWindows.ViewModel.Settings.Corrections.Additions;
-    using Privizo.Function.MainWindows.ViewModel.Settings.Corrections.Horizontals;
-    using Privizo.Function.MainWindows.ViewModel.Settings.Corrections.Verticals;
     using Privizo.Model.Notifiers;
     using System;
     using System.Collections.Generic;

@@ -21,7 +21,7 @@ namespace Privizo.Function.Popup.ExpenseKindAggregates.Behavior
         public static readonly DependencyProperty TabKeyToMoveListProperty
           = DependencyProperty.RegisterAttached("TabKeyToMoveList"
                                           , typeof(bool)
-                                          , typeof(ListBoxBehavior)
+                                          , typeof(ExpenseKindAggregatePopupBehavior)
                                           , new PropertyMetadata(false, TabKeyToMoveListEventChanged));
 
         // getter

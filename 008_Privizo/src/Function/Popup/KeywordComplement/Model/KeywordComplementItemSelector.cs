@@ -23,22 +23,14 @@ using ActiproSoftware.Windows.Controls.DataGrid.Models.Scrolling;
 
 using Privizo.Common;
 using Privizo.Core.Entities.Construction;
-using Privizo.Core.Entities.StackGroup;
-using Privizo.Core.Entities.StackLine;
-using Privizo.Core.Entities.WorkType;
-using Privizo.Core.Linkage;
 using Privizo.Core.StackData;
-using Privizo.Core.Strings;
 using Privizo.Core.UndoRedo;
 using Privizo.Function.Popup.KeywordComplement.View;
 using Privizo.Model;
-using Privizo.Model.ClassificationPriceTable;
-using Privizo.Model.DataGrid.DataRowTheme;
 using Privizo.Model.DocumentRegistration;
 using Privizo.Model.KeywordComplement;
 using Privizo.Model.RecentStackOrders;
 using Privizo.Types;
-using Privizo.WPF.Controls.Wrap;
 
 namespace Privizo.Function.Popup.KeywordComplement.Model
 {

@@ -25,7 +25,6 @@ using Privizo.Core.Entities.Expenses;
 using Privizo.Core.Entities.Stack;
 using Privizo.Core.Managers;
 using Privizo.Core.UndoRedo;
-using Privizo.Function.Popup.Bases.Command;
 using Privizo.Function.Popup.Bases.ViewModel;
 using Privizo.Model.Notifiers;
 using Privizo.Types;
@@ -105,8 +104,8 @@ namespace Privizo.Function.Popup.StackArea.ViewModel
         /// Both are read from the app-wide construction manager on every access, so they always
         /// reflect whichever construction is current at the time of the call.
         /// </summary>
-        private Privizo.Core.Entities.Construction.ConstructionEntity Construction { get { return Privizo.Client.Hardware.App.RpConstructionManager.Value.Construction; } }
-        private StackManager StackManager { get { return Privizo.Client.Hardware.App.RpConstructionManager.Value.StackManager; } }
+        private Privizo.Core.Entities.Construction.ConstructionEntity Construction { get { return App.RpConstructionManager.Value.Construction; } }
+        private StackManager StackManager { get { return App.RpConstructionManager.Value.StackManager; } }
 
         public Action UpdateUndo { get; set; } = null;
         /// <summary>

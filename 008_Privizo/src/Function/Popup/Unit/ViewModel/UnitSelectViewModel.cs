@@ -3,7 +3,7 @@
  * recent units from UnitDBContext, and a filtered list rebuilt as the user types. Each list has
  * its own selection property, while RpSelectedUnit holds whichever the view last focused.
  * AddSelectedUnitToRecent rewrites the recent-unit table with the chosen unit first and then
- * reloads every list through Init. Dispose clears the popup instance in Common.DocumentManager.
+ * reloads every list through Init. Dispose clears the popup instance in Privizo.Common.DocumentManager.
  */
 using System;
 using System.Collections.Generic;
@@ -128,7 +128,7 @@ namespace Privizo.Function.Popup.Unit.ViewModel
         
         public void Dispose()
         {
-            Common.DocumentManager.ClearPopupInstance();
+            Privizo.Common.DocumentManager.ClearPopupInstance();
         }
 
         /// <summary>

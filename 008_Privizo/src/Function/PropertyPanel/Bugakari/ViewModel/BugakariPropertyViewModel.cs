@@ -10,26 +10,12 @@
  */
 using Privizo.Common.Converter;
 using Privizo.Core.Entities.PDFSource;
-using Privizo.Core.Entities.PriceTable;
-using Privizo.Core.Entities.QParam;
 using Privizo.Core.Entities.StackRoundSetting;
-using Privizo.Core.Entities.StackSource;
-using Privizo.Core.Entities.StandardFormSource;
-using Privizo.Core.Entities.UchiwakeSource;
-using Privizo.Core.EventArgs;
-using Privizo.Core.LogNotifier;
-using Privizo.Core.MessageView;
-using Privizo.Core.TemplateFactory;
 using Privizo.Core.UndoRedo;
-using Privizo.Function.Popup.PDFCondition;
+using Privizo.Function.PropertyPanel.Common.ViewModel;
 using Privizo.Function.Popup.PriceTableCondition.ViewModel;
-using Privizo.Function.Popup.PriceTableConditionLink.ViewModel;
-using Privizo.Function.Popup.StandardFormCondition;
-using Privizo.Function.PropertyPanel.Bugakari.Entities;
 using Privizo.Function.PropertyPanel.Common.ViewModel.ConstructionPackages;
 using Privizo.Pages.Stack.Common.ViewModels;
-using Privizo.Pages.Uchiwake.Common.Entities;
-using Privizo.Pages.Uchiwake.Common.Factory;
 using Privizo.Types;
 using Privizo.Types.Constants;
 using System;

@@ -5,12 +5,10 @@
  * and disposal passes on to the hosted controls.
  */
 using Privizo.Common.Windows;
-using Privizo.Core.Connector.Entities;
 using Privizo.Core.Elements;
 using Privizo.Core.Entities.Stack;
 using Privizo.Function.DaikaHyouSentaku.View;
 using Privizo.Properties;
-using PrivizoCommon.Windows;
 using System;
 using System.ComponentModel;
 using System.Windows;

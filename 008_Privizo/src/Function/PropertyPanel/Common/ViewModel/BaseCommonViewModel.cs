@@ -22,18 +22,13 @@ using Privizo.Common;
 using Privizo.Core;
 using Privizo.Core.Elements;
 using Privizo.Core.Entities.Stack;
-using Privizo.Core.Enums;
 using Privizo.Core.Interfaces.Stack;
 using Privizo.Core.Managers;
 using Privizo.Core.UndoRedo;
-using Privizo.CustomControls.Shapes.SelectableShape;
 using Privizo.Entities;
-using Privizo.Function.PropertyPanel.Common.ViewModel.SplitUnitPrice;
 using Privizo.Model.DocumentRegistration;
 using Privizo.Model.Notifiers;
 using Privizo.Pages.Stack.Common.ViewModels;
-using Privizo.Pages.Stack.Other.Views;
-using Privizo.Pages.Stack.PriceTable.ViewModel.ReturnHistoryTable;
 using Privizo.Types;
 
 namespace Privizo.Function.PropertyPanel.Common.ViewModel

@@ -13,7 +13,6 @@ using Privizo.Common;
 using Privizo.Core;
 using Privizo.Core.Entities;
 using Privizo.Core.Entities.Construction;
-using Privizo.Core.Function.PropertyPanel.Interface;
 using Privizo.Core.Interfaces.Stack;
 using Privizo.Core.Util;
 using Privizo.Model.Corrections.Utilities;

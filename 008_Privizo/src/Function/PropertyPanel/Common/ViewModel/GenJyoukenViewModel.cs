@@ -9,7 +9,6 @@ using NLog;
 using Prism.Mvvm;
 using Privizo.Common;
 using Privizo.Core.Entities;
-using Privizo.Core.Function.PropertyPanel.View.WinForm.RepeatCalculation;
 using Privizo.Model.Corrections;
 using Privizo.Types;
 using System;

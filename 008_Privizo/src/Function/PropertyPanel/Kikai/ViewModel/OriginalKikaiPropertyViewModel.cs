@@ -12,7 +12,6 @@ using Privizo.Common;
 using Privizo.Common.Extension;
 using Privizo.Core.Elements;
 using Privizo.Core.UndoRedo;
-using Privizo.Framework.Event;
 using Privizo.Function.PropertyPanel.Common.ViewModel;
 using Privizo.Pages.Stack.Common.ViewModels;
 using Privizo.Types;
@@ -21,7 +20,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using Privizo.Core.Entities.StackRoundSetting;
-using Privizo.Functions.Rounding;
 
 namespace Privizo.Function.PropertyPanel.Kikai.ViewModel
 {

@@ -13,7 +13,6 @@ using Privizo.Common;
 using Privizo.Core.Elements;
 using Privizo.Core.Entities.Stack;
 using Privizo.Core.Entities.StackRoundSetting;
-using Privizo.Core.Events;
 using Privizo.Core.UndoRedo;
 using Privizo.Function.DaikaHyouSentaku.View;
 using Privizo.Function.PropertyPanel.Common.ViewModel;

@@ -6,9 +6,8 @@
  * interaction request that carries this view model, so the dialog reaches UnitConversion through
  * it.
  */
-using Privizo.Core.CoreContext;
+using static Privizo.Core.CoreContext;
 using Privizo.Core.Entities.Stack;
-using Privizo.Core.Logging;
 using Privizo.Function.PropertyPanel.Common.ViewModel;
 using Privizo.Pages.Stack.Common.ViewModels;
 using Prism.Interactivity.InteractionRequest;

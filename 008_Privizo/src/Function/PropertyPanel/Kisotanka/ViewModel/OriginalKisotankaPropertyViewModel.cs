@@ -3,9 +3,8 @@
  * in a basic unit price node view model, formats its update date once and creates the aggregation
  * category view model from the stack entity, which is disposed with this view model.
  */
-using Privizo.Core.CoreContext;
+using static Privizo.Core.CoreContext;
 using Privizo.Core.Entities.Stack;
-using Privizo.Core.Logging;
 using Privizo.Function.PropertyPanel.Common.ViewModel;
 using Privizo.Pages.Stack.Common.ViewModels;
 using Prism.Commands;

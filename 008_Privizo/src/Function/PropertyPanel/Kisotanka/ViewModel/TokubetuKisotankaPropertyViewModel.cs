@@ -4,9 +4,8 @@
  * from the special stack entity. It offers no update date and disposes the category view model
  * along with itself.
  */
-using Privizo.Core.CoreContext;
+using static Privizo.Core.CoreContext;
 using Privizo.Core.Entities.Stack;
-using Privizo.Core.Logging;
 using Privizo.Function.PropertyPanel.Common.ViewModel;
 using Privizo.Pages.Stack.Common.ViewModels;
 using Reactive.Bindings;

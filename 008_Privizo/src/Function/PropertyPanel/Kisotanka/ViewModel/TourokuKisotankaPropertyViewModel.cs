@@ -4,9 +4,8 @@
  * aggregation category view model from the stack entity. The category view model is disposed
  * together with this view model.
  */
-using Privizo.Core.CoreContext;
+using static Privizo.Core.CoreContext;
 using Privizo.Core.Entities.Stack;
-using Privizo.Core.Logging;
 using Privizo.Function.PropertyPanel.Common.ViewModel;
 using Privizo.Pages.Stack.Common.ViewModels;
 using Reactive.Bindings;

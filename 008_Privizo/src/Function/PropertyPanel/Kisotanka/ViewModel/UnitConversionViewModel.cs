@@ -8,10 +8,10 @@
  * single transaction tagged as a unit conversion.
  */
 using Privizo.Common;
-using Privizo.Core.CoreContext;
+using static Privizo.Core.CoreContext;
 using Privizo.Core.Entities.Stack;
 using Privizo.Core.UndoRedo;
-using Privizo.Core.UndoRedo.UndoRedoHistoryAction;
+using static Privizo.Core.UndoRedo.UndoRedoHistoryAction;
 using Privizo.SQLite.DBLibraries;
 using Privizo.Types;
 using Prism.Interactivity.InteractionRequest;

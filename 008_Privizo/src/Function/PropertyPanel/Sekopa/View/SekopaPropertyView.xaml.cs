@@ -5,7 +5,6 @@
  * changes are reported through ChangeLatestSelectedTabIndex, and opening the menu recomputes which
  * menu commands are enabled.
  */
-using Privizo.Core.Application;
 using Privizo.Function.PropertyPanel.Common.Interfaces;
 using Privizo.Function.PropertyPanel.Common.ViewModel.ConstructionPackages;
 using Privizo.Function.PropertyPanel.Sekopa.ViewModel;

@@ -5,7 +5,6 @@
  * current RpHasEstimateAreaNode value, so later changes of that value do not re-enable or disable
  * them.
  */
-using Privizo.Core.ValueObjects.Stacks;
 using Privizo.Function.PropertyPanel.Common.Interfaces;
 using Privizo.Function.PropertyPanel.Sekopa.ViewModel;
 using System;

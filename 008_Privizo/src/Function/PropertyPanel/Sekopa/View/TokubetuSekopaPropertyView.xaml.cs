@@ -5,7 +5,6 @@
  * Its menu handler refreshes the enabled state of the return-to-stack command instead of the
  * replace command.
  */
-using Privizo.Core.Application;
 using Privizo.Function.PropertyPanel.Common.Interfaces;
 using Privizo.Function.PropertyPanel.Common.ViewModel.ConstructionPackages;
 using Privizo.Function.PropertyPanel.Sekopa.ViewModel;

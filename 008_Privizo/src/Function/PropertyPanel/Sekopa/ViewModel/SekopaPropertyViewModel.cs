@@ -10,8 +10,6 @@ using Privizo.Core.Entities.PDFSource;
 using Privizo.Function.Popup.PriceTableCondition.ViewModel;
 using Privizo.Function.PropertyPanel.Common.ViewModel;
 using Privizo.Function.PropertyPanel.Common.ViewModel.ConstructionPackages;
-using Privizo.Function.PropertyPanel.Common.ViewModel.ConstructionPackages.PriceTable;
-using Privizo.Function.PropertyPanel.Common.ViewModel.Tekiyou;
 using Privizo.Pages.Stack.Common.ViewModels;
 using System;
 
@@ -54,7 +52,7 @@ namespace Privizo.Function.PropertyPanel.Sekopa.ViewModel
 			UpdateDate = location.UpdateDate.ToString("yyyy年MM月dd日");
 			// The statement year and month are converted by the shared FormatConverter into the
 			// Japanese calendar year display form.
-			StatementYearMonth = Common.Converter.FormatConverter.GetDisplayJapaneseCalendarYear(location.StatementYearMonth);
+			StatementYearMonth = Privizo.Common.Converter.FormatConverter.GetDisplayJapaneseCalendarYear(location.StatementYearMonth);
 
 			Location = this.StackNodeVM.Location;
 			RcJyoukenButton.Subscribe(ClickRcJyoukenButton);

@@ -6,8 +6,6 @@
  */
 using Privizo.Function.PropertyPanel.Common.ViewModel;
 using Privizo.Function.PropertyPanel.Common.ViewModel.ConstructionPackages;
-using Privizo.Function.PropertyPanel.Common.ViewModel.ConstructionPackages.PriceTable;
-using Privizo.Function.PropertyPanel.Common.ViewModel.Tekiyou;
 using Privizo.Pages.Stack.Common.ViewModels;
 using System;
 

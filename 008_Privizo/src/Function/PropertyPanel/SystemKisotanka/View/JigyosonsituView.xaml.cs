@@ -6,7 +6,6 @@
 using System;
 using System.Windows.Controls;
 
-using Privizo.Client.Data;
 using Privizo.Function.PropertyPanel.Common.Interfaces;
 using Privizo.Function.PropertyPanel.SystemKisotanka.ViewModel;
 

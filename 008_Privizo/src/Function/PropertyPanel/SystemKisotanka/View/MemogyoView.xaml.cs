@@ -3,7 +3,6 @@
  * MemogyoViewModel as DataContext, passes its StackNodeVM to that control, and forwards the
  * selected tab index to the host.
  */
-using Privizo.Client.Data;
 using Privizo.Function.PropertyPanel.Common.Interfaces;
 using Privizo.Function.PropertyPanel.SystemKisotanka.ViewModel;
 using System;

@@ -4,7 +4,6 @@
  * ContentControl to the view model and reports tab switches to the host. Disposal also tears down
  * the two popup views embedded in the panel.
  */
-using Privizo.Client.Data;
 using Privizo.Function.PropertyPanel.Common.Interfaces;
 using Privizo.Function.PropertyPanel.SystemKisotanka.ViewModel;
 using System;

@@ -14,7 +14,7 @@ using Privizo.Core;
 using Privizo.Core.Elements;
 using Privizo.Core.Entities.Stack;
 using Privizo.Core.UndoRedo;
-using Privizo.Core.UndoRedo.UndoRedoHistoryAction;
+using static Privizo.Core.UndoRedo.UndoRedoHistoryAction;
 using Privizo.Core.Interfaces.Stack;
 using Privizo.Model.DocumentRegistration;
 using Privizo.Pages.Stack.Common.ViewModels;

@@ -8,11 +8,9 @@
  * one undo step.
  */
 using Reactive.Bindings;
-using Privizo.Client.Collection;
 using Privizo.Core;
 using Privizo.Core.Elements;
 using Privizo.Core.Entities.ClassificationSummary;
-using Privizo.Core.Entities.KihonValue;
 using Privizo.Core.Entities.Stack;
 using Privizo.Core.Interfaces.Stack;
 using Privizo.Core.UndoRedo;

@@ -5,7 +5,6 @@
  * sequence numbers and the three formula strings unchanged. The formulas are stored here, not
  * evaluated.
  */
-using Privizo.Function.DaikaHyouSentaku.Model.Managers.TableSelectionCondition;
 using Privizo.SQLite.DBEntities;
 using System;
 

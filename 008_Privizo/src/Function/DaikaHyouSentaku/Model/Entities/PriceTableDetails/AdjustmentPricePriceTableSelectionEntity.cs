@@ -12,7 +12,6 @@ using Privizo.Core.Interfaces.Stack;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails.Bases;
 using Privizo.Function.DaikaHyouSentaku.Model.Managers;
-using Privizo.Function.DaikaHyouSentaku.Model.Managers.PriceTableDetails;
 using Privizo.SQLite.DBEntities;
 using Privizo.Types;
 using Privizo.WebAPI.Entities.SelectQuery;

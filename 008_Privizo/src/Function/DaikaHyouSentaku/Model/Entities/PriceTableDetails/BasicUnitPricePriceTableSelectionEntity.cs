@@ -10,13 +10,11 @@
  * basic or special stack entity.
  */
 using Privizo.Common;
-using Privizo.Core.Contexts;
 using Privizo.Core.Elements;
 using Privizo.Core.Entities.Construction;
 using Privizo.Core.Entities.Expenses;
 using Privizo.Core.Entities.Location;
 using Privizo.Core.Entities.Master.SiteClosingCorrections;
-using Privizo.Core.Entities.PriceTableDetail;
 using Privizo.Core.Entities.SiteClosingCorrections;
 using Privizo.Core.Entities.Stack;
 using Privizo.Core.Inheritences;
@@ -30,7 +28,6 @@ using Privizo.Function.DaikaHyouSentaku.Model.Managers;
 using Privizo.Model.Corrections.Utilities;
 using Privizo.Model.DocumentRegistration;
 using Privizo.Model.Location.Utilities;
-using Privizo.Model.PackageInformation;
 using Privizo.SQLite.DBEntities;
 using Privizo.Types;
 using System;

@@ -15,7 +15,6 @@ using Privizo.Core.Entities.RoundSetting;
 using Privizo.Core.Entities.Stack;
 using Privizo.Core.Entities.StackRoundSetting;
 using Privizo.Core.Elements;
-using Privizo.Core.Extentions;
 using Privizo.Core.Inheritences;
 using Privizo.Core.Interfaces.Stack;
 using Privizo.Core.StackData;

@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Privizo.Core.Entities;
 using Privizo.Core.Entities.Location;
-using Privizo.Core.Enums;
 using Privizo.Core.Inheritences;
 using Privizo.Core.Interfaces.PDFSource;
 using Privizo.Core.Interfaces.Stack;

@@ -11,7 +11,6 @@ using System;
 using System.Linq;
 using Privizo.Core.Elements;
 using Privizo.Core.Entities;
-using Privizo.Core.Entities.Conditions;
 using Privizo.Core.Entities.RoundSetting;
 using Privizo.Core.Entities.Stack;
 using Privizo.Core.Entities.StackRoundSetting;

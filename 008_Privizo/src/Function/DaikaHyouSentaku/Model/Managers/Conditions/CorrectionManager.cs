@@ -27,8 +27,6 @@ using Privizo.SQLite.DBEntities;
 using Privizo.Types;
 using Privizo.Elements;
 using Privizo.Common.Calculator.Calculators;
-using Privizo.Function.DaikaHyouSentaku.Model.Entities.Spools.BasicUnitPrices;
-using Privizo.Constants;
 using Privizo.Core.Entities.Stack;
 
 namespace Privizo.Function.DaikaHyouSentaku.Model.Managers.Conditions

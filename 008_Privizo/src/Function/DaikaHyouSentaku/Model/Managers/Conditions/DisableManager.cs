@@ -9,7 +9,6 @@
 using Privizo.Function.DaikaHyouSentaku.Model.Calculator.CalculationResults;
 using Privizo.Function.DaikaHyouSentaku.Model.Types;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities.Conditions;
-using Privizo.Function.DaikaHyouSentaku.Model.Managers.Indexes;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -13,12 +13,9 @@ namespace Privizo.Function.Popup.Correction.ViewModel.Items
     using Privizo.Core.Entities.Correction;
     using Privizo.Core.Entities.Stack;
     using Privizo.Core.Inheritences;
-    using Privizo.Core.IO.Hwf;
     using Privizo.Core.Managers;
     using Privizo.Core.UndoRedo;
-    using Privizo.Core.Utility.Calculators;
     using Privizo.Function.MainWindows.ViewModel.Settings.Corrections;
-    using Privizo.Function.MainWindows.ViewModel.Settings.Corrections.Menues;
     using Privizo.Function.Popup.Bases.ViewModel;
     using Privizo.Types;
     using System.Collections.Generic;

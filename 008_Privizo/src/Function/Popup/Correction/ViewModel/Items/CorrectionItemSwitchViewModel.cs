@@ -12,10 +12,7 @@ using Prism.Mvvm;
 using Prism.Regions;
 using Reactive.Bindings;
 using Privizo.Core;
-using Privizo.Core.Entities.Count.StackCounts;
-using Privizo.Core.Model.Input;
 using Privizo.Core.UndoRedo;
-using Privizo.Function.CommonReactiveProperty;
 using Privizo.Types;
 using System.Collections.Generic;
 

@@ -3,15 +3,7 @@
  * stack hierarchy selection control. The node view model is built in the constructor from the
  * selected base stack node and is released when the view model is disposed.
  */
-using Privizo.Core.Architectures.Dependency;
-using Privizo.Core.Entities.CodeAndNameSet;
-using Privizo.Core.Entities.ConstructionPackageDetailSet;
 using Privizo.Core.Entities.PDFSource;
-using Privizo.Core.Entities.PriceTableSource;
-using Privizo.Core.Entities.StackSource;
-using Privizo.Core.Entities.SystemSetting;
-using Privizo.Core.LogNotifier;
-using Privizo.Core.SelectedServiceAccessor;
 using System.Collections.Generic;
 
 namespace Privizo.Function.PropertyPanel.Common.ViewModel.ConstructionPackageDetails

@@ -14,7 +14,7 @@ using Privizo.Common;
 using Privizo.Core.Entities.Stack;
 using Privizo.Core.Entities.StackRoundSetting;
 using Privizo.Core.UndoRedo;
-using Privizo.Core.UndoRedo.UndoRedoHistoryAction;
+using static Privizo.Core.UndoRedo.UndoRedoHistoryAction;
 using Privizo.Function.HasuuSettei.Model;
 using Privizo.Types;
 using System;

@@ -7,7 +7,6 @@
  * converters before it is appended.
  */
 using Privizo.Core.Entities.StackRoundSetting;
-using Privizo.Core.LogNotifier;
 using Privizo.Types;
 using Privizo.Types.Constants;
 using System;

@@ -6,7 +6,6 @@
  */
 using Privizo.Core.Elements;
 using Privizo.Core.Inheritences;
-using Privizo.Core.Interfaces.Document;
 using Privizo.Core.Interfaces.Stack;
 using Privizo.Function.DaikaHyouSentaku.Model.Managers;
 

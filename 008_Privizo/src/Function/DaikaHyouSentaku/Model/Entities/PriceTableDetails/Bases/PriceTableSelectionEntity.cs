@@ -9,21 +9,12 @@
  */
 using Prism.Events;
 using Privizo.Common;
-using Privizo.Core.Appliers;
-using Privizo.Core.Decorators;
 using Privizo.Core.Elements;
 using Privizo.Core.Entities;
 using Privizo.Core.Entities.Expenses;
 using Privizo.Core.Inheritences;
 using Privizo.Core.Interfaces.Stack;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities.Corrections;
-using Privizo.Function.DaikaHyouSentaku.Model.Entities.SQLite.DaikaHyouSentaku.ConditionDetails;
-using Privizo.Function.DaikaHyouSentaku.Model.Entities.SQLite.DaikaHyouSentaku.Expenses;
-using Privizo.Function.DaikaHyouSentaku.Model.Entities.SQLite.DaikaHyouSentaku.Materials;
-using Privizo.Function.DaikaHyouSentaku.Model.Entities.SQLite.DaikaHyouSentaku.Prayers;
-using Privizo.Function.DaikaHyouSentaku.Model.Entities.SQLite.DaikaHyouSentaku.PriceTableConstitutions;
-using Privizo.Function.DaikaHyouSentaku.Model.Entities.SQLite.DaikaHyouSentaku.Yardsticks;
-using Privizo.Function.DaikaHyouSentaku.Model.EventPublishers.MasterUpdate;
 using Privizo.Function.DaikaHyouSentaku.Model.Managers;
 using Privizo.SQLite;
 using Privizo.SQLite.DBEntities;

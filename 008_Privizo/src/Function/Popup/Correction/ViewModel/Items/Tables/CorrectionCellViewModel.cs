@@ -17,7 +17,7 @@ using Privizo.Core.Interfaces.Stack;
 using Privizo.Function.Popup.Bases.ViewModel;
 using Privizo.Function.Popup.Correction.Model;
 using Privizo.Types;
-using Privizo.Types.CellType;
+using static Privizo.Types.CellType;
 
 namespace Privizo.Function.Popup.Correction.ViewModel.Items.Tables
 {

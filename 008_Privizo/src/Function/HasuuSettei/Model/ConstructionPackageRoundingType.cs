@@ -1,0 +1,57 @@
+/*
+ * The constitution items of a construction package whose rounding can be set, in the order of the
+ * round-setting master's construction-package sheet; each names its item key.
+ */
+namespace Privizo.Function.HasuuSettei.Model
+{
+    public enum ConstructionPackageRoundingType
+    {
+        [ConstructionPackageRoundingKey("P'")] P,
+        [ConstructionPackageRoundingKey("KR")] KR,
+        [ConstructionPackageRoundingKey("K1")] K1,
+        [ConstructionPackageRoundingKey("K1r")] K1r,
+        [ConstructionPackageRoundingKey("K1t")] K1t,
+        [ConstructionPackageRoundingKey("K2")] K2,
+        [ConstructionPackageRoundingKey("K2r")] K2r,
+        [ConstructionPackageRoundingKey("K2t")] K2t,
+        [ConstructionPackageRoundingKey("K3")] K3,
+        [ConstructionPackageRoundingKey("K3r")] K3r,
+        [ConstructionPackageRoundingKey("K3t")] K3t,
+        [ConstructionPackageRoundingKey("KX")] KX,
+        [ConstructionPackageRoundingKey("K")] K,
+        [ConstructionPackageRoundingKey("RR")] RR,
+        [ConstructionPackageRoundingKey("R1")] R1,
+        [ConstructionPackageRoundingKey("R1r")] R1r,
+        [ConstructionPackageRoundingKey("R1t")] R1t,
+        [ConstructionPackageRoundingKey("R2")] R2,
+        [ConstructionPackageRoundingKey("R2r")] R2r,
+        [ConstructionPackageRoundingKey("R2t")] R2t,
+        [ConstructionPackageRoundingKey("R3")] R3,
+        [ConstructionPackageRoundingKey("R3r")] R3r,
+        [ConstructionPackageRoundingKey("R3t")] R3t,
+        [ConstructionPackageRoundingKey("R4")] R4,
+        [ConstructionPackageRoundingKey("R4r")] R4r,
+        [ConstructionPackageRoundingKey("R4t")] R4t,
+        [ConstructionPackageRoundingKey("RX")] RX,
+        [ConstructionPackageRoundingKey("R")] R,
+        [ConstructionPackageRoundingKey("ZR")] ZR,
+        [ConstructionPackageRoundingKey("Z1")] Z1,
+        [ConstructionPackageRoundingKey("Z1r")] Z1r,
+        [ConstructionPackageRoundingKey("Z1t")] Z1t,
+        [ConstructionPackageRoundingKey("Z2")] Z2,
+        [ConstructionPackageRoundingKey("Z2r")] Z2r,
+        [ConstructionPackageRoundingKey("Z2t")] Z2t,
+        [ConstructionPackageRoundingKey("Z3")] Z3,
+        [ConstructionPackageRoundingKey("Z3r")] Z3r,
+        [ConstructionPackageRoundingKey("Z3t")] Z3t,
+        [ConstructionPackageRoundingKey("Z4")] Z4,
+        [ConstructionPackageRoundingKey("Z4r")] Z4r,
+        [ConstructionPackageRoundingKey("Z4t")] Z4t,
+        [ConstructionPackageRoundingKey("ZX")] ZX,
+        [ConstructionPackageRoundingKey("Z")] Z,
+        [ConstructionPackageRoundingKey("SR")] SR,
+        [ConstructionPackageRoundingKey("Sr")] Sr,
+        [ConstructionPackageRoundingKey("St")] St,
+        [ConstructionPackageRoundingKey("X")] X,
+    }
+}
