@@ -48,7 +48,7 @@ namespace Privizo.MasterMaintenance.Pages.LoadCorrectionCode.ViewModels
             this.ExecuteCommand = this.CorrectionCodePath
                 .Select(x => x != null && !string.IsNullOrEmpty(x.Path))
                 .ToReactiveCommand(
-                    canExecuteSource: true
+                    initialValue: true
                 );
             this.ExecuteCommand.Subscribe(this.Execute);
 

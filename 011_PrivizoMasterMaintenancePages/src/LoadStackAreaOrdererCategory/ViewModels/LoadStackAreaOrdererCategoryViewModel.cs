@@ -98,6 +98,7 @@ namespace Privizo.MasterMaintenance.Pages.LoadStackAreaOrdererCategory.ViewModel
             }
 
             var deleteStackyearsModel = new DeleteStackAreaYearsModel(selectedYears.Year, selectedYears.Month, selectedYears.Revision);
+            deleteStackyearsModel.Execute();
 
             // 削除後の再取得
             this.GetStackAreaYears();

@@ -1,0 +1,37 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Privizo.MariaDB.Dao;
+using Privizo.MariaDB.DBEntities;
+
+namespace Privizo.MasterMaintenance.Models
+{
+    /// <summary>
+    /// 経費区分集計のモデル
+    /// </summary>
+    public class ExpenseKindAggregateModel
+    {
+        public List<ExpenseKindAggregateYearsDBEntity> GetExpenseKindAggregateYears()
+        {
+            return ModelHelper.Read(connection => new ExpenseKindAggregateYearsDao(connection).Select());
+        }
+
+        public short GetExpenseKindAggregateYearsMaxRevision(string year, string month)
+        {
+            return ModelHelper.Read(connection => new ExpenseKindAggregateYearsDao(connection).SelectMaxRevision(year, month));
+        }
+
+        public void EntryExpenseKindAggregateYears(ExpenseKindAggregateYearsDBEntity entity)
+        {
+            ModelHelper.Write((connection, transaction) =>
+            {
+                new ExpenseKindAggregateYearsDao(connection).Insert(entity);
+            });
+        }
+
+        public List<ExpenseKindAggregateDBEntity> GetExpenseKindAggregates(string year, string month, short revision)
+        {
+            return ModelHelper.Read(connection => new ExpenseKindAggregateDao(connection).Select(year, month, revision));
+        }
+    }
+}

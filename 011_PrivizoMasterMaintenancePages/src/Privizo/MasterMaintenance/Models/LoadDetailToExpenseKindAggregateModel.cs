@@ -1,0 +1,47 @@
+using Privizo.Elements;
+using Privizo.MariaDB.Dao;
+using Privizo.MasterMaintenance.ExcelVersions;
+using Privizo.MasterMaintenance.Excels;
+
+namespace Privizo.MasterMaintenance.Models
+{
+    /// <summary>
+    /// 内訳への経費区分集計付与の読み込みモデル（ExcelをCSVにしてLOAD DATAで登録）
+    /// </summary>
+    public class LoadDetailToExpenseKindAggregateModel
+    {
+        private readonly FilePathElement filePath;
+        private readonly DetailToExpenseKindAggregateExcelVersion excelVersion;
+        private readonly string year;
+        private readonly string month;
+        private readonly short revision;
+
+        public LoadDetailToExpenseKindAggregateModel(FilePathElement filePath, DetailToExpenseKindAggregateExcelVersion excelVersion, ExpenseKindAggregateYearElement year, ExpenseKindAggregateMonthElement month, ExpenseKindAggregateRevisionElement revision)
+        {
+            this.filePath = filePath;
+            this.excelVersion = excelVersion;
+            this.year = year.Value;
+            this.month = month.Value;
+            this.revision = revision.Value;
+        }
+
+        public void Load()
+        {
+            var excel = new DetailToExpenseKindAggregateExcel(filePath, excelVersion);
+            excel.ToCSV();
+            try
+            {
+                ModelHelper.Write((connection, transaction) =>
+                {
+                    var dao = new LoadDetailToExpenseKindAggregateDao(connection, transaction);
+                    dao.Delete(year, month, revision);
+                    dao.LoadDataLocalInFile(excel.CSVFilePath.Value, year, month, revision);
+                });
+            }
+            finally
+            {
+                excel.DeleteCSVFile();
+            }
+        }
+    }
+}

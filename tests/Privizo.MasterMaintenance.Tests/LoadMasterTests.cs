@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Privizo.Elements;
+using Privizo.MasterMaintenance.Excels.Tests;
+using Privizo.MasterMaintenance.ExcelVersions;
+using Privizo.MasterMaintenance.Models;
+using Xunit;
+
+namespace Privizo.MasterMaintenance.Tests
+{
+    /// <summary>
+    /// Each master kind: a workbook in its reader's layout goes through the model the page calls
+    /// (with the page's arguments), and its rows are found in MariaDB.
+    /// </summary>
+    [Collection("MariaDB")]
+    public class LoadMasterTests
+    {
+        internal const string Year = "2098";
+        internal const string Month = "01";
+        internal const short Revision = 1;
+        private const int User = 901;
+
+        private static readonly DateTime Now = new DateTime(2024, 4, 1, 9, 0, 0);
+
+        private static readonly Dictionary<string, (Action<string> load, string sql)> Kinds = new Dictionary<string, (Action<string>, string)>
+        {
+            ["UnitExcel"] = (path => new UnitModel().Load(new List<string> { path }, new UnitExcelVersion(), User),
+                "SELECT COUNT(*) FROM M_Units WHERE Unit IN ('m', 'kg')"),
+            ["LicenseDistrictExcel"] = (path => new LoadLicenseDistrictModel().Load(path, new LicenseDistrictExcelVersion(), User, Now),
+                "SELECT COUNT(*) FROM M_LicenseDistricts WHERE LicenseDistrictCode = 'LD01' AND LicenseDistrictName = '関東' AND ProjectKindCode = 0"),
+            ["NotificationExcel"] = (path => new LoadNotificationModel().Load(path, new NotificationExcelVersion(), User, Now),
+                "SELECT COUNT(*) FROM M_Notifications WHERE NotificationCode = 'N001' AND Subject = '新年度版のお知らせ' AND Contents = '新しい単価を公開しました'"),
+            ["OrdererExcel"] = (path => new LoadOrdererModel().Load(path, new OrdererExcelVersion(), User, Now),
+                "SELECT COUNT(*) FROM M_Orderers MO JOIN C_LicenseDistrictsToOrderers C ON C.OrdererCode = MO.OrdererCode WHERE MO.OrdererCode = 'OR01' AND MO.OrdererName = '横浜市' AND C.LicenseDistrictCode = 'LD01'"),
+            ["PDFParserExcel"] = (path => new LoadPDFParserModel().Load(path, new PDFParserExcelVersion(), User, Now),
+                "SELECT COUNT(*) FROM M_PDFParsers MP JOIN C_OrderersToPDFParsers C ON C.PDFParserType = MP.PDFParserType WHERE MP.PDFParserType = 7 AND C.OrdererCode = 'OR01'"),
+            ["BasicUnitPriceCategoryExcel"] = (path => new LoadBasicUnitPriceCategoryModel().Load(Year, Month, Revision, path, new BasicUnitPriceCategoryExcelVersion(), User, Now),
+                "SELECT COUNT(*) FROM M_BasicUnitPriceCategories WHERE BasicUnitPriceYear = '2098' AND BasicUnitPriceCategoryCode = 'BC01' AND BasicUnitPriceCategoryName = '土木資材'"),
+            ["ExpenseKindCategoryExcel"] = (path => new LoadExpenseKindCategoryModel().Load(Year, Month, Revision, path, new ExpenseKindCategoryExcelVersion(), User, Now),
+                "SELECT COUNT(*) FROM M_ExpenseKindCategories WHERE ExpenseKindYear = '2098' AND ExpenseKindCategoryCode = 'EC01'"),
+            ["MachineLossCategoryExcel"] = (path => new LoadMachineLossCategoryModel().Load(Year, Month, Revision, path, new MachineLossCategoryExcelVersion(), User, Now),
+                "SELECT COUNT(*) FROM M_MachineLossCategories WHERE MachineLossYear = '2098' AND MachineLossCategoryCode = 'ML01'"),
+            ["ReportCategoryExcel"] = (path => new LoadReportCategoryModel().Load(Year, Month, Revision, path, new ReportCategoryExcelVersion(), User, Now),
+                "SELECT COUNT(*) FROM M_ReportCategories WHERE ReportYear = '2098' AND ReportCategoryCode = 'RC01'"),
+            ["StackAreaOrdererCategoryExcel"] = (path => new LoadStackAreaOrdererCategoryModel(Year, Month, Revision, path, new StackAreaOrdererCategoryExcelVersion(), User, Now).Execute(),
+                "SELECT COUNT(*) FROM M_StackAreaOrdererCategories WHERE StackAreaYear = '2098' AND StackAreaOrdererCategoryCode = 'SO01'"),
+            ["CorrectionCodeExcel"] = (path => new LoadCorrectionCodeModel(path, new CorrectionCodeExcelVersion(), User).LoadCorrectionCodes(),
+                "SELECT COUNT(*) FROM M_CorrectionCodes MC JOIN M_CorrectionTargetBasicUnitPriceTypes T ON T.CorrectionCode = MC.CorrectionCode WHERE MC.CorrectionCode = 'CR001' AND MC.PriorityOrder = 3"),
+            ["SiteClosingCorrectionAccomplishCodeExcel"] = (path => new LoadSiteClosingCorrectionAccomplishCodeModel(path, new SiteClosingCorrectionAccomplishCodeExcelVersion(), User).LoadSiteClosingCorrectionAccomplishCodes(),
+                "SELECT COUNT(*) FROM M_SiteClosingCorrectionAccomplishCodes WHERE AccomplishCode = 'AC01' AND AccomplishName = '4週8休'"),
+        };
+
+        public static IEnumerable<object[]> KindNames => Kinds.Keys.Select(k => new object[] { k });
+
+        [Theory]
+        [MemberData(nameof(KindNames))]
+        public void WorkbookOfEachMasterKindLandsInMariaDB(string reader)
+        {
+            var path = Book.Write(reader);
+
+            Kinds[reader].load(path);
+
+            Assert.True(Db.Scalar<long>(Kinds[reader].sql) >= 1, reader);
+        }
+
+        [Fact]
+        public void ReaderErrorLeavesTheMasterAsItWas()
+        {
+            Db.Execute("DELETE FROM M_BasicUnitPriceCategories WHERE BasicUnitPriceYear = '2098'");
+            var path = Book.Write("BasicUnitPriceCategoryExcel", "バージョン | B2=2");
+
+            Assert.ThrowsAny<Exception>(() => new LoadBasicUnitPriceCategoryModel().Load(Year, Month, Revision, path, new BasicUnitPriceCategoryExcelVersion(), User, Now));
+            Assert.Equal(0, Db.Scalar<long>("SELECT COUNT(*) FROM M_BasicUnitPriceCategories WHERE BasicUnitPriceYear = '2098'"));
+        }
+    }
+}

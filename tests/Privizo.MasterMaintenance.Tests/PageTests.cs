@@ -1,0 +1,116 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using Prism.Regions;
+using Privizo.Elements;
+using Privizo.MasterMaintenance.Excels.Tests;
+using Privizo.MasterMaintenance.ExcelVersions;
+using Privizo.MasterMaintenance.Models;
+using Privizo.MasterMaintenance.Pages.Common.ViewModels.Controls;
+using Reactive.Bindings;
+using Xunit;
+using static Privizo.MasterMaintenance.Tests.LoadMasterTests;
+
+namespace Privizo.MasterMaintenance.Tests
+{
+    /// <summary>The other jobs of the tool, through the pages' view models and models.</summary>
+    [Collection("MariaDB")]
+    public class PageTests
+    {
+        private const int User = 901;
+
+        [Fact]
+        public void LoadingTheSameTemplatesTwiceAsksBeforeOverwriting()
+        {
+            Db.Execute("DELETE FROM M_ReportTemplates WHERE ReportTemplateCode = 'RT01'");
+            var path = Book.Write("ReportTemplateExcel");
+
+            var first = new LoadReportTemplateModel(path, new ReportTemplateExcelVersion(), User);
+            Assert.Equal("", first.DuplicateCheckExcelCode() + first.DuplicateCheck());
+            first.Load();
+
+            var second = new LoadReportTemplateModel(path, new ReportTemplateExcelVersion(), User);
+            Assert.Equal("", second.DuplicateCheckExcelCode());
+            Assert.Contains("RT01：表紙", second.DuplicateCheck());
+        }
+
+        [Fact]
+        public void TemplateCodeTwiceInOneWorkbookStopsTheLoad()
+        {
+            var path = Book.Write("ReportTemplateExcel", "帳票テンプレート | A3=RT01 | B3=裏表紙 | C3=帳票タイトル");
+
+            Assert.Contains("RT01", new LoadReportTemplateModel(path, new ReportTemplateExcelVersion(), User).DuplicateCheckExcelCode());
+        }
+
+        [Fact]
+        public void DeletingARevisionOnItsPageRemovesItFromMariaDBAndTheList()
+        {
+            Db.Execute("DELETE FROM M_StackAreaYears WHERE StackAreaYear = '2098'");
+            new EntryStackAreaYearsModel(Year, Month, Revision, true, User, DateTime.Now).Execute();
+            var page = Page.Create("LoadStackAreaOrdererCategory", new RegionManager());
+            var years = Page.Get<ReactiveProperty<List<YearsListViewModel>>>(page, "StackAreaYears");
+            Page.Get<ReactiveProperty<YearsListViewModel>>(page, "SelectedStackAreaYears").Value = years.Value.Single(x => x.Year == Year);
+
+            Page.Get<ReactiveCommand>(page, "DeleteStackAreaYearsCommand").Execute();
+
+            Assert.Equal(0, Db.Scalar<long>("SELECT COUNT(*) FROM M_StackAreaYears WHERE StackAreaYear = '2098'"));
+            Assert.DoesNotContain(years.Value, x => x.Year == Year);
+        }
+
+        [Fact]
+        public void DeletedBasicUnitPriceRevisionLeavesTheOthers()
+        {
+            Db.Execute("DELETE FROM M_BasicUnitPriceYears WHERE BasicUnitPriceYear = '2098'");
+            var model = new BasicUnitPriceModel();
+            foreach (short revision in new short[] { 1, 2 })
+            {
+                model.EntryBasicUnitPriceYears(new MariaDB.DBEntities.BasicUnitPriceYearsDBEntity { BasicUnitPriceYear = Year, BasicUnitPriceMonth = Month, BasicUnitPriceRevision = revision, Enabled = true, UpdateUserCode = User, UpdateTimestamp = DateTime.Now });
+            }
+            Assert.Equal(3, model.GetBasicUnitPriceYearsMaxRevision(Year, Month));
+
+            model.DeleteBasicUnitPriceYears(Year, Month, 1);
+
+            Assert.Equal(new short[] { 2 }, model.GetBasicUnitPriceYears().Where(x => x.BasicUnitPriceYear == Year).Select(x => x.BasicUnitPriceRevision));
+        }
+
+        [Theory]
+        [InlineData("DetailToCorrectionExcel", "SELECT COUNT(*) FROM C_DetailsToCorrections WHERE CorrectionYear = '2098' AND CorrectionCode = 'H005' AND DefaultSetting = 1 AND DefaultSettingValue = '19'")]
+        [InlineData("DetailToExpenseKindAggregateExcel", "SELECT COUNT(*) FROM C_DetailsToExpenseKindAggregates WHERE ExpenseKindAggregateYear = '2098' AND ExpenseKindAggregateCode = 'EA05' AND DefaultSetting = 1")]
+        public void CorrectionOrAggregateGivenToDetailsIsLoadedThroughItsCsv(string reader, string sql)
+        {
+            var path = new FilePathElement(Book.Write(reader));
+            if (reader == "DetailToCorrectionExcel")
+            {
+                new LoadDetailToCorrectionModel(path, new DetailToCorrectionExcelVersion(), new CorrectionYearElement(Year), new CorrectionMonthElement(Month), new CorrectionRevisionElement(Revision)).Load();
+            }
+            else
+            {
+                new LoadDetailToExpenseKindAggregateModel(path, new DetailToExpenseKindAggregateExcelVersion(), new ExpenseKindAggregateYearElement(Year), new ExpenseKindAggregateMonthElement(Month), new ExpenseKindAggregateRevisionElement(Revision)).Load();
+            }
+
+            Assert.Equal(1, Db.Scalar<long>(sql));
+            Assert.False(System.IO.File.Exists(path.WithoutExtension + ".csv"));
+        }
+
+        [Fact]
+        public void NoticeLinkedToALicenceMovesToTheRegisteredList()
+        {
+            Db.Execute("DELETE FROM C_NotificationsToLicenses WHERE NotificationCode = 'N901'");
+            Db.Execute("DELETE FROM M_Notifications WHERE NotificationCode = 'N901'");
+            Db.Execute("DELETE FROM LicenseUsers WHERE ProductKey IN ('PK-T1', 'PK-T2')");
+            Db.Execute("INSERT INTO M_Notifications VALUES ('N901', NOW(), NOW(), NOW(), '試験のお知らせ', '本文', 999, 1, 1, NOW())");
+            Db.Execute("INSERT INTO LicenseUsers VALUES ('PK-T1', 1, '試験1', 1), ('PK-T2', 1, '試験2', 1)");
+            var page = Page.Create("LinkNotificationToLicense", new RegionManager());
+            var notice = Page.Get<List<KeyValueListViewModel>>(page, "Notifications").Single(x => x.Key == "N901");
+
+            new NotificationToLicenseModel().Insert("N901", "PK-T1");
+            Page.Get<ReactiveProperty<KeyValueListViewModel>>(page, "SelectedNotification").Value = notice;
+
+            Assert.Equal(new[] { "PK-T1" }, Page.Get<ObservableCollection<KeyValueListViewModel>>(page, "NotificationRegisteredLicenses").Select(x => x.Key));
+            var unregistered = Page.Get<ObservableCollection<KeyValueListViewModel>>(page, "NotificationUnregisteredLicenses").Select(x => x.Key).ToList();
+            Assert.Contains("PK-T2", unregistered);
+            Assert.DoesNotContain("PK-T1", unregistered);
+        }
+    }
+}
