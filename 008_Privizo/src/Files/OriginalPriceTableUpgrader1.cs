@@ -11,13 +11,7 @@
  */
 using Privizo.Core;
 using Privizo.Core.Entities;
-using Privizo.Core.Extensions.System;
-using Privizo.Core.Extensions.System.Exceptions;
-using Privizo.Core.Extensions.System.Linq;
 using Privizo.Entities;
-using Privizo.Files.NativeObjects;
-using Privizo.Files.Parseds;
-using Privizo.Files.Parsers;
 using Privizo.SQLite.CodeFirst.DBContexts;
 using Privizo.SQLite.CodeFirst.DBEntities;
 using System.Collections.Generic;
@@ -27,7 +21,6 @@ using System.Data.Entity;
 using System.Linq;
 using System.Text;
 using System.Windows;
-using static Privizo.Core.Logger;
 
 namespace Privizo.Files {
 	/// <summary>

@@ -853,7 +853,7 @@ namespace Privizo.Properties {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("0")]
+        [global::System.Configuration.DefaultSettingValueAttribute("1")]
         public global::System.Int32 StackEditMode {
             get {
                 return ((global::System.Int32)(this["StackEditMode"]));

@@ -33,6 +33,8 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
 using Microsoft.Practices.Unity;
+using Microsoft.Practices.ServiceLocation;
+using Privizo.Properties;
 using Privizo.Function.Common.About.View;
 using Privizo.Function.Common.Utility;
 using Privizo.Function.EditOriginalBasicUnitPrice.View;
@@ -52,7 +54,6 @@ using Privizo.Model.Notifiers.Singletons;
 using Privizo.Model.RecentStackOrders;
 using Privizo.Model.Utilities;
 using Privizo.Pages.Start.ViewModel;
-using Privizo.WebAPI.Entities.Enums;
 using Privizo.Panels.BasicUnitPriceListLibrary;
 using Privizo.Core.Managers;
 using PropertyChangedEventArgs = System.ComponentModel.PropertyChangedEventArgs;
@@ -61,14 +62,14 @@ namespace Privizo.ViewModel
 {
     public partial class MainWindowViewModel : BindableBase
     {
-        private Subject<bool> existsLicenseDB;
+        private Subject<bool> existsLicenseDB = new Subject<bool>();
 
         /// <summary>
         /// コンストラクタ
         /// </summary>
         public MainWindowViewModel()
         {
-            ConstructionManager.PropertyChanged += ConstructionManager_PropertyChanged;
+            App.RpConstructionManager.PropertyChanged += ConstructionManager_PropertyChanged;
             App.RpIsChanged.PropertyChanged += RpIsChanged_PropertyChanged;
             App.RpServerStatus.PropertyChanged += RpServerStatus_PropertyChanged;
             App.RpValidTemporaryTerm.PropertyChanged += RpValidTemporaryTerm_PropertyChanged;
@@ -144,6 +145,7 @@ namespace Privizo.ViewModel
             RcChangeUnitPriceKind = new ReactiveCommand().WithSubscribe(ChangeUnitPriceKind);
 
             RpIsBusy = new ReactivePropertySlim<bool>(false);
+            RpStackEditMode = new ReactivePropertySlim<StackEditMode>((StackEditMode)Settings.Default.StackEditMode);
 #if PRIVIZO_REVIEW_SCOPE
             var obsStackEditMode = (from stackIdEntities in CoreContext.Construction.StackId.ExpenseStackIdElementSelectedStore.LastValueChangedByOperationAsObservable
                                     select
@@ -286,7 +288,7 @@ namespace Privizo.ViewModel
         /// </summary>
         public ReactivePropertySlim<bool> RpIsExistBackUp { get; private set; } = new ReactivePropertySlim<bool>();
 
-        public StackSearchPanelViewModel StackSearchPanel { get; } = new StackSearchPanelViewModel();
+        public StackSearchPanelViewModel StackSearchPanel { get; } = ServiceLocator.Current.GetInstance<StackSearchPanelViewModel>();
         public ReactivePropertySlim<bool> RpIsBusy { get; }
         public ReactivePropertySlim<StackEditMode> RpStackEditMode { get; }
         #endregion
@@ -996,7 +998,7 @@ namespace Privizo.ViewModel
             if (!DocumentManager.ExistsAnyDocument())
                 return;
 
-            var stackSetting = ServiceLocator.GetInstance<StackSettingView>();
+            var stackSetting = ServiceLocator.Current.GetInstance<StackSettingView>();
             stackSetting.Owner = App.PrivizoMainWindow;
             stackSetting.ShowDialog();
         }
@@ -1129,7 +1131,7 @@ namespace Privizo.ViewModel
         /// </summary>
         private async Task UploadFile()
         {
-            var view = ServiceLocator.GetInstance<FileUploadView>();
+            var view = ServiceLocator.Current.GetInstance<FileUploadView>();
             view.Owner = Application.Current.MainWindow;
             view.ShowDialog();
         }

@@ -77,10 +77,42 @@ namespace Privizo.Pages.Start.ViewModel
         IRegionManager RegionManager { get; }
         public Privizo.Files.PrivizoFileMigration FileMigration { get; }
 
+        Microsoft.Practices.ServiceLocation.IServiceLocator ServiceLocator { get; }
+
         [Obsolete("デザイン用")]
         public StartViewModel()
         {
             this.RpIsBusy.Value = false;
+        }
+
+        public StartViewModel(NLog.ILogger logger, IRegionManager regionManager, Privizo.Files.PrivizoFileMigration fileMigration, Microsoft.Practices.ServiceLocation.IServiceLocator serviceLocator)
+        {
+            this.Logger = logger;
+            this.RegionManager = regionManager;
+            this.FileMigration = fileMigration;
+            this.ServiceLocator = serviceLocator;
+
+            this.RcCreateNewFile = new ReactiveCommand().WithSubscribe(this.CreateNewFile);
+            this.RcOpenFile = new ReactiveCommand().WithSubscribe(this.OpenFile);
+            this.RcReadPDFFile = new ReactiveCommand().WithSubscribe(this.ReadPDFFile);
+            this.RcRemoteSupport = new ReactiveCommand().WithSubscribe(this.RemoteSupport);
+            this.RcOldDataDownload = new ReactiveCommand().WithSubscribe(this.OldDataDownload);
+            this.RcAutoDownloadSetting = new ReactiveCommand().WithSubscribe(this.AutoDownloadSetting);
+            this.RcReadBackup = new ReactiveCommand().WithSubscribe(this.ReadBackup);
+            this.RcNavigateLicenseList = new ReactiveCommand().WithSubscribe(this.NavigateLicenseList);
+            this.RcOpenRecentFile = new ReactiveCommand<RecentFileListViewItemViewModel>().WithSubscribe(this.OpenRecentFile);
+            this.RcUploadFile = new ReactiveCommand<RecentFileListViewItemViewModel>().WithSubscribe(this.UploadFile);
+            this.RcRemoveRecentFile = new ReactiveCommand<RecentFileListViewItemViewModel>().WithSubscribe(this.RemoveRecentFile);
+            this.RcCopyRecentFilePath = new ReactiveCommand<RecentFileListViewItemViewModel>().WithSubscribe(this.CopyRecentFilePath);
+
+            this.SetRecentFileListView();
+            this.SetNotificationListView();
+            this.RpIsExistBackUp.Value = BackupFile.GetAllBackupInfo().Any();
+            this.RpUpdateRequiredDataCount.Value = App.UpdateRequiredDatas.Count;
+
+            Privizo.Files.BackupFile.IsBusyStateChanged += this.BackupFile_IsBusyStateChanged;
+            App.UpdateRequiredDatas.CollectionChanged += this.UpdateRequiredDatas_CollectionChanged;
+            App.PrivizoMainWindowViewModel.RpStartViewVisibility.PropertyChanged += this.RpStartViewVisibility_PropertyChanged;
         }
 
         /// <summary>
