@@ -8,8 +8,11 @@
  */
 using Prism.Mvvm;
 using Privizo.Common.Serializers.Json;
+using Privizo.Pages.Start.ViewModel;
 using Privizo.Properties;
 using Privizo.SQLite.Configurations;
+using Privizo.Updater;
+using Reactive.Bindings;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -88,6 +91,99 @@ namespace Privizo.Function.DataDownload.ViewModel
         public Reactive.Bindings.ReactiveProperty<int> ProgressValue { get; }
 
         public Reactive.Bindings.ReactiveProperty<bool> IsOldConditionVisible { get; }
+
+        /// <summary>
+        /// Builds the 14 download items, each running its updaters through config, and the
+        /// commands. Conditions are read from the server by LoadConditionCommand; the saved
+        /// selection is then applied to them.
+        /// </summary>
+        public DataDownloadViewModel(UpdaterConfiguration config, LicenseManager licenseManager)
+        {
+            IsBusy = new Reactive.Bindings.ReactiveProperty<bool>(false);
+            Messages = new ObservableCollection<MigrateMessage>();
+            // Messages are added from the worker task of Execute.
+            System.Windows.Data.BindingOperations.EnableCollectionSynchronization(Messages, new object());
+            ProcessTime = new Reactive.Bindings.ReactiveProperty<TimeSpan>();
+            SelectedTabIndex = new Reactive.Bindings.ReactiveProperty<int>((int)TabIndex.Condition);
+            ProgressMaxValue = new Reactive.Bindings.ReactiveProperty<int>();
+            ProgressValue = new Reactive.Bindings.ReactiveProperty<int>();
+            IsOldConditionVisible = new Reactive.Bindings.ReactiveProperty<bool>(false, Reactive.Bindings.ReactivePropertyMode.DistinctUntilChanged);
+            IsOldConditionVisible.Subscribe(IsOldConditionVisibleChanged);
+
+            ExecuteItems = new ObservableCollection<ExecuteItemViewModel>
+            {
+                new BasicUnitPriceExecuteItemViewModel(),
+                new ConstructionPackageExecuteItemViewModel(),
+                new YardstickExecuteItemViewModel(),
+                new MachineOperationExecuteItemViewModel(),
+                new MachineLossExecuteItemViewModel(),
+                new CorrectionExecuteItemViewModel(),
+                new SiteClosingCorrectionExecuteItemViewModel(),
+                new ExpenseKindExecuteItemViewModel(),
+                new ExpenseKindAggregateExecuteItemViewModel(),
+                new StackAreaExecuteItemViewModel(),
+                new PriceTableExecuteItemViewModel(),
+                new UnitPriceKindExecuteItemViewModel(),
+                new ReportExecuteItemViewModel(),
+                new NoConditionExecuteItemViewModel(licenseManager),
+            };
+            foreach (var item in ExecuteItems)
+            {
+                item.Config = config;
+                item.IsSelected.Subscribe(IsSelectedChanged);
+                if (item is ConditionExecuteItemViewModel conditionItem)
+                {
+                    conditionItem.ToggleConditionSelectedCommand.Subscribe(selected =>
+                    {
+                        using (new SaveBlocker(this))
+                        {
+                            foreach (var cond in conditionItem.Conditions)
+                            {
+                                cond.IsSelected.Value = selected;
+                            }
+                            SaveModelState();
+                        }
+                    });
+                }
+            }
+
+            var isIdle = IsBusy.Select(x => !x);
+            ExecuteCommand = isIdle.ToAsyncReactiveCommand().WithSubscribe(Execute);
+            CancelCommand = IsBusy.ToReactiveCommand().WithSubscribe(Cancel);
+            OpenExplorerCommand = new Reactive.Bindings.ReactiveCommand().WithSubscribe(OpenExplorer);
+            LoadConditionCommand = isIdle.ToAsyncReactiveCommand().WithSubscribe(LoadCondition);
+            LoadModelStateCommand = new Reactive.Bindings.ReactiveCommand().WithSubscribe(LoadModelState);
+            ToggleAllExecuteItemSelectedCommand = new Reactive.Bindings.ReactiveCommand<bool>().WithSubscribe(ToggleAllExecuteItemSelected);
+            ToggleAllConditionSelectedCommand = new Reactive.Bindings.ReactiveCommand<bool>().WithSubscribe(ToggleAllConditionSelected);
+        }
+
+        /// <summary>
+        /// Reads every item's conditions from the server, applies the saved selection and the
+        /// old-condition filter, and saves once at the end.
+        /// </summary>
+        private async Task LoadCondition()
+        {
+            using (new SaveBlocker(this))
+            {
+                try
+                {
+                    foreach (var item in ExecuteItems.OfType<ConditionExecuteItemViewModel>())
+                    {
+                        await item.LoadCondition();
+                        foreach (var cond in item.Conditions)
+                        {
+                            cond.IsSelected.Subscribe(IsSelectedChanged);
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    AddErrorMessage($"条件の取得でエラーが発生しました。{ex.Message}");
+                }
+                LoadModelState();
+                IsOldConditionVisibleChanged(IsOldConditionVisible.Value);
+            }
+        }
 
         /// <summary>
         /// Sets every item inside a SaveBlocker, so per-item changes do not each write settings,
