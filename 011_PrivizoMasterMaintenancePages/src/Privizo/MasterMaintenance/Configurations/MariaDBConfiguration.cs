@@ -3,7 +3,7 @@ using System.Configuration;
 namespace Privizo.MasterMaintenance.Configurations
 {
     /// <summary>
-    /// MariaDBの接続設定（app.config の connectionStrings "MariaDB"）
+    /// MariaDBの接続設定（app.config の connectionStrings "MariaDB" と appSettings "ProductionServer"）
     /// </summary>
     public class MariaDBConfiguration
     {
@@ -12,6 +12,7 @@ namespace Privizo.MasterMaintenance.Configurations
         private MariaDBConfiguration()
         {
             ConnectionString = ConfigurationManager.ConnectionStrings["MariaDB"]?.ConnectionString;
+            ProductionServer = ConfigurationManager.AppSettings["ProductionServer"];
         }
 
         public static MariaDBConfiguration GetInstance() => instance;
@@ -20,5 +21,10 @@ namespace Privizo.MasterMaintenance.Configurations
         /// 接続文字列
         /// </summary>
         public string ConnectionString { get; }
+
+        /// <summary>
+        /// 本番環境のDBサーバー（app.config の appSettings "ProductionServer"。接続文字列のほかの値は共通）
+        /// </summary>
+        public string ProductionServer { get; }
     }
 }

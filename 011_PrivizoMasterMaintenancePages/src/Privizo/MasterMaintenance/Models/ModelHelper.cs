@@ -20,6 +20,17 @@ namespace Privizo.MasterMaintenance.Models
         }
 
         /// <summary>
+        /// 接続先サーバーだけを替えて接続を開きます。
+        /// </summary>
+        public static MySqlConnection Open(string server)
+        {
+            var builder = new MySqlConnectionStringBuilder(MariaDBConfiguration.GetInstance().ConnectionString) { Server = server };
+            var connection = new MySqlConnection(builder.ConnectionString);
+            connection.Open();
+            return connection;
+        }
+
+        /// <summary>
         /// 読み込み処理を実行します。
         /// </summary>
         public static T Read<T>(Func<MySqlConnection, T> func)
