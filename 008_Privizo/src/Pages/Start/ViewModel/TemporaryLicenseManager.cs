@@ -10,6 +10,7 @@ using Privizo.SQLite.DBFiles;
 using Privizo.Types;
 using Microsoft.Practices.Unity;
 using NLog;
+using Privizo.TemporaryLicense;
 using Privizo.TemporaryLicense.Databases;
 using Privizo.TemporaryLicense.Models;
 using System;

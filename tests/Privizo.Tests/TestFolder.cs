@@ -1,0 +1,53 @@
+using System;
+using System.Data.SQLite;
+using System.IO;
+using Privizo.SQLite.Configurations;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Privizo.Tests
+{
+    /// <summary>
+    /// The folders the App.config names, emptied before each test; SQLite files are written there
+    /// with plain SQL.
+    /// </summary>
+    internal static class TestFolder
+    {
+        public static void Reset()
+        {
+            Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+            SQLiteConnection.ClearAllPools();
+            if (Directory.Exists("ClientTestData"))
+            {
+                Directory.Delete("ClientTestData", true);
+            }
+            Directory.CreateDirectory(SQLiteConfiguration.InitialDirectory);
+            Directory.CreateDirectory(SQLiteConfiguration.InitialUserDirectory);
+        }
+
+        public static void Execute(string path, string sql)
+        {
+            using (var connection = new SQLiteConnection(new SQLiteConnectionStringBuilder { DataSource = path }.ToString()))
+            {
+                connection.Open();
+                using (var command = new SQLiteCommand(sql, connection))
+                {
+                    command.ExecuteNonQuery();
+                }
+            }
+        }
+
+        public static object Scalar(string path, string sql)
+        {
+            using (var connection = new SQLiteConnection(new SQLiteConnectionStringBuilder { DataSource = path }.ToString()))
+            {
+                connection.Open();
+                using (var command = new SQLiteCommand(sql, connection))
+                {
+                    return command.ExecuteScalar();
+                }
+            }
+        }
+    }
+}
