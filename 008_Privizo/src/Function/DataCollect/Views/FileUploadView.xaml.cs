@@ -15,6 +15,8 @@ namespace Privizo.Function.DataCollect.Views
         public FileUploadView ()
         {
             InitializeComponent();
+            // The view model asks for the window to close through CloseWindowRequest.
+            DataContextChanged += (sender, e) => ViewModel.CloseWindowRequest.Raised += (s, args) => Close();
         }
 
         /// <summary>
