@@ -38,6 +38,7 @@ namespace Privizo.Updater
 
         private static readonly IMapper mapper = new MapperConfiguration(cfg =>
         {
+            cfg.CreateMap<short, Types.BasicUnitPriceType>().ConvertUsing(type => (Types.BasicUnitPriceType)type);
             cfg.CreateMap<BasicUnitPriceAggregateEntity, BasicUnitPriceAggregateDBEntity>();
             cfg.CreateMap<OriginalBasicUnitPriceToAggregateEntity, OriginalBasicUnitPriceToAggregateDBEntity>();
         }).CreateMapper();

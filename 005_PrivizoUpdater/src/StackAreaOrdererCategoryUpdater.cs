@@ -5,7 +5,6 @@
  * an open connection and transaction. A null response leaves the file unchanged.
  */
 using AutoMapper;
-using Privizo.SQLite.BaseDao.Configurations;
 using Privizo.SQLite.DBEntities;
 using Privizo.SQLite.DBFiles;
 using Privizo.SQLite.Dao;

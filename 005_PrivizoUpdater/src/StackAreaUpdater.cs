@@ -5,7 +5,6 @@
  * the caller's connection and transaction.
  */
 using AutoMapper;
-using Privizo.SQLite.BaseDao.Configurations;
 using Privizo.SQLite.DBEntities;
 using Privizo.SQLite.DBFiles;
 using Privizo.SQLite.Dao;

@@ -4,7 +4,6 @@
  * writes to the same file, whatever the period.
  */
 using AutoMapper;
-using Privizo.SQLite.BaseDao.Configurations;
 using Privizo.SQLite.DBEntities;
 using Privizo.SQLite.DBFiles;
 using Privizo.SQLite.Dao;

@@ -8,7 +8,6 @@
  */
 using AutoMapper;
 using Privizo.SQLite.Configurations;
-using Privizo.SQLite.BaseDao.Configurations;
 using Privizo.SQLite.DBEntities;
 using Privizo.SQLite.DBFiles;
 using Privizo.SQLite.Dao;

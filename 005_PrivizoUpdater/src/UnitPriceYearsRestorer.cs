@@ -4,7 +4,6 @@
  * is DELETE, it looks for the backup file; if the file exists, it upserts every backup row and
  * deletes the file. The work runs on a thread-pool thread through Task.Run.
  */
-using Privizo.SQLite.BaseDao.Configurations;
 using Privizo.SQLite.DBEntities;
 using Privizo.SQLite.DBFiles;
 using Privizo.SQLite.Dao;

@@ -32,22 +32,41 @@ namespace Privizo.WebApi
             ["CorrectionRoundSetting"] = "M_CorrectionRoundSettings",
             ["CorrectionSelectionValue"] = "M_CorrectionSelectionValues",
             ["CorrectionTableSelectionValue"] = "M_CorrectionTableSelectionValues",
-            ["PriceTableHierarchy"] = "M_PriceTableHierarchies",
+            ["BasicUnitPriceRoundSetting"] = "M_BasicUnitPriceRoundSettings",
         };
 
         private static readonly Assembly mariaDB = typeof(BaseDao).Assembly;
 
         private static readonly IMapper mapper = new MapperConfiguration(cfg =>
         {
+            var enumMaps = new HashSet<(Type, Type)>();
             foreach (var type in typeof(CommonColumnEntity).Assembly.GetTypes().Where(t => t.IsClass && t.Name.EndsWith("Entity")))
             {
                 var dbType = DBEntityType(type);
-                if (dbType != null)
+                if (dbType == null)
                 {
-                    cfg.CreateMap(dbType, type);
+                    continue;
+                }
+                cfg.CreateMap(dbType, type);
+                // A number column read into an enum of Privizo.Types.
+                foreach (var property in type.GetProperties().Where(p => p.PropertyType.IsEnum))
+                {
+                    var source = dbType.GetProperty(property.Name)?.PropertyType;
+                    if (source != null && source.IsPrimitive && enumMaps.Add((source, property.PropertyType)))
+                    {
+                        cfg.CreateMap(source, property.PropertyType).ConvertUsing(typeof(EnumConverter<,>).MakeGenericType(source, property.PropertyType));
+                    }
                 }
             }
         }).CreateMapper();
+
+        private sealed class EnumConverter<TSource, TEnum> : ITypeConverter<TSource, TEnum>
+        {
+            public TEnum Convert(TSource source, TEnum destination, ResolutionContext context)
+            {
+                return (TEnum)Enum.ToObject(typeof(TEnum), source);
+            }
+        }
 
         private readonly string connectionString;
 

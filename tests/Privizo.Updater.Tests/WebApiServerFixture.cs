@@ -1,0 +1,42 @@
+/*
+ * Starts the web API stand-in from its own settings (Privizo.WebApi.exe.config: WebApi:Port and
+ * MariaDB:ConnectionString) for the tests, which reach it through the WebApi:RootUrl setting.
+ */
+using MySql.Data.MySqlClient;
+using Privizo.WebApi;
+using System;
+using System.Configuration;
+using Xunit;
+
+namespace Privizo.Updater.Tests
+{
+    [CollectionDefinition(Name)]
+    public sealed class WebApiServerFixture : IDisposable, ICollectionFixture<WebApiServerFixture>
+    {
+        public const string Name = "web API stand-in";
+
+        public WebApiServerFixture()
+        {
+            var settings = ConfigurationManager.OpenExeConfiguration(typeof(WebApiServer).Assembly.Location).AppSettings.Settings;
+            ConnectionString = settings["MariaDB:ConnectionString"].Value;
+            Server = new WebApiServer(int.Parse(settings["WebApi:Port"].Value), ConnectionString);
+            Server.Start();
+        }
+
+        public string ConnectionString { get; }
+
+        public WebApiServer Server { get; }
+
+        public MySqlConnection OpenMasterDatabase()
+        {
+            var connection = new MySqlConnection(ConnectionString);
+            connection.Open();
+            return connection;
+        }
+
+        public void Dispose()
+        {
+            Server.Dispose();
+        }
+    }
+}
