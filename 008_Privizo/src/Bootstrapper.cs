@@ -114,7 +114,7 @@ namespace Privizo
             ViewModelLocationProvider.Register<ExpenseKindSettingPanelView, ExpenseKindSettingPanelViewModel>();
             ViewModelLocationProvider.Register<StackSettingView, StackSettingViewModel>();
             ViewModelLocationProvider.Register<SimulationPanelView, SimulationPanelViewModel>();
-            ViewModelLocationProvider.Register<FileUploadViewModel, FileUploadViewModel>();
+            ViewModelLocationProvider.Register<FileUploadView, FileUploadViewModel>();
             ViewModelLocationProvider.Register<StackSearchPanelView, StackSearchPanelViewModel>();
             ViewModelLocationProvider.Register<ReportExpenseDetailsView, ReportExpenseDetailsViewModel>();
             ViewModelLocationProvider.Register<DataDownloadView, DataDownloadViewModel>();

@@ -619,7 +619,7 @@ namespace Privizo.ViewModel
 
         private void CloseConstruction()
         {
-            RecentFile.Save(App.RpConstructionManager.Value.Construction.Expense, isConstructionClosed: true);
+            RecentFile.Save(App.RpConstructionManager.Value.Construction.Expense, isClosing: true);
 
             App.RpConstructionManager.Value?.Construction?.BasicUnitPriceAccessor.Reset();
             App.RpConstructionManager.Value?.Construction?.PriceTableAccessor.Reset();
@@ -633,7 +633,7 @@ namespace Privizo.ViewModel
 
 
             if (App.RpIsChanged.Value)
-                BackupFile.Save();
+                BackupFile.Save(true);
 
             App.IsBackupMessage = false;
 

@@ -369,8 +369,8 @@ namespace Privizo.Pages.Start.ViewModel
             var (logFilePath, backupInfo) = BackupFile.GetUnexpectedBackupInfo();
             if (backupInfo is not null)
             {
-                // The backup is recorded with isCrash before the user answers, so it is saved even
-                // when restore is declined.
+                // The backup is recorded as ended before the user answers, so it is not offered
+                // again even when restore is declined.
                 BackupFile.SaveBackupInfo
                 (
                     backupInfo.FilePath,
@@ -378,7 +378,7 @@ namespace Privizo.Pages.Start.ViewModel
                     backupInfo.BackupReason,
                     logFilePath,
                     backupInfo.ConstructionName,
-                    isCrash: true
+                    isEndSave: true
                 );
 
                 if ( MessageBox.Show
