@@ -12,6 +12,7 @@ using Privizo.Function.HasuuSettei.Model;
 using Privizo.Function.HasuuSettei.View;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 
@@ -52,6 +53,34 @@ namespace Privizo.Function.HasuuSettei.ViewModel
         }
 
         #endregion
+
+        /// <summary>
+        /// Builds the tree of sections from the open estimate: one node per yardstick and machine
+        /// operation price-table type it has round settings for, and one node for each other
+        /// section.
+        /// </summary>
+        public HasuuSetteiViewModel()
+        {
+            RcRemoveIndividualSettingsButton = new ReactiveCommand().WithSubscribe(OnRemoveIndividualSettingsButton);
+            RcOKButton = new ReactiveCommand().WithSubscribe(OnOKButton);
+            RcCancelButton = new ReactiveCommand().WithSubscribe(OnCancelButton);
+            RpSelectTreeItem = new ReactiveProperty<HasuuBunruiNode>();
+            RpSelectTreeItem.PropertyChanged += SetteiBunruiTreeNode_PropertyChanged;
+
+            var roundSetting = App.RpConstructionManager.Value.Construction.RoundSetting;
+            SetteiBunruiTreeNodeList = new List<HasuuBunruiNode>
+            {
+                new HasuuBunruiNode("内訳", HasuuSetteiViewType.Uchiwake),
+                new HasuuBunruiNode("歩掛", HasuuSetteiViewType.Bugakari,
+                    roundSetting.Yardsticks.Select(x => new HasuuBunruiNode(HasuuSetteiViewType.Bugakari, x.PriceTableType)).ToList()),
+                new HasuuBunruiNode("機械運転", HasuuSetteiViewType.Kikai,
+                    roundSetting.MachineOperations.Select(x => new HasuuBunruiNode(HasuuSetteiViewType.Kikai, x.PriceTableType)).ToList()),
+                new HasuuBunruiNode("施工パッケージ", HasuuSetteiViewType.Sekopa),
+                new HasuuBunruiNode("市場単価", HasuuSetteiViewType.MarketUnitPrice),
+                new HasuuBunruiNode("単価補正", HasuuSetteiViewType.UnitPriceCorrection),
+                new HasuuBunruiNode("その他", HasuuSetteiViewType.Sonota),
+            };
+        }
 
         #region // アクション
 
