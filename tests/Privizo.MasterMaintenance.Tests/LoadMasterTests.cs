@@ -49,6 +49,27 @@ namespace Privizo.MasterMaintenance.Tests
                 "SELECT COUNT(*) FROM M_CorrectionCodes MC JOIN M_CorrectionTargetBasicUnitPriceTypes T ON T.CorrectionCode = MC.CorrectionCode WHERE MC.CorrectionCode = 'CR001' AND MC.PriorityOrder = 3"),
             ["SiteClosingCorrectionAccomplishCodeExcel"] = (path => new LoadSiteClosingCorrectionAccomplishCodeModel(path, new SiteClosingCorrectionAccomplishCodeExcelVersion(), User).LoadSiteClosingCorrectionAccomplishCodes(),
                 "SELECT COUNT(*) FROM M_SiteClosingCorrectionAccomplishCodes WHERE AccomplishCode = 'AC01' AND AccomplishName = '4週8休'"),
+            ["PriceTableOrdererCategoryExcel"] = (path => new PriceTableOrdererCategoryModel().Load(Year, Month, Revision, path, new PriceTableOrdererCategoryExcelVersion(), User, Now),
+                "SELECT (SELECT COUNT(*) FROM M_PriceTableOrdererCategories WHERE PriceTableYear = '2098' AND PriceTableOrdererCategoryCode = 'PO01') * (SELECT COUNT(*) FROM M_YardstickOrdererCategories WHERE YardstickYear = '2098' AND YardstickOrdererCategoryCode = 'PO01')"),
+            ["PriceTableStandardCategoryExcel"] = (path => new PriceTableStandardCategoryModel().Load(Year, Month, Revision, "PO01", path, new PriceTableStandardCategoryExcelVersion(), User, Now),
+                "SELECT COUNT(*) FROM M_ConstructionPackageStandardCategories WHERE ConstructionPackageYear = '2098' AND ConstructionPackageOrdererCategoryCode = 'PO01' AND ConstructionPackageStandardCategoryCode = 'PS01'"),
+            ["PriceTableHierarchyExcel"] = (path => new PriceTableHierarchyModel().Load(Year, Month, Revision, "PO01", "PS01", path, new PriceTableHierarchyExcelVersion(), User, Now),
+                "SELECT COUNT(*) FROM M_PriceTableHierarchies C JOIN M_PriceTableHierarchies P ON P.Node = C.ParentNode AND P.PriceTableYear = C.PriceTableYear AND P.PriceTableStandardCategoryCode = C.PriceTableStandardCategoryCode WHERE C.PriceTableYear = '2098' AND C.PriceTableCode = 'CP01' AND P.CategoryName = '土工'"),
+            ["ExpenseKindHierarchyExcel"] = (path => new LoadExpenseKindHierarchyModel().Load(Year, Month, Revision, "EC01", path, new ExpenseKindHierarchyExcelVersion(), User, Now),
+                "SELECT COUNT(*) FROM M_ExpenseKindHierarchies WHERE ExpenseKindYear = '2098' AND ExpenseKindCategoryCode = 'EC01' AND ExpenseKindCode = 'E001'"),
+            ["BasicUnitPriceHierarchyExcel"] = (path =>
+                {
+                    var model = new LoadBasicUnitPriceHierarchyModel(Year, Month, Revision, "BC01", path, new BasicUnitPriceHierarchyExcelVersion(), User, Now);
+                    model.ReadExcel(System.Threading.CancellationToken.None).Wait();
+                    model.Load(System.Threading.CancellationToken.None).Wait();
+                },
+                "SELECT COUNT(*) FROM M_BasicUnitPriceHierarchies WHERE BasicUnitPriceYear = '2098' AND BasicUnitPriceCategoryCode = 'BC01' AND BasicUnitPriceCode = 'B001'"),
+            ["StackAreaExcel"] = (path => new LoadStackAreaModel(Year, Month, Revision, "SO01", path, new StackAreaExcelVersion(), User).Execute(),
+                "SELECT COUNT(*) FROM M_StackAreas A JOIN M_StackAreaHierarchies H ON H.StackAreaCode = A.StackAreaCode AND H.StackAreaYear = A.StackAreaYear WHERE A.StackAreaYear = '2098' AND A.StackAreaCode = 'SA01' AND A.StackAreaName = '本工事'"),
+            ["UnitPriceDistrictExcel"] = (path => new LoadUnitPriceDistrictModel().Load(path, new UnitPriceDistrictExcelVersion(), User, Now),
+                "SELECT COUNT(*) FROM M_UnitPriceDistricts D JOIN C_OrderersToUnitPriceDistricts C ON C.UnitPriceDistrictCode = D.UnitPriceDistrictCode WHERE D.UnitPriceDistrictCode = 'UD01' AND C.OrdererCode = 'OR01'"),
+            ["SiteClosingCorrectionOrdererCategoryExcel"] = (path => new LoadSiteClosingCorrectionOrdererCategoryModel(Year, Month, Revision, path, new SiteClosingCorrectionOrdererCategoryExcelVersion(), User, Now).Execute(),
+                "SELECT COUNT(*) FROM M_SiteClosingCorrectionOrdererCategories WHERE SiteClosingCorrectionYear = '2098' AND SiteClosingCorrectionOrdererCategoryCode = 'SC01' AND EstimateAreaEnabled = 1"),
         };
 
         public static IEnumerable<object[]> KindNames => Kinds.Keys.Select(k => new object[] { k });

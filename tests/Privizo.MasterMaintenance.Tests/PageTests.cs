@@ -112,5 +112,22 @@ namespace Privizo.MasterMaintenance.Tests
             Assert.Contains("PK-T2", unregistered);
             Assert.DoesNotContain("PK-T1", unregistered);
         }
+
+        [Fact]
+        public void RaisedDataVersionIsWrittenAndShownOnTheVersionPage()
+        {
+            Db.Execute("DELETE FROM M_Versions WHERE FileName IN ('PrivizoData', 'PrivizoNotification')");
+            Db.Execute("INSERT INTO M_Versions VALUES ('PrivizoData', 41, 1, 1, NOW()), ('PrivizoNotification', 7, 1, 1, NOW())");
+            var page = Page.Create("UpdateVersion", new RegionManager());
+            var staging = Page.Get<ReactivePropertySlim<long>>(page, "StagingDataVersion");
+            Assert.Equal(41, staging.Value);
+
+            // What UpdateDataVersion writes once confirmed: the staging version plus one.
+            new VersionModel().Update(new MariaDB.DBEntities.VersionDBEntity { FileName = "PrivizoData", Version = staging.Value + 1, Enabled = true, UpdateUserCode = User, UpdateTimestamp = DateTime.Now });
+            Page.Call(page, "GetVersions");
+
+            Assert.Equal(42, staging.Value);
+            Assert.Equal(7, Page.Get<ReactivePropertySlim<long>>(page, "StagingNotificationVersion").Value);
+        }
     }
 }

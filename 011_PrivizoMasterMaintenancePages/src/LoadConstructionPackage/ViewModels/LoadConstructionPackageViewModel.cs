@@ -487,7 +487,7 @@ namespace Privizo.MasterMaintenance.Pages.LoadConstructionPackage.ViewModels
                 message.ShowDialog();
 
                 // いいえ
-                if (message.MessageBoxResult == MessageBoxResult.No)
+                if (message.MessageBoxResult != MessageBoxResult.Yes)
                 {
                     // 処理を終了する
                     return;

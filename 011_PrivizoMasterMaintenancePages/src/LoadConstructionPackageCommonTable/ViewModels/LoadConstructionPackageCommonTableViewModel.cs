@@ -310,7 +310,7 @@ namespace Privizo.MasterMaintenance.Pages.LoadConstructionPackageCommonTable.Vie
                     + "コピー元       " + this.CopyData.ConstructionPackageStandardCategoryDisplayKeyValue + "\n" +
                      "貼り付け先  " + this.SelectedConstructionPackageStandardCategory.Value.DisplayKeyValue);
                 m.ShowDialog();
-                if (m.MessageBoxResult == System.Windows.MessageBoxResult.No)
+                if (m.MessageBoxResult != System.Windows.MessageBoxResult.Yes)
                 {
                     return;
                 }

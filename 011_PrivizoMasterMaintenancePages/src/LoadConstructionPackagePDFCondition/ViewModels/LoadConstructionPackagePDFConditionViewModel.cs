@@ -114,7 +114,7 @@ namespace Privizo.MasterMaintenance.Pages.LoadConstructionPackagePDFCondition.Vi
                     "\n貼り付け先  " + SelectedStandardCategory.Value.DisplayKeyValue);
                 confirmMessageBox.ShowDialog();
 
-                if (confirmMessageBox.MessageBoxResult == System.Windows.MessageBoxResult.No)
+                if (confirmMessageBox.MessageBoxResult != System.Windows.MessageBoxResult.Yes)
                     return;
             }
 

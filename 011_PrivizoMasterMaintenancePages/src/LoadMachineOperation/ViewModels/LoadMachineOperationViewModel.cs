@@ -321,7 +321,7 @@ namespace Privizo.MasterMaintenance.Pages.LoadMachineOperation.ViewModels
                     ;
                 var yesNoMboxView = new YesNoMessageBoxView("Privizo", msg);
                 yesNoMboxView.ShowDialog();
-                if (yesNoMboxView.MessageBoxResult == MessageBoxResult.No) return;
+                if (yesNoMboxView.MessageBoxResult != MessageBoxResult.Yes) return;
             }
 
             try

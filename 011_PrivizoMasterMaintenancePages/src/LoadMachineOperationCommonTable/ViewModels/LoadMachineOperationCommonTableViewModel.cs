@@ -369,7 +369,7 @@ namespace Privizo.MasterMaintenance.Pages.LoadMachineOperationCommonTable.ViewMo
 			{
 				YesNoMessageBoxView ynmessage = new YesNoMessageBoxView("Privizo", $"コピー元と貼り付け先で基準分類コードが異なります。本当に実行しますか？\n\nコピー元       {CopyData.MachineOperationStandardCategoryDisplayKeyValue}\n貼り付け先  {SelectedMachineOperationStandardCategory.Value.DisplayKeyValue}");
 				ynmessage.ShowDialog();
-				if (ynmessage.MessageBoxResult == MessageBoxResult.No)
+				if (ynmessage.MessageBoxResult != MessageBoxResult.Yes)
 				{
 					return;
 				}

@@ -75,7 +75,7 @@ namespace Privizo.MasterMaintenance.Pages.LoadMachineOperationPDFCondition.ViewM
             {
                 var messageBoxView = new YesNoMessageBoxView("Privizo", "コピー元と貼り付け先で基準分類コードが異なります。本当に実行しますか？" + "\n\n" + "コピー元       " + CopyData.StandardCategoryDisplayKeyValue + "\n" + "貼り付け先" + "  " + SelectedStandardCategory.Value.DisplayKeyValue);
                 messageBoxView.ShowDialog();
-                if (messageBoxView.MessageBoxResult == System.Windows.MessageBoxResult.No)
+                if (messageBoxView.MessageBoxResult != System.Windows.MessageBoxResult.Yes)
                 {
                     return;
                 }

@@ -429,7 +429,7 @@ namespace Privizo.MasterMaintenance.Pages.LoadYardstick.ViewModels
                     + "\n貼り付け先  " + SelectedYardstickStandardCategory.Value.DisplayKeyValue);
                 YesNoMessageBox.ShowDialog();
 
-                if (YesNoMessageBox.MessageBoxResult == System.Windows.MessageBoxResult.No)
+                if (YesNoMessageBox.MessageBoxResult != System.Windows.MessageBoxResult.Yes)
                 {
                     return;
                 }

@@ -343,7 +343,7 @@ namespace Privizo.MasterMaintenance.Pages.LoadYardstickCommonTable.ViewModels
             {
                 var yesNoMessageBoxView = new YesNoMessageBoxView("Privizo", $"コピー元と貼り付け先で基準分類コードが異なります。本当に実行しますか？\n\nコピー元       {this.CopyData.YardstickStandardCategoryDisplayKeyValue}\n貼り付け先  {this.SelectedYardstickStandardCategory.Value.DisplayKeyValue}");
                 yesNoMessageBoxView.ShowDialog();
-                if (yesNoMessageBoxView.MessageBoxResult == MessageBoxResult.No)
+                if (yesNoMessageBoxView.MessageBoxResult != MessageBoxResult.Yes)
                 {
                     return;
                 }

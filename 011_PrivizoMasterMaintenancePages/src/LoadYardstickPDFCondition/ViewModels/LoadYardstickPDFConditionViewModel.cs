@@ -78,7 +78,7 @@ namespace Privizo.MasterMaintenance.Pages.LoadYardstickPDFCondition.ViewModels
                     $"貼り付け先  {this.SelectedStandardCategory.Value.DisplayKeyValue}");
 
                 messageBox.ShowDialog();
-                if (messageBox.MessageBoxResult == System.Windows.MessageBoxResult.No) return;
+                if (messageBox.MessageBoxResult != System.Windows.MessageBoxResult.Yes) return;
             }
 
             try

@@ -269,7 +269,7 @@ namespace Privizo.MasterMaintenance.Pages.UpdateVersion.ViewModels
             CopyConfirm.Value = null;
 
             Application.Current.MainWindow.Activate();
-            var msgbox = new MessageBoxView("Privizo", $"{resultMessage}\n経過時間は{span:mm}分です。");
+            var msgbox = new MessageBoxView("Privizo", $"{resultMessage}\n経過時間は{(int)span.TotalMinutes}分です。");
             msgbox.ShowDialog();
         }
     }

@@ -22,7 +22,7 @@ namespace Privizo.MasterMaintenance.Models
 
         public void Insert(string year, string month, short revision, int userCode, DateTime now)
         {
-            ModelHelper.Write((connection, transaction) => new PriceTableYearsDao(connection).Insert(new PriceTableYearsDBEntity
+            var entity = new PriceTableYearsDBEntity
             {
                 PriceTableYear = year,
                 PriceTableMonth = month,
@@ -30,12 +30,27 @@ namespace Privizo.MasterMaintenance.Models
                 Enabled = true,
                 UpdateUserCode = userCode,
                 UpdateTimestamp = now,
-            }));
+            };
+
+            // 代価表の年月は歩掛・機械運転・施工パッケージの年月でもある
+            ModelHelper.Write((connection, transaction) =>
+            {
+                new PriceTableYearsDao(connection).Insert(entity);
+                new YardstickYearsDao(connection).Insert(entity.ToYardstickYearsEntity());
+                new MachineOperationYearsDao(connection).Insert(entity.ToMachineOperationYearsEntity());
+                new ConstructionPackageYearsDao(connection).Insert(entity.ToConstructionPackageYearsEntity());
+            });
         }
 
         public void Delete(string year, string month, short revision)
         {
-            ModelHelper.Write((connection, transaction) => new PriceTableYearsDao(connection).Delete(year, month, revision));
+            ModelHelper.Write((connection, transaction) =>
+            {
+                new PriceTableYearsDao(connection).Delete(year, month, revision);
+                new YardstickYearsDao(connection).Delete(year, month, revision);
+                new MachineOperationYearsDao(connection).Delete(year, month, revision);
+                new ConstructionPackageYearsDao(connection).Delete(year, month, revision);
+            });
         }
     }
 }
