@@ -4,8 +4,9 @@
  * (<root>/<Area>/<Method>, GET with a query string, POST with a MessagePack map) in the same
  * MessagePack format (LZ4 block array; the resolvers of ContentConverterBase), with master data it
  * reads from the MariaDB master database (MasterReader). The reply type of a route is the return
- * type of the connection method of the same name. As a licence server stand-in, it refuses every
- * licence activation, start of use and deactivation.
+ * type of the connection method of the same name. The collected error logs and user files are kept
+ * in a folder. As a licence server stand-in, it refuses every licence activation, start of use and
+ * deactivation.
  */
 using MessagePack;
 using MessagePack.Resolvers;
@@ -17,6 +18,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Text;
 using System.Threading.Tasks;
 
@@ -30,9 +33,11 @@ namespace Privizo.WebApi
 
         private readonly HttpListener listener = new HttpListener();
         private readonly MasterReader reader;
+        private readonly string dataCollectDirectory;
 
-        public WebApiServer(int port, string connectionString)
+        public WebApiServer(int port, string connectionString, string dataCollectDirectory)
         {
+            this.dataCollectDirectory = dataCollectDirectory;
             this.RootUrl = "http://127.0.0.1:" + port + "/";
             this.listener.Prefixes.Add(this.RootUrl);
             this.reader = new MasterReader(connectionString);
@@ -74,6 +79,11 @@ namespace Privizo.WebApi
             try
             {
                 var route = context.Request.Url.AbsolutePath.Trim('/').Split('/');
+                if (route.Length > 1 && route[0] == "DataCollect" && route[1] == "UploadUserFile")
+                {
+                    this.SaveUpload(context.Request);
+                    return;
+                }
                 var keys = context.Request.HttpMethod == "POST" ? ReadBody(context.Request) : ReadQuery(context.Request.Url.Query);
                 var status = this.Answer(route[0], route.Length > 1 ? route[1] : "", keys, out var type, out var value);
                 response.StatusCode = (int)status;
@@ -113,6 +123,10 @@ namespace Privizo.WebApi
                     type = typeof(LicenseDistrictEntity);
                     value = this.reader.ReadLicenseDistrict(keys["productKey"]);
                     return value == null ? HttpStatusCode.NotFound : HttpStatusCode.OK;
+                case "DataCollect/InsertLog":
+                    Directory.CreateDirectory(this.dataCollectDirectory);
+                    File.AppendAllText(Path.Combine(this.dataCollectDirectory, keys["ProductKey"] + ".log"), keys["Log"] + Environment.NewLine);
+                    return HttpStatusCode.OK;
                 case "System/GetNow":
                     type = typeof(DateTime);
                     value = DateTime.Now;
@@ -131,6 +145,20 @@ namespace Privizo.WebApi
             type = call.ReturnType.GetGenericArguments()[0];
             value = this.reader.Read(area, type, keys);
             return HttpStatusCode.OK;
+        }
+
+        /// <summary>DataCollect/UploadUserFile: keeps the request (part "json") and the files of one upload in a folder of their own.</summary>
+        private void SaveUpload(HttpListenerRequest request)
+        {
+            var content = new StreamContent(request.InputStream);
+            content.Headers.ContentType = MediaTypeHeaderValue.Parse(request.ContentType);
+            var folder = Directory.CreateDirectory(Path.Combine(this.dataCollectDirectory, DateTime.Now.ToString("yyyyMMddHHmmssfff"))).FullName;
+            foreach (var part in content.ReadAsMultipartAsync().Result.Contents)
+            {
+                var disposition = part.Headers.ContentDisposition;
+                var name = Path.GetFileName((disposition.FileName ?? disposition.Name + ".json").Trim('"'));
+                File.WriteAllBytes(Path.Combine(folder, name), part.ReadAsByteArrayAsync().Result);
+            }
         }
 
         private static IDictionary<string, string> ReadQuery(string query)

@@ -116,7 +116,7 @@ namespace Privizo.Updater.Tests
         public async Task AServerErrorIsRetriedThenRolledBackAndTheHalfWrittenFileRemoved()
         {
             var broken = new MySqlConnectionStringBuilder(server.ConnectionString) { Password = "wrong" };
-            using (var failing = new WebApiServer(FreePort(), broken.ConnectionString))
+            using (var failing = new WebApiServer(FreePort(), broken.ConnectionString, root))
             {
                 failing.Start();
                 var updater = Create("MachineLossUpdater", Configuration(new WebClientFactory(failing.RootUrl)));

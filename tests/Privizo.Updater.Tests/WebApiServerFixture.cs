@@ -6,6 +6,7 @@ using MySql.Data.MySqlClient;
 using Privizo.WebApi;
 using System;
 using System.Configuration;
+using System.IO;
 using Xunit;
 
 namespace Privizo.Updater.Tests
@@ -19,7 +20,7 @@ namespace Privizo.Updater.Tests
         {
             var settings = ConfigurationManager.OpenExeConfiguration(typeof(WebApiServer).Assembly.Location).AppSettings.Settings;
             ConnectionString = settings["MariaDB:ConnectionString"].Value;
-            Server = new WebApiServer(int.Parse(settings["WebApi:Port"].Value), ConnectionString);
+            Server = new WebApiServer(int.Parse(settings["WebApi:Port"].Value), ConnectionString, Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()));
             Server.Start();
         }
 
