@@ -85,8 +85,8 @@ namespace Privizo
             Container.RegisterType<TemporaryLicenseManager>(lifeTimeFunc() //
                 ); // Usually you want a singleton instance, so registered with either an instance directly + singleton or container lifetime manager
 
-            Container.RegisterType<WebClientFactory>(lifeTimeFunc() //
-                );
+            // The parameterless constructor (root URL from WebApi:RootUrl); Unity would otherwise take the longest one.
+            Container.RegisterType<WebClientFactory>(lifeTimeFunc(), new InjectionConstructor());
 
             // Runs before the view model factory is set, so the screens can already be resolved by
             // name for region navigation.
