@@ -22,6 +22,7 @@ using static Privizo.Types.StatusType;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using Privizo.Common.Utility;
 
 namespace Privizo.Function.ConditionLink.ViewModel
 {

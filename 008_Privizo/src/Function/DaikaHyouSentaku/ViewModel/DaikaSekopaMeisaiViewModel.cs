@@ -20,6 +20,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
+using Privizo.Common.Utility;
 
 namespace Privizo.Function.DaikaHyouSentaku.ViewModel
 {

@@ -38,6 +38,7 @@ using Privizo.Model.Location.Utilities;
 using Privizo.Model.OriginalPriceTables;
 using Privizo.Model.RecentStackOrders;
 using Privizo.Types;
+using Privizo.Common.Utility;
 
 namespace Privizo.Function.DaikaHyouSentaku.ViewModel
 {

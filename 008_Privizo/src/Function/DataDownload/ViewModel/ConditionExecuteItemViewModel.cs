@@ -13,6 +13,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Data;
+using Privizo.Common.Utility;
 
 namespace Privizo.Function.DataDownload.ViewModel
 {

@@ -39,6 +39,7 @@ using System.Linq;
 using System.Threading;
 using XMLParserLibrary.Entities;
 using XMLParserLibrary.Interfaces;
+using Privizo.Common.Utility;
 namespace Privizo.Function.NewCreatePDFExcel.Model
 {
     /// <summary>

@@ -23,6 +23,7 @@ using Privizo.Pages.Start.ViewModel;
 using System.Threading;
 using Privizo.Model.Corrections.Utilities;
 using Privizo.Model.Location.Utilities;
+using Privizo.Common.Utility;
 
 namespace Privizo.Function.NewCreatePDFExcel.Model
 {

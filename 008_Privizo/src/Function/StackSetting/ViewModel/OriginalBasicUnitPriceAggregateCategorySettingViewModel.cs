@@ -23,6 +23,7 @@ using Privizo.SQLite.DBEntities;
 using Privizo.SQLite.DBLibraries;
 using Privizo.Types;
 using Privizo.Model.OriginalBasicUnitPrice;
+using Privizo.Common.Utility;
 
 namespace Privizo.Function.StackSetting.ViewModel
 {

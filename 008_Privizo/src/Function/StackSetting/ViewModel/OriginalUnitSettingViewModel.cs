@@ -14,6 +14,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
+using Privizo.Common.Utility;
 
 namespace Privizo.Function.StackSetting.ViewModel
 {

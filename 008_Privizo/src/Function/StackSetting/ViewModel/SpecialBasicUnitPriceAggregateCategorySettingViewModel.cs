@@ -16,6 +16,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
+using Privizo.Common.Utility;
 
 namespace Privizo.Function.StackSetting.ViewModel
 {

@@ -40,6 +40,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using XMLParserLibrary.Entities;
+using Privizo.Common.Utility;
 
 namespace Privizo.Function.UnitPriceKindSetting.Model
 {

@@ -23,6 +23,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Privizo.Core.Entities.RoundSetting;
+using Privizo.Common.Utility;
 
 namespace Privizo.Function.DaikaHyouSentaku.Model.Managers
 {

@@ -28,6 +28,7 @@ using Privizo.Core.UndoRedo;
 using Privizo.Function.Popup.Bases.ViewModel;
 using Privizo.Model.Notifiers;
 using Privizo.Types;
+using Privizo.Common.Utility;
 
 namespace Privizo.Function.Popup.StackArea.ViewModel
 {

@@ -16,6 +16,7 @@ using Reactive.Bindings;
 using Privizo.SQLite.CodeFirst.DBContexts;
 using Privizo.SQLite.CodeFirst.DBEntities;
 using Privizo.SQLite.DBLibraries;
+using Privizo.Common.Utility;
 
 namespace Privizo.Function.Popup.Unit.ViewModel
 {

@@ -22,6 +22,7 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Reactive.Linq;
+using Privizo.Common.Utility;
 
 namespace Privizo.Function.PropertyPanel.Kisotanka.ViewModel
 {

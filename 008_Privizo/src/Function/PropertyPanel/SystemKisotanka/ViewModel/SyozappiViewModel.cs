@@ -22,6 +22,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using Privizo.Common.Utility;
 
 namespace Privizo.Function.PropertyPanel.SystemKisotanka.ViewModel
 {
