@@ -6,7 +6,7 @@
 using System;
 using System.Windows.Data;
 using System.Windows.Media;
-using Privizo.Types.StatusType;
+using static Privizo.Types.StatusType;
 
 namespace Privizo.Common
 {

@@ -9,6 +9,7 @@
 using ActiproSoftware.Windows.Controls.Docking;
 using Prism.Regions;
 using Reactive.Bindings;
+using Privizo.Pages.ReportBasicUnitPriceAggregate.View;
 using Privizo.Core.Entities;
 using Privizo.Panels.BasicUnitPriceAggregatePanel.View;
 using Privizo.Panels.BasicUnitPriceAggregatePanel.ViewModel;

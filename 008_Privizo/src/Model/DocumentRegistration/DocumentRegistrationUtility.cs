@@ -27,6 +27,7 @@ using Privizo.Core.Managers;
 using Privizo.Core.StackData;
 using Privizo.Core.Util;
 using Privizo.Elements;
+using Privizo.Function.DaikaHyouSentaku.Model.Entities;
 using Privizo.Model.Corrections.Utilities;
 using Privizo.Model.DocumentRegistration.KindSelection;
 using Privizo.Model.Location.Utilities;

@@ -8,7 +8,7 @@
  * and recalculate the totals and errors above the new node. PriceTableConditionMatcher tries to
  * match a new price table's conditions against the target's PDF source.
  */
-using Privizo.Core.CoreContext;
+using static Privizo.Core.CoreContext;
 using Privizo.Core.Elements;
 using Privizo.Core.Entities.ClassificationSummary;
 using Privizo.Core.Entities.Construction;

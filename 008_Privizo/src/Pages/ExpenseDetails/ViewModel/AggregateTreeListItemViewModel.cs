@@ -18,7 +18,6 @@ using System.Reactive.Linq;
 using System.ComponentModel;
 using Privizo.Core.UndoRedo;
 using Privizo.Types;
-using Privizo.Core.CoreContext.Construction;
 
 namespace Privizo.Pages.ExpenseDetails.ViewModel
 {

@@ -30,6 +30,7 @@ namespace Privizo.Pages.Start.ViewModel
 {
 	public partial class LicenseListViewModel : BindableBase, INavigationAware
 	{
+		private IServiceLocator ServiceLocator { get; }
 		private ILogger Logger { get; }
 		private IRegionManager RegionManager { get; }
 		private LicenseManager LicenseManager { get; }

@@ -10,9 +10,9 @@ using System.ComponentModel;
 using System.Windows;
 using Prism.Mvvm;
 using Privizo.Common;
+using Privizo.Core;
 using Privizo.Model.Notifiers.Singletons;
 using Privizo.Panels.ExpenseKindSettingPanel.Types;
-using static Privizo.Core.CoreContext.Construction;
 
 namespace Privizo.Panels.ExpenseKindSettingPanel.ViewModel
 {
@@ -25,7 +25,7 @@ namespace Privizo.Panels.ExpenseKindSettingPanel.ViewModel
 
          UndoRedoNotifierSingleton.Instance.RemoveReferenceRaised += UndoRedo_RemoveReferenceRaised;
          UndoRedoNotifierSingleton.Instance.RefreshRaised += UndoRedo_RefreshRaised;
-         Core = new ExpenseKindSettingCoreViewModel(Expense, ExpenseKindSettingViewPanelType.ExpenseKindSettingPanel);
+         Core = new ExpenseKindSettingCoreViewModel(CoreContext.Construction.Expense, ExpenseKindSettingViewPanelType.ExpenseKindSettingPanel);
       }
 
       public ExpenseKindSettingCoreViewModel Core { get; }
@@ -41,7 +41,7 @@ namespace Privizo.Panels.ExpenseKindSettingPanel.ViewModel
       /// </summary>
       private void UndoRedo_RefreshRaised(object sender, AddUndoStackEventArgs e)
       {
-         this.Core.Initialize(Expense);
+         this.Core.Initialize(CoreContext.Construction.Expense);
 
          this.Core.RecreateCurrentRootConditions();
 

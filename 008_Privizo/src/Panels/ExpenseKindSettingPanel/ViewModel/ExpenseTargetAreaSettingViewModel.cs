@@ -16,9 +16,8 @@ using Reactive.Bindings;
 using Privizo.Common;
 using Privizo.Core.Entities.Expenses;
 using Privizo.Core.UndoRedo;
-using Privizo.Core.UndoRedo.UndoRedoHistoryAction;
+using static Privizo.Core.UndoRedo.UndoRedoHistoryAction;
 using Privizo.Types;
-using static Privizo.Core.CoreContext.Construction;
 using System.Windows;
 using Privizo.Core;
 

@@ -8,6 +8,7 @@
  */
 using Reactive.Bindings;
 using Reactive.Bindings.Extensions;
+using Privizo.Views.Main.ViewModels;
 using Privizo.Common;
 using Privizo.Core;
 using Privizo.Core.Entities;
@@ -16,7 +17,7 @@ using Privizo.Core.Interfaces.Stack;
 using Privizo.Function.Common.ViewModel;
 using Privizo.Pages.Stack.Common.ViewModels;
 using Privizo.Types;
-using Privizo.Types.StatusType;
+using static Privizo.Types.StatusType;
 using System.Collections.Specialized;
 using System.Linq;
 using System;

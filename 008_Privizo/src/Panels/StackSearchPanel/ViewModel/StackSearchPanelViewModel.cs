@@ -8,6 +8,7 @@
  */
 using Prism.Mvvm;
 using Reactive.Bindings;
+using Privizo.Views.Main.ViewModels;
 using Privizo.Common;
 using Privizo.Core;
 using Privizo.Core.Entities.Stack;

@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using Privizo.Pages.Stack.ClassificationTypeForConstructionPackage.View;
 using Privizo.Pages.Stack.ClassificationType.ViewModel;
 using System.Windows.Input;
 using Privizo.Common;

@@ -22,6 +22,7 @@ using Reactive.Bindings;
 using Reactive.Bindings.Extensions;
 using Reactive.Bindings.Helpers;
 using Reactive.Bindings.ObjectExtensions;
+using Privizo.Views.Main.ViewModels;
 using Privizo.Common;
 using Privizo.Core;
 using Privizo.Core.Elements;

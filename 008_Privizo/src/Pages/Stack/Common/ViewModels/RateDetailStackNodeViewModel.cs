@@ -7,7 +7,7 @@ using Reactive.Bindings;
 using Reactive.Bindings.Extensions;
 using Privizo.Core.Entities.Stack;
 using Privizo.Core.Interfaces.Stack;
-using Privizo.Types.RateDetailType;
+using static Privizo.Types.RateDetailType;
 using System.Collections.Generic;
 
 namespace Privizo.Pages.Stack.Common.ViewModels

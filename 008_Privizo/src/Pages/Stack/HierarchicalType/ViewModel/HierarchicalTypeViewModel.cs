@@ -28,7 +28,7 @@ using Privizo.Pages.Stack.Common.ViewModels;
 using Privizo.Properties;
 using Privizo.Types;
 using Privizo.Core.UndoRedo;
-using Privizo.Core.UndoRedo.UndoRedoHistoryAction;
+using static Privizo.Core.UndoRedo.UndoRedoHistoryAction;
 using Privizo.Core.Elements;
 using Privizo.Core.Entities.Construction;
 using Privizo.Core.Entities.Stack;
