@@ -26,7 +26,7 @@ namespace Privizo.Updater.Tests
     {
         private static readonly string Run = new Random().Next(1000, 9999).ToString();
         private static readonly short Revision = (short)new Random().Next(1000, 30000);
-        private static readonly string Marker = "m" + Run;
+        private static readonly string Marker = "印" + Run;
 
         /// <summary>Values of the key columns, by the end of their names, longest first.</summary>
         private static readonly (string Suffix, object Value)[] Keys =
@@ -44,9 +44,9 @@ namespace Privizo.Updater.Tests
             this.server = server;
         }
 
-        private UpdaterConfiguration Configuration(WebClientFactory factory = null)
+        private UpdaterConfiguration Configuration(WebClientFactory factory = null, bool isForceRemakeFile = false)
         {
-            return new UpdaterConfiguration { DatabaseRootDirectory = root, WebClientFactory = factory ?? new WebClientFactory() };
+            return new UpdaterConfiguration { DatabaseRootDirectory = root, WebClientFactory = factory ?? new WebClientFactory(), IsForceRemakeFile = isForceRemakeFile };
         }
 
         [SQLiteTheory]
@@ -89,7 +89,7 @@ namespace Privizo.Updater.Tests
         }
 
         [SQLiteFact]
-        public async Task ASecondRunSkipsAnInsertOnlyFileAndRebuildsARemakeFileOne()
+        public async Task ASecondRunSkipsAnInsertOnlyFileUnlessForcedAndRebuildsARemakeFileOne()
         {
             var insertOnly = Create("MachineLossUpdater", Configuration());
             var remake = Create("MasterUpdater", Configuration());
@@ -109,6 +109,10 @@ namespace Privizo.Updater.Tests
                 Assert.Equal(1, MarkedRows(remakePath, "a" + Run));
                 Assert.Equal(1, MarkedRows(remakePath, "b" + Run));
                 Assert.False(File.Exists(remakePath.Replace(".sqlite3", "_BK.sqlite3")));
+
+                // The old-data download forces the rebuild of an InsertOnly file.
+                await Update(Create("MachineLossUpdater", Configuration(isForceRemakeFile: true)));
+                Assert.Equal(1, MarkedRows(insertOnlyPath, "b" + Run));
             }
         }
 
