@@ -70,6 +70,20 @@ namespace Privizo.MasterMaintenance.Tests
                 "SELECT COUNT(*) FROM M_UnitPriceDistricts D JOIN C_OrderersToUnitPriceDistricts C ON C.UnitPriceDistrictCode = D.UnitPriceDistrictCode WHERE D.UnitPriceDistrictCode = 'UD01' AND C.OrdererCode = 'OR01'"),
             ["SiteClosingCorrectionOrdererCategoryExcel"] = (path => new LoadSiteClosingCorrectionOrdererCategoryModel(Year, Month, Revision, path, new SiteClosingCorrectionOrdererCategoryExcelVersion(), User, Now).Execute(),
                 "SELECT COUNT(*) FROM M_SiteClosingCorrectionOrdererCategories WHERE SiteClosingCorrectionYear = '2098' AND SiteClosingCorrectionOrdererCategoryCode = 'SC01' AND EstimateAreaEnabled = 1"),
+            ["BasicUnitPriceAggregateExcel"] = (path => new LoadBasicUnitPriceAggregateModel(path, new BasicUnitPriceAggregateExcelVersion(), User, Now).LoadBasicUnitPriceAggregate(),
+                "SELECT COUNT(*) FROM M_BasicUnitPriceAggregates A JOIN C_OriginalBasicUnitPricesToAggregates O ON O.BasicUnitPriceAggregateCategoryCode = A.BasicUnitPriceAggregateCategoryCode WHERE A.BasicUnitPriceAggregateCategoryCode = 'BA01' AND O.DefaultSetting = 1"),
+            ["BasicUnitPriceToAggregateExcel"] = (path => new LoadBasicUnitPriceToAggregateModel(Year, Month, Revision, "BC01", path, new BasicUnitPriceToAggregateExcelVersion()).LoadBasicUnitPricesToAggregates(),
+                "SELECT COUNT(*) FROM C_BasicUnitPricesToAggregates WHERE BasicUnitPriceYear = '2098' AND BasicUnitPriceCategoryCode = 'BC01' AND BasicUnitPriceAggregateCategoryCode IN ('BA01', 'BA02')"),
+            ["ExpenseKindAggregateExcel"] = (path => new LoadExpenseKindAggregateModel(Year, Month, Revision, path, new ExpenseKindAggregateExcelVersion(), User),
+                "SELECT COUNT(*) FROM M_ExpenseKindAggregates A JOIN M_ExpenseKindAggregatePDFMatchingRegularExpressions R ON R.ExpenseKindAggregateCode = A.ExpenseKindAggregateCode AND R.ExpenseKindAggregateYear = A.ExpenseKindAggregateYear WHERE A.ExpenseKindAggregateYear = '2098' AND A.ExpenseKindAggregateCode = 'EA01'"),
+            ["OrdererRoundSettingExcel"] = (path => new LoadOrdererRoundSettingModel().Load(path, new OrdererRoundSettingExcelVersion(), User, Now),
+                "SELECT COUNT(*) FROM C_OrderersToRoundSettings WHERE OrdererCode = 'OR01' AND RoundSettingCode = 'RS01'"),
+            ["ReportExcel"] = (path => new LoadReportModel(Year, Month, Revision, "RC01", new List<string> { path }, new ReportExcelVersion(), User).Load(),
+                "SELECT COUNT(*) FROM M_Reports R JOIN M_ReportConstitutions C ON C.ReportCode = R.ReportCode AND C.ReportYear = R.ReportYear WHERE R.ReportYear = '2098' AND R.ReportCode = 'R001'"),
+            ["ConstructionPackageStandardAreaBasicUnitPriceExcel"] = (path => new LoadConstructionPackageStandardAreaBasicUnitPriceModel(path, new ConstructionPackageStandardAreaBasicUnitPriceExcelVersion(), Year, Month, Revision, "PO01", "PS01", User, Now).Load(),
+                "SELECT COUNT(*) FROM M_ConstructionPackageStandardAreaBasicUnitPrices WHERE ConstructionPackageYear = '2098' AND StandardAreaBasicUnitPriceCode = 'B001' AND StandardAreaBasicUnitPrice = '1200'"),
+            ["ConstructionPackageFormulaExcel"] = (path => new LoadConstructionPackageFormulaModel().Load(Year, Month, Revision, "PO01", "PS01", new List<string> { path }, new ConstructionPackageFormulaExcelVersion(), User),
+                "SELECT COUNT(*) FROM M_ConstructionPackageFormulaTypes T JOIN M_ConstructionPackageFormulas F ON F.FormulaType = T.FormulaType AND F.ConstructionPackageYear = T.ConstructionPackageYear WHERE T.ConstructionPackageYear = '2098' AND T.FormulaTypeName = '支給品費' AND F.Formula = 'P*Q'"),
         };
 
         public static IEnumerable<object[]> KindNames => Kinds.Keys.Select(k => new object[] { k });

@@ -33,5 +33,19 @@ namespace Privizo.MasterMaintenance.Models
         {
             return ModelHelper.Read(connection => new ExpenseKindAggregateDao(connection).Select(year, month, revision));
         }
+
+        /// <summary>
+        /// 経費区分集計の年月と、その版の集計・PDF照合正規表現・内訳への付与を削除します。
+        /// </summary>
+        public void DeleteExpenseKindAggregateRelationData(string year, string month, short revision)
+        {
+            ModelHelper.Write((connection, transaction) =>
+            {
+                new ExpenseKindAggregateYearsDao(connection).Delete(year, month, revision);
+                new ExpenseKindAggregateDao(connection).Delete(year, month, revision);
+                new ExpenseKindAggregatePDFMatchingRegularExpressionDao(connection).Delete(year, month, revision);
+                new LoadDetailToExpenseKindAggregateDao(connection, transaction).Delete(year, month, revision);
+            });
+        }
     }
 }
