@@ -14,9 +14,16 @@ namespace Privizo.Function.DataCollect.Views
     {
         public FileUploadView ()
         {
+            // The view model, set while the XAML loads, asks for the window to close through
+            // CloseWindowRequest.
+            DataContextChanged += (sender, e) =>
+            {
+                if (e.NewValue is FileUploadViewModel viewModel)
+                {
+                    viewModel.CloseWindowRequest.Raised += (s, args) => Close();
+                }
+            };
             InitializeComponent();
-            // The view model asks for the window to close through CloseWindowRequest.
-            DataContextChanged += (sender, e) => ViewModel.CloseWindowRequest.Raised += (s, args) => Close();
         }
 
         /// <summary>

@@ -7,6 +7,7 @@
  * current construction is notified, the original base unit price data is rebuilt and the main
  * window's selection tree is redrawn.
  */
+using System.Reactive.Linq;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Collections.Generic;
@@ -112,6 +113,17 @@ namespace Privizo.Function.StackSetting.ViewModel
         #region メソッド
 
         #region 各種初期化
+
+        public OriginalBasicUnitPriceAggregateCategorySettingViewModel()
+        {
+            ShowMessageRequest = new InteractionRequest<MessageBoxConfirmation>();
+            RpSelectedCategory = new ReactiveProperty<CategoryViewModel>();
+            NewCategory = new CategoryViewModel();
+            NewCategory.RpBasicUnitPriceType.Value = BasicUnitPriceTypes.First();
+            RcAddCategory = new ReactiveCommand().WithSubscribe(AddCategory);
+            // Deletion acts on the selected category, so it needs one.
+            RcDeleteCategory = RpSelectedCategory.Select(x => x != null).ToReactiveCommand().WithSubscribe(DeleteCategory);
+        }
 
         /// <summary>
         /// 初期化の個別処理を実装する。

@@ -79,6 +79,15 @@ namespace Privizo.Function.StackSetting.ViewModel
         /// <summary>
         /// 追加ボタン処理。
         /// </summary>
+        public OriginalUnitSettingViewModel()
+        {
+            ShowMessageRequest = new InteractionRequest<MessageBoxConfirmation>();
+            RcAdd = new ReactiveCommand().WithSubscribe(Add);
+            RcDelete = new ReactiveCommand().WithSubscribe(Delete);
+            NewUnit = new UnitViewModel("");
+            NewUnit.RpName.Subscribe(OnNewUnitNameChanged);
+        }
+
         private void Add()
         {
             ClearMessage();

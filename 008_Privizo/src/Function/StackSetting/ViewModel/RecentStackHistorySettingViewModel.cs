@@ -39,6 +39,18 @@ namespace Privizo.Function.StackSetting.ViewModel
         private PriceTableRecentStackOrderer PriceTable => App.PrivizoMainWindowViewModel.PriceTableRecentStackOrderer;
         private BasicUnitPriceRecentStackOrderer BasicUnitPrice => App.PrivizoMainWindowViewModel.BasicUnitPriceRecentStackOrderer;
 
+        public RecentStackHistorySettingViewModel()
+        {
+            RpPriceTableSettingValues = new ReactiveProperty<IEnumerable<int>>();
+            RpSelectedPriceTableValue = new ReactiveProperty<int>();
+            RpHasAnyPriceTableHistories = new ReactiveProperty<bool>();
+            RcRemovePriceTableHistories = RpHasAnyPriceTableHistories.ToReactiveCommand().WithSubscribe(RemovePriceTableHistories);
+            RpBasicUnitPriceSettingValues = new ReactiveProperty<IEnumerable<int>>();
+            RpSelectedBasicUnitPriceValue = new ReactiveProperty<int>();
+            RpHasAnyBasicUnitPriceHistories = new ReactiveProperty<bool>();
+            RcRemoveBasicUnitPriceHistories = RpHasAnyBasicUnitPriceHistories.ToReactiveCommand().WithSubscribe(RemoveBasicUnitPriceHistories);
+        }
+
         protected override void InitializeInternal()
         {
             {

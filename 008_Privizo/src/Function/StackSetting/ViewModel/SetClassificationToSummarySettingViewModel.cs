@@ -46,7 +46,30 @@ namespace Privizo.Function.StackSetting.ViewModel
 
         public SetClassificationToSummarySettingViewModel()
         {
-           
+            RpForwardSentence.Subscribe(OnForwardSentenceChanged);
+            RpBackwardSentence.Subscribe(OnBackwardSentenceChanged);
+            RpSelectedDigitIndex.Subscribe(OnSelectedDigitIndexChanged);
+            RpLowerClassificationForwardSentence.Subscribe(OnLowerClassificationForwardSentenceChanged);
+            RpLowerClassificationBackwardSentence.Subscribe(OnLowerClassificationBackwardSentenceChanged);
+            RpLowerClassificationSelectedDigitIndex.Subscribe(OnLowerClassificationSelectedDigitIndexChanged);
+        }
+
+        /// <summary>
+        /// Loads the saved formats, the reverse of Save.
+        /// </summary>
+        protected override void InitializeInternal()
+        {
+            RpForwardSentence.Value = Properties.Settings.Default.SetClassificationToSummarySetting_ForwardSentence;
+            RpBackwardSentence.Value = Properties.Settings.Default.SetClassificationToSummarySetting_BackwardSentence;
+            RpSelectedDigitIndex.Value = Properties.Settings.Default.SetClassificationToSummarySetting_SelectedDigitIndex;
+            RpCheckBoxIsChecked.Value = Properties.Settings.Default.SetClassificationToSummarySetting_CheckBoxIsChecked;
+            RpClassificationReWriteSummaryType.Value = Properties.Settings.Default.SetClassificationToSummarySetting_ReWriteSummaryType;
+
+            RpLowerClassificationForwardSentence.Value = Properties.Settings.Default.SetLowerClassificationToSummarySetting_ForwardSentence;
+            RpLowerClassificationBackwardSentence.Value = Properties.Settings.Default.SetLowerClassificationToSummarySetting_BackwardSentence;
+            RpLowerClassificationSelectedDigitIndex.Value = Properties.Settings.Default.SetLowerClassificationToSummarySetting_SelectedDigitIndex;
+            RpLowerClassificationCheckBoxIsChecked.Value = Properties.Settings.Default.SetLowerClassificationToSummarySetting_CheckBoxIsChecked;
+            RpLowerClassificationReWriteSummaryType.Value = Properties.Settings.Default.SetLowerClassificationToSummarySetting_ReWriteSummaryType;
         }
 
         public override string Title { get { return "内訳の摘要"; } }

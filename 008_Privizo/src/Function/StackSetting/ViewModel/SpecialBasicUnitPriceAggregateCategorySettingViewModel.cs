@@ -44,6 +44,20 @@ namespace Privizo.Function.StackSetting.ViewModel
 		public CategoryViewModel NewCategory { get; }
 		public ReactiveProperty<string> RpErrorMessage { get; } = new ReactiveProperty<string>(mode: ReactivePropertyMode.DistinctUntilChanged);
 
+		public SpecialBasicUnitPriceAggregateCategorySettingViewModel()
+		{
+			NewCategory = new CategoryViewModel();
+			NewCategory.RpBasicUnitPriceType.Value = BasicUnitPriceTypes.First();
+			RcAddCategory.Subscribe(AddCategory);
+			RcDeleteCategory.Subscribe(() =>
+			{
+				if (RpSelectedCategory.Value != null)
+				{
+					DeleteCategory();
+				}
+			});
+		}
+
 		protected override void InitializeInternal()
 		{
 			Categories.Clear();

@@ -46,6 +46,18 @@ namespace Privizo.Function.StackSetting.ViewModel
 		{
 		}
 
+		/// <summary>
+		/// Wires the commands and opens the first page.
+		/// </summary>
+		public StackSettingViewModel(NLog.ILogger logger)
+		{
+			Logger = logger;
+			RcSave.Subscribe(Save);
+			RcClose.Subscribe(Close);
+			RpSelectedSetting.Subscribe(OnSelectedSettingChanged);
+			RpSelectedSetting.Value = Settings.First();
+		}
+
 		public NLog.ILogger Logger { get; }
 
 		private void OnSelectedSettingChanged(AbstractSettingViewModel setting)
