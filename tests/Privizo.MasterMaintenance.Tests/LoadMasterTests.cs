@@ -84,6 +84,8 @@ namespace Privizo.MasterMaintenance.Tests
                 "SELECT COUNT(*) FROM M_ConstructionPackageStandardAreaBasicUnitPrices WHERE ConstructionPackageYear = '2098' AND StandardAreaBasicUnitPriceCode = 'B001' AND StandardAreaBasicUnitPrice = '1200'"),
             ["ConstructionPackageFormulaExcel"] = (path => new LoadConstructionPackageFormulaModel().Load(Year, Month, Revision, "PO01", "PS01", new List<string> { path }, new ConstructionPackageFormulaExcelVersion(), User),
                 "SELECT COUNT(*) FROM M_ConstructionPackageFormulaTypes T JOIN M_ConstructionPackageFormulas F ON F.FormulaType = T.FormulaType AND F.ConstructionPackageYear = T.ConstructionPackageYear WHERE T.ConstructionPackageYear = '2098' AND T.FormulaTypeName = '支給品費' AND F.Formula = 'P*Q'"),
+            ["ExpenseKindCommonTableExcel"] = (path => new LoadExpenseKindCommonTableModel().Load(Year, Month, Revision, "EC01", new List<string> { path }, new ExpenseKindCommonTableExcelVersion(), User),
+                "SELECT COUNT(*) FROM M_ExpenseKindCommonTables T JOIN M_ExpenseKindCommonTableCells C ON C.CommonTableCode = T.CommonTableCode AND C.ExpenseKindYear = T.ExpenseKindYear WHERE T.ExpenseKindYear = '2098' AND T.CommonTableCode = 'T004' AND C.CommonTableCellValue = '率'"),
         };
 
         public static IEnumerable<object[]> KindNames => Kinds.Keys.Select(k => new object[] { k });
@@ -107,6 +109,25 @@ namespace Privizo.MasterMaintenance.Tests
 
             Assert.ThrowsAny<Exception>(() => new LoadBasicUnitPriceCategoryModel().Load(Year, Month, Revision, path, new BasicUnitPriceCategoryExcelVersion(), User, Now));
             Assert.Equal(0, Db.Scalar<long>("SELECT COUNT(*) FROM M_BasicUnitPriceCategories WHERE BasicUnitPriceYear = '2098'"));
+        }
+
+        [Fact]
+        public void PastedCommonTablesCarryTheirRemarksAndCellsToTheOtherCategory()
+        {
+            Db.Execute("DELETE FROM M_YardstickCommonTables WHERE YardstickYear = '2098'");
+            Db.Execute("DELETE FROM M_YardstickCommonTableRemarks WHERE YardstickYear = '2098'");
+            Db.Execute("DELETE FROM M_YardstickCommonTableCells WHERE YardstickYear = '2098'");
+            var model = new LoadYardstickCommonTableModel();
+            model.Load(Year, Month, Revision, "PO01", "PS01", new List<string> { Book.Write("YardstickCommonTableExcel") }, new YardstickCommonTableExcelVersion(), User);
+
+            model.Duplicate(Year, Month, Revision, "PO01", "PS01", Year, "02", 2, "PO02", "PS02", User);
+
+            foreach (var table in new[] { "M_YardstickCommonTables", "M_YardstickCommonTableRemarks", "M_YardstickCommonTableCells" })
+            {
+                Assert.Equal(
+                    Db.Scalar<long>($"SELECT COUNT(*) FROM {table} WHERE YardstickYear = '2098' AND YardstickStandardCategoryCode = 'PS01'"),
+                    Db.Scalar<long>($"SELECT COUNT(*) FROM {table} WHERE YardstickYear = '2098' AND YardstickMonth = '02' AND YardstickRevision = 2 AND YardstickOrdererCategoryCode = 'PO02' AND YardstickStandardCategoryCode = 'PS02' AND CommonTableCode = 'T001'"));
+            }
         }
     }
 }
