@@ -1,6 +1,10 @@
 using Dapper;
 using MySql.Data.MySqlClient;
 using Privizo.MariaDB.Dao.Bases;
+using Privizo.SQLite.Configurations;
+using Privizo.SQLite.DBEntities;
+using Privizo.SQLite.DBFiles;
+using Privizo.SQLite.DBLibraries;
 using Privizo.Tests;
 using Privizo.WebApi;
 using Privizo.WebClient;
@@ -117,6 +121,36 @@ namespace Privizo.Updater.Tests
         }
 
         [SQLiteFact]
+        public async Task TheUnitPriceYearsToDownloadOfTheAutoDownloadDistrictsAreWritten()
+        {
+            using (var connection = server.OpenMasterDatabase())
+            {
+                foreach (var entity in new[] { "LicenseToLicenseDistrict", "LicenseDistrict", "LicenseDistrictToOrderer", "Orderer", "OrdererToUnitPriceDistrict", "UnitPriceDistrict", "UnitPriceYears" })
+                {
+                    Seed(connection, entity);
+                }
+            }
+            Directory.CreateDirectory(SQLiteConfiguration.InitialUserDirectory);
+            File.Delete(AutoDownloadSettingDBFile.DatabaseFilePath);
+            using (var settings = new AutoDownloadSettingDBLibrary())
+            {
+                settings.CreateTable();
+                settings.DeleteInsert(new[] { new AutoDownloadSettingLicenseDistrictDBEntity { LicenseDistrictCode = (string)Key("LicenseDistrictCode"), LicenseDistrictName = Marker } },
+                    new AutoDownloadSettingOrdererDBEntity[0], new AutoDownloadSettingUnitPriceDistrictDBEntity[0]);
+            }
+            var configuration = Configuration();
+            configuration.DatabaseRootDirectory = SQLiteConfiguration.InitialDirectory;
+
+            var path = await Update(new UnitPriceYearsUpdater(configuration, (string)Key("ProductKey")));
+
+            Assert.Equal(1, MarkedRows(path));
+            using (var settings = new AutoDownloadSettingDBLibrary())
+            {
+                Assert.Contains(settings.SelectAllUnitPriceDistricts(), d => d.UnitPriceDistrictCode == (string)Key("UnitPriceDistrictCode"));
+            }
+        }
+
+        [SQLiteFact]
         public async Task AServerErrorIsRetriedThenRolledBackAndTheHalfWrittenFileRemoved()
         {
             var broken = new MySqlConnectionStringBuilder(server.ConnectionString) { Password = "wrong" };
@@ -137,7 +171,8 @@ namespace Privizo.Updater.Tests
         {
             await updater.Update(CancellationToken.None);
             var path = (string)typeof(UpdaterBase).GetProperty("RelativeDatabasePath", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(updater);
-            return Path.Combine(root, path);
+            var configuration = (UpdaterConfiguration)typeof(UpdaterBase).GetField("config", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(updater);
+            return Path.Combine(configuration.DatabaseRootDirectory, path);
         }
 
         /// <summary>Builds an updater with the test's keys for the constructor parameters of the same names.</summary>
