@@ -8,6 +8,7 @@
  */
 using Prism.Mvvm;
 using Reactive.Bindings;
+using Reactive.Bindings.Extensions;
 using Privizo.Function.Common.ViewModel;
 using Privizo.SQLite.DBEntities;
 using Privizo.SQLite.DBLibraries;
@@ -103,6 +104,42 @@ namespace Privizo.Function.NewCreatePDFExcel.ViewModel
         /// Takes the PropertyChanged handler signature and resets all six lower levels, both lists
         /// and selections, before reloading license districts.
         /// </summary>
+        /// <summary>
+        /// Starts the cascade: the business classification is preset (hidden when only one kind has
+        /// licence districts, else the last one chosen), each level's change reloads the levels
+        /// below, and OK needs a revision.
+        /// </summary>
+        public TankakubunSettingViewModel(bool isPdfMode)
+        {
+            this.IsPdfMode = isPdfMode;
+
+            this.RpSelectedUnitPriceRevision = new ReactiveProperty<RevisionsListItemViewModel>().SetValidateAttribute(() => this.RpSelectedUnitPriceRevision);
+            this.RpAlert = this.RpSelectedUnitPriceRevision.ObserveHasErrors.Select(x => !x).ToReactiveProperty();
+            this.RpErrorMessage = this.RpSelectedUnitPriceRevision.ObserveErrorChanged
+                .Select(x => x == null ? null : string.Join(Environment.NewLine, x.OfType<string>()))
+                .ToReactiveProperty();
+
+            this.RcOKButton = this.RpAlert.ToReactiveCommand().WithSubscribe(OnOkButton).AddTo(this.Disposable);
+            this.RcCancelButton = new ReactiveCommand().WithSubscribe(OnCancelButton).AddTo(this.Disposable);
+
+            var hasCivilEngineeringWork = GetLicenseDistricts((short)BusinessClassificationType.CivilEngineeringWork).Any();
+            var hasConstructionWork = GetLicenseDistricts((short)BusinessClassificationType.ConstructionWork).Any();
+            this.IsBusinessClassificationTypeVisible = hasCivilEngineeringWork == hasConstructionWork;
+            this.RpBusinessClassificationType = new ReactiveProperty<BusinessClassificationType>(
+                hasCivilEngineeringWork && !hasConstructionWork ? BusinessClassificationType.CivilEngineeringWork
+                : !hasCivilEngineeringWork && hasConstructionWork ? BusinessClassificationType.ConstructionWork
+                : Privizo.Properties.Settings.Default.LastSelectedBusinessClassificationType == 0 ? BusinessClassificationType.CivilEngineeringWork : BusinessClassificationType.ConstructionWork);
+
+            this.RpBusinessClassificationType.PropertyChanged += BusinessClassificationType_PropertyChanged;
+            this.RpSelectedLicenseDistrict.PropertyChanged += SelectedLicenseDistrict_PropertyChanged;
+            this.RpSelectedOrderer.PropertyChanged += SelectedOrderer_PropertyChanged;
+            this.RpSelectedUnitPriceDistrict.PropertyChanged += SelectedUnitPriceDistrict_PropertyChanged;
+            this.RpSelectedUnitPriceYear.PropertyChanged += SelectedUnitPriceYear_PropertyChanged;
+            this.RpSelectedUnitPriceMonth.PropertyChanged += SelectedUnitPriceMonth_PropertyChanged;
+
+            this.SetLicenseDistricts((short)this.RpBusinessClassificationType.Value);
+        }
+
         private void BusinessClassificationType_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             this.RpLicenseDistricts.Value = null;

@@ -9,6 +9,7 @@
  */
 using Prism.Mvvm;
 using Reactive.Bindings;
+using Reactive.Bindings.Extensions;
 using Privizo.SQLite.DBEntities;
 using Privizo.SQLite.DBLibraries;
 using Privizo.Types;
@@ -112,6 +113,48 @@ namespace Privizo.Function.UnitPriceKindSetting.ViewModel
         public ReactiveProperty<bool> RpAlert { get; private set; }
 
         public ReactiveProperty<string> RpErrorMessage { get; private set; }
+
+        /// <summary>
+        /// Starts the cascade from the open estimate's classification, each level preselecting the
+        /// estimate's value; OK needs a revision.
+        /// </summary>
+        public UnitPriceKindSettingViewModel()
+        {
+            this.Disposable = new CompositeDisposable();
+            this.RpLicenseDistricts = new ReactivePropertySlim<List<UnitPriceKindSettingListItemViewModel>>();
+            this.RpSelectedLicenseDistrict = new ReactivePropertySlim<UnitPriceKindSettingListItemViewModel>();
+            this.RpOrderers = new ReactivePropertySlim<List<UnitPriceKindSettingOrdererListItemViewModel>>();
+            this.RpSelectedOrderer = new ReactivePropertySlim<UnitPriceKindSettingOrdererListItemViewModel>();
+            this.RpUnitPriceDistricts = new ReactivePropertySlim<List<UnitPriceKindSettingListItemViewModel>>();
+            this.RpSelectedUnitPriceDistrict = new ReactivePropertySlim<UnitPriceKindSettingListItemViewModel>();
+            this.RpUnitPriceYears = new ReactivePropertySlim<List<UnitPriceKindSettingYearsListItemViewModel>>();
+            this.RpSelectedUnitPriceYear = new ReactivePropertySlim<UnitPriceKindSettingYearsListItemViewModel>();
+            this.RpUnitPriceMonths = new ReactivePropertySlim<IEnumerable<UnitPriceKindSettingMonthsListItemViewModel>>();
+            this.RpSelectedUnitPriceMonth = new ReactivePropertySlim<UnitPriceKindSettingMonthsListItemViewModel>();
+            this.RpUnitPriceRevisions = new ReactivePropertySlim<IEnumerable<UnitPriceKindSettingRevisionsListItemViewModel>>();
+            this.RpSelectedUnitPriceRevision = new ReactiveProperty<UnitPriceKindSettingRevisionsListItemViewModel>().SetValidateAttribute(() => this.RpSelectedUnitPriceRevision);
+            this.RpAlert = this.RpSelectedUnitPriceRevision.ObserveHasErrors.Select(x => !x).ToReactiveProperty();
+            this.RpErrorMessage = this.RpSelectedUnitPriceRevision.ObserveErrorChanged
+                .Select(x => x == null ? null : string.Join(Environment.NewLine, x.OfType<string>()))
+                .ToReactiveProperty();
+
+            this.RcOKButton = this.RpAlert.ToReactiveCommand().WithSubscribe(OnOKButton).AddTo(this.Disposable);
+            this.RcCancelButton = new ReactiveCommand().WithSubscribe(OnCancelButton).AddTo(this.Disposable);
+
+            this.IsBusinessClassificationTypeVisible = GetLicenseDistricts((short)BusinessClassificationType.CivilEngineeringWork).Any()
+                && GetLicenseDistricts((short)BusinessClassificationType.ConstructionWork).Any();
+            this.RpBusinessClassificationType = new ReactiveProperty<BusinessClassificationType>(App.RpConstructionManager.Value.Construction.BusinessClassificationType.Value);
+            this.RpIsCivilEngineeringWorkSettingBusinessClassificationType = this.RpBusinessClassificationType.Select(x => x == BusinessClassificationType.CivilEngineeringWork).ToReactiveProperty();
+
+            this.RpBusinessClassificationType.PropertyChanged += BusinessClassificationType_PropertyChanged;
+            this.RpSelectedLicenseDistrict.PropertyChanged += SelectedLicenseDistrict_PropertyChanged;
+            this.RpSelectedOrderer.PropertyChanged += SelectedOrderer_PropertyChanged;
+            this.RpSelectedUnitPriceDistrict.PropertyChanged += SelectedUnitPriceDistrict_PropertyChanged;
+            this.RpSelectedUnitPriceYear.PropertyChanged += SelectedUnitPriceYear_PropertyChanged;
+            this.RpSelectedUnitPriceMonth.PropertyChanged += SelectedUnitPriceMonth_PropertyChanged;
+
+            this.SetLicenseDistricts((short)this.RpBusinessClassificationType.Value);
+        }
 
         /// <summary>
         /// Restarts the whole cascade. All six list and selection pairs are cleared from the top

@@ -207,6 +207,21 @@ namespace Privizo.Pages.ExpenseDetails.ViewModel
             ExpenseTargetAreas.Dispose();
         }
 
+        /// <summary>
+        /// The counterpart of RemoveEventHandler: follows the expense's combine type and the
+        /// construction's unit-price, area-reset and site-closing-correction changes. The area and
+        /// row handlers come with InitializeExpenseTargetArea and LoadExpenseItems.
+        /// </summary>
+        private void InitializeEventHandler()
+        {
+            RpCombineType = Expense.CombineType.ToReactivePropertyAsSynchronized(x => x.Value, ReactivePropertyMode.DistinctUntilChanged);
+            RpCombineType.Subscribe(CombineTypeChanged);
+            Construction.UnitPriceChanged += Construction_UnitPriceChanged;
+            Expense.ExpenseTargetAreasReseted += Expense_ExpenseTargetAreasReset;
+            SiteClosingCorrectionSettingNotifier.Received += SiteClosingCorrection_SettingChanged;
+            CoreContext.Construction.SiteClosingCorrectionState.IsTarget.PropertyChanged += IsTargetSiteClosingCorrection_PropertyChanged;
+        }
+
         /// <summary>IReactivePropertyの情報を削除するメソッド</summary>
         private void UndoRedo_RemoveReferenceRaised(object sender, EventArgs e)
         {

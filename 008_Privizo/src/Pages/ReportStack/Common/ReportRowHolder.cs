@@ -95,6 +95,23 @@ namespace Privizo.Pages.ReportStack.Common
 
         #endregion
 
+        /// <summary>
+        /// Follows the report copy's stack nodes, fix level and stack-manager refreshes; the root
+        /// is built by the first Refresh.
+        /// </summary>
+        public ReportRowHolder(Action navigateToStackViewByRefreshAction)
+        {
+            NavigateToStackViewByRefreshAction = navigateToStackViewByRefreshAction;
+            RpHierarchicalRoot = RpLocalHierarchicalRoot.ToReadOnlyReactivePropertySlim()!;
+            RpDisplayStack = RpLocalDisplayStack.ToReadOnlyReactivePropertySlim()!;
+            Disposable.Add(RpHierarchicalRoot);
+            Disposable.Add(RpDisplayStack);
+
+            Privizo.Core.ReportCoreContext.Construction.StackNodes.CollectionChanged += this.StackNodes_CollectionChanged;
+            Privizo.Core.ReportCoreContext.Construction.StackFixLevel.PropertyChanged += this.StackFixLevel_PropertyChanged;
+            Privizo.Core.ReportCoreContext.StackManager!.RefreshStackNodeViewModelsEvent += this.RefreshStackNodeViewModelsEvent_PropertyChanged;
+        }
+
         #region イベントハンドラ
 
         /// <summary>

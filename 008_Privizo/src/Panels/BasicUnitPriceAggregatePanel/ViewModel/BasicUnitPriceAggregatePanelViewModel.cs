@@ -702,6 +702,24 @@ namespace Privizo.Panels.BasicUnitPriceAggregatePanel.ViewModel
         #endregion
 
         /// <summary>
+        /// Rebuilds the category filter from the aggregate categories of the construction (master,
+        /// special and the user's own); every entry starts selected, and a change of one entry
+        /// rebuilds the tree.
+        /// </summary>
+        private void LoadCategories()
+        {
+            BunruiFilterItems.Value = BasicUnitPriceAggregateUtility
+                .GetCategories(Core.CoreContext.Construction.DynamicMasterData.BasicUnitPriceAggregateMasterData)
+                .Select(x =>
+                {
+                    var item = new FilterItemViewModel(x.BasicUnitPriceAggregateCategoryCode, x.BasicUnitPriceAggregateCategoryName);
+                    item.RpIsSelected.PropertyChanged += (sender, e) => FilterItemIsSelectedChanged();
+                    return item;
+                })
+                .ToList();
+        }
+
+        /// <summary>
         /// カテゴリが変更されたとき
         /// </summary>
         private void OnDynamicMasterDataBasicUnitPriceAggregateCategoriesChanged(object sender, EventArgs e)

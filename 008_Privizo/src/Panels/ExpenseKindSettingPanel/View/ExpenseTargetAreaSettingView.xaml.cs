@@ -5,6 +5,7 @@
  */
 using Privizo.Common.Windows;
 using Privizo.Elements;
+using Privizo.Panels.ExpenseKindSettingPanel.ViewModel;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -19,6 +20,14 @@ namespace Privizo.Panels.ExpenseKindSettingPanel.View
     public ExpenseTargetAreaSettingView()
     {
       this.InitializeComponent();
+      // Closes on the view model's CloseWindowRequest; Save's content true confirms the dialog.
+      this.DataContextChanged += (sender, e) =>
+      {
+        if (e.NewValue is ExpenseTargetAreaSettingViewModel viewModel)
+        {
+          viewModel.CloseWindowRequest.Raised += (s, args) => this.DialogResult = args.Context?.Content as bool? ?? false;
+        }
+      };
     }
 
     #region 表示サイズ保持（ウィンドウ終了時/ウィンドウ初期表示処理）

@@ -40,6 +40,15 @@ namespace Privizo.Panels.ExpenseKindSettingPanel.ViewModel
 			Entity = entity;
 		}
 
+		/// <summary>
+		/// A copy of another area, offered as a link choice.
+		/// </summary>
+		public AreaViewModel(AreaViewModel source)
+			: this(source.Id, source.RpName.Value, source.RpIsMainArea.Value)
+		{
+			Entity = source.Entity;
+		}
+
 		public void Clear()
 		{
 			// An Id of -1 marks an empty area. Clear leaves LinkAreas and the selected link as

@@ -94,7 +94,7 @@ namespace Privizo.Panels.ExpenseKindSettingPanel.ViewModel
 					// A null value becomes an empty string, and a number is formatted in the
 					// current culture.
 					Condition.ConditionItemValue.Value = RpInputValue.Value.ToString();
-					ConditionGrossCalculationManager.ForceCalculate(isFocus: true);
+					ConditionGrossCalculationManager.ForceCalculate();
 					RpInputValueErrorMessage.Value = Condition.InputValueErrorMassage;
 				}
 				SelectedConditionChangedAction?.Invoke(this);
@@ -124,7 +124,7 @@ namespace Privizo.Panels.ExpenseKindSettingPanel.ViewModel
 			// to true, the recalculation still happens but the change callback is skipped.
 			if (RpIsSelected.Value) {
 				Condition.ConditionItemValue.Value = RpInputValue.Value.ToString();
-				ConditionGrossCalculationManager.ForceCalculate(isFocus: true);
+				ConditionGrossCalculationManager.ForceCalculate();
 				RpInputValueErrorMessage.Value = Condition.InputValueErrorMassage;
 				if (!isInitializing) {
 					InputValueChangedAction?.Invoke();

@@ -884,7 +884,7 @@ namespace Privizo.Panels.ExpenseKindSettingPanel.ViewModel
 
             ConditionGrossCalculationManager = new ExpenseKindConditionGrossCalculationManager(commonTable, disableCondition, Conditions);
             InputManager = new InputManager(ConditionGrossCalculationManager, Conditions);
-            ConditionGrossCalculationManager.Calculate(CanUpdateInputValue: true);
+            ConditionGrossCalculationManager.Calculate();
 
             RootConditions.Clear();
             RootConditions.AddRange(CreateRootConditions());
@@ -1200,7 +1200,7 @@ namespace Privizo.Panels.ExpenseKindSettingPanel.ViewModel
             // those values. Each root then refreshes its own flags. Only after that are the
             // message and the overall error flag derived, because the flag reads the refreshed
             // root flags.
-            ConditionGrossCalculationManager.Calculate(CanUpdateInputValue: true);
+            ConditionGrossCalculationManager.Calculate();
             InputManager.ResolveConditionsDisable(RootConditions);
             foreach (var root in RootConditions)
             {

@@ -78,6 +78,33 @@ namespace Privizo.Panels.ExpenseKindSettingPanel.ViewModel
       public ReactivePropertySlim<AreaViewModel> RpSelectedMainArea { get; }
 
       /// <summary>
+      /// Starts from the expense's areas, their links and its main-area choice.
+      /// </summary>
+      public ExpenseTargetAreaSettingViewModel(ExpenseEntity expense)
+      {
+         this.expense = expense;
+         ShowMessageRequest = new InteractionRequest<MessageBoxConfirmation>();
+         CloseWindowRequest = new InteractionRequest<Notification>();
+         RcSave = new ReactiveCommand().WithSubscribe(Save);
+         RcClose = new ReactiveCommand().WithSubscribe(Close);
+         RcAddArea = new ReactiveCommand().WithSubscribe(AddArea);
+         RcDeleteArea = new ReactiveCommand().WithSubscribe(DeleteArea);
+
+         Areas = new ObservableCollection<AreaViewModel>(expense.ExpenseTargetAreas
+            .Select(x => new AreaViewModel(x, x.ExpenseTargetAreaId == expense.UserSelectMainAreaId.Value)));
+         foreach (var area in Areas)
+         {
+            area.RpSelectedLinkArea.Value = Areas.FirstOrDefault(x => x.Id == area.Entity.LinkExpenseTargetAreaId) ?? UnSelectedArea;
+         }
+         maxId = Areas.Any() ? Areas.Max(x => x.Id) : 0;
+         NewArea = new AreaViewModel();
+         RpSelectedArea = new ReactivePropertySlim<AreaViewModel>(Areas.FirstOrDefault());
+         RpIsAutoSelectMainArea = new ReactivePropertySlim<bool>(expense.IsAutoSelectMainArea.Value);
+         RpSelectedMainArea = new ReactivePropertySlim<AreaViewModel>(Areas.FirstOrDefault(x => x.RpIsMainArea.Value) ?? Areas.FirstOrDefault());
+         RpSelectedMainArea.PropertyChanged += RpSelectedMainArea_PropertyChanged;
+         RefreshLinkAreas();
+      }
+      /// <summary>
       /// Returns true only when every listed area has a name. A pending name in NewArea first
       /// prompts the user to add it, and the first unnamed area is then selected and reported.
       /// </summary>

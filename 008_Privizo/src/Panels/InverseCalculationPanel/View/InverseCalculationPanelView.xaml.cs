@@ -28,8 +28,14 @@ namespace Privizo.Panels.InverseCalculationPanel.View
             DataContext = new InverseCalculationPanelViewModel();
 
             (DataContext as InverseCalculationPanelViewModel).RpOperationMode.PropertyChanged += RpOperationMode_PropertyChanged;
+            (DataContext as InverseCalculationPanelViewModel).UpdateInverseResultRequest.Raised += (sender, e) => UpdateInverseResult();
 
             // Runs once so the menu matches the starting mode before any mode change is reported.
+            SetExpenceOutputHamburgerButtonMenuIsEnabled();
+        }
+
+        private void RpOperationMode_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
             SetExpenceOutputHamburgerButtonMenuIsEnabled();
         }
 

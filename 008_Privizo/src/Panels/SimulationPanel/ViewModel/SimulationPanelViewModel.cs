@@ -18,6 +18,7 @@ using Prism.Commands;
 using Prism.Mvvm;
 using Prism.Interactivity.InteractionRequest;
 using Reactive.Bindings;
+using Reactive.Bindings.Extensions;
 using System.Reactive.Linq;
 using System.Collections.ObjectModel;
 
@@ -326,6 +327,15 @@ namespace Privizo.Panels.SimulationPanel.ViewModel
         }
 
         /// <summary>
+        /// Follows the simulation expense's combine type: a change recalculates and reloads.
+        /// </summary>
+        private void InitializeEventHandler()
+        {
+            RpCombineType = Expense.CombineType.ToReactivePropertyAsSynchronized(x => x.Value, ReactivePropertyMode.DistinctUntilChanged);
+            RpCombineType.Subscribe(CombineTypeChanged);
+        }
+
+        /// <summary>
         /// 金抜集計方法が変更された時のハンドラ
         /// </summary>
         /// <param name="combineType"></param>
@@ -367,7 +377,7 @@ namespace Privizo.Panels.SimulationPanel.ViewModel
             this.ExpenseTargetAreas
                 .FirstOrDefault(x => x.ExpenseItems.Contains(expenseItem))
                 .Entity
-                .CalculateNewParameter(new ExpenseItemEntity[] { expenseItem.ToEntity(saveUnitPrice: true) });
+                .CalculateNewParameter(new ExpenseItemEntity[] { expenseItem.ToEntity(true) });
 
             //金抜集計を行う
             Expense.CalculateAll();
@@ -465,7 +475,7 @@ namespace Privizo.Panels.SimulationPanel.ViewModel
                     // from 10,000 to 10,500 turns an adjustment item of 800 into 1,300. An
                     // unchanged price sends an empty array, and an area without adjustment items
                     // receives only the edited row.
-                    sourceExpenseItems.Add(senderExpenseItem.ToEntity(saveUnitPrice: true));
+                    sourceExpenseItems.Add(senderExpenseItem.ToEntity(true));
 
                     // 工事価格が増額変更された場合
                     // 最初の調整項目に増額分を加える
@@ -568,7 +578,7 @@ namespace Privizo.Panels.SimulationPanel.ViewModel
                 else
                 {
                     // 単一行だけの、金抜印刷とする
-                    area.CalculateNewParameter(new ExpenseItemEntity[] { senderExpenseItem.ToEntity(saveUnitPrice: true) });
+                    area.CalculateNewParameter(new ExpenseItemEntity[] { senderExpenseItem.ToEntity(true) });
                 }
 
                 // エラーなし
@@ -594,7 +604,7 @@ namespace Privizo.Panels.SimulationPanel.ViewModel
                 {
                     // 工事価格に変更するエリアのエンティティを新規で作成する。
                     var sourceExpenseItems = new List<ExpenseItemEntity>();
-                    sourceExpenseItems.Add(senderExpenseItem.ToEntity(saveUnitPrice: true));
+                    sourceExpenseItems.Add(senderExpenseItem.ToEntity(true));
 
                     // 工事価格が増額変更された場合
                     if (senderExpenseItem.Price.Value > senderExpenseItem.SourcePrice)
@@ -654,7 +664,7 @@ namespace Privizo.Panels.SimulationPanel.ViewModel
                 {
                     // Without adjustment items, the edited row is passed alone, just as in the
                     // single-area case.
-                    area.CalculateNewParameter(new ExpenseItemEntity[] { senderExpenseItem.ToEntity(saveUnitPrice: true) });
+                    area.CalculateNewParameter(new ExpenseItemEntity[] { senderExpenseItem.ToEntity(true) });
                 }
 
                 // エラーなし

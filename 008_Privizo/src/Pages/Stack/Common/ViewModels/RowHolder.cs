@@ -13,6 +13,7 @@ using System.ComponentModel;
 using System.Reactive.Disposables;
 using System.Windows.Threading;
 using Reactive.Bindings;
+using Reactive.Bindings.Extensions;
 using Privizo.Core;
 using Privizo.Core.Elements;
 using Privizo.Core.Entities.Stack;
@@ -128,6 +129,29 @@ namespace Privizo.Pages.Stack.Common.ViewModels
         /// ディポーザブル登録用リスト
         /// </summary>
         private CompositeDisposable Disposable { get; }
+
+        /// <summary>
+        /// The root is built by the first Refresh; the model handlers are attached here, the
+        /// stack manager's refresh handler by SetStackManagersEvent.
+        /// </summary>
+        public RowHolder(Action navigateToStackViewByRefreshAction)
+        {
+            NavigateToStackViewByRefreshAction = navigateToStackViewByRefreshAction;
+            Disposable = new CompositeDisposable();
+
+            RpLocalHomeRoot = new ReactivePropertySlim<RootStackNodeViewModel>().AddTo(Disposable);
+            RpHomeRoot = RpLocalHomeRoot.ToReadOnlyReactivePropertySlim().AddTo(Disposable);
+            RpLocalHierarchicalRoot = new ReactivePropertySlim<RootStackNodeViewModel>().AddTo(Disposable);
+            RpHierarchicalRoot = RpLocalHierarchicalRoot.ToReadOnlyReactivePropertySlim().AddTo(Disposable);
+            RpLocalDisplayStack = new ReactivePropertySlim<BaseStackNodeViewModel>().AddTo(Disposable);
+            RpDisplayStack = RpLocalDisplayStack.ToReadOnlyReactivePropertySlim().AddTo(Disposable);
+
+            CoreContext.Construction.StackNodes.CollectionChanged += StackNodes_CollectionChanged;
+            CoreContext.Construction.Expense.ExpenseCalculated += Expense_Calculated;
+            CoreContext.Construction.StackFixLevel.PropertyChanged += StackFixLevel_PropertyChanged;
+            UndoRedoNotifierSingleton.Instance.RemoveReferenceRaised += UndoRedo_RemoveReferenceRaised;
+            UndoRedoNotifierSingleton.Instance.RefreshRaised += UndoRedo_RefreshRaised;
+        }
 
         #region EventHandler
 
