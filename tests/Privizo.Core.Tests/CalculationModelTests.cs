@@ -9,6 +9,7 @@ using Privizo.Core.CalculationModels.SurveyUnitPrice;
 using Privizo.Core.CalculationModels.UnitPrice;
 using Privizo.Core.Elements;
 using Privizo.Core.Entities.Master.ConstructionPackages;
+using Privizo.Core.Entities;
 using Privizo.Core.Entities.RoundSetting;
 using Privizo.Core.Entities.StackRoundSetting;
 using Privizo.Types;

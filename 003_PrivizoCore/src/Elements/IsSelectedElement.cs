@@ -3,7 +3,7 @@
  */
 namespace Privizo.Core.Elements
 {
-    public class IsSelectedElement : BoolValueBaseElement
+    public class IsSelectedElement : BoolValueBaseElement, Privizo.Common.ICloneable<IsSelectedElement>
     {
         //Jsonでシリアライズ保存するために必須
         [Newtonsoft.Json.JsonConstructor]
@@ -14,5 +14,7 @@ namespace Privizo.Core.Elements
         public IsSelectedElement(bool value) : base(value)
         {
         }
+
+        public IsSelectedElement Clone() => new IsSelectedElement(Value);
     }
 }

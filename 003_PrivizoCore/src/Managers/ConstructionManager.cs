@@ -16,7 +16,7 @@ using System;
 
 namespace Privizo.Core.Managers
 {
-	public class ConstructionManager : BaseManager
+	public class ConstructionManager : BaseManager, ICoreContext
 	{
 		/// <summary>
 		/// Raised only at the end of Reflect, with null event arguments, after every manager and
@@ -31,6 +31,7 @@ namespace Privizo.Core.Managers
 		public StackManager StackManager { get; private set; }
 		public CopyManager CopyManager { get; private set; }
 		public BasicUnitPriceAggregateManager BasicUnitPriceAggregateManager { get; private set; }
+		public bool IsPrepared => Construction != null;
 
 		/// <summary>
 		/// 新規作成時一連の流れ

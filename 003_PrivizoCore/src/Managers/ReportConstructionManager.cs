@@ -5,7 +5,7 @@ using Privizo.Core.Entities.View;
 using Privizo.SQLite;
 
 namespace Privizo.Core.Managers {
-    public class ReportConstructionManager : ConstructionManager {
+    public class ReportConstructionManager : ConstructionManager, IReportCoreContext {
 
         public ReportDocumentViewTypeEntity ReportDocumentViewType { get; } = new ReportDocumentViewTypeEntity();
     }

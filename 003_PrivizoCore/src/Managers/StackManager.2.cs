@@ -247,7 +247,7 @@ namespace Privizo.Core.Managers
         /// <param name="destinationParentId">destinationParentId</param>
         /// <param name="conditions">filterの確認</param>
         /// <returns>StackIdElement</returns>
-        private StackIdElement[] Move(IEnumerable<StackIdElement> moveIds, StackIdElement destinationId, StackIdElement destinationParentId, ClassificationSummaryConditionsEntity conditions = null)
+        private StackIdElement[] Move(IEnumerable<StackIdElement> moveIds, StackIdElement destinationId, StackIdElement destinationParentId = null, ClassificationSummaryConditionsEntity conditions = null)
         {
             // Every id must resolve to a node. The list is copied so that filtered nodes can be
             // removed from it below.
@@ -256,27 +256,10 @@ namespace Privizo.Core.Managers
             // ignoreされた項目リスト
             var ignoredMoveNodes = new List<StackNodeEntity>();
             // 各moveNodesに対して分類集計充足条件を満たさないときはignoredMoveNodesへ入れ、moveNodesから除外
-            if (conditions != null)
-            {
-                // Nodes whose Target fails the classification-summary conditions are collected
-                // first and removed in a second pass, because removing them during the first loop
-                // would break the enumeration.
-                foreach (StackNodeEntity s in moveNodes)
-                {
-                    if (!s.Stack.Target.Check(conditions))
-                    {
-                        ignoredMoveNodes.Add(s);
-                    }
-                }
-                foreach (StackNodeEntity i in ignoredMoveNodes)
-                {
-                    moveNodes.Remove(i);
-                }
-            }
 
             // No destination parent, or no nodes left after filtering, yields an empty result and
             // records no undo entries.
-            if (destinationParentId == null || moveNodes.Count() == 0)
+            if ((destinationParentId == null && destinationId == null) || moveNodes.Count() == 0)
             {
                 return new StackIdElement[0];
             }
@@ -318,7 +301,7 @@ namespace Privizo.Core.Managers
                 // records nothing, and its undo moves the node back to that index and refreshes
                 // its parent link.
                 UndoRedo.UndoRedo.AddUndo(
-                    () => { },
+                    () => { Construction.StackNodes.Remove(moveNode); },
                     () => 
                     {
                         Construction.StackNodes.Move(moveNode, new int[] { beforeMoveNodeIndexValue });
@@ -357,17 +340,13 @@ namespace Privizo.Core.Managers
                 // On undo, the node created for the destination is removed and the moved node's
                 // parent link is refreshed.
                 UndoRedo.UndoRedo.AddUndo(
-                    () => { newStackNode.Path = newStackNode.Path; }, 
+                    () => { Construction.StackNodes.Insert(newIndex, newStackNode); newStackNode.Path = newStackNode.Path; }, 
                     () =>
                     {
                         Construction.StackNodes.Remove(newStackNode);
                         this.UpdateParentStackNode(moveNode);
                     });
 
-                var isChangeLowerClassification = false;
-                var lowerClassificationChildStackNodes = (StackNodeEntity[])null;
-                var beforeChangeSummaryDatas = (Dictionary<string, ClassificationSummaryStack>)null;
-                var lowerClassificationStackIds = new List<StackIdElement>();
 
                 // The do step recalculates both the branch the node left and the branch it joined.
                 // Lower totals are aggregated first, then upper totals, then errors, so each step
@@ -379,12 +358,6 @@ namespace Privizo.Core.Managers
                         // copied into a new StackIdElement.
                         var moveParentId = new StackIdElement(moveNode.ParentStackId.Value);
 
-                        if (isChangeLowerClassification &&
-                            this.TryGetImmediateDescendantSystemUnitPriceCalculateStackNode(
-                                newStackNode.Stack.StackId, out StackNodeEntity immediateDescendantSystemUnitPriceCalculateStackNode))
-                        {
-                            SwitchSummarySystemUnitPriceCalculateSystemUnitPrice(true, immediateDescendantSystemUnitPriceCalculateStackNode);
-                        }
                         
                         this.AggregateLower(moveParentId);
                         this.CalculateUpper(moveParentId, false);
@@ -418,55 +391,6 @@ namespace Privizo.Core.Managers
 
                         this.PathRefresh(stackNode);
 
-                        if (isChangeLowerClassification)
-                        {
-                            if (lowerClassificationChildStackNodes != null)
-                            {
-                                foreach (var child in lowerClassificationChildStackNodes)
-                                {
-                                    Construction.StackNodes.Move(child, new int[] { Construction.StackNodes.IndexOf(moveNode) });
-                                    this.PathRefresh(child);
-                                }
-                            }
-
-                            //指定の分類の値を格納している分類のidのlistを持っている
-
-                            //AddUndoの下の関数群は、指定の分類の値を格納している分類のidのlistをもとにした処理
-                            //それぞれ逆の処理が必要なので分ける
-                            var nextClassificationSummari = beforeChangeSummaryDatas;
-
-                            // Each saved summary entry is written back to the calculated summary
-                            // stack with the same key. A missing summary stack throws.
-                            if (nextClassificationSummari != null)
-                            {
-                                foreach (var pair in nextClassificationSummari)
-                                {
-                                    //値を格納している親分類（集計用スタック）
-                                    var classificationParentSummaryStack = Construction.GetCalculatedSummaryAfterClassificationSumamry(pair.Key);
-
-                                    if (classificationParentSummaryStack != null)
-                                    {
-                                        classificationParentSummaryStack.SetSummaryData(
-                                            nextClassificationSummari[pair.Key].OverallClassificationName,
-                                            nextClassificationSummari[pair.Key].SpecificData.SpecificClassificationName,
-                                            nextClassificationSummari[pair.Key].SpecificData.DetailedClassificationName,
-                                            nextClassificationSummari[pair.Key].SpecificData.DoOpenSpecific,
-                                            pair.Value.SpecificData.DoOpenDetailedClassification);
-                                    }
-                                    else
-                                    {
-                                        throw new Exception("分類が存在しない");
-                                    }
-                                }
-                            }
-
-                            if (this.TryGetImmediateDescendantSystemUnitPriceCalculateStackNode(
-                                newStackNode.Stack.StackId,
-                                out var immediateDescendantSystemUnitPriceCalculateStackNode))
-                            {
-                                this.SwitchSummarySystemUnitPriceCalculateSystemUnitPrice(false, immediateDescendantSystemUnitPriceCalculateStackNode);
-                            }
-                        }
                     });
 
                 UndoRedo.UndoRedo.AddUndo(
@@ -736,5 +660,48 @@ namespace Privizo.Core.Managers
             // ids.
             return changedStackNodes;
         }
-    }
+    
+        /// <summary>
+        /// The flat index at which a node goes: under a parent, right after the parent's last
+        /// descendant; otherwise at the end.
+        /// </summary>
+        private int ConvertToIndex(StackNodeEntity node, bool underParent, StackIdElement parentId)
+        {
+            if (!underParent || parentId == null)
+            {
+                return Construction.StackNodes.Count;
+            }
+            var parentNode = Construction.StackNodes.GetStackNode(parentId);
+            var last = Construction.StackNodes.GetDescendantStackNodes(parentId).Where(x => !ReferenceEquals(x, node))
+                .Select(x => Construction.StackNodes.IndexOf(x)).DefaultIfEmpty(Construction.StackNodes.IndexOf(parentNode)).Max();
+            return last + 1;
+        }
+
+        /// <summary>Makes views of a node and of its parent re-read them.</summary>
+        private void UpdateParentStackNode(StackNodeEntity node)
+        {
+            var parentNode = Construction.StackNodes.GetStackNode(node.ParentStackId);
+            if (parentNode != null)
+            {
+                parentNode.Path = parentNode.Path;
+            }
+            node.Path = node.Path;
+        }
+
+        /// <summary>Puts a node at a flat index.</summary>
+        private void MoveSub(StackNodeEntity node, int index)
+        {
+            Construction.StackNodes.Move(node, new[] { index });
+        }
+
+        /// <summary>Makes views of a node and of its descendants re-read them.</summary>
+        private void PathRefresh(StackNodeEntity node)
+        {
+            node.Path = node.Path;
+            foreach (var descendant in Construction.StackNodes.GetDescendantStackNodes(node.Stack.StackId))
+            {
+                descendant.Path = descendant.Path;
+            }
+        }
+}
 }

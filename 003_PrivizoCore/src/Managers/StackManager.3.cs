@@ -256,10 +256,10 @@ namespace Privizo.Core.Managers {
             }
 
             var calculator = new SurveyUnitPriceCalculationModel(
-                totalPriceResult: sourcePrice,
-                dataICount: 数量,
-                dividedByRoundFormula: branchStack.SurveyUnitPriceRoundFormula.Value,
-                roundFormula: GetSurveyUnitPriceRoundFormula(branchStack),
+                totalPrice: sourcePrice,
+                surveyQuantity: 数量,
+                roundFormula: branchStack.SurveyUnitPriceRoundFormula.Value,
+                commonRoundFormula: GetSurveyUnitPriceRoundFormula(branchStack),
                 isAddUp1Yen: Construction.RoundSetting.Other.IsAddUp1Yen.Value
             );
             calculator.Execute();

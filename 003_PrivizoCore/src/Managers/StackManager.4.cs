@@ -729,5 +729,12 @@ namespace Privizo.Core.Managers
                     return defaultRoundSetting;
             }
         }
-    }
+    
+        /// <summary>The nearest construction package detail above a row; null when there is none.</summary>
+        private IConstructionPackageDetailStack GetUpperConstructionPackageDetailCore(StackIdElement stackId, bool isFloatStack)
+        {
+            var stackNodes = isFloatStack ? Construction.PDFFloatedStackNodes : Construction.StackNodes;
+            return stackNodes.GetAncestorStackNodes(stackId).Select(x => x.Stack).OfType<IConstructionPackageDetailStack>().FirstOrDefault();
+        }
+}
 }

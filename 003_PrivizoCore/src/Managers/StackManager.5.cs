@@ -422,7 +422,7 @@ namespace Privizo.Core.Managers
             }
             // The calculation manager is created only for the work its constructor does; the
             // instance itself is discarded.
-            _ = new UnitPrice.ConstructionPackageCalculationManager(this, selfStackNode);
+            _ = new ConstructionPackageCalculationManager(this, selfStackNode);
             SetUnitPrice(stackId, isFloatStack);
             CalculateQuantity(stackId, isFloatStack);
             CalculateUnitPrice(stackId, isFloatStack);

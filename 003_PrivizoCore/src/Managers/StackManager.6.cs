@@ -5,7 +5,7 @@
  * main or the PDF-floated stack tree, and write one model result into all four price fields. The
  * summary rewrite walks the classification tree from the root in stack order. It builds skip lists
  * of numbers already present in PDF summaries, then numbers or copies summaries and records each
- * change with UndoRedo.AddUndo so it can be reverted.
+ * change with UndoRedo.UndoRedo.AddUndo so it can be reverted.
  */
 using Prism.Mvvm;
 using Privizo.Core.Elements;
@@ -243,8 +243,8 @@ namespace Privizo.Core.Managers
         /// </summary>
         public void ResolveSundryExpenseNumbers()
         {
-            ResolveSundryExpenseNumbers(true);
-            ResolveSundryExpenseNumbers(false);
+            UpdateSundryExpenseNumber(true);
+            UpdateSundryExpenseNumber(false);
         }
 
         /// <summary>
@@ -329,7 +329,7 @@ namespace Privizo.Core.Managers
                                     // pair sets the new summary and restores the old one. The
                                     // shared reason type lets these entries be grouped as one
                                     // change.
-                                    UndoRedo.AddUndo(() => updateSummaryClassification.Summary.Value = newSummaryUsePDFSourceSummaryAndNumbering, () => updateSummaryClassification.Summary.Value = beforeSummaryUsePDFSourceSummaryAndNumbering, AddUndoStackReasonType.MergeBetweenClassificationSummary);
+                                    UndoRedo.UndoRedo.AddUndo(() => updateSummaryClassification.Summary.Value = newSummaryUsePDFSourceSummaryAndNumbering, () => updateSummaryClassification.Summary.Value = beforeSummaryUsePDFSourceSummaryAndNumbering, AddUndoStackReasonType.MergeBetweenClassificationSummary);
                                     break;
                                 }
                             case ReWriteSummaryType.UsePDFSourceSummary:
@@ -347,7 +347,7 @@ namespace Privizo.Core.Managers
                                     {
                                         newSummaryUsePDFSourceSummary = string.Empty;
                                     }
-                                    UndoRedo.AddUndo(() => updateSummaryClassification.Summary.Value = newSummaryUsePDFSourceSummary, () => updateSummaryClassification.Summary.Value = beforeSummaryUsePDFSourceSummary, AddUndoStackReasonType.MergeBetweenClassificationSummary);
+                                    UndoRedo.UndoRedo.AddUndo(() => updateSummaryClassification.Summary.Value = newSummaryUsePDFSourceSummary, () => updateSummaryClassification.Summary.Value = beforeSummaryUsePDFSourceSummary, AddUndoStackReasonType.MergeBetweenClassificationSummary);
                                     break;
                                 }
                             case ReWriteSummaryType.Numbering:
@@ -358,7 +358,7 @@ namespace Privizo.Core.Managers
                                 // number 4 give "No.04".
                                 var newSummaryNumbering = targetConditions.ClassificationForwardSentence + emptySummaryTargetNumber.ToString(emptySummaryPaddingDigitString.ToString()) + targetConditions.ClassificationBackwardSentence;
                                 var beforeSummaryNumbering = string.Copy(updateSummaryClassification.Summary.Value);
-                                UndoRedo.AddUndo(() => updateSummaryClassification.Summary.Value = newSummaryNumbering, () => updateSummaryClassification.Summary.Value = beforeSummaryNumbering, AddUndoStackReasonType.MergeBetweenClassificationSummary);
+                                UndoRedo.UndoRedo.AddUndo(() => updateSummaryClassification.Summary.Value = newSummaryNumbering, () => updateSummaryClassification.Summary.Value = beforeSummaryNumbering, AddUndoStackReasonType.MergeBetweenClassificationSummary);
                                 // The counter moves past the number just used, so the next item
                                 // begins its search one higher. GetNextIndex then skips any
                                 // blocked values.
@@ -414,7 +414,7 @@ namespace Privizo.Core.Managers
                                     newSummaryUsePDFSourceSummaryAndNumbering = targetConditions.LowerClassificationForwardSentence + emptySummaryTargetNumber.ToString(emptySummaryPaddingDigitString.ToString()) + targetConditions.LowerClassificationBackwardSentence;
                                     emptySummaryTargetNumber++;
                                 }
-                                UndoRedo.AddUndo(() => updateSummaryLowerClassification.Summary.Value = newSummaryUsePDFSourceSummaryAndNumbering, () => updateSummaryLowerClassification.Summary.Value = beforeSummaryUsePDFSourceSummaryAndNumbering, AddUndoStackReasonType.MergeBetweenClassificationSummary);
+                                UndoRedo.UndoRedo.AddUndo(() => updateSummaryLowerClassification.Summary.Value = newSummaryUsePDFSourceSummaryAndNumbering, () => updateSummaryLowerClassification.Summary.Value = beforeSummaryUsePDFSourceSummaryAndNumbering, AddUndoStackReasonType.MergeBetweenClassificationSummary);
                                 break;
                             }
                         case ReWriteSummaryType.UsePDFSourceSummary:
@@ -432,7 +432,7 @@ namespace Privizo.Core.Managers
                                 {
                                     newSummaryUsePDFSourceSummary = string.Empty;
                                 }
-                                UndoRedo.AddUndo(() => updateSummaryLowerClassification.Summary.Value = newSummaryUsePDFSourceSummary, () => updateSummaryLowerClassification.Summary.Value = beforeSummaryUsePDFSourceSummary, AddUndoStackReasonType.MergeBetweenClassificationSummary);
+                                UndoRedo.UndoRedo.AddUndo(() => updateSummaryLowerClassification.Summary.Value = newSummaryUsePDFSourceSummary, () => updateSummaryLowerClassification.Summary.Value = beforeSummaryUsePDFSourceSummary, AddUndoStackReasonType.MergeBetweenClassificationSummary);
                                 break;
                             }
                         case ReWriteSummaryType.Numbering:
@@ -443,7 +443,7 @@ namespace Privizo.Core.Managers
                             // skip entries only when their text is padded the same way.
                             var newSummaryNumbering = targetConditions.LowerClassificationForwardSentence + emptySummaryTargetNumber.ToString(emptySummaryPaddingDigitString.ToString()) + targetConditions.LowerClassificationBackwardSentence;
                             var beforeSummaryNumbering = string.Copy(updateSummaryLowerClassification.Summary.Value);
-                            UndoRedo.AddUndo(() => updateSummaryLowerClassification.Summary.Value = newSummaryNumbering, () => updateSummaryLowerClassification.Summary.Value = beforeSummaryNumbering, AddUndoStackReasonType.MergeBetweenClassificationSummary);
+                            UndoRedo.UndoRedo.AddUndo(() => updateSummaryLowerClassification.Summary.Value = newSummaryNumbering, () => updateSummaryLowerClassification.Summary.Value = beforeSummaryNumbering, AddUndoStackReasonType.MergeBetweenClassificationSummary);
                             emptySummaryTargetNumber++;
                             break;
                         default:

@@ -166,13 +166,13 @@ namespace Privizo.Core.Managers
                         }
                     } else {
                         // NOTE:　上位子分類杭を上位子分類杭にして、親が分類杭の場合親を下一級分類とする
-                        stackEntity.IsLowerClassification.Value = false;
+                        ((ClassificationStackEntity)stackEntity).IsLowerClassification.Value = false;
 
                         // The parent node is dereferenced directly, so the item must be in the
                         // main tree and have a parent node; a classification parent is flagged
                         // lower.
-                        if (Construction.StackNodes.GetStackNode(stackEntity.StackId).ParentStackNode.Stack is ClassificationStackEntity) {
-                            ((ClassificationStackEntity) Construction.StackNodes.GetStackNode(stackEntity.StackId).ParentStackNode.Stack).IsLowerClassification.Value = true;
+                        if (Construction.StackNodes.GetParentStack(stackEntity.StackId) is ClassificationStackEntity) {
+                            ((ClassificationStackEntity) Construction.StackNodes.GetParentStack(stackEntity.StackId)).IsLowerClassification.Value = true;
                         }
 
                         // NOTE: stackIdは同じになるので注意してください。
@@ -208,10 +208,10 @@ namespace Privizo.Core.Managers
                     } else {
                         // Applies the inverse of the do action's else branch: stackEntity goes
                         // back to lower and a classification parent back to top level.
-                        stackEntity.IsLowerClassification.Value = true;
+                        ((ClassificationStackEntity)stackEntity).IsLowerClassification.Value = true;
 
-                        if (Construction.StackNodes.GetStackNode(stackEntity.StackId).ParentStackNode.Stack is ClassificationStackEntity) {
-                            ((ClassificationStackEntity) Construction.StackNodes.GetStackNode(stackEntity.StackId).ParentStackNode.Stack).IsLowerClassification.Value = false;
+                        if (Construction.StackNodes.GetParentStack(stackEntity.StackId) is ClassificationStackEntity) {
+                            ((ClassificationStackEntity) Construction.StackNodes.GetParentStack(stackEntity.StackId)).IsLowerClassification.Value = false;
                         }
                     }
 
@@ -430,7 +430,7 @@ namespace Privizo.Core.Managers
             // The groups are materialized with ToArray before the loop, so the set of groups is
             // fixed while numbers inside them change.
             foreach (var changeStackGroup in stackNodes.Select(x => x.Stack).OfType<ISystemUnitPriceCalculateStack>()
-                .GroupBy(x => x.BasicUnitPriceCode.ParentCode).ToArray()) {
+                .GroupBy(x => stackNodes.GetParentStackId(x.StackId).Value).ToArray()) {
 
                 // 入力基礎単価の親の数値を取得する。
                 var parentRegistrationBasicUnitPriceCode = stackNodes.GetParentStackId(changeStackGroup.First().StackId);
@@ -440,7 +440,7 @@ namespace Privizo.Core.Managers
                 }
 
                 // 兄妹杭を取得
-                var siblingStacks = stackNodes.GetSiblings(changeStackGroup.First());
+                var siblingStacks = stackNodes.GetSiblings(changeStackGroup.First().StackId);
 
                 // Nothing happens unless the group has at least two items and at least two of them
                 // share a sundry-expense number.

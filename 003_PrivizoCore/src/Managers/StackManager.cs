@@ -755,5 +755,36 @@ namespace Privizo.Core.Managers {
         }
         #endregion
         #endregion
-    }
+    
+        /// <summary>Counts the levels from a row up to the root into level.</summary>
+        private void CalculateLevelRecursive(ref int level, StackIdElement stackId)
+        {
+            level++;
+            var parentId = this.Construction.StackNodes.GetParentStackId(stackId);
+            if (parentId == null || parentId.Value == StackNodeCollection.RootParentStackId)
+            {
+                return;
+            }
+            this.CalculateLevelRecursive(ref level, parentId);
+        }
+
+        /// <summary>Collects the headings (not lower headings) below a node, depth first.</summary>
+        private void GetHierarchicalTypeStacksRecursion(StackNodeEntity item, List<IBaseStack> result)
+        {
+            foreach (var child in this.Construction.StackNodes.GetChildStackNodes(item.Stack.StackId))
+            {
+                if (child.Stack is ClassificationStackEntity classification && !classification.IsLowerClassification.Value)
+                {
+                    result.Add(classification);
+                    this.GetHierarchicalTypeStacksRecursion(child, result);
+                }
+            }
+        }
+
+        /// <summary>Whether a branch row takes rows of this kind: anything but the root and headings.</summary>
+        private bool IsBranchStackType(IBranchStack branch, StackType stackType)
+        {
+            return stackType != StackType.Root && stackType != StackType.Classification;
+        }
+}
 }

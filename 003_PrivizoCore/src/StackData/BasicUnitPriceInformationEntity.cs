@@ -280,7 +280,7 @@ namespace Privizo.Core.StackData
             AggregateCategoryCode = basicUnitPrice.BasicUnitPriceAggregateCategoryCode;
             // The price type is not copied directly; it is resolved from the aggregate category
             // code and the stored type together with the master.
-            BasicUnitPriceType = BasicUnitPriceAggregateUtility.GetBasicUnitPriceType(basicUnitPrice.BasicUnitPriceAggregateCategoryCode, basicUnitPrice.BasicUnitPriceType, master);
+            BasicUnitPriceType = BasicUnitPriceAggregateUtility.GetBasicUnitPriceType(basicUnitPrice.BasicUnitPriceAggregateCategoryCode, (BasicUnitPriceType)basicUnitPrice.BasicUnitPriceType, master);
             IsNotSiteClosingCorrectionTarget = basicUnitPrice.IsNotSiteClosingCorrectionTarget;
             DisplayOrder = basicUnitPrice.DisplayOrder;
             Unit = basicUnitPrice.Unit;

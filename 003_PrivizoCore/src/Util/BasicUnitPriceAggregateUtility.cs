@@ -49,7 +49,7 @@ namespace Privizo.Core.Util
         public static IEnumerable<IBasicUnitPriceCore> ToBasicUnitPriceAggregateTargets(
             this IEnumerable<StackNodeEntity> targetStackNodes,
             StackNodeCollection stackNodes,
-            BasicUnitPriceAggregateContentsType basicUnitPriceAggregateContentsType)
+            BasicUnitPriceAggregateContentsType basicUnitPriceAggregateContentsType = BasicUnitPriceAggregateContentsType.All)
         {
             // Only the target collection is checked here; stackNodes is read only inside the
             // MaterialAll and SubcontractAll filters.

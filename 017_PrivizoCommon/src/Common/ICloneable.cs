@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Linq;
+
 namespace Privizo.Common
 {
     /// <summary>
@@ -6,5 +9,16 @@ namespace Privizo.Common
     public interface ICloneable<T>
     {
         T Clone();
+    }
+
+    public static class CloneableExtension
+    {
+        /// <summary>
+        /// 各要素を複製した配列を返します。
+        /// </summary>
+        public static IEnumerable<T> Clone<T>(this IEnumerable<T> items) where T : ICloneable<T>
+        {
+            return items.Select(x => x.Clone()).ToArray();
+        }
     }
 }

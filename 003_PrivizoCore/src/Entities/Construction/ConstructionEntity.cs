@@ -353,7 +353,7 @@ namespace Privizo.Core.Entities.Construction {
 		/// <summary>
 		/// （材料を集計する際の）スタック照合のための基礎単価と内部のスタックの配列のタプルのリスト
 		/// </summary>
-		public IList<(BasicUnitPriceStackEntity BasicUnitPrice, List<StackIdElement> Childrens)> RegistrationBasicUnitPrices { get; internal set; } = new List<(BasicUnitPriceStackEntity BasicUnitPrice, List<StackIdElement> Childrens)>();
+		public IList<(BasicUnitPriceStackEntity UsedRegistrationBasicUnitPrice, List<StackIdElement> Users)> RegistrationBasicUnitPrices { get; internal set; } = new List<(BasicUnitPriceStackEntity UsedRegistrationBasicUnitPrice, List<StackIdElement> Users)>();
 
 		public StackNodeCollection PDFFloatedStackNodes { get; internal set; } = new StackNodeCollection();
 

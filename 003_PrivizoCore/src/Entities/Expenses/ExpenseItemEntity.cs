@@ -33,6 +33,8 @@ namespace Privizo.Core.Entities.Expenses
         public bool IsConstructionPriceRebated { get; set; }
         /// <summary>A placeholder for a line the area does not have.</summary>
         public bool IsEmpty { get; }
+        /// <summary>How the line takes part when areas are combined.</summary>
+        public ExpenseKindItemCombineType ExpenseKindItemCombineType { get; set; }
 
         [JsonConstructor]
         public ExpenseItemEntity(bool isCombinedArea, short constitutionSequence, short expenseKindItemLevel, string expenseKindItemName,
@@ -83,6 +85,13 @@ namespace Privizo.Core.Entities.Expenses
                 CombineAdditionTargetType, IsDeemedAssignLine, IsReferSingleColumn, EditableType, IsHiddenReportMainAreaItem, IsHiddenReportNotMainAreaItem,
                 displayFormula ?? DisplayFormula, price, IsHidden, CalculationRemarks, ConstructionPriceAdjustmentSequence,
                 ConstructionPriceAdjustmentMinimumLimit, DisplayOrder, isChanged, IsRebated, isConstructionPriceRebated);
+
+        /// <summary>A copy that carries a rebated amount.</summary>
+        public ExpenseItemEntity CreatRebateInstance(decimal rebate)
+            => new ExpenseItemEntity(IsCombinedArea, ConstitutionSequence, ExpenseKindItemLevel, ExpenseKindItemName, ConstructionCostConstitutionType,
+                CombineAdditionTargetType, IsDeemedAssignLine, IsReferSingleColumn, EditableType, IsHiddenReportMainAreaItem, IsHiddenReportNotMainAreaItem,
+                DisplayFormula, rebate, IsHidden, CalculationRemarks, ConstructionPriceAdjustmentSequence,
+                ConstructionPriceAdjustmentMinimumLimit, DisplayOrder, IsChanged, true, IsConstructionPriceRebated) { ExpenseKindItemCombineType = ExpenseKindItemCombineType };
 
         /// <summary>
         /// The name indented by one full-width space per level below the first.

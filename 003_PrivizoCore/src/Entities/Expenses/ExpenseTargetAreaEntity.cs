@@ -496,7 +496,7 @@ namespace Privizo.Core.Entities.Expenses
             }
 
             // 計算用変数リストに積み上げ単価一覧を初期値で入れておく
-            IDictionary<string, string> valiables = calculationParameter.GetValiables(ExpenseKind, stackAreas,
+            var valiables = calculationParameter.GetValiables(ExpenseKind, stackAreas,
                 StackExpenseKindAggregateItems, SiteClosingCorrectionState, AggregateRoot);
 
             // 計算して請単価リストに反映

@@ -11,7 +11,7 @@ using Privizo.Types;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Privizo.Core.Entities.RoundSetting
+namespace Privizo.Core.Entities
 {
     public class PriceRoundSettingEntity : ICloneable<PriceRoundSettingEntity>
     {
@@ -37,6 +37,15 @@ namespace Privizo.Core.Entities.RoundSetting
             SignificantDigitsMethod = significantDigitsMethod;
             RoundLength = roundLength;
             RoundMethod = roundMethod;
+        }
+
+        /// <summary>
+        /// A rule that does not round.
+        /// </summary>
+        public PriceRoundSettingEntity() : this(new IsYenStopElement(false), new YenStopLengthElement(YenStopLengthType.None), new YenStopMethodElement(RoundMethodType.None),
+            new IsSignificantDigitsElement(false), new SignificantDigitsLengthElement(0), new SignificantDigitsMethodElement(RoundMethodType.None),
+            new RoundLengthElement(0), new RoundMethodElement(RoundMethodType.None))
+        {
         }
 
         public PriceRoundSettingEntity Clone() => new PriceRoundSettingEntity(IsYenStop.Clone(), YenStopLength.Clone(), YenStopMethod.Clone(),

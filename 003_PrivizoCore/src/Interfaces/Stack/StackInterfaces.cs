@@ -72,18 +72,19 @@ namespace Privizo.Core.Interfaces.Stack
         PriceElement DeductionIncludedTotalPrice { get; }
     }
 
-    public interface IBasicUnitPriceCore
+    /// <summary>A basic unit price row as the unit price calculation and the aggregation see it.</summary>
+    public interface IBasicUnitPriceCore : IStack
     {
-        StackIdElement StackId { get; }
-        UnitPriceElement SourceUnitPrice { get; }
-        UnitPriceElement UnitPrice { get; }
+        BasicUnitPriceCodeElement BasicUnitPriceCode { get; }
+        UnitPriceTypeElement UnitPriceType { get; }
+        Privizo.Types.BasicUnitPriceType BasicUnitPriceType { get; }
         AggregateCategoryCodeElement AggregateCategoryCode { get; }
-        ObservableCollection<CorrectionEntity> Corrections { get; }
         UnitPriceNullableElement InputUnitPrice { get; }
         UnitPriceElement BaseUnitPrice { get; }
         UnitPriceElement SourceBaseUnitPrice { get; }
-        UnitPriceElement SourceGeneralUnitPrice { get; }
-        UnitPriceElement GeneralUnitPrice { get; }
+        Element<bool> IsMarketUnitPrice { get; }
+        Element<bool> IsStandardUnitPrice { get; }
+        BasicUnitPriceStackRoundSettingEntity RoundSetting { get; }
     }
 
     public interface IBasicUnitPriceStack : IStack
@@ -95,7 +96,12 @@ namespace Privizo.Core.Interfaces.Stack
         BasicUnitPriceCategoryCodeElement BasicUnitPriceCategoryCode { get; }
         BasicUnitPriceCodeElement BasicUnitPriceCode { get; }
         UnitPriceElement SourceBaseUnitPrice { get; }
+        UnitPriceElement BaseUnitPrice { get; }
         UnitPriceNullableElement InputUnitPrice { get; }
+        Privizo.Types.BasicUnitPriceType BasicUnitPriceType { get; }
+        Element<bool> IsStandardUnitPrice { get; }
+        DocumentElement Document { get; }
+        IEnumerable<MarketUnitPriceSiteClosingCoefficientEntity> MarketUnitPriceSiteClosingCoefficients { get; }
     }
 
     public interface IClassificationStack : IBranchStack
@@ -161,7 +167,7 @@ namespace Privizo.Core.Interfaces.Stack
         ConstructionPackageCodeElement ConstructionPackageCode { get; }
     }
 
-    public interface IConstructionPackageDetailStack : IBranchStack
+    public interface IConstructionPackageDetailStack : IBaseStack
     {
         ConstructionPackageDetailTypeElement ConstructionPackageDetailType { get; }
         IPDFSource PDFSource { get; }
@@ -170,6 +176,7 @@ namespace Privizo.Core.Interfaces.Stack
     public interface IConstructionPackageDetailStandardUnitPriceStack : IConstructionPackageDetailStack
     {
         UnitPriceElement StandardUnitPrice { get; }
+        RemarksElement Remarks { get; }
     }
 
     public interface IConstructionPackageDetailRateStack : IConstructionPackageDetailStack
@@ -179,10 +186,15 @@ namespace Privizo.Core.Interfaces.Stack
 
     public interface IConstructionPackageDetailEstimateAreaUnitPriceStack : IConstructionPackageDetailStack
     {
+        DisplayCodeElement DisplayCode { get; }
         RateElement ConstitutionRate { get; }
+        UnitPriceElement SourceStandardAreaUnitPrice { get; }
         UnitPriceElement StandardAreaUnitPrice { get; }
+        UnitPriceElement SourceEstimateAreaUnitPrice { get; }
         UnitPriceElement EstimateAreaUnitPrice { get; }
         IEnumerable<StackExpenseKindAggregateItemEntity> StackExpenseKindAggregates { get; set; }
+        IEnumerable<ExpenseKindAggregateEntity> ExpenseKindAggregates { get; set; }
+        bool IsSuppliedGoodsTarget { get; }
         FormulaElement FreeLoanMachineDisplayFormula { get; }
     }
 
@@ -209,7 +221,7 @@ namespace Privizo.Core.Interfaces.Stack
 
     public interface IUnknownStack : IStack
     {
-        IEnumerable<Privizo.Core.StackData.IPDFCandidate> CandidateStacks { get; }
+        IEnumerable<IBaseStack> CandidateStacks { get; }
         IPDFSource PDFSource { get; }
     }
 

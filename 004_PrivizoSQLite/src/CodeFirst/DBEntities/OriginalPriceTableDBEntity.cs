@@ -26,6 +26,16 @@ namespace Privizo.SQLite.CodeFirst.DBEntities
 
         public string ElementType { get; set; }
 
+        /// <summary>Whether the row is a yardstick (own or special); ElementType holds the number of a PriceTableElementType.</summary>
+        public bool IsYardstick => IsElementType(Privizo.Types.PriceTableElementType.OriginalYardstick, Privizo.Types.PriceTableElementType.SpecialYardstick);
+
+        public bool IsMachineOperation => IsElementType(Privizo.Types.PriceTableElementType.OriginalMachineOperation, Privizo.Types.PriceTableElementType.SpecialMachineOperation);
+
+        public bool IsConstructionPackage => IsElementType(Privizo.Types.PriceTableElementType.OriginalConstructionPackage, Privizo.Types.PriceTableElementType.SpecialConstructionPackage);
+
+        private bool IsElementType(params Privizo.Types.PriceTableElementType[] types)
+            => short.TryParse(ElementType, out var value) && Array.IndexOf(types, (Privizo.Types.PriceTableElementType)value) >= 0;
+
         public string Unit { get; set; }
 
         public string UnitPriceRoundFormula { get; set; }

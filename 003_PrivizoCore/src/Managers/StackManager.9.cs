@@ -1,6 +1,0 @@
-namespace Privizo.Core.Managers
-{
-    public sealed partial class StackManager : BaseManager
-    {
-    }
-}
