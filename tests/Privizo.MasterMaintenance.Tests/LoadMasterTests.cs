@@ -86,6 +86,8 @@ namespace Privizo.MasterMaintenance.Tests
                 "SELECT COUNT(*) FROM M_ConstructionPackageFormulaTypes T JOIN M_ConstructionPackageFormulas F ON F.FormulaType = T.FormulaType AND F.ConstructionPackageYear = T.ConstructionPackageYear WHERE T.ConstructionPackageYear = '2098' AND T.FormulaTypeName = '支給品費' AND F.Formula = 'P*Q'"),
             ["ExpenseKindCommonTableExcel"] = (path => new LoadExpenseKindCommonTableModel().Load(Year, Month, Revision, "EC01", new List<string> { path }, new ExpenseKindCommonTableExcelVersion(), User),
                 "SELECT COUNT(*) FROM M_ExpenseKindCommonTables T JOIN M_ExpenseKindCommonTableCells C ON C.CommonTableCode = T.CommonTableCode AND C.ExpenseKindYear = T.ExpenseKindYear WHERE T.ExpenseKindYear = '2098' AND T.CommonTableCode = 'T004' AND C.CommonTableCellValue = '率'"),
+            ["YardstickPDFConditionExcel"] = (path => new LoadYardstickPDFConditionModel(Year, Month, Revision, "PO01", "PS01", new List<string> { path }, new YardstickPDFConditionExcelVersion(), User).Execute(),
+                "SELECT COUNT(*) FROM M_YardstickPDFConditions P JOIN M_YardstickPDFConditionDetails D ON D.YardstickCode = P.YardstickCode AND D.YardstickYear = P.YardstickYear WHERE P.YardstickYear = '2098' AND P.YardstickCode = 'Y001' AND D.ConditionSequence = 1 AND D.ConditionTitleRegex = '^施工規模'"),
         };
 
         public static IEnumerable<object[]> KindNames => Kinds.Keys.Select(k => new object[] { k });
