@@ -363,9 +363,9 @@ namespace Privizo.Core.Managers
                         this.CalculateUpper(moveParentId, false);
                         this.EvaluateUpperErrors(moveParentId, false, false);
 
-                        this.AggregateLower(destinationParentId);
-                        this.CalculateUpper(destinationParentId, false);
-                        this.EvaluateUpperErrors(destinationParentId, false, false);
+                        this.AggregateLower(destinationParentId ?? moveParentId);
+                        this.CalculateUpper(destinationParentId ?? moveParentId, false);
+                        this.EvaluateUpperErrors(destinationParentId ?? moveParentId, false, false);
                     },
                     () =>
                     {
@@ -381,9 +381,9 @@ namespace Privizo.Core.Managers
                             this.CalculateUpper(moveParentId, false);
                             this.EvaluateUpperErrors(moveParentId, false, false);
 
-                            this.AggregateLower(destinationParentId);//com980sk4最上段が変更されないバグ
-                            this.CalculateUpper(destinationParentId, false);
-                            this.EvaluateUpperErrors(destinationParentId, false, false);
+                            this.AggregateLower(destinationParentId ?? moveParentId);//com980sk4最上段が変更されないバグ
+                            this.CalculateUpper(destinationParentId ?? moveParentId, false);
+                            this.EvaluateUpperErrors(destinationParentId ?? moveParentId, false, false);
                         }
 
                         var stackNode = Construction.StackNodes.GetStackNode(newStackNode.Stack.StackId);

@@ -1,0 +1,63 @@
+using Privizo.Core.Entities.Expenses;
+using Privizo.Core.Entities.Stack;
+using Privizo.Types;
+using System;
+using System.Linq;
+using Xunit;
+using UR = Privizo.Core.UndoRedo.UndoRedo;
+
+namespace Privizo.Core.Tests
+{
+    [Collection("CoreContext")]
+    public class StackTreeTests
+    {
+        private static void Step(Action action, AddUndoStackReasonType reason)
+        {
+            var id = UR.StartTransactionMode();
+            action();
+            UR.ExitTransactionMode(id, reason, null);
+        }
+
+        [Fact]
+        public void StackNodesAreAddedMovedAndRemovedWithUndoAndRedo()
+        {
+            var manager = ConstructionFixture.Open(ConstructionFixture.NewConstruction());
+            var stacks = manager.StackManager;
+            var nodes = manager.Construction.StackNodes;
+            var root = nodes.RootStackId;
+            string[] Children() => nodes.GetChildStacks(root).Cast<ClassificationStackEntity>().Select(x => x.Name.Value).ToArray();
+            ClassificationStackEntity Heading(string name)
+            {
+                var heading = new ClassificationStackEntity(manager.Construction.RoundSetting.Classification, Enumerable.Empty<ExpenseKindAggregateEntity>());
+                heading.Name.Value = name;
+                return heading;
+            }
+
+            var a = Heading("A");
+            var b = Heading("B");
+            Step(() => stacks.Add(root, a), AddUndoStackReasonType.StackInsert);
+            Step(() => stacks.Add(root, b), AddUndoStackReasonType.StackInsert);
+            Assert.Equal(new[] { "A", "B" }, Children());
+
+            UR.Undo();
+            Assert.Equal(new[] { "A" }, Children());
+            UR.Redo();
+            Assert.Equal(new[] { "A", "B" }, Children());
+
+            // B goes before A, under the same parent.
+            Step(() => stacks.CommonProcessSameDepthMove(new[] { b.StackId }, a.StackId), AddUndoStackReasonType.Move);
+            Assert.Equal(new[] { "B", "A" }, Children());
+            UR.Undo();
+            Assert.Equal(new[] { "A", "B" }, Children());
+            UR.Redo();
+            Assert.Equal(new[] { "B", "A" }, Children());
+
+            Step(() => stacks.Remove(a.StackId), AddUndoStackReasonType.StackRemove);
+            Assert.Equal(new[] { "B" }, Children());
+            UR.Undo();
+            Assert.Equal(new[] { "B", "A" }, Children());
+            UR.Redo();
+            Assert.Equal(new[] { "B" }, Children());
+        }
+    }
+}
