@@ -28,6 +28,31 @@ namespace Privizo.Function.NewCreatePDFExcel.Model
     public class NewCreatePDFExcelDialogModel
     {
         /// <summary>
+        /// Makes the manager that the import fills, and starts each option flag at its saved
+        /// value, saving it again whenever it changes.
+        /// </summary>
+        public NewCreatePDFExcelDialogModel()
+        {
+            this.ConstructionManagerData = new ConstructionManager();
+
+            this.RpIsExpenseKindConditionMatching.Value = Settings.Default.IsExpenseKindConditionMatching;
+            this.RpIsPriceTableSearch.Value = Settings.Default.IsPriceTableSearch;
+            this.RpIsPriceTableConditionMatching.Value = Settings.Default.IsPriceTableConditionMatching;
+            this.RpIsExpenseKindAggregateAndCorrection.Value = Settings.Default.IsExpenseKindAggregateAndCorrection;
+            this.RpIsSameConditionSetConditionLink.Value = Settings.Default.IsSameConditionSetConditionLink;
+            this.RpIsSiteClosingCorrectionStateMatching.Value = Settings.Default.IsSiteClosingCorrectionStateMatching;
+            this.RpIsUnitEmptyToMemo.Value = Settings.Default.IsUnitEmptyToMemo;
+
+            this.RpIsExpenseKindConditionMatching.PropertyChanged += this.RpIsExpenseKindConditionMatchingPropertyChanged;
+            this.RpIsPriceTableSearch.PropertyChanged += this.RpIsPriceTableSearchPropertyChanged;
+            this.RpIsPriceTableConditionMatching.PropertyChanged += this.RpIsPriceTableConditionMatchingPropertyChanged;
+            this.RpIsExpenseKindAggregateAndCorrection.PropertyChanged += this.RpIsExpenseKindAggregateAndCorrectionPropertyChanged;
+            this.RpIsSameConditionSetConditionLink.PropertyChanged += this.RpIsSameConditionSetConditionLinkPropertyChanged;
+            this.RpIsSiteClosingCorrectionStateMatching.PropertyChanged += this.RpIsSiteClosingCorrectionStateMatchingPropertyChanged;
+            this.RpIsUnitEmptyToMemo.PropertyChanged += this.RpIsUnitEmptyToMemoPropertyChanged;
+        }
+
+        /// <summary>
         /// Stores the view model and its parser list; ToParseData reads that list, so this call has
         /// to come first.
         /// </summary>

@@ -162,6 +162,8 @@ namespace Privizo.Function.NewCreatePDFExcel.ViewModel
             RpProgress.Value = new ProgressViewModel(mergedPurseData.OverViewDatas.Count() + mergedPurseData.ExpenseValueDatas.Count() + mergedPurseData.TourokutankaDatas.Count() + mergedPurseData.UchiwakeDatas.Count() + UtilityToNode.RecursionGetLeafNode(mergedPurseData.UchiwakeDatas.ToList()).Count() + 3);
 
             //スクルドで工事情報を作成
+            // The stack managers read the construction through CoreContext while the import fills it.
+            Privizo.Core.CoreContext.SetInstance(this.DialogViewModel.NewCreatePDFExcelDialogM.ConstructionManagerData);
             this.DialogViewModel.NewCreatePDFExcelDialogM.ConstructionManagerData.
                 CreateNewConstruction(new ConstructionNameElement(this.DialogViewModel.NewCreatePDFExcelDialogM.InnerKouzimei.Value),
                 new ConstructionTypeElement(0),
