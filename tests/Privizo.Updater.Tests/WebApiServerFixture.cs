@@ -1,6 +1,7 @@
 /*
- * Starts the web API stand-in from its own settings (Privizo.WebApi.exe.config: WebApi:Port and
- * MariaDB:ConnectionString) for the tests, which reach it through the WebApi:RootUrl setting.
+ * Starts the web API stand-in at the port of its own setting (Privizo.WebApi.exe.config: WebApi:Port)
+ * on the tests' copy of the master database (MariaDB:ConnectionString of the tests' settings); the
+ * tests reach it through the WebApi:RootUrl setting.
  */
 using MySql.Data.MySqlClient;
 using Privizo.WebApi;
@@ -19,7 +20,7 @@ namespace Privizo.Updater.Tests
         public WebApiServerFixture()
         {
             var settings = ConfigurationManager.OpenExeConfiguration(typeof(WebApiServer).Assembly.Location).AppSettings.Settings;
-            ConnectionString = settings["MariaDB:ConnectionString"].Value;
+            ConnectionString = ConfigurationManager.AppSettings["MariaDB:ConnectionString"];
             Server = new WebApiServer(int.Parse(settings["WebApi:Port"].Value), ConnectionString, Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()));
             Server.Start();
         }
