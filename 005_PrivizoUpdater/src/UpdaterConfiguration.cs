@@ -20,6 +20,11 @@ namespace Privizo.Updater
         public WebClientFactory WebClientFactory { get; set; }
 
         /// <summary>
+        /// 取得・設定　Web APIのルートURL(nullの場合はWebApi:RootUrl設定)
+        /// </summary>
+        public string RootUrl { get; set; }
+
+        /// <summary>
         /// 取得・設定　強制作り直しファイルを作成する
         /// </summary>
         public bool IsForceRemakeFile { get; set; }
