@@ -57,29 +57,29 @@ namespace Privizo.Files
                 // WriteAllLines ends every row with a line break, including the last. Because the
                 // scratch directory was deleted and recreated just before, only files from this
                 // run can end up in the archive.
-                File.WriteAllLines($"{tmpPath}\\Header.csv", headerText, Encoding.GetEncoding("Shift_JIS"));
+                File.WriteAllLines(Path.Combine(tmpPath, "Header.csv"), headerText, Encoding.GetEncoding("Shift_JIS"));
 
                 // TomParam1.csv 作成
                 var tempParam1Text = CreateTomParam1(stackManager);
                 // TomParam1 holds the project details as name,value pairs, with a header row in
                 // the same layout as Header.csv.
-                File.WriteAllLines($"{tmpPath}\\TomParam1.csv", tempParam1Text, Encoding.GetEncoding("Shift_JIS"));
+                File.WriteAllLines(Path.Combine(tmpPath, "TomParam1.csv"), tempParam1Text, Encoding.GetEncoding("Shift_JIS"));
 
                 // TomParam2.csv 作成
                 var tempParam2Text = CreateTomParam2(stackManager);
                 // TomParam2 is the hierarchical cost breakdown, one row per exported stack with
                 // its depth in the first column.
-                File.WriteAllLines($"{tmpPath}\\TomParam2.csv", tempParam2Text, Encoding.GetEncoding("Shift_JIS"));
+                File.WriteAllLines(Path.Combine(tmpPath, "TomParam2.csv"), tempParam2Text, Encoding.GetEncoding("Shift_JIS"));
 
                 // TomParam3.csv 作成
                 var tempParam3Text = CreateTomParam3(stackManager);
                 // TomParam3 and TomParam4 are written with their header rows only, so the package
                 // always holds all five files even though these two tables stay empty.
-                File.WriteAllLines($"{tmpPath}\\TomParam3.csv", tempParam3Text, Encoding.GetEncoding("Shift_JIS"));
+                File.WriteAllLines(Path.Combine(tmpPath, "TomParam3.csv"), tempParam3Text, Encoding.GetEncoding("Shift_JIS"));
 
                 // TomParam4.csv 作成
                 var tempParam4Text = CreateTomParam4(stackManager);
-                File.WriteAllLines($"{tmpPath}\\TomParam4.csv", tempParam4Text, Encoding.GetEncoding("Shift_JIS"));
+                File.WriteAllLines(Path.Combine(tmpPath, "TomParam4.csv"), tempParam4Text, Encoding.GetEncoding("Shift_JIS"));
 
                 // パスワードを付けて圧縮する
                 using (var zip = new ZipFile(Encoding.GetEncoding("Shift_JIS")))

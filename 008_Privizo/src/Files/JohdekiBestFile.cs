@@ -11,7 +11,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using Privizo.Core.Entities.ConstructionPackage;
 using Privizo.Core.Util;
 using Privizo.Core.Entities.Stack;
 using Privizo.Core.Managers;

@@ -124,6 +124,39 @@ namespace Privizo.Function.AutoDownloadSetting.ViewModel
         /// license check and the per-license downloads finish. An exception thrown inside, such as
         /// the one CheckLicense raises for a missing system license, is not returned to a caller.
         /// </summary>
+        /// <summary>
+        /// Starts from the saved auto-download switch, wires the cascade and the error display,
+        /// then reads the licences and the districts already registered.
+        /// </summary>
+        public AutoDownloadSettingViewModel()
+        {
+            this.autoDownloadSettingDBLibray = new AutoDownloadSettingDBLibrary();
+            this.LicenseData = new List<LicenseDistrictEntity>();
+            this.ListItemViewModels = new ObservableCollection<AutoDownloadSettingListItemViewModel>();
+
+            this.RpSelectedBusinessClassificationType = new ReactivePropertySlim<BusinessClassificationType>();
+            this.RpSelectedLicenseDistrict = new ReactivePropertySlim<AutoDownloadSettingListItemViewModel>();
+            this.RpSelectedOrderer = new ReactivePropertySlim<AutoDownloadSettingListItemViewModel>();
+            this.RpSelectedUnitPriceDistrict = new ReactivePropertySlim<AutoDownloadSettingListItemViewModel>();
+            this.RpIsErrorMessageVisible = new ReactivePropertySlim<bool>();
+            this.RpErrorMessage = new ReactivePropertySlim<string>();
+            this.RpIsAutoDataDownloadChecked = new ReactivePropertySlim<bool>(Settings.Default.AutoDataDownload);
+            this.RpIsOkButtonEnabled = new ReactivePropertySlim<bool>();
+            this.RpIsCancelButtonEnabled = new ReactivePropertySlim<bool>(true);
+            this.RpIsAnyItemSelected = new ReactivePropertySlim<bool>();
+
+            this.RcOkButton = this.RpIsOkButtonEnabled.ToReactiveCommand().WithSubscribe(OnOkButton).AddTo(this.Disposable);
+            this.RcCancelButton = this.RpIsCancelButtonEnabled.ToReactiveCommand().WithSubscribe(OnCancelButton).AddTo(this.Disposable);
+
+            this.RpSelectedBusinessClassificationType.PropertyChanged += this.SelectedBusinessClassificationType_PropertyChanged;
+            this.RpSelectedLicenseDistrict.PropertyChanged += this.SelectedLicenseDistrict_PropertyChanged;
+            this.RpSelectedOrderer.PropertyChanged += this.SelectedOrderer_PropertyChanged;
+            this.RpIsAutoDataDownloadChecked.PropertyChanged += this.SetError;
+            this.RpIsAnyItemSelected.PropertyChanged += this.SetError;
+
+            Initialize();
+        }
+
         private async void Initialize()
         {
             // ライセンスチェック処理

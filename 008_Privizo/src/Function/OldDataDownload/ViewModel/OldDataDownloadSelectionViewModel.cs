@@ -17,6 +17,7 @@ using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Prism.Mvvm;
 using Reactive.Bindings;
+using Reactive.Bindings.Extensions;
 using Privizo.WebAPI.Entities.Licenses;
 using Privizo.WebAPI.Entities.PriceTables;
 using Privizo.WebClient;
@@ -98,6 +99,29 @@ namespace Privizo.Function.OldDataDownload.ViewModel
         /// requested without a usable licence. The closing SetError call shows the prompt to select
         /// a unit price kind, because nothing is selected yet.
         /// </summary>
+        /// <summary>
+        /// Wires the commands and the cascade, then starts reading the licences and editions.
+        /// </summary>
+        public OldDataDownloadSelectionViewModel(OldDataDownloadViewModel oldDataDownloadViewModel)
+        {
+            this.OldDataDownloadViewModel = oldDataDownloadViewModel;
+            this.Config = new UpdaterConfiguration { WebClientFactory = oldDataDownloadViewModel.WebClientFactory };
+
+            this.RcExecuteButton = this.RpAlert.ToReactiveCommand().WithSubscribe(ExecuteButton).AddTo(this.Disposable);
+            this.RcCloseButton = new ReactiveCommand().WithSubscribe(OnCloseButton).AddTo(this.Disposable);
+            this.RcAcquisition = new ReactiveCommand().WithSubscribe(Acquisition).AddTo(this.Disposable);
+
+            this.RpSelectedBusinessClassificationType.PropertyChanged += SelectedBusinessClassificationType_PropertyChanged;
+            this.RpSelectedLicenseDistrict.PropertyChanged += SelectedLicenseDistrict_PropertyChanged;
+            this.RpSelectedOrderer.PropertyChanged += SelectedOrderer_PropertyChanged;
+            this.RpSelectedUnitPriceDistrict.PropertyChanged += SelectedUnitPriceDistrict_PropertyChanged;
+            this.RpSelectedUnitPriceYear.PropertyChanged += SelectedUnitPriceYear_PropertyChanged;
+            this.RpSelectedUnitPriceMonth.PropertyChanged += SelectedUnitPriceMonth_PropertyChanged;
+            this.RpSelectedUnitPriceRevision.PropertyChanged += SelectedUnitPriceRevision_PropertyChanged;
+
+            Initialize();
+        }
+
         private async void Initialize()
         {
             // ライセンスリストを取得する
@@ -561,7 +585,7 @@ namespace Privizo.Function.OldDataDownload.ViewModel
             // Re-marks every level against the current App.UpdateRequiredDatas without rebuilding
             // the lists above revisions. The lower Set methods read the current selections, so
             // they need a selected licence district and unit-price district.
-            if (this.RpLicenseDistricts != null && this.RpLicenseDistricts.Value.Any())
+            if (this.RpLicenseDistricts.Value != null && this.RpLicenseDistricts.Value.Any())
             {
                 SetUpdateRequiredLicenseDistricts();
                 SetUpdateRequiredOrderers();
