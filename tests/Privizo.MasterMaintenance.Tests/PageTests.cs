@@ -129,5 +129,41 @@ namespace Privizo.MasterMaintenance.Tests
             Assert.Equal(42, staging.Value);
             Assert.Equal(7, Page.Get<ReactivePropertySlim<long>>(page, "StagingNotificationVersion").Value);
         }
+
+        [Fact]
+        public void LoadingTheSameBasicUnitPriceRevisionTwiceAsksBeforeOverwriting()
+        {
+            Db.Execute("DELETE FROM M_BasicUnitPrices WHERE BasicUnitPriceYear = '2098'");
+            Db.Execute("DELETE FROM M_BasicUnitPriceDetails WHERE BasicUnitPriceYear = '2098'");
+            Db.Execute("DELETE FROM C_UnitPriceKindsToBasicUnitPrices WHERE BasicUnitPriceYear = '2098'");
+            Privizo.MasterMaintenance.Models.DuplicateChecks.BasicUnitPriceDisplayCodeStore.Create(Year, Month, Revision, "BC05");
+            var path = Book.Write("BasicUnitPriceExcel");
+
+            var first = new LoadBasicUnitPriceModel(Year, Month, Revision, "BC05", path, new BasicUnitPriceExcelVersion(), User);
+            Assert.Equal("", first.DuplicateCheckExcelCode() + first.DuplicateCheckExcelDisplayCode() + first.DuplicateCheck());
+            first.Load();
+            Assert.Equal(12000m, Db.Scalar<decimal>("SELECT UnitPrice FROM M_BasicUnitPriceDetails WHERE BasicUnitPriceYear = '2098' AND BasicUnitPriceCategoryCode = 'BC05' AND BasicUnitPriceCode = 'B500'"));
+
+            var second = new LoadBasicUnitPriceModel(Year, Month, Revision, "BC05", path, new BasicUnitPriceExcelVersion(), User);
+            Assert.Equal("", second.DuplicateCheckExcelCode() + second.DuplicateCheckExcelDisplayCode());
+            Assert.Contains("B500", second.DuplicateCheck());
+        }
+
+        [Fact]
+        public void DisplayCodeInUseByAnotherCategoryOfTheSameUnitPriceKindIsQuestioned()
+        {
+            Db.Execute("DELETE FROM M_BasicUnitPrices WHERE BasicUnitPriceYear = '2098'");
+            Db.Execute("DELETE FROM C_UnitPriceKindsToBasicUnitPrices WHERE BasicUnitPriceYear = '2098'");
+            Db.Execute("INSERT INTO M_BasicUnitPrices VALUES ('2098', '01', 1, 'BC06', 'X001', 'D500', '他分類', NULL, NULL, NULL, NULL, 1, 1, 1, NOW())");
+            Db.Execute("DELETE FROM M_BasicUnitPriceCategories WHERE BasicUnitPriceYear = '2098' AND BasicUnitPriceCategoryCode IN ('BC05', 'BC06')");
+            Db.Execute("INSERT INTO M_BasicUnitPriceCategories VALUES ('2098', '01', 1, 'BC05', '分類5', 5, 1, 1, NOW()), ('2098', '01', 1, 'BC06', '分類6', 6, 1, 1, NOW())");
+            Db.Execute("INSERT INTO C_UnitPriceKindsToBasicUnitPrices VALUES ('UD97', '2098', '04', 1, '2098', '01', 1, 'BC05', 1), ('UD97', '2098', '04', 1, '2098', '01', 1, 'BC06', 2)");
+
+            Privizo.MasterMaintenance.Models.DuplicateChecks.BasicUnitPriceDisplayCodeStore.Create(Year, Month, Revision, "BC05");
+            var model = new LoadBasicUnitPriceModel(Year, Month, Revision, "BC05", Book.Write("BasicUnitPriceExcel"), new BasicUnitPriceExcelVersion(), User);
+
+            Assert.Equal("", model.DuplicateCheckExcelCode());
+            Assert.Contains("D500", model.DuplicateCheckExcelDisplayCode());
+        }
     }
 }
