@@ -62,6 +62,7 @@ namespace Privizo.Updater.Tests
         [InlineData("ConstructionPackageUpdater", "ConstructionPackage/GetConstructionPackage", 24, "")]
         [InlineData("ConstructionPackageCommonTableUpdater", "ConstructionPackage/GetConstructionPackageCommonTable", 3, "")]
         [InlineData("YardstickUpdater", "Yardstick/GetYardstick", 24, "")]
+        [InlineData("YardstickStandardCategoryUpdater", "Yardstick/GetYardstickStandardCategory", 1, "")]
         [InlineData("YardstickCommonTableUpdater", "Yardstick/GetYardstickCommonTable", 3, "")]
         [InlineData("MachineOperationUpdater", "MachineOperation/GetMachineOperation", 22, "")]
         [InlineData("PriceTableUpdater", "PriceTable/GetPriceTable", 1, "")]
