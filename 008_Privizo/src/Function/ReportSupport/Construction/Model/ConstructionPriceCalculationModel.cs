@@ -84,14 +84,14 @@ namespace Privizo.Function.ReportSupport.Construction.Model
             variableSet.Add("[R]", Rate.ToString());
 
             // 計算式設定
-            formulaSet.Add(new PartialFormula("[1]", "[D]*[R]", "{2:4:0}", isBind: true));
+            formulaSet.Add(new PartialFormula("[1]", "[D]*[R]", "{2:4:0}"));
             // This formula uses [1], so it must be added after the first one; Result reads
             // position 1, which is this step. For example, D=1000, R=0.9 and P=50 give [1]=900 and
             // [2]=950 before the rounding format is applied.
-            formulaSet.Add(new PartialFormula("[2]", "[1]+[P]", "{2:4:0}", isBind: true));
+            formulaSet.Add(new PartialFormula("[2]", "[1]+[P]", "{2:4:0}"));
 
             // 計算式 実行
-            var calc = new CalculateExecutor(variableSet, formulaSet, isConsiderMinus: true);
+            var calc = new CalculateExecutor(variableSet, formulaSet);
 
             // 計算結果
             Result = ((NumericFactor)calc.Results.ElementAt(1).Result).ToDecimal();

@@ -124,17 +124,17 @@ namespace Privizo.Function.ReportSupport.Construction.Model
             variableSet.Add("[RL]", LowerCoefficient.ToString());
 
             // 計算式設定
-            formulaSet.Add(new PartialFormula("[1]", "[P]*[RC]", CurrentRoundFormula, isBind: true));
+            formulaSet.Add(new PartialFormula("[1]", "[P]*[RC]", CurrentRoundFormula));
             // Both limits multiply the original price [P], not the rounded current amount [1]. For
             // example, P=10,000,000 with RC=1.0, RU=0.95 and RL=0.8 gives 10,000,000, 9,500,000
             // and 8,000,000 before rounding.
-            formulaSet.Add(new PartialFormula("[2]", "[P]*[RU]", ScaleRoundFormula, isBind: true));
+            formulaSet.Add(new PartialFormula("[2]", "[P]*[RU]", ScaleRoundFormula));
             // The lower limit uses the same format as the upper one, so both limits are always
             // rounded alike.
-            formulaSet.Add(new PartialFormula("[3]", "[P]*[RL]", ScaleRoundFormula, isBind: true));
+            formulaSet.Add(new PartialFormula("[3]", "[P]*[RL]", ScaleRoundFormula));
 
             // 計算式 実行
-            var calc = new CalculateExecutor(variableSet, formulaSet, isConsiderMinus: false);
+            var calc = new CalculateExecutor(variableSet, formulaSet);
 
             // 計算結果
             CurrentPrice = ((NumericFactor)calc.Results.ElementAt(0).Result).ToDecimal();

@@ -13,6 +13,7 @@ using Reactive.Bindings;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reactive.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
@@ -188,6 +189,49 @@ namespace Privizo.Function.ReportSupport.Construction.ViewModel
         /// 前回のランダム係数文字列
         /// </summary>
         private string PreviousRandomCoefficientString { get; set; }
+
+        /// <summary>
+        /// Starts in the random coefficient mode with the bid amount at the random maximum price;
+        /// the mode setup places the slider, and each slider move recomputes the prices.
+        /// </summary>
+        public ReportConstructionSupportViewModel(double sliderHeight, IEnumerable<ExpenseItemViewModel> combinedItems, AdjustmentSupportAssortment adjustmentSupportAssortment)
+        {
+            AdjustmentSupportAssortment = adjustmentSupportAssortment;
+            Ticks = new DoubleCollection(adjustmentSupportAssortment.RandomCoefficients.Select(x => (double)x));
+
+            RpCombinedItems = new ReactivePropertySlim<IEnumerable<ExpenseItemViewModel>>(combinedItems);
+            RpIsTickVisible = new ReactivePropertySlim<bool>();
+            RpScaleUpText = new ReactivePropertySlim<string>();
+            RpScaleDownText = new ReactivePropertySlim<string>();
+            RpCoefficientUpText = new ReactivePropertySlim<string>();
+            RpCoefficientDownText = new ReactivePropertySlim<string>();
+            RpCoefficientCurrentText = new ReactivePropertySlim<string>();
+            RpEstimatedPriceThickness = new ReactivePropertySlim<Thickness>();
+            RpRandamMaxThickness = new ReactivePropertySlim<Thickness>();
+            RpRandamMinThickness = new ReactivePropertySlim<Thickness>();
+            RpScaleUpTextThickness = new ReactivePropertySlim<Thickness>();
+            RpScaleDownTextThickness = new ReactivePropertySlim<Thickness>();
+            RpBiddingAmountAdjustment = new ReactivePropertySlim<decimal>(RandomMaxPrice);
+            RpBiddingAmountMaxValue = new ReactivePropertySlim<decimal>();
+            RpBiddingAmountMinValue = new ReactivePropertySlim<decimal>();
+            RpIsCalculatedDefaultConstructionPrice = new ReactivePropertySlim<bool>(adjustmentSupportAssortment.IsCalculatedDefaultConstructionPrice);
+            RpBiddingAmountRatio = new ReactivePropertySlim<string>();
+            RpLimitSelectMode = new ReactivePropertySlim<LimitSelectMode>(LimitSelectMode.RandomMaxPrice);
+            RpIsLimitRange = RpLimitSelectMode.Select(x => x == LimitSelectMode.RandomMaxPrice).ToReadOnlyReactivePropertySlim();
+            RpSliderValue = new ReactiveProperty<double>();
+            RpSliderMinValue = new ReactivePropertySlim<double>();
+            RpSliderMaxValue = new ReactivePropertySlim<double>();
+            RpTicks = new ReactivePropertySlim<DoubleCollection>();
+            RpUpperLimitPrice = new ReactivePropertySlim<decimal>();
+            RpLowerLimitPrice = new ReactivePropertySlim<decimal>();
+            RpUpperCoefficient = new ReactivePropertySlim<double>();
+            RpLowerCoeficient = new ReactivePropertySlim<double>();
+            RpIsOnlyConstructionPriceMode = new ReactivePropertySlim<bool>();
+            RpHasLimitPriceMax = new ReactivePropertySlim<bool>(adjustmentSupportAssortment.LimitPriceMax.HasValue);
+
+            RpSliderValue.PropertyChanged += RpSliderValue_PropertyChanged;
+            RpLimitSelectMode.Subscribe(ChangedLimitSelectType);
+        }
 
         /// <summary>
         /// キー操作
