@@ -104,6 +104,30 @@ namespace Privizo.Function.Common.ViewModel
         /// </summary>
         public ReactiveCommand RcUnitCheck { get; }
 
+        /// <summary>
+        /// Starts with no filter, no units and the explicit period of the last year up to today;
+        /// switching unit filtering enables the unit boxes, and either switch refreshes IsFiltering.
+        /// </summary>
+        public FilterSelectViewModel()
+        {
+            this.EndDateBackUp = DateTime.Today;
+            this.StartDateBackUp = DateTime.Today.AddYears(-Year1);
+            this.IsFliterUnit = new ReactiveProperty<bool>(false);
+            this.IsFliterDate = new ReactiveProperty<bool>(false);
+            this.IsFiltering = new ReactiveProperty<bool>(false);
+            this.UnitItems = new ReactiveProperty<IEnumerable<CheckBoxItem>>(new CheckBoxItem[0]);
+            this.IsWithin3Month = new ReactiveProperty<bool>(false);
+            this.IsWithin6Month = new ReactiveProperty<bool>(false);
+            this.IsWithin1Year = new ReactiveProperty<bool>(false);
+            this.IsWithinSelect = new ReactiveProperty<bool>(true);
+            this.StartDate = new ReactiveProperty<DateTime>(this.StartDateBackUp);
+            this.EndDate = new ReactiveProperty<DateTime>(this.EndDateBackUp);
+            this.RcUnitCheck = new ReactiveCommand().WithSubscribe(this.SetEnableUnitCheckBox);
+
+            this.IsFliterUnit.Subscribe(this.UpdateIsFiltering);
+            this.IsFliterDate.Subscribe(this.UpdateIsFiltering);
+        }
+
         //==============================================================================
         // 処理概要     絞り込みを行うかどうかの更新処理を行う
         // 引数　dummy  使用しない

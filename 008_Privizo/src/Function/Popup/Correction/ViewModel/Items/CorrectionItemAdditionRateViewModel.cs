@@ -15,7 +15,6 @@ namespace Privizo.Function.Popup.Correction.ViewModel.Items
     using Privizo.Core.Inheritences;
     using Privizo.Core.Managers;
     using Privizo.Core.UndoRedo;
-    using Privizo.Function.MainWindows.ViewModel.Settings.Corrections;
     using Privizo.Function.Popup.Bases.ViewModel;
     using Privizo.Types;
     using System.Collections.Generic;

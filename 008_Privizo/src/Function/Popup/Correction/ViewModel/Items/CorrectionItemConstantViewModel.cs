@@ -15,7 +15,6 @@ namespace Privizo.Function.Popup.Correction.ViewModel.Items
     using Privizo.Core.UndoRedo;
     using Privizo.Core.Inheritences;
     using Privizo.Core.Managers;
-    using Privizo.Function.MainWindows.ViewModel.Settings.Corrections;
     using Privizo.Function.Popup.Bases.ViewModel;
     using Privizo.Types;
     using System.Collections.Generic;
@@ -24,6 +23,11 @@ namespace Privizo.Function.Popup.Correction.ViewModel.Items
     internal class CorrectionItemConstantViewModel : CorrectionItemViewModelBase
     {
         public ReactiveProperty<string> RpHoseiTextValue { get; } = new ReactiveProperty<string>();
+
+        public CorrectionItemConstantViewModel()
+        {
+            this.RpContent.PropertyChanged += this.RpContent_PropertyChanged;
+        }
 
         private void RpContent_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {

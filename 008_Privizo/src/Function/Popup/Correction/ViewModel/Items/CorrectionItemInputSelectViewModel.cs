@@ -55,6 +55,14 @@ namespace Privizo.Function.Popup.Correction.ViewModel.Items
 
         #region イベント
 
+        public CorrectionItemInputSelectViewModel()
+        {
+            this.RpSelectionList = new ReactiveProperty<IEnumerable<CorrectionSelectionValue>>();
+            this.RpSelectionValue = new ReactiveProperty<CorrectionSelectionValue>();
+            this.RpHoseiTextValue = new ReactiveProperty<string>();
+            this.RpContent.PropertyChanged += this.RpContent_PropertyChanged;
+        }
+
         /// <summary>
         /// 補正情報が変更されたときの更新処理
         /// </summary>

@@ -53,6 +53,14 @@ namespace Privizo.Function.Popup.Correction.ViewModel.Items
 
         #region イベント
 
+        public CorrectionItemInputViewModel()
+        {
+            this.RpHoseiTextValue = new ReactiveProperty<string>();
+            this.RpPlaceHolderValue = new ReactiveProperty<string>();
+            this.RpInputCheckFormula = new ReactiveProperty<string>();
+            this.RpContent.PropertyChanged += this.RpContent_PropertyChanged;
+        }
+
         /// <summary>
         /// 補正情報が変更されたときの更新処理
         /// </summary>

@@ -46,6 +46,13 @@ namespace Privizo.Function.Popup.Correction.ViewModel.Items
 
         #region イベント
 
+        public CorrectionItemSelectViewModel()
+        {
+            this.RpSelectionList = new ReactiveProperty<IEnumerable<CorrectionSelectionValue>>();
+            this.RpSelectionValue = new ReactiveProperty<CorrectionSelectionValue>();
+            this.RpContent.PropertyChanged += this.RpContent_PropertyChanged;
+        }
+
         /// <summary>
         /// 補正情報が変更されたときの更新処理
         /// </summary>

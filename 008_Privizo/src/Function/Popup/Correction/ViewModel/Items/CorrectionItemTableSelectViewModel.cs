@@ -48,6 +48,11 @@ namespace Privizo.Function.Popup.Correction.ViewModel.Items
 		/// </summary>
 		private string InitialCell { get; set; } = string.Empty;
 
+		public CorrectionItemTableSelectViewModel()
+		{
+			this.RpContent.PropertyChanged += this.RpContent_PropertyChanged;
+		}
+
 		/// <summary>
 		/// 内容が変更されたときの処理
 		/// </summary>
