@@ -77,7 +77,7 @@ namespace Privizo.Core.Managers
             // stack's id must also already be in that entry's Users.
             if (isAdd) {
                 // NOTE: 入力基礎単価杭が追加された。使用済入力基礎単価を追加し、追加した杭が使用している基礎単価情報に追加する。
-                if (stackNode.Stack.StackType.Value == StackType.BasicUnitPrice) {
+                if (stackNode.Stack.StackType.Value == StackType.RegistrationBasicUnitPrice) {
                     // A BasicUnitPrice item registers itself as a user of the one registered price
                     // whose code equals its own BasicUnitPriceCode.
                     var stackedRegistrationBasicUnitPrice = stackNode.Stack as BasicUnitPriceStackEntity;
@@ -97,7 +97,7 @@ namespace Privizo.Core.Managers
                 }
             } else {
                 // NOTE: 入力基礎単価杭が削除された。使用済入力基礎単価を削除し、追加した杭が使用している基礎単価情報から削除する。
-                if (stackNode.Stack.StackType.Value == StackType.BasicUnitPrice) {
+                if (stackNode.Stack.StackType.Value == StackType.RegistrationBasicUnitPrice) {
                     var stackedRegistrationBasicUnitPrice = stackNode.Stack as BasicUnitPriceStackEntity;
                     if (stackedRegistrationBasicUnitPrice != null) {
                         var targetRegistrationBasicUnitPrice = Construction.RegistrationBasicUnitPrices.First(x => x.UsedRegistrationBasicUnitPrice.BasicUnitPriceCode.Value == stackedRegistrationBasicUnitPrice.BasicUnitPriceCode.Value);

@@ -113,9 +113,8 @@ namespace Privizo.Core.Entities.Stack
         public YardstickStackRoundSettingEntity RoundSetting { get; private set; }
 
         [JsonConstructor]
-        private YardstickStackEntity(StackTypeElement stackType)
+        private YardstickStackEntity()
         {
-            StackType = stackType ?? StackType;
             RoundSetting = new YardstickStackRoundSettingEntity();
         }
 
@@ -162,9 +161,8 @@ namespace Privizo.Core.Entities.Stack
         public MachineOperationStackRoundSettingEntity RoundSetting { get; private set; }
 
         [JsonConstructor]
-        private MachineOperationStackEntity(StackTypeElement stackType)
+        private MachineOperationStackEntity()
         {
-            StackType = stackType ?? StackType;
             RoundSetting = new MachineOperationStackRoundSettingEntity();
         }
 
@@ -212,9 +210,8 @@ namespace Privizo.Core.Entities.Stack
         public Element<bool> IsTemporary { get; } = new Element<bool>(false);
 
         [JsonConstructor]
-        private ConstructionPackageStackEntity(StackTypeElement stackType)
+        private ConstructionPackageStackEntity()
         {
-            StackType = stackType ?? StackType;
         }
 
         public ConstructionPackageStackEntity(IEnumerable<ConstructionPackageRoundSettingEntity> roundSettings, StackType stackType, PriceTableLocationEntity location = null)
@@ -397,9 +394,8 @@ namespace Privizo.Core.Entities.Stack
         public override StackTypeElement StackType { get; } = new StackTypeElement(Privizo.Types.StackType.BasicUnitPrice);
 
         [JsonConstructor]
-        protected BasicUnitPriceStackEntity(StackTypeElement stackType)
+        protected BasicUnitPriceStackEntity()
         {
-            StackType = stackType ?? StackType;
         }
 
         public BasicUnitPriceStackEntity(BasicUnitPriceType basicUnitPriceType, StackType stackType = Privizo.Types.StackType.BasicUnitPrice)
