@@ -2570,7 +2570,7 @@ CREATE TABLE M_RoundSettingDetails (
   Enabled BOOLEAN,
   UpdateUserCode INT,
   UpdateTimestamp DATETIME,
-  UNIQUE KEY UK_M_RoundSettingDetails (RoundSettingCode)
+  KEY IX_M_RoundSettingDetails (RoundSettingCode)
 );
 
 CREATE TABLE M_RoundSettings (

@@ -88,6 +88,8 @@ namespace Privizo.MasterMaintenance.Tests
                 "SELECT COUNT(*) FROM M_ExpenseKindCommonTables T JOIN M_ExpenseKindCommonTableCells C ON C.CommonTableCode = T.CommonTableCode AND C.ExpenseKindYear = T.ExpenseKindYear WHERE T.ExpenseKindYear = '2098' AND T.CommonTableCode = 'T004' AND C.CommonTableCellValue = '率'"),
             ["YardstickPDFConditionExcel"] = (path => new LoadYardstickPDFConditionModel(Year, Month, Revision, "PO01", "PS01", new List<string> { path }, new YardstickPDFConditionExcelVersion(), User).Execute(),
                 "SELECT COUNT(*) FROM M_YardstickPDFConditions P JOIN M_YardstickPDFConditionDetails D ON D.YardstickCode = P.YardstickCode AND D.YardstickYear = P.YardstickYear WHERE P.YardstickYear = '2098' AND P.YardstickCode = 'Y001' AND D.ConditionSequence = 1 AND D.ConditionTitleRegex = '^施工規模'"),
+            ["RoundSettingExcel"] = (path => new LoadRoundSettingModel(path, new RoundSettingExcelVersion(), User, Now),
+                "SELECT COUNT(*) FROM M_RoundSettings S JOIN M_RoundSettingDetails D ON D.RoundSettingCode = S.RoundSettingCode WHERE S.RoundSettingCode = 'RS01' AND S.RoundSettingName = '標準端数'"),
         };
 
         public static IEnumerable<object[]> KindNames => Kinds.Keys.Select(k => new object[] { k });
