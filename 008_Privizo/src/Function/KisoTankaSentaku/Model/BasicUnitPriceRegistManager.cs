@@ -60,10 +60,10 @@ namespace Privizo.Function.KisoTankaSentaku.Model
 			// Registered before any per-item entry. Its redo recalculates upward and lower totals
 			// and errors around the selected stack, and its undo does nothing.
 			UndoRedo.AddUndo(
-				undoAction: () =>
+				undo: () =>
 				{
 				},
-				redoAction: () =>
+				redo: () =>
 				{
 					StackManager.CalculateLowerAndUpper(selectedStack.StackId);
 
@@ -192,8 +192,8 @@ namespace Privizo.Function.KisoTankaSentaku.Model
 							{
 								var beforeIsSundryExpenseTargetsValue = sameLevelStack.IsSundryExpenseTargets[sundry.SundryExpenseNumber.Value].Value;
 								UndoRedo.AddUndo(
-									undoAction: () => sameLevelStack.IsSundryExpenseTargets[sundry.SundryExpenseNumber.Value].Value = false,
-									redoAction: () => sameLevelStack.IsSundryExpenseTargets[sundry.SundryExpenseNumber.Value].Value = beforeIsSundryExpenseTargetsValue);
+									undo: () => sameLevelStack.IsSundryExpenseTargets[sundry.SundryExpenseNumber.Value].Value = false,
+									redo: () => sameLevelStack.IsSundryExpenseTargets[sundry.SundryExpenseNumber.Value].Value = beforeIsSundryExpenseTargetsValue);
 							}
 						}
 					}
@@ -214,7 +214,7 @@ namespace Privizo.Function.KisoTankaSentaku.Model
 				// recalculates upper totals for every type except Memo, and always re-evaluates
 				// upper errors; redo does nothing.
 				UndoRedo.AddUndo(
-					undoAction: () => // Undo
+					undo: () => // Undo
 					{
 						if (HasDirectlyCorrectionValue(selectedItem))
 						{
@@ -228,7 +228,7 @@ namespace Privizo.Function.KisoTankaSentaku.Model
 
 						StackManager.EvaluateUpperErrors(stack.StackId);
 					},
-					redoAction: () => // Redo
+					redo: () => // Redo
 					{
 					});
 

@@ -142,7 +142,7 @@ namespace Privizo.Function.StackSetting.ViewModel
 			UndoRedo.ExitTransactionMode(
 				id,
 				AddUndoStackReasonType.SpecialBasicUnitPriceAggregateCategories,
-				undoStackView: new UndoRedoStackView(Construction.DocumentViewType.DocumentViewType.Value, Construction.DocumentViewType.DocumentViewType.Value, null, null, null, null));
+				view: new UndoRedoStackView(Construction.DocumentViewType.DocumentViewType.Value, Construction.DocumentViewType.DocumentViewType.Value, null, null, null, null));
 		}
 
 		/// <summary>

@@ -56,7 +56,7 @@ namespace Privizo.Function.StackSetting.ViewModel
 			UndoRedo.ExitTransactionMode(
 				id,
 				AddUndoStackReasonType.StackLevelSetting,
-				undoStackView: new UndoRedoStackView(Construction.DocumentViewType.DocumentViewType.Value, Construction.DocumentViewType.DocumentViewType.Value, null, null, null, null));
+				view: new UndoRedoStackView(Construction.DocumentViewType.DocumentViewType.Value, Construction.DocumentViewType.DocumentViewType.Value, null, null, null, null));
 		}
 	}
 }

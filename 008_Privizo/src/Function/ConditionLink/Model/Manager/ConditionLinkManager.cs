@@ -284,7 +284,7 @@ namespace Privizo.Function.ConditionLink.Model.Manager
                                 if (ConditionDifferentChecker.IsDifferentConditions(changed.Condition, conditionLink.Condition)
                                     && !ConditionDifferentChecker.IsDifferentConditions(before.Condition, changed.Condition))
                                 {
-                                    manager.ReplacePriceTableByConditionLink(changed, conditionLink, isAuto: isAuto);
+                                    manager.ReplacePriceTableByConditionLink(changed, conditionLink, isAutoLink: isAuto);
                                 }
                                 else
                                 {

@@ -154,7 +154,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Calculator
             
             ErrorManager.EvaluateRateCalculations(
                 formulas: formulas,
-                calculationResults: results);
+                results: results);
 
             dataSet.SetRateCalculationResults(results);
             return results;
@@ -182,7 +182,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Calculator
 
             ErrorManager.EvaluateQuantityCalculations(
                 formulas: formulas,
-                calculationResults: results,
+                results: results,
                 getEvaluateTargetRowNums: dataSet.GetQuantityEvaluateTargetRowNums);
 
             dataSet.SetQuantityCalculationResults(results);
@@ -212,7 +212,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Calculator
 
             ErrorManager.EvaluateUnitPriceCalculations(
                 formulas: formulas,
-                calculationResults: results,
+                results: results,
                 getEvaluateTargetRowNums: dataSet.GetUnitPriceEvaluateTargetRowNums);
 
             #region - 1コードで複数行計算式が存在する行の補正 -
@@ -300,7 +300,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Calculator
             
             ErrorManager.EvaluatePriceCalculations(
                 formulas: formulas,
-                calculationResults: results,
+                results: results,
                 getEvaluateTargetRowNums: dataSet.GetPriceEvaluateTargetRowNums);
 
             dataSet.SetPriceCalculationResults(results);
@@ -317,7 +317,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Calculator
 
             ErrorManager.EvaluateIsHiddenCalculations(
                 formulas: formulas,
-                calculationResults: results);
+                results: results);
 
             dataSet.SetHiddenCalculationResults(results);
             return results;
@@ -338,7 +338,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Calculator
 
             ErrorManager.EvaluateConstitutionNameCalculations(
                 formulas: formulas,
-                calculationResults: results);
+                results: results);
 
             dataSet.SetConstitutionNameCalculationResults(results);
             return results;
@@ -356,7 +356,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Calculator
 
             ErrorManager.EvaluateConstitutionStandardNameCalculations(
                formulas: formulas,
-               calculationResults: results);
+               results: results);
 
             dataSet.SetConstitutionStandardNameCalculationResults(results);
             return results;
@@ -372,7 +372,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Calculator
 
             ErrorManager.EvaluateUnitCalculations(
                 formulas: formulas,
-                calculationResults: results);
+                results: results);
 
             dataSet.SetUnitCalculationResults(results);
             return results;
@@ -412,7 +412,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Calculator
 
             ErrorManager.EvaluateFreeLoanMachineLossSelectionCalculations(
                 formulas: formulas,
-                calculationResults: results);
+                results: results);
 
             dataSet.SetFreeLoanMachineSelectionCalculationResults(results);
             return results;
@@ -436,7 +436,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Calculator
 
             ErrorManager.EvaluateFreeLoanMachineLossUnitPriceCalculations(
                 formulas: formulas,
-                calculationResults: results);
+                results: results);
 
             dataSet.SetFreeLoanMachineUnitPriceCalculationResults(results);
             return results;

@@ -860,7 +860,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Managers
                 {
                     // Null results from registration are left out, so the returned list can be
                     // shorter than selectedItems.
-                    var registed = DocumentRegistManager.RegistToDocument(isOverwrite: false, replaceTargetStackId: null, i);
+                    var registed = DocumentRegistManager.RegistToDocument(isOverwrite: false, overwriteTargetStackId: null, i);
 
                     if (registed != null)
                     {
@@ -907,7 +907,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Managers
         /// </summary>
         public Core.Elements.StackIdElement ReplaceDocument(BaseStackEntity targetBaseStackEntity,bool isCallUnknownListView)
         {
-            return DocumentRegistManager.ReplaceDocument(targetBaseStackEntity, registToDocument: true, isReferenceMode: false, postedConditionManagerSource: null, isCallUnknownListView: isCallUnknownListView);
+            return DocumentRegistManager.ReplaceDocument(targetBaseStackEntity, isInherit: true, isRootReplaceOnly: false, linkSource: null, isCallUnknownListView: isCallUnknownListView);
         }
 
         /// <summary>
@@ -915,7 +915,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Managers
         /// </summary>
         public Core.Elements.StackIdElement ReplaceDocumentOnlyHeader(BaseStackEntity targetBaseStackEntity, bool isCallUnknownListView)
         {
-            return DocumentRegistManager.ReplaceDocument(targetBaseStackEntity, registToDocument: true, isReferenceMode: true, postedConditionManagerSource: null, isCallUnknownListView: isCallUnknownListView);
+            return DocumentRegistManager.ReplaceDocument(targetBaseStackEntity, isInherit: true, isRootReplaceOnly: true, linkSource: null, isCallUnknownListView: isCallUnknownListView);
         }
 
         /// <summary>
@@ -965,7 +965,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Managers
             }
 
             // Runs in both cases, with the unknown-list view always off.
-            DocumentRegistManager.ReplaceDocument(replaceTarget, registToDocument: true, isReferenceMode: false, postedConditionManagerSource: source, isCallUnknownListView: false);
+            DocumentRegistManager.ReplaceDocument(replaceTarget, isInherit: true, isRootReplaceOnly: false, linkSource: source, isCallUnknownListView: false);
         }
 
         /// <summary>
@@ -1005,11 +1005,11 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Managers
                                 conditionManager.LinkCondition(condition, target, isAutoLink);
 
                                 //--関連する条件コードが附番変更時伝播
-                                conditionManager.ResolveConditionChange(isEnableLog: true); //--条件状態配列として機能(逐次)
+                                conditionManager.ResolveConditionChange(isLogEnabled: true); //--条件状態配列として機能(逐次)
                             }
 
                             //--関連する条件コードが附番変更時伝播
-                            conditionManager.ResolveCorrectionConditions(isEnableLog: true); //--補正状態配列として機能(一括)
+                            conditionManager.ResolveCorrectionConditions(isLogEnabled: true); //--補正状態配列として機能(一括)
                         }
 
                         //--施工パッケージ詳細

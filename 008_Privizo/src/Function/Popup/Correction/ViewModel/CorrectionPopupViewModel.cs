@@ -148,15 +148,15 @@ namespace Privizo.Function.Popup.Correction.ViewModel
 
             //Undo追加
             UndoRedo.AddUndo(
-                undoAction: () => { },
-                redoAction: () =>
+                undo: () => { },
+                redo: () =>
                 {
                     CoreContext.StackManager.CalculateLower(TargetStack.StackId, false);
                     CoreContext.StackManager.CalculateUpper(TargetStack.StackId, false);
                     this.CorrectionNotifier.Notify();
                 },
-                reasonType: AddUndoStackReasonType.None,
-                viewStack: null);
+                reason: AddUndoStackReasonType.None,
+                view: null);
 
             var isTargetStackCorrectionChanged = AffectCorrection(this.TargetStack, extraction);
 
@@ -173,7 +173,7 @@ namespace Privizo.Function.Popup.Correction.ViewModel
             }
 
             UndoRedo.AddUndo(
-                undoAction: () =>
+                undo: () =>
                 {
                     // Totals are recalculated on undo only when something really changed, but the
                     // popup is always refreshed.
@@ -184,9 +184,9 @@ namespace Privizo.Function.Popup.Correction.ViewModel
                     }
                     this.CorrectionNotifier.Notify();
                 },
-                redoAction: () => { },
-                reasonType: AddUndoStackReasonType.None,
-                viewStack: null);
+                redo: () => { },
+                reason: AddUndoStackReasonType.None,
+                view: null);
         }
 
         /// <summary>
@@ -219,16 +219,16 @@ namespace Privizo.Function.Popup.Correction.ViewModel
 
                         //Undo追加
                         UndoRedo.AddUndo(
-                            undoAction: () =>
+                            undo: () =>
                             {
                                 targetCorrection.IsFixedByParent.Value = parentCorrection.IsSelected.Value && targetCorrection.IsSelected.Value;
                             },
-                            redoAction: () =>
+                            redo: () =>
                             {
                                 targetCorrection.IsFixedByParent.Value = beforeIsFixedByParentValue;
                             },
-                            reasonType: AddUndoStackReasonType.None,
-                            viewStack: null);
+                            reason: AddUndoStackReasonType.None,
+                            view: null);
 
                         // From here the direct edit is treated like a pushed-down one whenever the
                         // adjustment is fixed by its parent.

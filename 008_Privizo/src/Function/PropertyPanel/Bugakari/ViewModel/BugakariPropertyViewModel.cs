@@ -276,8 +276,8 @@ namespace Privizo.Function.PropertyPanel.Bugakari.ViewModel
                     YardstickStackRoundSetting.IsIndividualRoundSettingDetailsQuantity.Value = beforeIsIndividualRoundSettingDetailsQuantityValue;
                     UpdateTitleTotalPrice();
                 }
-                , addUndoStackReason: AddUndoStackReasonType.None
-                , displayStackView: null
+                , reason: AddUndoStackReasonType.None
+                , view: null
                 );
 
             // トランザクション終了
@@ -339,8 +339,8 @@ namespace Privizo.Function.PropertyPanel.Bugakari.ViewModel
                     // Restores the length and method pair captured before the edit.
                     UpdateTitleTotalPrice();
                 }
-                , addUndoStackReason: AddUndoStackReasonType.None
-                , displayStackView: null
+                , reason: AddUndoStackReasonType.None
+                , view: null
                 );
 
             // トランザクション終了

@@ -81,7 +81,7 @@ namespace Privizo.Function.PropertyPanel.Kisotanka.ViewModel
                 var beforeUnitConversionRoundFormulaValue = stack.UnitConversionRoundFormula.Clone().Value;
 
                 UndoRedo.AddUndo(
-                    redoAction: new RecordableAction(() =>
+                    redo: new RecordableAction(() =>
                     {
                         // The selected row and factor are read when this action runs, not when it
                         // is registered; e.g. a row with factor 1000 sets IsUnitConverted to true
@@ -96,7 +96,7 @@ namespace Privizo.Function.PropertyPanel.Kisotanka.ViewModel
                         CoreContext.StackManager.CalculateUpper(stack.StackId);
                     }),
 
-                    undoAction: new RecordableAction(() =>
+                    undo: new RecordableAction(() =>
                     {
                         stack.Unit.Value = beforeUnitValue;
                         stack.IsUnitConverted.Value = beforeIsUnitConvertedValue;
@@ -141,7 +141,7 @@ namespace Privizo.Function.PropertyPanel.Kisotanka.ViewModel
                 var beforeUnitConversionRoundFormulaValue = stack.UnitConversionRoundFormula.Clone().Value;
 
                 UndoRedo.AddUndo(
-                    redoAction: new RecordableAction(() =>
+                    redo: new RecordableAction(() =>
                     {
                         // Returning restores SourceUnit, clears the flag, resets the factor to 1
                         // and the rounding formula to null; e.g. an item converted with factor
@@ -154,7 +154,7 @@ namespace Privizo.Function.PropertyPanel.Kisotanka.ViewModel
                         CoreContext.StackManager.CalculateUpper(stack.StackId);
                     }),
 
-                    undoAction: new RecordableAction(() =>
+                    undo: new RecordableAction(() =>
                     {
                         // Undo writes back the snapshot, which may itself be a converted state if
                         // the item was already converted before.

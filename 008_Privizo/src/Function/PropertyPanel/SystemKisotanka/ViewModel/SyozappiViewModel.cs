@@ -336,13 +336,13 @@ namespace Privizo.Function.PropertyPanel.SystemKisotanka.ViewModel
 			var undoRedoBeforeSelectedStackIdValue = App.RpConstructionManager.Value.Construction.RpSelectedStackId.Clone().Value;
 
 			Core.UndoRedo.UndoRedo.AddUndo(
-				recordableActionOfRedoWhenUndoExecuted: new Core.UndoRedo.UndoRedoHistoryAction.RecordableAction(
+				redo: new Core.UndoRedo.UndoRedoHistoryAction.RecordableAction(
 					action: () =>
 					{
 						// ここでは何もしない。
 					}
 				),
-				recordableActionOfUndoWhenUndoExecuted: new Core.UndoRedo.UndoRedoHistoryAction.RecordableAction(
+				undo: new Core.UndoRedo.UndoRedoHistoryAction.RecordableAction(
 					action: () =>
 					{
 						// Selection is restored first because SetSundryExpenseInformation and the
@@ -378,7 +378,7 @@ namespace Privizo.Function.PropertyPanel.SystemKisotanka.ViewModel
 			var replacedStackId = exchanger.Exchange(processedStack);
 
 			Core.UndoRedo.UndoRedo.AddUndo(
-				recordableActionOfRedoWhenUndoExecuted: new Core.UndoRedo.UndoRedoHistoryAction.RecordableAction(
+				redo: new Core.UndoRedo.UndoRedoHistoryAction.RecordableAction(
 					action: () =>
 					{
 						// Redo selects the replacement stack by the id returned from Exchange,
@@ -393,7 +393,7 @@ namespace Privizo.Function.PropertyPanel.SystemKisotanka.ViewModel
 						Core.CoreContext.StackManager.EvaluateUpperErrors(SelectedBaseStackNode.Stack.StackId, false, false);
 					}
 				),
-				recordableActionOfUndoWhenUndoExecuted: new Core.UndoRedo.UndoRedoHistoryAction.RecordableAction(
+				undo: new Core.UndoRedo.UndoRedoHistoryAction.RecordableAction(
 					action: () =>
 					{
 						// ここでは何もしない。

@@ -110,8 +110,8 @@ namespace Privizo.Function.PropertyPanel.Uchiwake.ViewModel
             UndoRedo.ExitTransactionMode(trasactionMode,
                    AddUndoStackReasonType.StackRoundSetting,
                    new UndoRedoStackView(
-                    nowDocumentViewType: App.RpConstructionManager.Value.Construction.DocumentViewType.DocumentViewType.Value,
-                      toDocumentViewType: App.RpConstructionManager.Value.Construction.DocumentViewType.DocumentViewType.Value));
+                    before: App.RpConstructionManager.Value.Construction.DocumentViewType.DocumentViewType.Value,
+                      current: App.RpConstructionManager.Value.Construction.DocumentViewType.DocumentViewType.Value));
 
             return;
         }
@@ -172,12 +172,12 @@ namespace Privizo.Function.PropertyPanel.Uchiwake.ViewModel
             UndoRedo.ExitTransactionMode(trasactionMode,
                    AddUndoStackReasonType.LowerClassification,
                    new UndoRedoStackView(
-                    nowDocumentViewType: App.RpConstructionManager.Value.Construction.DocumentViewType.DocumentViewType.Value,
-                      toDocumentViewType: DocumentViewType.Stack,
-                      nowDisplayCategoryId: App.RpConstructionManager.Value.Construction.RpDisplayStackId.Value,
-                      nowDetailCategoryId: App.RpConstructionManager.Value.Construction.RpSelectedStackId.Value,
-                      toDisplayCategoryId: App.RpConstructionManager.Value.Construction.RpDisplayStackId.Value,
-                      toDetailCategoryId: App.RpConstructionManager.Value.Construction.RpSelectedStackId.Value
+                    before: App.RpConstructionManager.Value.Construction.DocumentViewType.DocumentViewType.Value,
+                      current: DocumentViewType.Stack,
+                      beforeDisplayStackId: App.RpConstructionManager.Value.Construction.RpDisplayStackId.Value,
+                      beforeSelectedStackId: App.RpConstructionManager.Value.Construction.RpSelectedStackId.Value,
+                      currentDisplayStackId: App.RpConstructionManager.Value.Construction.RpDisplayStackId.Value,
+                      currentSelectedStackId: App.RpConstructionManager.Value.Construction.RpSelectedStackId.Value
                       ));
 
             ChangeLowerClassificationAfterEvent?.Invoke(this, EventArgs.Empty);

@@ -128,7 +128,7 @@ namespace Privizo.Function.Popup.Correction.ViewModel.Items
                 UndoRedo.ExitTransactionMode(
                     this.UndoRedoTransactionId,
                     AddUndoStackReasonType.Correction,
-                    viewStack: new UndoRedoStackView(
+                    view: new UndoRedoStackView(
                         App.RpConstructionManager.Value.Construction.DocumentViewType.DocumentViewType.Value, DocumentViewType.Stack,
                         this.UndoRedoBeforeDisplayStackIdValue, this.UndoRedoBeforeSelectedStackIdValue,
                         App.RpConstructionManager.Value.Construction.RpDisplayStackId.Value, App.RpConstructionManager.Value.Construction.RpSelectedStackId.Value));
