@@ -165,5 +165,24 @@ namespace Privizo.MasterMaintenance.Tests
             Assert.Equal("", model.DuplicateCheckExcelCode());
             Assert.Contains("D500", model.DuplicateCheckExcelDisplayCode());
         }
+
+        [Fact]
+        public void CorrectionMissingFromTheCodeMasterIsQuestionedAndThenLoaded()
+        {
+            Db.Execute("DELETE FROM M_CorrectionCodes WHERE CorrectionCode = 'H900'");
+            Db.Execute("DELETE FROM M_CorrectionSelectionValues WHERE CorrectionYear = '2098'");
+            var path = Book.Write("CorrectionExcel");
+
+            var model = new LoadCorrectionModel(Year, Month, Revision, new List<string> { path }, new CorrectionExcelVersion(), User);
+            Assert.True(model.TryGetAlertMessage(out var message));
+            Assert.Contains("補正コードマスタに登録されていません", message);
+
+            Db.Execute("INSERT INTO M_CorrectionCodes (CorrectionCode, CorrectionName, CorrectionType, Enabled) VALUES ('H900', '試験補正', '10', 1)");
+            Assert.False(model.TryGetAlertMessage(out _));
+            model.Load();
+
+            Assert.Equal("1.25", Db.Scalar<string>("SELECT ConstantValue FROM M_CorrectionConstantValues WHERE CorrectionYear = '2098' AND CorrectionCode = 'H900'"));
+            Assert.Equal("選択一", Db.Scalar<string>("SELECT SelectionDisplayValue FROM M_CorrectionSelectionValues WHERE CorrectionYear = '2098' AND CorrectionCode = 'H900' AND SelectionSequence = 1"));
+        }
     }
 }

@@ -73,7 +73,7 @@ namespace Privizo.MasterMaintenance.Pages.LoadCorrection.ViewModels
             // leaves an empty list and disables it.
             this.ExcludeExcelFileCorrectionCommand = this.CorrectionFilePaths
                 .Select(x => x != null && x.Count > 0)
-                .ToReactiveCommand(canExecuteSource: true);
+                .ToReactiveCommand(initialValue: true);
             this.ExcludeExcelFileCorrectionCommand.Subscribe(_ => this.ExcludeExcelFileCorrection());
 
             this.ReturnCommand = new ReactiveCommand();
@@ -85,7 +85,7 @@ namespace Privizo.MasterMaintenance.Pages.LoadCorrection.ViewModels
                 .CombineLatest(
                     this.ExcelVersion.RpIsPrepared.Select(x => x),
                     (y, e) => y && e
-                ).ToReactiveCommand(canExecuteSource: true);
+                ).ToReactiveCommand(initialValue: true);
             this.ExecuteCommand.Subscribe(_ => this.Execute());
 
             // Fills the period list at construction; nothing is selected yet, so Execute starts
