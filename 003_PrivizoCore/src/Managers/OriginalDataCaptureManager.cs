@@ -93,15 +93,18 @@ namespace Privizo.Core.Managers
             // Entities created by either reader are numbered upward from this value, one per
             // accepted row.
             DisplayOrder = displayOrder;
+            LineCount = 0;
             var fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
             try
             {
                 // A failure to open the workbook surfaces as NotOLE2FileException, which sends the
-                // same stream to the CSV reader below.
+                // stream, rewound, to the CSV reader below.
                 return await LoadOriginalBasicUnitPriceExcel(fileStream);
             }
             catch (NotOLE2FileException)
             {
+                // The workbook reader has already read from the stream; the CSV reader starts over.
+                fileStream.Seek(0, SeekOrigin.Begin);
                 return await LoadOriginalBasicUnitPriceCSV(fileStream);
             }
             finally
