@@ -317,7 +317,6 @@ namespace Privizo.Core.Managers
                     RecalculationRoot(stackId, isFloatStack);
                     break;
                 case StackType.Classification:
-                case StackType.BasicUnitPrice:
                 case StackType.BasicBreakdown:
                 case StackType.BasicCompositeUnitPrice:
                 case StackType.BasicCommonExpense:
@@ -362,6 +361,10 @@ namespace Privizo.Core.Managers
                 case StackType.MachineOperation:
                 case StackType.SpecialYardstick:
                 case StackType.SpecialMachineOperation:
+                case StackType.BasicUnitPrice:
+                case StackType.OriginalBasicUnitPrice:
+                case StackType.RegistrationBasicUnitPrice:
+                case StackType.SpecialBasicUnitPrice:
                     RecalculationLeaf(stackId, isFloatStack);
                     break;
             }
