@@ -24,6 +24,15 @@ namespace Privizo.Function.Backup.ViewModel
         /// </summary>
         public Reactive.Bindings.ReactivePropertySlim<bool> RpSelecteItem { get; }
         
+        public BackupSelectViewModel()
+        {
+            RpBackupFiles = new Reactive.Bindings.ReactivePropertySlim<System.Collections.Generic.IEnumerable<BackupInfoViewModel>>();
+            RpSelectedBackupFile = new Reactive.Bindings.ReactivePropertySlim<BackupInfoViewModel>();
+            RpSelecteItem = new Reactive.Bindings.ReactivePropertySlim<bool>();
+            System.ObservableExtensions.Subscribe(RpSelectedBackupFile, ChangeSelectedBackupFile);
+            Initialize();
+        }
+
         private void Initialize()
         {
             // ToArray runs the wrapping and sorting once, so the view does not repeat them each
