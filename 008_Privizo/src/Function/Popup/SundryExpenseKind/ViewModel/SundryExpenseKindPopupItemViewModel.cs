@@ -38,6 +38,19 @@ namespace Privizo.Function.Popup.SundryExpenseKind.ViewModel
         /// Disposes only RpIsSelected and clears the callback, so later calls to
         /// RpIsSelectedChanged report nothing.
         /// </summary>
+        /// <summary>
+        /// The selection callback hears only later changes of the flag, not its starting value.
+        /// </summary>
+        public SundryExpenseKindPopupItemViewModel(int sundryExpenseNumber, bool isSelected, bool isEnabled, string name, Action<int, bool> selectionChanged)
+        {
+            RpSundryExpenseNumber = new ReactivePropertySlim<int>(sundryExpenseNumber);
+            RpIsSelected = new ReactivePropertySlim<bool>(isSelected, ReactivePropertyMode.DistinctUntilChanged);
+            RpIsEnabled = new ReactivePropertySlim<bool>(isEnabled);
+            RpName = new ReactivePropertySlim<string>(name);
+            SelectionChanged = selectionChanged;
+            RpIsSelected.Subscribe(RpIsSelectedChanged);
+        }
+
         public void Dispose()
         {
             RpIsSelected.Dispose();

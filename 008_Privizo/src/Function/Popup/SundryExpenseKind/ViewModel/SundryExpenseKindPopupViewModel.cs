@@ -554,6 +554,19 @@ namespace Privizo.Function.Popup.SundryExpenseKind.ViewModel
         /// カレントノードの選択を変更
         /// </summary>
         /// <param name="isSelected"></param>
+        /// <summary>
+        /// One sundry-expense number button: selected when it is the stack's own number. The
+        /// selection callback hears only later changes of the flag, not its starting value.
+        /// </summary>
+        public SundryExpenseNumberPopupItemViewModel(int sundryExpenseNumber, int currentSundryExpenseNumber, bool isEnabled, Action<int, bool> selectionChanged)
+        {
+            RpSundryExpenseNumber = new ReactivePropertySlim<int>(sundryExpenseNumber);
+            RpIsSelected = new ReactivePropertySlim<bool>(sundryExpenseNumber == currentSundryExpenseNumber, ReactivePropertyMode.DistinctUntilChanged);
+            RpIsEnabled = new ReactivePropertySlim<bool>(isEnabled);
+            SelectionChanged = selectionChanged;
+            RpIsSelected.Subscribe(RpIsSelectedChanged);
+        }
+
         private void RpIsSelectedChanged(bool isSelected)
         {
             // After Dispose the callback is null, so late changes forward nothing.
