@@ -184,5 +184,25 @@ namespace Privizo.MasterMaintenance.Tests
             Assert.Equal("1.25", Db.Scalar<string>("SELECT ConstantValue FROM M_CorrectionConstantValues WHERE CorrectionYear = '2098' AND CorrectionCode = 'H900'"));
             Assert.Equal("選択一", Db.Scalar<string>("SELECT SelectionDisplayValue FROM M_CorrectionSelectionValues WHERE CorrectionYear = '2098' AND CorrectionCode = 'H900' AND SelectionSequence = 1"));
         }
+
+        [Fact]
+        public void SiteClosingCorrectionOfASectionAlreadyRegisteredIsQuestionedBeforeItIsReplaced()
+        {
+            Db.Execute("DELETE FROM M_SiteClosingCorrections WHERE SiteClosingCorrectionYear = '2098'");
+            Db.Execute("DELETE FROM M_SiteClosingCorrectionAccomplishCodes WHERE AccomplishCode IN ('AC01', 'AC02', 'AC03')");
+            Db.Execute("INSERT INTO M_SiteClosingCorrectionAccomplishCodes VALUES ('AC01', '4週8休', NULL, 1, 1, NOW()), ('AC02', '4週7休', NULL, 1, 1, NOW()), ('AC03', '4週6休', NULL, 1, 1, NOW())");
+            var path = Book.Write("SiteClosingCorrectionExcel", "現場閉所補正 | I1=AC02 | J1=AC03");
+
+            var first = new LoadSiteClosingCorrectionModel(Year, Month, Revision, "SC01", path, new SiteClosingCorrectionExcelVersion(), User);
+            first.CheckNormalSiteClosingCorrectionRegistered();
+            Assert.False(first.TryGetAlertMessage(out var alert), alert);
+            first.Execute();
+            Assert.Equal("市場単価補正", Db.Scalar<string>("SELECT MarketUnitPriceCorrectionDisplayName FROM M_SiteClosingCorrections WHERE SiteClosingCorrectionYear = '2098' AND SiteClosingCorrectionOrdererCategoryCode = 'SC01'"));
+
+            var second = new LoadSiteClosingCorrectionModel(Year, Month, Revision, "SC01", path, new SiteClosingCorrectionExcelVersion(), User);
+            second.CheckNormalSiteClosingCorrectionRegistered();
+            Assert.True(second.TryGetAlertMessage(out var message));
+            Assert.Contains("上書き", message);
+        }
     }
 }
