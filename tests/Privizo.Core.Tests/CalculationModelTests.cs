@@ -4,6 +4,8 @@ using Privizo.Core.CalculationModels.ConstructionPackage.EstimateUnitPrice;
 using Privizo.Core.CalculationModels.ConstructionPackage.EstimateUnitPrice.CalculationEntities;
 using Privizo.Core.CalculationModels.Correction;
 using Privizo.Core.CalculationModels.FreeLoanMachinePrice;
+using Privizo.Core.CalculationModels.RateDetail;
+using Privizo.Core.Entities.Master.RateDetails;
 using Privizo.Core.CalculationModels.SundryExpense;
 using Privizo.Core.CalculationModels.SurveyUnitPrice;
 using Privizo.Core.CalculationModels.UnitPrice;
@@ -122,6 +124,24 @@ namespace Privizo.Core.Tests
 
             // 1000 * 0.3 * 333 / 300 = 333.0 (rounded down to 0.1 by K's rule), plus 700: 1033.
             Assert.Equal(1033m, model.Result.Price);
+        }
+
+        [Fact]
+        public void RateDetailTakesTheRateOfTheAmountsBand()
+        {
+            RateDetailItemEntity Band(short sequence, decimal? minimum, decimal? maximum, string rate) => new RateDetailItemEntity(
+                new BasicUnitPriceYearElement("2024"), new BasicUnitPriceMonthElement("04"), new BasicUnitPriceRevisionElement(1), new BasicUnitPriceCategoryCodeElement("01"),
+                new BasicUnitPriceCodeElement("R1"), new BasicUnitPriceSequenceElement(1), new RateSequenceElement(sequence), new DisplayNameElement(""),
+                new RateDetailMinimumValueElement(minimum), new RateDetailMaximumValueElement(maximum), new RateDisplayNameElement(""), new RateFormulaElement(rate));
+            var bands = new[] { Band(1, null, 100000m, "0.05"), Band(2, 100000m, null, "0.03") };
+
+            // 250,000 lies in the second band (over 100,000): 3 %, 7,500.
+            var model = new RateDetailCalculationModel(bands, 250000m, "{1}", "{2:3:-2}");
+            Assert.Equal(0.03m, model.ResultRate);
+            Assert.Equal(7500m, model.ResultPrice);
+
+            // Exactly 100,000 still belongs to the first band: 5 %, 5,000.
+            Assert.Equal(0.05m, new RateDetailCalculationModel(bands, 100000m, "{1}", "{2:3:-2}").ResultRate);
         }
     }
 }

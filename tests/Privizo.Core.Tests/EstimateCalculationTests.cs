@@ -1,3 +1,5 @@
+using Privizo.Core.Elements;
+using Privizo.Core.Entities;
 using Privizo.Core.Entities.Expenses;
 using Privizo.Core.Entities.Stack;
 using Privizo.Types;
@@ -10,9 +12,15 @@ namespace Privizo.Core.Tests
     public class EstimateCalculationTests
     {
         [Fact]
-        public void PricesAreRecalculatedUpTheTreeAfterAnEdit()
+        public void PricesAreRecalculatedUpTheTreeAfterAnEditWithTheOrderersRounding()
         {
-            var manager = ConstructionFixture.Open(ConstructionFixture.NewConstruction());
+            var construction = ConstructionFixture.NewConstruction();
+            // The orderer's rule for the prices of rows under a heading: down to hundreds of yen.
+            construction.RoundSetting.Classification.DetailsPriceRoundSetting = new PriceRoundSettingEntity(
+                new IsYenStopElement(false), new YenStopLengthElement(YenStopLengthType.None), new YenStopMethodElement(RoundMethodType.None),
+                new IsSignificantDigitsElement(false), new SignificantDigitsLengthElement(0), new SignificantDigitsMethodElement(RoundMethodType.None),
+                new RoundLengthElement(-2), new RoundMethodElement(RoundMethodType.RoundDown));
+            var manager = ConstructionFixture.Open(construction);
             var stacks = manager.StackManager;
             var root = manager.Construction.StackNodes.RootStackId;
             var heading = new ClassificationStackEntity(manager.Construction.RoundSetting.Classification, Enumerable.Empty<ExpenseKindAggregateEntity>());
@@ -35,8 +43,8 @@ namespace Privizo.Core.Tests
             stacks.CalculateUpper(gravel.StackId);
 
             Assert.Equal(6000m, gravel.Price.ToDecimal());
-            Assert.Equal(1601m, formwork.Price.ToDecimal());
-            Assert.Equal(7601m, heading.TotalPrice.ToDecimal());
+            Assert.Equal(1600m, formwork.Price.ToDecimal());
+            Assert.Equal(7600m, heading.TotalPrice.ToDecimal());
         }
     }
 }
