@@ -4,6 +4,7 @@
  * private count handler sets visibility true only for a count above zero, so 0 hides it and 2
  * shows it.
  */
+using System;
 using Prism.Mvvm;
 using Reactive.Bindings;
 using Privizo.Function.EditOriginalBasicUnitPrice.Model;
@@ -31,6 +32,22 @@ namespace Privizo.Function.EditOriginalBasicUnitPrice.ViewModel
         public ReactiveProperty<bool> RpIsShowCount { get; }
         /// <summary>カウント</summary>
         public ReactiveProperty<int>  RpItemCount  { get; }
+
+        /// <summary>
+        /// The count is shown from the start when isShowCount is set, and afterwards whenever the
+        /// category holds items.
+        /// </summary>
+        public OriginalBasicUnitPriceCategoryViewModel(long node, string categoryName, string categoryCode, bool isSystemCategory, bool isShowCount)
+        {
+            Node = node;
+            CategoryName = categoryName;
+            CategoryCode = categoryCode;
+            IsSystemCategory = isSystemCategory;
+            RpStatusType = new ReactiveProperty<OriginalBasicUnitPriceEditStatusType>(OriginalBasicUnitPriceEditStatusType.None);
+            RpIsShowCount = new ReactiveProperty<bool>(isShowCount);
+            RpItemCount = new ReactiveProperty<int>(0, ReactivePropertyMode.DistinctUntilChanged);
+            RpItemCount.Subscribe(ChangedItemCount);
+        }
         
         /// <summary>
         /// カウント更新

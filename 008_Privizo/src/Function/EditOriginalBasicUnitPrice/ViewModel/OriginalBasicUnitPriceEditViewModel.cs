@@ -222,6 +222,30 @@ namespace Privizo.Function.EditOriginalBasicUnitPrice.ViewModel
         public ReactivePropertySlim<bool> RpIsBusy { get; } = new ReactivePropertySlim<bool>(false);
 
         /// <summary>
+        /// Wires the commands and the selections; the lists are read by LoadHierarchies.
+        /// </summary>
+        public OriginalBasicUnitPriceEditViewModel()
+        {
+            RpFilterSetting.Value = new FilterSelectViewModel();
+            RcSearch.Subscribe(ApplySearchAndFilter);
+            RcClearSearchWord.Subscribe(ClearSearchWord);
+            RcDeleteData.Subscribe(DeleteData);
+            RcUndoData.Subscribe(UndoData);
+            RcFilterButtonCommand.Subscribe(OnFilterButtonExecuted);
+            RcFilterInitCommand.Subscribe(() =>
+            {
+                InitializeFilterSetting();
+                OnFilterInitExecuted();
+            });
+            RpSelectedCategory.PropertyChanged += (sender, e) => ChangeSelectedCategories(RpSelectedCategory.Value);
+            RpSelectedBasicUnitPrice.PropertyChanged += (sender, e) =>
+            {
+                ChangeSelectedBasicUnitPrice(RpSelectedBasicUnitPrice.Value);
+                UpdateEnableEditTabControl(RpSelectedBasicUnitPrice.Value);
+            };
+        }
+
+        /// <summary>
         /// オーナー設定
         /// </summary>
         /// <param name="owner"></param>
