@@ -141,6 +141,53 @@ namespace Privizo.Function.EditOriginalPriceTable.ViewModel
         /// <summary>
         /// DBからデータの読み込みを行う。
         /// </summary>
+        /// <summary>
+        /// Wires the commands and the selections; the data is read by LoadDBData.
+        /// </summary>
+        public OriginalPriceTableEditViewModel()
+        {
+            this.RpIsFilterMode = new ReactivePropertySlim<bool>(false);
+            this.RpFilterSetting = new ReactivePropertySlim<FilterSelectViewModel>(new FilterSelectViewModel());
+            this.RpIsFilterOnlyEdited = new ReactivePropertySlim<bool>(false);
+            this.RpIsFilterOnlyError = new ReactivePropertySlim<bool>(false);
+            this.RpIsListEmpty = new ReactivePropertySlim<bool>(true);
+            this.RpSearchWord = new ReactivePropertySlim<string>(string.Empty);
+            this.RpPriceTableTypeComboBoxItems = new ReactivePropertySlim<IEnumerable<PriceTableTypeViewModel>>();
+            this.RpElementTypes = new ReactivePropertySlim<IEnumerable<OriginalPriceTableElementTypeViewModel>>();
+            this.RpSelectedElementType = new ReactivePropertySlim<OriginalPriceTableElementTypeViewModel>();
+            this.PriceTableItemDic = new Dictionary<PriceTableElementType, List<OriginalPriceTableDataViewModel>>();
+            this.TrashPriceTableItemList = new List<OriginalPriceTableDataViewModel>();
+            this.SearchedDisplayPriceTables = new OriginalPriceTableDataViewModel[0];
+            this.RpDisplayPriceTables = new ReactivePropertySlim<IEnumerable<OriginalPriceTableDataViewModel>>(new OriginalPriceTableDataViewModel[0]);
+            this.RpSelectedPriceTable = new ReactivePropertySlim<OriginalPriceTableDataViewModel>();
+            this.RpPriceTableCount = new ReactivePropertySlim<int>(0);
+
+            this.RcSearch = new ReactiveCommand().WithSubscribe(this.ApplySearchAndFilter);
+            this.RcClearSearchWord = new ReactiveCommand().WithSubscribe(this.ClearSearchWord);
+            this.RcDeleteData = new ReactiveCommand().WithSubscribe(this.DeleteData);
+            this.RcUndoData = new ReactiveCommand().WithSubscribe(this.UndoData);
+            this.RcFilterButtonCommand = new ReactiveCommand().WithSubscribe(() =>
+            {
+                if (this.RpIsFilterMode.Value)
+                {
+                    this.CloseFilter();
+                }
+                else
+                {
+                    this.OpenFilter();
+                }
+            });
+            this.RcFilterInitCommand = new ReactiveCommand().WithSubscribe(this.InitFilterSetting);
+            this.RcBackToIndexCommand = new ReactiveCommand();
+
+            this.RpSelectedElementType.PropertyChanged += (sender, e) => this.ChangeSelectedElementType(this.RpSelectedElementType.Value);
+            this.RpSelectedPriceTable.PropertyChanged += (sender, e) =>
+            {
+                this.ChangeSelectedPriceTable(this.RpSelectedPriceTable.Value);
+                this.UpdateEnableEditTabControl(this.RpSelectedPriceTable.Value);
+            };
+        }
+
         internal void LoadDBData()
         {
             using (OriginalPriceTableDbContext db = new OriginalPriceTableDbContext())

@@ -69,6 +69,15 @@ namespace Privizo.Function.EditOriginalPriceTable.ViewModel
         /// システム要素タイプ作成
         /// </summary>
         /// <param name="name">入力値</param>
+        /// <summary>
+        /// A category of the screen's own, such as the trash, shown under the given name.
+        /// </summary>
+        private OriginalPriceTableElementTypeViewModel(string name)
+        {
+            ElementTypeName = name;
+            IsSystemElementType = true;
+        }
+
         public static OriginalPriceTableElementTypeViewModel CreateSystemElementType(string name)
         {
             // プロパティセット
