@@ -204,5 +204,28 @@ namespace Privizo.MasterMaintenance.Tests
             Assert.True(second.TryGetAlertMessage(out var message));
             Assert.Contains("上書き", message);
         }
+
+        [Fact]
+        public void YardstickIsLoadedWithItsSheetsAndPastedToAnotherCategory()
+        {
+            foreach (var table in new[] { "M_Yardsticks", "M_YardstickUnitPriceTables" })
+            {
+                Db.Execute($"DELETE FROM {table} WHERE YardstickYear = '2098'");
+            }
+            var path = Book.Write("YardstickExcel");
+            var model = new LoadYardstickModel(Year, Month, Revision, "PO01", "PS01", new List<string> { path }, new YardstickExcelVersion(), User);
+            Assert.Equal("", model.DuplicateCheckExcelCode() + model.DuplicateCheck());
+            model.Load();
+            Assert.Contains("上書き", new LoadYardstickModel(Year, Month, Revision, "PO01", "PS01", new List<string> { path }, new YardstickExcelVersion(), User).DuplicateCheck());
+
+            new LoadYardstickModel(Year, Month, Revision, "PO01", "PS01", Year, Month, Revision, "PO01", "PS02", User).Duplicate();
+
+            foreach (var table in new[] { "M_Yardsticks", "M_YardstickUnitPriceTables" })
+            {
+                var loaded = Db.Scalar<long>($"SELECT COUNT(*) FROM {table} WHERE YardstickYear = '2098' AND YardstickStandardCategoryCode = 'PS01'");
+                Assert.True(loaded > 0, table);
+                Assert.Equal(loaded, Db.Scalar<long>($"SELECT COUNT(*) FROM {table} WHERE YardstickYear = '2098' AND YardstickStandardCategoryCode = 'PS02'"));
+            }
+        }
     }
 }
