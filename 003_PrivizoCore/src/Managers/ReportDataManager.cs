@@ -952,12 +952,12 @@ namespace Privizo.Core.Managers
                         childStack.UnitPriceCorrection.IsSelected.Value != gridRows.IsUnitPriceCorrection ||
                         childStack.UnitPriceCorrection.CorrectionValue.Value != gridRows.UnitPriceCorrectionValue ||
 
-                        childStack.IsSundryExpenseTarget1.Value != gridRows.IsClassificationTypeGridSundryExpenseTarget1 ||
-                        childStack.IsSundryExpenseTarget2.Value != gridRows.IsClassificationTypeGridSundryExpenseTarget2 ||
-                        childStack.IsSundryExpenseTarget3.Value != gridRows.IsClassificationTypeGridSundryExpenseTarget3 ||
-                        childStack.IsSundryExpenseTarget4.Value != gridRows.IsClassificationTypeGridSundryExpenseTarget4 ||
-                        childStack.IsSundryExpenseTarget5.Value != gridRows.IsClassificationTypeGridSundryExpenseTarget5 ||
-                        childStack.IsSundryExpenseTarget6.Value != gridRows.IsClassificationTypeGridSundryExpenseTarget6
+                        childStack.IsSundryExpenseTargets[1].Value != gridRows.IsClassificationTypeGridSundryExpenseTarget1 ||
+                        childStack.IsSundryExpenseTargets[2].Value != gridRows.IsClassificationTypeGridSundryExpenseTarget2 ||
+                        childStack.IsSundryExpenseTargets[3].Value != gridRows.IsClassificationTypeGridSundryExpenseTarget3 ||
+                        childStack.IsSundryExpenseTargets[4].Value != gridRows.IsClassificationTypeGridSundryExpenseTarget4 ||
+                        childStack.IsSundryExpenseTargets[5].Value != gridRows.IsClassificationTypeGridSundryExpenseTarget5 ||
+                        childStack.IsSundryExpenseTargets[6].Value != gridRows.IsClassificationTypeGridSundryExpenseTarget6
                         )
                     {
                         return true;
