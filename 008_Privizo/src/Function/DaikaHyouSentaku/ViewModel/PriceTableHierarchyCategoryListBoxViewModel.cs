@@ -32,5 +32,17 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel
 		/// 初期選択値を取得
 		/// </summary>
 		public PriceTableHierarchyCategoryListItemViewModel InitialSelectedItem { get; }
+
+		public PriceTableHierarchyCategoryListBoxViewModel(IEnumerable<PriceTableHierarchyCategoryListItemViewModel> items)
+			: this(items, null)
+		{
+		}
+
+		public PriceTableHierarchyCategoryListBoxViewModel(IEnumerable<PriceTableHierarchyCategoryListItemViewModel> items, PriceTableHierarchyCategoryListItemViewModel initialSelectedItem)
+		{
+			Items = items;
+			RpSelectedItem = new ReactiveProperty<PriceTableHierarchyCategoryListItemViewModel>();
+			InitialSelectedItem = initialSelectedItem;
+		}
 	}
 }

@@ -48,6 +48,28 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel.CurrentConditions
 
         #endregion
 
+        /// <summary>
+        /// Titled by the condition's root item; the summary follows every item's selection, value
+        /// and recommendation from the start.
+        /// </summary>
+        public CurrentConditionListItemViewModel(Model.Entities.Conditions.PriceTableCurrentCondition currentCondition)
+        {
+            CurrentCondition = currentCondition;
+            ConditionTitle = currentCondition.RootItem.ConditionTitle;
+            RpConditionSelectedFactor = new ReactiveProperty<string>(string.Empty);
+            RpConditionValues = new ReactiveProperty<IEnumerable<CurrentConditionInputConditionViewModel>>();
+            RpIsVisible = new ReactiveProperty<bool>(true);
+
+            foreach (var item in CurrentCondition.Items)
+            {
+                item.IsSelected.PropertyChanged += this.IsSelected_PropertyChanged;
+                item.ConditionItemValue.PropertyChanged += this.ConditionItemValue_PropertyChanged;
+                item.Recommend.PropertyChanged += this.Recommend_PropertyChanged;
+            }
+
+            SetConditionString();
+        }
+
         #region プロパティ変更通知イベント
 
         /// <summary>

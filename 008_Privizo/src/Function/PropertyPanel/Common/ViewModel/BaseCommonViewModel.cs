@@ -18,6 +18,7 @@ using System.Windows;
 using Prism.Interactivity.InteractionRequest;
 using Prism.Mvvm;
 using Reactive.Bindings;
+using Reactive.Bindings.Extensions;
 using Privizo.Common;
 using Privizo.Core;
 using Privizo.Core.Elements;
@@ -144,6 +145,31 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel
         /// 条件リンク設定ボタンの表示文字列
         /// </summary>
         public ReactivePropertySlim<string> RpConditionLinkButtonText { get; } = new("");
+
+        /// <summary>
+        /// Takes the construction's selected stack, wires the menu commands and follows the price
+        /// table's condition link.
+        /// </summary>
+        protected BaseCommonViewModel()
+        {
+            Disposable = new CompositeDisposable();
+            RoundSettingNotifier = new RoundSettingNotifier();
+            ResetSelectedStack();
+
+            RcHyoukiyouCodeButton.Subscribe(OpenHyoukiyouCodeDialog).AddTo(Disposable);
+            RcReplaceToSpecialStack.Subscribe(ReplaceToSpecialStack).AddTo(Disposable);
+            RcReplaceToSpecialUnitPriceStack.Subscribe(ReplaceToSpecialUnitPriceStack).AddTo(Disposable);
+            RcUpdateAnotherCandidate.Subscribe(ShowReplaceOtherCandidatesWindow).AddTo(Disposable);
+            RcReturnStack.Subscribe(ReturnData).AddTo(Disposable);
+            RcAddDatabase.Subscribe(AddDatabase).AddTo(Disposable);
+            RcConditionLink.Subscribe(OpenConditionLinkDialog).AddTo(Disposable);
+
+            if (SelectedBaseStackNode.Stack is PriceTableStackEntity p)
+            {
+                p.ConditionLinkStackId.PropertyChanged += UpdateEnableConditionLink;
+            }
+            UpdateEnableConditionLink(this, EventArgs.Empty);
+        }
 
         /// <summary>
         /// 左端の積上ビュー＆右端の積上ビューでの選択積上を更新

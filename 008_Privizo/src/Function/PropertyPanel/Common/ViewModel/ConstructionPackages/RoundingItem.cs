@@ -36,6 +36,17 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel.ConstructionPackages
         private ConstructionPackageDetailsStackRoundSettingEntity RoundSetting { get; set; } = null;
 
         /// <summary>
+        /// One rounding button of a construction-package item, labelled with its settings.
+        /// </summary>
+        public RoundingItem(ConstructionPackageDetailsStackRoundSettingEntity roundSetting)
+        {
+            RoundSetting = roundSetting;
+            RpRoundingString = new Reactive.Bindings.ReactiveProperty<string>(string.Empty);
+            RpIsSelected = new Reactive.Bindings.ReactiveProperty<bool>(false);
+            SetRoundSettingString();
+        }
+
+        /// <summary>
         /// 端数処理文言取得
         /// </summary>
         public void SetRoundSettingString()
