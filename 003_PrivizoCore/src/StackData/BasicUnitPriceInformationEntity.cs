@@ -34,6 +34,12 @@ namespace Privizo.Core.StackData
         /// <summary>
         /// 基本単価階層分類
         /// </summary>
+        /// <summary>Whether the price was registered from a document.</summary>
+        public bool IsRegistrated => BasicUnitPriceHierarchyCategoryType == BasicUnitPriceHierarchyCategoryType.RegistrationBasicUnitPrice;
+
+        /// <summary>Whether the price is one of the user's own.</summary>
+        public bool IsOriginalBasicUnitPrice => BasicUnitPriceHierarchyCategoryType == BasicUnitPriceHierarchyCategoryType.OriginalBasicUnitPrice;
+
         public BasicUnitPriceHierarchyCategoryType BasicUnitPriceHierarchyCategoryType
         {
             get;

@@ -536,6 +536,15 @@ namespace Privizo.Core.Entities.Construction {
 			// PDFのソース
 			this.PDFSourceFilePaths.UnionWith(sourceFiles);
 		}
+		/// <summary>
+		/// The prices a row read from a document may be matched to: the basic unit prices and the
+		/// price tables that the accessors have loaded.
+		/// </summary>
+		public IEnumerable<IPDFCandidate> GetPDFCandidate() {
+			return this.BasicUnitPriceAccessor.GetPDFCandidateBasicUnitPrices().Cast<IPDFCandidate>()
+				.Concat(this.PriceTableAccessor.GetPDFCandidatePriceTables()).ToArray();
+		}
+
 
 		/// <param name="unitPriceKindManager"></param>
 		/// <param name="businessClassificationType">業種</param>
