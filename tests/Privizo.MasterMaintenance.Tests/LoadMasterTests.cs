@@ -90,6 +90,10 @@ namespace Privizo.MasterMaintenance.Tests
                 "SELECT COUNT(*) FROM M_YardstickPDFConditions P JOIN M_YardstickPDFConditionDetails D ON D.YardstickCode = P.YardstickCode AND D.YardstickYear = P.YardstickYear WHERE P.YardstickYear = '2098' AND P.YardstickCode = 'Y001' AND D.ConditionSequence = 1 AND D.ConditionTitleRegex = '^施工規模'"),
             ["RoundSettingExcel"] = (path => new LoadRoundSettingModel(path, new RoundSettingExcelVersion(), User, Now),
                 "SELECT COUNT(*) FROM M_RoundSettings S JOIN M_RoundSettingDetails D ON D.RoundSettingCode = S.RoundSettingCode WHERE S.RoundSettingCode = 'RS01' AND S.RoundSettingName = '標準端数'"),
+            ["MachineOperationExcel"] = (path => new LoadMachineOperationModel(Year, Month, Revision, "PO01", "PS01", new List<string> { path }, new MachineOperationExcelVersion(), User).Load(),
+                "SELECT COUNT(*) FROM M_MachineOperations WHERE MachineOperationYear = '2098' AND MachineOperationCode = 'M001' AND MachineOperationDisplayCode = 'M-1'"),
+            ["ConstructionPackageExcel"] = (path => new LoadConstructionPackageModel(Year, Month, Revision, "PO01", "PS01", new List<string> { path }, new ConstructionPackageExcelVersion(), User, Now).Load(),
+                "SELECT COUNT(*) FROM M_ConstructionPackages WHERE ConstructionPackageYear = '2098' AND ConstructionPackageCode = 'CP01' AND ConstructionPackageDisplayCode = 'CP-1'"),
         };
 
         public static IEnumerable<object[]> KindNames => Kinds.Keys.Select(k => new object[] { k });

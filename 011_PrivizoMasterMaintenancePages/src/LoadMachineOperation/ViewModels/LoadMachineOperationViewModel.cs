@@ -5,6 +5,7 @@ using Privizo.MasterMaintenance.Models;
 using Privizo.MasterMaintenance.Pages.Common.ViewModels.Bases;
 using Privizo.MasterMaintenance.Pages.Common.ViewModels.Controls;
 using Privizo.MasterMaintenance.Windows.MessageBox.Views;
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
@@ -139,7 +140,7 @@ namespace Privizo.MasterMaintenance.Pages.LoadMachineOperation.ViewModels
                     this.SelectedMachineOperationYears.Value.Revision)
                 .Select(x => new KeyValueListViewModel(
                     key: x.MachineOperationOrdererCategoryCode,
-                    name: x.MachineOperationOrdererCategoryName)).ToList();
+                    value: x.MachineOperationOrdererCategoryName)).ToList();
         }
 
         private void GetMachineOperationStandardCategories()
@@ -155,7 +156,7 @@ namespace Privizo.MasterMaintenance.Pages.LoadMachineOperation.ViewModels
                     this.SelectedMachineOperationOrdererCategory.Value.Key)
                 .Select(x => new KeyValueListViewModel(
                     key: x.MachineOperationStandardCategoryCode,
-                    name: x.MachineOperationStandardCategoryName)).ToList();
+                    value: x.MachineOperationStandardCategoryName)).ToList();
         }
 
         private void GetMachineOperations()
@@ -173,7 +174,7 @@ namespace Privizo.MasterMaintenance.Pages.LoadMachineOperation.ViewModels
                     this.SelectedMachineOperationStandardCategory.Value.Key)
                 .Select(x => new KeyValueListViewModel(
                     key: x.MachineOperationCode,
-                    name: x.MachineOperationName)).ToList();
+                    value: x.MachineOperationName)).ToList();
         }
 
         /// <summary>
