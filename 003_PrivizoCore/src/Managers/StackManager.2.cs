@@ -18,7 +18,6 @@ using Privizo.Core.Entities.Stack;
 using Privizo.Core.Inheritences;
 using Privizo.Core.UndoRedo;
 using static Privizo.Core.UndoRedo.UndoRedoHistoryAction;
-using Privizo.Elements;
 using Privizo.Entities;
 using Privizo.Types;
 using System;

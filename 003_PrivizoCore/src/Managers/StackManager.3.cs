@@ -25,7 +25,6 @@ using Privizo.Core.Entities.Master.StandardUnitPrices;
 using Privizo.Core.Entities.Stack;
 using Privizo.Core.Interfaces.Stack;
 using static Privizo.Core.UndoRedo.UndoRedoHistoryAction;
-using Privizo.Elements;
 using Privizo.Entities;
 using Privizo.Types;
 using System;
