@@ -94,6 +94,8 @@ namespace Privizo.MasterMaintenance.Tests
                 "SELECT COUNT(*) FROM M_MachineOperations WHERE MachineOperationYear = '2098' AND MachineOperationCode = 'M001' AND MachineOperationDisplayCode = 'M-1'"),
             ["ConstructionPackageExcel"] = (path => new LoadConstructionPackageModel(Year, Month, Revision, "PO01", "PS01", new List<string> { path }, new ConstructionPackageExcelVersion(), User, Now).Load(),
                 "SELECT COUNT(*) FROM M_ConstructionPackages WHERE ConstructionPackageYear = '2098' AND ConstructionPackageCode = 'CP01' AND ConstructionPackageDisplayCode = 'CP-1'"),
+            ["ExpenseKindExcel"] = (path => new LoadExpenseKindModel().Load(Year, Month, Revision, "EC01", new List<string> { path }, new ExpenseKindExcelVersion(), User),
+                "SELECT COUNT(*) FROM M_ExpenseKinds K JOIN M_ExpenseKindConstitutions C ON C.ExpenseKindCode = K.ExpenseKindCode AND C.ExpenseKindYear = K.ExpenseKindYear WHERE K.ExpenseKindYear = '2098' AND K.ExpenseKindCode = 'E001'"),
         };
 
         public static IEnumerable<object[]> KindNames => Kinds.Keys.Select(k => new object[] { k });
