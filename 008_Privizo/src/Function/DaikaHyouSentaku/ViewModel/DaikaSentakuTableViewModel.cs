@@ -39,6 +39,7 @@ using Privizo.Model.OriginalPriceTables;
 using Privizo.Model.RecentStackOrders;
 using Privizo.Types;
 using Privizo.Common.Utility;
+using PriceTableStandardEntity = Privizo.Core.Entities.UnitPriceKind.PriceTableStandardEntity;
 
 namespace Privizo.Function.DaikaHyouSentaku.ViewModel
 {

@@ -168,7 +168,7 @@ namespace Privizo.Function.KisoTankaSentaku.ViewModel
             var category = targetCategory.ToBasicUnitPriceCategoryEntity();
             // Each result carries whether it has children, which the new item keeps so the view
             // can tell leaves from branches.
-            return CoreContext.Construction.BasicUnitPriceAccessor.GetCategoryHierarchies(categoryType, category, node).Select(x => new HierarchyCategoryItem(level, x.category.ParentNode, x.category.Node, x.category.CategoryName, x.hasChild)).ToArray();
+            return CoreContext.Construction.BasicUnitPriceAccessor.GetCategoryHierarchies(categoryType, category, node).Select(((BasicUnitPriceHierarchyInformationEntity category, bool hasChild) x) => new HierarchyCategoryItem(level, x.category.ParentNode, x.category.Node, x.category.CategoryName, x.hasChild)).ToArray();
         }
 
         public void SetBasicUnitPriceItems(BasicUnitPriceCategoryListItemViewModel targetCategory, long node)
@@ -281,7 +281,7 @@ namespace Privizo.Function.KisoTankaSentaku.ViewModel
 
             // Ordering happens before slicing, so page boundaries and the node search below follow
             // this order.
-            var orderedItems = BasicUnitPriceRecentStackOrderer.GetOrderedItems(this.RpBasicUnitPrices.Value!, forMaterialSelect: true);
+            var orderedItems = BasicUnitPriceRecentStackOrderer.GetOrderedItems(this.RpBasicUnitPrices.Value!, true);
 
             var countFrom = 1;
             // The From and To counts are 1-based for display: page 2 of 250 items shows 201 to

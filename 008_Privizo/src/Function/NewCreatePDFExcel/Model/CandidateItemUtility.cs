@@ -20,14 +20,14 @@ namespace Privizo.Function.NewCreatePDFExcel.Model
         /// Null input on either side gives no match and an empty sequence; an empty code and a null
         /// sub-code or name become empty strings, which Filtering treats as absent.
         /// </summary>
-        public static (bool hasMatch, IEnumerable<IPDFCandidate> matchedItems) GetTargetCandidateItems(IGridContentsCoreEntity gridContentsCoreEntity, IEnumerable<IPDFCandidate> candidateItems)
+        public static (bool IsCandidateExists, IEnumerable<IPDFCandidate> CandidateItems) GetTargetCandidateItems(IGridContentsCoreEntity gridContentsCoreEntity, IEnumerable<IPDFCandidate> candidateItems)
         => gridContentsCoreEntity == null || candidateItems == null
             ? (false, Enumerable.Empty<IPDFCandidate>())
             : Filtering(!string.IsNullOrEmpty(gridContentsCoreEntity.NameSpaceCode) ? gridContentsCoreEntity.NameSpaceCode : string.Empty, gridContentsCoreEntity.NameSpaceSerialNumber ?? string.Empty, gridContentsCoreEntity.Name ?? string.Empty, candidateItems);
         /// <summary>
         /// Same null handling, but the stack's values are passed as they are.
         /// </summary>
-        public static (bool hasMatch, IEnumerable<IPDFCandidate> matchedItems) GetTargetCandidateItems(IStack stack, IEnumerable<IPDFCandidate> candidateItems)
+        public static (bool IsCandidateExists, IEnumerable<IPDFCandidate> CandidateItems) GetTargetCandidateItems(IStack stack, IEnumerable<IPDFCandidate> candidateItems)
         => stack == null || candidateItems == null
             ? (false, Enumerable.Empty<IPDFCandidate>())
             : Filtering(stack.DisplayCode.Value, stack.DisplaySubCode.Value, stack.Name.Value, candidateItems);

@@ -80,7 +80,7 @@ namespace Privizo.Function.NewCreatePDFExcel.Model
             this.PDFConditions = pdfConditions;
         }
 
-        public (ExpenseKindConditionEntity[], ExpenseKindConditionStateType) ConditionMatching() {
+        public (ExpenseKindConditionEntity[] Conditions, ExpenseKindConditionStateType ExpenseKindConditionState) ConditionMatching() {
             if (PDFConditions == null) return (new List<ExpenseKindConditionEntity>().ToArray(), ExpenseKindConditionStateType.NotValid);
 
             // Both managers work over the same ExpenseKindConditions collection, and the input

@@ -439,7 +439,7 @@ namespace Privizo.Function.ConditionLink.Model.Manager
                 var displaySubCode = stack.DisplaySubCode?.Value;
                 // An entry is excluded when a registered basic unit price has the same non-empty
                 // display sub-code.
-                if (!string.IsNullOrEmpty(displaySubCode) && StackManager.Construction.RegistrationBasicUnitPrices.Any(x => x.Entity.DisplaySubCode.Value == displaySubCode))
+                if (!string.IsNullOrEmpty(displaySubCode) && StackManager.Construction.RegistrationBasicUnitPrices.Any(x => x.UsedRegistrationBasicUnitPrice.DisplaySubCode.Value == displaySubCode))
                 {
                     return false;
                 }
@@ -448,7 +448,7 @@ namespace Privizo.Function.ConditionLink.Model.Manager
                 // registered basic unit price by code and serial number. A missing PDF source or
                 // grid counts as not registered.
                 var isRegisteredBasicUnitPrice = (stack.PDFSource as PriceTablePDFSourceEntity)?.DaikahyouEntity?.GridContentsEntity?.GridContentsCoreEntities
-                    .Any(x => StackManager.Construction.RegistrationBasicUnitPrices.Any(y => y.Entity.DisplayCode.Value == x.NameSpaceCode && y.Entity.DisplaySubCode.Value == x.NameSpaceSerialNumber)) ?? false;
+                    .Any(x => StackManager.Construction.RegistrationBasicUnitPrices.Any(y => y.UsedRegistrationBasicUnitPrice.DisplayCode.Value == x.NameSpaceCode && y.UsedRegistrationBasicUnitPrice.DisplaySubCode.Value == x.NameSpaceSerialNumber)) ?? false;
 
                 return isRegisteredBasicUnitPrice == false;
             }

@@ -389,7 +389,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Calculator
             // For example, prices 100, 250 (hidden) and 30 (supplied goods target) give 100; the
             // IsHidden values read here are whatever the rows hold at this moment.
             var totalPriceValue = Utility.SumDecimal(
-                a: dataSet.PriceTableSelectionDetails.Where(x => x.Price != null && !x.IsHidden.Value)
+                dataSet.PriceTableSelectionDetails.Where(x => x.Price != null && !x.IsHidden.Value)
                     .Where(x => !x.IsSuppliedGoodsTarget)
                     .Select(x => x.Price.ToDecimal()));
 
@@ -607,8 +607,8 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Calculator
                     if (adjustmentLine != null)
                     {
                         totalPriceValue = Utility.SubtractDecimal(
-                           a: totalPriceValue,
-                           b: adjustmentLine.Price.ToDecimal());
+                           totalPriceValue,
+                           adjustmentLine.Price.ToDecimal());
                     }
 
                     // For example, a fixed price of 500 and a survey quantity of 10 give 5000; a
@@ -616,8 +616,8 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Calculator
                     // becomes 300.
                     var adjustmentPrice = Utility.MultiplyDecimal(fixedPriceValue, surveyQuantityValue);
                     var finallyAdjustmentPrice = Utility.SubtractDecimal(
-                        a: adjustmentPrice,
-                        b: totalPriceValue).ToString(); ;
+                        adjustmentPrice,
+                        totalPriceValue).ToString(); ;
                     // A difference that prints as "0" means the rows already add up to the fixed
                     // total.
                     var isZero = finallyAdjustmentPrice == "0";
@@ -639,7 +639,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Calculator
                             priceTableSelectionManager.Add(
                                 parentStackId: priceTableHeader.StackId,
                                 child: new AdjustmentPricePriceTableSelectionEntity(
-                                    manager: priceTableSelectionManager,
+                                    priceTableSelectionManager: priceTableSelectionManager,
                                     unitPrice: finallyAdjustmentPrice,
                                     constitutionSequence: max));
                         }

@@ -466,7 +466,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Managers
             PriceTablePriceTableSelectionEntity priceTable,
             bool isLogEnabled = true)
         {
-            CalculationManager.CalculatePriceTable(priceTable, isRoundDown: true, isEnableLogForce: false, isLogEnabled: isLogEnabled);
+            CalculationManager.CalculatePriceTable(priceTable, true, false, isLogEnabled: isLogEnabled);
         }
 
         /// <summary>

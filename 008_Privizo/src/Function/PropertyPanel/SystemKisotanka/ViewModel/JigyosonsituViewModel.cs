@@ -77,7 +77,7 @@ namespace Privizo.Function.PropertyPanel.SystemKisotanka.ViewModel
 
         public JigyosonsituViewModel()
         {
-            var s = new RateDetailStackNodeViewModel(this.SelectedBaseStackNode, isSelect: false);
+            var s = new RateDetailStackNodeViewModel(this.SelectedBaseStackNode);
             this.StackNodeVM = s;
             var dt = s.RpUpdateDate.Value;
             // Formats as four-digit year and two-digit month and day with the 年, 月 and 日 markers.

@@ -14,7 +14,7 @@ namespace Privizo.Function.PropertyPanel.SystemKisotanka.ViewModel
     {
         public MemogyoViewModel()
         {
-            this.StackNodeVM = new MemoStackNodeViewModel(this.SelectedBaseStackNode, isSelect: false);
+            this.StackNodeVM = new MemoStackNodeViewModel(this.SelectedBaseStackNode);
         }
     }
 }

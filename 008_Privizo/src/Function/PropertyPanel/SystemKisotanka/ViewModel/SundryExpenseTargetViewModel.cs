@@ -313,10 +313,10 @@ namespace Privizo.Function.PropertyPanel.SystemKisotanka.ViewModel
             if (this.SystemUnitPriceCalculatStack.IsChangeSundryExpenseNumber ==false)
             {
                 // 自身の親スタック下の特殊行の置き換え
-                new SpecialNodeReplacer(this.stackNode.ParentStackId, isTotalRecalculate: false);
+                new SpecialNodeReplacer(this.stackNode.ParentStackId);
 
                 // 集計結果の再計算
-                App.RpConstructionManager.Value.StackManager.CalculateUpper(this.stackNode.Stack.StackId, isTotalRecalculate: false);
+                App.RpConstructionManager.Value.StackManager.CalculateUpper(this.stackNode.Stack.StackId);
 
                 // 合計の計算
                 this.CalculateTotal();
@@ -332,7 +332,7 @@ namespace Privizo.Function.PropertyPanel.SystemKisotanka.ViewModel
             if (this.SystemUnitPriceCalculatStack.IsChangeSundryExpenseNumber == false)
             {
                 // 集計結果の再計算
-                App.RpConstructionManager.Value.StackManager.CalculateUpper(this.stackNode.Stack.StackId, isTotalRecalculate: false);
+                App.RpConstructionManager.Value.StackManager.CalculateUpper(this.stackNode.Stack.StackId);
 
                 // 合計の計算
                 this.CalculateTotal();

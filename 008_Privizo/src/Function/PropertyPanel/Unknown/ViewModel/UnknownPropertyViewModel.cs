@@ -13,8 +13,7 @@ namespace Privizo.Function.PropertyPanel.Unknown.ViewModel
     {
         public UnknownPropertyViewModel() : base()
         {
-            // editable: false makes the node's fields read-only in this panel.
-            var stackNodeVM = new UnknownStackNodeViewModel(SelectedBaseStackNode, editable: false);
+            var stackNodeVM = new UnknownStackNodeViewModel(SelectedBaseStackNode);
             StackNodeVM = stackNodeVM;
         }
 

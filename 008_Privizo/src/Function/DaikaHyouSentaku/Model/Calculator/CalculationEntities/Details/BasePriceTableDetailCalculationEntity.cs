@@ -177,7 +177,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Calculator.CalculationEntities
         /// in the constitution's order. SetSuppliedGoodsParameters stores an array, so later
         /// changes to the constitution's list do not show up here.
         /// </summary>
-        public IEnumerable<(string itemGroupName, string selectionFormula)> SuppliedGoods { get; protected set; } = Enumerable.Empty<(string itemGroupName, string selectionFormula)>();
+        public IEnumerable<(string Name, string Formula)> SuppliedGoods { get; protected set; } = Enumerable.Empty<(string Name, string Formula)>();
         public IEnumerable<(string itemGroupName, string selectionCalculationResult)> SuppliedGoodsSelectionCalculationResult { get; set; } = Enumerable.Empty<(string itemGroupName, string selectionCalculationResult)>();
 
         public string PriceFormula { get; protected set; } = string.Empty;
