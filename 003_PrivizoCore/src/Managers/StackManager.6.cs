@@ -265,7 +265,7 @@ namespace Privizo.Core.Managers
                 // yield C1, C1a, C2. Lower classifications are skipped, and nothing beneath them
                 // is visited.
                 var result = new List<ClassificationStackEntity>();
-                foreach (var childClassification in Construction.StackNodes.Where(x => x.ParentStackId == parentStackId).Select(x => x.Stack).OfType<ClassificationStackEntity>().Where(x => !x.IsLowerClassification.Value))
+                foreach (var childClassification in Construction.StackNodes.Where(x => x.ParentStackId.Value == parentStackId.Value).Select(x => x.Stack).OfType<ClassificationStackEntity>().Where(x => !x.IsLowerClassification.Value))
                 {
                     result.Add(childClassification);
                     result.AddRange(GetOrderdChildClassifications(childClassification.StackId));
