@@ -1,5 +1,5 @@
 /*
- * The client's start (OnStartup): logging from the NLog.config beside the program (logger
+ * The client's start (Start, called by PrivizoApplication.OnStartup): logging from the NLog.config beside the program (logger
  * "logfile"), unhandled exceptions reported through the ErrorReporter, the user settings copied
  * into SettingsData, the Bootstrapper run, the main window kept with its view model and region
  * manager and shown; once it has rendered, its view model's RcRendered opens InitializeView.
@@ -53,7 +53,7 @@ namespace Privizo
         /// </summary>
         public ClientUpdaterConfiguration UpdaterConfiguration { get; private set; }
 
-        ErrorReporter ErrorReporter { get; set; }
+        static ErrorReporter ErrorReporter { get; set; }
 
         /// <summary>
         /// Back to no open estimate.
@@ -90,11 +90,12 @@ namespace Privizo
             RpIsChanged.Value = true;
         }
 
-        protected override void OnStartup(StartupEventArgs e)
+        /// <summary>
+        /// Runs at the start of the WPF application (PrivizoApplication.OnStartup).
+        /// </summary>
+        public static void Start(Application application)
         {
-            base.OnStartup(e);
-
-            DispatcherUnhandledException += (sender, args) => ReportUnhandled(args.Exception);
+            application.DispatcherUnhandledException += (sender, args) => ReportUnhandled(args.Exception);
             AppDomain.CurrentDomain.UnhandledException += (sender, args) => ReportUnhandled(args.ExceptionObject as Exception);
 
             LoadSettings();
@@ -104,13 +105,13 @@ namespace Privizo
             bootstrapper.Run();
 
             var container = bootstrapper.Container;
-            UpdaterConfiguration = new ClientUpdaterConfiguration
+            Current.UpdaterConfiguration = new ClientUpdaterConfiguration
             {
                 DatabaseRootDirectory = SQLiteConfiguration.InitialDirectory,
                 WebClientFactory = container.Resolve<WebClientFactory>(),
                 LicenseManager = container.Resolve<LicenseManager>(),
             };
-            container.RegisterInstance<UpdaterConfiguration>(UpdaterConfiguration);
+            container.RegisterInstance<UpdaterConfiguration>(Current.UpdaterConfiguration);
             ErrorReporter = container.Resolve<ErrorReporter>();
 
             PrivizoMainWindow = (MainWindow)bootstrapper.Shell;
@@ -121,18 +122,19 @@ namespace Privizo
             PrivizoMainWindow.Show();
         }
 
-        protected override void OnExit(ExitEventArgs e)
+        /// <summary>
+        /// Runs when the WPF application ends.
+        /// </summary>
+        public static void Exit()
         {
             ErrorReporter?.Dispose();
-            base.OnExit(e);
         }
 
-        void ReportUnhandled(Exception exception)
+        static void ReportUnhandled(Exception exception)
         {
             Logger.Fatal(exception, "未処理の例外");
             ErrorReporter?.AddError(exception).Wait();
         }
-
 
         /// <summary>
         /// Builds the report copy of the open estimate.
@@ -145,7 +147,6 @@ namespace Privizo
             ReportManager.SetConstructionManager(manager);
             RpReportConstructionManager.Value = manager;
         }
-
 
         public static void ShowNewCreateDialog()
         {
@@ -182,7 +183,6 @@ namespace Privizo
             }
             OpenNew(((NewCreatePDFExcelDialogViewModel)dialog.DataContext).NewCreatePDFExcelDialogM.ConstructionManagerData, BackupFile.BackUpReasonPDF);
         }
-
 
         public static void ShowOldDataDownloadDialog()
         {

@@ -1,80 +1,23 @@
 /*
- * The client's shared state: the open estimate (RpConstructionManager, null while none is open)
- * and its report copy, the estimate's file and change state, the user settings by name and the
- * data that needs a download. Opening an estimate builds its ConstructionManager and makes it the
- * CoreContext. The start of the program, the main window, the dialogs and the resets of the
- * estimate state are in App.Start.cs.
+ * The WPF application of the client (App.xaml, no StartupUri): its start and end are App.Start and
+ * App.Exit, and its resources are the stack icons and tree indents that the views look up.
  */
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Configuration;
 using System.Windows;
-using NLog;
-using Privizo.Core;
-using Privizo.Core.Entities.Construction;
-using Privizo.Core.Managers;
-using Privizo.Properties;
-using Privizo.WebAPI.Entities.Licenses;
-using Reactive.Bindings;
 
 namespace Privizo
 {
-    public partial class App : Application
+    public partial class PrivizoApplication : Application
     {
-        static readonly ILogger Logger = LogManager.GetLogger("logfile");
-
-        /// <summary>
-        /// The user settings by name, copied from Settings at start.
-        /// </summary>
-        public static Dictionary<string, object> SettingsData { get; } = new Dictionary<string, object>();
-
-        public static ReactivePropertySlim<ConstructionManager> RpConstructionManager { get; } = new ReactivePropertySlim<ConstructionManager>();
-        public static ReactivePropertySlim<ReportConstructionManager> RpReportConstructionManager { get; } = new ReactivePropertySlim<ReportConstructionManager>();
-        public static ReactivePropertySlim<string> RpCurrentFilePath { get; } = new ReactivePropertySlim<string>(string.Empty);
-        public static ReactivePropertySlim<bool> RpIsChanged { get; } = new ReactivePropertySlim<bool>();
-        public static ReactivePropertySlim<bool> RpIsForceClose { get; } = new ReactivePropertySlim<bool>();
-        public static ReactivePropertySlim<bool> RpIsDragging { get; } = new ReactivePropertySlim<bool>();
-        public static ReactivePropertySlim<string> RpValidPeriod { get; } = new ReactivePropertySlim<string>(string.Empty);
-        public static ReactivePropertySlim<string> RpValidTemporaryTerm { get; } = new ReactivePropertySlim<string>(string.Empty);
-
-        /// <summary>
-        /// Unit-price years whose data must be downloaded before use.
-        /// </summary>
-        public static ObservableCollection<UnitPriceYearsEntity> UpdateRequiredDatas { get; } = new ObservableCollection<UnitPriceYearsEntity>();
-
-        /// <summary>
-        /// Whether the start screen may offer a backup left by an unexpected end.
-        /// </summary>
-        public static bool IsBackupMessage { get; set; } = true;
-
-        /// <summary>
-        /// Copies the user settings into SettingsData.
-        /// </summary>
-        public static void LoadSettings()
+        protected override void OnStartup(StartupEventArgs e)
         {
-            foreach (SettingsProperty property in Settings.Default.Properties)
-            {
-                SettingsData[property.Name] = Settings.Default[property.Name];
-            }
+            base.OnStartup(e);
+            App.Start(this);
         }
 
-        /// <summary>
-        /// Opens a construction read from a file (an empty path for a backup or a new estimate).
-        /// </summary>
-        public static void ReflectConstruction(ConstructionEntity construction, string filePath)
+        protected override void OnExit(ExitEventArgs e)
         {
-            var manager = new ConstructionManager();
-            CoreContext.SetInstance(manager);
-            manager.Reflect(construction);
-            Open(manager, filePath);
-        }
-
-        static void Open(ConstructionManager manager, string filePath)
-        {
-            CoreContext.SetInstance(manager);
-            RpCurrentFilePath.Value = filePath;
-            RpIsChanged.Value = false;
-            RpConstructionManager.Value = manager;
+            App.Exit();
+            base.OnExit(e);
         }
     }
 }

@@ -1,9 +1,12 @@
 /*
  * The JSON settings of the estimate and backup files: every object names its type (type names
- * bound to their assembly, e.g. "Privizo.Core.Entities.ConditionEntity, Privizo.Core") and shared
- * objects and lists are written once and referenced ($id/$ref, lists as $values).
+ * bound to their assembly, e.g. "Privizo.Core.Entities.ConditionEntity, Privizo.Core"), shared
+ * objects are written once and referenced ($id/$ref), and the reader also writes properties with a
+ * non-public setter, behind which the entities keep their state.
  */
+using System.Reflection;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 
 namespace Privizo.Common.Serializers.Json
 {
@@ -15,9 +18,24 @@ namespace Privizo.Common.Serializers.Json
         {
             TypeNameHandling = TypeNameHandling.Objects,
             TypeNameAssemblyFormatHandling = TypeNameAssemblyFormatHandling.Simple,
-            PreserveReferencesHandling = PreserveReferencesHandling.All,
+            PreserveReferencesHandling = PreserveReferencesHandling.Objects,
             ReferenceLoopHandling = ReferenceLoopHandling.Serialize,
-            ObjectCreationHandling = ObjectCreationHandling.Replace,
+            ContractResolver = NonPublicSetterContractResolver.Instance,
         };
+
+        private sealed class NonPublicSetterContractResolver : DefaultContractResolver
+        {
+            public static readonly NonPublicSetterContractResolver Instance = new NonPublicSetterContractResolver();
+
+            protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+            {
+                var property = base.CreateProperty(member, memberSerialization);
+                if (!property.Writable && member is PropertyInfo info && info.GetSetMethod(true) != null)
+                {
+                    property.Writable = true;
+                }
+                return property;
+            }
+        }
     }
 }
