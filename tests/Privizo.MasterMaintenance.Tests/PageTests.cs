@@ -18,7 +18,7 @@ namespace Privizo.MasterMaintenance.Tests
     [Collection("MariaDB")]
     public class PageTests
     {
-        private const int User = 901;
+        private const int User = 951;
 
         [Fact]
         public void LoadingTheSameTemplatesTwiceAsksBeforeOverwriting()
@@ -46,7 +46,7 @@ namespace Privizo.MasterMaintenance.Tests
         [Fact]
         public void DeletingARevisionOnItsPageRemovesItFromMariaDBAndTheList()
         {
-            Db.Execute("DELETE FROM M_StackAreaYears WHERE StackAreaYear = '2098'");
+            Db.Execute("DELETE FROM M_StackAreaYears WHERE StackAreaYear = '2097'");
             new EntryStackAreaYearsModel(Year, Month, Revision, true, User, DateTime.Now).Execute();
             var page = Page.Create("LoadStackAreaOrdererCategory", new RegionManager());
             var years = Page.Get<ReactiveProperty<List<YearsListViewModel>>>(page, "StackAreaYears");
@@ -54,14 +54,14 @@ namespace Privizo.MasterMaintenance.Tests
 
             Page.Get<ReactiveCommand>(page, "DeleteStackAreaYearsCommand").Execute();
 
-            Assert.Equal(0, Db.Scalar<long>("SELECT COUNT(*) FROM M_StackAreaYears WHERE StackAreaYear = '2098'"));
+            Assert.Equal(0, Db.Scalar<long>("SELECT COUNT(*) FROM M_StackAreaYears WHERE StackAreaYear = '2097'"));
             Assert.DoesNotContain(years.Value, x => x.Year == Year);
         }
 
         [Fact]
         public void DeletedBasicUnitPriceRevisionLeavesTheOthers()
         {
-            Db.Execute("DELETE FROM M_BasicUnitPriceYears WHERE BasicUnitPriceYear = '2098'");
+            Db.Execute("DELETE FROM M_BasicUnitPriceYears WHERE BasicUnitPriceYear = '2097'");
             var model = new BasicUnitPriceModel();
             foreach (short revision in new short[] { 1, 2 })
             {
@@ -75,8 +75,8 @@ namespace Privizo.MasterMaintenance.Tests
         }
 
         [Theory]
-        [InlineData("DetailToCorrectionExcel", "SELECT COUNT(*) FROM C_DetailsToCorrections WHERE CorrectionYear = '2098' AND CorrectionCode = 'H005' AND DefaultSetting = 1 AND DefaultSettingValue = '19'")]
-        [InlineData("DetailToExpenseKindAggregateExcel", "SELECT COUNT(*) FROM C_DetailsToExpenseKindAggregates WHERE ExpenseKindAggregateYear = '2098' AND ExpenseKindAggregateCode = 'EA05' AND DefaultSetting = 1")]
+        [InlineData("DetailToCorrectionExcel", "SELECT COUNT(*) FROM C_DetailsToCorrections WHERE CorrectionYear = '2097' AND CorrectionCode = 'H005' AND DefaultSetting = 1 AND DefaultSettingValue = '19'")]
+        [InlineData("DetailToExpenseKindAggregateExcel", "SELECT COUNT(*) FROM C_DetailsToExpenseKindAggregates WHERE ExpenseKindAggregateYear = '2097' AND ExpenseKindAggregateCode = 'EA05' AND DefaultSetting = 1")]
         public void CorrectionOrAggregateGivenToDetailsIsLoadedThroughItsCsv(string reader, string sql)
         {
             var path = new FilePathElement(Book.Write(reader));
@@ -133,16 +133,16 @@ namespace Privizo.MasterMaintenance.Tests
         [Fact]
         public void LoadingTheSameBasicUnitPriceRevisionTwiceAsksBeforeOverwriting()
         {
-            Db.Execute("DELETE FROM M_BasicUnitPrices WHERE BasicUnitPriceYear = '2098'");
-            Db.Execute("DELETE FROM M_BasicUnitPriceDetails WHERE BasicUnitPriceYear = '2098'");
-            Db.Execute("DELETE FROM C_UnitPriceKindsToBasicUnitPrices WHERE BasicUnitPriceYear = '2098'");
+            Db.Execute("DELETE FROM M_BasicUnitPrices WHERE BasicUnitPriceYear = '2097'");
+            Db.Execute("DELETE FROM M_BasicUnitPriceDetails WHERE BasicUnitPriceYear = '2097'");
+            Db.Execute("DELETE FROM C_UnitPriceKindsToBasicUnitPrices WHERE BasicUnitPriceYear = '2097'");
             Privizo.MasterMaintenance.Models.DuplicateChecks.BasicUnitPriceDisplayCodeStore.Create(Year, Month, Revision, "BC05");
             var path = Book.Write("BasicUnitPriceExcel");
 
             var first = new LoadBasicUnitPriceModel(Year, Month, Revision, "BC05", path, new BasicUnitPriceExcelVersion(), User);
             Assert.Equal("", first.DuplicateCheckExcelCode() + first.DuplicateCheckExcelDisplayCode() + first.DuplicateCheck());
             first.Load();
-            Assert.Equal(12000m, Db.Scalar<decimal>("SELECT UnitPrice FROM M_BasicUnitPriceDetails WHERE BasicUnitPriceYear = '2098' AND BasicUnitPriceCategoryCode = 'BC05' AND BasicUnitPriceCode = 'B500'"));
+            Assert.Equal(12000m, Db.Scalar<decimal>("SELECT UnitPrice FROM M_BasicUnitPriceDetails WHERE BasicUnitPriceYear = '2097' AND BasicUnitPriceCategoryCode = 'BC05' AND BasicUnitPriceCode = 'B500'"));
 
             var second = new LoadBasicUnitPriceModel(Year, Month, Revision, "BC05", path, new BasicUnitPriceExcelVersion(), User);
             Assert.Equal("", second.DuplicateCheckExcelCode() + second.DuplicateCheckExcelDisplayCode());
@@ -152,12 +152,12 @@ namespace Privizo.MasterMaintenance.Tests
         [Fact]
         public void DisplayCodeInUseByAnotherCategoryOfTheSameUnitPriceKindIsQuestioned()
         {
-            Db.Execute("DELETE FROM M_BasicUnitPrices WHERE BasicUnitPriceYear = '2098'");
-            Db.Execute("DELETE FROM C_UnitPriceKindsToBasicUnitPrices WHERE BasicUnitPriceYear = '2098'");
-            Db.Execute("INSERT INTO M_BasicUnitPrices VALUES ('2098', '01', 1, 'BC06', 'X001', 'D500', '他分類', NULL, NULL, NULL, NULL, 1, 1, 1, NOW())");
-            Db.Execute("DELETE FROM M_BasicUnitPriceCategories WHERE BasicUnitPriceYear = '2098' AND BasicUnitPriceCategoryCode IN ('BC05', 'BC06')");
-            Db.Execute("INSERT INTO M_BasicUnitPriceCategories VALUES ('2098', '01', 1, 'BC05', '分類5', 5, 1, 1, NOW()), ('2098', '01', 1, 'BC06', '分類6', 6, 1, 1, NOW())");
-            Db.Execute("INSERT INTO C_UnitPriceKindsToBasicUnitPrices VALUES ('UD97', '2098', '04', 1, '2098', '01', 1, 'BC05', 1), ('UD97', '2098', '04', 1, '2098', '01', 1, 'BC06', 2)");
+            Db.Execute("DELETE FROM M_BasicUnitPrices WHERE BasicUnitPriceYear = '2097'");
+            Db.Execute("DELETE FROM C_UnitPriceKindsToBasicUnitPrices WHERE BasicUnitPriceYear = '2097'");
+            Db.Execute("INSERT INTO M_BasicUnitPrices VALUES ('2097', '01', 1, 'BC06', 'X001', 'D500', '他分類', NULL, NULL, NULL, NULL, 1, 1, 1, NOW())");
+            Db.Execute("DELETE FROM M_BasicUnitPriceCategories WHERE BasicUnitPriceYear = '2097' AND BasicUnitPriceCategoryCode IN ('BC05', 'BC06')");
+            Db.Execute("INSERT INTO M_BasicUnitPriceCategories VALUES ('2097', '01', 1, 'BC05', '分類5', 5, 1, 1, NOW()), ('2097', '01', 1, 'BC06', '分類6', 6, 1, 1, NOW())");
+            Db.Execute("INSERT INTO C_UnitPriceKindsToBasicUnitPrices VALUES ('UD97', '2097', '04', 1, '2097', '01', 1, 'BC05', 1), ('UD97', '2097', '04', 1, '2097', '01', 1, 'BC06', 2)");
 
             Privizo.MasterMaintenance.Models.DuplicateChecks.BasicUnitPriceDisplayCodeStore.Create(Year, Month, Revision, "BC05");
             var model = new LoadBasicUnitPriceModel(Year, Month, Revision, "BC05", Book.Write("BasicUnitPriceExcel"), new BasicUnitPriceExcelVersion(), User);
@@ -170,7 +170,7 @@ namespace Privizo.MasterMaintenance.Tests
         public void CorrectionMissingFromTheCodeMasterIsQuestionedAndThenLoaded()
         {
             Db.Execute("DELETE FROM M_CorrectionCodes WHERE CorrectionCode = 'H900'");
-            Db.Execute("DELETE FROM M_CorrectionSelectionValues WHERE CorrectionYear = '2098'");
+            Db.Execute("DELETE FROM M_CorrectionSelectionValues WHERE CorrectionYear = '2097'");
             var path = Book.Write("CorrectionExcel");
 
             var model = new LoadCorrectionModel(Year, Month, Revision, new List<string> { path }, new CorrectionExcelVersion(), User);
@@ -181,14 +181,14 @@ namespace Privizo.MasterMaintenance.Tests
             Assert.False(model.TryGetAlertMessage(out _));
             model.Load();
 
-            Assert.Equal("1.25", Db.Scalar<string>("SELECT ConstantValue FROM M_CorrectionConstantValues WHERE CorrectionYear = '2098' AND CorrectionCode = 'H900'"));
-            Assert.Equal("選択一", Db.Scalar<string>("SELECT SelectionDisplayValue FROM M_CorrectionSelectionValues WHERE CorrectionYear = '2098' AND CorrectionCode = 'H900' AND SelectionSequence = 1"));
+            Assert.Equal("1.25", Db.Scalar<string>("SELECT ConstantValue FROM M_CorrectionConstantValues WHERE CorrectionYear = '2097' AND CorrectionCode = 'H900'"));
+            Assert.Equal("選択一", Db.Scalar<string>("SELECT SelectionDisplayValue FROM M_CorrectionSelectionValues WHERE CorrectionYear = '2097' AND CorrectionCode = 'H900' AND SelectionSequence = 1"));
         }
 
         [Fact]
         public void SiteClosingCorrectionOfASectionAlreadyRegisteredIsQuestionedBeforeItIsReplaced()
         {
-            Db.Execute("DELETE FROM M_SiteClosingCorrections WHERE SiteClosingCorrectionYear = '2098'");
+            Db.Execute("DELETE FROM M_SiteClosingCorrections WHERE SiteClosingCorrectionYear = '2097'");
             Db.Execute("DELETE FROM M_SiteClosingCorrectionAccomplishCodes WHERE AccomplishCode IN ('AC01', 'AC02', 'AC03')");
             Db.Execute("INSERT INTO M_SiteClosingCorrectionAccomplishCodes VALUES ('AC01', '4週8休', NULL, 1, 1, NOW()), ('AC02', '4週7休', NULL, 1, 1, NOW()), ('AC03', '4週6休', NULL, 1, 1, NOW())");
             var path = Book.Write("SiteClosingCorrectionExcel", "現場閉所補正 | I1=AC02 | J1=AC03");
@@ -197,7 +197,7 @@ namespace Privizo.MasterMaintenance.Tests
             first.CheckNormalSiteClosingCorrectionRegistered();
             Assert.False(first.TryGetAlertMessage(out var alert), alert);
             first.Execute();
-            Assert.Equal("市場単価補正", Db.Scalar<string>("SELECT MarketUnitPriceCorrectionDisplayName FROM M_SiteClosingCorrections WHERE SiteClosingCorrectionYear = '2098' AND SiteClosingCorrectionOrdererCategoryCode = 'SC01'"));
+            Assert.Equal("市場単価補正", Db.Scalar<string>("SELECT MarketUnitPriceCorrectionDisplayName FROM M_SiteClosingCorrections WHERE SiteClosingCorrectionYear = '2097' AND SiteClosingCorrectionOrdererCategoryCode = 'SC01'"));
 
             var second = new LoadSiteClosingCorrectionModel(Year, Month, Revision, "SC01", path, new SiteClosingCorrectionExcelVersion(), User);
             second.CheckNormalSiteClosingCorrectionRegistered();
@@ -210,7 +210,7 @@ namespace Privizo.MasterMaintenance.Tests
         {
             foreach (var table in new[] { "M_Yardsticks", "M_YardstickUnitPriceTables" })
             {
-                Db.Execute($"DELETE FROM {table} WHERE YardstickYear = '2098'");
+                Db.Execute($"DELETE FROM {table} WHERE YardstickYear = '2097'");
             }
             var path = Book.Write("YardstickExcel");
             var model = new LoadYardstickModel(Year, Month, Revision, "PO01", "PS01", new List<string> { path }, new YardstickExcelVersion(), User);
@@ -222,9 +222,9 @@ namespace Privizo.MasterMaintenance.Tests
 
             foreach (var table in new[] { "M_Yardsticks", "M_YardstickUnitPriceTables" })
             {
-                var loaded = Db.Scalar<long>($"SELECT COUNT(*) FROM {table} WHERE YardstickYear = '2098' AND YardstickStandardCategoryCode = 'PS01'");
+                var loaded = Db.Scalar<long>($"SELECT COUNT(*) FROM {table} WHERE YardstickYear = '2097' AND YardstickStandardCategoryCode = 'PS01'");
                 Assert.True(loaded > 0, table);
-                Assert.Equal(loaded, Db.Scalar<long>($"SELECT COUNT(*) FROM {table} WHERE YardstickYear = '2098' AND YardstickStandardCategoryCode = 'PS02'"));
+                Assert.Equal(loaded, Db.Scalar<long>($"SELECT COUNT(*) FROM {table} WHERE YardstickYear = '2097' AND YardstickStandardCategoryCode = 'PS02'"));
             }
         }
     }

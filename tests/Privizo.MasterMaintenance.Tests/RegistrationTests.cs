@@ -26,10 +26,10 @@ namespace Privizo.MasterMaintenance.Tests
             }
             Db.Execute("DELETE FROM M_UnitPriceDistricts WHERE UnitPriceDistrictCode = 'UD98'");
             Db.Execute("DELETE FROM M_UnitPriceYears WHERE UnitPriceDistrictCode = 'UD98'");
-            Db.Execute("DELETE FROM M_BasicUnitPriceCategories WHERE BasicUnitPriceYear = '2098' AND BasicUnitPriceCategoryCode = 'BC98'");
+            Db.Execute("DELETE FROM M_BasicUnitPriceCategories WHERE BasicUnitPriceYear = '2097' AND BasicUnitPriceCategoryCode = 'BC98'");
             Db.Execute("INSERT INTO M_UnitPriceDistricts VALUES ('UD98', '試験地区', 9998, 1, 1, NOW())");
-            Db.Execute("INSERT INTO M_UnitPriceYears VALUES ('UD98', '2098', '04', 1, 0, 1, 1, NOW())");
-            Db.Execute("INSERT INTO M_BasicUnitPriceCategories VALUES ('2098', '01', 1, 'BC98', '試験分類', 1, 1, 1, NOW())");
+            Db.Execute("INSERT INTO M_UnitPriceYears VALUES ('UD98', '2097', '04', 1, 0, 1, 1, NOW())");
+            Db.Execute("INSERT INTO M_BasicUnitPriceCategories VALUES ('2097', '01', 1, 'BC98', '試験分類', 1, 1, 1, NOW())");
 
             var page = Page.Create("RegistrationUnitPriceKind", new RegionManager());
             Page.Get<ReactiveProperty<KeyValueListViewModel>>(page, "SelectedUnitPriceDistrict").Value =
@@ -37,12 +37,12 @@ namespace Privizo.MasterMaintenance.Tests
             var years = Page.Get<ReactiveProperty<YearsListViewModel>>(page, "SelectedUnitPriceYears");
             years.Value = Page.Get<ReactiveProperty<ObservableCollection<YearsListViewModel>>>(page, "UnitPriceYears").Value.Single();
             Page.Get<ReactiveProperty<ObservableCollection<UnitPriceKindToBasicUnitPriceListItemViewModel>>>(page, "RegisteredBasicUnitPrices").Value
-                .Add(new UnitPriceKindToBasicUnitPriceListItemViewModel("2098", "01", 1, "BC98", "試験分類"));
-            Page.Get<ReactiveProperty<ObservableCollection<YearsListViewModel>>>(page, "RegisteredCorrections").Value.Add(new YearsListViewModel("2098", "02", 3));
+                .Add(new UnitPriceKindToBasicUnitPriceListItemViewModel("2097", "01", 1, "BC98", "試験分類"));
+            Page.Get<ReactiveProperty<ObservableCollection<YearsListViewModel>>>(page, "RegisteredCorrections").Value.Add(new YearsListViewModel("2097", "02", 3));
 
             // The entities as the page's Entry builds them, handed to the model in the same order.
             var entities = Links.Select(link => Page.Call(page, $"CreateUnitPriceKindTo{link}Entity")).ToArray();
-            var model = new RegistrationUnitPriceKindModel("UD98", "2098", "04", 1);
+            var model = new RegistrationUnitPriceKindModel("UD98", "2097", "04", 1);
             var check = (ModelResult)typeof(RegistrationUnitPriceKindModel).GetMethod("CheckEnableEntityUnitKind").Invoke(model, entities);
             Assert.Contains("機械損料", check.ToString());
             Assert.DoesNotContain("基礎単価", check.ToString());
