@@ -153,7 +153,7 @@ namespace Privizo.Core.Managers
 			// pasting on B is refused.
 			if (null == pasteTargetId || null == StackNodes || 1 > StackNodes.Count() ||
 				(CopyType == EnumCopyType.Cut &&
-				(StackNodes.Any(x => x.Stack.StackId == pasteTargetId) || ChildStackNodes.Any(x => x.Stack.StackId == pasteTargetId))))
+				(StackNodes.Any(x => x.Stack.StackId.Value == pasteTargetId.Value) || ChildStackNodes.Any(x => x.Stack.StackId.Value == pasteTargetId.Value))))
 			{
 				return Enumerable.Empty<StackNodeEntity>();
 			}
