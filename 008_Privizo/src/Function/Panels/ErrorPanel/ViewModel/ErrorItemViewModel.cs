@@ -13,6 +13,8 @@ using Privizo.Core;
 using Privizo.Core.Elements;
 using Privizo.Core.Entities;
 using Privizo.Core.Entities.Stack;
+using Privizo.Core.Errors;
+using Privizo.Core.Interfaces.Stack;
 using Privizo.Function.Common.ViewModel;
 using Privizo.Types;
 using static Privizo.Types.StatusType;
@@ -120,6 +122,49 @@ namespace Privizo.Function.Panels.ErrorPanel.ViewModel
         /// エラーステータスのID一覧のプロパティです。
         /// </summary>
         public ReactivePropertySlim<IEnumerable<string>> RpErrorIds { get; }
+
+        /// <summary>
+        /// One row for the stack of an error item: its codes, name and standard follow the stack's
+        /// elements, and its error codes and state follow the stack's status list.
+        /// </summary>
+        public ErrorItemViewModel(ErrorItem errorItem)
+        {
+            Disposable = new CompositeDisposable();
+            Entity = errorItem.Entity as BaseStackEntity;
+            var stack = Entity as IStack;
+
+            RpErrorType = new ReactivePropertySlim<EnumStatusType>(EnumStatusType.Normal);
+            RpErrorIds = new ReactivePropertySlim<IEnumerable<string>>(Entity?.Status.Select(x => x.StatusCode.Value).ToArray() ?? new string[] { });
+            RpStackIconType = new ReactiveProperty<StackIconType>(Entity is ClassificationStackEntity classification
+                ? GetClassificationStackIconType(classification)
+                : Entity?.StackType.Value == StackType.Unknown ? StackIconType.UnKnown
+                : Entity != null && Enum.TryParse(Entity.StackType.Value.ToString(), out StackIconType icon) ? icon
+                : StackIconType.SystemUnitPrice);
+            RpPriceTableTypeText = new ReactivePropertySlim<string>(string.Empty);
+            RpIsEstimationSuggestion = new ReactivePropertySlim<bool>(false).ToReadOnlyReactivePropertySlim();
+            RpUIScreenName = new ReactivePropertySlim<string>(string.Empty);
+            RpDisplayNameColor = new ReactivePropertySlim<Brush>(Brushes.Black);
+            RpIsVisibleLatestUpdateIcon = new ReactivePropertySlim<bool>(stack?.IsVisibleLatestUpdateIcon.Value ?? false);
+            RpIsVisibleConditionLinkIcon = new ReactivePropertySlim<bool>(stack?.IsVisibleConditionLinkIcon.Value ?? false);
+            RpHasUnknownCandidate = new ReactivePropertySlim<bool>((Entity as UnknownStackEntity)?.CandidateStacks?.Any() ?? false);
+
+            RpDisplayCode = IntensifyValue(stack?.DisplayCode);
+            RpDisplaySubCode = IntensifyValue(stack?.DisplaySubCode);
+            RpNotationCode = IntensifyValue(stack?.NotationCode);
+            RpName = IntensifyValue(stack?.Name);
+            RpStandard = IntensifyValue(stack?.StandardName);
+
+            RpName.Subscribe(ChangedRpName).AddTo(Disposable);
+            RpStandard.Subscribe(ChangedRpStandard).AddTo(Disposable);
+            RpDisplayCode.Subscribe(ChangedRpDisplayCode).AddTo(Disposable);
+            RpDisplaySubCode.Subscribe(ChangedRpDisplaySubCode).AddTo(Disposable);
+
+            if (Entity != null)
+            {
+                Entity.Status.CollectionChanged += Status_CollectionChanged;
+            }
+            UpdateStatus();
+        }
 
         /// <summary>
         /// アイコン種別を分類のアイコンと下位の分類のアイコンに分けて取得します。
