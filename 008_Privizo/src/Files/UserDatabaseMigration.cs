@@ -49,9 +49,8 @@ namespace Privizo.Files
         /// </summary>
         private static readonly Regex MethodNameRegex = new Regex(@"^Upgrade(?<Version>\d+)$", RegexOptions.Compiled);
         /// <summary>
-        /// Collects methods that take the OriginalPriceTableDbContext as their one argument; no
-        /// method in this class has a matching name, so that list is empty and Execute's first loop
-        /// does nothing.
+        /// Collects methods that take the OriginalPriceTableDbContext as their one argument
+        /// (UpgradeOriginalPriceTable1).
         /// </summary>
         private static readonly Regex OriginalPriceTableMethodNameRegex = new Regex(@"^UpgradeOriginalPriceTable(?<Version>\d+)$", RegexOptions.Compiled);
 
@@ -776,6 +775,15 @@ namespace Privizo.Files
                 // All five rebuilds run as one script in one transaction.
                 ExecuteSql("OriginalBasicUnitPrice.sqlite3", sql);
             }
+        }
+
+        /// <summary>
+        /// Converts an original-price-table file of the old layout (OriginalPriceTableUpgrader1
+        /// leaves a file of the new layout as it is).
+        /// </summary>
+        private void UpgradeOriginalPriceTable1(OriginalPriceTableDbContext dbContext)
+        {
+            new OriginalPriceTableUpgrader1().Upgrade(dbContext);
         }
 
         /// <summary>
