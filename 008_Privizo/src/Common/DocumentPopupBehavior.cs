@@ -11,7 +11,6 @@ using Privizo.Core;
 using Privizo.Core.Entities.Stack;
 using Privizo.Function.Popup.Wrapper;
 using Privizo.Function.Popup.Wrapper.Bases;
-using Privizo.Pages.ClassificationPackage.Mainwindow.ViewModel;
 using Privizo.Pages.ExpenseDetails.ViewModel;
 using Privizo.Pages.Home.ViewModel;
 using Privizo.Pages.ReportExpenseDetails.ViewModel;

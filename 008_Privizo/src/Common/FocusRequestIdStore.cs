@@ -4,7 +4,6 @@
  * that no request is pending.
  */
 using Privizo.Core.Elements;
-using Privizo.Core.StackData.Entities.Stack;
 using System;
 
 namespace Privizo.Common

@@ -10,8 +10,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Data;
 using Privizo.Common;
-using Privizo.Function.EditCalculatedBasicUnitPrice.Element;
-using Privizo.Function.EditCalculatedConstructionCost.Element;
 using Privizo.Types;
 
 namespace Privizo.Common

@@ -8,9 +8,6 @@
 using ActiproSoftware.Windows.Controls.Docking;
 using Prism.Common;
 using Prism.Regions;
-using Privizo.Service.Services;
-using Privizo.Service.Services.Commands;
-using Privizo.Service.Services.ViewServices;
 using Privizo.Types;
 using System;
 using System.Collections.Generic;

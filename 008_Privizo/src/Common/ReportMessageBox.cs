@@ -3,7 +3,6 @@
  * PDF and Excel output that quote the written file path, and error notices for a failed save or
  * print.
  */
-using Privizo.Service.Services.ViewServices;
 using System;
 using System.Windows;
 

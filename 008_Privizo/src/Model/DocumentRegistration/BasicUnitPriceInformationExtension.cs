@@ -13,7 +13,6 @@ using Privizo.Core.Entities.Stack;
 using Privizo.Core.Interfaces.Stack;
 using Privizo.Core.Managers;
 using Privizo.Core.StackData;
-using Privizo.Core.WithAggregate;
 using Privizo.Model.Utilities;
 using Privizo.Types;
 

@@ -15,7 +15,6 @@ using Privizo.Core.Entities.Construction;
 using Privizo.Core.Entities.Stack;
 using Privizo.Core.Interfaces.Stack;
 using Privizo.Core.Managers;
-using Privizo.Core.WithAggregate;
 using Privizo.Types;
 
 

@@ -8,7 +8,6 @@
  */
 using Privizo.Core.Interfaces;
 using Privizo.Core.Interfaces.Stack;
-using Privizo.Core.DomainModel;
 using Privizo.Types;
 using Privizo.Core.StackData;
 using Privizo.Core.Managers;

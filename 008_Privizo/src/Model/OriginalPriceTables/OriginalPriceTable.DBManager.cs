@@ -25,9 +25,7 @@ using Privizo.Model.Utilities;
 using Privizo.Core.Entities.Master.ConstructionPackages;
 using Privizo.Core.Entities;
 using Privizo.Types;
-using Privizo.Core.Entities.Base.PriceTable;
 using Privizo.Function.DaikaHyouSentaku.Model.Types;
-using Privizo.Core.Entities.Base.Stack;
 
 namespace Privizo.Model.OriginalPriceTables
 {

@@ -12,7 +12,6 @@ using Privizo.Core;
 using Reactive.Bindings;
 using Reactive.Bindings.Extensions;
 using Reactive.Bindings.ObjectExtensions;
-using Privizo.Pages.Stack.Detail.ViewModel;
 using Prism.Interactivity.InteractionRequest;
 using Privizo.Types;
 using System.Reactive.Disposables;

@@ -19,7 +19,6 @@ using Privizo.Common;
 using Privizo.Core.Entities.Construction;
 using Privizo.Core.Managers;
 using Privizo.Function.ReportSetting.View;
-using Privizo.Model.BasicSetting;
 using Privizo.Model.RecentUsedReport;
 using Privizo.Model.Notifiers;
 using Privizo.Pages.ReportTemplate.Model;

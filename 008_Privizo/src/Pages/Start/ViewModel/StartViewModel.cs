@@ -8,12 +8,9 @@
  * App.UpdateRequiredDatas are released in Dispose, and the BackupFile one also when the start view
  * is hidden.
  */
-using Privizo.Constructions;
 using Privizo.Files;
 using Privizo.Function.Backup.View;
 using Privizo.Function.DataCollect.Views;
-using Privizo.Messages;
-using Privizo.Model.Messages;
 using Privizo.Pages.Start.View;
 using Privizo.ViewModel.Common;
 using Privizo.WebAPI.Entities.Licenses;

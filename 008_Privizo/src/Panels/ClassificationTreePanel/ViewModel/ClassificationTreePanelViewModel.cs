@@ -22,7 +22,6 @@ using Privizo.Core.Elements;
 using Privizo.Core.Entities.ClassificationSummary;
 using Privizo.Core.Entities.Construction;
 using Privizo.Core.Entities.Stack;
-using Privizo.Core.Extensions;
 using Privizo.Core.Interfaces.Stack;
 using Privizo.Core.Managers;
 using Privizo.Core.UndoRedo;

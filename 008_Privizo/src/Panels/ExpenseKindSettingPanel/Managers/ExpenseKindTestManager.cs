@@ -10,7 +10,6 @@
  * through IsWaitTask and the cancellation token.
  */
 using Reactive.Bindings;
-using Privizo.Common.Manager;
 using Privizo.Core.Entities.Expenses;
 using Privizo.Core.Entities.UnitPriceKind;
 using Privizo.Function.Panels.DebugPanel.ViewModel;

@@ -7,7 +7,6 @@ using Reactive.Bindings;
 using Privizo.Core.Elements;
 using Privizo.Core.Entities.Expenses;
 using Privizo.Core.Managers;
-using Privizo.Core.Types;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 

@@ -9,10 +9,8 @@
  */
 using Prism.Mvvm;
 using Reactive.Bindings;
-using Privizo.Core.Types;
 using Privizo.Panels.ExpenseKindSettingPanel.Entities;
 using Privizo.Panels.ExpenseKindSettingPanel.Managers;
-using Privizo.Panels.ExpenseKindSettingPanel.Mappers.Converters;
 using Privizo.Panels.ExpenseKindSettingPanel.Types;
 using System;
 using System.Reactive.Linq;

@@ -12,7 +12,6 @@ using Reactive.Bindings;
 using Privizo.Common;
 using Privizo.Core.Entities.Expenses;
 using Privizo.Core.Entities.UnitPriceKind;
-using Privizo.Core.Linq;
 using Privizo.Core.UndoRedo;
 using Privizo.Function.Common.ViewModel;
 using Privizo.Function.NewCreatePDFExcel.Model;

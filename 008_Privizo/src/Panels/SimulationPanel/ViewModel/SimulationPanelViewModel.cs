@@ -26,7 +26,6 @@ using Privizo.Common;
 using Privizo.Core;
 using Privizo.Core.Entities.Construction;
 using Privizo.Core.Entities.Expenses;
-using Privizo.Core.Entities.Stackings;
 using Privizo.Core.Entities.SiteClosingCorrections;
 using Privizo.Model.Notifiers;
 using Privizo.Pages.ExpenseDetails.ViewModel;

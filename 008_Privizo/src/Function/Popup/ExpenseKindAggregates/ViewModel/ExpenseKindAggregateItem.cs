@@ -103,6 +103,24 @@ namespace Privizo.Function.Popup.ExpenseKindAggregates.ViewModel
             RpIsChecked.Value = isChecked;
         }
 
+
+        /// <summary>
+        /// A row for one aggregate of the stack: code and check from the stack's entity, name,
+        /// remarks and order from the master entry of the same code (none when it is missing).
+        /// Each later check change goes to selectionChanged.
+        /// </summary>
+        public ExpenseKindAggregateItem(ExpenseKindAggregateEntity entity, ExpenseKindAggregate master, Action<string, bool> selectionChanged)
+        {
+            ExpenseKindAggregateCode = entity.ExpenseKindAggregateCode.Value;
+            ExpenseKindAggregateName = master?.ExpenseKindAggregateName.Value;
+            Remarks = master?.Remarks.Value;
+            DisplayOrder = master?.DisplayOrder.Value ?? 0;
+            RpExpenseKindAggregateEntity.Value = entity;
+            InitialIsChecked = entity.IsSelected.Value;
+            RpIsChecked.Value = InitialIsChecked;
+            SelectionChanged = selectionChanged;
+            RpIsChecked.Subscribe(RpIsCheckedChanged);
+        }
         #endregion
 
         #region Command

@@ -37,7 +37,7 @@ namespace Privizo.Function.Popup.StackArea.ViewModel
         public StackAreaEntity Entity { get; }
 
 
-        public StackAreaHierarchyItem(StackAreaEntity stackArea, bool hasChild, bool isSelected)
+        public StackAreaHierarchyItem(StackAreaEntity stackArea, bool hasChild, bool isSelected = false)
         {
             Entity = stackArea;
             HasChild = hasChild;

@@ -35,7 +35,6 @@ using Privizo.Core.Entities.Construction;
 using Privizo.Core.Entities.Stack;
 using Privizo.Core.Interfaces.Stack;
 using Privizo.Core.Managers;
-using Privizo.Core.Presenters.WebService;
 using Privizo.Core.UndoRedo;
 using Privizo.Model.Notifiers;
 using Privizo.Model.Notifiers.Singletons;

@@ -4,19 +4,13 @@
  * edited.
  */
 using Privizo.Core.Entities.Stack;
-using Privizo.Core.Interfaces.CodeMaster;
 using Privizo.Function.Common.ViewModel;
-using Privizo.Models.CodeMaster;
-using Privizo.Models.PDFSource;
-using Privizo.Pages.ProductMaster.View;
 using Privizo.Types;
 using System.Collections.Generic;
 using System.Reactive.Disposables;
 using Reactive.Bindings;
 using Reactive.Bindings.Extensions;
 using Reactive.Bindings.Helpers;
-using Privizo.Pages.Stack.Common.CodeMaster.ViewModels;
-using Privizo.Pages.Stack.View.Common.ViewModels;
 using Privizo.Core.Interfaces.Stack;
 
 namespace Privizo.Pages.Stack.Common.ViewModels

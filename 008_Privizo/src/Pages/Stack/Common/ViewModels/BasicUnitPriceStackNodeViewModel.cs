@@ -6,10 +6,7 @@
  * is a registration item with a name, unit and price.
  */
 using Privizo.Core.Entities.Stack;
-using Privizo.Core.Interfaces.CodeMaster;
 using Privizo.Function.Common.ViewModel;
-using Privizo.Models.PDFSource;
-using Privizo.Pages.ProductMaster.View;
 using Privizo.Types;
 using System;
 using System.Windows.Media;

@@ -13,7 +13,6 @@ using System;
 using Privizo.Types;
 using Reactive.Bindings;
 using Privizo.Views.Main.ViewModels;
-using Privizo.Core.Managers.Stack;
 
 namespace Privizo.Pages.Stack.Common.ViewModels
 {

@@ -14,13 +14,10 @@ using System.Collections.Generic;
 using Privizo.Types;
 using Privizo.Model;
 using Privizo.Core.Elements;
-using Privizo.Core.Obselete.Stack;
-using Privizo.Core.Entities.Prices;
 using Privizo.Core.Entities.Stack;
 using Privizo.Core.Interfaces.Stack;
 using Privizo.Model.DocumentRegistration;
 using Privizo.Core;
-using Privizo.Core.Obselete.Entities.Prices;
 
 namespace Privizo.Pages.Stack.Common.ViewModels
 {

@@ -8,10 +8,8 @@
  * CoreContext. Subclasses override the read-only, database, condition and lower-icon hooks, and
  * Dispose detaches both sets of handlers.
  */
-using Privizo.Contexts.Models;
 using Privizo.Core;
 using Privizo.Core.Elements;
-using Privizo.Core.Entities.Auth;
 using Privizo.Core.Entities.Construction;
 using Privizo.Core.Entities.Expenses;
 using Privizo.Core.Entities.Stack;
@@ -20,17 +18,11 @@ using Privizo.Core.Managers;
 using Privizo.Model.DocumentRegistration;
 using Privizo.Model.Notifiers;
 using Privizo.Pages.Stack.Common.ViewModels.Corrections;
-using Privizo.Pages.Stack.Common.ViewModels.ErrorAlerts;
 using Privizo.Pages.Stack.Common.ViewModels.ExpenseKindAggregates;
-using Privizo.Pages.Stack.Common.ViewModels.StackEvents;
-using Privizo.Pages.Stack.Common.Views.StackNodes.basic_unit_price;
-using Privizo.Pages.Stack.Common.Views.StackNodes.yardstick;
 using Privizo.Types;
 using Reactive.Bindings;
 using System;
 using System.Linq;
-using Privizo.Core.Interfaces.Stack.Special;
-using Privizo.Pages.Stack.Common.ViewModels.Integrations;
 
 namespace Privizo.Pages.Stack.Common.ViewModels
 {

@@ -9,16 +9,6 @@
 using System;
 using Privizo.Core;
 using Privizo.Core.Interfaces.Stack;
-using Privizo.Pages.Stack.Common.Views.StackEvents.basic_unit_price;
-using Privizo.Pages.Stack.Common.Views.StackEvents.common;
-using Privizo.Pages.Stack.Common.Views.StackEvents.special;
-using Privizo.Pages.Stack.Common.Views.StackNodes.basic_unit_price;
-using Privizo.Pages.Stack.Common.Views.StackNodes.common;
-using Privizo.Pages.Stack.Common.Views.StackNodes.construction_package;
-using Privizo.Pages.Stack.Common.Views.StackNodes.machine_operation;
-using Privizo.Pages.Stack.Common.Views.StackNodes.notation_code_only_used;
-using Privizo.Pages.Stack.Common.Views.StackNodes.sundry_expense;
-using Privizo.Pages.Stack.Common.Views.StackNodes.yardstick;
 using Privizo.Types;
 
 namespace Privizo.Pages.Stack.Common.ViewModels

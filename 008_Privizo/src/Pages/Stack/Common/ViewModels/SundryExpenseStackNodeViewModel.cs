@@ -12,7 +12,6 @@ using Privizo.Model.Notifiers;
 using Reactive.Bindings;
 using System;
 using Privizo.Types;
-using Privizo.Core.Interfaces.Stack.Special;
 
 namespace Privizo.Pages.Stack.Common.ViewModels
 {

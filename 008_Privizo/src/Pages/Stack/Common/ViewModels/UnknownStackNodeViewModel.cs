@@ -9,9 +9,7 @@ using Reactive.Bindings;
 using Privizo.Core.Entities.Construction;
 using Privizo.Core.Entities.Stack;
 using Privizo.Core.Interfaces.PDFSource;
-using Privizo.Core.Interfaces.Special;
 using Privizo.Core.Interfaces.Stack;
-using Privizo.Pages.Common.ViewModels.UnknownSelections;
 using Privizo.Types;
 
 namespace Privizo.Pages.Stack.Common.ViewModels

@@ -6,16 +6,12 @@
 using Privizo.Core.Entities.Construction;
 using Privizo.Core.Entities.Stack;
 using Privizo.Core.Elements;
-using Privizo.Pages.Stack.Common.ModelAccess.Accesses.StackEvents;
-using Privizo.Pages.Stack.Common.ModelAccess.DefaultValue;
-using Privizo.Pages.Stack.Common.ViewModels.StackEvents;
 using Privizo.Types;
 using Reactive.Bindings;
 using System.Reactive.Linq;
 using Privizo.Core.Entities;
 using Privizo.Core.Interfaces.Stack;
 using Privizo.Core.Managers;
-using Privizo.Core.Interfaces.Special;
 
 namespace Privizo.Pages.Stack.Common.ViewModels
 {
