@@ -1,7 +1,14 @@
+using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Prism.Regions;
+using Privizo.MariaDB.DBEntities;
+using Privizo.MasterMaintenance.Entities;
+using Privizo.MasterMaintenance.Excels.Tests;
+using Privizo.MasterMaintenance.ExcelVersions;
 using Privizo.MasterMaintenance.Models;
+using Privizo.MasterMaintenance.Models.DuplicateChecks;
 using Privizo.MasterMaintenance.Pages.Common.ViewModels.Controls;
 using Privizo.MasterMaintenance.Pages.RegistrationUnitPriceKind.Controls;
 using Reactive.Bindings;
@@ -56,6 +63,41 @@ namespace Privizo.MasterMaintenance.Tests
             years.Value = null;
             years.Value = selected;
             Assert.Equal("BC98", Page.Get<ReactiveProperty<ObservableCollection<UnitPriceKindToBasicUnitPriceListItemViewModel>>>(page, "RegisteredBasicUnitPrices").Value.Single().BasicUnitPriceCategoryCode);
+        }
+
+        [Fact]
+        public void CategoryWhoseDisplayCodeIsAlreadyInTheKindIsQuestioned()
+        {
+            Db.Execute("DELETE FROM M_BasicUnitPrices WHERE BasicUnitPriceYear = '2097' AND BasicUnitPriceCategoryCode IN ('BC07', 'BC08', 'BC09')");
+            Db.Execute("INSERT INTO M_BasicUnitPrices VALUES ('2097', '01', 1, 'BC07', 'X1', 'DUP', '一', NULL, NULL, NULL, NULL, 1, 1, 1, NOW()), ('2097', '01', 1, 'BC08', 'X2', 'DUP', '二', NULL, NULL, NULL, NULL, 1, 1, 1, NOW()), ('2097', '01', 1, 'BC09', 'X3', 'OTHER', '三', NULL, NULL, NULL, NULL, 1, 1, 1, NOW())");
+            var registered = new[] { new UnitPriceKindToBasicUnitPriceCategory("UD98", "2097", "04", 1, "2097", "01", 1, "BC07") };
+
+            Assert.Contains("DUP", new BasicUnitPriceDisplayCodeDuplicateChecker("2097", "01", 1, "BC08", registered).GetAlertMessage());
+            Assert.Equal("", new BasicUnitPriceDisplayCodeDuplicateChecker("2097", "01", 1, "BC09", registered).GetAlertMessage());
+        }
+
+        [Fact]
+        public void PriceTableKindIsQuestionedForSharedDisplayCodesThenRegisteredAndRemoved()
+        {
+            Db.Execute("DELETE FROM M_Yardsticks WHERE YardstickYear = '2097' AND YardstickOrdererCategoryCode = 'PO03'");
+            Db.Execute("DELETE FROM M_ConstructionPackages WHERE ConstructionPackageYear = '2097' AND ConstructionPackageOrdererCategoryCode = 'PO03'");
+            new LoadYardstickModel("2097", "01", 1, "PO03", "PS01", new List<string> { Book.Write("YardstickExcel", "基本情報 | B2=DUPX") }, new YardstickExcelVersion(), 951).Load();
+            new LoadConstructionPackageModel("2097", "02", 1, "PO03", "PS01", new List<string> { Book.Write("ConstructionPackageExcel", "基本情報 | B2=DUPX") }, new ConstructionPackageExcelVersion(), 951, DateTime.Now).Load();
+            var kind = new PriceTableKindDBEntity
+            {
+                PriceTableYear = "2097", PriceTableMonth = "03", PriceTableRevision = 1, PriceTableOrdererCategoryCode = "PO03",
+                YardstickYear = "2097", YardstickMonth = "01", YardstickRevision = 1,
+                ConstructionPackageYear = "2097", ConstructionPackageMonth = "02", ConstructionPackageRevision = 1, Enabled = true,
+            };
+
+            Assert.Contains("DUPX", new PriceTableDisplayCodeDuplicateChecker(kind, PriceTableKindCheckType.None).GetAlertMessage());
+            Assert.Equal("", new PriceTableDisplayCodeDuplicateChecker(kind, PriceTableKindCheckType.Yardstick).GetAlertMessage());
+
+            var model = new RegistrationPriceTableKindModel();
+            Assert.False(model.EntryPriceTableKind(kind).HasError());
+            Assert.Equal("02", model.GetPriceTableKind("2097", "03", 1, "PO03").ConstructionPackageMonth);
+            Assert.False(model.DeletePriceTableYears("2097", "03", 1, "PO03").HasError());
+            Assert.Null(model.GetPriceTableKind("2097", "03", 1, "PO03"));
         }
     }
 }
