@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Privizo.MariaDB.Dao;
 
 namespace Privizo.MasterMaintenance.Models
@@ -25,22 +26,22 @@ namespace Privizo.MasterMaintenance.Models
 
                 var priceDao = new BasicUnitPriceDao(connection);
                 var hierarchyDao = new BasicUnitPriceHierarchyDao(connection);
+                foreach (var categoryCode in new[] { criCategoryCode, eraCategoryCode }.Distinct())
+                {
+                    priceDao.Delete(year, month, revision, categoryCode);
+                    hierarchyDao.Delete(year, month, revision, categoryCode);
+                }
 
-                priceDao.Delete(year, month, revision, criCategoryCode);
-                hierarchyDao.Delete(year, month, revision, criCategoryCode);
+                priceDao.InsertFromCRIBasicUnitPrices(year, month, revision, criCategoryCode, criYear, criMonth, criRevision, criDistrictCode, eraYear, eraMonth, eraRevision, eraDistrictCode, userCode, updateDate);
+                priceDao.InsertFromERABasicUnitPrices(year, month, revision, eraCategoryCode, criYear, criMonth, criRevision, criDistrictCode, eraYear, eraMonth, eraRevision, eraDistrictCode, eraMagazineCode, userCode, updateDate);
                 hierarchyDao.InsertFromCRIBasicUnitPriceCategories1(year, month, revision, criCategoryCode, criYear, criMonth, criRevision, criDistrictCode, userCode, updateDate);
                 hierarchyDao.InsertFromCRIBasicUnitPriceCategories2(year, month, revision, criCategoryCode, criYear, criMonth, criRevision, criDistrictCode, userCode, updateDate);
                 hierarchyDao.InsertFromCRIBasicUnitPriceCategories3(year, month, revision, criCategoryCode, criYear, criMonth, criRevision, criDistrictCode, userCode, updateDate);
                 hierarchyDao.InsertFromCRIBasicUnitPrices(year, month, revision, criCategoryCode, criYear, criMonth, criRevision, criDistrictCode, userCode, updateDate);
-                priceDao.InsertFromCRIBasicUnitPrices(year, month, revision, criCategoryCode, criYear, criMonth, criRevision, criDistrictCode, eraYear, eraMonth, eraRevision, eraDistrictCode, userCode, updateDate);
-
-                priceDao.Delete(year, month, revision, eraCategoryCode);
-                hierarchyDao.Delete(year, month, revision, eraCategoryCode);
                 hierarchyDao.InsertFromERABasicUnitPriceCategories1(year, month, revision, eraCategoryCode, eraYear, eraMonth, eraRevision, eraDistrictCode, eraMagazineCode, userCode, updateDate);
                 hierarchyDao.InsertFromERABasicUnitPriceCategories2(year, month, revision, eraCategoryCode, eraYear, eraMonth, eraRevision, eraDistrictCode, eraMagazineCode, userCode, updateDate);
                 hierarchyDao.InsertFromERABasicUnitPriceCategories3(year, month, revision, eraCategoryCode, eraYear, eraMonth, eraRevision, eraDistrictCode, eraMagazineCode, userCode, updateDate);
                 hierarchyDao.InsertFromERABasicUnitPrices(year, month, revision, eraCategoryCode, eraYear, eraMonth, eraRevision, eraDistrictCode, eraMagazineCode, userCode, updateDate);
-                priceDao.InsertFromERABasicUnitPrices(year, month, revision, eraCategoryCode, criYear, criMonth, criRevision, criDistrictCode, eraYear, eraMonth, eraRevision, eraDistrictCode, eraMagazineCode, userCode, updateDate);
             });
         }
     }
