@@ -41,6 +41,23 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel
         private Core.Elements.StackIdElement TargetStackId { get; }
 
         /// <summary>
+        /// Shows the category of the given item: the list and the preselection are loaded first,
+        /// so the selection handler only sees choices made afterwards, then the undo/redo and
+        /// master-data handlers are attached until Dispose.
+        /// </summary>
+        public BasicUnitPriceAggregateCategoryViewModel(IBaseStack stack)
+        {
+            TargetStackId = stack.StackId;
+            RpAggregateCategories = new ReactiveProperty<IList<Core.Entities.Master.BasicUnitPriceAggregates.BasicUnitPriceAggregateItemEntity>>();
+            RpSelectedAggregateCategory = new ReactivePropertySlim<Core.Entities.Master.BasicUnitPriceAggregates.BasicUnitPriceAggregateItemEntity>();
+            LoadCategories();
+            RpSelectedAggregateCategory.Subscribe(OnSelectedAggregateCategoryChanged);
+            UndoRedoNotifierSingleton.Instance.RemoveReferenceRaised += UndoRedo_RemoveReferenceRaised;
+            UndoRedoNotifierSingleton.Instance.RefreshRaised += UndoRedo_RefreshRaised;
+            Construction.UserBasicUnitPriceAggregatesChanged += OnDynamicMasterDataBasicUnitPriceAggregateCategoriesChanged;
+        }
+
+        /// <summary>
         /// Rebuilds the list and the selection from current data; an item that is not
         /// IBasicUnitPriceCore gets an empty list and a null selection.
         /// </summary>

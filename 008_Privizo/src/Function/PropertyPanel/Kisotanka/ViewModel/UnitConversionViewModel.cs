@@ -8,6 +8,7 @@
  * single transaction tagged as a unit conversion.
  */
 using Privizo.Common;
+using Privizo.Core;
 using static Privizo.Core.CoreContext;
 using Privizo.Core.Entities.Stack;
 using Privizo.Core.UndoRedo;
@@ -49,6 +50,23 @@ namespace Privizo.Function.PropertyPanel.Kisotanka.ViewModel
         /// property, so the value it holds when redo runs is the one written.
         /// </summary>
         public ReactivePropertySlim<decimal> RpFactor { get; }
+
+        /// <summary>
+        /// For the given item; the table is read by LoadUnits when the window opens.
+        /// </summary>
+        public UnitConversionViewModel(BasicUnitPriceStackEntity stack)
+        {
+            this.stack = stack;
+            this.ShowMessageRequest = new InteractionRequest<MessageBoxConfirmation>();
+            this.CloseWindowRequest = new InteractionRequest<Notification>();
+            this.Units = new ObservableCollection<UnitViewModel>();
+            this.RpSelectdUnit = new ReactivePropertySlim<UnitViewModel>();
+            this.RpFactor = new ReactivePropertySlim<decimal>();
+            this.RpSelectdUnit.Subscribe(this.OnSelectdUnitChanged);
+            this.RcConvert = this.RpSelectdUnit.Select(x => x != null).ToReactiveCommand().WithSubscribe(this.Convert);
+            this.RcConvertBack = new ReactiveCommand().WithSubscribe(this.ConvertBack);
+            this.RcClose = new ReactiveCommand().WithSubscribe(this.Close);
+        }
 
         private void OnSelectdUnitChanged(UnitViewModel unit)
         {
