@@ -96,8 +96,9 @@ namespace Privizo.SystemUpdater
 			{
 				throw new Exception("EXEが見つかりません。" + exePath);
 			}
-			// Not waited on: the updater shuts down once the program has started.
-			Process.Start(exePath, exeArguments);
+			// Not waited on: the updater shuts down once the program has started. The file to open
+			// goes back as one quoted argument, since its path may hold spaces.
+			Process.Start(exePath, string.IsNullOrEmpty(exeArguments) ? exeArguments : "\"" + exeArguments + "\"");
 		}
 	}
 }
