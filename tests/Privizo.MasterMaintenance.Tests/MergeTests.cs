@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Privizo.MasterMaintenance.Excels.Tests;
+using Privizo.MasterMaintenance.ExcelVersions;
+using Privizo.MasterMaintenance.Models;
+using Xunit;
+
+namespace Privizo.MasterMaintenance.Tests
+{
+    /// <summary>CRI and ERA price files loaded by their pages' models, then merged into basic unit prices.</summary>
+    [Collection("MariaDB")]
+    public class MergeTests
+    {
+        private const string Year = "2097";
+        private const string Month = "04";
+        private const short Revision = 1;
+
+        private static string Csv(string name, params string[][] rows)
+        {
+            var path = Path.Combine(Path.GetTempPath(), "privizo-mm-" + name + ".csv");
+            File.WriteAllBytes(path, Encoding.GetEncoding("shift_jis").GetBytes(string.Concat(rows.Select(r => string.Join(",", r.Select(f => "\"" + f + "\"")) + "\r\n"))));
+            return path;
+        }
+
+        [Fact]
+        public void CriAndEraPricesLoadedByTheirPagesMergeIntoOneCategory()
+        {
+            new LoadCRIBasicUnitPriceModel().Load(Year, Month, Revision, "13", Book.Write("CRIUnitExcel"), Book.Write("CRICityExcel"),
+                Csv("cri1", new[] { "01", "土木", "" }), Csv("cri2", new[] { "0102", "土工", "" }), Csv("cri3", new[] { "010203", "コンクリート", "コン", "" }),
+                new List<string>
+                {
+                    Csv("cri-prices",
+                        new[] { "分類", "品名", "規格", "", "", "", "", "", "", "", "", "", "" },
+                        new[] { "0102030001", "生コンクリート", "18-8-25", "1", "1", "1", "01", "13101", "1", "1500000", "123", "0", "" }),
+                },
+                new CRIUnitExcelVersion(), new CRICityExcelVersion(), 951, DateTime.Now);
+            new LoadERABasicUnitPriceModel().Load(Year, Month, Revision, "E13",
+                Csv("era-categories",
+                    new[] { "1", "S", "100", "", "", "建築資材", "" },
+                    new[] { "2", "S", "100", "1000", "", "鋼材", "" },
+                    new[] { "3", "S", "100", "1000", "10001", "異形棒鋼", "" }),
+                new List<string>
+                {
+                    Csv("era-prices",
+                        new[] { "東京", "202404", "M00000000001", "異形棒鋼", "D13", "t", "98000", "", "10", "東京", "01", "13101", "01", "01", "1", "S", "100", "1000", "10001", "" },
+                        new[] { "東京", "202404", "M00000000002", "生コン", "18-8-25", "m3", "15000", "", "11", "東京", "02", "13101", "01", "01", "1", "S", "100", "1000", "10001", "" }),
+                },
+                951, DateTime.Now);
+            var matching = Csv("match",
+                new[] { "B001", "生コンクリート", "18-8-25", "0102030001", "", "", "M00000000002", "", "" },
+                new[] { "B002", "異形棒鋼", "D13", "", "", "", "M00000000001", "", "" });
+
+            new MergeCRIAndERABasicUnitPriceModel().Merge(Year, Month, Revision, matching, 1,
+                "MRG", Year, Month, Revision, "13", "MRG", Year, Month, Revision, "E13", "S", new DateTime(2024, 4, 1), 951);
+
+            Assert.Equal(new[] { "B001", "B002" },
+                new BasicUnitPriceModel().GetBasicUnitPrices(Year, Month, Revision, "MRG").Select(x => x.BasicUnitPriceCode).OrderBy(x => x));
+            Assert.Contains(new BasicUnitPriceModel().GetBasicUnitPriceHierarchies(Year, Month, Revision, "MRG"), x => x.CategoryName == "コンクリート");
+        }
+    }
+}
