@@ -34,6 +34,25 @@ namespace Privizo.MasterMaintenance.Excels.Tests
             Assert.Contains(error, ex.Message);
         }
 
+        [Fact]
+        public void HeaderWithWindowsLineBreakIsAcceptedAndTheWorkbookIsNotSaved()
+        {
+            // A header cell as Excel writes "\r\n" (ClosedXML itself writes "\n" alone).
+            var path = Book.Write("ExpenseKindExcel");
+            using (var document = DocumentFormat.OpenXml.Packaging.SpreadsheetDocument.Open(path, true))
+            {
+                foreach (var text in document.WorkbookPart.SharedStringTablePart.SharedStringTable.Descendants<DocumentFormat.OpenXml.Spreadsheet.Text>())
+                {
+                    text.Text = text.Text.Replace("経費区分集計\nコード", "経費区分集計_x000D_\nコード");
+                }
+            }
+            var before = File.ReadAllBytes(path);
+
+            Book.Read("ExpenseKindExcel", path);
+
+            Assert.Equal(before, File.ReadAllBytes(path));
+        }
+
         [Theory]
         [InlineData("YardstickPDFConditionExcel", "基本情報 | B2=明日", "更新日の値が不正です：基本情報 B2")]
         [InlineData("YardstickPDFConditionExcel", "PDF条件 | C2=(", "条件タイトル正規表現が不正です：PDF条件 C2")]
