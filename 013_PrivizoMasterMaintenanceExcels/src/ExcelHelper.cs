@@ -38,6 +38,7 @@ namespace Privizo.MasterMaintenance.Excels
       {
         using (var writer = new StreamWriter(tempPath, false, Encoding.GetEncoding("Shift_JIS")))
         {
+          writer.NewLine = "\r\n";
           foreach (var row in sheet.Rows(1, lastCellAddress.RowNumber))
           {
             if (row.RowNumber() > headerCount)

@@ -60,5 +60,57 @@ namespace Privizo.MasterMaintenance.Tests
                 new BasicUnitPriceModel().GetBasicUnitPrices(Year, Month, Revision, "MRG").Select(x => x.BasicUnitPriceCode).OrderBy(x => x));
             Assert.Contains(new BasicUnitPriceModel().GetBasicUnitPriceHierarchies(Year, Month, Revision, "MRG"), x => x.CategoryName == "コンクリート");
         }
+
+        private static string[] MachineLossRow(string machineCode, string sequence, string rowName, string runningLoss)
+        {
+            var row = Enumerable.Repeat("", 46).ToArray();
+            row[0] = "A10";
+            row[1] = machineCode;
+            row[2] = "01"; row[3] = "02"; row[4] = "03"; row[5] = "1"; row[6] = "0001";
+            row[9] = "ブルドーザ";
+            row[10] = "3t";
+            row[12] = sequence;
+            row[13] = rowName;
+            row[30] = runningLoss;
+            return row;
+        }
+
+        [Fact]
+        public void EraMachineLossWorkbookLoadedByItsPageMergesIntoMachineLossesAndBasicUnitPrices()
+        {
+            Assert.NotEmpty(Book.Readers); // Book writes the template of every version first.
+            var version = new ERAMachineLossExcelVersion();
+            var workbook = Path.Combine(Path.GetTempPath(), "privizo-mm-era-machine-losses.xlsx");
+            using (var book = new ClosedXML.Excel.XLWorkbook())
+            {
+                var sheet = book.AddWorksheet("損料");
+                var rows = new[] { Enumerable.Range(1, 46).Select(i => "列" + i).ToArray(), MachineLossRow("MC001", "1", "本体", "1000"), MachineLossRow("", "2", "付属", "200") };
+                for (var r = 0; r < rows.Length; r++)
+                {
+                    for (var c = 0; c < rows[r].Length; c++)
+                    {
+                        sheet.Cell(r + 1, c + 1).Value = rows[r][c];
+                    }
+                }
+                var versionSheet = book.AddWorksheet("バージョン");
+                versionSheet.Cell("A1").Value = "名称";
+                versionSheet.Cell("B1").Value = version.Name;
+                versionSheet.Cell("A2").Value = "バージョン";
+                versionSheet.Cell("B2").Value = version.Version;
+                book.SaveAs(workbook);
+            }
+            var categories = Csv("era-machine-loss-categories",
+                new[] { "1", "01", "", "", "", "掘削機械" },
+                new[] { "2", "01", "02", "", "", "ブルドーザ" },
+                new[] { "3", "01", "02", "03", "", "普通" },
+                new[] { "4", "01", "02", "03", "1", "排出ガス対策型" });
+
+            new LoadERAMachineLossModel().Load(Year, Month, Revision, "E13", categories, new List<string> { workbook }, version, 951);
+            new MergeERAMachineLossModel().Merge(Year, Month, Revision, "MLC", Year, Month, Revision, "BML", Year, Month, Revision, "E13", new DateTime(2024, 4, 1), 951);
+
+            Assert.Equal("MC001", Assert.Single(Db.Scalar<string>("SELECT GROUP_CONCAT(MachineLossCode) FROM M_MachineLosses WHERE MachineLossYear = '2097' AND MachineLossCategoryCode = 'MLC'").Split(',')));
+            Assert.Equal(2, Db.Scalar<long>("SELECT COUNT(*) FROM M_MachineLossDetails WHERE MachineLossYear = '2097' AND MachineLossCategoryCode = 'MLC'"));
+            Assert.Equal("MC001", new BasicUnitPriceModel().GetBasicUnitPrices(Year, Month, Revision, "BML").Single().BasicUnitPriceCode);
+        }
     }
 }
