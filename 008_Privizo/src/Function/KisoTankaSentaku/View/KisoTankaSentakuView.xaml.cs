@@ -516,7 +516,7 @@ namespace Privizo.Function.KisoTankaSentaku.View
             // Only the new value is read; sender and e are ignored.
             switch (this.ViewModel.RpSearchManager.Value.RpViewType.Value)
             {
-                case SearchManager.TypeView.KISOTANKA_RYAKUSAN:
+                case SearchManager.TypeView.KISOTANKA_SENTAKU:
                     // パンくずクリア
                     this.SearchResultView.CtlStcPnlBreadcrumbs.Children.Clear();
 

@@ -216,7 +216,7 @@ namespace Privizo.Function.KisoTankaSentaku.ViewModel
 			var viewType = this.RpSearchManager.Value.RpViewType.Value;
 			switch (viewType)
 			{
-				case Model.SearchManager.TypeView.KISOTANKA_SHUSAHO_BUMON:
+				case Model.SearchManager.TypeView.KISOTANKA_SENTAKU:
 					break;
 				case Model.SearchManager.TypeView.KISOTANKA_KENSAKUKEKKA:
 					HierarchyCategoryItem item = this.RpSearchManager.Value.SelectedItemArray?.LastOrDefault();

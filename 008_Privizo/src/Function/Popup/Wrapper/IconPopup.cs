@@ -377,7 +377,7 @@ namespace Privizo.Function.Popup.Wrapper
             // is read and discarded.
             _ = new SpecialNodeReplacer(
                 targetStackId,
-                SpecialStackReplaceReasonType.Operation).ReplacedStackIds;
+                SpecialStackReplaceReasonType.Operation, null, false).ReplacedStackIds;
 
             UndoRedo.AddUndo(() =>
                 {
