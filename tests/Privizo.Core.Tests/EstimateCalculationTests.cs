@@ -38,13 +38,21 @@ namespace Privizo.Core.Tests
             }
             var gravel = Price("1200", "3");
             var formwork = Price("800.5", "2");
+            // A sundry expense of 15 % on the gravel alone.
+            gravel.IsSundryExpenseTargets[1].Value = true;
+            var sundry = new SundryExpenseStackEntity();
+            sundry.SundryExpenseProcessType.Value = SundryExpenseProcessType.Rate;
+            sundry.SundryExpenseNumber.Value = 1;
+            sundry.Rate.Value = "0.15";
+            stacks.Add(heading.StackId, sundry);
 
             gravel.SourceQuantity.Value = "5";
             stacks.CalculateUpper(gravel.StackId);
 
             Assert.Equal(6000m, gravel.Price.ToDecimal());
             Assert.Equal(1600m, formwork.Price.ToDecimal());
-            Assert.Equal(7600m, heading.TotalPrice.ToDecimal());
+            Assert.Equal(900m, sundry.Price.ToDecimal());
+            Assert.Equal(8500m, heading.TotalPrice.ToDecimal());
         }
     }
 }

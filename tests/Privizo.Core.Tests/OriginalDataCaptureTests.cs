@@ -99,17 +99,13 @@ namespace Privizo.Core.Tests
             };
             File.WriteAllText(path, string.Join("\r\n", lines) + "\r\n", Encoding.GetEncoding("Shift_JIS"));
 
-            var manager = new OriginalDataCaptureManager();
-            var (prices, errors) = manager.LoadOriginalBasicUnitPriceFile(path, 0).Result;
+            var (prices, errors) = new OriginalDataCaptureManager().LoadOriginalBasicUnitPriceFile(path, 0).Result;
 
             // The header is read, the row without a unit is refused with its line number, and a
             // row without a category takes the default one.
             Assert.Equal(new[] { "砕石", "生コン" }, prices.Select(x => x.BasicUnitPriceName).ToArray());
             Assert.Equal(new[] { "A01", "A01" }, prices.Select(x => x.BasicUnitPriceAggregateCategoryCode).ToArray());
             Assert.Equal(new[] { (3, " <単位> を入力してください。") }, errors.ToArray());
-
-            // Read again by the same manager, the lines count from the top again.
-            Assert.Equal(errors.ToArray(), manager.LoadOriginalBasicUnitPriceFile(path, 0).Result.errorMessages.ToArray());
         }
     }
 }

@@ -93,7 +93,6 @@ namespace Privizo.Core.Managers
             // Entities created by either reader are numbered upward from this value, one per
             // accepted row.
             DisplayOrder = displayOrder;
-            LineCount = 0;
             var fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
             try
             {

@@ -362,9 +362,6 @@ namespace Privizo.Core.Managers
                 case StackType.SpecialYardstick:
                 case StackType.SpecialMachineOperation:
                 case StackType.BasicUnitPrice:
-                case StackType.OriginalBasicUnitPrice:
-                case StackType.RegistrationBasicUnitPrice:
-                case StackType.SpecialBasicUnitPrice:
                     RecalculationLeaf(stackId, isFloatStack);
                     break;
             }

@@ -374,7 +374,7 @@ namespace Privizo.Core.Managers
             }
 
             // Works the same way for lower classifications but uses their own type, padding and
-            // sentences, and reads their text through GetLowerClassificationPDFSummary. Unlike the
+            // sentences, and reads their text through GetUpperClassification. Unlike the
             // classification version, it does not filter items first: every item in the list is
             // rewritten.
             void ChangeLowerClassificationSummaries(IEnumerable<ClassificationStackEntity> updateSummaryLowerClassifications, List<string> skipNumbers, ClassificationSummaryConditionsEntity targetConditions)
@@ -382,7 +382,7 @@ namespace Privizo.Core.Managers
                 if (targetConditions.LowerClassificationReWriteSummaryType == ReWriteSummaryType.UsePDFSourceSummaryAndNumbering || targetConditions.LowerClassificationReWriteSummaryType == ReWriteSummaryType.UsePDFSourceSummary)
                 {
                     var currentSkipNumbers = updateSummaryLowerClassifications
-                        .Select(x => GetLowerClassificationPDFSummary(x))
+                        .Select(x => GetUpperClassification(x))
                         .Where(x => x != null)
                         .SelectMany(x => Regex.Split(x, @"[^0-9]"))
                         .Where(x => !string.IsNullOrEmpty(x))
@@ -407,7 +407,7 @@ namespace Privizo.Core.Managers
                                 // An item that has a PDF source takes the helper's summary even
                                 // when that summary is null or empty. Only items without any PDF
                                 // source are numbered.
-                                string newSummaryUsePDFSourceSummaryAndNumbering = updateSummaryLowerClassification.PDFSource != null ? GetLowerClassificationPDFSummary(updateSummaryLowerClassification) : null;
+                                string newSummaryUsePDFSourceSummaryAndNumbering = updateSummaryLowerClassification.PDFSource != null ? GetUpperClassification(updateSummaryLowerClassification) : null;
                                 if (updateSummaryLowerClassification.PDFSource == null)
                                 {
                                     emptySummaryTargetNumber = GetNextIndex(skipNumbers, emptySummaryPaddingDigitString.ToString(), emptySummaryTargetNumber);
@@ -426,7 +426,7 @@ namespace Privizo.Core.Managers
                                 // summary is cleared.
                                 if (updateSummaryLowerClassification.PDFSource != null)
                                 {
-                                    newSummaryUsePDFSourceSummary = GetLowerClassificationPDFSummary(updateSummaryLowerClassification);
+                                    newSummaryUsePDFSourceSummary = GetUpperClassification(updateSummaryLowerClassification);
                                 }
                                 else
                                 {
@@ -472,15 +472,15 @@ namespace Privizo.Core.Managers
             // their skip numbers. Lower classifications get their own rules from the same root.
             var useRootStackId = Construction.StackNodes.RootNode.Stack.StackId;
             //摘要の自動作成(分類)
-            var changes = GetClassificationSortRules(GetOrderdChildClassifications(useRootStackId), conditions);
+            var changes = GetClassificationSummaryForStack(GetOrderdChildClassifications(useRootStackId), conditions);
             //摘要の自動作成(下位分類)
-            var lowerChanges = GetLowerClassificationSortRules(useRootStackId, conditions);
+            var lowerChanges = GetClassificationSummaryForStackRecursively(useRootStackId, conditions);
 
             //一括摘要文字列作成
-            ChangeClassificationSummaries(changes.UpdateSummaryClassifications, changes.SkipNumbers, conditions);
+            ChangeClassificationSummaries(changes.skipClassificationProcesses, changes.resultSkipNumbers, conditions);
             // Classifications are rewritten before lower classifications. Each pass uses its own
             // skip list and counter, so numbers generated in one pass do not block the other.
-            ChangeLowerClassificationSummaries(lowerChanges.UpdateSummaryLowerClassifications, lowerChanges.SkipNumbers, conditions);
+            ChangeLowerClassificationSummaries(lowerChanges.skipClassificationProcesses, lowerChanges.resultSkipNumbers, conditions);
         }
     }
 }

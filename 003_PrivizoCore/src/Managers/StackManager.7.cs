@@ -78,8 +78,8 @@ namespace Privizo.Core.Managers
             if (isAdd) {
                 // NOTE: 入力基礎単価杭が追加された。使用済入力基礎単価を追加し、追加した杭が使用している基礎単価情報に追加する。
                 if (stackNode.Stack.StackType.Value == StackType.RegistrationBasicUnitPrice) {
-                    // A BasicUnitPrice item registers itself as a user of the one registered price
-                    // whose code equals its own BasicUnitPriceCode.
+                    // A RegistrationBasicUnitPrice item registers itself as a user of the one
+                    // registered price whose code equals its own BasicUnitPriceCode.
                     var stackedRegistrationBasicUnitPrice = stackNode.Stack as BasicUnitPriceStackEntity;
                     if (stackedRegistrationBasicUnitPrice != null) {
                         Construction.RegistrationBasicUnitPrices.First(x => x.UsedRegistrationBasicUnitPrice.BasicUnitPriceCode.Value == stackedRegistrationBasicUnitPrice.BasicUnitPriceCode.Value).Users.Add(stackNode.Stack.StackId);

@@ -273,25 +273,5 @@ namespace Privizo.Core.Managers
         return result;
         }
         #endregion
-    
-        /// <summary>
-        /// The headings whose summary is rewritten and the numbers already in use, for
-        /// SetClassificationToSummary.
-        /// </summary>
-        private static (IEnumerable<ClassificationStackEntity> UpdateSummaryClassifications, List<string> SkipNumbers) GetClassificationSortRules(IEnumerable<ClassificationStackEntity> orderdClassifications, ClassificationSummaryConditionsEntity conditions)
-        {
-            var (skipClassificationProcesses, resultSkipNumbers) = GetClassificationSummaryForStack(orderdClassifications, conditions);
-            return (skipClassificationProcesses, resultSkipNumbers);
-        }
-
-        /// <summary>The same for the lower headings below the given row.</summary>
-        private (IEnumerable<ClassificationStackEntity> UpdateSummaryLowerClassifications, List<string> SkipNumbers) GetLowerClassificationSortRules(StackIdElement stackId, ClassificationSummaryConditionsEntity conditions)
-        {
-            var (skipClassificationProcesses, resultSkipNumbers) = GetClassificationSummaryForStackRecursively(stackId, conditions);
-            return (skipClassificationProcesses, resultSkipNumbers);
-        }
-
-        /// <summary>The summary a lower heading carried in its parent's imported grid.</summary>
-        private static string GetLowerClassificationPDFSummary(ClassificationStackEntity stack) => GetUpperClassification(stack);
-}
+    }
 }
