@@ -882,7 +882,7 @@ namespace Privizo.Function.NewCreatePDFExcel.Model
             {
                 var replacePrivizoFormulaString = PrivizoFormating.ReplacePrivizoFormatStringEx(currentPDFCondition);
                 //「1.0×2.0」→1.0と「×」が分離
-                var separatNumbersUnit = PrivizoFormating.SeparatNumbersUnit(replacePrivizoFormulaString);
+                var separatNumbersUnit = PrivizoFormating.SeparateNumbersUnit(replacePrivizoFormulaString);
                 // The text is normalized before the number is split off. A number part that does
                 // not parse as a decimal returns failure without any title being tried.
                 bool isNumber = decimal.TryParse(separatNumbersUnit.Item1, out decimal num);
