@@ -256,8 +256,8 @@ namespace Privizo.Core.Managers
             var ignoredMoveNodes = new List<StackNodeEntity>();
             // 各moveNodesに対して分類集計充足条件を満たさないときはignoredMoveNodesへ入れ、moveNodesから除外
 
-            // No destination parent, or no nodes left after filtering, yields an empty result and
-            // records no undo entries.
+            // No destination at all, or no nodes to move, yields an empty result and records no
+            // undo entries.
             if ((destinationParentId == null && destinationId == null) || moveNodes.Count() == 0)
             {
                 return new StackIdElement[0];
@@ -297,7 +297,7 @@ namespace Privizo.Core.Managers
                 var beforeMoveNodeIndexValue = Construction.StackNodes.IndexOf(moveNode);
 
                 // The node's position before the move is captured per node. This entry's do step
-                // records nothing, and its undo moves the node back to that index and refreshes
+                // takes the node out, and its undo moves the node back to that index and refreshes
                 // its parent link.
                 UndoRedo.UndoRedo.AddUndo(
                     () => { Construction.StackNodes.Remove(moveNode); },
