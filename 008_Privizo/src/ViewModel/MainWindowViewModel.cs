@@ -952,6 +952,14 @@ namespace Privizo.ViewModel
         }
 
         /// <summary>
+        /// 単価の種別の変更 (as the document pages' RcChangeUnitPriceKind)
+        /// </summary>
+        private void ChangeUnitPriceKind()
+        {
+            App.PrivizoMainWindow.ShowUnitPriceKindSetting();
+        }
+
+        /// <summary>
         /// 旧データダウンロードダイアログ表示
         /// </summary>
         private void ShowOldDataDownload()

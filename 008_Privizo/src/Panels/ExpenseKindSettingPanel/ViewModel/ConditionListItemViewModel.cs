@@ -9,6 +9,7 @@
  */
 using Prism.Mvvm;
 using Reactive.Bindings;
+using Reactive.Bindings.Extensions;
 using Privizo.Panels.ExpenseKindSettingPanel.Entities;
 using Privizo.Panels.ExpenseKindSettingPanel.Managers;
 using Privizo.Panels.ExpenseKindSettingPanel.Types;
@@ -80,6 +81,42 @@ namespace Privizo.Panels.ExpenseKindSettingPanel.ViewModel
 		public System.Reactive.Disposables.CompositeDisposable Disposable { get; private set; }
 		public ExpenseKindConditionGrossCalculationManager ConditionGrossCalculationManager { get; private set; }
 
+
+		/// <summary>
+		/// A row at the given level; its flags and values follow the condition's elements, and the
+		/// typed value starts from the condition's value, or else its default.
+		/// </summary>
+		public ConditionListItemViewModel(ExpenseKindConditionGrossCalculationManager manager, ExpenseKindConditionExtensionEntity condition, int level,
+			System.Action<ConditionListItemViewModel> selectedConditionChangedAction, System.Action inputValueChangedAction)
+		{
+			Disposable = new CompositeDisposable();
+			ConditionGrossCalculationManager = manager;
+			Condition = condition;
+			ConditionCode = condition.ConditionCode;
+			Node = condition.Node;
+			ParentNode = condition.ParentNode;
+			ConditionItemCode = condition.ConditionItemCode;
+			ConditionTitle = condition.ConditionTitle;
+			ConditionTitleAlias = condition.ConditionTitleAlias;
+			InputType = condition.InputType;
+			IsEditItemVisible = condition.InputType.Type == ExpenseKindConditionInputType.Types.Input;
+			Level = level;
+			HasChild = condition.HasChild;
+			SelectedConditionChangedAction = selectedConditionChangedAction;
+			InputValueChangedAction = inputValueChangedAction;
+			RpIsSelected = new ReactiveProperty<bool>(condition.IsSelected.Value).AddTo(Disposable);
+			RpIsVisible = condition.IsVisible.ToReactivePropertyAsSynchronized(x => x.Value).AddTo(Disposable);
+			RpIsEnabled = condition.IsEnabled.ToReactivePropertyAsSynchronized(x => x.Value).AddTo(Disposable);
+			RpRecommend = condition.Recommend.ToReactivePropertyAsSynchronized(x => x.Value).AddTo(Disposable);
+			RpDefaultInputValue = condition.DefaultInputValue.ToReactivePropertyAsSynchronized(x => x.Value).AddTo(Disposable);
+			RpPlaceHolderValue = condition.PlaceHolderValue.ToReactivePropertyAsSynchronized(x => x.Value).AddTo(Disposable);
+			RpInputCheck = condition.InputCheck.ToReactivePropertyAsSynchronized(x => x.Value).AddTo(Disposable);
+			var value = string.IsNullOrEmpty(condition.ConditionItemValue.Value) ? condition.DefaultInputValue.Value : condition.ConditionItemValue.Value;
+			RpInputValue = new ReactiveProperty<double?>(double.TryParse(value, out double inputValue) ? inputValue : (double?)null).AddTo(Disposable);
+			RpInputValueErrorMessage = new ReactiveProperty<string>(condition.InputValueErrorMassage).AddTo(Disposable);
+			RpIsSelected.PropertyChanged += RpIsSelected_PropertyChanged;
+			RpInputValue.PropertyChanged += RpInputValue_PropertyChanged;
+		}
 
 		private void RpIsSelected_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
 		{

@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Reactive.Bindings;
+using Reactive.Bindings.Extensions;
 using Prism.Mvvm;
 
 using Privizo.Panels.ExpenseKindSettingPanel.Entities;
@@ -61,6 +62,44 @@ namespace Privizo.Panels.ExpenseKindSettingPanel.ViewModel
         public ObservableCollection<ExpenseKindConditionExtensionEntity> SelectedConditions { get; }
 
         #endregion Selection Methods
+
+        #region Constructor
+
+        /// <summary>
+        /// A root condition: its visible and enabled flags follow the condition's elements, and the
+        /// error flag and display values wait for Update.
+        /// </summary>
+        public RootConditionListItemViewModel(ExpenseKindConditionGrossCalculationManager manager, ExpenseKindConditionExtensionEntity condition)
+            : this(condition.ConditionTitle, condition.ConditionTitleAlias)
+        {
+            ConditionGrossCalculationManager = manager;
+            Condition = condition;
+            ConditionCode = condition.ConditionCode;
+            Node = condition.Node;
+            ConditionItemCode = condition.ConditionItemCode;
+            DisplayOrder = condition.DisplayOrder;
+            HasChild = condition.HasChild;
+            RpIsVisible = condition.IsVisible.ToReactivePropertyAsSynchronized(x => x.Value).AddTo(Disposable);
+            RpIsEnabled = condition.IsEnabled.ToReactivePropertyAsSynchronized(x => x.Value).AddTo(Disposable);
+        }
+
+        /// <summary>
+        /// An entry shown by its names alone (the current accomplish of the site closing correction).
+        /// </summary>
+        public RootConditionListItemViewModel(string title, string alias)
+        {
+            Disposable = new System.Reactive.Disposables.CompositeDisposable();
+            ConditionTitle = title;
+            ConditionTitleAlias = alias;
+            SelectedConditions = new ObservableCollection<ExpenseKindConditionExtensionEntity>();
+            RpConditionSelectionFactor = new ReactiveProperty<string>(string.Empty).AddTo(Disposable);
+            RpHasError = new ReactiveProperty<bool>().AddTo(Disposable);
+            RpIsVisible = new ReactiveProperty<bool>(true).AddTo(Disposable);
+            RpIsEnabled = new ReactiveProperty<bool>(true).AddTo(Disposable);
+            RpDisplayValues = new ReactiveProperty<IEnumerable<DisplayValueEntity>>().AddTo(Disposable);
+        }
+
+        #endregion Constructor
 
         #region Update
 

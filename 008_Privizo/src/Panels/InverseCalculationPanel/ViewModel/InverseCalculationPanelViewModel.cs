@@ -545,6 +545,18 @@ namespace Privizo.Panels.InverseCalculationPanel.ViewModel
             public ReactiveProperty<decimal?> UserPrice { get; }
 
             public ReadOnlyReactiveProperty<bool> IsChanged { get; }
+
+            /// <summary>
+            /// A row starts without a user price, so it counts as changed only once one is given.
+            /// </summary>
+            public ExpenseItemViewModel(ExpenseItemEntity entity)
+            {
+                this.entity = entity;
+                this.HighPrices = new ObservableCollection<decimal>();
+                this.LowPrices = new ObservableCollection<decimal>();
+                this.UserPrice = new ReactiveProperty<decimal?>();
+                this.IsChanged = this.UserPrice.Select(x => x != null).ToReadOnlyReactiveProperty();
+            }
             
             public void ResetPrice()
             {
