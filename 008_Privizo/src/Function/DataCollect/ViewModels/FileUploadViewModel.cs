@@ -19,6 +19,7 @@ using Privizo.Common;
 using Privizo.Files;
 using Privizo.Function.NewCreatePDFExcel.ViewModel;
 using Privizo.Pages.Start.ViewModel;
+using Privizo.Types;
 using Privizo.WebAPI.Entities.DataCollects;
 using Privizo.WebClient;
 using System;

@@ -16,6 +16,7 @@ using Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails.Bases;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails.Utility;
 using Privizo.Function.DaikaHyouSentaku.Model.Errors;
+using Privizo.Function.DaikaHyouSentaku.Model.Types;
 using Privizo.Properties;
 using Privizo.Types;
 using System;
@@ -817,7 +818,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Managers
                 {
 
                     // 種別が指定されていない場合
-                    if (detail.UnitPriceTableConstitution.ReferenceType == ConstitutionReferenceItem.None && !detail.IsHidden.Value)
+                    if (detail.UnitPriceTableConstitution.ReferenceType == UnitPriceTableReferenceType.None && !detail.IsHidden.Value)
                     {
                         // A row with no reference type is an error and not only a warning.
                         GetPriceTableError(detail.UnitPriceTableConstitution.ConstitutionSequence).
@@ -915,7 +916,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Managers
                 if (!detail.IsHidden.Value)
                 {
                     // 種別が指定されていない場合
-                    if (detail.UnitPriceTableConstitution.ReferenceType == ConstitutionReferenceItem.None && !detail.IsHidden.Value)
+                    if (detail.UnitPriceTableConstitution.ReferenceType == UnitPriceTableReferenceType.None && !detail.IsHidden.Value)
                     {
                         // A row with no reference type is an error here too.
                         GetPriceTableError(detail.UnitPriceTableConstitution.ConstitutionSequence).
