@@ -52,6 +52,13 @@ namespace Privizo.Core.Tests
             UR.Redo();
             Assert.Equal(new[] { "B", "A" }, Children());
 
+            // A goes under B, as a drop onto another heading does it.
+            Step(() => stacks.MoveWithInheriting(new[] { a.StackId }, null, b.StackId), AddUndoStackReasonType.Move);
+            Assert.Equal(new[] { "B" }, Children());
+            Assert.Equal(b.StackId.Value, nodes.GetParentStackId(a.StackId).Value);
+            UR.Undo();
+            Assert.Equal(new[] { "B", "A" }, Children());
+
             Step(() => stacks.Remove(a.StackId), AddUndoStackReasonType.StackRemove);
             Assert.Equal(new[] { "B" }, Children());
             UR.Undo();
