@@ -21,6 +21,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using Privizo.Common.Utility;
+using Privizo.Core.Interfaces.Stack;
 
 namespace Privizo.Function.DaikaHyouSentaku.ViewModel
 {

@@ -10,7 +10,6 @@ using System;
 using System.Windows;
 
 using Privizo.Common;
-using Privizo.Elements;
 using Privizo.Types;
 using static Privizo.Core.CoreContext;
 using Privizo.Core.UndoRedo;

@@ -31,6 +31,7 @@ using Privizo.Core.Elements;
 using Privizo.Function.DaikaHyouSentaku.Model.Calculator.SystemUnitPrice;
 using Privizo.Core.Entities.StackRoundSetting;
 using Privizo.Core.Entities.RoundSetting;
+using Privizo.Common.Calculator.Entities;
 
 namespace Privizo.Function.DaikaHyouSentaku.Model.Calculator
 {

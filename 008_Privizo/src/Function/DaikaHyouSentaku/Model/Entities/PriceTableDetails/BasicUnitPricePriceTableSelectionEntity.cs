@@ -33,6 +33,7 @@ using Privizo.Types;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using PDFSource = Privizo.Core.Interfaces.PDFSource;
 
 namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails
 {

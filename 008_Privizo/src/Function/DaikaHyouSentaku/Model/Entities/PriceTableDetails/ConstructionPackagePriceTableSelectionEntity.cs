@@ -18,7 +18,6 @@ using Privizo.Core.Elements;
 using Privizo.Core.Inheritences;
 using Privizo.Core.Interfaces.Stack;
 using Privizo.Core.StackData;
-using Privizo.Elements;
 using Privizo.Function.DaikaHyouSentaku.Model.Calculator.CalculationEntities.ConstructionPackages;
 using Privizo.Function.DaikaHyouSentaku.Model.DbModel;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities.DBEntities;
@@ -181,7 +180,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails
                 if (remarks != null)
                     Remarks.Value = string.Join(Environment.NewLine, remarks.Select(x => x.Remarks).ToArray());
 
-                PriceTableCode = new PriceTableCode(ConstructionPackageCode.Value);
+                PriceTableCode = new PriceTableCodeElement(ConstructionPackageCode.Value);
 
                 // 条件インスタンスを保持
                 ConditionManager = new Managers.Conditions.ConditionManager(this, constructionPackageData);

@@ -21,7 +21,6 @@ using Privizo.Core.Interfaces.PDFSource;
 using Privizo.Core.Interfaces.Stack;
 using Privizo.Core.StackData;
 using Privizo.Core.Util;
-using Privizo.Elements;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities.DBEntities;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails.Bases;
 using Privizo.Function.DaikaHyouSentaku.Model.Interfaces;
@@ -161,7 +160,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails
             {
                 this.Remarks.Value = string.Join(Environment.NewLine, remarksDBEntities.Select(x => x.Remarks).ToArray());
             }
-            this.PriceTableCode = new PriceTableCode(this.MachineOperationCode.Value);
+            this.PriceTableCode = new PriceTableCodeElement(this.MachineOperationCode.Value);
             // The condition manager gets this entity once its codes and names are in place.
             this.ConditionManager = new ConditionManager(this, machineOperationData);
 

@@ -19,6 +19,7 @@ using Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails.Bases;
 using Privizo.Function.DaikaHyouSentaku.Model.Managers;
 using Privizo.Model.Location.Utilities;
 using System;
+using Privizo.Core.Entities.Location;
 
 namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails
 {

@@ -17,7 +17,6 @@ using Privizo.Core.Entities.StackRoundSetting;
 using Privizo.Core.Inheritences;
 using Privizo.Core.Interfaces.Stack;
 using Privizo.Core.StackData;
-using Privizo.Elements;
 using Privizo.Function.DaikaHyouSentaku.Model.DbModel;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities.DBEntities;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails.Bases;
@@ -189,7 +188,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails
             }
 
             //価格表コード設定
-            this.PriceTableCode = new PriceTableCode(YardstickCode.Value);
+            this.PriceTableCode = new PriceTableCodeElement(YardstickCode.Value);
 
             //条件管理エンティティの作成
             this.ConditionManager = new ConditionManager(this, yardstickData);

@@ -864,7 +864,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Managers.Conditions
 
         private static VariableEntity CreateVariableEntity(string variable, string variableValue)
         {
-            return new VariableEntity(new VariableElement(variable), new VariableValueElement(variableValue));
+            return new VariableEntity(new Privizo.Elements.VariableElement(variable), new Privizo.Elements.VariableValueElement(variableValue));
         }
 
         /// <summary>

@@ -18,7 +18,6 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails.Bas
     using Privizo.Core.Interfaces.Stack;
     using Privizo.Core.Inheritences;
     using Privizo.Core.StackData;
-    using Privizo.Elements;
     using Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails.Nodes;
     using Privizo.Function.DaikaHyouSentaku.Model.Entities.ScreenSources;
     using Privizo.Function.DaikaHyouSentaku.Model.Interfaces;
@@ -67,7 +66,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails.Bas
         public DocumentElement Document { get; } = new DocumentElement(string.Empty);
 
         /// <summary><see cref="PriceTablePriceTableSelectionEntity"/>の<see cref="PriceTableCode"/>を取得します。</summary>
-        public PriceTableCode PriceTableCode { get; set; } = new PriceTableCode(string.Empty);
+        public PriceTableCodeElement PriceTableCode { get; set; } = new PriceTableCodeElement(string.Empty);
 
         /// <summary>
         /// 計算式。

@@ -298,7 +298,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails.Bas
             if (this.Corrections == null ||
                 !this.Corrections.Any(
                     x =>
-                        x.CorrectionTarget.Value == default(CorrectionTarget) &&
+                        x.CorrectionTarget.Value == default(CorrectionTargetType) &&
                         x.IsSelected.Value &&
                         !x.IsInvalid.Value &&
                         !x.CorrectionOrigin.Value.IsMarketUnitPriceOrigin()
@@ -312,7 +312,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails.Bas
             return this.Corrections
                 .Where(
                     x =>
-                        x.CorrectionTarget.Value == default(CorrectionTarget) &&
+                        x.CorrectionTarget.Value == default(CorrectionTargetType) &&
                         x.IsSelected.Value &&
                         !x.IsInvalid.Value &&
                         !x.CorrectionOrigin.Value.IsMarketUnitPriceOrigin()
