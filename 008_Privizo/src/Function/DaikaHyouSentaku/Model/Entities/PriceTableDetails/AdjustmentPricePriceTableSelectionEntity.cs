@@ -34,7 +34,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails
         {
             // The base constructor received null as its second argument, so the row's stack type
             // is set here.
-            this.stackType = new StackTypeElement(StackType.AdjustmentPrice);
+            this.stackType = new StackTypeElement(Privizo.Types.StackType.AdjustmentPrice);
             // The default names must be registered before the lines below copy DefaultName,
             // DefaultStandardName, DefaultUnit and DefaultSummary into the editable fields.
             SetDefaultNames("調整金額", string.Empty, "式", null);

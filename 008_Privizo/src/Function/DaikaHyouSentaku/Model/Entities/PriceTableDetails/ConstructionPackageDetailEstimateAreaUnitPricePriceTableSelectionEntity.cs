@@ -129,15 +129,15 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails
                 case UnitPriceTableReferenceType.SpecialYardstick:
                 case UnitPriceTableReferenceType.SpecialMachineOperation:
                 case UnitPriceTableReferenceType.SpecialConstructionPackage:
-                    stackType = new StackTypeElement(StackType.SpecialConstructionPackageDetails);
+                    stackType = new StackTypeElement(Privizo.Types.StackType.SpecialConstructionPackageDetails);
                     break;
 
                 case UnitPriceTableReferenceType.Unknown:
-                    stackType = new StackTypeElement(StackType.Unknown);
+                    stackType = new StackTypeElement(Privizo.Types.StackType.Unknown);
                     break;
 
                 default:
-                    stackType = new StackTypeElement(StackType.ConstructionPackageDetails);
+                    stackType = new StackTypeElement(Privizo.Types.StackType.ConstructionPackageDetails);
                     break;
             }
             
@@ -228,7 +228,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails
         public override Core.Interfaces.Stack.IBaseStack ResolveAsDocument(RegistrationInheritence inheritItem)
         {
             Core.Interfaces.Stack.IConstructionPackageDetailEstimateAreaUnitPriceStack stack = new ConstructionPackageDetailEstimateAreaUnitPricePriceTableSelectionEntity(this, inheritItem);
-            return stack.StackType.Value == StackType.SpecialConstructionPackageDetails
+            return stack.StackType.Value == Privizo.Types.StackType.SpecialConstructionPackageDetails
                 ? new SpecialConstructionPackageDetailEstimateAreaUnitPriceStackEntity(new ConstructionPackageDetailEstimateAreaUnitPriceStackEntity(stack))
                 as Core.Interfaces.Stack.IConstructionPackageDetailEstimateAreaUnitPriceStack
                 : new ConstructionPackageDetailEstimateAreaUnitPriceStackEntity(stack)
@@ -241,7 +241,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails
         public override BaseStackEntity ResolveAsStackEntity(RegistrationInheritence inheritItem)
         {
             Core.Interfaces.Stack.IConstructionPackageDetailEstimateAreaUnitPriceStack stack = new ConstructionPackageDetailEstimateAreaUnitPricePriceTableSelectionEntity(this, inheritItem);
-            return stack.StackType.Value == StackType.SpecialConstructionPackageDetails
+            return stack.StackType.Value == Privizo.Types.StackType.SpecialConstructionPackageDetails
                 ? new SpecialConstructionPackageDetailEstimateAreaUnitPriceStackEntity(new ConstructionPackageDetailEstimateAreaUnitPriceStackEntity(stack))
                 : new ConstructionPackageDetailEstimateAreaUnitPriceStackEntity(stack) as BaseStackEntity;
         }

@@ -36,7 +36,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails
         {
             ContitutionRateItem = contitutionRateItem ?? throw new ArgumentNullException();
 
-            stackType = new StackTypeElement(StackType.ConstructionPackageDetails);
+            stackType = new StackTypeElement(Privizo.Types.StackType.ConstructionPackageDetails);
             // Missing or unparsable rate text becomes "0", while "7.0" stays "7.0" because a
             // decimal keeps its scale when printed back.
             ConstitutionRate.Value = decimal.TryParse(ContitutionRateItem.MachineLaborMaterialConstitutionRate, out var val) ? val.ToString() : "0";

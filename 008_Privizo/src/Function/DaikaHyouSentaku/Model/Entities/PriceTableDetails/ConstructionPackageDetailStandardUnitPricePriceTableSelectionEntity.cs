@@ -41,7 +41,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails
             
             // Unlike the estimate-area detail, the stack type here does not depend on any
             // reference type.
-            stackType = new StackTypeElement(StackType.ConstructionPackageDetails);
+            stackType = new StackTypeElement(Privizo.Types.StackType.ConstructionPackageDetails);
             StandardUnitPrice.Value = contitutionRateTable?.StandardUnitPrice ?? string.Empty;
             Remarks.Value = contitutionRateTable?.Remarks ?? string.Empty;
         }

@@ -134,13 +134,13 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails
             switch (constructionPackageData.PriceTableType)
             {
                 case PriceTableElementType.SpecialConstructionPackage:
-                    stackType = new Core.Elements.StackTypeElement(StackType.SpecialConstructionPackage);
+                    stackType = new Core.Elements.StackTypeElement(Privizo.Types.StackType.SpecialConstructionPackage);
                     break;
                 case PriceTableElementType.OriginalConstructionPackage:
-                    stackType = new Core.Elements.StackTypeElement(StackType.OriginalConstructionPackage);
+                    stackType = new Core.Elements.StackTypeElement(Privizo.Types.StackType.OriginalConstructionPackage);
                     break;
                 default:
-                    stackType = new Core.Elements.StackTypeElement(StackType.ConstructionPackage);
+                    stackType = new Core.Elements.StackTypeElement(Privizo.Types.StackType.ConstructionPackage);
                     break;
             }
 
@@ -170,7 +170,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails
                 // Ordinary packages take expense kind aggregates from their own aggregate rows,
                 // while special and original packages get every aggregate; the upper-detail flag
                 // is passed in both cases.
-                ExpenseKindAggregates = stackType.Value == StackType.ConstructionPackage
+                ExpenseKindAggregates = stackType.Value == Privizo.Types.StackType.ConstructionPackage
                     ? PriceTableSelectionManager.StackManager.GetExpenseKindAggregates(constructionPackageData.AggregateDBEntities, isExistsUpperConstructionPackageDetail)
                     : PriceTableSelectionManager.StackManager.GetAllExpenseKindAggregates(isExistsUpperConstructionPackageDetail);
 
@@ -247,7 +247,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails
         /// </summary>
         public void SetContitutionRateTable(long path)
         {
-            var entity = StackType.Value == StackType.ConstructionPackage
+            var entity = StackType.Value == Privizo.Types.StackType.ConstructionPackage
                 ? ConstructionPackageDBUtility.GetConstructionPackageContitutionRateTable(GetPrimaryKey(), path)
                 : ConstructionPackageDBUtility.GetOriginalConstructionPackageContitutionRateTable(ConstructionPackageCode.Value);
 
@@ -328,7 +328,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails
                 (ConstructionPackageFormulaAddress, ConstructionPackageFormulaTypeDBEntities, ConstructionPackageFormulaSources);
 
             // 作成して返す
-            if (StackType.Value == StackType.SpecialConstructionPackage)
+            if (StackType.Value == Privizo.Types.StackType.SpecialConstructionPackage)
                 return new SpecialConstructionPackageStackEntity(clone);
             else
                 return new ConstructionPackageStackEntity(clone);

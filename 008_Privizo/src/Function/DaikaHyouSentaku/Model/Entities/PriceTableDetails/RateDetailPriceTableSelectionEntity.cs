@@ -42,7 +42,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails
         {
             // Only this constructor sets the stack kind; the copy constructor leaves it to the
             // base.
-            this.stackType = new StackTypeElement(StackType.RateDetail);
+            this.stackType = new StackTypeElement(Privizo.Types.StackType.RateDetail);
         }
 
         public RateDetailPriceTableSelectionEntity(RateDetailPriceTableSelectionEntity source, RegistrationInheritence inheritItem)
