@@ -38,7 +38,7 @@ namespace Privizo.Function.Common.Interface
 			// it without checking.
 			if (targetStackObj == null) return Enumerable.Empty<SystemUnitPriceCalculateStackEntity>();
 
-			var siblingStackEntities = CoreContext.Construction.StackNodes.GetSiblings(targetStackObj);
+			var siblingStackEntities = CoreContext.Construction.StackNodes.GetSiblings(targetStackObj.StackId);
 
 			// Siblings are filtered by stack type first and then by runtime type, so a matching
 			// type that is not a SystemUnitPriceCalculateStackEntity is dropped. ToArray fixes the
@@ -188,7 +188,7 @@ namespace Privizo.Function.Common.Interface
 				})
 			);
 
-			foreach (var stackEntity in CoreContext.Construction.StackNodes.GetSiblings(systemUnitPriceCalculateStackEntity))
+			foreach (var stackEntity in CoreContext.Construction.StackNodes.GetSiblings(systemUnitPriceCalculateStackEntity.StackId))
 			{
 				// Only an old number from 1 to 6 has flags to move, so with 0 the loop records
 				// nothing. Every sibling must be a StackEntity, because GetSundryExpenseTarget

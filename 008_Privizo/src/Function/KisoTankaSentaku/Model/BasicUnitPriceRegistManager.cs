@@ -49,7 +49,7 @@ namespace Privizo.Function.KisoTankaSentaku.Model
 			var selectedStackId = StackManager.Construction.RpSelectedStackId.Value;
 			var selectedStack = Construction.StackNodes.GetStack(selectedStackId);
 
-			var siblings = StackManager.Construction.StackNodes.GetSiblings(selectedStack).ToList();
+			var siblings = StackManager.Construction.StackNodes.GetSiblings(selectedStack.StackId).ToList();
 			var siblingCount = siblings.Count();
 			// The selected row's position among its siblings is the starting point for overwrite
 			// mode.

@@ -772,7 +772,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Managers
             // The siblings list and the index of the selected stack are taken once. Stacks
             // registered inside the loop therefore do not shift the positions used for later
             // entries.
-            var siblingStacks = StackManager.Construction.StackNodes.GetSiblings(selectedStackEntity).ToList();
+            var siblingStacks = StackManager.Construction.StackNodes.GetSiblings(selectedStackEntity.StackId).ToList();
             var siblingCount = siblingStacks.Count();
             var selectedItemIndex = siblingStacks.IndexOf(selectedStackEntity);
 
