@@ -22,6 +22,7 @@ using Privizo.Core.Interfaces;
 using Privizo.Core.Interfaces.Stack;
 using Privizo.Core.Managers;
 using Privizo.Core.StackData;
+using Privizo.SQLite.DBEntities;
 using Privizo.Core.Util;
 using Privizo.Elements;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities;

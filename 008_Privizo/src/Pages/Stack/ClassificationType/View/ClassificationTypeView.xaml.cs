@@ -11,6 +11,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Privizo.Pages.Stack.ClassificationTypeForConstructionPackage.View;
+using static Privizo.Pages.Stack.ClassificationTypeForConstructionPackage.View.ClassificationTypeForConstructionPackageView;
 using Privizo.Pages.Stack.ClassificationType.ViewModel;
 using System.Windows.Input;
 using Privizo.Common;

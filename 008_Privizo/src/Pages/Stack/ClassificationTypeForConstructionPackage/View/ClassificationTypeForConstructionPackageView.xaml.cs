@@ -104,7 +104,7 @@ namespace Privizo.Pages.Stack.ClassificationTypeForConstructionPackage.View
         /// <summary>
         /// A real grid event is cached, and a request from the view model replays it.
         /// </summary>
-        private enum EventType
+        internal enum EventType
         {
             View,
             ViewModel
