@@ -610,7 +610,7 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel
             {
                 // Each tuple's Item1 provides the node data and Item2 fills the has-child argument
                 // of the list item.
-                var tmp = CoreContext.Construction.PriceTableAccessor.GetCategoryHierarchies(sel.ToStandardCategoryEntity())
+                var tmp = CoreContext.Construction.PriceTableAccessor.GetCategoryHierarchies(sel.ToStandardCategoryEntity(), 0L)
                     .Select(x => new PriceTableHierarchyCategoryListItemViewModel(
                         1, x.Item1.ParentNode, x.Item1.Node, x.Item1.CategoryName, x.Item2));
                 RpPriceTableHierarchyCategoryListBoxs.Add(new PriceTableHierarchyCategoryListBoxViewModel(tmp));

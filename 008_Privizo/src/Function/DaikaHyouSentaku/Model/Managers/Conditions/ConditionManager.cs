@@ -441,7 +441,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Managers.Conditions
         /// 選択した基礎条件に関わる情報を設定するメソッド
         /// </summary>
         /// <param name="target">選択した条件</param>
-        public void SelectCondition(PriceTableConditionEntity target, bool isAppliedLearning, PriceTableConditionSelectionFactorType selectionFactor)
+        public void SelectCondition(PriceTableConditionEntity target, bool isAppliedLearning = false, PriceTableConditionSelectionFactorType selectionFactor = PriceTableConditionSelectionFactorType.Default)
         {
             // A null target is ignored.
             if (target == null)
