@@ -79,7 +79,7 @@ namespace Privizo.Tests
             }
         }
 
-        [SQLiteFact(Skip = "003's BasicUnitPriceAggregateUtility.CalculateActualQuantity knows parents of type Construction/Branch, while its root and heading stacks report Root/Classification")]
+        [SQLiteFact]
         public void AnEstimateExportsToJohdekiBestXml()
         {
             TestFolder.Reset();

@@ -26,7 +26,7 @@ namespace Privizo.Model.Utilities
         /// </summary>
         /// <param name="str"></param>
         /// <returns></returns>
-        public static (double, string) ConbertStrToDoubleAndUnit(string str)
+        public static (double retDouble, string unit) ConbertStrToDoubleAndUnit(string str)
         {
             const string cmUnit = "cm";
 
