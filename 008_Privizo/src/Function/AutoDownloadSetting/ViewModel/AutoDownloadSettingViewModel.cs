@@ -12,7 +12,7 @@ using Microsoft.Practices.Unity;
 using Prism.Mvvm;
 using Reactive.Bindings;
 using Reactive.Bindings.Extensions;
-using Privizo.Common.Extension;
+using Privizo.Common.Utility;
 using Privizo.Function.Common.Utility;
 using Privizo.Properties;
 using Privizo.SQLite.DBEntities;

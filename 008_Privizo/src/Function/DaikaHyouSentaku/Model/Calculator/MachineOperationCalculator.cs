@@ -24,7 +24,6 @@ using Privizo.Core.Elements;
 using Privizo.Function.DaikaHyouSentaku.Model.Calculator.SystemUnitPrice;
 using Privizo.Core.Entities.RoundSetting;
 using Privizo.Core.Entities.StackRoundSetting;
-using Privizo.Core.Utility;
 
 namespace Privizo.Function.DaikaHyouSentaku.Model.Calculator
 {

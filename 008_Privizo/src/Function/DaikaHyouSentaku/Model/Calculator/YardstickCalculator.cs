@@ -8,7 +8,6 @@
  * share only the data set, the ErrorManager and the inherited ConditionManager.
  */
 using Privizo.Function.DaikaHyouSentaku.Model.Managers;
-using Privizo.Core.Utility;
 using Privizo.Entities;
 
 

@@ -17,10 +17,10 @@ using Privizo.Function.Popup.PriceTableCondition.ViewModel;
 using Privizo.Function.PropertyPanel.Common.ViewModel.ConstructionPackages;
 using Privizo.Pages.Stack.Common.ViewModels;
 using Privizo.Types;
-using Privizo.Types.Constants;
 using System;
 using System.Collections.Generic;
 using System.Reactive.Linq;
+using Reactive.Bindings.Extensions;
 
 namespace Privizo.Function.PropertyPanel.Bugakari.ViewModel
 {

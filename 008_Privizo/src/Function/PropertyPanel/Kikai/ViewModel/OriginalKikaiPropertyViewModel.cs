@@ -9,7 +9,6 @@
  */
 using Reactive.Bindings;
 using Privizo.Common;
-using Privizo.Common.Extension;
 using Privizo.Core.Elements;
 using Privizo.Core.UndoRedo;
 using Privizo.Function.PropertyPanel.Common.ViewModel;

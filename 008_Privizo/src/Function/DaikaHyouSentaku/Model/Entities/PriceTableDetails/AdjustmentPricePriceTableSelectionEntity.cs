@@ -14,7 +14,6 @@ using Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails.Bases;
 using Privizo.Function.DaikaHyouSentaku.Model.Managers;
 using Privizo.SQLite.DBEntities;
 using Privizo.Types;
-using Privizo.WebAPI.Entities.SelectQuery;
 
 namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails
 {

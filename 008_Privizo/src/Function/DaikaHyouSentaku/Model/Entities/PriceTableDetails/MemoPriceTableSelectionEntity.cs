@@ -9,7 +9,6 @@
 using Privizo.Core.Elements;
 using Privizo.Core.Entities.Construction;
 using Privizo.Core.Entities.Stack;
-using Privizo.Core.Entities.Status;
 using Privizo.Core.Inheritences;
 using Privizo.Core.Interfaces.PDFSource;
 using Privizo.Core.Interfaces.Stack;

@@ -8,7 +8,6 @@
  */
 using Privizo.Core.Entities.StackRoundSetting;
 using Privizo.Types;
-using Privizo.Types.Constants;
 using System;
 using System.Linq;
 using System.Text;
