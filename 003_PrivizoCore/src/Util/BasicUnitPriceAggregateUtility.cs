@@ -363,7 +363,7 @@ namespace Privizo.Core.Util
             IBaseStack calculateTargetBaseStack,
             decimal currentActualQuantity)
         {
-            // A node with no parent throws; the walk relies on a Construction parent ending the
+            // A node with no parent throws; the walk relies on a Root (Construction) parent ending the
             // recursion before the root is passed in as a target.
             var parent = stackNodes.GetParentStack(calculateTargetBaseStack.StackId)
                          ?? throw new Exception();
@@ -378,8 +378,10 @@ namespace Privizo.Core.Util
             switch (parent.StackType.Value)
             {
                 case StackType.Construction:
+                case StackType.Root:
                     return currentActualQuantity;
                 case StackType.Branch:
+                case StackType.Classification:
                 case StackType.CustomerMaterial:
                 case StackType.Labor:
                 case StackType.Expense:
@@ -495,7 +497,7 @@ namespace Privizo.Core.Util
             IBaseStack calculateTargetStack,
             decimal currentActualPrice)
         {
-            // As in CalculateActualQuantity, a missing parent throws and a Construction parent
+            // As in CalculateActualQuantity, a missing parent throws and a Root (Construction) parent
             // ends the recursion.
             var parent = stackNodes.GetParentStack(calculateTargetStack.StackId)
                          ?? throw new Exception();
@@ -540,8 +542,10 @@ namespace Privizo.Core.Util
             switch (parent.StackType.Value)
             {
                 case StackType.Construction:
+                case StackType.Root:
                     return currentActualPrice;
                 case StackType.Branch:
+                case StackType.Classification:
                 case StackType.CustomerMaterial:
                 case StackType.Labor:
                 case StackType.Expense:
