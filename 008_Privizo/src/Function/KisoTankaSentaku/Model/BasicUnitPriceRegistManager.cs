@@ -178,11 +178,11 @@ namespace Privizo.Function.KisoTankaSentaku.Model
 
 					// 雑材料に切り替える場合
 					if (targetStackNode.Stack is Core.Entities.Stack.SundryExpenseStackEntity ss &&
-						ss.SundryExpenseProcessType.Value != Core.Entities.Stack.SundryExpenseProcessType.None)
+						ss.SundryExpenseProcessType.Value != Privizo.Types.SundryExpenseProcessType.None)
 					{
 						// 別の雑材料でない場合
 						if (stack is Core.Entities.Stack.SundryExpenseStackEntity sundry &&
-							sundry.SundryExpenseProcessType.Value == Core.Entities.Stack.SundryExpenseProcessType.None)
+							sundry.SundryExpenseProcessType.Value == Privizo.Types.SundryExpenseProcessType.None)
 						{
 							// Runs when the overwritten row was a processing sundry expense and
 							// the new stack is a plain one. Each stack at that level gets an entry

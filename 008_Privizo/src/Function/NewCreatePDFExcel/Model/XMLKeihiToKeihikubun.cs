@@ -87,7 +87,7 @@ namespace Privizo.Function.NewCreatePDFExcel.Model
             }
 
             // This runs whether or not condition matching was enabled.
-            if(xmlParse.CombineType != XMLParserLibrary.CombineType.None)
+            if(xmlParse.CombineType != Privizo.Types.CombineType.None)
             {
                 constructionManager.Construction.Expense.CombineType.Value = xmlParse.CombineType;
             }

@@ -533,10 +533,10 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Managers
             MachineLossUnitPriceKindEntity master = Construction.UnitPriceKind.MachineLoss;
 
             return new MachineLossPrimaryKeyEntity(
-                new Privizo.Elements.MachineLossYearElement(master.MachineLossYear.Value),
-                new Privizo.Elements.MachineLossMonthElement(master.MachineLossMonth.Value),
-                new Privizo.Elements.MachineLossRevisionElement(master.MachineLossRevision.Value),
-                new Privizo.Elements.MachineLossCategoryCodeElement(master.MachineLossCategoryCode.Value)
+                new Privizo.Core.Elements.MachineLossYearElement(master.MachineLossYear.Value),
+                new Privizo.Core.Elements.MachineLossMonthElement(master.MachineLossMonth.Value),
+                new Privizo.Core.Elements.MachineLossRevisionElement(master.MachineLossRevision.Value),
+                new Privizo.Core.Elements.MachineLossCategoryCodeElement(master.MachineLossCategoryCode.Value)
             );
         }
 
