@@ -638,7 +638,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Calculator
                             max++;
                             priceTableSelectionManager.Add(
                                 parentStackId: priceTableHeader.StackId,
-                                child: new AdjustmentPricePriceTableSelectionEntity(
+                                stack: new AdjustmentPricePriceTableSelectionEntity(
                                     priceTableSelectionManager: priceTableSelectionManager,
                                     unitPrice: finallyAdjustmentPrice,
                                     constitutionSequence: max));

@@ -33,7 +33,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails
         /// both values are non-null right after construction.
         /// </summary>
         public ConstructionPackageDetailStandardUnitPricePriceTableSelectionEntity(PriceTableSelectionManager priceTableSelectionManager, ConstructionPackageContitutionRateTableEntity contitutionRateTable)
-            : base(priceTableSelectionManager, ConstructionPackageDetailType.P)
+            : base(priceTableSelectionManager, Privizo.Types.ConstructionPackageDetailType.P)
         {
             if (contitutionRateTable == null) {
                 throw new ArgumentNullException();

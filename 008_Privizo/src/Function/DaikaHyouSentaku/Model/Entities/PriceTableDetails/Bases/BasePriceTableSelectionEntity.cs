@@ -31,7 +31,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails.Bas
         {
             get { return this.stackType; }
         }
-        protected StackTypeElement stackType = new StackTypeElement(StackType.None);
+        protected StackTypeElement stackType = new StackTypeElement(Privizo.Types.StackType.None);
 
         protected BasePriceTableSelectionEntity(PriceTableSelectionManager priceTableSelectionManager)
         {
