@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 
+using Privizo.MasterMaintenance.Models;
 using Privizo.MasterMaintenance.Pages.Login.ViewModels;
 using Privizo.MasterMaintenance.Windows.MessageBox.Views;
 
