@@ -10,6 +10,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Privizo.Common.Utility;
 using Privizo.Common;
 using Privizo.Core;
 using Privizo.Core.Elements;

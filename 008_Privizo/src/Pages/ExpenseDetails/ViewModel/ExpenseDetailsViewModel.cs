@@ -19,6 +19,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using Privizo.Common.Utility;
 using System.Reactive.Disposables;
 using Privizo.Common;
 using Privizo.Core;

@@ -8,6 +8,7 @@
  */
 using System;
 using System.Linq;
+using Privizo.Common.Utility;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;

@@ -21,6 +21,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
+using Privizo.Common.Utility;
 using System.Reactive.Disposables;
 using EnumStatusType = Privizo.Types.StatusType.EnumStatusType;
 

@@ -28,6 +28,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using Privizo.Common.Utility;
 using System.Reactive.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -576,14 +577,14 @@ namespace Privizo.Panels.InverseCalculationPanel.ViewModel
 
             /// <summary>
             /// Without a user price the stored entity itself is returned; with a user price of
-            /// 1200, for example, CreateNewPriceInstance(1200) provides a new instance carrying
-            /// that price.
+            /// 1200, for example, gives a new instance carrying that price and the entity's own
+            /// flags.
             /// </summary>
             public ExpenseItemEntity ToEntity()
             {
                 return this.UserPrice?.Value == null
                             ? this.entity
-                            : this.entity.CreateNewPriceInstance(this.UserPrice.Value.Value);
+                            : this.entity.CreateNewPriceInstance(this.UserPrice.Value.Value, entity.IsCombinedArea, entity.IsChanged, entity.IsConstructionPriceRebated, null);
             }
         }
     }
