@@ -31,14 +31,14 @@ namespace Privizo.Model.RecentStackOrders
         private class BasicUnitPriceComparer : IComparer<BasicUnitPriceListItemAdapter>
         {
             /// <summary>
-            /// Items with a later use time come first, and never-used items, which have a null
-            /// time, come after all used ones. For example, an item used at 10:00 compared with a
-            /// never-used item gives -1. The second case fails !y.HasValue and also fails x &gt; y,
-            /// because any comparison with null is false, so it gives 1.
+            /// Items with a later use time come first, and never-used items, whose time is
+            /// DateTime.MinValue, come after all used ones. For example, an item used at 10:00 compared with a
+            /// never-used item gives -1. The second case fails both tests, since
+            /// y is used and x is not later, so it gives 1.
             /// </summary>
             int IComparer<BasicUnitPriceListItemAdapter>.Compare(BasicUnitPriceListItemAdapter x, BasicUnitPriceListItemAdapter y)
             {
-                if (x.LatestStackedDateTime != y.LatestStackedDateTime) return !y.LatestStackedDateTime.HasValue || x.LatestStackedDateTime > y.LatestStackedDateTime ? -1 : 1;
+                if (x.LatestStackedDateTime != y.LatestStackedDateTime) return y.LatestStackedDateTime == DateTime.MinValue || x.LatestStackedDateTime > y.LatestStackedDateTime ? -1 : 1;
                 // Among items with equal use times, parent node is compared ascending; equal nodes
                 // fall through to display order.
                 if (x.BasicUnitPrice.ParentNode != y.BasicUnitPrice.ParentNode) return x.BasicUnitPrice.ParentNode >= y.BasicUnitPrice.ParentNode ? 1 : -1;

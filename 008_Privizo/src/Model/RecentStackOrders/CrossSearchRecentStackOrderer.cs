@@ -31,14 +31,14 @@ namespace Privizo.Model.RecentStackOrders
         private class CrossSearchComparer : IComparer<CrossSearchItemAdapter>
         {
             /// <summary>
-            /// Recency comes first: a later non-null time sorts earlier, and a null time sorts
-            /// last. Ties break on kind by its integer value, ascending, and then on display code
+            /// Recency comes first: a later time sorts earlier, and a never-used one (DateTime.MinValue)
+            /// sorts last. Ties break on kind by its integer value, ascending, and then on display code
             /// using culture-sensitive string.Compare. For example, two never-used items of the
             /// same kind with codes "A1" and "B2" put "A1" first.
             /// </summary>
             int IComparer<CrossSearchItemAdapter>.Compare(CrossSearchItemAdapter x, CrossSearchItemAdapter y)
             {
-                if (x.LatestStackedDateTime != y.LatestStackedDateTime) return !y.LatestStackedDateTime.HasValue || x.LatestStackedDateTime > y.LatestStackedDateTime ? -1 : 1;
+                if (x.LatestStackedDateTime != y.LatestStackedDateTime) return y.LatestStackedDateTime == DateTime.MinValue || x.LatestStackedDateTime > y.LatestStackedDateTime ? -1 : 1;
                 if (x.Item.Kind != y.Item.Kind) return x.Item.Kind.ToInt() < y.Item.Kind.ToInt() ? -1 : 1;
                 if (x.Item.DisplayCode != y.Item.DisplayCode) return string.Compare(x.Item.DisplayCode, y.Item.DisplayCode);
                 return 0;

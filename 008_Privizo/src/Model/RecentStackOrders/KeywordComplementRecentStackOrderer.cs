@@ -29,14 +29,14 @@ namespace Privizo.Model.RecentStackOrders
         private class KeywordComplementComparer : IComparer<KeywordComplementItemAdapter>
         {
             /// <summary>
-            /// Later use sorts first, and a suggestion never used, with a null time, sorts after
+            /// Later use sorts first, and a suggestion never used, with DateTime.MinValue, sorts after
             /// every used one. Ties go to the lower integer kind, then to the display code under
             /// culture-sensitive string.Compare; for example, two unused suggestions of one kind
             /// coded "10" and "9" put "10" first.
             /// </summary>
             int IComparer<KeywordComplementItemAdapter>.Compare(KeywordComplementItemAdapter x, KeywordComplementItemAdapter y)
             {
-                if (x.LatestStackedDateTime != y.LatestStackedDateTime) return !y.LatestStackedDateTime.HasValue || x.LatestStackedDateTime > y.LatestStackedDateTime ? -1 : 1;
+                if (x.LatestStackedDateTime != y.LatestStackedDateTime) return y.LatestStackedDateTime == DateTime.MinValue || x.LatestStackedDateTime > y.LatestStackedDateTime ? -1 : 1;
                 if (x.Item.Kind != y.Item.Kind) return x.Item.Kind.ToInt() < y.Item.Kind.ToInt() ? -1 : 1;
                 if (x.Item.DisplayCode != y.Item.DisplayCode) return string.Compare(x.Item.DisplayCode, y.Item.DisplayCode);
                 return 0;
