@@ -5,6 +5,7 @@
  * answer into RpIsErrorVisible. Callers must therefore invoke UpdateLevel0ItemErrorVisible after
  * any change that can affect the condition's error.
  */
+using Reactive.Bindings.Extensions;
 using Prism.Mvvm;
 using Reactive.Bindings;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities.Conditions;
@@ -55,6 +56,21 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel.Conditions
         public bool HasError => ConditionManager.Level0ConditionHasError(Value);
 
         #endregion
+
+        /// <summary>
+        /// コンストラクタ.
+        /// </summary>
+        /// <param name="conditionManager">条件管理者.</param>
+        /// <param name="value">級0の条件.</param>
+        public PriceTableConditionLevel0ListItemViewModel(ConditionManager conditionManager, PriceTableConditionEntity value)
+        {
+            this.ConditionManager = conditionManager;
+            this.Value = value;
+            this.RpIsErrorVisible = new ReactiveProperty<bool>();
+            this.RpIsVisible = value.IsVisible.ToReactivePropertyAsSynchronized(x => x.Value);
+            this.RpIsEnabled = value.IsEnabled.ToReactivePropertyAsSynchronized(x => x.Value);
+            this.RpIsIgnoreRecommendAppling = new ReactiveProperty<bool>();
+        }
 
         /// <summary>
         /// 級0条件のエラー状態を更新する.

@@ -8,6 +8,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Prism.Mvvm;
 using Reactive.Bindings;
 using Privizo.Function.DaikaHyouSentaku.Model.Managers.Conditions;
@@ -97,6 +98,39 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel.Conditions
                 moveToNextConditionByInputAction,
                 itemDoubleClickedAction)
         {
+        }
+
+        /// <summary>
+        /// コンストラクタ.
+        /// </summary>
+        /// <param name="conditionManager">条件管理者.</param>
+        /// <param name="parentConditionCode">親条件の条件コード（級0はnull）.</param>
+        /// <param name="parentNode">親条件のノード（級0はnull）.</param>
+        /// <param name="level">深さ.</param>
+        /// <param name="selectedItemChangedAction">選択項目変更時アクション.</param>
+        /// <param name="moveToNextConditionByInputAction">条件の値確定後に次の条件を解除するアクション.</param>
+        /// <param name="itemDoubleClickedAction">選択項目ダブルクリック処理.</param>
+        private PriceTableConditionListBoxViewModel(
+            ConditionManager conditionManager,
+            Core.Elements.ConditionCodeElement parentConditionCode,
+            Core.Elements.NodeElement parentNode,
+            int level,
+            Action<PriceTableConditionListItemViewModel> selectedItemChangedAction,
+            Action<PriceTableConditionListItemViewModel> moveToNextConditionByInputAction,
+            Action<PriceTableConditionListItemViewModel> itemDoubleClickedAction)
+        {
+            this.ConditionManager = conditionManager;
+            var conditions = parentConditionCode == null || parentNode == null
+                ? conditionManager.GetLevel0Conditions()
+                : conditionManager.GetConditions(parentConditionCode.Value, parentNode.Value);
+            this.Items = conditions
+                .Select(x => new PriceTableConditionListItemViewModel(conditionManager, x, level, selectedItemChangedAction, moveToNextConditionByInputAction))
+                .ToArray();
+            this.RpSelectedItem = new ReactiveProperty<PriceTableConditionListItemViewModel>(this.Items.FirstOrDefault(x => x.RpIsSelected.Value));
+            this.RpDoubleClickedItem = new ReactiveProperty<PriceTableConditionListItemViewModel>(mode: ReactivePropertyMode.None);
+            this.ItemDoubleClickedAction = itemDoubleClickedAction;
+            this.RpSelectedItem.PropertyChanged += this.RpSelectedItem_PropertyChanged;
+            this.RpDoubleClickedItem.PropertyChanged += this.RpDoubleClickedItem_PropertyChanged;
         }
 
         #region プロパティ変更通知イベント

@@ -8,6 +8,7 @@
  * value without either callback.
  */
 using System;
+using Reactive.Bindings.Extensions;
 using Prism.Mvvm;
 using Reactive.Bindings;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities.Conditions;
@@ -103,6 +104,53 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel.Conditions
         private Action<PriceTableConditionListItemViewModel> MoveToNextConditionByInputAction { get; set; }
 
         #endregion
+
+        /// <summary>
+        /// コンストラクタ.
+        /// </summary>
+        /// <param name="conditionManager">条件管理者.</param>
+        /// <param name="value">条件.</param>
+        /// <param name="level">深さ.</param>
+        /// <param name="selectedItemChangedAction">選択項目変更時アクション.</param>
+        /// <param name="moveToNextConditionByInputAction">条件の値確定後に次の条件を解除するアクション.</param>
+        public PriceTableConditionListItemViewModel(
+            ConditionManager conditionManager,
+            PriceTableConditionEntity value,
+            int level,
+            Action<PriceTableConditionListItemViewModel> selectedItemChangedAction,
+            Action<PriceTableConditionListItemViewModel> moveToNextConditionByInputAction)
+        {
+            this.ConditionManager = conditionManager;
+            this.Value = value;
+            this.Level = level;
+            this.SelectedItemChangedAction = selectedItemChangedAction;
+            this.MoveToNextConditionByInputAction = moveToNextConditionByInputAction;
+            this.IsEditItemVisible = value.InputType == ConditionInputType.Selection ? (bool?)null : value.InputType == ConditionInputType.Input;
+            this.RpIsSelected = new ReactiveProperty<bool>(value.IsSelected.Value);
+            this.RpRecommend = value.Recommend.ToReactivePropertyAsSynchronized(x => x.Value);
+            this.RpIsVisible = value.IsVisible.ToReactivePropertyAsSynchronized(x => x.Value);
+            this.RpIsEnabled = value.IsEnabled.ToReactivePropertyAsSynchronized(x => x.Value);
+            var input = string.IsNullOrEmpty(value.ConditionItemValue.Value) ? value.DefaultInputValue.Value : value.ConditionItemValue.Value;
+            this.RpTextInputValue = new ReactiveProperty<double?>(double.TryParse(input, out double v) ? v : (double?)null);
+            this.RpWatermarkTextInputValue = value.PlaceHolderValue.ToReactivePropertyAsSynchronized(x => x.Value);
+            this.RpInputValue = new ReactiveProperty<Model.Entities.MaterialSelections.SelectedMaterialEntity>(value.SelectedMaterial);
+            this.RpInputValueErrorMessage = new ReactiveProperty<string>(value.InputValueErrorMassage ?? string.Empty);
+
+            // 選択済みの入力条件は、その値を条件管理者に記録する
+            switch (value.InputType)
+            {
+                case ConditionInputType.Input:
+                    this.UpdateForTextInput(true);
+                    break;
+                case ConditionInputType.Reference:
+                    this.UpdateForReference(true);
+                    break;
+            }
+
+            this.RpIsSelected.PropertyChanged += this.RpIsSelected_PropertyChanged;
+            this.RpTextInputValue.PropertyChanged += this.RpTextInputValue_PropertyChanged;
+            this.RpInputValue.PropertyChanged += this.RpInputValue_PropertyChanged;
+        }
 
         #region プロパティ変更通知イベント
 

@@ -14,6 +14,7 @@ using Reactive.Bindings.Extensions;
 using Privizo.Core.Elements;
 using Privizo.Core.Interfaces.Stack;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails;
+using Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails.Bases;
 using Privizo.Function.DaikaHyouSentaku.Model.Types;
 using Privizo.Types;
 using System;
@@ -162,6 +163,84 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel.Details
         /// スタック
         /// </summary>
         IStackNode _StackNode { get; }
+
+        /// <summary>
+        /// 複合単価の明細ノードから作成する
+        /// </summary>
+        /// <param name="node">明細ノード</param>
+        public PriceTableConstructionPackageDetailViewModel(IStackNode node)
+        {
+            this.Disposable = new CompositeDisposable();
+            this._StackNode = node;
+            this.ParentStackId = node.ParentStackId;
+            this.StackId = node.Stack.StackId;
+            this.RpStackType = new ReactivePropertySlim<StackType>(node.Stack.StackType.Value);
+            this.RpStackIconType = new ReactivePropertySlim<StackIconType>();
+            this.RpHasChild = new ReactivePropertySlim<bool>();
+            this.RpErrorType = new ReactiveProperty<PriceTableErrorType>();
+            this.RpDisplayCode = new ReactivePropertySlim<string>();
+            this.RpDisplaySubCode = new ReactivePropertySlim<string>();
+            this.RpNotationCode = new ReactivePropertySlim<string>();
+            this.RpHasNotationCode = this.RpNotationCode.Select(x => !string.IsNullOrEmpty(x)).ToReadOnlyReactivePropertySlim().AddTo(this.Disposable);
+            this.RpUIScreenDisplayCode = new ReactivePropertySlim<string>();
+            this.RpName = new ReactivePropertySlim<string>();
+            this.RpStandardName = new ReactivePropertySlim<string>();
+            this.RpUnit = new ReactivePropertySlim<string>();
+            this.RpSummary = new ReactivePropertySlim<string>();
+            this.RpRemarks = new ReactivePropertySlim<string>();
+            this.RpConstitutionItemKey = new ReactiveProperty<string>();
+            this.RpConstitutionRate = new ReactiveProperty<string>();
+            this.RpStandardUnitPrice = new ReactiveProperty<string>();
+            this.RpEstimateUnitPrice = new ReactiveProperty<string>();
+            this.RpUnitPriceColor = new ReactivePropertySlim<Brush>(Brushes.Black);
+            this.RpInputUnitPrice = new ReactivePropertySlim<string>();
+
+            switch (node.Stack)
+            {
+                case ConstructionPackageDetailStandardUnitPricePriceTableSelectionEntity standard:
+                    this.InitAsStandardUnitPrice(standard);
+                    this.RpRemarks.Value = standard.Remarks.Value;
+                    break;
+                case ConstructionPackageDetailRatePriceTableSelectionEntity rate:
+                    this.InitAsRate(rate);
+                    break;
+                case ConstructionPackageDetailEstimateAreaUnitPricePriceTableSelectionEntity estimate:
+                    this.RpIsHidden = estimate.IsHidden.ToReactivePropertySlimAsSynchronized(x => x.Value).AddTo(this.Disposable);
+                    this.RpHasError = estimate.HasError.ToReactivePropertyAsSynchronized(x => x.Value).AddTo(this.Disposable);
+                    this.RpHasErrorOrWarning = estimate.HasErrorOrWarning.ToReactivePropertyAsSynchronized(x => x.Value).AddTo(this.Disposable);
+                    this.RpConstitutionItemKey.Value = estimate.ConstructionPackageDetailType.Value.ToString();
+                    this.RpConstitutionRate = estimate.ConstitutionRate.ToReactivePropertyAsSynchronized(x => x.Value).AddTo(this.Disposable);
+                    this.RpStandardUnitPrice = estimate.StandardAreaUnitPrice.ToReactivePropertyAsSynchronized(x => x.Value).AddTo(this.Disposable);
+                    this.RpEstimateUnitPrice = estimate.EstimateAreaUnitPrice.ToReactivePropertyAsSynchronized(x => x.Value).AddTo(this.Disposable);
+                    this.RpHasChild.Value = this.GetHasChild(estimate);
+                    this.RpDisplayCode.Value = estimate.DisplayCode.Value;
+                    this.RpNotationCode.Value = estimate.ContitutionRateItem.ConstitutionNotationCode;
+
+                    // 見積地区の単価表（参照先）の名称等
+                    if (estimate.EstimateArea is PriceTableSelectionEntity area)
+                    {
+                        this.RpStackIconType.Value = Enum.TryParse(area.StackType.Value.ToString(), out StackIconType icon) ? icon : StackIconType.None;
+                        this.RpDisplaySubCode.Value = area.DisplaySubCode.Value;
+                        this.RpName.Value = area.Name.Value;
+                        this.RpStandardName.Value = area.StandardName.Value;
+                        this.RpUnit.Value = area.Unit.Value;
+                        this.RpSummary.Value = area.Summary.Value;
+                        this.RpRemarks.Value = area.Remarks.Value;
+                        this.RpInputUnitPrice.Value = (area as IBasicUnitPriceStack)?.InputUnitPrice.Value;
+                    }
+                    break;
+                default:
+                    throw new NotSupportedException();
+            }
+
+            this.RpHasError.PropertyChanged += this.RpHasError_PropertyChanged;
+            this.RpHasErrorOrWarning.PropertyChanged += this.RpHasError_PropertyChanged;
+            this.RpHasError_PropertyChanged(this, null);
+            this.RpInputUnitPrice.Subscribe(this.SetUnitPriceColor).AddTo(this.Disposable);
+            this.RpNotationCode.Subscribe(this.ChangedDisplayCode).AddTo(this.Disposable);
+            this.RpDisplayCode.Subscribe(this.ChangedDisplayCode).AddTo(this.Disposable);
+            this.RpDisplaySubCode.Subscribe(this.ChangedDisplayCode).AddTo(this.Disposable);
+        }
 
         /// <summary>
         /// エラー有無の識別子プロパティ変更動作

@@ -11,6 +11,7 @@ using Reactive.Bindings;
 using Reactive.Bindings.Extensions;
 using Privizo.Core.Elements;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails;
+using Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails.Nodes;
 using Privizo.Function.DaikaHyouSentaku.Model.Types;
 using Privizo.SQLite.DBEntities;
 using Privizo.Types;
@@ -145,6 +146,103 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel.Details
         /// 複合単価Xから施設出力されるべき値の数式
         /// </summary>
         public Dictionary<ConstructionPackageFormulaType, ConstructionPackageFormulaTypeDBEntity> ConstructionPackageDisplayFormulas { get; private set; }
+
+        /// <summary>
+        /// デザイン用コンストラクタ
+        /// </summary>
+        public PriceTableConstructionPackageViewModel()
+        {
+            this.Disposable = new CompositeDisposable();
+            this.RpStackIconType = new ReactivePropertySlim<StackIconType>();
+            this.RpHasChild = new ReactivePropertySlim<bool>();
+            this.RpStackType = new ReactivePropertySlim<StackType>();
+            this.RpHasError = new ReactiveProperty<bool>();
+            this.RpHasErrorOrWarning = new ReactiveProperty<bool>();
+            this.RpErrorType = new ReactiveProperty<PriceTableErrorType>();
+            this.RpNotationCode = new ReactivePropertySlim<string>();
+            this.RpDisplayCode = new ReactivePropertySlim<string>();
+            this.RpDisplaySubCode = new ReactivePropertySlim<string>();
+            this.RpUIScreenDisplayCode = new ReactivePropertySlim<string>();
+            this.RpName = new ReactivePropertySlim<string>();
+            this.RpStandardName = new ReactivePropertySlim<string>();
+            this.RpSurveyUnitPrice = new ReactivePropertySlim<string>();
+            this.RpUnitPrice = new ReactivePropertySlim<string>();
+            this.RpQuantity = new ReactivePropertySlim<string>();
+            this.RpUnit = new ReactivePropertySlim<string>();
+            this.RpPrice = new ReactivePropertySlim<string>();
+            this.RpSummary = new ReactivePropertySlim<string>();
+            this.RpIsSuppliedGoods = Observable.Return(false).ToReadOnlyReactivePropertySlim().AddTo(this.Disposable);
+            this.RpRemarks = new ReactivePropertySlim<string>();
+            this.ConstructionPackageDisplayFormulas = new Dictionary<ConstructionPackageFormulaType, ConstructionPackageFormulaTypeDBEntity>();
+            this.RpHasError.PropertyChanged += this.RpHasError_PropertyChanged;
+            this.RpHasErrorOrWarning.PropertyChanged += this.RpHasError_PropertyChanged;
+            this.RpNotationCode.Subscribe(this.ChangedDisplayCode).AddTo(this.Disposable);
+            this.RpDisplayCode.Subscribe(this.ChangedDisplayCode).AddTo(this.Disposable);
+            this.RpDisplaySubCode.Subscribe(this.ChangedDisplayCode).AddTo(this.Disposable);
+        }
+
+        /// <summary>
+        /// 複合単価のノードから作成する
+        /// </summary>
+        /// <param name="node">複合単価のノード</param>
+        public PriceTableConstructionPackageViewModel(PriceTableDetailNodeEntity node) : this()
+        {
+            this.ParentStackId = node.ParentStackId;
+            this.StackId = node.Stack.StackId;
+            this.RpStackType.Value = node.Stack.StackType.Value;
+            this.RpStackIconType.Value = Enum.TryParse(node.Stack.StackType.Value.ToString(), out StackIconType icon) ? icon : StackIconType.None;
+            this.RpHasChild.Value = this.GetHasChild();
+
+            if (node.Stack is ConstructionPackagePriceTableSelectionEntity package)
+            {
+                this.RpHasError.PropertyChanged -= this.RpHasError_PropertyChanged;
+                this.RpHasError = package.HasError.ToReactivePropertyAsSynchronized(x => x.Value).AddTo(this.Disposable);
+                this.RpHasError.PropertyChanged += this.RpHasError_PropertyChanged;
+                this.RpHasErrorOrWarning.Value = package.HasErrorOrWarning.Value;
+                package.HasErrorOrWarning.ObserveProperty(x => x.Value).Subscribe(x => this.RpHasErrorOrWarning.Value = x).AddTo(this.Disposable);
+                this.RpNotationCode.Value = package.NotationCode.Value;
+                this.RpDisplayCode.Value = package.DisplayCode.Value;
+                this.RpDisplaySubCode.Value = package.DisplaySubCode.Value;
+                this.RpName.Value = package.Name.Value;
+                this.RpStandardName.Value = package.StandardName.Value;
+                this.RpSurveyUnitPrice.Value = package.SurveyUnitPrice.Value;
+                this.RpUnitPrice.Value = package.UnitPrice.Value;
+                this.RpQuantity.Value = package.Quantity.Value;
+                this.RpUnit.Value = package.Unit.Value;
+                this.RpPrice.Value = package.Price.Value;
+                this.RpSummary.Value = package.Summary.Value;
+                this.RpRemarks.Value = package.Remarks.Value;
+                this.RpIsSuppliedGoods = Observable.Return(package.IsSuppliedGoodsTarget).ToReadOnlyReactivePropertySlim().AddTo(this.Disposable);
+                this.ConstructionPackageDisplayFormulas = package.DBConstructionPackageDisplayFormulas;
+                this.RpHasError_PropertyChanged(this, null);
+            }
+        }
+
+        /// <summary>
+        /// 表示用の写しを作成する
+        /// </summary>
+        /// <param name="source">写し元</param>
+        public PriceTableConstructionPackageViewModel(PriceTableConstructionPackageViewModel source) : this()
+        {
+            this.ParentStackId = source.ParentStackId;
+            this.StackId = source.StackId;
+            this.RpStackIconType.Value = source.RpStackIconType.Value;
+            this.RpHasChild.Value = source.RpHasChild.Value;
+            this.RpStackType.Value = source.RpStackType.Value;
+            this.RpNotationCode.Value = source.RpNotationCode.Value;
+            this.RpDisplayCode.Value = source.RpDisplayCode.Value;
+            this.RpDisplaySubCode.Value = source.RpDisplaySubCode.Value;
+            this.RpName.Value = source.RpName.Value;
+            this.RpStandardName.Value = source.RpStandardName.Value;
+            this.RpSurveyUnitPrice.Value = source.RpSurveyUnitPrice.Value;
+            this.RpUnitPrice.Value = source.RpUnitPrice.Value;
+            this.RpQuantity.Value = source.RpQuantity.Value;
+            this.RpUnit.Value = source.RpUnit.Value;
+            this.RpPrice.Value = source.RpPrice.Value;
+            this.RpSummary.Value = source.RpSummary.Value;
+            this.RpRemarks.Value = source.RpRemarks.Value;
+            this.ConstructionPackageDisplayFormulas = source.ConstructionPackageDisplayFormulas;
+        }
 
         /// <summary>
         /// エラー有無の識別子プロパティ変更動作

@@ -14,6 +14,7 @@ using Reactive.Bindings.Extensions;
 using Privizo.Core.Elements;
 using Privizo.Core.Interfaces.Stack;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails;
+using Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails.Bases;
 using Privizo.Function.DaikaHyouSentaku.Model.Types;
 using Privizo.Types;
 using System;
@@ -252,6 +253,174 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel.Details
         /// スタック
         /// </summary>
         public IStackNode BaseValue { get; }
+
+        /// <summary>
+        /// デザイン用コンストラクタ
+        /// </summary>
+        public PriceTableDetailViewModel()
+        {
+            this.Disposable = new CompositeDisposable();
+            this.RpStackIconType = new ReactivePropertySlim<StackIconType>();
+            this.RpPriceTableDisplayName = new ReactivePropertySlim<string>();
+            this.RpHasChild = new ReactivePropertySlim<bool>();
+            this.RpStackType = new ReactivePropertySlim<StackType>();
+            this.RpHasError = new ReactiveProperty<bool>();
+            this.RpHasErrorOrWarning = new ReactiveProperty<bool>();
+            this.RpErrorType = new ReactiveProperty<PriceTableErrorType>();
+            this.RpIsHidden = new ReactiveProperty<bool>();
+            this.RpNotationCode = new ReactivePropertySlim<string>();
+            this.RpDisplayCode = new ReactivePropertySlim<string>();
+            this.RpDisplaySubCode = new ReactivePropertySlim<string>();
+            this.RpHasNotationCode = this.RpNotationCode.Select(x => !string.IsNullOrEmpty(x)).ToReadOnlyReactivePropertySlim().AddTo(this.Disposable);
+            this.RpUIScreenDisplayCode = new ReactivePropertySlim<string>();
+            this.RpName = new ReactivePropertySlim<string>();
+            this.RpStandardName = new ReactivePropertySlim<string>();
+            this.RpSurveyUnitPrice = new ReactivePropertySlim<string>();
+            this.RpSurveyQuantity = new ReactivePropertySlim<string>();
+            this.RpTotalPrice = new ReactivePropertySlim<string>();
+            this.RpUnitPrice = new ReactivePropertySlim<string>();
+            this.RpUnitPriceColor = new ReactivePropertySlim<Brush>(Brushes.Black);
+            this.RpQuantity = new ReactivePropertySlim<string>();
+            this.RpUnit = new ReactivePropertySlim<string>();
+            this.RpPrice = new ReactivePropertySlim<string>();
+            this.RpSummary = new ReactivePropertySlim<string>();
+            this.RpStackAreaName1 = new ReactivePropertySlim<string>();
+            this.RpStackAreaName2 = new ReactiveProperty<string>();
+            this.RpIsSuppliedGoods = Observable.Return(false).ToReadOnlyReactivePropertySlim().AddTo(this.Disposable);
+            this.RpIsSundryExpenseTarget1 = new ReactivePropertySlim<bool>();
+            this.RpIsSundryExpenseTarget2 = new ReactivePropertySlim<bool>();
+            this.RpIsSundryExpenseTarget3 = new ReactivePropertySlim<bool>();
+            this.RpIsSundryExpenseTarget4 = new ReactivePropertySlim<bool>();
+            this.RpIsSundryExpenseTarget5 = new ReactivePropertySlim<bool>();
+            this.RpIsSundryExpenseTarget6 = new ReactivePropertySlim<bool>();
+            this.RpRemarks = new ReactivePropertySlim<string>();
+            this.RpInputUnitPrice = new ReactivePropertySlim<string>();
+            this.RpSundryExpenseNumber = new ReactiveProperty<int>();
+            this.RpSundryExpenseProcessType = new ReactivePropertySlim<SundryExpenseProcessType>();
+            this.RpRate = new ReactiveProperty<string>();
+            this.RpHasError.PropertyChanged += this.RpHasError_PropertyChanged;
+            this.RpHasErrorOrWarning.PropertyChanged += this.RpHasError_PropertyChanged;
+        }
+
+        /// <summary>
+        /// 工事価格表明細ノードから作成する
+        /// </summary>
+        /// <param name="node">工事価格表明細ノード</param>
+        public PriceTableDetailViewModel(IStackNode node) : this()
+        {
+            this.BaseValue = node;
+            this.ParentStackId = node.ParentStackId;
+            this.PriceTableStackId = node.Stack.StackId;
+            this.RpStackType.Value = node.Stack.StackType.Value;
+            this.RpStackIconType.Value = this.GetStackIconType();
+            this.RpHasChild.Value = this.GetHasChild();
+
+            // エラー・警告・非表示は選択情報と同期する
+            if (node.Stack is BasePriceTableSelectionEntity selection)
+            {
+                this.RpHasError.PropertyChanged -= this.RpHasError_PropertyChanged;
+                this.RpHasErrorOrWarning.PropertyChanged -= this.RpHasError_PropertyChanged;
+                this.RpHasError = selection.HasError.ToReactivePropertyAsSynchronized(x => x.Value).AddTo(this.Disposable);
+                this.RpHasErrorOrWarning = selection.HasErrorOrWarning.ToReactivePropertyAsSynchronized(x => x.Value).AddTo(this.Disposable);
+                this.RpIsHidden = selection.IsHidden.ToReactivePropertyAsSynchronized(x => x.Value).AddTo(this.Disposable);
+                this.RpHasError.PropertyChanged += this.RpHasError_PropertyChanged;
+                this.RpHasErrorOrWarning.PropertyChanged += this.RpHasError_PropertyChanged;
+                this.RpHasError_PropertyChanged(this, null);
+            }
+
+            if (node.Stack is IStack stack)
+            {
+                this.RpNotationCode.Value = stack.NotationCode.Value;
+                this.RpDisplayCode.Value = stack.DisplayCode.Value;
+                this.RpDisplaySubCode.Value = stack.DisplaySubCode.Value;
+                this.RpName.Value = stack.Name.Value;
+                this.RpPriceTableDisplayName.Value = stack.Name.Value;
+                this.RpStandardName.Value = stack.StandardName.Value;
+                this.RpUnitPrice.Value = stack.UnitPrice.Value;
+                this.BaseUnitPrice = (stack as IBasicUnitPriceStack)?.BaseUnitPrice.Value ?? stack.UnitPrice.Value;
+                this.RpQuantity.Value = stack.Quantity.Value;
+                this.RpUnit.Value = stack.Unit.Value;
+                this.RpSummary.Value = stack.Summary.Value;
+                this.RpRemarks.Value = stack.Remarks.Value;
+                this.RpIsSuppliedGoods = Observable.Return(stack.IsSuppliedGoodsTarget).ToReadOnlyReactivePropertySlim().AddTo(this.Disposable);
+                this.RpPrice.Value = this.OnMergedIsSuppliedGoods(stack.Price.Value);
+                this.RpIsSundryExpenseTarget1.Value = stack.IsSundryExpenseTargets[1].Value;
+                this.RpIsSundryExpenseTarget2.Value = stack.IsSundryExpenseTargets[2].Value;
+                this.RpIsSundryExpenseTarget3.Value = stack.IsSundryExpenseTargets[3].Value;
+                this.RpIsSundryExpenseTarget4.Value = stack.IsSundryExpenseTargets[4].Value;
+                this.RpIsSundryExpenseTarget5.Value = stack.IsSundryExpenseTargets[5].Value;
+                this.RpIsSundryExpenseTarget6.Value = stack.IsSundryExpenseTargets[6].Value;
+            }
+
+            if (node.Stack is IBranchStack branch)
+            {
+                this.RpSurveyUnitPrice.Value = branch.SurveyUnitPrice.Value;
+                this.RpSurveyQuantity.Value = branch.SurveyQuantity.Value;
+                this.RpTotalPrice.Value = branch.TotalPrice.Value;
+            }
+
+            if (node.Stack is IBasicUnitPriceStack basicUnitPrice)
+            {
+                this.RpInputUnitPrice.Value = basicUnitPrice.InputUnitPrice.Value;
+            }
+
+            if (node.Stack is ISystemUnitPriceCalculateStack calculate)
+            {
+                this.HasRate = true;
+                this.RpRate.Value = calculate.Rate.Value;
+                this.RpSundryExpenseNumber.Value = calculate.SundryExpenseNumber.Value;
+            }
+
+            if (node.Stack is SundryExpensePriceTableSelectionEntity sundryExpense)
+            {
+                this.IsSundryExpense = true;
+                this.RpSundryExpenseProcessType = sundryExpense.SundryExpenseProcessType.ToReactivePropertySlimAsSynchronized(x => x.Value).AddTo(this.Disposable);
+            }
+
+            this.RpInputUnitPrice.Subscribe(this.SetUnitPriceColor).AddTo(this.Disposable);
+            this.RpNotationCode.Subscribe(this.ChangedDisplayCode).AddTo(this.Disposable);
+            this.RpDisplayCode.Subscribe(this.ChangedDisplayCode).AddTo(this.Disposable);
+            this.RpDisplaySubCode.Subscribe(this.ChangedDisplayCode).AddTo(this.Disposable);
+        }
+
+        /// <summary>
+        /// 表示用の写しを作成する（エラー状態は写さない）
+        /// </summary>
+        /// <param name="source">写し元</param>
+        public PriceTableDetailViewModel(PriceTableDetailViewModel source) : this()
+        {
+            this.BaseValue = source.BaseValue;
+            this.ParentStackId = source.ParentStackId;
+            this.PriceTableStackId = source.PriceTableStackId;
+            this.BaseUnitPrice = source.BaseUnitPrice;
+            this.IsSundryExpense = source.IsSundryExpense;
+            this.HasRate = source.HasRate;
+            this.RpStackIconType.Value = source.RpStackIconType.Value;
+            this.RpPriceTableDisplayName.Value = source.RpPriceTableDisplayName.Value;
+            this.RpHasChild.Value = source.RpHasChild.Value;
+            this.RpStackType.Value = source.RpStackType.Value;
+            this.RpIsHidden.Value = source.RpIsHidden.Value;
+            this.RpNotationCode.Value = source.RpNotationCode.Value;
+            this.RpDisplayCode.Value = source.RpDisplayCode.Value;
+            this.RpDisplaySubCode.Value = source.RpDisplaySubCode.Value;
+            this.RpUIScreenDisplayCode.Value = source.RpUIScreenDisplayCode.Value;
+            this.RpName.Value = source.RpName.Value;
+            this.RpStandardName.Value = source.RpStandardName.Value;
+            this.RpSurveyUnitPrice.Value = source.RpSurveyUnitPrice.Value;
+            this.RpSurveyQuantity.Value = source.RpSurveyQuantity.Value;
+            this.RpTotalPrice.Value = source.RpTotalPrice.Value;
+            this.RpUnitPrice.Value = source.RpUnitPrice.Value;
+            this.RpUnitPriceColor.Value = source.RpUnitPriceColor.Value;
+            this.RpQuantity.Value = source.RpQuantity.Value;
+            this.RpUnit.Value = source.RpUnit.Value;
+            this.RpPrice.Value = source.RpPrice.Value;
+            this.RpSummary.Value = source.RpSummary.Value;
+            this.RpRemarks.Value = source.RpRemarks.Value;
+            this.RpInputUnitPrice.Value = source.RpInputUnitPrice.Value;
+            this.RpSundryExpenseNumber.Value = source.RpSundryExpenseNumber.Value;
+            this.RpSundryExpenseProcessType.Value = source.RpSundryExpenseProcessType.Value;
+            this.RpRate.Value = source.RpRate.Value;
+        }
 
         /// <summary>
         /// エラー有無の識別子プロパティ変更動作
