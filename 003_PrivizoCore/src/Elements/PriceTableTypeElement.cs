@@ -15,6 +15,8 @@ namespace Privizo.Core.Elements
             set { this.SetProperty(ref this.value, value); }
         }
 
+        public PriceTableTypeElement() { }
+
         public PriceTableTypeElement(int value)
         {
             // The cast keeps any int unchecked, and ToString returns that same number, so an

@@ -9,7 +9,7 @@ using System.Linq;
 
 namespace Privizo.Core.Entities
 {
-    public class ConditionEntity
+    public class ConditionEntity : Privizo.Common.ICloneable<ConditionEntity>
     {
         public IsSelectedElement IsSelected { get; }
         public ConditionCodeElement ConditionCode { get; }
@@ -54,6 +54,13 @@ namespace Privizo.Core.Entities
             MaterialUnitPrice = materialUnitPrice;
             ConditionSelectionFactor = conditionSelectionFactor;
         }
+
+        /// <summary>The copy keeps the values in new elements, so a later edit of one leaves the other.</summary>
+        public ConditionEntity Clone() => new ConditionEntity(IsSelected?.Clone(), ConditionCode?.Clone(), ParentNode == null ? null : new NodeElement(ParentNode.Value),
+            Node == null ? null : new NodeElement(Node.Value), ConditionItemCode?.Clone(), InputType == null ? null : new InputTypeElement(InputType.Value), ConditionTitle?.Clone(),
+            ConditionItemValue?.Clone(), MaterialCode?.Clone(), MaterialDisplayCode?.Clone(), MaterialDisplaySubCode?.Clone(), MaterialName?.Clone(), MaterialStandardName?.Clone(),
+            MaterialQuantity == null ? null : new QuantityElement(MaterialQuantity.Value), MaterialUnit == null ? null : new UnitElement(MaterialUnit.Value),
+            MaterialUnitPrice == null ? null : new UnitPriceElement(MaterialUnitPrice.Value), ConditionSelectionFactor?.Clone());
     }
 
     public class ConditionTree

@@ -41,6 +41,12 @@ namespace Privizo.Core.Entities
             RoundMethod = roundMethod;
         }
 
+        public void SetValues(int roundLength, RoundMethodType roundMethod)
+        {
+            RoundLength.Value = roundLength;
+            RoundMethod.Value = roundMethod;
+        }
+
         public QuantityRoundSettingEntity Clone() => new QuantityRoundSettingEntity(this);
 
         public override string ToString() => RoundMethod.Value == RoundMethodType.None ? "{0}" : $"{{2:{(int)RoundMethod.Value}:{RoundLength.Value}}}";

@@ -509,7 +509,7 @@ namespace Privizo.Core.Managers
         /// </summary>
         /// <param name="isExistsUpperConstructionPackageDetail">構成要素内訳より上位に要素が存在するか示す値です。</param>
         /// <returns></returns>
-        public IEnumerable<Privizo.Core.Entities.Expenses.ExpenseKindAggregateEntity> GetAllExpenseKindAggregates(bool isExistsUpperConstructionPackageDetail)
+        public IEnumerable<Privizo.Core.Entities.Expenses.ExpenseKindAggregateEntity> GetAllExpenseKindAggregates(bool isExistsUpperConstructionPackageDetail = false)
         {
             // Same forwarding as above, with no explicit settings.
             return ExpenseKindAggregateManager.GetAllExpenseKindAggregates(isExistsUpperConstructionPackageDetail);

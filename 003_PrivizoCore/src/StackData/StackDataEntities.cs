@@ -105,6 +105,8 @@ namespace Privizo.Core.StackData
         public string Code => PriceTableCode;
         public string Name => PriceTable?.Name ?? string.Empty;
         public string StandardName => PriceTable?.StandardName ?? string.Empty;
+        public string NameKana => PriceTable?.NameKana ?? string.Empty;
+        public string NameAlias => PriceTable?.NameAlias ?? string.Empty;
         public string Unit => PriceTable?.Unit ?? string.Empty;
         public decimal UnitPrice => 0;
         public PriceTableType PriceTableType => PriceTable?.PriceTableType ?? PriceTableType.None;

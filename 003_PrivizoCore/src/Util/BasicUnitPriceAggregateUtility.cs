@@ -172,6 +172,10 @@ namespace Privizo.Core.Util
             return GetCategory(basicUnitPriceAggregateCategoryCode, master).BasicUnitPriceType;
         }
 
+        /// <summary>基本単価種別取得 (the type as the master databases store it).</summary>
+        public static BasicUnitPriceType GetBasicUnitPriceType(string basicUnitPriceAggregateCategoryCode, short basicUnitPriceType, BasicUnitPriceAggregateMasterData master)
+            => GetBasicUnitPriceType(basicUnitPriceAggregateCategoryCode, (BasicUnitPriceType)basicUnitPriceType, master);
+
         /// <summary>
         /// 集計対象分類のリストを取得します。
         /// </summary>

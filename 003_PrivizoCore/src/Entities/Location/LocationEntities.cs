@@ -73,7 +73,7 @@ namespace Privizo.Core.Entities.Location
     }
 
     /// <summary>The site-closing coefficient of a market unit price at one accomplishment level.</summary>
-    public class MarketUnitPriceSiteClosingCoefficientEntity
+    public class MarketUnitPriceSiteClosingCoefficientEntity : Privizo.Common.ICloneable<MarketUnitPriceSiteClosingCoefficientEntity>
     {
         public string AccomplishCode { get; }
         public decimal Coefficient { get; }
@@ -84,5 +84,7 @@ namespace Privizo.Core.Entities.Location
             AccomplishCode = accomplishCode;
             Coefficient = coefficient;
         }
+
+        public MarketUnitPriceSiteClosingCoefficientEntity Clone() => new MarketUnitPriceSiteClosingCoefficientEntity(AccomplishCode, Coefficient);
     }
 }

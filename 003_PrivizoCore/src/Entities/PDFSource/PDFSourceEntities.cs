@@ -48,6 +48,9 @@ namespace Privizo.Core.Entities.PDFSource
             DaikahyouEntity = daikahyouEntity;
         }
 
+        /// <summary>A row of the price table's document (memo, sundry expense, rate detail, unknown) that has its line but no table of its own.</summary>
+        public PriceTablePDFSourceEntity(IGridContentsCoreEntity gridContentsCoreFromParent) : this(gridContentsCoreFromParent, null) { }
+
         public PriceTablePDFSourceEntity(PriceTablePDFSourceEntity source) : this(source.GridContentsCoreFromParent, source.DaikahyouEntity) { }
     }
 

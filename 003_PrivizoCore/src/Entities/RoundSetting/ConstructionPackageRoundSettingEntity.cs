@@ -5,7 +5,7 @@ using Privizo.Core.Elements;
 
 namespace Privizo.Core.Entities.RoundSetting
 {
-    public class ConstructionPackageRoundSettingEntity
+    public class ConstructionPackageRoundSettingEntity : Privizo.Common.ICloneable<ConstructionPackageRoundSettingEntity>
     {
         public ConstitutionItemKeyElement ConstitutionItemKey { get; }
         public PriceRoundSettingEntity ConstitutionItemRoundSetting { get; }
@@ -16,5 +16,8 @@ namespace Privizo.Core.Entities.RoundSetting
             ConstitutionItemKey = constitutionItemKey;
             ConstitutionItemRoundSetting = constitutionItemRoundSetting;
         }
+
+        public ConstructionPackageRoundSettingEntity Clone() => new ConstructionPackageRoundSettingEntity(
+            ConstitutionItemKey == null ? null : new ConstitutionItemKeyElement(ConstitutionItemKey.Value), ConstitutionItemRoundSetting?.Clone());
     }
 }

@@ -48,6 +48,63 @@ namespace Privizo.Core.Entities
         {
         }
 
+        public PriceRoundSettingEntity(PriceRoundSettingEntity source) : this(source.IsYenStop.Clone(), source.YenStopLength.Clone(), source.YenStopMethod.Clone(),
+            source.IsSignificantDigits.Clone(), source.SignificantDigitsLength.Clone(), source.SignificantDigitsMethod.Clone(), source.RoundLength.Clone(), source.RoundMethod.Clone())
+        {
+        }
+
+        public void SetValues(bool isYenStop, YenStopLengthType yenStopLength, RoundMethodType yenStopMethod,
+            bool isSignificantDigits, int significantDigitsLength, RoundMethodType significantDigitsMethod, int roundLength, RoundMethodType roundMethod)
+        {
+            IsYenStop.Value = isYenStop;
+            YenStopLength.Value = yenStopLength;
+            YenStopMethod.Value = yenStopMethod;
+            IsSignificantDigits.Value = isSignificantDigits;
+            SignificantDigitsLength.Value = significantDigitsLength;
+            SignificantDigitsMethod.Value = significantDigitsMethod;
+            RoundLength.Value = roundLength;
+            RoundMethod.Value = roundMethod;
+        }
+
+        /// <summary>
+        /// Reads a round formula as ToString writes it: the first plain step is the rounding, a
+        /// left-hand step the significant digits, a plain step after those the yen stop.
+        /// "{0}" or a formula that is not "{2:...}" gives no rounding.
+        /// </summary>
+        public void SetValueByRoundFormulaString(string roundFormula)
+        {
+            var rule = new PriceRoundSettingEntity();
+            var text = (roundFormula ?? string.Empty).Trim();
+            if (text.StartsWith("{2:") && text.EndsWith("}"))
+            {
+                var steps = text.Substring(3, text.Length - 4).Split(',').Select(x => x.Trim('(', ')', ' ').Split(':')).ToArray();
+                foreach (var step in steps)
+                {
+                    if (step.Length != 2 || !int.TryParse(step[0], out var method) || !int.TryParse(step[1], out var length))
+                    {
+                        continue;
+                    }
+                    if (method > (int)RoundMethodType.RoundJIS)
+                    {
+                        rule.SetValues(rule.IsYenStop.Value, rule.YenStopLength.Value, rule.YenStopMethod.Value, true, length, (RoundMethodType)(method - 5), rule.RoundLength.Value, rule.RoundMethod.Value);
+                    }
+                    else if (rule.RoundMethod.Value == RoundMethodType.None && !rule.IsSignificantDigits.Value)
+                    {
+                        rule.RoundLength.Value = length;
+                        rule.RoundMethod.Value = (RoundMethodType)method;
+                    }
+                    else
+                    {
+                        rule.IsYenStop.Value = true;
+                        rule.YenStopLength.Value = (YenStopLengthType)(1 - length);
+                        rule.YenStopMethod.Value = (RoundMethodType)method;
+                    }
+                }
+            }
+            SetValues(rule.IsYenStop.Value, rule.YenStopLength.Value, rule.YenStopMethod.Value, rule.IsSignificantDigits.Value, rule.SignificantDigitsLength.Value,
+                rule.SignificantDigitsMethod.Value, rule.RoundLength.Value, rule.RoundMethod.Value);
+        }
+
         public PriceRoundSettingEntity Clone() => new PriceRoundSettingEntity(IsYenStop.Clone(), YenStopLength.Clone(), YenStopMethod.Clone(),
             IsSignificantDigits.Clone(), SignificantDigitsLength.Clone(), SignificantDigitsMethod.Clone(), RoundLength.Clone(), RoundMethod.Clone());
 

@@ -33,6 +33,7 @@ namespace Privizo.Core.Entities.Stack
     {
         public override StackTypeElement StackType { get; } = new StackTypeElement(Privizo.Types.StackType.Classification);
         public IsLowerClassificationElement IsLowerClassification { get; } = new IsLowerClassificationElement(false);
+        public IsOverallQuantityElement IsOverallQuantity { get; } = new IsOverallQuantityElement(false);
         public IPDFSource PDFSource { get; set; }
         public ClassificationStackRoundSettingEntity RoundSettings { get; private set; }
 
@@ -52,6 +53,7 @@ namespace Privizo.Core.Entities.Stack
         public ClassificationStackEntity(ClassificationStackEntity stack) : base(stack)
         {
             IsLowerClassification.Value = stack.IsLowerClassification.Value;
+            IsOverallQuantity.Value = stack.IsOverallQuantity.Value;
             PDFSource = stack.PDFSource;
             RoundSettings = stack.RoundSettings.Clone();
         }
@@ -69,6 +71,10 @@ namespace Privizo.Core.Entities.Stack
         public IsConditionLinkSourceElement IsConditionLinkSource { get; } = new IsConditionLinkSourceElement(false);
         public UpdateDateElement UpdateDate { get; } = new UpdateDateElement();
         public PriceTableLocationEntity Locations { get; set; }
+        /// <summary>Registered while the conditions below it were not all fixed.</summary>
+        public Element<bool> IsTemporary { get; } = new Element<bool>(false);
+        /// <summary>Some row below it has conditions.</summary>
+        public Element<bool> IsDescendantsHasConditions { get; } = new Element<bool>(false);
 
         protected PriceTableStackEntity() { }
 
@@ -86,6 +92,8 @@ namespace Privizo.Core.Entities.Stack
             {
                 ConditionLinkStackId = new StackIdElement(entity.ConditionLinkStackId.Value);
                 IsConditionLinkSource.Value = entity.IsConditionLinkSource.Value;
+                IsTemporary.Value = entity.IsTemporary.Value;
+                IsDescendantsHasConditions.Value = entity.IsDescendantsHasConditions.Value;
             }
         }
 
@@ -97,6 +105,16 @@ namespace Privizo.Core.Entities.Stack
         {
             ConditionLinkStackId = new StackIdElement(source.StackId.Value);
             source.IsConditionLinkSource.Value = true;
+        }
+
+        /// <summary>Makes this row the link source of its own group.</summary>
+        public void UpdateConditionLinkSource() => SetConditionLinkSource(this);
+
+        /// <summary>Takes this row out of any condition link, as a member and as a source.</summary>
+        public void ReleaseConditionLinkSetting()
+        {
+            ConditionLinkStackId = new StackIdElement(System.Guid.Empty);
+            IsConditionLinkSource.Value = false;
         }
     }
 
@@ -207,7 +225,6 @@ namespace Privizo.Core.Entities.Stack
         public ConstructionPackageCodeElement ConstructionPackageCode { get; } = new ConstructionPackageCodeElement();
         public IEnumerable<ConstructionPackageDetailsStackRoundSettingEntity> RoundSettings { get; private set; } = Enumerable.Empty<ConstructionPackageDetailsStackRoundSettingEntity>();
         public ConstructionPackageFormulaAddressEntity ConstructionPackageFormulaAddress { get; set; }
-        public Element<bool> IsTemporary { get; } = new Element<bool>(false);
 
         [JsonConstructor]
         private ConstructionPackageStackEntity()

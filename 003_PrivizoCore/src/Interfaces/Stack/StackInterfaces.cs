@@ -52,6 +52,12 @@ namespace Privizo.Core.Interfaces.Stack
         ObservableCollection<CorrectionEntity> Corrections { get; }
         IEnumerable<ExpenseKindAggregateEntity> ExpenseKindAggregates { get; set; }
         IsTargetElementDictionary IsSundryExpenseTargets { get; }
+        IsTargetElement IsSundryExpenseTarget1 { get; }
+        IsTargetElement IsSundryExpenseTarget2 { get; }
+        IsTargetElement IsSundryExpenseTarget3 { get; }
+        IsTargetElement IsSundryExpenseTarget4 { get; }
+        IsTargetElement IsSundryExpenseTarget5 { get; }
+        IsTargetElement IsSundryExpenseTarget6 { get; }
         IEnumerable<StackExpenseKindAggregateItemEntity> StackExpenseKindAggregateItems { get; set; }
         Element<short> ConstitutionSequence { get; }
         IsVisibleElement IsVisibleLatestUpdateIcon { get; }
@@ -77,7 +83,7 @@ namespace Privizo.Core.Interfaces.Stack
     {
         BasicUnitPriceCodeElement BasicUnitPriceCode { get; }
         UnitPriceTypeElement UnitPriceType { get; }
-        Privizo.Types.BasicUnitPriceType BasicUnitPriceType { get; }
+        Privizo.Types.BasicUnitPriceType BasicUnitPriceType { get; set; }
         AggregateCategoryCodeElement AggregateCategoryCode { get; }
         UnitPriceNullableElement InputUnitPrice { get; }
         UnitPriceElement BaseUnitPrice { get; }

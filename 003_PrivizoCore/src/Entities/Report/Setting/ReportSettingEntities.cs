@@ -49,6 +49,9 @@ namespace Privizo.Core.Entities.Report.Setting
         public bool IsNotProcessNotOutputSpecialChildren { get; set; }
         public bool IsOutputPDFSourcePriceTableCondition { get; set; }
         public bool IsOutputPriceTableCondition { get; set; }
+        public bool IsNotOutputTotalLine { get; set; }
+        public bool IsNotOutputSurveyQuantityLine { get; set; }
+        public bool IsSundryExpensesRatePercentView { get; set; }
         public ReportExpenseOutputType ExpenseOutputType { get; set; }
     }
 }
