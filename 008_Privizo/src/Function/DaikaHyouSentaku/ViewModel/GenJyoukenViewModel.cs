@@ -22,6 +22,13 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel
         public ReactiveProperty<CurrentConditionManager> RpContent { get; }
         public ReactiveProperty<IEnumerable<CurrentConditionListItemViewModel>> RpItems { get; }
 
+        public GenJyoukenViewModel()
+        {
+            RpContent = new ReactiveProperty<CurrentConditionManager>();
+            RpItems = new ReactiveProperty<IEnumerable<CurrentConditionListItemViewModel>>(Enumerable.Empty<CurrentConditionListItemViewModel>());
+            RpContent.PropertyChanged += OnContentPropertyChanged;
+        }
+
         private void DisposeItems()
         {
             foreach (var item in RpItems.Value)

@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Reactive.Linq;
 using System.Windows;
 using Prism.Mvvm;
 using Reactive.Bindings;
@@ -58,6 +59,22 @@ namespace Privizo.Function.StackSetting.ViewModel
         public ReactivePropertySlim<DataTable> RpCorrectionTable { get; }
 
         public ReactivePropertySlim<bool> RpEstimateAreaEnabled { get; }
+
+        public SiteClosingCorrectionSettingViewModel()
+        {
+            this.RpHasSiteClosingCorrectionData = new ReactivePropertySlim<bool>();
+            this.RpIsTarget = new ReactivePropertySlim<bool>();
+            this.RpSiteClosingSections = new ReactivePropertySlim<IEnumerable<SiteClosingSectionComboBoxItemViewModel>>(Enumerable.Empty<SiteClosingSectionComboBoxItemViewModel>());
+            this.RpSelectedSiteClosingSection = new ReactivePropertySlim<SiteClosingSectionComboBoxItemViewModel>();
+            // The section is shown when master data exists and can be changed while the correction is on.
+            this.RpSiteClosingSectionVisible = this.RpHasSiteClosingCorrectionData.ToReadOnlyReactivePropertySlim();
+            this.RpSiteClosingSectionEnabled = this.RpIsTarget.ToReadOnlyReactivePropertySlim();
+            this.RpAccomplishes = new ReactivePropertySlim<IEnumerable<SiteClosingCorrectionComboBoxItemViewModel>>(Enumerable.Empty<SiteClosingCorrectionComboBoxItemViewModel>());
+            this.RpSelectedAccomplish = new ReactivePropertySlim<SiteClosingCorrectionComboBoxItemViewModel>();
+            this.RpAccomplishesEnabled = this.RpIsTarget.CombineLatest(this.RpSelectedSiteClosingSection, (isTarget, section) => isTarget && section != null).ToReadOnlyReactivePropertySlim();
+            this.RpCorrectionTable = new ReactivePropertySlim<DataTable>();
+            this.RpEstimateAreaEnabled = new ReactivePropertySlim<bool>();
+        }
 
         /// <summary>
         /// Read on every access, so it always reflects the construction CoreContext holds at that

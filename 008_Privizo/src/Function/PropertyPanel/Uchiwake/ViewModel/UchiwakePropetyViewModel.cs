@@ -8,6 +8,7 @@
  * one undo step.
  */
 using Reactive.Bindings;
+using Reactive.Bindings.Extensions;
 using Privizo.Core;
 using Privizo.Core.Elements;
 using Privizo.Core.Entities.ClassificationSummary;
@@ -68,6 +69,30 @@ namespace Privizo.Function.PropertyPanel.Uchiwake.ViewModel
         /// handler detached, so only user changes reach RpIsSoukatuSuuryo_PropertyChanged.
         /// </summary>
         public ReactivePropertySlim<bool> RpIsSoukatuSuuryo { get; }
+
+        /// <summary>
+        /// コンストラクタ
+        /// </summary>
+        public UchiwakePropetyViewModel()
+        {
+            RpIsChangeLowerClassificationStack = new ReactivePropertySlim<bool>().AddTo(Disposable);
+            RpIsChangeClassificationStack = new ReactivePropertySlim<bool>().AddTo(Disposable);
+            RpIsVisibleLowerClassification = new ReactivePropertySlim<bool>().AddTo(Disposable);
+            RpIsVisibleClassification = new ReactivePropertySlim<bool>().AddTo(Disposable);
+            RpIsSoukatuSuuryo = new ReactivePropertySlim<bool>().AddTo(Disposable);
+
+            // Each switch can run only while the panel offers it.
+            RcChangeLowerClassificationStack = RpIsChangeLowerClassificationStack.ToReactiveCommand().AddTo(Disposable);
+            RcChangeLowerClassificationStack.Subscribe(_ => ChangeClassificationStackKind()).AddTo(Disposable);
+            RcChangeClassificationStack = RpIsChangeClassificationStack.ToReactiveCommand().AddTo(Disposable);
+            RcChangeClassificationStack.Subscribe(_ => ChangeClassificationStackKind()).AddTo(Disposable);
+
+            StackNodeVM = new Privizo.Pages.Stack.Common.ViewModels.ClassificationStackNodeViewModel(SelectedBaseStackNode, false);
+
+            InitializeRounding();
+
+            RoundSettingNotifier.Received += RoundSettingNotifier_Received;
+        }
 
         /// <summary>
         /// 全体数量が変更された時の処理
