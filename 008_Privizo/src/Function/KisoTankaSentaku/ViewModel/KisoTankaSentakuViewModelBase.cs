@@ -326,6 +326,63 @@ namespace Privizo.Function.KisoTankaSentaku.ViewModel
         /// Empties the list, selection, counts and paging flags before a new search fills them; the
         /// page index goes to 0.
         /// </summary>
+        /// <summary>
+        /// Builds the derived flags and messages, binds the commands to the abstract actions and
+        /// attaches the construction and undo-redo handlers, synchronised as after an undo.
+        /// </summary>
+        protected KisoTankaSentakuViewModelBase()
+        {
+            RegistedMaterialList = Enumerable.Empty<string>();
+            RpSearchManager.Value = new SearchManager();
+            RpIsSelectDaikaMaterial = RpMaterialTargetInfo.Select(x => !string.IsNullOrEmpty(x.ContractorId)).ToReadOnlyReactivePropertySlim().AddTo(Disposable);
+            RpIsVisibleRegistrationButton = RpIsSelectDaikaMaterial.Select(x => !x).ToReadOnlyReactivePropertySlim().AddTo(Disposable);
+            if (System.ComponentModel.DesignerProperties.GetIsInDesignMode(new DependencyObject())) return;
+
+            RpCanNotStackMessage = RpIsSelectDaikaMaterial
+                .CombineLatest(RpIsReportTabVisible, RpSelectedBasicUnitPrices, RpDisplayStack, RpSelectedStack, App.PrivizoMainWindowViewModel.RpStackEditMode, GetCanNotStackMessage)
+                .ToReadOnlyReactivePropertySlim().AddTo(Disposable);
+
+            RcDeleteCommand.Subscribe(_ => DeleteOriginalBasicUnitPrice()).AddTo(Disposable);
+            RcEntryCommnd.Subscribe(_ => Entry()).AddTo(Disposable);
+            RcSearch.Subscribe(_ => SearchKisoTanka()).AddTo(Disposable);
+            RcClearSearchWord.Subscribe(_ => ClearSearchWord()).AddTo(Disposable);
+            RcFilterView.Subscribe(_ => ShowFilterEditWindow()).AddTo(Disposable);
+            RcPreviousList.Subscribe(_ => MovePreviousList()).AddTo(Disposable);
+            RcNextList.Subscribe(_ => MoveNextList()).AddTo(Disposable);
+            RcAddDaikaMaterialButton.Subscribe(_ => AddDaikaMaterial()).AddTo(Disposable);
+            RpMaterialTargetInfo.Subscribe(ChangedMaterialTargetInfo).AddTo(Disposable);
+
+            RpDisplayBasicUnitPrices.PropertyChanged += RpDisplayBasicUnitPrices_PropertyChanged;
+            BasicUnitPriceRecentStackOrderer.RecentItemChanged += BasicUnitPriceRecentStackOrderer_RecentItemChanged;
+            UndoRedoNotifierSingleton.Instance.RemoveReferenceRaised += UndoRedo_RemoveReferenceRaised;
+            UndoRedoNotifierSingleton.Instance.RefreshRaised += UndoRedo_RefreshRaised;
+            UndoRedo_RefreshRaised(this, new AddUndoStackEventArgs(AddUndoStackReasonType.BasicUnitPriceAggregate));
+        }
+
+        /// <summary>
+        /// 入力単価の変更通知（基礎単価集計の入力項目）
+        /// </summary>
+        protected INotifyCollectionChanged NotifyInputItems => InputItems;
+
+        /// <summary>
+        /// Shows every displayed row at its own unit price, then paints the aggregate input prices
+        /// over the rows they apply to.
+        /// </summary>
+        protected void UpdateInputTanka()
+        {
+            foreach (var row in RpDisplayBasicUnitPrices.Value)
+            {
+                row.RpUnitPrice.Value = row.BaseUnitPrice;
+                row.RpIsInputUnitPrice.Value = false;
+                row.RpUnitPriceColor.Value = Brushes.Black;
+            }
+
+            foreach (var item in InputItems.ToArray())
+            {
+                ApplyInputTanka(item);
+            }
+        }
+
         protected void InitializePaging()
         {
             RpDisplayBasicUnitPrices.Value = Enumerable.Empty<BasicUnitPriceDataModel>();
