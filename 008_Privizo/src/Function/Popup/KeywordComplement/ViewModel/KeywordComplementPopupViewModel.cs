@@ -365,5 +365,22 @@ namespace Privizo.Function.Popup.KeywordComplement.ViewModel
         }
 
         #endregion dispose
+
+        /// <summary>
+        /// Shows the aggregate input price on each basic-unit-price row whose group has one.
+        /// </summary>
+        private void SetBasicUnitPriceAggregare()
+        {
+            var inputItems = App.RpConstructionManager.Value.BasicUnitPriceAggregateManager.BasicUnitPriceAggregateEntity.ObInputItems.Values;
+            foreach (var row in this.RpItemsList.Value.Where(x => x.RpKind.Value.IsBasicUnitPrice()))
+            {
+                var input = inputItems.FirstOrDefault(x => row.Source.IsBasicUnitPriceAggregateTarget(x.Key));
+                if (input != null)
+                {
+                    row.RpUnitPrice.Value = input.InputTanka;
+                    row.RpIsInputUnitPrice.Value = true;
+                }
+            }
+        }
     }
 }

@@ -635,6 +635,35 @@ namespace Privizo.Function.Popup.UnknownList.ViewModel
                 );
         }
 
+        /// <summary>
+        /// Shows the aggregate input price on each basic-unit-price row whose group has one; the
+        /// rows are rebuilt for every result, so rows without an input keep their own price.
+        /// </summary>
+        private void SetBasicUnitPriceAggregateCommon<T>(Func<IEnumerable<T>> getItems, Func<T, ItemGroupKey, bool> isTarget, Func<T, object> toRow)
+        {
+            var inputItems = App.RpConstructionManager.Value.BasicUnitPriceAggregateManager.BasicUnitPriceAggregateEntity.ObInputItems.Values;
+            foreach (var item in getItems().ToArray())
+            {
+                var input = inputItems.FirstOrDefault(x => isTarget(item, x.Key));
+                if (input == null)
+                {
+                    continue;
+                }
+
+                switch (toRow(item))
+                {
+                    case UnknownListRowViewModel row:
+                        row.RpUnitPrice.Value = input.InputTanka;
+                        row.RpIsInputUnitPrice.Value = true;
+                        break;
+                    case CrossSearchRowViewModel row:
+                        row.RpUnitPrice.Value = input.InputTanka;
+                        row.RpIsInputUnitPrice.Value = true;
+                        break;
+                }
+            }
+        }
+
         // 使用されていない登録基本単価の判断を行う処理
         private void SetIsUnusedRegistrationBasicUnitPriceParam()
         {
