@@ -75,6 +75,41 @@ namespace Privizo.Function.ConditionLink.ViewModel
 
         #endregion Fields
 
+        #region Constructor
+
+        /// <summary>
+        /// Builds the tree for the source price table; the link buttons run only while
+        /// UpdateEnableButton allows them, and the override link takes the owner window as its
+        /// command parameter.
+        /// </summary>
+        public ConditionLinkEditViewModel(PriceTableStackEntity sourcePriceTable)
+        {
+            this.RpSourceTreeItem = new ReactiveProperty<ConditionLinkTreeItemViewModel>();
+            this.RpLevel0TreeItems = new ReactiveProperty<IEnumerable<ConditionLinkTreeItemViewModel>>(Enumerable.Empty<ConditionLinkTreeItemViewModel>());
+            this.RpSelectedTreeItem = new ReactiveProperty<ConditionLinkTreeItemViewModel>();
+            this.RpLinkInfomation = new ReactiveProperty<string>(string.Empty);
+            this.RpIsMoveToSelectPriceTableEnabled = new ReactiveProperty<bool>();
+            this.RpIsLinkButtonEnabled = new ReactiveProperty<bool>();
+            this.RpIsOverrideLinkButtonEnabled = new ReactiveProperty<bool>();
+            this.RpIsEdited = new ReactiveProperty<bool>();
+            this.RpLinkButtonName = new ReactiveProperty<string>(SetLinkButtonName);
+            this.LinkTargetStackIdFirstValueList = new List<StackIdElement>();
+            this.LinkTargetStackIdList = new List<StackIdElement>();
+            this.LinkOffTargetStackIdList = new List<StackIdElement>();
+
+            this.RcMoveToSelectPriceTable = this.RpIsMoveToSelectPriceTableEnabled.ToReactiveCommand();
+            this.RcMoveToSelectPriceTable.Subscribe(_ => this.MoveToSelectPriceTableCommand());
+            this.RcSetLink = this.RpIsLinkButtonEnabled.ToReactiveCommand();
+            this.RcSetLink.Subscribe(_ => this.SetLinkCommand());
+            this.RcSetOverrideLink = this.RpIsOverrideLinkButtonEnabled.ToReactiveCommand();
+            this.RcSetOverrideLink.Subscribe(x => this.SetOverrideLinkCommand(x as Window));
+
+            this.RefreshTree(sourcePriceTable);
+            this.RpSelectedTreeItem.Subscribe(this.ChangedSelectedTreeItem);
+        }
+
+        #endregion Constructor
+
         #region Methods
 
         private void RefreshTree(PriceTableStackEntity sourcePriceTable)
