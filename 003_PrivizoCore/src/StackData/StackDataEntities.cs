@@ -18,7 +18,8 @@ namespace Privizo.Core.StackData
         string Name { get; }
     }
 
-    public interface IUnitPriceChangeCandidate
+    /// <summary>A candidate for a row when the unit price kinds change; it is found as a document's candidates are.</summary>
+    public interface IUnitPriceChangeCandidate : IPDFCandidate
     {
         string Code { get; }
     }

@@ -12,5 +12,8 @@ namespace Privizo.SQLite.DBEntities
         public string AdditionSymbol { get; set; }
         public string AdditionName { get; set; }
         public decimal AdditionRate { get; set; }
+
+        /// <summary>A copy of the row; every field is a value or a string, so the two stay apart.</summary>
+        public BasicUnitPriceAdditionRateDBEntity ShallowCopy() => (BasicUnitPriceAdditionRateDBEntity)MemberwiseClone();
     }
 }

@@ -12,5 +12,8 @@ namespace Privizo.SQLite.DBEntities
         public string CoefficientSymbol { get; set; }
         public string CoefficientName { get; set; }
         public decimal Coefficient { get; set; }
+
+        /// <summary>A copy of the row; every field is a value or a string, so the two stay apart.</summary>
+        public BasicUnitPriceCoefficientDBEntity ShallowCopy() => (BasicUnitPriceCoefficientDBEntity)MemberwiseClone();
     }
 }

@@ -23,5 +23,8 @@ namespace Privizo.SQLite.DBEntities
             this.DefaultInvalidSetting = defaultInvalidSetting;
             this.CharacteristicCorrectionFlg = characteristicCorrectionFlg;
         }
+
+        /// <summary>A copy of the row; every field is a value or a string, so the two stay apart.</summary>
+        public BasicUnitPriceToCorrectionDBEntity ShallowCopy() => (BasicUnitPriceToCorrectionDBEntity)MemberwiseClone();
     }
 }

@@ -582,6 +582,68 @@ namespace Privizo.Core.Entities.Stack
         }
 
         public UnknownStackEntity Clone() => new UnknownStackEntity(this);
+
+        /// <summary>The row as a heading of the open estimate, with its names, corrections, aggregates and document line.</summary>
+        public ClassificationStackEntity ToClassification()
+        {
+            var classification = new ClassificationStackEntity(CoreContext.Construction.RoundSetting.Classification, ExpenseKindAggregates.Clone().ToArray()) { PDFSource = PDFSource };
+            return CopyTextInto(classification);
+        }
+
+        /// <summary>The row as a special yardstick of the default kind, keeping its quantity, unit and prices.</summary>
+        public SpecialYardstickStackEntity ToSpecialYardstick()
+        {
+            var yardstick = new SpecialYardstickStackEntity(CoreContext.Construction.RoundSetting.GetYardstickRoundSetting(Privizo.Types.PriceTableType.Default), ExpenseKindAggregates.Clone().ToArray())
+            {
+                PDFSource = PDFSource,
+            };
+            return CopyAmountsInto(CopyTextInto(yardstick));
+        }
+
+        /// <summary>The row as a special basic unit price of the default aggregate category, whose base unit price is its unit price.</summary>
+        public SpecialBasicUnitPriceStackEntity ToSpecialBasicUnitPrice()
+        {
+            var basicUnitPrice = new SpecialBasicUnitPriceStackEntity(ExpenseKindAggregates.Clone().ToArray(), Privizo.Types.BasicUnitPriceType.BasicUnitPrice,
+                CoreContext.Construction.DynamicMasterData.BasicUnitPriceAggregateMasterData.DefaultBasicUnitPriceAggregateCategoryCode)
+            {
+                PDFSource = PDFSource,
+            };
+            CopyAmountsInto(CopyTextInto(basicUnitPrice));
+            basicUnitPrice.SourceBaseUnitPrice.Value = UnitPrice.Value;
+            basicUnitPrice.BaseUnitPrice.Value = UnitPrice.Value;
+            return basicUnitPrice;
+        }
+
+        /// <summary>A special row keeps the display code as its notation code, as a copy into one does.</summary>
+        private T CopyTextInto<T>(T target) where T : StackEntity
+        {
+            var isSpecial = !(target is ClassificationStackEntity);
+            target.DisplayCode.Value = isSpecial ? string.Empty : DisplayCode.Value;
+            target.DisplaySubCode.Value = DisplaySubCode.Value;
+            target.NotationCode.Value = isSpecial && string.IsNullOrEmpty(NotationCode.Value) ? DisplayCode.Value : NotationCode.Value;
+            target.Name.Value = Name.Value;
+            target.StandardName.Value = StandardName.Value;
+            target.Summary.Value = Summary.Value;
+            target.Remarks.Value = Remarks.Value;
+            target.Memo.Value = Memo.Value;
+            target.IsSundryExpenseTargets.CopyFrom(IsSundryExpenseTargets);
+            Privizo.Common.Utility.CollectionExtension.AddRange(target.Corrections, Corrections.Clone());
+            return target;
+        }
+
+        private T CopyAmountsInto<T>(T target) where T : StackEntity
+        {
+            target.Unit.Value = Unit.Value;
+            target.Quantity.Value = Quantity.Value;
+            target.SourceQuantity.Value = SourceQuantity.Value;
+            target.SourceGeneralUnitPrice.Value = SourceGeneralUnitPrice.Value;
+            target.GeneralUnitPrice.Value = GeneralUnitPrice.Value;
+            target.SourceUnitPrice.Value = SourceUnitPrice.Value;
+            target.UnitPrice.Value = UnitPrice.Value;
+            target.SourcePrice.Value = SourcePrice.Value;
+            target.Price.Value = Price.Value;
+            return target;
+        }
     }
 
     /// <summary>A row that adjusts the total of its parent by a fixed price.</summary>
