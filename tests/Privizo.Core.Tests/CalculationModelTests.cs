@@ -85,6 +85,10 @@ namespace Privizo.Core.Tests
                 new RoundLengthElement(0), new RoundMethodElement(RoundMethodType.RoundDown));
 
             Assert.Equal(124000m, new BasicUnitPriceRoundUnitPriceCalculationModel(123789.99m, setting.ToString()).UnitPriceResult.RoundedValue);
+            // A rule read back from its round formula (as a price table's rate rounding is) is the same rule.
+            var read = new PriceRoundSettingEntity();
+            read.SetValueByRoundFormulaString(setting.ToString());
+            Assert.Equal(setting.ToString(), read.ToString());
 
             var none = new PriceRoundSettingEntity(
                 new IsYenStopElement(false), new YenStopLengthElement(YenStopLengthType.None), new YenStopMethodElement(RoundMethodType.None),
