@@ -29,6 +29,7 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
+using Privizo.Common.Utility;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Windows;
