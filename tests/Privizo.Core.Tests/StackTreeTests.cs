@@ -66,5 +66,29 @@ namespace Privizo.Core.Tests
             UR.Redo();
             Assert.Equal(new[] { "B" }, Children());
         }
+
+        [Fact]
+        public void SearchFilterHitsEachStackOnceOnTheFirstChosenFieldHoldingTheTerm()
+        {
+            var manager = ConstructionFixture.Open(ConstructionFixture.NewConstruction());
+            var root = manager.Construction.StackNodes.RootStackId;
+            ClassificationStackEntity Heading(string name, string memo)
+            {
+                var heading = new ClassificationStackEntity(manager.Construction.RoundSetting.Classification, Enumerable.Empty<ExpenseKindAggregateEntity>());
+                heading.Name.Value = name;
+                heading.Memo.Value = memo;
+                manager.StackManager.Add(root, heading);
+                return heading;
+            }
+            var both = Heading("基礎工", "基礎の確認");
+            var memoOnly = Heading("土工", "基礎の後");
+            Heading("舗装工", null);
+
+            var filter = new StackEntityFilter { FilterItems = { StackEntityFilterItem.Name, StackEntityFilterItem.Memo } };
+            var hits = filter.Execute(manager.Construction.StackNodes, "基礎").Result.ToArray();
+
+            Assert.Equal(new object[] { both, memoOnly }, hits.Select(x => x.Stack).ToArray());
+            Assert.Equal(new[] { StackEntityFilterItem.Name, StackEntityFilterItem.Memo }, hits.Select(x => x.FilterItem).ToArray());
+        }
     }
 }
