@@ -27,6 +27,7 @@ namespace Privizo.Core.StackData
     public interface IKeywordComplementItem
     {
         KeywordComplementItemKindType Kind { get; }
+        string Code { get; }
         string DisplayCode { get; }
         string DisplaySubCode { get; }
         string Name { get; }

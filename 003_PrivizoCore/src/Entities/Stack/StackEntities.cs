@@ -70,6 +70,8 @@ namespace Privizo.Core.Entities.Stack
         public IsRootPriceTableElement IsRootPriceTable { get; } = new IsRootPriceTableElement(false);
         public IsConditionLinkSourceElement IsConditionLinkSource { get; } = new IsConditionLinkSourceElement(false);
         public UpdateDateElement UpdateDate { get; } = new UpdateDateElement();
+        /// <summary>The price table's statement year and month.</summary>
+        public UpdateDateElement StatementYearMonth { get; } = new UpdateDateElement();
         public PriceTableLocationEntity Locations { get; set; }
         /// <summary>Registered while the conditions below it were not all fixed.</summary>
         public Element<bool> IsTemporary { get; } = new Element<bool>(false);
@@ -93,6 +95,7 @@ namespace Privizo.Core.Entities.Stack
                 ConditionLinkStackId = new StackIdElement(entity.ConditionLinkStackId.Value);
                 IsConditionLinkSource.Value = entity.IsConditionLinkSource.Value;
                 IsTemporary.Value = entity.IsTemporary.Value;
+                StatementYearMonth.Value = entity.StatementYearMonth.Value;
                 IsDescendantsHasConditions.Value = entity.IsDescendantsHasConditions.Value;
             }
         }

@@ -90,6 +90,7 @@ namespace Privizo.Core.Interfaces.Stack
         UnitPriceElement SourceBaseUnitPrice { get; }
         Element<bool> IsMarketUnitPrice { get; }
         Element<bool> IsStandardUnitPrice { get; }
+        Element<bool> IsNotSiteClosingCorrectionTarget { get; }
         BasicUnitPriceStackRoundSettingEntity RoundSetting { get; }
     }
 
