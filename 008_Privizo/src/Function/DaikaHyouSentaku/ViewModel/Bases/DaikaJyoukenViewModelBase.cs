@@ -220,6 +220,32 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel.Bases
         public PriceTableConditionPopup PriceTableConditionPopup { get; private set; }
 
         /// <summary>
+        /// Creates the list of condition list boxes, binds the commands (next and back only while
+        /// the screen allows them) and hands the list boxes their callbacks. The derived view
+        /// models attach RpContent_PropertyChanged themselves.
+        /// </summary>
+        protected DaikaJyoukenViewModelBase()
+        {
+            this.RpItemsList.Value = new ObservableCollection<PriceTableConditionListBoxViewModel>();
+            this.SelectedConditionChangedAction = this.SelectedConditionChanged;
+            this.MoveToNextConditionByInputAction = this.MoveToNextConditionByInput;
+            this.ItemDoubleClickedAction = this.ItemDoubleClicked;
+
+            this.RcClear = new ReactiveCommand();
+            this.RcClear.Subscribe(_ => this.On_RcClear());
+            this.RcBreadCrumbs = new ReactiveCommand<StackIdElement>();
+            this.RcBreadCrumbs.Subscribe(x => this.On_GoTo(x));
+            this.RcPDFJyoukenButton = new ReactiveCommand();
+            this.RcPDFJyoukenButton.Subscribe(_ => this.On_PDFJyoukenButton());
+            this.RcNextView = this.RpIsEnabledNextButton.ToReactiveCommand();
+            this.RcNextView.Subscribe(_ => this.On_RcNextView());
+            this.RcGoBack = this.RpIsEnableGoBackButton.ToReactiveCommand();
+            this.RcGoBack.Subscribe(_ => this.On_RcGoBack());
+
+            this.RpSelectedLevel0Item.PropertyChanged += this.RpSelectLevel0Item_PropertyChanged;
+        }
+
+        /// <summary>
         /// 代価条件テストを実行する
         /// </summary>
         /// <param name="stackType">スタック種別</param>
@@ -305,7 +331,7 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel.Bases
 
             // The grid contents entity carries only the PDF conditions built above; every other
             // argument is null or zero. The construction's StackManager is passed along with it.
-            var model = new PriceTableConditionMatching(stack, new GridContentsCoreEntity(null, 0, 0, null, null, null, null, null, null, null, pdfConditions, null, null, null, null, null, null, null, null), App.RpConstructionManager.Value.StackManager, null);
+            var model = new PriceTableConditionMatching(stack, new GridContentsCoreEntity(null, 0, 0, null, null, null, null, null, null, null, pdfConditions, null, null, null, null, null, null, null, null, null), App.RpConstructionManager.Value.StackManager, null);
             // Matching runs against the parent price table of the screen, not against
             // RpCurrentNode.
             model.StartConditionMatching(conditionScreenEntity.ParentPriceTable);
