@@ -23,13 +23,14 @@ namespace Privizo.Tests
             TestFolder.Reset();
             var saved = JObject.Parse(PrivizoFile.Serialize(Estimate.Open().Construction));
             Assert.Equal(PrivizoFileMigration.CurrentFileVersion, (int)saved["FileVersion"]);
+            Assert.NotEmpty(saved.SelectTokens("$.StackNodes.$values[*]")); // where upgrade 9 looks
 
             // What a version 10 file lacks: the properties that upgrades 11, 12, 16 and 17 bring.
             saved["FileVersion"] = 10;
             saved["RoundSetting"]["Other"]["IsEnableMultiSundryExpenseRound"].Parent.Remove();
             saved["RoundSetting"]["MarketUnitPrice"].Parent.Remove();
             saved["RoundSetting"]["UnitPriceCorrection"].Parent.Remove();
-            var area = (JObject)saved["Expense"]["ExpenseTargetAreas"].First(x => x.Type == JTokenType.Object);
+            var area = (JObject)saved["Expense"]["ExpenseTargetAreas"]["$values"].First(x => x.Type == JTokenType.Object);
             area.Property("StackExpenseKindAggregateItems").Replace(new JProperty("StackAggregateItems", area["StackExpenseKindAggregateItems"]));
             File.WriteAllText(Path("old.privizo"), saved.ToString());
 

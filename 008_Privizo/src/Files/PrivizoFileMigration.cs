@@ -173,7 +173,7 @@ namespace Privizo.Files
                     var seE = JsonConvert.DeserializeObject<System.Collections.Generic.IEnumerable<StackExpenseKindAggregateItemEntity>>(ete["StackAggregateItems"].ToString());
                     var jsonSetting = JsonSettings.CreateDefault();
                     jsonSetting.PreserveReferencesHandling = PreserveReferencesHandling.None;
-                    var jobj2 = JToken.Parse(JsonConvert.SerializeObject(seE, jsonSetting));
+                    var jobj2 = JObject.Parse(JsonConvert.SerializeObject(seE, jsonSetting));
                     ete["StackExpenseKindAggregateItems"] = jobj2;
                 }
             }

@@ -60,17 +60,17 @@ namespace Privizo.Model.DocumentRegistration
         private static YardstickStackEntity CreateYardstickStack(PriceTableHeaderEntity priceTable, StackManager stackManager, Core.Entities.Location.PriceTableLocationEntity location)
         {
             // The rounding setting is looked up by the header's PriceTableType, so two yardstick
-            // headers of different table types may round differently. The header's Physical* year,
+            // headers of different table types may round differently. The header's year,
             // month, revision and category codes go into the Yardstick-prefixed fields.
             // PriceTableCode becomes YardstickCode. IsRootPriceTable is set to true because this
             // item is the top of its price table.
             return new YardstickStackEntity(stackManager.Construction.RoundSetting.GetYardstickRoundSetting(priceTable.PriceTableType), Types.StackType.Yardstick, location)
             {
-                YardstickYear = { Value = priceTable.PhysicalYear },
-                YardstickMonth = { Value = priceTable.PhysicalMonth },
-                YardstickRevision = { Value = priceTable.PhysicalRevision },
-                YardstickOrdererCategoryCode = { Value = priceTable.PhysicalOrdererCategoryCode },
-                YardstickStandardCategoryCode = { Value = priceTable.PhysicalStandardCategoryCode },
+                YardstickYear = { Value = priceTable.Year },
+                YardstickMonth = { Value = priceTable.Month },
+                YardstickRevision = { Value = priceTable.Revision },
+                YardstickOrdererCategoryCode = { Value = priceTable.OrdererCategoryCode },
+                YardstickStandardCategoryCode = { Value = priceTable.StandardCategoryCode },
                 YardstickCode = { Value = priceTable.PriceTableCode },
                 DisplayCode = { Value = priceTable.DisplayCode },
                 DisplaySubCode = { Value = priceTable.DisplaySubCode },
@@ -87,16 +87,16 @@ namespace Privizo.Model.DocumentRegistration
 
         private static MachineOperationStackEntity CreateMachineOperationStack(PriceTableHeaderEntity priceTable, StackManager stackManager, Core.Entities.Location.PriceTableLocationEntity location)
         {
-            // This mirrors the yardstick mapping, with the Physical* fields going to
+            // This mirrors the yardstick mapping, with the header's year, month, revision and codes going to
             // MachineOperation-prefixed fields. Rounding comes from the machine-operation setting
             // for the header's PriceTableType.
             return new MachineOperationStackEntity(stackManager.Construction.RoundSetting.GetMachineOperationRoundSetting(priceTable.PriceTableType), Types.StackType.MachineOperation, location)
             {
-                MachineOperationYear = { Value = priceTable.PhysicalYear },
-                MachineOperationMonth = { Value = priceTable.PhysicalMonth },
-                MachineOperationRevision = { Value = priceTable.PhysicalRevision },
-                MachineOperationOrdererCategoryCode = { Value = priceTable.PhysicalOrdererCategoryCode },
-                MachineOperationStandardCategoryCode = { Value = priceTable.PhysicalStandardCategoryCode },
+                MachineOperationYear = { Value = priceTable.Year },
+                MachineOperationMonth = { Value = priceTable.Month },
+                MachineOperationRevision = { Value = priceTable.Revision },
+                MachineOperationOrdererCategoryCode = { Value = priceTable.OrdererCategoryCode },
+                MachineOperationStandardCategoryCode = { Value = priceTable.StandardCategoryCode },
                 MachineOperationCode = { Value = priceTable.PriceTableCode },
                 DisplayCode = { Value = priceTable.DisplayCode },
                 DisplaySubCode = { Value = priceTable.DisplaySubCode },
@@ -119,11 +119,11 @@ namespace Privizo.Model.DocumentRegistration
             // fields or to the shared display, name, unit and remark fields.
             return new ConstructionPackageStackEntity(stackManager.Construction.RoundSetting.ConstructionPackages, Types.StackType.ConstructionPackage, location)
             {
-                ConstructionPackageYear = { Value = priceTable.PhysicalYear },
-                ConstructionPackageMonth = { Value = priceTable.PhysicalMonth },
-                ConstructionPackageRevision = { Value = priceTable.PhysicalRevision },
-                ConstructionPackageOrdererCategoryCode = { Value = priceTable.PhysicalOrdererCategoryCode },
-                ConstructionPackageStandardCategoryCode = { Value = priceTable.PhysicalStandardCategoryCode },
+                ConstructionPackageYear = { Value = priceTable.Year },
+                ConstructionPackageMonth = { Value = priceTable.Month },
+                ConstructionPackageRevision = { Value = priceTable.Revision },
+                ConstructionPackageOrdererCategoryCode = { Value = priceTable.OrdererCategoryCode },
+                ConstructionPackageStandardCategoryCode = { Value = priceTable.StandardCategoryCode },
                 ConstructionPackageCode = { Value = priceTable.PriceTableCode },
                 DisplayCode = { Value = priceTable.DisplayCode },
                 DisplaySubCode = { Value = priceTable.DisplaySubCode },

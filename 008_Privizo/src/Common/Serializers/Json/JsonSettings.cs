@@ -1,6 +1,7 @@
 /*
  * The JSON settings of the estimate and backup files: every object names its type (type names
- * bound to their assembly, e.g. "Privizo.Core.Entities.ConditionEntity, Privizo.Core"), shared
+ * bound to their assembly, e.g. "Privizo.Core.Entities.ConditionEntity, Privizo.Core") and every
+ * collection is written as {"$type", "$values"}, the form the file upgrades search; shared
  * objects are written once and referenced ($id/$ref), and the reader also writes properties with a
  * non-public setter, behind which the entities keep their state.
  */
@@ -16,7 +17,7 @@ namespace Privizo.Common.Serializers.Json
 
         public static JsonSerializerSettings CreateDefault() => new JsonSerializerSettings
         {
-            TypeNameHandling = TypeNameHandling.Objects,
+            TypeNameHandling = TypeNameHandling.All,
             TypeNameAssemblyFormatHandling = TypeNameAssemblyFormatHandling.Simple,
             PreserveReferencesHandling = PreserveReferencesHandling.Objects,
             ReferenceLoopHandling = ReferenceLoopHandling.Serialize,

@@ -57,7 +57,7 @@ namespace Privizo.Pages.Stack.Common.ViewModels
                         locations.Take(locations.IndexOf(item) + 1).Select(x => x.Node.Value),
                         basicUnitPriceLocation.TargetNode.Value);
 
-                    this.Paths.Add(new LocationPathViewModel(item.Name.Value, path));
+                    this.Paths.Add(new LocationPathViewModel(item.LocationName.Value, path));
                 }
             }
             else if (baseLocation is PriceTableLocationEntity priceTableLocation)
@@ -110,7 +110,7 @@ namespace Privizo.Pages.Stack.Common.ViewModels
                         locations.Take(locations.IndexOf(item) + 1).Select(x => x.Node.Value),
                         priceTableLocation.TargetNode.Value);
 
-                    this.Paths.Add(new LocationPathViewModel(item.Name.Value, path));
+                    this.Paths.Add(new LocationPathViewModel(item.LocationName.Value, path));
                 }
             }
         }
