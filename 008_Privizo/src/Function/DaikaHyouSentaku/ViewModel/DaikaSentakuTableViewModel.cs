@@ -204,6 +204,63 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel
         /// </summary>
         public ReactiveProperty<int> RpSelectedBreadcrumbId { get; }
 
+        #region コンストラクタ
+
+        /// <summary>
+        /// Lists the estimate's price-table standards, selects the one the estimate uses (or the
+        /// first), binds the commands and follows the selections held by the price-table selection
+        /// view model.
+        /// </summary>
+        public DaikaSentakuTableViewModel(DaikaSentakuViewModel daikaSentakuVM)
+        {
+            DaikaSentakuVM = daikaSentakuVM;
+            RpIsFilterYardstick = new ReactivePropertySlim<bool>(true);
+            RpIsFilterMachineOperation = new ReactivePropertySlim<bool>(true);
+            RpIsFilterConstruction = new ReactivePropertySlim<bool>(true);
+            RcFilterView = new ReactiveCommand();
+            FilterSetting = new FilterSelectViewModel();
+            RpIsEnableGoNextButton = new ReactivePropertySlim<bool>();
+            RcNextView = RpIsEnableGoNextButton.ToReactiveCommand();
+            RcNextView.Subscribe(_ => On_RcNextView());
+            RcTemporaryRegistration = new ReactiveCommand();
+            RcDeleteCommand = RpIsEnableDelete.ToReactiveCommand();
+            RcDeleteCommand.Subscribe(_ => On_RcDeleteButton());
+            RpIsBusy = new ReactivePropertySlim<bool>();
+            RpIsListEmpty = new ReactivePropertySlim<bool>();
+            RcSetPageInformation = new ReactiveCommand<PriceTablePagingInformation>();
+            RpSearchWord = new ReactivePropertySlim<string>(string.Empty);
+            RcSearch = new ReactiveCommand();
+            RcSearch.Subscribe(_ => Search());
+            RcClearSearchWord = new ReactiveCommand();
+            RcClearSearchWord.Subscribe(_ => ClearSearchWord());
+            RpBreadcrumbs = new ReactiveProperty<BreadcrumbsItem[]>(new BreadcrumbsItem[0]);
+            RpSelectedBreadcrumbId = new ReactiveProperty<int>(-1);
+            if (System.ComponentModel.DesignerProperties.GetIsInDesignMode(new DependencyObject())) return;
+
+            var unitPriceKind = CoreContext.Construction.UnitPriceKind;
+            RpPriceTableStandardYears.AddRange(unitPriceKind.PriceTableStandards.Select(x =>
+                new YearMonthRevisionListItemViewModel(x.PriceTableStandardYear.Value, x.PriceTableStandardMonth.Value, x.PriceTableStandardRevision.Value)));
+            var selected = unitPriceKind.SelectedPriceTableStandard;
+            DaikaSentakuVM.RpSelectedPriceTableStandardYear.Value = RpPriceTableStandardYears.FirstOrDefault(x => selected != null &&
+                x.Year == selected.PriceTableStandardYear.Value && x.Month == selected.PriceTableStandardMonth.Value && x.Revision == selected.PriceTableStandardRevision.Value)
+                ?? RpPriceTableStandardYears.FirstOrDefault();
+            if (DaikaSentakuVM.RpSelectedPriceTableStandardYear.Value != null)
+            {
+                SetSelectedPriceTableStandard();
+                SetPriceTableOrdererCategories();
+            }
+
+            RpSelectedBreadcrumbId.PropertyChanged += RpSelectedBreadcrumbId_PropertyChanged;
+            DaikaSentakuVM.RpSelectedPriceTableStandardYear.PropertyChanged += RpSelectedPriceTableKindYear_PropertyChanged;
+            DaikaSentakuVM.RpSelectedPriceTableOrdererCategory.PropertyChanged += RpSelectedPriceTableOrdererCategory_PropertyChanged;
+            DaikaSentakuVM.RpSelectedPriceTableStandardCategory.PropertyChanged += RpSelectedPriceTableStandardCategory_PropertyChanged;
+            DaikaSentakuVM.RpSearchSelectedPriceTables.PropertyChanged += RpSearchSelectedPriceTables_PropertyChanged;
+            DaikaSentakuVM.RpListSelectedPriceTables.Pairwise().Subscribe(RpSelectedPriceTables_PropertyChanged);
+            PriceTableRecentStackOrderer.RecentItemChanged += PriceTableRecentStackOrderer_RecentItemChanged;
+        }
+
+        #endregion コンストラクタ
+
         /// <summary>
         /// Choosing another breadcrumb reruns the search in the new scope, or leaves search mode
         /// when the word is blank.
@@ -1309,7 +1366,7 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel
                 // Each selected table is deleted by its PriceTableCode, one record at a time.
                 foreach (var priceTable in DaikaSentakuVM.RpViewListSelectedPriceTables.Value)
                 {
-                    OriginalPriceTableDBManager.DeleteRecord(priceTable.PriceTableCode);
+                    OriginalPriceTableDBManager.DeleteRecord(new[] { priceTable.PriceTableCode });
                 }
 
                 // Run once after all deletions so the accessor reflects them, then the whole panel
