@@ -228,6 +228,75 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel
         #region Initialize
 
         /// <summary>
+        /// Creates the selection state over a new PriceTableSelectionManager of the open estimate,
+        /// binds the commands (the registrations only while they are enabled; the temporary
+        /// registration, previous and next list are subscribed by the view) and attaches the
+        /// notifiers, synchronised with the displayed and selected stacks.
+        /// </summary>
+        public DaikaSentakuViewModel()
+        {
+            this.RpIsBusy = new ReactivePropertySlim<bool>();
+            this.RpIsDaikaJyoukenSaisettei = new ReactiveProperty<bool>();
+            this.RpIsDaikaJyoukenSaisetteiButton = new ReactiveProperty<bool>();
+            this.RcDaikaJyoukenSaisetteiButton = this.RpIsDaikaJyoukenSaisetteiButton.ToReactiveCommand();
+            this.RcDaikaJyoukenSaisetteiButton.Subscribe(_ => this.OnDaikaJyoukenSaisetteiButton());
+            this.RpIsVisibleRegistrations = this.RpIsDaikaJyoukenSaisettei.Select(x => !x).ToReadOnlyReactivePropertySlim();
+            this.RpSelectedPriceTableStandardYear = new ReactivePropertySlim<YearMonthRevisionListItemViewModel>();
+            this.RpSelectedPriceTableOrdererCategory = new ReactivePropertySlim<PriceTableOrdererCategoryListItemViewModel>();
+            this.RpSelectedPriceTableStandardCategory = new ReactivePropertySlim<PriceTableStandardCategoryListItemViewModel>();
+            this.RpIsShowSearchView = new ReactiveProperty<bool>();
+            this.RpViewListSelectedPriceTables = new ReactiveProperty<IEnumerable<PriceTableListItemViewModel>>();
+            this.RpListSelectedPriceTables = new ReactiveProperty<IEnumerable<PriceTableListItemViewModel>>();
+            this.RpSearchSelectedPriceTables = new ReactiveProperty<IEnumerable<PriceTableListItemViewModel>>();
+            this.RpSelectionFixedPriceTable = new ReactiveProperty<PriceTablePriceTableSelectionEntity>();
+            this.RpPriceTableCount = new ReactiveProperty<int>();
+            this.RpIsResultCountVisible = new ReactiveProperty<bool>(true);
+            this.RpPDFStackViewModel = new ReactiveProperty<StackNodeViewModel>();
+            this.RpIsFooterVisible = new ReactiveProperty<bool>(true);
+            this.RpIsEnabledTemporaryRegistrationButton = new ReactiveProperty<bool>();
+            this.RcTemporaryRegistrationButton = this.RpIsEnabledTemporaryRegistrationButton.ToReactiveCommand();
+            this.RpIsEnabledRegistrationButton = new ReactiveProperty<bool>();
+            this.RcRegistrationButton = this.RpIsEnabledRegistrationButton.ToReactiveCommand();
+            this.RcRegistrationButton.Subscribe(_ => this.OnRegistrationButton());
+            this.RpPriceTableCountFrom = new ReactiveProperty<int>();
+            this.RpPriceTableCountTo = new ReactiveProperty<int>();
+            this.RpCurrentPageIndex = new ReactiveProperty<int>();
+            this.RpHasPreviousList = new ReactiveProperty<bool>();
+            this.RpHasNextList = new ReactiveProperty<bool>();
+            this.RcPreviousList = this.RpHasPreviousList.ToReactiveCommand();
+            this.RcNextList = this.RpHasNextList.ToReactiveCommand();
+            this.RpDisplayStack = new ReactivePropertySlim<IBaseStack>();
+            this.RpSelectedStack = new ReactivePropertySlim<IBaseStack>();
+            this.RoundSettingNotifier = new RoundSettingNotifier();
+            this.SiteClosingCorrectionSettingNotifier = new SiteClosingCorrectionSettingNotifier();
+            if (System.ComponentModel.DesignerProperties.GetIsInDesignMode(new System.Windows.DependencyObject())) return;
+
+            this.RpCanNotStackMessage = this.RpIsReportTabVisible
+                .CombineLatest(App.PrivizoMainWindowViewModel.RpStackEditMode, this.RpViewListSelectedPriceTables, this.RpDisplayStack, this.RpSelectedStack, this.GetCanNotRegisterMessage)
+                .ToReadOnlyReactivePropertySlim();
+            this.RpIsVisibleRegistrationButton = this.RpCanNotStackMessage.Select(string.IsNullOrEmpty).ToReadOnlyReactivePropertySlim();
+
+            this.PriceTableSelectionManager = new PriceTableSelectionManager(CoreContext.StackManager);
+            this.PriceTableSelectionManager.TemporaryHasError.PropertyChanged += this.PriceTableTemporaryHasError_PropertyChanged;
+
+            this.RpViewListSelectedPriceTables.PropertyChanged += this.RpViewListSelectedPriceTables_PropertyChanged;
+            this.RpListSelectedPriceTables.PropertyChanged += this.RpListSelectedPriceTables_PropertyChanged;
+            this.RpSearchSelectedPriceTables.PropertyChanged += this.RpSearchSelectedPriceTables_PropertyChanged;
+
+            BasicUnitPriceAggregateNotifierSingleton.Instance.Edited += this.BasicUnitPriceAggregate_Edited;
+            BasicUnitPriceAggregateNotifierSingleton.Instance.AllRemoved += this.BasicUnitPriceAggregate_AllRemoved;
+            UndoRedoNotifierSingleton.Instance.RemoveReferenceRaised += this.UndoRedo_RemoveReferenceRaised;
+            UndoRedoNotifierSingleton.Instance.RefreshRaised += this.UndoRedo_RefreshRaised;
+            this.RoundSettingNotifier.Received += this.RoundSettingNotifier_Received;
+            this.SiteClosingCorrectionSettingNotifier.Received += this.SiteClosingCorrectionSettingNotifier_Received;
+
+            CoreContext.Construction.RpDisplayStackId.PropertyChanged += this.RpCoreContextDisplayStackId_PropertyChanged;
+            CoreContext.Construction.RpSelectedStackId.PropertyChanged += this.RpCoreContextSelectedStackId_PropertyChanged;
+            this.RpCoreContextDisplayStackId_PropertyChanged(this, null);
+            this.RpCoreContextSelectedStackId_PropertyChanged(this, null);
+        }
+
+        /// <summary>
         /// Outside condition-reset mode, a new visible selection drops the fixed table, releasing
         /// its `HasError` handler, and recomputes the buttons. In reset mode the table from
         /// `StartJyoukenSaisettei` is kept.
