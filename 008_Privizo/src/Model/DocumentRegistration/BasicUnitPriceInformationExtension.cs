@@ -1,6 +1,6 @@
 /*
  * Turns a unit-price information record into a stack entry, compares it with aggregate keys, and
- * builds its category. ToBasicUnitPriceStack takes the first source that applies: a registered
+ * builds its category. CreateStack takes the first source that applies: a registered
  * price, then an original price, then an item group already entered in the stack manager's input
  * tables, and finally the price database. Only the last two receive the upper construction-package
  * detail. GetCategory uses the same year, month, revision and category fields as the database
@@ -21,7 +21,7 @@ namespace Privizo.Model.DocumentRegistration
 {
     public static class BasicUnitPriceInformationExtension
     {
-        public static IStack ToBasicUnitPriceStack(this BasicUnitPriceInformationEntity info, StackManager stackManager, IConstructionPackageDetailStack upperIConstructionPackageDetailStack)
+        public static IStack CreateStack(this BasicUnitPriceInformationEntity info, StackManager stackManager, IConstructionPackageDetailStack upperIConstructionPackageDetailStack)
         {
             if (info.IsRegistrated)
             {

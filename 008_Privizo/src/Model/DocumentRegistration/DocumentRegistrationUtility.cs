@@ -35,6 +35,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using Privizo.Common.Utility;
 
 namespace Privizo.Model.DocumentRegistration
 {

@@ -162,7 +162,7 @@ namespace Privizo.Model.OriginalPriceTables
             {
                 var hierarchyDbEntity = new OriginalPriceTableHierarchyDBEntity()
                 {
-                    StandardCategoryCode = GetStandardCategoryCode((PriceTableElementType)entity.ElementType),
+                    StandardCategoryCode = GetStandardCategoryCode((PriceTableElementType)short.Parse(entity.ElementType)),
                     Node = 0,
                     ParentNode = 0,
                     ElementType = entity.ElementType,
@@ -403,7 +403,7 @@ namespace Privizo.Model.OriginalPriceTables
                 // A missing source, as a special stack without Source can have, stores price table
                 // type 0.
                 ret.PriceTableType = yardstick != null ? (short)yardstick.PriceTableType.Value : (short)0;
-                ret.ElementType = (short)(isSpecial ? PriceTableElementType.SpecialYardstick : PriceTableElementType.OriginalYardstick);
+                ret.ElementType = ((short)(isSpecial ? PriceTableElementType.SpecialYardstick : PriceTableElementType.OriginalYardstick)).ToString();
                 ret.UnitPriceRoundFormula = yardstickDbEntity?.UnitPriceRoundFormula ?? "{1}";
                 ret.Remarks = yardstickDbEntity?.Remarks ?? string.Empty;
 
@@ -415,7 +415,7 @@ namespace Privizo.Model.OriginalPriceTables
                 var machineOperationDbEntity = !isSpecial && (machineOperation != null) ? machineOperation.GetMachineOperationDBEntity() : null;
 
                 ret.PriceTableType = machineOperation != null ? (short)machineOperation.PriceTableType.Value : (short)0;
-                ret.ElementType = (short)(isSpecial ? PriceTableElementType.SpecialMachineOperation : PriceTableElementType.OriginalMachineOperation);
+                ret.ElementType = ((short)(isSpecial ? PriceTableElementType.SpecialMachineOperation : PriceTableElementType.OriginalMachineOperation)).ToString();
                 ret.UnitPriceRoundFormula = machineOperationDbEntity?.UnitPriceRoundFormula ?? "{1}";
                 ret.Remarks = machineOperationDbEntity?.Remarks ?? string.Empty;
 
@@ -429,7 +429,7 @@ namespace Privizo.Model.OriginalPriceTables
                 // Construction package tables always store price table type 0, whatever the source
                 // holds.
                 ret.PriceTableType = 0;
-                ret.ElementType = (short)(isSpecial ? PriceTableElementType.SpecialConstructionPackage : PriceTableElementType.OriginalConstructionPackage);
+                ret.ElementType = ((short)(isSpecial ? PriceTableElementType.SpecialConstructionPackage : PriceTableElementType.OriginalConstructionPackage)).ToString();
                 ret.UnitPriceRoundFormula = constructionPackageDbEntity?.UnitPriceRoundFormula ?? "{1}";
                 ret.Remarks = constructionPackageDbEntity?.Remarks ?? string.Empty;
 
@@ -482,11 +482,11 @@ namespace Privizo.Model.OriginalPriceTables
             var address = new OriginalConstructionPackageFormulaAddressDBEntity()
             {
                 PriceTableCode = newPriceTableCode,
-                ConstructionPackageYear = constructionPackageFormulaAddress.ConstructionPackageYear.Value,
-                ConstructionPackageMonth = constructionPackageFormulaAddress.ConstructionPackageMonth.Value,
-                ConstructionPackageRevision = constructionPackageFormulaAddress.ConstructionPackageRevision.Value,
-                ConstructionPackageOrdererCategoryCode = constructionPackageFormulaAddress.ConstructionPackageOrdererCategoryCode.Value,
-                ConstructionPackageStandardCategoryCode = constructionPackageFormulaAddress.ConstructionPackageStandardCategoryCode.Value, 
+                ConstructionPackageYear = constructionPackageFormulaAddress.ConstructionPackageYear,
+                ConstructionPackageMonth = constructionPackageFormulaAddress.ConstructionPackageMonth,
+                ConstructionPackageRevision = constructionPackageFormulaAddress.ConstructionPackageRevision,
+                ConstructionPackageOrdererCategoryCode = constructionPackageFormulaAddress.ConstructionPackageOrdererCategoryCode,
+                ConstructionPackageStandardCategoryCode = constructionPackageFormulaAddress.ConstructionPackageStandardCategoryCode,
             };
 
             return new[] { address };
@@ -548,7 +548,7 @@ namespace Privizo.Model.OriginalPriceTables
             // The header and detail pairs are materialized into an array before the loop, so the
             // formula set is enumerated only once.
             foreach (var (type, parameter) in (from header in formulaSet.FormulaHeaders
-                                               from detail in header.Formulas
+                                               from detail in formulaSet.GetFormulaDetails((ConstructionPackageFormulaType)header.FormulaType)
                                                select (header.FormulaType, detail)).ToArray())
             {
                 var formula = new OriginalConstructionPackageFormulaDBEntity()
@@ -724,11 +724,11 @@ namespace Privizo.Model.OriginalPriceTables
                     var ret = new OriginalConstructionPackageContitutionRateTableDBEntity
                     {
                         PriceTableCode = parentEntity.PriceTableCode,
-                        StandardUnitPrice = entity.StandardUnitPrice.ToDecimal(),
+                        StandardUnitPrice = entity.StandardUnitPrice.ToDecimal().ToString(),
                         Remarks = entity.Remarks.Value,
 
-                        AdjustmentNumerator = 1,
-                        AdjustmentDenominator = 1,
+                        AdjustmentNumerator = "1",
+                        AdjustmentDenominator = "1",
 
                         DisplayOrder = tableDisplayOrder++,
                     };
@@ -756,8 +756,8 @@ namespace Privizo.Model.OriginalPriceTables
                         EstimateAreaUnitPriceRoundFormula = string.Empty,
                         RepresentativeMachineLaborMaterialStandardName = string.Empty,
 
-                        AdjustmentNumerator = 1,
-                        AdjustmentDenominator = 1,
+                        AdjustmentNumerator = "1",
+                        AdjustmentDenominator = "1",
 
                         DisplayOrder = (long)entity.ConstructionPackageDetailType.Value,
                     };
@@ -778,6 +778,7 @@ namespace Privizo.Model.OriginalPriceTables
                     // price.
                     var (refName, refCode, refUnitPrice, refDisplayCode, refNotationCode) = descendant switch
                     {
+                        SpecialBasicUnitPriceStackEntity special => (special.Name.Value, parentEntity.PriceTableCode, special.UnitPrice.Value, special.DisplayCode.Value, special.NotationCode.Value),
                         IBasicUnitPriceStack basicUnitPrice => basicUnitPrice.UnitPriceType.Value switch
                         {
                             UnitPriceType.EstimatedUnitPrice => (basicUnitPrice.Name.Value, basicUnitPrice.BasicUnitPriceCode.Value, basicUnitPrice.UnitPrice.Value, basicUnitPrice.DisplayCode.Value, string.Empty),
@@ -786,7 +787,6 @@ namespace Privizo.Model.OriginalPriceTables
                         YardstickStackEntity yardstick => (yardstick.Name.Value, yardstick.YardstickCode.Value, string.Empty, yardstick.DisplayCode.Value, string.Empty),
                         MachineOperationStackEntity operation => (operation.Name.Value, operation.MachineOperationCode.Value, string.Empty, operation.DisplayCode.Value, string.Empty),
                         ConstructionPackageStackEntity constructionPackage => (constructionPackage.Name.Value, constructionPackage.ConstructionPackageCode.Value, string.Empty, constructionPackage.DisplayCode.Value, string.Empty),
-                        SpecialBasicUnitPriceStackEntity special => (special.Name.Value, parentEntity.PriceTableCode, special.UnitPrice.Value, special.DisplayCode.Value, special.NotationCode.Value),
                         SpecialYardstickStackEntity special => (special.Name.Value, parentEntity.PriceTableCode, string.Empty, special.DisplayCode.Value, special.NotationCode.Value),
                         SpecialMachineOperationStackEntity special => (special.Name.Value, parentEntity.PriceTableCode, string.Empty, special.DisplayCode.Value, special.NotationCode.Value),
                         SpecialConstructionPackageStackEntity special => (special.Name.Value, parentEntity.PriceTableCode, string.Empty, special.DisplayCode.Value, special.NotationCode.Value),
@@ -828,8 +828,8 @@ namespace Privizo.Model.OriginalPriceTables
                         EstimateAreaUnitPriceRoundFormula = string.IsNullOrEmpty(refUnitPrice) ? string.Empty : "{0}",
                         RepresentativeMachineLaborMaterialStandardName = refName ?? string.Empty,
 
-                        AdjustmentNumerator = 1,
-                        AdjustmentDenominator = 1,
+                        AdjustmentNumerator = "1",
+                        AdjustmentDenominator = "1",
 
                         DisplayOrder = (long)entity.ConstructionPackageDetailType.Value,
                     };

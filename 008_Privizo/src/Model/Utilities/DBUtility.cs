@@ -118,7 +118,7 @@ namespace Privizo.Model.Utilities
         /// </summary>
         /// <param name="yardstick"></param>
         /// <returns></returns>
-        public static YardstickDBEntity GetYardstickDBEntity(IYardstickStack yardstick)
+        public static YardstickDBEntity GetYardstickDBEntity(this IYardstickStack yardstick)
         {
             // Original yardstick stacks are resolved from the user-defined table by code alone.
             // Every other stack type is treated as standard and needs all five catalogue keys plus
@@ -224,7 +224,7 @@ namespace Privizo.Model.Utilities
         /// </summary>
         /// <param name="machineOperation"></param>
         /// <returns></returns>
-        public static MachineOperationDBEntity GetMachineOperationDBEntity(IMachineOperationStack machineOperation)
+        public static MachineOperationDBEntity GetMachineOperationDBEntity(this IMachineOperationStack machineOperation)
         {
             // Same split as for yardsticks: OriginalMachineOperation reads the user-defined table
             // by code, and any other type queries the standard database with the stack's five
@@ -324,7 +324,7 @@ namespace Privizo.Model.Utilities
         /// </summary>
         /// <param name="constructionPackage"></param>
         /// <returns></returns>
-        public static ConstructionPackageDBEntity GetConstructionPackageDBEntity(IConstructionPackageStack constructionPackage)
+        public static ConstructionPackageDBEntity GetConstructionPackageDBEntity(this IConstructionPackageStack constructionPackage)
         {
             // Same split for construction packages: OriginalConstructionPackage goes to the
             // user-defined table, and every other type goes to the standard database.

@@ -48,6 +48,7 @@ using Privizo.ViewModel.Common;
 using Privizo.WebAPI.Entities.Licenses;
 using Privizo.WebAPI.Entities.Versions;
 using Privizo.WebClient;
+using Privizo.Common.Utility;
 
 
 namespace Privizo.Pages.Start.ViewModel

@@ -29,6 +29,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using Privizo.SQLite.DBLibraries;
 using Privizo.Model.Utilities;
+using Privizo.Common.Utility;
 
 namespace Privizo.Pages.Start.ViewModel
 {

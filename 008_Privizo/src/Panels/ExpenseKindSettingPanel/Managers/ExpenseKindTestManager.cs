@@ -25,6 +25,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Privizo.Common.Utility;
 
 namespace Privizo.Panels.ExpenseKindSettingPanel.Managers
 {

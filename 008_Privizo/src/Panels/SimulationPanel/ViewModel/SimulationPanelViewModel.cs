@@ -33,6 +33,7 @@ using Privizo.Panels.ExpenseKindSettingPanel.ViewModel;
 using Privizo.Panels.ExpenseKindSettingPanel.Types;
 using Privizo.Types;
 using NLog;
+using Privizo.Common.Utility;
 
 namespace Privizo.Panels.SimulationPanel.ViewModel
 {

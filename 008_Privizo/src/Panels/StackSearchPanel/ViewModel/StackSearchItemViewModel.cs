@@ -137,6 +137,46 @@ namespace Privizo.Panels.StackSearchPanel.ViewModel
         #endregion
 
         /// <summary>
+        /// One hit: the stack's codes and names as they are now (a code change refreshes the screen
+        /// code), its icon from its stack type, its severity kept in step with its status list, and
+        /// the path of its ancestors, matchItemName naming the field that matched.
+        /// </summary>
+        public StackSearchItemViewModel(IBaseStack stack, string matchItemName)
+        {
+            Disposable = new CompositeDisposable();
+            SourceStack = stack;
+            StackId = stack.StackId.Value;
+            MatchItemName = matchItemName;
+            var item = stack as IStack;
+
+            RpErrorType = new ReactivePropertySlim<EnumStatusType>(EnumStatusType.Normal).AddTo(Disposable);
+            RpStackIconType = new ReactivePropertySlim<StackIconType>(
+                stack is ClassificationStackEntity classification
+                    ? (classification.IsLowerClassification.Value ? StackIconType.LowerClassification
+                        : CoreContext.Construction.StackNodes.GetParentStack(stack) is RootStackEntity ? StackIconType.Classification0 : StackIconType.Classification)
+                    : Enum.TryParse(stack.StackType.Value.ToString(), out StackIconType icon) ? icon : StackIconType.SystemUnitPrice).AddTo(Disposable);
+            RpPriceTableTypeText = new ReactivePropertySlim<string>(
+                stack is YardstickStackEntity yardstick && yardstick.PriceTableType.Value != PriceTableType.NONE ? yardstick.PriceTableType.Value.GetDisplayName()
+                : stack is MachineOperationStackEntity machineOperation && machineOperation.PriceTableType.Value != PriceTableType.NONE ? machineOperation.PriceTableType.Value.GetDisplayName()
+                : string.Empty).AddTo(Disposable);
+            RpIsEstimationSuggestion = new ReactivePropertySlim<bool>(false).ToReadOnlyReactivePropertySlim().AddTo(Disposable);
+            RpDisplayCode = new ReactivePropertySlim<string>(item?.DisplayCode.Value ?? string.Empty).AddTo(Disposable);
+            RpDisplaySubCode = new ReactivePropertySlim<string>(item?.DisplaySubCode.Value ?? string.Empty).AddTo(Disposable);
+            RpNotationCode = new ReactivePropertySlim<string>(item?.NotationCode.Value ?? string.Empty).AddTo(Disposable);
+            RpName = new ReactivePropertySlim<string>(item?.Name.Value ?? string.Empty).AddTo(Disposable);
+            RpStandardName = new ReactivePropertySlim<string>(item?.StandardName.Value ?? string.Empty).AddTo(Disposable);
+            RpIsVisibleLatestUpdateIcon = new ReactivePropertySlim<bool>(item?.IsVisibleLatestUpdateIcon.Value ?? false).AddTo(Disposable);
+            RpIsVisibleConditionLinkIcon = new ReactivePropertySlim<bool>(item?.IsVisibleConditionLinkIcon.Value ?? false).AddTo(Disposable);
+            RpHasUnknownCandidate = new ReactivePropertySlim<bool>((stack as UnknownStackEntity)?.CandidateStacks?.Any() ?? false).AddTo(Disposable);
+            Breadcrumb = BreadcrumbViewModel.Create(stack.StackId).AddTo(Disposable);
+
+            RpDisplayCode.Subscribe(OnDisplayCodeChanged).AddTo(Disposable);
+            RpDisplaySubCode.Subscribe(OnDisplaySubCodeChanged).AddTo(Disposable);
+            Stack.Status.CollectionChanged += Status_CollectionChanged;
+            UpdateErrorType();
+        }
+
+        /// <summary>
         /// Any add, remove or reset in the status list recomputes the severity from scratch rather
         /// than from the change arguments.
         /// </summary>

@@ -20,8 +20,10 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reactive.Disposables;
+using System.Reactive.Linq;
 using System.Threading.Tasks;
 using System.Windows;
+using Privizo.Common.Utility;
 
 namespace Privizo.Panels.StackSearchPanel.ViewModel
 {
@@ -120,6 +122,44 @@ namespace Privizo.Panels.StackSearchPanel.ViewModel
         public Reactive.Bindings.ReactivePropertySlim<bool> RpIsListEmpty { get; }
 
         #endregion
+
+        #region ActiveDockWin
+
+        /// <summary>
+        /// The docking window the main window is to bring forward (MainWindowViewModel follows it).
+        /// </summary>
+        public ReactivePropertySlim<ActiproSoftware.Windows.Controls.Docking.DockingWindow> ActiveDockWin { get; } = new ReactivePropertySlim<ActiproSoftware.Windows.Controls.Docking.DockingWindow>();
+
+        #endregion
+
+        /// <summary>
+        /// An empty list with every field of StackEntityFilterItem offered and checked; changing a
+        /// check box or the select-all box searches again, the memo-only switch lists the memos.
+        /// </summary>
+        public StackSearchPanelViewModel()
+        {
+            RpSearchWord = new ReactivePropertySlim<string>();
+            Results = new ObservableCollection<StackSearchItemViewModel>();
+            RpSelectedResult = new ReactivePropertySlim<StackSearchItemViewModel>();
+            FilterItems = Enum.GetValues(typeof(StackEntityFilterItem)).Cast<StackEntityFilterItem>().Select(x => new FilterItemViewModel(x)).ToList();
+            RpIsFilterItemAllSelected = new ReactivePropertySlim<bool>(true);
+            RpOnlyMemoDescription = new ReactivePropertySlim<bool>(false);
+            RpIsBusy = new ReactivePropertySlim<bool>(false);
+            RpIsListEmpty = new ReactivePropertySlim<bool>(true);
+
+            RcSearch = new AsyncReactiveCommand().WithSubscribe(Search);
+            RcNavigate = new ReactiveCommand<bool>().WithSubscribe(OnDoubleClicked);
+            RcNavigatePrevious = new ReactiveCommand().WithSubscribe(NavigatePrevious);
+            RcNavigateNext = new ReactiveCommand().WithSubscribe(NavigateNext);
+            RcClearSearchWord = new ReactiveCommand().WithSubscribe(Clear);
+
+            foreach (var item in FilterItems)
+            {
+                item.RpIsSelected.Skip(1).Subscribe(OnFilterItemIsSelectedChanged);
+            }
+            RpIsFilterItemAllSelected.Skip(1).Subscribe(OnIsFilterItemAllSelectedChanged);
+            RpOnlyMemoDescription.Skip(1).Subscribe(OnOnlyMemoDescriptionChanged);
+        }
 
         /// <summary>
         /// Old results go before the blank-term check, so a blank term leaves an empty list flagged

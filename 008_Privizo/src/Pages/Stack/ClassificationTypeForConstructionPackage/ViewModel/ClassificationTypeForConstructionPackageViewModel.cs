@@ -41,6 +41,7 @@ using Privizo.Model.Notifiers.Singletons;
 using Privizo.Pages.Stack.Common;
 using Privizo.Pages.Stack.Common.ViewModels;
 using Privizo.Types;
+using Privizo.Common.Utility;
 
 namespace Privizo.Pages.Stack.ClassificationTypeForConstructionPackage.ViewModel
 {

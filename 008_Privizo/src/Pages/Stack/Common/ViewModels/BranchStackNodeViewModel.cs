@@ -21,6 +21,7 @@ using Privizo.Views.Main.ViewModels;
 using Reactive.Bindings;
 using System.Linq;
 using Privizo.Core.Elements;
+using Privizo.Common.Utility;
 
 namespace Privizo.Pages.Stack.Common.ViewModels
 {

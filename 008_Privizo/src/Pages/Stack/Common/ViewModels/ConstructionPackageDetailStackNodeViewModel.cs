@@ -32,6 +32,7 @@ using System.Reactive.Linq;
 using System.Windows;
 using System.Windows.Media;
 using MessageBox = System.Windows.MessageBox;
+using Privizo.Common.Utility;
 
 namespace Privizo.Pages.Stack.Common.ViewModels
 {

@@ -17,6 +17,7 @@ using Privizo.Pages.ReportStack.Common;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using Privizo.Common.Utility;
 
 namespace Privizo.Pages.Stack.Common.ViewModels
 {
