@@ -175,6 +175,45 @@ namespace Privizo.Function.Popup.KeywordComplement.ViewModel
 
         #endregion RcOpenNotationCodeDialog
 
+        #region constructor
+
+        /// <summary>
+        /// When the view hands in the line being edited, the candidate source and the filter
+        /// toggles are made for it; every change of its display code or of a toggle searches again.
+        /// More rows can be loaded while fewer than the total are shown and nothing is loading.
+        /// </summary>
+        public KeywordComplementPopupViewModel()
+        {
+            RpIsListEmpty = new ReactivePropertySlim<bool>();
+            CancellationTokenSource = new CancellationTokenSource();
+            RpContent = new ReactivePropertySlim<BaseStackNodeViewModel>();
+            RpItemsList = new ReactivePropertySlim<IEnumerable<KeywordComplementRowViewModel>>(Enumerable.Empty<KeywordComplementRowViewModel>());
+            RpSelectedItem = new ReactivePropertySlim<KeywordComplementRowViewModel>();
+            RpDoubleClickedItem = new ReactivePropertySlim<KeywordComplementRowViewModel>();
+            RpToggleStatus = new ReactivePropertySlim<StackFilterToggleViewModel>();
+            RpIsDataCreating = new ReactivePropertySlim<bool>();
+            RpTotalItemsCount = new ReactivePropertySlim<int>();
+            RpTakeItemsCount = new ReactivePropertySlim<int>();
+            RpStatusString = new ReactivePropertySlim<string>(string.Empty);
+            RpSearchMoreIsEnabled = RpTakeItemsCount.CombineLatest(RpTotalItemsCount, RpIsDataCreating, (take, total, isCreating) => !isCreating && take < total).ToReadOnlyReactivePropertySlim();
+            RcSearchMore = RpSearchMoreIsEnabled.ToAsyncReactiveCommand();
+            RcSearchMore.Subscribe(_ => SearchMore());
+            RcOpenNotationCodeDialog = new ReactiveCommand();
+            RcOpenNotationCodeDialog.Subscribe(_ => OpenNotationCodeDialog());
+
+            RpContent.Where(x => x != null).Subscribe(content =>
+            {
+                DataBase?.Dispose();
+                DataBase = new KeywordComplementItemSelector(CoreContext.Construction, App.PrivizoMainWindowViewModel.KeywordComplementRecentStackOrderer);
+                RpToggleStatus.Value = new StackFilterToggleViewModel(content);
+                RpToggleStatus.Value.PropertyChanged += ToggleStatus_PropertyChanged;
+            });
+            RpDisplayCode = RpContent.Select(x => x?.RpDisplayCode ?? Observable.Return<string>(null)).Switch().ToReadOnlyReactivePropertySlim();
+            RpDisplayCode.PropertyChanged += RpDisplayCode_PropertyChanged;
+        }
+
+        #endregion constructor
+
         #region delegate
 
         /// <summary>
