@@ -201,6 +201,54 @@ namespace Privizo.Function.Popup.UnknownList.ViewModel
         public StackIdElement CurrentNodeStackId { get; set; }
 
         /// <summary>
+        /// Starts in candidate mode; the line handed in through RpContent fills the candidates and
+        /// the search word, replacement is possible while a row of the shown list is selected, and
+        /// more search results load while fewer than the total are shown and no search runs.
+        /// </summary>
+        public UnknownListViewModel()
+        {
+            RpConvertToClassificationIsEnabled = new ReactivePropertySlim<bool>();
+            RpConvertToSpecialYardstickIsEnabled = new ReactivePropertySlim<bool>();
+            RpConvertToSpecialBasicUnitPriceIsEnabled = new ReactivePropertySlim<bool>();
+            RpIsCandidateMode = new ReactivePropertySlim<bool>(true);
+            RpContent = new ReactivePropertySlim<BaseStackNodeViewModel>();
+            RpTargetUnknownStack = new ReactivePropertySlim<UnknownStackEntity>();
+            RpReplaceSource = new ReactivePropertySlim<IUnknownListRowViewModel>();
+            RpIsExecuteStackReplace = new ReactivePropertySlim<bool>();
+            RpToggleStatus = new ReactivePropertySlim<StackFilterToggleViewModel>(new StackFilterToggleViewModel(null));
+            RpStatusString = new ReactivePropertySlim<string>(string.Empty);
+            RpIsPossibleReplace = new ReactivePropertySlim<bool>();
+            RcChangeMode = new AsyncReactiveCommand().AddTo(Disposable);
+            RcChangeMode.Subscribe(_ => ChangeMode());
+            RpModeText = RpIsCandidateMode.Select(x => x ? GoToSearchMode : BackToCandidateMode).ToReadOnlyReactivePropertySlim().AddTo(Disposable);
+            RpItemsList = new ReactivePropertySlim<IEnumerable<UnknownListRowViewModel>>(Enumerable.Empty<UnknownListRowViewModel>());
+            RpSelectedItem = new ReactivePropertySlim<UnknownListRowViewModel>();
+            RpItemsCount = new ReactivePropertySlim<int>();
+            RpIsListEmpty = new ReactivePropertySlim<bool>();
+            RpSearchWord = new ReactivePropertySlim<string>(string.Empty);
+            RpSearchItemsList = new ReactivePropertySlim<IEnumerable<CrossSearchRowViewModel>>(Enumerable.Empty<CrossSearchRowViewModel>());
+            RpSearchSelectedItem = new ReactivePropertySlim<CrossSearchRowViewModel>();
+            RpIsSearching = new ReactivePropertySlim<bool>();
+            RpSearchTotalItemsCount = new ReactivePropertySlim<int>();
+            RpSearchTakeItemsCount = new ReactivePropertySlim<int>();
+            RpIsEnabledMore = RpSearchTakeItemsCount.CombineLatest(RpSearchTotalItemsCount, RpIsSearching, (take, total, isSearching) => !isSearching && take < total).ToReadOnlyReactivePropertySlim().AddTo(Disposable);
+            RcSearch = new AsyncReactiveCommand().AddTo(Disposable);
+            RcSearch.Subscribe(_ => Search());
+            RcMore = RpIsEnabledMore.ToReactiveCommand().AddTo(Disposable);
+            RcMore.Subscribe(_ => More());
+            RcClearSearchWord = new ReactiveCommand().AddTo(Disposable);
+            RcClearSearchWord.Subscribe(_ => ClearSearchWord());
+            FocusSearchWordTextBoxRequest = new InteractionRequest<Confirmation>();
+            SearchItemScrollIntoViewRequest = new InteractionRequest<Confirmation>();
+            CancellationTokenSource = new CancellationTokenSource();
+
+            RpContent.PropertyChanged += RpContent_PropertyChanged;
+            RpIsCandidateMode.PropertyChanged += SetBtnReplacementIsEnabled;
+            RpSelectedItem.PropertyChanged += SetBtnReplacementIsEnabled;
+            RpSearchSelectedItem.PropertyChanged += SetBtnReplacementIsEnabled;
+        }
+
+        /// <summary>
         /// In ModalWindow the search word becomes the grid entity name; otherwise it becomes RpName
         /// for the two node types, and any other node type keeps the previous word.
         /// </summary>
