@@ -90,6 +90,25 @@ namespace Privizo.Tests
             Assert.NotEqual(0L, TestFolder.Scalar(priceTables, "SELECT COUNT(*) FROM M_OriginalConstructionPackageFormulas WHERE ConstructionPackageYear = '2020' AND ConstructionPackageStandardCategoryCode = 'S1'"));
         }
 
+        /// <summary>
+        /// As the initialize screen creates them on a fresh folder; without the downloaded
+        /// aggregate master, the own prices get the one placeholder category.
+        /// </summary>
+        [SQLiteFact]
+        public void TheUserFilesAreCreatedOnAFreshFolderOnce()
+        {
+            TestFolder.Reset();
+
+            Assert.True(Model.OriginalBasicUnitPrice.OriginalBasicUnitPriceDBManager.CreateNewDBFile());
+            Assert.True(Model.RecentUsedReport.RecentUsedReportDBManager.CreateNewDBFile());
+            Assert.False(Model.OriginalBasicUnitPrice.OriginalBasicUnitPriceDBManager.CreateNewDBFile());
+            Assert.False(Model.RecentUsedReport.RecentUsedReportDBManager.CreateNewDBFile());
+
+            Assert.Equal("KDSLAGGDUMMY|オリジナル", TestFolder.Scalar(User("OriginalBasicUnitPrice.sqlite3"), "SELECT group_concat(CategoryCode || '|' || CategoryName) FROM M_OriginalBasicUnitPriceHierarchies"));
+            Assert.Equal(0, Model.OriginalBasicUnitPrice.OriginalBasicUnitPriceDBManager.GetNewDisplayOrder());
+            Assert.True(File.Exists(User("RecentUsedReport.sqlite3")));
+        }
+
         [SQLiteFact]
         public void AMissingUserFileStopsTheStartWithAnInitializeException()
         {
