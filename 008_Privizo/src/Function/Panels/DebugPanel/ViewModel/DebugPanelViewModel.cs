@@ -33,6 +33,7 @@ using Privizo.Types;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reactive.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 
@@ -189,6 +190,106 @@ namespace Privizo.Function.Panels.DebugPanel.ViewModel
         /// </summary>
         public ReactiveCommand RcExpenseKindTestStopOrRestartCommand { get; }
         public ReactiveCommand RcExpenseKindTestCancelCommand { get; }
+
+        /// <summary>
+        /// Lists the estimate's price-table standards and expense-kind editions, chains each
+        /// selection to the next list, binds the commands and follows the undo history and the
+        /// events of the two test managers.
+        /// </summary>
+        public DebugPanelViewModel()
+        {
+            this.RpConsoleValues = new ReactiveProperty<string>(string.Empty);
+            this.RpTotalMemory = new ReactiveProperty<long>(GC.GetTotalMemory(false));
+            this.RpIsSendErroMessageToSlack = new ReactiveProperty<bool>();
+            this.RpIsPriceTableOutputWarning = new ReactiveProperty<bool>(PriceTableTestManager.IsOutputWarning);
+            this.RpPriceTableDefaultInputValue = new ReactiveProperty<double>();
+            this.RpPriceTableTestStartIndex = new ReactiveProperty<int>();
+            this.RpPriceTableTestEndIndex = new ReactiveProperty<int>();
+            this.RpPriceTableTestStartIndexMax = new ReactiveProperty<int>();
+            this.RpPriceTableTestFinishedDataCount = new ReactiveProperty<int>();
+            this.RpPriceTableTestDataCount = new ReactiveProperty<int>();
+            this.RpPriceTableTestStopOrRestartContent = new ReactiveProperty<string>(TestStopContent);
+            this.RpPriceTableTestDataName = new ReactiveProperty<string>(string.Empty);
+            this.RpPriceTableTestConditionName = new ReactiveProperty<string>(string.Empty);
+            this.RpExpenseKindTestStopOrRestartContent = new ReactiveProperty<string>(TestStopContent);
+            this.RpExpenseKindWaitTask = new ReactiveProperty<bool>();
+            this.RpExpenseKindTestFinishedDataCount = new ReactiveProperty<int>();
+            this.RpExpenseKindTestDataName = new ReactiveProperty<string>(string.Empty);
+            this.RpIsTestPriceTable = new ReactiveProperty<bool>();
+            this.RpIsTestExpenseKind = new ReactiveProperty<bool>();
+            this.RpPriceTableYearItem = new ReactiveProperty<IEnumerable<YearMonthRevisionListItemViewModel>>(Enumerable.Empty<YearMonthRevisionListItemViewModel>());
+            this.RpSelectedPriceTableYear = new ReactiveProperty<YearMonthRevisionListItemViewModel>();
+            this.RpPriceTableOrderCategoryItem = new ReactiveProperty<IEnumerable<PriceTableOrdererCategoryListItemViewModel>>(Enumerable.Empty<PriceTableOrdererCategoryListItemViewModel>());
+            this.RpSelectedPriceTableOrderCategory = new ReactiveProperty<PriceTableOrdererCategoryListItemViewModel>();
+            this.RpPriceTableStandardCategoryItem = new ReactiveProperty<IEnumerable<PriceTableStandardCategoryListItemViewModel>>(Enumerable.Empty<PriceTableStandardCategoryListItemViewModel>());
+            this.RpSelectedPriceTableStandardCategory = new ReactiveProperty<PriceTableStandardCategoryListItemViewModel>();
+            this.RpExpenseKindYearItem = new ReactiveProperty<IEnumerable<YearMonthRevisionListItemViewModel>>(Enumerable.Empty<YearMonthRevisionListItemViewModel>());
+            this.RpSelectedExpenseKindYear = new ReactiveProperty<YearMonthRevisionListItemViewModel>();
+            this.RpExpenseKindCategoryItem = new ReactiveProperty<IEnumerable<ExpenseKindHierarchyCategoryNodeViewModel>>(Enumerable.Empty<ExpenseKindHierarchyCategoryNodeViewModel>());
+            this.RpSelectedExpenseKindCategory = new ReactiveProperty<ExpenseKindHierarchyCategoryNodeViewModel>();
+            this.RpExpenseKindItem = new ReactiveProperty<IEnumerable<ExpenseKindGridRowViewModel>>(Enumerable.Empty<ExpenseKindGridRowViewModel>());
+            this.RpSelectedExpenseKind = new ReactiveProperty<ExpenseKindGridRowViewModel>();
+            this.RpExpenseSkipItems = new ReactiveProperty<IEnumerable<ExpenseSkipListItemViewModel>>(Enumerable.Empty<ExpenseSkipListItemViewModel>());
+
+            this.RcConsolCopyCommand = new ReactiveCommand();
+            this.RcConsolCopyCommand.Subscribe(_ => this.ConsolCopy());
+            this.RcConsolClearCommand = new ReactiveCommand();
+            this.RcConsolClearCommand.Subscribe(_ => this.RpConsoleValues.Value = string.Empty);
+            this.RcGCCollectCommand = new ReactiveCommand();
+            this.RcGCCollectCommand.Subscribe(_ => { this.GCCollect(); this.RpTotalMemory.Value = GC.GetTotalMemory(false); });
+            this.RcChangeRepeatedlyDocumentCommand = new ReactiveCommand();
+            this.RcChangeRepeatedlyDocumentCommand.Subscribe(_ => this.ChangeRepeatedlyDocument());
+            this.RcClearUndoRedoManagerCommand = new ReactiveCommand();
+            this.RcClearUndoRedoManagerCommand.Subscribe(_ => this.ClearUndoRedoManager());
+            this.RcPriceTableTestCommand = this.RpIsTestPriceTable.Select(x => !x).ToReactiveCommand();
+            this.RcPriceTableTestCommand.Subscribe(_ => this.ExcutePriceTableTest());
+            this.RcPriceTableTestStopOrRestartCommand = this.RpIsTestPriceTable.ToReactiveCommand();
+            this.RcPriceTableTestStopOrRestartCommand.Subscribe(_ => this.StopOrRestartPriceTableTest());
+            this.RcPriceTableTestCancelCommand = this.RpIsTestPriceTable.ToReactiveCommand();
+            this.RcPriceTableTestCancelCommand.Subscribe(_ => this.CancelPriceTableTest());
+            this.RcExpenseKindTestCommand = this.RpIsTestExpenseKind.Select(x => !x).ToReactiveCommand();
+            this.RcExpenseKindTestCommand.Subscribe(_ => this.ExcuteExpenseKindTest());
+            this.RcExpenseKindTestStopOrRestartCommand = this.RpIsTestExpenseKind.ToReactiveCommand();
+            this.RcExpenseKindTestStopOrRestartCommand.Subscribe(_ => this.StopOrRestartExpenseKindTest());
+            this.RcExpenseKindTestCancelCommand = this.RpIsTestExpenseKind.ToReactiveCommand();
+            this.RcExpenseKindTestCancelCommand.Subscribe(_ => this.CancelExpenseKindTest());
+
+            this.RpIsPriceTableOutputWarning.Subscribe(this.ChangedPriceTableOutputWarning);
+            this.RpSelectedPriceTableYear.Subscribe(this.ChangedSelectedPriceTableYear);
+            this.RpSelectedPriceTableOrderCategory.Subscribe(this.ChangedSelectedPriceTableOrderCategory);
+            this.RpSelectedPriceTableStandardCategory.Subscribe(this.ChangedSelectedPriceTableStandardCategory);
+            this.RpPriceTableTestStartIndex.Subscribe(this.ChangedPriceTableTestStartIndex);
+            this.RpPriceTableTestEndIndex.Subscribe(this.ChangedPriceTableTestEndIndex);
+            this.RpSelectedExpenseKindYear.Subscribe(this.ChangedSelectedExpenseKindYear);
+            this.RpSelectedExpenseKindCategory.Subscribe(this.ChangedSelectedExpenseKindCategory);
+            // The conditions that can be skipped follow the chosen expense kind; they can be changed while no test runs.
+            this.RpSelectedExpenseKind.Subscribe(x => this.RpExpenseSkipItems.Value = x == null
+                ? Enumerable.Empty<ExpenseSkipListItemViewModel>()
+                : ExpenseKindTestManager.CreateRootConditionsWithRecomendChild(
+                    CoreContext.Construction.UnitPriceKind.ExpenseKinds.First(y => y.ExpenseKindYear.Value == this.RpSelectedExpenseKindYear.Value.Year
+                        && y.ExpenseKindMonth.Value == this.RpSelectedExpenseKindYear.Value.Month
+                        && y.ExpenseKindRevision.Value == this.RpSelectedExpenseKindYear.Value.Revision),
+                    x, this.RpIsTestExpenseKind.Select(y => !y).ToReactiveProperty()));
+
+            UndoRedo.UndoRedoStateChanged += this.UndoRedo_UndoRedoStateChanged;
+            PriceTableTestManager.ChangedTestDataName += this.PriceTableTestManager_ChangedTestDataName;
+            PriceTableTestManager.ChangedConditionName += this.PriceTableTestManager_ChangedConditionName;
+            PriceTableTestManager.ProgressDataTest += this.PriceTableTestManager_ProgressDataTest;
+            PriceTableTestManager.FinishedDataTest += this.PriceTableTestManager_FinishedDataTest;
+            PriceTableTestManager.OccurredError += this.ReceiveConsoleMessage;
+            ExpenseKindTestManager.ChangedTestDataName += this.ExpenseKinTestManager_ChangedTestDataName;
+            ExpenseKindTestManager.FinishedDataTest += this.ExpenseKindTestManager_FinishedDataTest;
+            ExpenseKindTestManager.OccurredError += this.ReceiveConsoleMessage;
+
+            if (CoreContext.Construction == null) return;
+            var unitPriceKind = CoreContext.Construction.UnitPriceKind;
+            this.RpPriceTableYearItem.Value = unitPriceKind.PriceTableStandards
+                .Select(x => new YearMonthRevisionListItemViewModel(x.PriceTableStandardYear.Value, x.PriceTableStandardMonth.Value, x.PriceTableStandardRevision.Value)).ToArray();
+            this.RpSelectedPriceTableYear.Value = this.RpPriceTableYearItem.Value.FirstOrDefault();
+            this.RpExpenseKindYearItem.Value = unitPriceKind.ExpenseKinds
+                .Select(x => new YearMonthRevisionListItemViewModel(x.ExpenseKindYear.Value, x.ExpenseKindMonth.Value, x.ExpenseKindRevision.Value)).ToArray();
+            this.RpSelectedExpenseKindYear.Value = this.RpExpenseKindYearItem.Value.FirstOrDefault();
+        }
 
         /// <summary>
         /// Builds a new string on every call, so a long log makes each later append slower.
