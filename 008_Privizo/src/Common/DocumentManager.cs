@@ -731,7 +731,7 @@ namespace Privizo.Common
             var resetHandler = previous == ClassificationView || previous == ConstructionPackageView;
             if (resetHandler)
             {
-                App.RpConstructionManager.Value.CopyManager.CutAcution = null;
+                App.RpConstructionManager.Value.CopyManager.CutAction = null;
                 App.RpConstructionManager.Value.CopyManager.CopyAction = null;
                 App.RpConstructionManager.Value.CopyManager.PasteAction = null;
                 App.RpConstructionManager.Value.CopyManager.SelectAllAction = null;

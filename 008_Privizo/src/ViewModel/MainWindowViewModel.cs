@@ -60,7 +60,12 @@ namespace Privizo.ViewModel
 
             UndoRedo.UndoRedoStateChanged += UndoRedo_UndoRedoStateChanged;
 
-            RcRendered = new ReactiveCommand().WithSubscribe(Rendered);
+            KeywordComplementRecentStackOrderer = new KeywordComplementRecentStackOrderer(PriceTableRecentStackOrderer, BasicUnitPriceRecentStackOrderer);
+            UnknownRecentStackOrderer = new UnknownRecentStackOrderer(PriceTableRecentStackOrderer, BasicUnitPriceRecentStackOrderer);
+            CrossSearchRecentStackOrderer = new CrossSearchRecentStackOrderer(PriceTableRecentStackOrderer, BasicUnitPriceRecentStackOrderer);
+
+            RcRendered = new ReactiveCommand();
+            RcRendered.Subscribe(Rendered);
             RcCreateNew = new ReactiveCommand().WithSubscribe(CreateNew);
             RcReadPDF = new ReactiveCommand().WithSubscribe(ReadPDF);
             RcOpen = new ReactiveCommand().WithSubscribe(Open);
@@ -256,15 +261,15 @@ namespace Privizo.ViewModel
         /// <summary>
         /// 不足補完最近使用スタック
         /// </summary>
-        public KeywordComplementRecentStackOrderer KeywordComplementRecentStackOrderer { get; } = new KeywordComplementRecentStackOrderer();
+        public KeywordComplementRecentStackOrderer KeywordComplementRecentStackOrderer { get; }
         /// <summary>
         /// 都度請負最近使用スタック
         /// </summary>
-        public UnknownRecentStackOrderer UnknownRecentStackOrderer { get; } = new UnknownRecentStackOrderer();
+        public UnknownRecentStackOrderer UnknownRecentStackOrderer { get; }
         /// <summary>
         /// 異分野複合最近使用スタック
         /// </summary>
-        public CrossSearchRecentStackOrderer CrossSearchRecentStackOrderer { get; } = new CrossSearchRecentStackOrderer();
+        public CrossSearchRecentStackOrderer CrossSearchRecentStackOrderer { get; }
 
         /// <summary>
         /// バックアップファイルの有無がないか確認に使用
@@ -772,7 +777,7 @@ namespace Privizo.ViewModel
         {
             if (!DocumentManager.ExistsAnyDocument())
                 return;
-            App.RpConstructionManager.Value.CopyManager.CutAcution?.Invoke();
+            App.RpConstructionManager.Value.CopyManager.CutAction?.Invoke();
         }
 
         private void Copy()

@@ -260,9 +260,8 @@ namespace Privizo.Pages.Start.ViewModel
                 {
                     RpErrorMessage.Value = ex.Message;
                     Logger.Error(ex);
-                    // Turns the retry command back on, so the user can run Initialize again after
-                    // reading the error.
-                    RcInitialize.Enabled = true;
+                    // The retry command turns itself back on when this run ends, so the user can
+                    // run Initialize again after reading the error.
                     return false;
                 }
 
