@@ -7,7 +7,7 @@ namespace Privizo.Common
 {
     static class Util
     {
-        public static string DecimalToString(string value)
+        public static string DecimalToString(this string value)
         {
             decimal d;
 

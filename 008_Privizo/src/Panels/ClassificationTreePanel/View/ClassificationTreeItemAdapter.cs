@@ -328,7 +328,7 @@ namespace Privizo.Panels.ClassificationTreePanel.View
                         new SpecialNodeReplacer(destParentId);
 
                         // 処理して、変更が生じた子Itemを受け取る
-                        var movedChildTreeItemVMs = CoreContext.StackManager.CommonProcessMove(parentStackIds, destParentId, () => CoreContext.StackManager.MoveWithInheriting(parentStackIds.Select(x => x.Stack.StackId).ToArray(), destId, destParentId, conditions));
+                        var movedChildTreeItemVMs = CoreContext.StackManager.CommonProcessMove(parentStackIds, destParentId, () => CoreContext.StackManager.MoveWithInheriting(parentStackIds.Select(x => x.Stack.StackId).ToArray(), destId, destParentId, conditions), true);
                         var afterMovedIds = movedChildTreeItemVMs.Select(x => x.Stack.StackId);
                         clsCndLkMgr.MoveConditionLinkStack(parentStackIds, movedChildTreeItemVMs);
 
@@ -374,11 +374,11 @@ namespace Privizo.Panels.ClassificationTreePanel.View
 
                     // The duplication goes through the view model of the control itself, not the
                     // UserControl's, and happens before the handler is detached, so its collection
-                    // changes still reach the panel. Only the clsStackIdBefore of each result is
+                    // changes still reach the panel. Only the originalStackId of each result is
                     // kept, and the first of these is the node that gets moved.
                     var sourceIds = ((ClassificationTreePanelViewModel)targetControl.DataContext).DuplicateStackFromPDFFloatedStack(target.StackId,
                                                                                                     sources.First().StackId)
-                                                                                                        .Select(stackIds => stackIds.clsStackIdBefore)
+                                                                                                        .Select(stackIds => stackIds.originalStackId)
                                                                                                         .ToArray();
 
 
@@ -423,7 +423,7 @@ namespace Privizo.Panels.ClassificationTreePanel.View
                         new SpecialNodeReplacer(destParentId);
 
                         // 処理して、変更が生じた子Itemを受け取る
-                        var movedChildTreeItemVMs = CoreContext.StackManager.CommonProcessMove(parentStackIds, destParentId, () => CoreContext.StackManager.MoveWithInheriting(parentStackIds.Select(x => x.Stack.StackId).ToArray(), destId, destParentId, conditions));
+                        var movedChildTreeItemVMs = CoreContext.StackManager.CommonProcessMove(parentStackIds, destParentId, () => CoreContext.StackManager.MoveWithInheriting(parentStackIds.Select(x => x.Stack.StackId).ToArray(), destId, destParentId, conditions), true);
 
                         var afterMovedIds = movedChildTreeItemVMs.Select(x => x.Stack.StackId);
 

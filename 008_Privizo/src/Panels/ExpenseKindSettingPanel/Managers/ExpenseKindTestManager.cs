@@ -26,6 +26,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Privizo.Common.Utility;
+using Privizo.Common.Manager;
 
 namespace Privizo.Panels.ExpenseKindSettingPanel.Managers
 {

@@ -142,7 +142,7 @@ namespace Privizo.Pages.Stack.ClassificationType.View
                 // control becomes the anchor only if ShowAlwaysDropTargetAdorner is set on it;
                 // otherwise nothing is drawn.
                 if (targetContainer == null &&
-                    DragDrop.GetShowAlwaysDropTargetAdorner(destinationItemsControl))
+                    GongSolutions.Wpf.DragDrop.DragDrop.GetShowAlwaysDropTargetAdorner(destinationItemsControl))
                 {
                     targetContainer = destinationItemsControl;
                 }

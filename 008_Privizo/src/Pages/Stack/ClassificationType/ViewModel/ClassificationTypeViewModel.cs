@@ -237,8 +237,8 @@ namespace Privizo.Pages.Stack.ClassificationType.ViewModel
 
             // The call returns a tuple: the level to show as title and the row to select in it.
             var newIds = DocumentManager.GetValidUpperLevelIds(displayViewModel.StackId);
-            var newTitleStackId = newIds.titleStackId;
-            var newSelectedStackId = newIds.selectedStackId;
+            var newTitleStackId = newIds.currentTitleId;
+            var newSelectedStackId = newIds.currentDetailId;
 
             MoveTo(newTitleStackId, newSelectedStackId);
         }
@@ -425,7 +425,7 @@ namespace Privizo.Pages.Stack.ClassificationType.ViewModel
             // This builds a new observer over the construction's registered basic unit prices. Its
             // value is true when any of them has an empty childStackIds list, e.g. prices with {3,
             // 7} and {} give true. It is added to Disposable so Dispose releases it.
-            RpExistUnusedRegistrationBasicUnitPriceObserver = Construction.RegistrationBasicUnitPrices.ObserveEveryValueChanged(_ => Construction.RegistrationBasicUnitPrices.Select(x => x.childStackIds).Any(x => !x.Any())).ToReactiveProperty().AddTo(Disposable);
+            RpExistUnusedRegistrationBasicUnitPriceObserver = Construction.RegistrationBasicUnitPrices.ObserveEveryValueChanged(_ => Construction.RegistrationBasicUnitPrices.Select(x => x.Users).Any(x => !x.Any())).ToReactiveProperty().AddTo(Disposable);
             RpExistUnusedRegistrationBasicUnitPriceObserver.PropertyChanged += RpExistUnusedRegistrationBasicUnitPriceObserver_PropertyChanged;
             // The flag is set at once, because the new observer only raises PropertyChanged on
             // later changes.
@@ -618,7 +618,7 @@ namespace Privizo.Pages.Stack.ClassificationType.ViewModel
             // The same unused-price check as in UndoRedo_RefreshRaised, read through
             // App.RpConstructionManager's construction. Each navigation adds another observer to
             // Disposable.
-            RpExistUnusedRegistrationBasicUnitPriceObserver = App.RpConstructionManager.Value.Construction.RegistrationBasicUnitPrices.ObserveEveryValueChanged(_ => App.RpConstructionManager.Value.Construction.RegistrationBasicUnitPrices.Select(x => x.childStackIds).Any(x => !x.Any())).ToReactiveProperty().AddTo(Disposable);
+            RpExistUnusedRegistrationBasicUnitPriceObserver = App.RpConstructionManager.Value.Construction.RegistrationBasicUnitPrices.ObserveEveryValueChanged(_ => App.RpConstructionManager.Value.Construction.RegistrationBasicUnitPrices.Select(x => x.Users).Any(x => !x.Any())).ToReactiveProperty().AddTo(Disposable);
             RpExistUnusedRegistrationBasicUnitPriceObserver.PropertyChanged += RpExistUnusedRegistrationBasicUnitPriceObserver_PropertyChanged;
             RpExistUnusedRegistrationBasicUnitPrice.Value = RpExistUnusedRegistrationBasicUnitPriceObserver.Value;
             RpIsExistUnusedRegistrationBasicUnitPriceEnabled.Value = Construction.ExistsUnitPriceKindDB.Value;

@@ -50,7 +50,7 @@ namespace Privizo.Pages.Stack.Common.ViewModels
         /// Starts expanded and ignores writes of the same value; new subscribers get the current
         /// value at once.
         /// </summary>
-        public ReactivePropertySlim<bool> RpIsExpanded { get; } = new ReactivePropertySlim<bool>(mode: ReactivePropertyMode.RaiseLatestValueOnSubscribe | ReactivePropertyMode.DistinctUntilChanged, value: true);
+        public ReactivePropertySlim<bool> RpIsExpanded { get; } = new ReactivePropertySlim<bool>(mode: ReactivePropertyMode.RaiseLatestValueOnSubscribe | ReactivePropertyMode.DistinctUntilChanged, initialValue: true);
 
         public StackIdElement ParentStackId { get; }
         public StackIdElement StackId { get; }
@@ -233,7 +233,7 @@ namespace Privizo.Pages.Stack.Common.ViewModels
             // searches every physical child.
             var children = targetViewType switch
             {
-                TargetViewType.Home => this.HomeChildren,
+                TargetViewType.Home => (IEnumerable<BaseStackNodeViewModel>)this.HomeChildren,
                 TargetViewType.Hierarchical => this.HierarchicalChildren,
                 _ => this.PhysicalChildren,
             };
@@ -310,7 +310,7 @@ namespace Privizo.Pages.Stack.Common.ViewModels
             // every physical child.
             var children = targetViewType switch
             {
-                ReportStackTargetViewType.ReportHierarchical => this.HierarchicalChildren,
+                ReportStackTargetViewType.ReportHierarchical => (IEnumerable<BaseStackNodeViewModel>)this.HierarchicalChildren,
                 _ => this.PhysicalChildren,
             };
 

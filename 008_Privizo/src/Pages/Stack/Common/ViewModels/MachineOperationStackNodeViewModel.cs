@@ -32,7 +32,7 @@ namespace Privizo.Pages.Stack.Common.ViewModels
             this.PriceTableType = new PriceTableTypeElement(machineOperationStack.PriceTableType.Value);
 
             // With type None, the text is left as the base class set it.
-            if (PriceTableType.Value != EnumPriceTableType.None)
+            if (PriceTableType.Value != Types.PriceTableType.None)
                 this.RpPriceTableTypeText.Value = PriceTableType.Value.GetDisplayName();
 
             // Only the OriginalMachineOperation stack type gets the original icon; every other
