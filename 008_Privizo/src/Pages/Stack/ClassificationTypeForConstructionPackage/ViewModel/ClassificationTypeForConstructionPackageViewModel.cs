@@ -439,7 +439,7 @@ namespace Privizo.Pages.Stack.ClassificationTypeForConstructionPackage.ViewModel
                     }
                 });
 
-            UndoRedo.ExitTransactionMode(transactionId, AddUndoStackReasonType.SiteClosingCorrection, new UndoRedoStackView(view: Construction.DocumentViewType.DocumentViewType.Value));
+            UndoRedo.ExitTransactionMode(transactionId, AddUndoStackReasonType.SiteClosingCorrection, new UndoRedoStackView(Construction.DocumentViewType.DocumentViewType.Value));
         }
 
         /// <summary>
