@@ -23,6 +23,7 @@ using Privizo.Types;
 using Reactive.Bindings;
 using System;
 using System.Linq;
+using System.Reactive.Linq;
 
 namespace Privizo.Pages.Stack.Common.ViewModels
 {
@@ -272,6 +273,113 @@ namespace Privizo.Pages.Stack.Common.ViewModels
         public ReactivePropertySlim<bool>
             RpHasUnknownCandidate
         { get; }
+        #endregion
+
+        #region Constructors
+
+        /// <summary>
+        /// Copies the row's elements into the screen properties and then attaches the edit
+        /// handlers (screen to model through NodeValueModifier) and, except on the root, the model
+        /// handlers (model to screen). The subclasses set the icon, the read-only state and their
+        /// own properties afterwards.
+        /// </summary>
+        protected StackNodeViewModel(IStackNode stackNode, bool isReport = false)
+            : base(stackNode, isReport)
+        {
+            var stack = Stack as IStack;
+            var entity = Stack as StackEntity;
+
+            RpStackIconType = new ReactivePropertySlim<StackIconType>(StackIconType.None);
+            RpDisplayCode = new ReactivePropertySlim<string>(stack?.DisplayCode.Value ?? string.Empty);
+            RpDisplaySubCode = new ReactivePropertySlim<string>(stack?.DisplaySubCode.Value ?? string.Empty);
+            RpNotationCode = new ReactivePropertySlim<string>(stack?.NotationCode.Value ?? string.Empty);
+            RpName = new ReactivePropertySlim<string>(stack?.Name.Value ?? string.Empty);
+            RpStandardName = new ReactivePropertySlim<string>(stack?.StandardName.Value ?? string.Empty);
+            RpQuantity = new ReactivePropertySlim<string>(stack?.Quantity.Value ?? string.Empty);
+            RpUnit = new ReactivePropertySlim<string>(stack?.Unit.Value ?? string.Empty);
+            RpUnitPrice = new ReactivePropertySlim<string>(stack?.UnitPrice.Value ?? string.Empty);
+            RpIsUserInputUnitPrice = new ReactivePropertySlim<bool>(stack?.IsUserInputUnitPrice.Value ?? false);
+            RpUnitColor = new ReactivePropertySlim<System.Windows.Media.Brush>(System.Windows.Media.Brushes.Black);
+            RpUnitPriceColor = new ReactivePropertySlim<System.Windows.Media.Brush>(System.Windows.Media.Brushes.Black);
+            RpPrice = new ReactivePropertySlim<string>(stack?.Price.Value ?? string.Empty);
+            RpSummary = new ReactivePropertySlim<string>(stack?.Summary.Value ?? string.Empty);
+            RpExpenseTargetAreaName = new ReactivePropertySlim<string>(entity == null ? string.Empty
+                : Construction.Expense.ExpenseTargetAreas.FirstOrDefault(x => x.ExpenseTargetAreaId == entity.ExpenseTargetArea.ExpenseTargetAreaId.Value)?.ExpenseTargetAreaName ?? string.Empty);
+            RpStackAreaName1 = new ReactivePropertySlim<string>(entity?.StackArea1.StackAreaName.Value ?? string.Empty);
+            RpStackAreaName2 = new ReactivePropertySlim<string>(entity?.StackArea2.StackAreaName.Value ?? string.Empty);
+
+            ExpenseKindAggregate = new ExpenseKindAggregateViewModel(Stack, isReport);
+            Correction = entity == null ? null : new CorrectionViewModel(entity, isReport);
+
+            RpSundryExpenseKind1 = new ReactivePropertySlim<bool>(stack?.IsSundryExpenseTarget1.Value ?? false);
+            RpSundryExpenseKind2 = new ReactivePropertySlim<bool>(stack?.IsSundryExpenseTarget2.Value ?? false);
+            RpSundryExpenseKind3 = new ReactivePropertySlim<bool>(stack?.IsSundryExpenseTarget3.Value ?? false);
+            RpSundryExpenseKind4 = new ReactivePropertySlim<bool>(stack?.IsSundryExpenseTarget4.Value ?? false);
+            RpSundryExpenseKind5 = new ReactivePropertySlim<bool>(stack?.IsSundryExpenseTarget5.Value ?? false);
+            RpSundryExpenseKind6 = new ReactivePropertySlim<bool>(stack?.IsSundryExpenseTarget6.Value ?? false);
+            RpRemarks = new ReactivePropertySlim<string>(stack?.Remarks.Value ?? string.Empty);
+            RpMemo = new ReactivePropertySlim<string>(stack?.Memo.Value ?? string.Empty);
+
+            Location = new LocationViewModel();
+            Location.CreateItems((Stack as PriceTableStackEntity)?.Locations
+                ?? (Core.Entities.Location.BaseLocationEntity)(Stack as BasicUnitPriceBaseStackEntity)?.Locations
+                ?? (Stack as SystemUnitPriceStackEntity)?.Locations);
+
+            RpPriceTableTypeText = new ReactivePropertySlim<string>(string.Empty);
+            RpIsVisibleLatestUpdateIcon = new ReactivePropertySlim<bool>(stack?.IsVisibleLatestUpdateIcon.Value ?? false);
+            RpIsVisibleConditionLinkIcon = new ReactivePropertySlim<bool>(stack?.IsVisibleConditionLinkIcon.Value ?? false);
+            RpIsEstimationSuggestion = new ReactivePropertySlim<bool>(false).ToReadOnlyReactivePropertySlim();
+            RpIsUnitPriceCorrectionSelected = new ReactivePropertySlim<bool>(false);
+            RpExistsUnitPriceKindDB = new ReactivePropertySlim<bool>(Construction.ExistsUnitPriceKindDB.Value);
+            // The groupings' text changes with every selection flag, so the supplied-goods state
+            // is read again then.
+            RpIsSuppliedGoods = ExpenseKindAggregate.RpDisplayStrings.Select(_ => stack?.IsSuppliedGoodsTarget ?? false).ToReadOnlyReactivePropertySlim();
+            RpIsReadOnly = new ReactivePropertySlim<bool>(false);
+            RpCodeIsReadOnly = RpIsReadOnly.ToReadOnlyReactivePropertySlim();
+            RpUnitPriceIsReadOnly = RpIsReadOnly.ToReadOnlyReactivePropertySlim();
+            RpIsDoFocusCode = new ReactivePropertySlim<bool>(false);
+            RpIsDoFocusName = new ReactivePropertySlim<bool>(false);
+            RpIsDoFocusStandard = new ReactivePropertySlim<bool>(false);
+            RpIsDoFocusQuantity = new ReactivePropertySlim<bool>(false);
+            RpLevel = new ReactivePropertySlim<int>(StackManager.GetLevel(StackId));
+            RpIsHitTestVisible = new ReactivePropertySlim<bool>(true);
+            RpHasUnknownCandidate = new ReactivePropertySlim<bool>(false);
+            RpIsVisibleHierarchicalLowerLevelIcon = new ReactivePropertySlim<bool>(IsEnabledLower());
+            RpIsVisibleLowerIcon = new ReactivePropertySlim<bool>(IsVisibleLowerIcon());
+            RpIsVisibleConfigureConditionIcon = new ReactivePropertySlim<bool>(IsEnabledConfigureCondition());
+
+            if (RpIsSuppliedGoods.Value)
+            {
+                RpPrice.Value = string.Empty;
+            }
+            IsUserInputUnitPrice_PropertyChanged(RpIsUserInputUnitPrice.Value);
+            RpIsUserInputUnitPrice.Subscribe(IsUserInputUnitPrice_PropertyChanged);
+
+            RpName.PropertyChanged += RpName_PropertyChanged;
+            RpStandardName.PropertyChanged += RpStandardName_PropertyChanged;
+            RpQuantity.PropertyChanged += RpQuantity_PropertyChanged;
+            RpUnit.PropertyChanged += RpUnit_PropertyChanged;
+            RpUnitPrice.PropertyChanged += RpUnitPrice_PropertyChanged;
+            RpSummary.PropertyChanged += RpSummary_PropertyChanged;
+            RpDisplaySubCode.PropertyChanged += RpDisplaySubCode_PropertyChanged;
+            RpMemo.PropertyChanged += RpMemo_PropertyChanged;
+            RpIsSuppliedGoods.PropertyChanged += RpIsSuppliedGoods_PropertyChanged;
+
+            if (!(Stack is RootStackEntity))
+            {
+                StackEntity.Name.PropertyChanged += ModelName_PropertyChanged;
+                StackEntity.StandardName.PropertyChanged += ModelStandardName_PropertyChanged;
+                StackEntity.Quantity.PropertyChanged += ModelQuantity_PropertyChanged;
+                StackEntity.Unit.PropertyChanged += ModelUnit_PropertyChanged;
+                StackEntity.UnitPrice.PropertyChanged += ModelUnitPrice_PropertyChanged;
+                StackEntity.Price.PropertyChanged += ModelPrice_PropertyChanged;
+                StackEntity.Summary.PropertyChanged += ModelSummary_PropertyChanged;
+                StackEntity.DisplaySubCode.PropertyChanged += ModelDisplaySubCode_PropertyChanged;
+                StackEntity.Memo.PropertyChanged += ModelMemo_PropertyChanged;
+            }
+            UpdateUIScreenDisplayCode();
+        }
+
         #endregion
 
         /// <summary>

@@ -36,5 +36,18 @@ namespace Privizo.Pages.Stack.Common.ViewModels
             RpCodeIsReadOnly
         { get; }
         #endregion
+
+        /// <summary>
+        /// The PDF source and update date of the row's stack; the code of a system unit price is
+        /// the master's and is not edited on the row.
+        /// </summary>
+        protected SystemUnitPriceStackNodeViewModel(IStackNode stackNode, bool isReport = false)
+            : base(stackNode, isReport)
+        {
+            var stack = (ISystemUnitPriceStack)stackNode.Stack;
+            PDFSource = (stack as SystemUnitPriceStackEntity)?.PDFSource;
+            RpUpdateDate = new ReactivePropertySlim<DateTime>(stack.UpdateDate.Value);
+            RpCodeIsReadOnly = new ReactivePropertySlim<bool>(true).ToReadOnlyReactivePropertySlim();
+        }
     }
 }

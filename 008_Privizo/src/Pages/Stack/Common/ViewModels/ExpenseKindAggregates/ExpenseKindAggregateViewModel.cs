@@ -32,6 +32,23 @@ namespace Privizo.Pages.Stack.Common.ViewModels.ExpenseKindAggregates
 
         protected bool IsReport { get; set; }
 
+        /// <summary>
+        /// Shows the names of the stack's selected expense groupings (none for a stack that has
+        /// none) and follows each grouping's flag.
+        /// </summary>
+        public ExpenseKindAggregateViewModel(IBaseStack stack, bool isReport = false)
+        {
+            TargetStack = stack;
+            IsReport = isReport;
+            TargetExpenseKindAggregates = ((stack as IStack)?.ExpenseKindAggregates ?? Enumerable.Empty<ExpenseKindAggregateEntity>()).ToArray();
+            RpDisplayStrings = new ReactiveProperty<string>(string.Empty);
+            foreach (var expenseKindAggregate in TargetExpenseKindAggregates)
+            {
+                expenseKindAggregate.IsSelected.PropertyChanged += IsSelected_PropertyChanged;
+            }
+            CreateExpenseKindAggregateStrings();
+        }
+
         private void IsSelected_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             CreateExpenseKindAggregateStrings();
