@@ -7,6 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Privizo.Pages.Stack.Common;
 using Privizo.Pages.Stack.Common.ViewModels;
+using Privizo.Types;
 
 namespace Privizo.Pages.ReportStack.ClassificationType.View
 {

@@ -8,6 +8,7 @@ using Privizo.Core.Elements;
 using Privizo.Core.Entities;
 using Privizo.Core.Entities.Construction;
 using Privizo.Core.Entities.Stack;
+using Privizo.Core.Interfaces.Stack;
 using Privizo.Model.Notifiers;
 using Reactive.Bindings;
 using System;
@@ -46,6 +47,28 @@ namespace Privizo.Pages.Stack.Common.ViewModels
         /// </summary>
         private SundryExpenseStackEntity SundryExpenseStack { get; }
         #endregion
+
+        /// <summary>
+        /// The number, rate and processing type of the sundry-expense stack: the rate is edited
+        /// through NodeValueModifier and follows the model, the type decides the rate's read-only
+        /// state and the standard name shown, again on every round-setting notice.
+        /// </summary>
+        public SundryExpenseStackNodeViewModel(IStackNode stackNode, bool isReport = false)
+            : base(stackNode, isReport)
+        {
+            SundryExpenseStack = (SundryExpenseStackEntity)stackNode.Stack;
+            RpSundryExpenseNumber = new ReactivePropertySlim<int>(SundryExpenseStack.SundryExpenseNumber.Value);
+            RpRate = new ReactivePropertySlim<string>(SundryExpenseStack.Rate.Value);
+            RpRateIsReadOnly = new ReactivePropertySlim<bool>(false);
+            RpSundryExpenseProcessType = new ReactivePropertySlim<SundryExpenseProcessType>(SundryExpenseStack.SundryExpenseProcessType.Value);
+            RpStackIconType.Value = StackIconType.SystemUnitPrice;
+
+            RpSundryExpenseProcessType.Subscribe(OnSundryExpenseProcessTypeChanged);
+            RpRate.PropertyChanged += RpRate_PropertyChanged;
+            SundryExpenseStack.Rate.PropertyChanged += ModelRate_PropertyChanged;
+            roundSettingNotifier = new RoundSettingNotifier();
+            roundSettingNotifier.Received += RoundSettingNotifier_Received;
+        }
 
         /// <summary>
         /// 変更後の諸経費区分
