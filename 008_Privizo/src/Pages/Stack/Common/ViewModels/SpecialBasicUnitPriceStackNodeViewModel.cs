@@ -3,8 +3,10 @@
  * price was input and whether the user entered it. It allows registration to the database only
  * when the name, unit and unit price are all filled.
  */
+using System;
 using System.Reactive.Linq;
 using Reactive.Bindings;
+using Reactive.Bindings.Extensions;
 using Privizo.Core.Entities.Stack;
 using Privizo.Core.Interfaces.PDFSource;
 using Privizo.Core.Interfaces.Stack;
@@ -33,6 +35,21 @@ namespace Privizo.Pages.Stack.Common.ViewModels
         public override ReadOnlyReactivePropertySlim<bool> RpUnitPriceIsReadOnly { get; }
 
         #endregion
+
+        /// <summary>
+        /// The stack's PDF source and input price (kept in step with the model); the unit price's
+        /// colour follows the input price and the user-input flag.
+        /// </summary>
+        public SpecialBasicUnitPriceStackNodeViewModel(IStackNode stackNode, bool isReport = false)
+            : base(stackNode, isReport)
+        {
+            PDFSource = SpecialBasicUnitPriceStack.PDFSource;
+            RpStackIconType.Value = StackIconType.SpecialBasicUnitPrice;
+            RpUserInputUnitPrice = SpecialBasicUnitPriceStack.InputUnitPrice.ToReactivePropertySlimAsSynchronized(x => x.Value).AddTo(Disposable);
+            RpUnitPriceIsReadOnly = RpIsReadOnly.ToReadOnlyReactivePropertySlim().AddTo(Disposable);
+            RpUserInputUnitPrice.Select(_ => true).Merge(RpIsUserInputUnitPrice.Select(_ => true))
+                .Subscribe(_ => InputUnitPrice_PropertyChanged()).AddTo(Disposable);
+        }
 
         private void InputUnitPrice_PropertyChanged()
         {
