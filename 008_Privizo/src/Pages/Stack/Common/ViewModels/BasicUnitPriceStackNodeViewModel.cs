@@ -12,6 +12,8 @@ using System;
 using System.Windows.Media;
 using System.ComponentModel;
 using Reactive.Bindings;
+using Reactive.Bindings.Extensions;
+using Privizo.Core.Interfaces.Stack;
 using Privizo.Core.Interfaces.PDFSource;
 
 namespace Privizo.Pages.Stack.Common.ViewModels
@@ -50,6 +52,39 @@ namespace Privizo.Pages.Stack.Common.ViewModels
         public ReactivePropertySlim<decimal> RpUnitConversionFactor { get; }
         public ReactivePropertySlim<bool> RpHasConvertibleUnits { get; }
         public ReactivePropertySlim<bool> RpIsUnitConverted { get; }
+
+        /// <summary>
+        /// The basic unit price's own fields kept in step with the stack, its icon by kind (own,
+        /// registered or master), and the colours of its unit price and unit, which follow the
+        /// input price, the unit conversion and the unit.
+        /// </summary>
+        public BasicUnitPriceStackNodeViewModel(IStackNode stackNode, bool isReport = false)
+            : base(stackNode, isReport)
+        {
+            this.stack = (BasicUnitPriceStackEntity)stackNode.Stack;
+            this.PDFSource = this.stack.PDFSource;
+            this.RpStackIconType.Value = this.stack.StackType.Value == StackType.OriginalBasicUnitPrice ? StackIconType.OriginalBasicUnitPrice
+                : this.stack.StackType.Value == StackType.RegistrationBasicUnitPrice ? StackIconType.RegistrationBasicUnitPrice
+                : StackIconType.BasicUnitPrice;
+
+            this.AggregateCategoryCode = this.stack.AggregateCategoryCode.ToReactivePropertySlimAsSynchronized(x => x.Value).AddTo(this.Disposable);
+            this.SelectionUnitPrice = this.stack.SelectionUnitPrice.ToReactivePropertySlimAsSynchronized(x => x.Value).AddTo(this.Disposable);
+            this.RpUpdateDate = this.stack.UpdateDate.ToReactivePropertySlimAsSynchronized(x => x.Value).AddTo(this.Disposable);
+            this.RpDocument = this.stack.Document.ToReactivePropertySlimAsSynchronized(x => x.Value).AddTo(this.Disposable);
+            this.RpUnitPriceType = this.stack.UnitPriceType.ToReactivePropertySlimAsSynchronized(x => x.Value).AddTo(this.Disposable);
+            this.RpUserInputUnitPrice = this.stack.InputUnitPrice.ToReactivePropertySlimAsSynchronized(x => x.Value).AddTo(this.Disposable);
+            this.RpUnitPriceIsReadOnly = this.RpIsReadOnly.ToReadOnlyReactivePropertySlim().AddTo(this.Disposable);
+            this.RpSourceUnit = this.stack.SourceUnit.ToReactivePropertySlimAsSynchronized(x => x.Value).AddTo(this.Disposable);
+            this.RpUnitConversionFactor = this.stack.UnitConversionFactor.ToReactivePropertySlimAsSynchronized(x => x.Value).AddTo(this.Disposable);
+            this.RpHasConvertibleUnits = this.stack.HasConvertibleUnits.ToReactivePropertySlimAsSynchronized(x => x.Value).AddTo(this.Disposable);
+            this.RpIsUnitConverted = this.stack.IsUnitConverted.ToReactivePropertySlimAsSynchronized(x => x.Value).AddTo(this.Disposable);
+
+            this.SetUnitPriceColor();
+            this.SetUnitColor();
+            this.stack.InputUnitPrice.PropertyChanged += this.InputUnitPrice_PropertyChanged;
+            this.stack.IsUnitConverted.PropertyChanged += this.IsUnitConverted_PropertyChanged;
+            this.RpUnit.PropertyChanged += this.Unit_PropertyChanged;
+        }
 
         private void InputUnitPrice_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
