@@ -9,6 +9,7 @@ using Privizo.Common;
 using Privizo.Entities;
 using Privizo.Function.Common.View;
 using Privizo.Panels.SimulationPanel.ViewModel;
+using Privizo.Types;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
