@@ -37,6 +37,13 @@ namespace Privizo.Core.Managers {
         /// </summary>
         public ConstructionEntity Construction { get; private set; }
 
+        /// <summary>
+        /// 入力済み項目グループ（単価コード毎）と、その明細（明細キー毎）. 空で始まる.
+        /// </summary>
+        public StackData.InputItemGroup.Table InputItemTable { get; } = new StackData.InputItemGroup.Table();
+
+        public IDictionary<string, StackData.BasicUnitPriceDBEntitySet> InputItemDetailTable { get; } = new Dictionary<string, StackData.BasicUnitPriceDBEntitySet>();
+
         #endregion
 
         #region 管理者

@@ -134,6 +134,24 @@ namespace Privizo.Core.StackData
             }
         }
 
+        /// <summary>The stack kind of the item (None for categories and other kinds).</summary>
+        public StackType StackType
+        {
+            get
+            {
+                switch (ElementType)
+                {
+                    case PriceTableElementType.Yardstick: return StackType.Yardstick;
+                    case PriceTableElementType.MachineOperation: return StackType.MachineOperation;
+                    case PriceTableElementType.ConstructionPackage: return StackType.ConstructionPackage;
+                    case PriceTableElementType.OriginalYardstick: return StackType.OriginalYardstick;
+                    case PriceTableElementType.OriginalMachineOperation: return StackType.OriginalMachineOperation;
+                    case PriceTableElementType.OriginalConstructionPackage: return StackType.OriginalConstructionPackage;
+                    default: return StackType.None;
+                }
+            }
+        }
+
         public PriceTableHeaderEntity(StandardCategoryEntity standardCategory, PriceTableHierarchyInformationEntity hierarchy, (PriceTableGroupEntity group, PriceTableInformationEntity priceTable) priceTable)
         {
             Year = priceTable.group?.Year ?? standardCategory.Year;

@@ -209,32 +209,40 @@ namespace Privizo.Core.UndoRedo
             PrivizoUndoRedoHistory.IsTransacting.Value = false;
         }
 
-        public static void Undo()
+        /// <summary>
+        /// Undoes the last step done and gives its reason (None when there is none).
+        /// </summary>
+        public static AddUndoStackReasonType Undo()
         {
             var history = PrivizoUndoRedoHistory;
             if (history.CurrentStackIndex.Value < 0)
             {
-                return;
+                return AddUndoStackReasonType.None;
             }
             var step = history.UndoRedoStacks[history.CurrentStackIndex.Value];
             Run(() => step.Actions.AsEnumerable().Reverse().ToList().ForEach(x => x.Undo()));
             history.CurrentStackIndex.Value--;
             history.RaiseChanged();
             UndoRedoStateChanged?.Invoke(null, new UndoRedoStateChangedEventArgs(UndoRedoEventType.Undo, step.View));
+            return step.Reason;
         }
 
-        public static void Redo()
+        /// <summary>
+        /// Redoes the next step and gives its reason (None when there is none).
+        /// </summary>
+        public static AddUndoStackReasonType Redo()
         {
             var history = PrivizoUndoRedoHistory;
             if (history.CurrentStackIndex.Value + 1 >= history.UndoRedoStacks.Count)
             {
-                return;
+                return AddUndoStackReasonType.None;
             }
             var step = history.UndoRedoStacks[history.CurrentStackIndex.Value + 1];
             Run(() => step.Actions.ForEach(x => x.Redo()));
             history.CurrentStackIndex.Value++;
             history.RaiseChanged();
             UndoRedoStateChanged?.Invoke(null, new UndoRedoStateChangedEventArgs(UndoRedoEventType.Redo, step.View));
+            return step.Reason;
         }
 
         /// <summary>

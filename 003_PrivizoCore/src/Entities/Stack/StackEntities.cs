@@ -365,6 +365,10 @@ namespace Privizo.Core.Entities.Stack
         public Element<bool> IsMarketUnitPrice { get; } = new Element<bool>(false);
         public Element<bool> IsNotSiteClosingCorrectionTarget { get; } = new Element<bool>(false);
         public Element<bool> IsUnitConverted { get; } = new Element<bool>(false);
+        /// <summary>The unit the record gives, to which a unit conversion returns.</summary>
+        public UnitElement SourceUnit { get; } = new UnitElement(string.Empty);
+        /// <summary>Whether the record has units it can be converted to.</summary>
+        public Element<bool> HasConvertibleUnits { get; } = new Element<bool>(false);
         public Element<decimal> UnitConversionFactor { get; } = new Element<decimal>(1);
         public Element<string> UnitConversionRoundFormula { get; } = new Element<string>("{0}");
         public IPDFSource PDFSource { get; set; }
@@ -397,6 +401,8 @@ namespace Privizo.Core.Entities.Stack
                 IsMarketUnitPrice.Value = entity.IsMarketUnitPrice.Value;
                 IsNotSiteClosingCorrectionTarget.Value = entity.IsNotSiteClosingCorrectionTarget.Value;
                 IsUnitConverted.Value = entity.IsUnitConverted.Value;
+                SourceUnit.Value = entity.SourceUnit.Value;
+                HasConvertibleUnits.Value = entity.HasConvertibleUnits.Value;
                 UnitConversionFactor.Value = entity.UnitConversionFactor.Value;
                 UnitConversionRoundFormula.Value = entity.UnitConversionRoundFormula.Value;
                 PDFSource = entity.PDFSource;
