@@ -149,6 +149,33 @@ namespace Privizo.SQLite.DBEntities
 		public long DisplayOrder { get; set; }
 
 		/// <summary>
+		/// The form without the site-closing flag and the rounding values: the row is a site-closing
+		/// correction target and carries no rounding values.
+		/// </summary>
+		public void SetOriginalMaterialDBEntityProperties(
+			string priceTableCode,
+			string conditionCode,
+			string conditionItemCode,
+			string basicUnitPriceCode,
+			string basicUnitPriceDisplayCode,
+			string basicUnitPriceDisplaySubCode,
+			string basicUnitPriceName,
+			string basicUnitPriceStandardName,
+			string unit,
+			string unitPrice,
+			string basicUnitPriceAggregateCategoryCode,
+			BasicUnitPriceType basicUnitPriceType,
+			DateTime updateDate,
+			string remarks,
+			long displayOrder
+		)
+		{
+			SetOriginalMaterialDBEntityProperties(priceTableCode, conditionCode, conditionItemCode, basicUnitPriceCode, basicUnitPriceDisplayCode, basicUnitPriceDisplaySubCode,
+				basicUnitPriceName, basicUnitPriceStandardName, unit, unitPrice, basicUnitPriceAggregateCategoryCode, basicUnitPriceType, false, updateDate, remarks,
+				null, null, null, null, null, null, null, null, displayOrder);
+		}
+
+		/// <summary>
 		/// Overwrites twenty-four properties from its arguments, in declaration order.
 		/// IsIndividualRoundSettingUnitPrice has no parameter, so it keeps whatever value it had,
 		/// which is null on a fresh instance. Ten string parameters lead the list, so positional
