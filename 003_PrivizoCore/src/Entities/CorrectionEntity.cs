@@ -23,6 +23,8 @@ namespace Privizo.Core.Entities
         public IsInvalidCorrectionElement IsInvalid { get; }
         public ReadOnlyElement<CorrectionOriginType> CorrectionOrigin { get; }
         public BoolValueElement IsCharacteristicCorrection { get; }
+        /// <summary>Whether the correction stands in for another; only an entered value can.</summary>
+        public virtual IsAlternativeCorrectionElement IsAlternativeCorrection { get; } = new IsAlternativeCorrectionElement(false);
         public CorrectionTypeElement CorrectionType { get; set; } = new CorrectionTypeElement(Privizo.Types.CorrectionType.NotSet);
         public PriorityOrderElement PriorityOrder { get; set; } = new PriorityOrderElement(0);
         public CorrectionRoundSetting RoundSetting { get; set; }

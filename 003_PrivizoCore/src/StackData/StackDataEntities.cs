@@ -49,6 +49,7 @@ namespace Privizo.Core.StackData
         string Unit { get; }
         decimal UnitPrice { get; }
         DateTime UpdateDate { get; }
+        string Remarks { get; }
     }
 
     /// <summary>A node of the price table category tree: a category, or a price table in it.</summary>

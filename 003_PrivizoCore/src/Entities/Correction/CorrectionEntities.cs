@@ -21,7 +21,7 @@ namespace Privizo.Core.Entities.Correction
     /// <summary>A value the user enters.</summary>
     public sealed class CorrectionInputEntity : CorrectionEntity
     {
-        public IsAlternativeCorrectionElement IsAlternativeCorrection { get; }
+        public override IsAlternativeCorrectionElement IsAlternativeCorrection { get; }
 
         [JsonConstructor]
         public CorrectionInputEntity(IsSelectedElement isSelected, CorrectionCodeElement correctionCode, CorrectionTargetElement correctionTarget, CorrectionValueElement correctionValue,

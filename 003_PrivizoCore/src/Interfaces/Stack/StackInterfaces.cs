@@ -64,6 +64,7 @@ namespace Privizo.Core.Interfaces.Stack
         IsVisibleElement IsVisibleConditionLinkIcon { get; }
         bool IsSuppliedGoodsTarget { get; }
         bool IsFreeLoanMachineTarget { get; }
+        decimal GetCorrectionsTotalCorrectionValue();
     }
 
     public interface IBranchStack : IStack
@@ -94,20 +95,15 @@ namespace Privizo.Core.Interfaces.Stack
         BasicUnitPriceStackRoundSettingEntity RoundSetting { get; }
     }
 
-    public interface IBasicUnitPriceStack : IStack
+    public interface IBasicUnitPriceStack : IBasicUnitPriceCore
     {
-        UnitPriceTypeElement UnitPriceType { get; }
         BasicUnitPriceYearElement BasicUnitPriceYear { get; }
         BasicUnitPriceMonthElement BasicUnitPriceMonth { get; }
         BasicUnitPriceRevisionElement BasicUnitPriceRevision { get; }
         BasicUnitPriceCategoryCodeElement BasicUnitPriceCategoryCode { get; }
-        BasicUnitPriceCodeElement BasicUnitPriceCode { get; }
-        UnitPriceElement SourceBaseUnitPrice { get; }
-        UnitPriceElement BaseUnitPrice { get; }
-        UnitPriceNullableElement InputUnitPrice { get; }
-        Privizo.Types.BasicUnitPriceType BasicUnitPriceType { get; }
-        Element<bool> IsStandardUnitPrice { get; }
         DocumentElement Document { get; }
+        UpdateDateElement UpdateDate { get; }
+        BasicUnitPriceLocationEntity Locations { get; }
         IEnumerable<MarketUnitPriceSiteClosingCoefficientEntity> MarketUnitPriceSiteClosingCoefficients { get; }
     }
 
@@ -124,6 +120,8 @@ namespace Privizo.Core.Interfaces.Stack
         IsRootPriceTableElement IsRootPriceTable { get; }
         UpdateDateElement UpdateDate { get; }
         PriceTableLocationEntity Locations { get; }
+        StackIdElement ConditionLinkStackId { get; }
+        IsConditionLinkSourceElement IsConditionLinkSource { get; }
     }
 
     public interface IYardstickStackCore

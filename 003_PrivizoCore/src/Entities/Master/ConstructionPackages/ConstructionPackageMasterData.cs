@@ -4,6 +4,7 @@
  * package row carries.
  */
 using Privizo.Common;
+using Privizo.Core.Elements;
 using Privizo.Core.Interfaces.Stack;
 using Privizo.SQLite.DBEntities;
 using Privizo.Types;
@@ -67,6 +68,12 @@ namespace Privizo.Core.Entities.Master.ConstructionPackages
         /// <summary>The formula rows of one formula kind, in sequence.</summary>
         public IEnumerable<ConstructionPackageFormulaDetail> GetFormulaDetails(ConstructionPackageFormulaType formulaType)
             => FormulaDetails.Where(x => x.FormulaType == formulaType).OrderBy(x => x.FormulaSequence).ToArray();
+
+        /// <summary>Each formula kind with its display formula, in display order.</summary>
+        public IEnumerable<(Element<ConstructionPackageFormulaType> FormulaType, Element<string> DisplayFormula)> GetDisplayFormulas()
+            => FormulaHeaders.OrderBy(x => x.DisplayOrder)
+                .Select(x => (new Element<ConstructionPackageFormulaType>((ConstructionPackageFormulaType)x.FormulaType), new Element<string>(x.DisplayFormula)))
+                .ToArray();
     }
 
     public class ConstructionPackageMasterData
