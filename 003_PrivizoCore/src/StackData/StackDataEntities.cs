@@ -38,18 +38,9 @@ namespace Privizo.Core.StackData
         string Remarks { get; }
     }
 
-    public interface ICrossSearchItem
+    /// <summary>A cross-search row: the same members as a keyword complement item, so its extensions serve both.</summary>
+    public interface ICrossSearchItem : IKeywordComplementItem
     {
-        KeywordComplementItemKindType Kind { get; }
-        string DisplayCode { get; }
-        string Code { get; }
-        string DisplaySubCode { get; }
-        string Name { get; }
-        string StandardName { get; }
-        string Unit { get; }
-        decimal UnitPrice { get; }
-        DateTime UpdateDate { get; }
-        string Remarks { get; }
     }
 
     /// <summary>A node of the price table category tree: a category, or a price table in it.</summary>

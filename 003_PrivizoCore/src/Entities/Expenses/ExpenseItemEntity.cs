@@ -4,11 +4,12 @@
  * rebated it. Instances are replaced, not edited, except for the two user flags.
  */
 using Newtonsoft.Json;
+using Privizo.Common;
 using Privizo.Types;
 
 namespace Privizo.Core.Entities.Expenses
 {
-    public class ExpenseItemEntity
+    public class ExpenseItemEntity : ICloneable<ExpenseItemEntity>
     {
         public bool IsCombinedArea { get; }
         public short ConstitutionSequence { get; }
@@ -92,6 +93,13 @@ namespace Privizo.Core.Entities.Expenses
                 CombineAdditionTargetType, IsDeemedAssignLine, IsReferSingleColumn, EditableType, IsHiddenReportMainAreaItem, IsHiddenReportNotMainAreaItem,
                 DisplayFormula, rebate, IsHidden, CalculationRemarks, ConstructionPriceAdjustmentSequence,
                 ConstructionPriceAdjustmentMinimumLimit, DisplayOrder, IsChanged, true, IsConstructionPriceRebated) { ExpenseKindItemCombineType = ExpenseKindItemCombineType };
+
+        /// <summary>A copy with the same values, kept to restore the line on undo.</summary>
+        public ExpenseItemEntity Clone() => IsEmpty ? CreateEmpty(ExpenseKindItemName, IsCombinedArea)
+            : new ExpenseItemEntity(IsCombinedArea, ConstitutionSequence, ExpenseKindItemLevel, ExpenseKindItemName, ConstructionCostConstitutionType,
+                CombineAdditionTargetType, IsDeemedAssignLine, IsReferSingleColumn, EditableType, IsHiddenReportMainAreaItem, IsHiddenReportNotMainAreaItem,
+                DisplayFormula, Price, IsHidden, CalculationRemarks, ConstructionPriceAdjustmentSequence,
+                ConstructionPriceAdjustmentMinimumLimit, DisplayOrder, IsChanged, IsRebated, IsConstructionPriceRebated) { ExpenseKindItemCombineType = ExpenseKindItemCombineType };
 
         /// <summary>
         /// The name indented by one full-width space per level below the first.

@@ -73,6 +73,8 @@ namespace Privizo.Core.Entities.Stack
         /// <summary>The price table's statement year and month.</summary>
         public UpdateDateElement StatementYearMonth { get; } = new UpdateDateElement();
         public PriceTableLocationEntity Locations { get; set; }
+        /// <summary>The price table's source (出典).</summary>
+        public DocumentElement Document { get; } = new DocumentElement(string.Empty);
         /// <summary>Registered while the conditions below it were not all fixed.</summary>
         public Element<bool> IsTemporary { get; } = new Element<bool>(false);
         /// <summary>Some row below it has conditions.</summary>
@@ -89,6 +91,7 @@ namespace Privizo.Core.Entities.Stack
                 IsRootPriceTable.Value = priceTable.IsRootPriceTable.Value;
                 UpdateDate.Value = priceTable.UpdateDate.Value;
                 Locations = priceTable.Locations;
+                Document.Value = priceTable.Document.Value;
             }
             if (stack is PriceTableStackEntity entity)
             {
@@ -569,6 +572,18 @@ namespace Privizo.Core.Entities.Stack
         public MemoStackEntity(ISystemUnitPriceStack stack) : base(stack) { }
 
         public MemoStackEntity Clone() => new MemoStackEntity(this);
+    }
+
+    /// <summary>An expense item of the estimate shown under the root: its name and price, nothing entered.</summary>
+    public sealed class ExpenseItemStackEntity : StackEntity
+    {
+        public override StackTypeElement StackType { get; } = new StackTypeElement(Privizo.Types.StackType.ExpenseItem);
+
+        public ExpenseItemStackEntity(string name, decimal price)
+        {
+            Name.Value = name;
+            Price.Value = price.ToString();
+        }
     }
 
     /// <summary>A row read from a document that matched no known price, with its candidates.</summary>

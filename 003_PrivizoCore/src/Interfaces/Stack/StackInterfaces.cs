@@ -120,6 +120,7 @@ namespace Privizo.Core.Interfaces.Stack
         IsRootPriceTableElement IsRootPriceTable { get; }
         UpdateDateElement UpdateDate { get; }
         PriceTableLocationEntity Locations { get; }
+        DocumentElement Document { get; }
         StackIdElement ConditionLinkStackId { get; }
         IsConditionLinkSourceElement IsConditionLinkSource { get; }
     }
