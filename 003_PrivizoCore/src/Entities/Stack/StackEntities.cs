@@ -438,6 +438,33 @@ namespace Privizo.Core.Entities.Stack
             StackType = new StackTypeElement(stack.StackType.Value);
         }
 
+        /// <summary>
+        /// A registered unit price read from a document: the line is its PDF source, the unit price
+        /// fills the source and current base and unit prices, and a null correction keeps the default.
+        /// </summary>
+        public BasicUnitPriceStackEntity(XMLParserLibrary.Entities.TourokutankaEntity source, BasicUnitPriceType basicUnitPriceType, DisplayCodeElement displayCode, DisplayCodeElement displaySubCode,
+            NameElement name, StandardNameElement standardName, UnitPriceElement unitPrice, UnitElement unit, SummaryElement summary, AggregateCategoryCodeElement aggregateCategoryCode,
+            UpdateDateElement updateDate, UnitPriceCorrectionEntity unitPriceCorrection, bool isNotSiteClosingCorrectionTarget)
+            : this(basicUnitPriceType, Privizo.Types.StackType.RegistrationBasicUnitPrice)
+        {
+            PDFSource = new Privizo.Core.Entities.PDFSource.RegistrationUnitPricePDFSourceEntity(source);
+            DisplayCode.Value = displayCode.Value;
+            DisplaySubCode.Value = displaySubCode.Value;
+            Name.Value = name.Value;
+            StandardName.Value = standardName.Value;
+            SourceBaseUnitPrice.Value = unitPrice.Value;
+            BaseUnitPrice.Value = unitPrice.Value;
+            SourceUnitPrice.Value = unitPrice.Value;
+            UnitPrice.Value = unitPrice.Value;
+            Unit.Value = unit.Value;
+            SourceUnit.Value = unit.Value;
+            Summary.Value = summary.Value;
+            AggregateCategoryCode.Value = aggregateCategoryCode.Value;
+            UpdateDate.Value = updateDate.Value;
+            UnitPriceCorrection = unitPriceCorrection ?? UnitPriceCorrection;
+            IsNotSiteClosingCorrectionTarget.Value = isNotSiteClosingCorrectionTarget;
+        }
+
         public BasicUnitPriceStackEntity Clone() => new BasicUnitPriceStackEntity(this);
     }
 
