@@ -47,9 +47,10 @@ namespace Privizo.Core.Tests
             // B goes before A, under the same parent.
             Step(() => stacks.CommonProcessSameDepthMove(new[] { b.StackId }, a.StackId), AddUndoStackReasonType.Move);
             Assert.Equal(new[] { "B", "A" }, Children());
-            UR.Undo();
+            // Each gives the reason of its step, which the client refreshes by.
+            Assert.Equal(AddUndoStackReasonType.Move, UR.Undo());
             Assert.Equal(new[] { "A", "B" }, Children());
-            UR.Redo();
+            Assert.Equal(AddUndoStackReasonType.Move, UR.Redo());
             Assert.Equal(new[] { "B", "A" }, Children());
 
             // A goes under B, as a drop onto another heading does it.
