@@ -43,16 +43,6 @@ namespace Privizo
         public static MainWindowViewModel PrivizoMainWindowViewModel { get; private set; }
         public static IRegionManager PrivizoRegionManager { get; private set; }
 
-        /// <summary>
-        /// The report settings and data of the report copy (InitReportConstruction).
-        /// </summary>
-        public static ReportManager ReportManager { get; } = new ReportManager();
-
-        /// <summary>
-        /// The updaters' settings, handed to the data-update screens by the container.
-        /// </summary>
-        public ClientUpdaterConfiguration UpdaterConfiguration { get; private set; }
-
         static ErrorReporter ErrorReporter { get; set; }
 
         /// <summary>
@@ -110,6 +100,7 @@ namespace Privizo
                 DatabaseRootDirectory = SQLiteConfiguration.InitialDirectory,
                 WebClientFactory = container.Resolve<WebClientFactory>(),
                 LicenseManager = container.Resolve<LicenseManager>(),
+                TemporaryLicenseManager = container.Resolve<TemporaryLicenseManager>(),
             };
             container.RegisterInstance<UpdaterConfiguration>(Current.UpdaterConfiguration);
             ErrorReporter = container.Resolve<ErrorReporter>();

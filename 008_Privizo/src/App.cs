@@ -13,6 +13,7 @@ using NLog;
 using Privizo.Core;
 using Privizo.Core.Entities.Construction;
 using Privizo.Core.Managers;
+using Privizo.Pages.Start.ViewModel;
 using Privizo.Properties;
 using Privizo.WebAPI.Entities.Licenses;
 using Reactive.Bindings;
@@ -51,6 +52,16 @@ namespace Privizo
         /// Whether the start screen may offer a backup left by an unexpected end.
         /// </summary>
         public static bool IsBackupMessage { get; set; } = true;
+
+        /// <summary>
+        /// The report settings and data of the report copy (InitReportConstruction).
+        /// </summary>
+        public static ReportManager ReportManager { get; } = new ReportManager();
+
+        /// <summary>
+        /// The updaters' settings, handed to the data-update screens by the container.
+        /// </summary>
+        public ClientUpdaterConfiguration UpdaterConfiguration { get; private set; }
 
         /// <summary>
         /// Copies the user settings into SettingsData.

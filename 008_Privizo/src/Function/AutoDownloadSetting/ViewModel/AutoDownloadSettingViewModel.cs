@@ -101,7 +101,7 @@ namespace Privizo.Function.AutoDownloadSetting.ViewModel
         private ObservableCollection<AutoDownloadSettingListItemViewModel> ListItemViewModels { get; }
 
         //ライセンスマネージャー
-        public UpdaterConfiguration Config { get; } = (App.Current as App)?.UpdaterConfiguration;
+        public ClientUpdaterConfiguration Config { get; } = (App.Current as App)?.UpdaterConfiguration;
         /// <summary>
         /// Both this and Config are null when App.Current is not an App, and CheckLicense would
         /// then fail on the first member access.

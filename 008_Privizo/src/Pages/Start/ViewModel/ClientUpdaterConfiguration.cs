@@ -10,5 +10,6 @@ namespace Privizo.Pages.Start.ViewModel
     public class ClientUpdaterConfiguration : UpdaterConfiguration
     {
         public LicenseManager LicenseManager { get; set; }
+        public TemporaryLicenseManager TemporaryLicenseManager { get; set; }
     }
 }
