@@ -186,11 +186,11 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel
 			var priceTable = adapter.PriceTable ?? throw new ArgumentNullException();
 
 			//バインド対象の値を設定していく
-			PriceTableYear = priceTable.PriceTableYear;
-			PriceTableMonth = priceTable.PriceTableMonth;
-			PriceTableRevision = priceTable.PriceTableRevision;
-			PriceTableOrdererCategoryCode = priceTable.PriceTableOrdererCategoryCode;
-			PriceTableStandardCategoryCode = priceTable.PriceTableStandardCategoryCode;
+			PriceTableYear = priceTable.Year;
+			PriceTableMonth = priceTable.Month;
+			PriceTableRevision = priceTable.Revision;
+			PriceTableOrdererCategoryCode = priceTable.OrdererCategoryCode;
+			PriceTableStandardCategoryCode = priceTable.StandardCategoryCode;
 			Node = priceTable.Node;
 			ElementType = priceTable.ElementType;
 			PriceTableCode = priceTable.PriceTableCode;
@@ -211,7 +211,7 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel
 			// Like the update date above, the statement year-month is stored only as display text
 			// made by GetDisplayJapaneseCalendarYear; ToPriceTableListValueEntity later passes on
 			// these formatted strings.
-			StatementYearMonth = priceTable.StatementYearMonth.GetDisplayJapaneseCalendarYear();
+			StatementYearMonth = FormatConverter.GetDisplayJapaneseCalendarYear(priceTable.StatementYearMonth);
 			// IsExistsRemarks is false for null or empty remarks but true for remarks made only of
 			// spaces.
 			IsExistsRemarks = (!string.IsNullOrEmpty(Remarks));

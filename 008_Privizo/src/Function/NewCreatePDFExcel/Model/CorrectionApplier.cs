@@ -98,7 +98,7 @@ namespace Privizo.Function.NewCreatePDFExcel.Model
                     corrections.First(x => x.CorrectionCode.Value == sourceCorrectionCode.CorrectionCode);
 
                 // Correlated adjustments (any origin other than Origin) never become extractions.
-                if (sourceCorrection.CorrectionOrigin.Value != CorrectionOrigin.Origin) continue;
+                if (sourceCorrection.CorrectionOrigin.Value != CorrectionOriginType.Normal) continue;
 
                 // Each type takes its default from its own master table. A null table throws the
                 // message exception, while a code with no row makes First throw instead.
@@ -215,7 +215,7 @@ namespace Privizo.Function.NewCreatePDFExcel.Model
                         x =>
                             (x.CorrectionType.Value == CorrectionType.Select || x.CorrectionType.Value == CorrectionType.TableSelect) &&
                             //相関する補正は除く
-                            x.CorrectionOrigin.Value == CorrectionOrigin.Origin &&
+                            x.CorrectionOrigin.Value == CorrectionOriginType.Normal &&
                             //選択されていないものは除く
                             x.IsSelected.Value &&
                             //無効なものは除く
@@ -239,7 +239,7 @@ namespace Privizo.Function.NewCreatePDFExcel.Model
                     var correctionsInformationList = targetStack.Corrections.Where(
                         x =>
                             //相関する補正は除く
-                            x.CorrectionOrigin.Value == CorrectionOrigin.Origin &&
+                            x.CorrectionOrigin.Value == CorrectionOriginType.Normal &&
                             //選択されている補正を対象にする
                             x.IsSelected.Value &&
                             //無効なものは除く
@@ -375,7 +375,7 @@ namespace Privizo.Function.NewCreatePDFExcel.Model
             //選択中の補正を非選択にして代替補正の候補を集める
             foreach (var correction in targetStack.Corrections.Where(x =>
                          //相関する補正は除く
-                         x.CorrectionOrigin.Value == CorrectionOrigin.Origin &&
+                         x.CorrectionOrigin.Value == CorrectionOriginType.Normal &&
                          //選択されていないものは除く
                          x.IsSelected.Value
                     ).ToArray())
@@ -398,7 +398,7 @@ namespace Privizo.Function.NewCreatePDFExcel.Model
                 //そのスタックの補正のうち代替補正であるもの
                 var alternativeCorrection = targetStack.Corrections.Where(x =>
                         //相関する補正は除く
-                        x.CorrectionOrigin.Value == CorrectionOrigin.Origin
+                        x.CorrectionOrigin.Value == CorrectionOriginType.Normal
                         //代替補正である
                         && x.IsAlternativeCorrection.Value
                         //基本単価種別が同じである

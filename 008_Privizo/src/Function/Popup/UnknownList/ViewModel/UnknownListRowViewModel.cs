@@ -201,7 +201,7 @@ namespace Privizo.Function.Popup.UnknownList.ViewModel
                 // 積算年月
                 this.RpStatementYearMonth.Value = this.CandidateStack switch
                 {
-                      PriceTableHeaderEntity x => x.StatementYearMonth.GetDisplayJapaneseCalendarYear(),
+                      PriceTableHeaderEntity x => FormatConverter.GetDisplayJapaneseCalendarYear(x.StatementYearMonth),
                       BasicUnitPriceHeaderEntity x => x.SelectionUnitPrice,
                       _ => "-",
                 };

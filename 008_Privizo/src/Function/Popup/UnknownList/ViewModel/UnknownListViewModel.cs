@@ -792,7 +792,7 @@ namespace Privizo.Function.Popup.UnknownList.ViewModel
             BasicUnitPriceDBConnectionPool pool = new BasicUnitPriceDBConnectionPool(App.RpConstructionManager.Value.Construction.UnitPriceKind.BasicUnitPrices);
 
             List<IPDFCandidate> candidates = new List<IPDFCandidate>();
-            candidates.AddRange(XMLPriceTableUtility.GetPDFCandidate(App.RpConstructionManager.Value.Construction));
+            candidates.AddRange(App.RpConstructionManager.Value.Construction.GetPDFCandidate());
 
             var generateValue = CandidateItemUtility.GetTargetCandidateItems(gridContentsCoreEntity, candidates);
 

@@ -138,7 +138,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails
 
             #region テキスト情報
 
-            this.SetDefaultNames(machineOperation.MachineOperationName, machineOperation.MachineOperationStandardName, machineOperation.Unit);
+            this.SetDefaultNames(machineOperation.MachineOperationName, machineOperation.MachineOperationStandardName, machineOperation.UnitFormula);
             // A name from the name item wins over the master name. If nameItem or its Name is
             // null, the default name built on the line above is used.
             this.Name.Value = this.NameItem?.Name ?? this.DefaultName;

@@ -157,7 +157,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails
             this.Locations = null;
 
             //表示名設定
-            this.SetDefaultNames(yardstick.YardstickName, yardstick.YardstickStandardName, yardstick.Unit, null);
+            this.SetDefaultNames(yardstick.YardstickName, yardstick.YardstickStandardName, yardstick.UnitFormula, null);
             // The name from the name item wins when one is given; otherwise the default name
             // filled by SetDefaultNames on the line above is used, which is why that call must
             // come first. The summary is passed as null.
