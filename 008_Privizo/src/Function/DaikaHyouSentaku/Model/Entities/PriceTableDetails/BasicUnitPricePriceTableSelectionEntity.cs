@@ -104,6 +104,11 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails
         /// </summary>
         public UnitPriceNullableElement InputUnitPrice { get; } = new UnitPriceNullableElement(null);
 
+        /// <summary>
+        /// 基本単価/端数処理設定 (a price-table selection carries none of its own)
+        /// </summary>
+        public Privizo.Core.Entities.StackRoundSetting.BasicUnitPriceStackRoundSettingEntity RoundSetting { get; }
+
         public PDFSource.IPDFSource PDFSource { get; set; }
         public PDFSource.IPDFSource RegistrationUnitPricePDFSource { get; set; }
         public BasicUnitPriceType BasicUnitPriceType { get; set; }
