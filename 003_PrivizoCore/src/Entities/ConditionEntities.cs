@@ -76,5 +76,8 @@ namespace Privizo.Core.Entities
             Conditions = conditions?.ToArray() ?? new ConditionEntity[0];
             Children = children?.ToArray() ?? new ConditionTree[0];
         }
+
+        /// <summary>A copy with cloned conditions and copied children, so an edit of one tree leaves the other.</summary>
+        public ConditionTree(ConditionTree source) : this(source.ConstitutionSequence, source.Conditions.Select(x => x.Clone()), source.Children.Select(x => new ConditionTree(x))) { }
     }
 }

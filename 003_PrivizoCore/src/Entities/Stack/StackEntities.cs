@@ -297,6 +297,14 @@ namespace Privizo.Core.Entities.Stack
             PDFSource = stack.PDFSource;
         }
 
+        /// <summary>From any machine operation stack, as the special yardstick does: no source or PDF link, the stack's own type.</summary>
+        public SpecialMachineOperationStackEntity(IMachineOperationStack stack) : base(stack)
+        {
+            StackType = stack.StackType;
+            PriceTableType.Value = stack.PriceTableType.Value;
+            RoundSetting = stack.RoundSetting.Clone();
+        }
+
         public SpecialMachineOperationStackEntity Clone() => new SpecialMachineOperationStackEntity(this);
 
         public void UpdateSource(MachineOperationStackEntity machineOperationStackEntity)
@@ -332,6 +340,13 @@ namespace Privizo.Core.Entities.Stack
         {
             Source = stack;
             PDFSource = stack.PDFSource;
+            RoundSettings = stack.RoundSettings.Select(x => x.Clone()).ToArray();
+        }
+
+        /// <summary>From any construction package stack, as the special yardstick does: no source or PDF link, the stack's own type.</summary>
+        public SpecialConstructionPackageStackEntity(IConstructionPackageStack stack) : base(stack)
+        {
+            StackType = stack.StackType;
             RoundSettings = stack.RoundSettings.Select(x => x.Clone()).ToArray();
         }
 
@@ -392,27 +407,28 @@ namespace Privizo.Core.Entities.Stack
             UnitPriceType.Value = stack.UnitPriceType.Value;
             SourceBaseUnitPrice.Value = stack.SourceBaseUnitPrice.Value;
             InputUnitPrice.Value = stack.InputUnitPrice.Value;
+            // What the interface holds comes from any basic unit price stack (a price table selection too).
+            BasicUnitPriceType = stack.BasicUnitPriceType;
+            AggregateCategoryCode.Value = stack.AggregateCategoryCode.Value;
+            BaseUnitPrice.Value = stack.BaseUnitPrice.Value;
+            UpdateDate.Value = stack.UpdateDate.Value;
+            Document.Value = stack.Document.Value;
+            IsStandardUnitPrice.Value = stack.IsStandardUnitPrice.Value;
+            IsMarketUnitPrice.Value = stack.IsMarketUnitPrice.Value;
+            IsNotSiteClosingCorrectionTarget.Value = stack.IsNotSiteClosingCorrectionTarget.Value;
+            Locations = stack.Locations;
+            MarketUnitPriceSiteClosingCoefficients = stack.MarketUnitPriceSiteClosingCoefficients;
+            RoundSetting = stack.RoundSetting?.Clone();
             if (stack is BasicUnitPriceBaseStackEntity entity)
             {
-                BasicUnitPriceType = entity.BasicUnitPriceType;
-                AggregateCategoryCode.Value = entity.AggregateCategoryCode.Value;
-                BaseUnitPrice.Value = entity.BaseUnitPrice.Value;
-                UpdateDate.Value = entity.UpdateDate.Value;
-                Document.Value = entity.Document.Value;
                 SelectionUnitPrice.Value = entity.SelectionUnitPrice.Value;
-                IsStandardUnitPrice.Value = entity.IsStandardUnitPrice.Value;
-                IsMarketUnitPrice.Value = entity.IsMarketUnitPrice.Value;
-                IsNotSiteClosingCorrectionTarget.Value = entity.IsNotSiteClosingCorrectionTarget.Value;
                 IsUnitConverted.Value = entity.IsUnitConverted.Value;
                 SourceUnit.Value = entity.SourceUnit.Value;
                 HasConvertibleUnits.Value = entity.HasConvertibleUnits.Value;
                 UnitConversionFactor.Value = entity.UnitConversionFactor.Value;
                 UnitConversionRoundFormula.Value = entity.UnitConversionRoundFormula.Value;
                 PDFSource = entity.PDFSource;
-                Locations = entity.Locations;
-                MarketUnitPriceSiteClosingCoefficients = entity.MarketUnitPriceSiteClosingCoefficients;
                 UsedRegistrationBasicUnitPriceCodes = entity.UsedRegistrationBasicUnitPriceCodes;
-                RoundSetting = entity.RoundSetting?.Clone();
             }
         }
     }
@@ -487,6 +503,12 @@ namespace Privizo.Core.Entities.Stack
         public SpecialBasicUnitPriceStackEntity(BasicUnitPriceStackEntity stack) : base(stack)
         {
             Source = stack;
+        }
+
+        /// <summary>From any basic unit price stack, as the special yardstick does: no source, the stack's own type.</summary>
+        public SpecialBasicUnitPriceStackEntity(IBasicUnitPriceStack stack) : base(stack)
+        {
+            StackType = stack.StackType;
         }
 
         private SpecialBasicUnitPriceStackEntity(SpecialBasicUnitPriceStackEntity stack) : base(stack)

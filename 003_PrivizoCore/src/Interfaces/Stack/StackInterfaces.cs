@@ -103,7 +103,7 @@ namespace Privizo.Core.Interfaces.Stack
         BasicUnitPriceCategoryCodeElement BasicUnitPriceCategoryCode { get; }
         DocumentElement Document { get; }
         UpdateDateElement UpdateDate { get; }
-        BasicUnitPriceLocationEntity Locations { get; }
+        BasicUnitPriceLocationEntity Locations { get; set; }
         IEnumerable<MarketUnitPriceSiteClosingCoefficientEntity> MarketUnitPriceSiteClosingCoefficients { get; }
     }
 
