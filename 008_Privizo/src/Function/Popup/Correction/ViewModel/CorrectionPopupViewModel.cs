@@ -148,8 +148,8 @@ namespace Privizo.Function.Popup.Correction.ViewModel
 
             //Undo追加
             UndoRedo.AddUndo(
-                undo: () => { },
-                redo: () =>
+                redo: () => { },
+                undo: () =>
                 {
                     CoreContext.StackManager.CalculateLower(TargetStack.StackId, false);
                     CoreContext.StackManager.CalculateUpper(TargetStack.StackId, false);
@@ -173,10 +173,10 @@ namespace Privizo.Function.Popup.Correction.ViewModel
             }
 
             UndoRedo.AddUndo(
-                undo: () =>
+                redo: () =>
                 {
-                    // Totals are recalculated on undo only when something really changed, but the
-                    // popup is always refreshed.
+                    // Totals are recalculated only when something really changed, but the popup
+                    // is always refreshed.
                     if (isTargetStackCorrectionChanged || isChildCorrectionChanged)
                     {
                         CoreContext.StackManager.CalculateLower(TargetStack.StackId, false);
@@ -184,7 +184,7 @@ namespace Privizo.Function.Popup.Correction.ViewModel
                     }
                     this.CorrectionNotifier.Notify();
                 },
-                redo: () => { },
+                undo: () => { },
                 reason: AddUndoStackReasonType.None,
                 view: null);
         }
@@ -213,17 +213,17 @@ namespace Privizo.Function.Popup.Correction.ViewModel
                     var parentCorrection = targetUpperStack.Corrections.FirstOrDefault(x => x.CorrectionCode.Value == extraction.CorrectionCode);
                     if (parentCorrection != null)
                     {
-                        // The value is captured before the undo entry is added, so the redo action
-                        // has the earlier flag.
+                        // The value is captured before the undo entry is added, so undo restores
+                        // the earlier flag.
                         var beforeIsFixedByParentValue = targetCorrection.Clone().IsFixedByParent.Value;
 
                         //Undo追加
                         UndoRedo.AddUndo(
-                            undo: () =>
+                            redo: () =>
                             {
                                 targetCorrection.IsFixedByParent.Value = parentCorrection.IsSelected.Value && targetCorrection.IsSelected.Value;
                             },
-                            redo: () =>
+                            undo: () =>
                             {
                                 targetCorrection.IsFixedByParent.Value = beforeIsFixedByParentValue;
                             },
