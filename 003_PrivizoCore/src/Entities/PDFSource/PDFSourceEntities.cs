@@ -27,6 +27,12 @@ namespace Privizo.Core.Entities.PDFSource
             UchiwakeEntity = uchiwakeEntity;
         }
 
+        /// <summary>A classification made from a price table of the document, with no breakdown line.</summary>
+        public ClassificationPDFSourceEntity(DaikahyouEntity daikahyouEntity)
+        {
+            DaikahyouEntity = daikahyouEntity;
+        }
+
         public ClassificationPDFSourceEntity(ClassificationPDFSourceEntity source) : this(source.UchiwakeEntity)
         {
             DaikahyouEntity = source.DaikahyouEntity;

@@ -639,7 +639,7 @@ namespace Privizo.Core.Entities.Stack
     public sealed class UnknownStackEntity : StackEntity, IUnknownStack, ICloneable<UnknownStackEntity>
     {
         public override StackTypeElement StackType { get; } = new StackTypeElement(Privizo.Types.StackType.Unknown);
-        public IEnumerable<IBaseStack> CandidateStacks { get; set; } = Enumerable.Empty<IBaseStack>();
+        public IEnumerable<IStack> CandidateStacks { get; set; } = Enumerable.Empty<IStack>();
         public IPDFSource PDFSource { get; set; }
 
         [JsonConstructor]

@@ -48,7 +48,7 @@ namespace Privizo.Core.Interfaces.Stack
         SummaryElement Summary { get; }
         RemarksElement Remarks { get; }
         MemoElement Memo { get; }
-        UnitPriceCorrectionEntity UnitPriceCorrection { get; }
+        UnitPriceCorrectionEntity UnitPriceCorrection { get; set; }
         ObservableCollection<CorrectionEntity> Corrections { get; }
         IEnumerable<ExpenseKindAggregateEntity> ExpenseKindAggregates { get; set; }
         IsTargetElementDictionary IsSundryExpenseTargets { get; }
@@ -227,7 +227,7 @@ namespace Privizo.Core.Interfaces.Stack
 
     public interface IUnknownStack : IStack
     {
-        IEnumerable<IBaseStack> CandidateStacks { get; }
+        IEnumerable<IStack> CandidateStacks { get; }
         IPDFSource PDFSource { get; }
     }
 

@@ -72,6 +72,16 @@ namespace Privizo.Common.Format
         }
 
         /// <summary>
+        /// ひらがなをカタカナにします（かなの読みで照合する前に使います）。例 "てっきん" は "テッキン"。
+        /// </summary>
+        public static string VBReplaceKatakana(this string text)
+        {
+            if (string.IsNullOrEmpty(text)) return text;
+
+            return new string(text.Select(c => (c >= 'ぁ' && c <= 'ゖ') || c == 'ゝ' || c == 'ゞ' ? (char)(c + 0x60) : c).ToArray());
+        }
+
+        /// <summary>
         /// 先頭の数値と残り（単位など）に分けます。例 "1.0×2.0" は ("1.0", "×2.0")、"10人" は ("10", "人")。
         /// 先頭が数値でなければ数値側は空です。
         /// </summary>
