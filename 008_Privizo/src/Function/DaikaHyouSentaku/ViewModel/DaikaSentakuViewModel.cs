@@ -922,7 +922,7 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel
                 // A header is kept when some visible item matches it on code, node, year, month,
                 // revision, orderer category and standard category. Kept headers are reordered by
                 // the recent orderer and wrapped as list items for the selected year.
-                var orderedPriceTables = this.PriceTableRecentStackOrderer.GetOrderedItems(this.ViewNotOrderedPriceTables.Where(x => this.RpViewListSelectedPriceTables.Value.Any(y => y.PriceTableCode == x.PriceTableCode && y.Node == x.Node && y.PriceTableYear == x.PriceTableYear && y.PriceTableMonth == x.PriceTableMonth && y.PriceTableRevision == x.PriceTableRevision && y.PriceTableOrdererCategoryCode == x.PriceTableOrdererCategoryCode && y.PriceTableStandardCategoryCode == x.PriceTableStandardCategoryCode)), false).Select(x => new PriceTableListItemViewModel(x, this.RpSelectedPriceTableStandardYear.Value));
+                var orderedPriceTables = this.PriceTableRecentStackOrderer.GetOrderedItems(this.ViewNotOrderedPriceTables.Where(x => this.RpViewListSelectedPriceTables.Value.Any(y => y.PriceTableCode == x.PriceTableCode && y.Node == x.Node && y.PriceTableYear == x.Year && y.PriceTableMonth == x.Month && y.PriceTableRevision == x.Revision && y.PriceTableOrdererCategoryCode == x.OrdererCategoryCode && y.PriceTableStandardCategoryCode == x.StandardCategoryCode)), false).Select(x => new PriceTableListItemViewModel(x, this.RpSelectedPriceTableStandardYear.Value));
 
                 // 変化前状態取得
                 var transactionId = UndoRedo.StartTransactionMode();

@@ -223,7 +223,7 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel
 			foreach (var node in priceTableLocationEntity.Nodes)
 			{
 				stringBuilder.Append(">");
-				stringBuilder.Append(node.Name.Value);
+				stringBuilder.Append(node.LocationName.Value);
 			}
 			return stringBuilder.ToString();
 		}

@@ -516,7 +516,7 @@ namespace Privizo.Function.KisoTankaSentaku.ViewModel
             stringBuilder.Append(basicUnitPriceLocationEntity.BasicUnitPriceCategoryName.Value);
             foreach (var locationListItemEntity in basicUnitPriceLocationEntity.Nodes)
             {
-                stringBuilder.Append($">{locationListItemEntity.Name.Value}");
+                stringBuilder.Append($">{locationListItemEntity.LocationName.Value}");
             }
 
             return stringBuilder.ToString();

@@ -473,7 +473,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Calculator
         {
             var result = CalculationManager.CalculateSingle(
                 variables: dataSet.Variables,
-                formula: dataSet.PriceTableHeaderCalculationInformation.SurveyQuantityFormula,
+                formulaString: dataSet.PriceTableHeaderCalculationInformation.SurveyQuantityFormula,
                 isLogEnabled: IsLogEnabled);
 
             ErrorManager.EvaluateSurveyQuantityCalculation(result);

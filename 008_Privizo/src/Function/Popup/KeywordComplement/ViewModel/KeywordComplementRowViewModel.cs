@@ -94,8 +94,7 @@ namespace Privizo.Function.Popup.KeywordComplement.ViewModel {
             // GetDisplayJapaneseCalendarYear, while a basic-unit-price header fills this column
             // with its SelectionUnitPrice text.
             this.RpStatementYearMonth.Value = this.Source switch {
-                    PriceTableHeaderEntity priceTableHeaderEntity => priceTableHeaderEntity.StatementYearMonth
-                                                                                           .GetDisplayJapaneseCalendarYear(),
+                    PriceTableHeaderEntity priceTableHeaderEntity => FormatConverter.GetDisplayJapaneseCalendarYear(priceTableHeaderEntity.StatementYearMonth),
                     BasicUnitPriceHeaderEntity basicUnitPriceHeaderEntity => basicUnitPriceHeaderEntity
                                                                              .SelectionUnitPrice,
                     _ => "-"

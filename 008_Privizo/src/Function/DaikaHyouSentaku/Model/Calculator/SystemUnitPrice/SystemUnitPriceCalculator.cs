@@ -194,7 +194,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Calculator.SystemUnitPrice
                 // A row's targets are the siblings flagged under its aggregate sequence, excluding
                 // supplied-goods targets. The same filter appears in CheckCalculatable,
                 // RecursiveCheckCalculatable and IsCalculatableImmediate.
-                var sequenceList = info.Siblings.Where(x => x.IsSundryExpenseTargets[info.SystemUnitPrice.ConstitutionAggregateSequence].Value && !x.IsSuppliedGoodsTarget).Select(x => x.UnitPriceTableConstitution.ConstitutionSequence).ToList();
+                var sequenceList = info.Siblings.Where(x => x.IsSundryExpenseTargets[info.SystemUnitPrice.ConstitutionAggregateSequence].Value && !x.IsSuppliedGoodsTarget).Select(x => (int)x.UnitPriceTableConstitution.ConstitutionSequence).ToList();
 
                 // Computes each uncalculated target first, so its result is in the data set before
                 // this row reads it.
@@ -380,7 +380,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Calculator.SystemUnitPrice
 
             //// HasError解除は行わいない
 
-            var aggregateTargetSequenceList = currentInfo.Siblings.Where(x => x.IsSundryExpenseTargets[currentInfo.SystemUnitPrice.ConstitutionAggregateSequence].Value && !x.IsSuppliedGoodsTarget).Select(x => x.UnitPriceTableConstitution.ConstitutionSequence).ToList();
+            var aggregateTargetSequenceList = currentInfo.Siblings.Where(x => x.IsSundryExpenseTargets[currentInfo.SystemUnitPrice.ConstitutionAggregateSequence].Value && !x.IsSuppliedGoodsTarget).Select(x => (int)x.UnitPriceTableConstitution.ConstitutionSequence).ToList();
 
             var aggregateTargetSequenceInfos = this.PriceTableCalculationDataSet.SystemUnitPriceInformations.Where(x => aggregateTargetSequenceList.Contains(x.ConstitutionSequence)).ToList();
 
@@ -434,7 +434,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Calculator.SystemUnitPrice
 
             // The general case applies to rate-detail rows and to sundry rows with other process
             // types.
-            var sequenceList = calculationInfo.Siblings.Where(x => x.IsSundryExpenseTargets[calculationInfo.SystemUnitPrice.ConstitutionAggregateSequence].Value && !x.IsSuppliedGoodsTarget).Select(x => x.UnitPriceTableConstitution.ConstitutionSequence).ToList();
+            var sequenceList = calculationInfo.Siblings.Where(x => x.IsSundryExpenseTargets[calculationInfo.SystemUnitPrice.ConstitutionAggregateSequence].Value && !x.IsSuppliedGoodsTarget).Select(x => (int)x.UnitPriceTableConstitution.ConstitutionSequence).ToList();
 
             return !this.PriceTableCalculationDataSet.SystemUnitPriceInformations.Any(x => sequenceList.Contains(x.ConstitutionSequence) && !x.IsCalculated);
         }

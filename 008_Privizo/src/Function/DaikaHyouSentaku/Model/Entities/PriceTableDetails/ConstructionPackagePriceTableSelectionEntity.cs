@@ -38,7 +38,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails
     /// A price table selection for a construction package whose stack type is ordinary, special or
     /// original, decided once from the price table kind in the main constructor.
     /// </summary>
-    public class ConstructionPackagePriceTableSelectionEntity : PriceTablePriceTableSelectionEntity, IPriceTableSelectionConstructionPackageScreenSource
+    public class ConstructionPackagePriceTableSelectionEntity : PriceTablePriceTableSelectionEntity, IPriceTableSelectionConstructionPackageScreenSource, IConstructionPackageStack
     {
         #region IPriceTableSelectionScreenSource implementation
 
