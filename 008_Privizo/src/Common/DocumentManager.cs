@@ -8,6 +8,7 @@
  * navigation finds no document region. The RowHolder and the popup holder are static state shared
  * by all callers and are reset when the tab is cleared or rebuilt.
  */
+using ActiproSoftware.Windows.Controls;
 using ActiproSoftware.Windows.Controls.DataGrid;
 using ActiproSoftware.Windows.Controls.Docking;
 using Prism.Common;

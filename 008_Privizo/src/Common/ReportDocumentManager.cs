@@ -11,6 +11,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using ActiproSoftware.Windows.Controls;
 using ActiproSoftware.Windows.Controls.Docking;
 using Prism.Regions;
 using Reactive.Bindings;

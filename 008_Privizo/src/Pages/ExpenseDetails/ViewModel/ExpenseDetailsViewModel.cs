@@ -472,7 +472,7 @@ namespace Privizo.Pages.ExpenseDetails.ViewModel
                         // row, or First throws. The row is matched on any column, but the cell
                         // taken is this column's.
                         var item = adjustmentItems.First(x => x.ExpenseItems.Any(y => y.ConstructionPriceAdjustmentSequence == i)).ExpenseItems[expenseItemsIndex];
-                        var min = decimal.ToInt64(item.SourcePrice * item.ConstructionPriceAdjustmentMinimumLimit);
+                        var min = decimal.ToInt64(item.SourcePrice * (decimal)item.ConstructionPriceAdjustmentMinimumLimit);
                         decimal setPrice = 0;
                         // The test is strictly greater. Landing exactly on the floor takes the
                         // else branch, which sets the floor and subtracts the same amount, so the

@@ -9,6 +9,7 @@
  */
 using Prism.Interactivity.InteractionRequest;
 using Reactive.Bindings;
+using Reactive.Bindings.Extensions;
 using Privizo.Common;
 using Privizo.Core.Entities.Expenses;
 using Privizo.Core.Entities.UnitPriceKind;
@@ -277,6 +278,36 @@ namespace Privizo.Panels.ExpenseKindSettingPanel.ViewModel
             // later by Initialize rather than here.
             if (DesignerProperties.GetIsInDesignMode(new DependencyObject()) == false)
                 throw new System.NotImplementedException("これはデザイン用コンストラクタ");
+        }
+        /// <summary>
+        /// コンストラクタ
+        /// </summary>
+        /// <param name="expense">経費</param>
+        /// <param name="panelType">画面区分</param>
+        public ExpenseKindSettingCoreViewModel(ExpenseEntity expense, ExpenseKindSettingViewPanelType panelType)
+        {
+            this.panelType = panelType;
+
+            RcMoveToSelectCondition = RpSelectedExpenseKind.Select(x => x is object).ToReactiveCommand().WithSubscribe(MoveToSelectCondition).AddTo(Disposable);
+            RcCancel = RpCanReturnCaller.ToReactiveCommand().WithSubscribe(Return).AddTo(Disposable);
+            RcOpenExpenseTargetArea.Subscribe(OpenExpenseTargetArea).AddTo(Disposable);
+            RcSelectExpenseKind.Subscribe(MoveToSelectExpenseKind).AddTo(Disposable);
+            RcMoveToResetSelectCondition.Subscribe(MoveToResetSelectCondition).AddTo(Disposable);
+            RcClearCondition.Subscribe(ClearRootCondition).AddTo(Disposable);
+            RcMoveToConfirm.Subscribe(Confirm).AddTo(Disposable);
+            RpIsLinkSelectedExpenseTargetArea = RpSelectedExpenseTargetArea.Select(x => x?.Entity.LinkExpenseTargetAreaId.HasValue ?? false).ToReactiveProperty().AddTo(Disposable);
+
+            RpViewType.Subscribe(OnViewTypeChanged).AddTo(Disposable);
+            RpSelectedExpenseKindYears.Subscribe(OnSelectedExpenseKindYearsChanged).AddTo(Disposable);
+            RpSelectedExpenseKindHierarchyCategory.Subscribe(OnSelectedExpenseKindHierarchyCategoryChanged).AddTo(Disposable);
+            RpSelectedRootCondition.PropertyChanged += OnSelectedRootConditionPropertyChanged;
+            HierarchyConditions.CollectionChanged += OnHierarchyConditionsCollectionChanged;
+
+            // The year list is built by Initialize after it selects the first area, so the area's
+            // settings are loaded only once both exist.
+            Initialize(expense);
+            RpSelectedExpenseTargetArea.Subscribe(OnSelectedExpenseTargetAreaChanged).AddTo(Disposable);
+            OnSelectedExpenseTargetAreaChanged(RpSelectedExpenseTargetArea.Value);
         }
         #endregion
 

@@ -2,8 +2,8 @@
  * Backs a modal dialog for editing the notation code of the currently selected item. The
  * constructor fills read-only display values and the editable code from the selected item, or from
  * the first child of an area unit-price package. The OK and Cancel commands report the outcome
- * through CloseAction. CreateOpenCommand shows the dialog and, only on OK, copies the edited code
- * back to the item it was given.
+ * through CloseAction. CreateOpenCommand shows the dialog, starting from the code it is given if any,
+ * and, only on OK, copies the edited code back to the item it was given.
  */
 using Prism.Mvvm;
 using Reactive.Bindings;
@@ -85,12 +85,12 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel
             CloseAction(false);
         }
 
-        public static ReactiveCommand CreateOpenCommand(IStack stack)
+        public static ReactiveCommand CreateOpenCommand(IStack stack, string initializeHyoukiyouCode = null)
         {
             var command = new ReactiveCommand();
-            command.Subscribe(_ =>
+            command.Subscribe(() =>
             {
-                HyoukiyouCode dialog = new(null);
+                HyoukiyouCode dialog = new(initializeHyoukiyouCode);
                 dialog.ShowInTaskbar = false;
                 dialog.Owner = App.PrivizoMainWindow;
                 dialog.ShowDialog();

@@ -351,7 +351,7 @@ namespace Privizo.Pages.Stack.Common.ViewModels
             // Arms are tested in order, so RootStackEntity and IConstructionPackageDetailStack are
             // matched before the general IStack case, which goes through
             // StackNodeViewModelFactory; any other stack type throws NotSupportedException.
-            var stackViewModel = stackNode.Stack switch
+            BaseStackNodeViewModel stackViewModel = stackNode.Stack switch
             {
                 RootStackEntity stack => new RootStackNodeViewModel(stackNode, isReport),
                 IConstructionPackageDetailStack stack => new ConstructionPackageDetailStackNodeViewModel(stackNode, isReport),

@@ -171,6 +171,76 @@ namespace Privizo.Pages.Stack.Common.ViewModels
         public ReadOnlyReactivePropertySlim<bool> RpEstimateAreaUnitPriceIsReadOnly { get; }
 
         /// <summary>
+        /// Copies the detail line into the screen properties. A line with an estimate area holds
+        /// the area's own row (codes, names, unit price, memo) as its first child: that row is
+        /// EstimateAreaStack, and its elements and the screen properties follow each other.
+        /// </summary>
+        public ConstructionPackageDetailStackNodeViewModel(IStackNode stackNode, bool isReport = false)
+            : base(stackNode, isReport)
+        {
+            var detail = (IConstructionPackageDetailStack)Stack;
+            var estimateArea = detail as IConstructionPackageDetailEstimateAreaUnitPriceStack;
+            var standardUnitPrice = detail as IConstructionPackageDetailStandardUnitPriceStack;
+
+            RpHasEstimateAreaNode = new ReactivePropertySlim<bool>(GetHasChild());
+            EstimateAreaStack = estimateArea == null ? null : Construction.StackNodes.GetChildStacks(StackId).FirstOrDefault() as StackEntity;
+            var basicUnitPrice = EstimateAreaStack as IBasicUnitPriceCore;
+
+            RpStackIconType = new ReactivePropertySlim<StackIconType>(GetStackIconType(detail));
+            RpDisplayCode = new ReactivePropertySlim<string>(EstimateAreaStack?.DisplayCode.Value ?? estimateArea?.DisplayCode.Value ?? string.Empty);
+            RpDisplaySubCode = new ReactivePropertySlim<string>(EstimateAreaStack?.DisplaySubCode.Value ?? string.Empty);
+            RpNotationCode = new ReactivePropertySlim<string>(EstimateAreaStack?.NotationCode.Value ?? string.Empty);
+            RpName = new ReactivePropertySlim<string>(EstimateAreaStack?.Name.Value ?? string.Empty);
+            RpStandardName = new ReactivePropertySlim<string>(EstimateAreaStack?.StandardName.Value ?? string.Empty);
+            RpStandardAreaStackUnitPrice = new ReactivePropertySlim<string>(estimateArea?.StandardAreaUnitPrice.Value ?? standardUnitPrice?.StandardUnitPrice.Value ?? string.Empty);
+            RpUnitPrice = new ReactivePropertySlim<string>(EstimateAreaStack?.UnitPrice.Value ?? estimateArea?.EstimateAreaUnitPrice.Value ?? string.Empty);
+            RpIsUserInputUnitPrice = new ReactivePropertySlim<bool>(EstimateAreaStack?.IsUserInputUnitPrice.Value ?? false);
+            RpUserInputUnitPrice = new ReactivePropertySlim<string>(basicUnitPrice?.InputUnitPrice.Value);
+            RpUnitPriceColor = new ReactivePropertySlim<Brush>(Brushes.Black);
+            RpConstitutionRate = new ReactivePropertySlim<string>(estimateArea?.ConstitutionRate.Value ?? (detail as IConstructionPackageDetailRateStack)?.ConstitutionRate.Value ?? string.Empty);
+            RpMachineLaborMaterialCategory = new ReactivePropertySlim<string>(detail.ConstructionPackageDetailType.Value.GetDisplayName());
+            RpUnitPriceType = new ReactivePropertySlim<UnitPriceType>(basicUnitPrice?.UnitPriceType.Value ?? UnitPriceType.Invalid);
+            HasStandardUnitPrice = standardUnitPrice != null;
+
+            ExpenseKindAggregate = new ExpenseKindAggregateViewModel(Stack, isReport);
+            Correction = EstimateAreaStack == null ? null : new Corrections.CorrectionViewModel(EstimateAreaStack, isReport);
+            RpRemarks = new ReactivePropertySlim<string>(standardUnitPrice?.Remarks.Value ?? EstimateAreaStack?.Remarks.Value ?? string.Empty);
+            RpMemo = new ReactivePropertySlim<string>(EstimateAreaStack?.Memo.Value ?? string.Empty);
+
+            Location = new LocationViewModel();
+            Location.CreateItems((EstimateAreaStack as PriceTableStackEntity)?.Locations
+                ?? (Core.Entities.Location.BaseLocationEntity)(EstimateAreaStack as BasicUnitPriceBaseStackEntity)?.Locations
+                ?? (EstimateAreaStack as SystemUnitPriceStackEntity)?.Locations);
+
+            RpIsVisibleLowerIcon = new ReactivePropertySlim<bool>(false);
+            RpExistsUnitPriceKindDB = new ReactivePropertySlim<bool>(Construction.ExistsUnitPriceKindDB.Value);
+            // Only a line with its estimate area row can be edited.
+            RpCodeIsReadOnly = new ReactivePropertySlim<bool>(isReport || EstimateAreaStack == null).ToReadOnlyReactivePropertySlim();
+            RpEstimateAreaUnitPriceIsReadOnly = new ReactivePropertySlim<bool>(isReport || EstimateAreaStack == null).ToReadOnlyReactivePropertySlim();
+            RpIsSearchAndFocusedCode = new ReactivePropertySlim<bool>(false);
+            RpIsSearchAndFocusedStandard = new ReactivePropertySlim<bool>(false);
+            SetColor();
+
+            RpDisplaySubCode.PropertyChanged += RpDisplaySubCode_PropertyChanged;
+            RpName.PropertyChanged += RpName_PropertyChanged;
+            RpStandardName.PropertyChanged += RpStandardName_PropertyChanged;
+            RpUnitPrice.PropertyChanged += RpEstimateAreaStackUnitPrice_PropertyChanged;
+            RpMemo.PropertyChanged += RpMemo_PropertyChanged;
+
+            if (EstimateAreaStack != null)
+            {
+                if (basicUnitPrice != null)
+                    basicUnitPrice.InputUnitPrice.PropertyChanged += InputUnitPrice_PropertyChanged;
+                EstimateAreaStack.DisplaySubCode.PropertyChanged += ModelDisplaySubCode_PropertyChanged;
+                EstimateAreaStack.Name.PropertyChanged += ModelName_PropertyChanged;
+                EstimateAreaStack.StandardName.PropertyChanged += ModelStandardName_PropertyChanged;
+                EstimateAreaStack.UnitPrice.PropertyChanged += ModelEstimateAreaStackUnitPrice_PropertyChanged;
+                EstimateAreaStack.Memo.PropertyChanged += ModelMemo_PropertyChanged;
+            }
+            UpdateUIScreenDisplayCode();
+        }
+
+        /// <summary>
         /// Subscribed to InputUnitPrice of an entity that implements IBasicUnitPriceCore (Dispose
         /// removes it), so a change there only recolours the unit price.
         /// </summary>

@@ -104,7 +104,7 @@ namespace Privizo.Pages.Stack.Common.ViewModels
             var construction = this.IsReport ? ReportCoreContext.Construction : CoreContext.Construction;
             var (priceTableStandard, _) = DocumentRegistrationUtility.GetStandardAndStandardCategory(construction, this.PriceTable);
             if (priceTableStandard != null)
-                return Privizo.Common.Converter.FormatConverter.GetDisplayJapaneseCalendarYear(priceTableStandard.PriceTableStandardYear, priceTableStandard.PriceTableStandardMonth, priceTableStandard.PriceTableStandardRevision);
+                return Privizo.Common.Converter.FormatConverter.GetDisplayJapaneseCalendarYear(priceTableStandard.PriceTableStandardYear.Value, priceTableStandard.PriceTableStandardMonth.Value, priceTableStandard.PriceTableStandardRevision.Value);
 
             // With no standard found, the display year is empty.
             return string.Empty;
