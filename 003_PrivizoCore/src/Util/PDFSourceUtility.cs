@@ -41,6 +41,9 @@ namespace Privizo.Core.Util
             }
         }
 
+        /// <summary>The grid entry of a row's source.</summary>
+        public static IGridContentsCoreEntity GetGridContentsCoreFromParent(IBaseStack stack) => GetGridContentsCoreFromParent(GetPDFSourceFromStack(stack));
+
         /// <summary>The summary a heading's breakdown line carried; null when there is none.</summary>
         public static string GetPDFSummary(IPDFSource source)
             => source is ClassificationPDFSourceEntity classification ? classification.UchiwakeEntity?.Summary : null;

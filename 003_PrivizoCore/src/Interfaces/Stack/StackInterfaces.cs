@@ -105,6 +105,7 @@ namespace Privizo.Core.Interfaces.Stack
         UpdateDateElement UpdateDate { get; }
         BasicUnitPriceLocationEntity Locations { get; set; }
         IEnumerable<MarketUnitPriceSiteClosingCoefficientEntity> MarketUnitPriceSiteClosingCoefficients { get; }
+        Element<bool> HasConvertibleUnits { get; }
     }
 
     public interface IClassificationStack : IBranchStack

@@ -14,10 +14,13 @@ using Prism.Unity;
 using Privizo.Common;
 using Privizo.Core.Elements;
 using Privizo.Core.Entities;
+using Privizo.Core.Entities.ClassificationSummary;
 using Privizo.Core.Entities.Construction;
 using Privizo.Core.Entities.Location;
 using Privizo.Core.Entities.Master.Corrections;
+using Privizo.Core.Entities.PDFSource;
 using Privizo.Core.Entities.Stack;
+using Privizo.Core.Entities.UnitPriceKind;
 using Privizo.Core.Interfaces;
 using Privizo.Core.Interfaces.Stack;
 using Privizo.Core.Managers;
@@ -25,7 +28,6 @@ using Privizo.Core.StackData;
 using Privizo.SQLite.DBEntities;
 using Privizo.Core.Util;
 using Privizo.Elements;
-using Privizo.Function.DaikaHyouSentaku.Model.Entities;
 using Privizo.Model.Corrections.Utilities;
 using Privizo.Model.Location.Utilities;
 using Privizo.Model.SundryExpense;
@@ -168,11 +170,11 @@ namespace Privizo.Model.DocumentRegistration
             selectedDigitIndex: (int)App.SettingsData[nameof(Properties.Settings.Default.SetClassificationToSummarySetting_SelectedDigitIndex)],
             checkBoxIsChecked: (bool)App.SettingsData[nameof(Properties.Settings.Default.SetClassificationToSummarySetting_CheckBoxIsChecked)],
             reWriteSummaryType: (ReWriteSummaryType)App.SettingsData[nameof(Properties.Settings.Default.SetClassificationToSummarySetting_ReWriteSummaryType)],
-            lowerforwardSentence: (string)App.SettingsData[nameof(Properties.Settings.Default.SetLowerClassificationToSummarySetting_ForwardSentence)],
-            lowerbackwardSentence: (string)App.SettingsData[nameof(Properties.Settings.Default.SetLowerClassificationToSummarySetting_BackwardSentence)],
-            lowerselectedDigitIndex: (int)App.SettingsData[nameof(Properties.Settings.Default.SetLowerClassificationToSummarySetting_SelectedDigitIndex)],
-            lowercheckBoxIsChecked: (bool)App.SettingsData[nameof(Properties.Settings.Default.SetLowerClassificationToSummarySetting_CheckBoxIsChecked)],
-            lowerreWriteSummaryType: (ReWriteSummaryType)App.SettingsData[nameof(Properties.Settings.Default.SetLowerClassificationToSummarySetting_ReWriteSummaryType)]
+            lowerClassificationForwardSentence: (string)App.SettingsData[nameof(Properties.Settings.Default.SetLowerClassificationToSummarySetting_ForwardSentence)],
+            lowerClassificationBackwardSentence: (string)App.SettingsData[nameof(Properties.Settings.Default.SetLowerClassificationToSummarySetting_BackwardSentence)],
+            lowerClassificationSelectedDigitIndex: (int)App.SettingsData[nameof(Properties.Settings.Default.SetLowerClassificationToSummarySetting_SelectedDigitIndex)],
+            lowerClassificationCheckBoxIsChecked: (bool)App.SettingsData[nameof(Properties.Settings.Default.SetLowerClassificationToSummarySetting_CheckBoxIsChecked)],
+            lowerClassificationReWriteSummaryType: (ReWriteSummaryType)App.SettingsData[nameof(Properties.Settings.Default.SetLowerClassificationToSummarySetting_ReWriteSummaryType)]
             );
 
             // Recorded just before the add, this entry has only a redo action, while the entry
@@ -235,7 +237,7 @@ namespace Privizo.Model.DocumentRegistration
             var fromInheritence = new Core.Inheritences.RegistrationInheritence(Core.Inheritences.RegistrationInheritationReason.Stack, parentStack, StackManager, false);
 
             var expenseAggregates = StackManager.GetAllExpenseKindAggregates(StackManager.IsExistsUpperConstructionPackageDetail(parentStackId, false)).ToArray();
-            var specialBasicUnitPrice = new SpecialBasicUnitPriceStackEntity(expenseAggregates, BasicUnitPriceType.Material, CoreContext.Construction.DynamicMasterData.BasicUnitPriceAggregateMasterData.DefaultBasicUnitPriceAggregateCategoryCode);
+            var specialBasicUnitPrice = new SpecialBasicUnitPriceStackEntity(expenseAggregates, BasicUnitPriceType.Material, Core.CoreContext.Construction.DynamicMasterData.BasicUnitPriceAggregateMasterData.DefaultBasicUnitPriceAggregateCategoryCode);
 
             var corrections = new List<CorrectionEntity>();
             // Corrections are chosen by the stack's own BasicUnitPriceType, which is Material at
@@ -258,7 +260,7 @@ namespace Privizo.Model.DocumentRegistration
             StackManager.Add(parentStackId, specialBasicUnitPrice);
             // The sync runs after the stack has been added and before the undo-only entry is
             // recorded.
-            CoreContext.BasicUnitPriceAggregateManager.SyncUnitPrice(specialBasicUnitPrice);
+            Core.CoreContext.BasicUnitPriceAggregateManager.SyncUnitPrice(specialBasicUnitPrice);
 
             Core.UndoRedo.UndoRedo.AddUndo
                 (undo: () => StackManager.EvaluateUpperErrors(specialBasicUnitPrice),
@@ -1033,7 +1035,7 @@ namespace Privizo.Model.DocumentRegistration
                         // It also gets all expense kind aggregates, which replace the set
                         // SetStackProperty took from the record.
                         var stack = new SundryExpenseStackEntity();
-                        stack.SundryExpenseProcessType.Value = basicUnitPriceType.GetSundryExpenseProcessType();
+                        stack.SundryExpenseProcessType.Value = SundryExpenseUtility.GetSundryExpenseProcessType(basicUnitPriceType);
                         // SetSystemStackProperty runs before SetStackProperty. The two write
                         // different fields, so neither overwrites the other.
                         SetSystemStackProperty(stack, data, category, basicUnitPriceType);
@@ -1062,7 +1064,7 @@ namespace Privizo.Model.DocumentRegistration
                         // The rate detail type is derived from the basic unit price type. As for
                         // sundry expenses, the quantity is 1 and all expense aggregates replace
                         // the record's set.
-                        var stack = new RateDetailStackEntity { RateDetailType = { Value = basicUnitPriceType.GetRateDetailType() } };
+                        var stack = new RateDetailStackEntity { RateDetailType = { Value = SundryExpenseUtility.GetRateDetailType(basicUnitPriceType) } };
                         SetSystemStackProperty(stack, data, category, basicUnitPriceType);
                         SetStackProperty(stack, data);
                         stack.Quantity.Value = "1";

@@ -8,7 +8,7 @@
  * and recalculate the totals and errors above the new node. PriceTableConditionMatcher tries to
  * match a new price table's conditions against the target's PDF source.
  */
-using static Privizo.Core.CoreContext;
+using Privizo.Core;
 using Privizo.Core.Elements;
 using Privizo.Core.Entities.ClassificationSummary;
 using Privizo.Core.Entities.Construction;
@@ -18,6 +18,7 @@ using Privizo.Core.Inheritences;
 using Privizo.Core.Interfaces.PDFSource;
 using Privizo.Core.Interfaces.Stack;
 using Privizo.Core.Managers;
+using Privizo.Core.StackData;
 using Privizo.Core.UndoRedo;
 using Privizo.Core.Util;
 using Privizo.Function.ConditionLink.Model.Manager;
@@ -558,10 +559,10 @@ namespace Privizo.Model.DocumentRegistration
             {
                 if (manager.GetTopStack() is PriceTablePriceTableSelectionEntity stack)
                 {
-                    // Matching runs with only condition-link checking enabled, an empty id and an
+                    // Matching runs with only condition matching enabled, an empty id and an
                     // empty Daikahyou list. It uses the source's DaikahyouEntity only when the PDF
                     // source is a PriceTablePDFSourceEntity, and passes null otherwise.
-                    this.Result = new PriceTableConditionMatching(new StackIdElement(Guid.Empty), stack, parentGridContentsCore, Enumerable.Empty<DaikahyouEntity>(), manager.StackManager, new PDFImportingOption(isCalculateMaterialPrice: false, isGenerateAutoCreateCutting: false, isCheckConditionLink: true, isOverwriteCeedtedMemo: false, isOnlyOpenPriceTable: false, isAddCutMemo: false, isAddCodeMemo: false), (pdfSource as PriceTablePDFSourceEntity)?.DaikahyouEntity).TryConditionMatching(manager);
+                    this.Result = new PriceTableConditionMatching(new StackIdElement(Guid.Empty), stack, parentGridContentsCore, Enumerable.Empty<DaikahyouEntity>(), manager.StackManager, new PDFImportingOption(false, false, true, false, false, false, false), (pdfSource as PriceTablePDFSourceEntity)?.DaikahyouEntity).TryConditionMatching(manager);
                 }
             }
         }

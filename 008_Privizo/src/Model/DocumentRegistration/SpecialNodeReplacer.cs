@@ -13,6 +13,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Privizo.Common;
+using Privizo.Common.Utility;
 using Privizo.Core;
 using Privizo.Core.Elements;
 using Privizo.Core.Entities;
@@ -209,7 +210,7 @@ namespace Privizo.Model.DocumentRegistration
 
                 // 数量補正を掛けない
                 UndoRedo.AddUndo(
-                    undoAction: () =>
+                    undo: () =>
                     {
                         // Re-reads the corrections when the action runs, instead of using the
                         // snapshot, so it changes whatever correction objects the stack holds at
@@ -229,7 +230,7 @@ namespace Privizo.Model.DocumentRegistration
                             targetCorrection.IsSelected.Value = false;
                         }
                     },
-                    redoAction: () =>
+                    redo: () =>
                     {
                         // Matches each snapshot entry to the current correction by CorrectionCode,
                         // then copies back both flags.
@@ -907,16 +908,16 @@ namespace Privizo.Model.DocumentRegistration
                         var beforeQuantityValue = string.Copy(quantity.Quantity.Value);
 
                         UndoRedo.AddUndo(
-                            undoAction: () =>
+                            undo: () =>
                             {
                                 quantity.Quantity.Value = this.BeforeValue;
                             },
-                            redoAction: () =>
+                            redo: () =>
                             {
                                 quantity.Quantity.Value = beforeQuantityValue;
                             },
                             reason: AddUndoStackReasonType.Quantity,
-                            undoRedoStackView: new UndoRedoStackView(App.RpConstructionManager.Value.Construction.DocumentViewType.DocumentViewType.Value, DocumentViewType.Stack));
+                            view: new UndoRedoStackView(App.RpConstructionManager.Value.Construction.DocumentViewType.DocumentViewType.Value, DocumentViewType.Stack));
                     }
                     break;
 
@@ -926,16 +927,16 @@ namespace Privizo.Model.DocumentRegistration
                         var beforeUnitPriceValue = string.Copy(unitPrice.UnitPrice.Value);
 
                         UndoRedo.AddUndo(
-                            undoAction: () =>
+                            undo: () =>
                             {
                                 unitPrice.UnitPrice.Value = this.BeforeValue;
                             },
-                            redoAction: () =>
+                            redo: () =>
                             {
                                 unitPrice.UnitPrice.Value = beforeUnitPriceValue;
                             },
                             reason: AddUndoStackReasonType.UnitPrice,
-                            undoRedoStackView: new UndoRedoStackView(App.RpConstructionManager.Value.Construction.DocumentViewType.DocumentViewType.Value, DocumentViewType.Stack));
+                            view: new UndoRedoStackView(App.RpConstructionManager.Value.Construction.DocumentViewType.DocumentViewType.Value, DocumentViewType.Stack));
                     }
                     break;
 
@@ -947,16 +948,16 @@ namespace Privizo.Model.DocumentRegistration
                         var beforeSurveyQuantityValue = string.Copy(surveyQuantity.SurveyQuantity.Value);
 
                         UndoRedo.AddUndo(
-                            undoAction: () =>
+                            undo: () =>
                             {
                                 surveyQuantity.SurveyQuantity.Value = this.BeforeValue;
                             },
-                            redoAction: () =>
+                            redo: () =>
                             {
                                 surveyQuantity.SurveyQuantity.Value = beforeSurveyQuantityValue;
                             },
                             reason: AddUndoStackReasonType.SurveyQuantity,
-                            undoRedoStackView: new UndoRedoStackView(App.RpConstructionManager.Value.Construction.DocumentViewType.DocumentViewType.Value, DocumentViewType.Stack));
+                            view: new UndoRedoStackView(App.RpConstructionManager.Value.Construction.DocumentViewType.DocumentViewType.Value, DocumentViewType.Stack));
                     }
                     break;
 
@@ -966,16 +967,16 @@ namespace Privizo.Model.DocumentRegistration
                         var beforeSurveyUnitPriceValue = string.Copy(surveyUnitPrice.SurveyUnitPrice.Value);
 
                         UndoRedo.AddUndo(
-                            undoAction: () =>
+                            undo: () =>
                             {
                                 surveyUnitPrice.SurveyUnitPrice.Value = this.BeforeValue;
                             },
-                            redoAction: () =>
+                            redo: () =>
                             {
                                 surveyUnitPrice.SurveyUnitPrice.Value = beforeSurveyUnitPriceValue;
                             },
                             reason: AddUndoStackReasonType.SurveyUnitPrice,
-                            undoRedoStackView: new UndoRedoStackView(App.RpConstructionManager.Value.Construction.DocumentViewType.DocumentViewType.Value, DocumentViewType.Stack));
+                            view: new UndoRedoStackView(App.RpConstructionManager.Value.Construction.DocumentViewType.DocumentViewType.Value, DocumentViewType.Stack));
                     }
                     break;
             }
