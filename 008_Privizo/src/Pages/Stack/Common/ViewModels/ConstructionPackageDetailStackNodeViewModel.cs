@@ -10,6 +10,7 @@
  */
 using Prism.Events;
 using Reactive.Bindings;
+using Reactive.Bindings.Extensions;
 using Privizo.Client.Hardware;
 using Privizo.Common;
 using Privizo.Core;
@@ -195,7 +196,8 @@ namespace Privizo.Pages.Stack.Common.ViewModels
             RpStandardAreaStackUnitPrice = new ReactivePropertySlim<string>(estimateArea?.StandardAreaUnitPrice.Value ?? standardUnitPrice?.StandardUnitPrice.Value ?? string.Empty);
             RpUnitPrice = new ReactivePropertySlim<string>(EstimateAreaStack?.UnitPrice.Value ?? estimateArea?.EstimateAreaUnitPrice.Value ?? string.Empty);
             RpIsUserInputUnitPrice = new ReactivePropertySlim<bool>(EstimateAreaStack?.IsUserInputUnitPrice.Value ?? false);
-            RpUserInputUnitPrice = new ReactivePropertySlim<string>(basicUnitPrice?.InputUnitPrice.Value);
+            // Follows the entity's entered price before InputUnitPrice_PropertyChanged recolours.
+            RpUserInputUnitPrice = basicUnitPrice?.InputUnitPrice.ToReactivePropertySlimAsSynchronized(x => x.Value).AddTo(Disposable) ?? new ReactivePropertySlim<string>();
             RpUnitPriceColor = new ReactivePropertySlim<Brush>(Brushes.Black);
             RpConstitutionRate = new ReactivePropertySlim<string>(estimateArea?.ConstitutionRate.Value ?? (detail as IConstructionPackageDetailRateStack)?.ConstitutionRate.Value ?? string.Empty);
             RpMachineLaborMaterialCategory = new ReactivePropertySlim<string>(detail.ConstructionPackageDetailType.Value.GetDisplayName());
