@@ -39,7 +39,9 @@ namespace Privizo
     {
         public static ReactivePropertySlim<ServerStatus> RpServerStatus { get; } = new ReactivePropertySlim<ServerStatus>(ServerStatus.None);
 
-        public static MainWindow PrivizoMainWindow { get; private set; }
+        // Kept untyped so that App loads where WPF is absent (its shared state serves the tests under Mono).
+        static object privizoMainWindow;
+        public static MainWindow PrivizoMainWindow { get => (MainWindow)privizoMainWindow; private set => privizoMainWindow = value; }
         public static MainWindowViewModel PrivizoMainWindowViewModel { get; private set; }
         public static IRegionManager PrivizoRegionManager { get; private set; }
 
