@@ -58,7 +58,8 @@ namespace Privizo.Types
         Direct = 80,
         [System.ComponentModel.DataAnnotations.Display(Name = "夜間")]
         NightTime = 90,
-        [System.ComponentModel.DataAnnotations.Display(Name = "率補正")]
-        PercentageAdjustment = 100,
+        /// <summary>Input の別名（003: 代替補正 CR801～CR804 と現場閉所の単価補正。入力値を持ち、008 は入力型として扱う）</summary>
+        [System.ComponentModel.DataAnnotations.Display(Name = "入力値")]
+        PercentageAdjustment = Input,
     }
 }

@@ -206,22 +206,22 @@ namespace Privizo.Core.StackData
             PriceTableElementType type;
             switch (stackType)
             {
-                case StackType.PriceTableYardstick:
+                case StackType.Yardstick:
                     type = PriceTableElementType.Yardstick;
                     break;
-                case StackType.PriceTableOriginalYardstick:
+                case StackType.OriginalYardstick:
                     type = PriceTableElementType.OriginalYardstick;
                     break;
-                case StackType.PriceTableMachineOperation:
+                case StackType.MachineOperation:
                     type = PriceTableElementType.MachineOperation;
                     break;
-                case StackType.PriceTableOriginalMachineOperation:
+                case StackType.OriginalMachineOperation:
                     type = PriceTableElementType.OriginalMachineOperation;
                     break;
-                case StackType.PriceTableConstructionPackage:
+                case StackType.ConstructionPackage:
                     type = PriceTableElementType.ConstructionPackage;
                     break;
-                case StackType.PriceTableOriginalConstructionPackage:
+                case StackType.OriginalConstructionPackage:
                     type = PriceTableElementType.OriginalConstructionPackage;
                     break;
                 default:
