@@ -62,7 +62,7 @@ namespace Privizo.SQLite.Tests
 
             using (var library = new ConstructionPackageTokyoAreaBasicUnitPriceDBLibrary("2024", "04", 1, "O", "S"))
             {
-                Assert.Equal("1500", library.Select("B1").TokyoAreaBasicUnitPrice);
+                Assert.Equal(1500m, library.Select("B1").TokyoAreaBasicUnitPrice);
             }
 
             using (var library = new YardstickUnitPriceTableConstitutionExtensionDBLibrary(new YardstickDBFile("2024", "04", 1, "O", "S")))

@@ -420,7 +420,7 @@ namespace Privizo.Core.StackData
             ) = GetOriginalPriceTablePrimaryKey(stackType);
             IEnumerable<PriceTableHierarchyInformationEntity> hierarchies
                 = originalHierarchies
-                .Where(x => x.StandardCategoryCode == standard && x.ElementType == ((short)elementType).ToString())
+                .Where(x => x.StandardCategoryCode == standard && x.ElementType == (short)elementType)
                 .Select(x => new PriceTableHierarchyInformationEntity(x))
                 .ToArray();
             return new PriceTableHierarchyGroupEntity(

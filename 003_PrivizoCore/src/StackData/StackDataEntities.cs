@@ -70,7 +70,7 @@ namespace Privizo.Core.StackData
         {
             Node = entity.Node;
             ParentNode = entity.ParentNode;
-            ElementType = short.TryParse(entity.ElementType, out var elementType) ? (PriceTableElementType)elementType : PriceTableElementType.None;
+            ElementType = (PriceTableElementType)entity.ElementType;
             CategoryCode = entity.CategoryCode;
             CategoryName = entity.CategoryName;
             PriceTableCode = entity.PriceTableCode ?? string.Empty;

@@ -8,6 +8,6 @@ namespace Privizo.SQLite.DBEntities
     public sealed class ConstructionPackageTokyoAreaBasicUnitPriceDBEntity : BaseDBEntity
     {
         public string TokyoAreaBasicUnitPriceCode { get; set; }
-        public string TokyoAreaBasicUnitPrice { get; set; }
+        public decimal TokyoAreaBasicUnitPrice { get; set; }
     }
 }

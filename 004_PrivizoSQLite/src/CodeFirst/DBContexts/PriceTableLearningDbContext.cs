@@ -24,6 +24,6 @@ namespace Privizo.SQLite.CodeFirst.DBContexts
 
         protected override string CreateTablesSql =>
                 "CREATE TABLE IF NOT EXISTS M_PriceTableLearningModes (Year TEXT, Month TEXT, Revision INTEGER, OrdererCategoryCode TEXT, StandardCategoryCode TEXT, PriceTableCode TEXT, Mode INTEGER, RecommendMode INTEGER, UpdateDate TEXT, PRIMARY KEY (Year, Month, Revision, OrdererCategoryCode, StandardCategoryCode, PriceTableCode));" +
-                "CREATE TABLE IF NOT EXISTS M_PriceTableLearningConditions (Year TEXT, Month TEXT, Revision INTEGER, OrdererCategoryCode TEXT, StandardCategoryCode TEXT, PriceTableCode TEXT, ConditionCode TEXT, Node INTEGER, TextInputValue TEXT, BasicUnitPriceCode TEXT, Name TEXT, StandardName TEXT, Unit TEXT, UnitPrice TEXT, Quantity TEXT, PRIMARY KEY (Year, Month, Revision, OrdererCategoryCode, StandardCategoryCode, PriceTableCode, ConditionCode, Node));";
+                "CREATE TABLE IF NOT EXISTS M_PriceTableLearningConditions (Year TEXT, Month TEXT, Revision INTEGER, OrdererCategoryCode TEXT, StandardCategoryCode TEXT, PriceTableCode TEXT, ConditionCode TEXT, Node INTEGER, TextInputValue TEXT, BasicUnitPriceCode TEXT, Name TEXT, StandardName TEXT, Unit TEXT, UnitPrice NUMERIC, Quantity TEXT, PRIMARY KEY (Year, Month, Revision, OrdererCategoryCode, StandardCategoryCode, PriceTableCode, ConditionCode, Node));";
     }
 }

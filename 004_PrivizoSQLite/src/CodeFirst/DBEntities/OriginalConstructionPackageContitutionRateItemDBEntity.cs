@@ -36,9 +36,9 @@ namespace Privizo.SQLite.CodeFirst.DBEntities
 
         public string RepresentativeMachineLaborMaterialStandardName { get; set; }
 
-        public string AdjustmentNumerator { get; set; }
+        public decimal AdjustmentNumerator { get; set; }
 
-        public string AdjustmentDenominator { get; set; }
+        public decimal AdjustmentDenominator { get; set; }
 
         public long DisplayOrder { get; set; }
     }

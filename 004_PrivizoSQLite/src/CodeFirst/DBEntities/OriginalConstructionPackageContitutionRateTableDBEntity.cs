@@ -16,25 +16,25 @@ namespace Privizo.SQLite.CodeFirst.DBEntities
         [Column(Order = 0)]
         public string PriceTableCode { get; set; }
 
-        public string StandardUnitPrice { get; set; }
+        public decimal StandardUnitPrice { get; set; }
 
-        public string AdjustmentNumerator { get; set; }
+        public decimal AdjustmentNumerator { get; set; }
 
-        public string AdjustmentDenominator { get; set; }
+        public decimal AdjustmentDenominator { get; set; }
 
         public string Remarks { get; set; }
 
         public long DisplayOrder { get; set; }
 
-        /// <summary>The row as the master's rate table of a package gives it (the adjustment kept as text here is a number there).</summary>
+        /// <summary>The row as the master's rate table of a package gives it (the standard unit price is text there).</summary>
         public ConstructionPackageContitutionRateTableDBEntity ToRateTable()
         {
             return new ConstructionPackageContitutionRateTableDBEntity
             {
                 ConstructionPackageCode = this.PriceTableCode,
-                StandardUnitPrice = this.StandardUnitPrice,
-                AdjustmentNumerator = decimal.Parse(this.AdjustmentNumerator, CultureInfo.InvariantCulture),
-                AdjustmentDenominator = decimal.Parse(this.AdjustmentDenominator, CultureInfo.InvariantCulture),
+                StandardUnitPrice = this.StandardUnitPrice.ToString(CultureInfo.InvariantCulture),
+                AdjustmentNumerator = this.AdjustmentNumerator,
+                AdjustmentDenominator = this.AdjustmentDenominator,
                 Remarks = this.Remarks,
                 DisplayOrder = this.DisplayOrder,
             };

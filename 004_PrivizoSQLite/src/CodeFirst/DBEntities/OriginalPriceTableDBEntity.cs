@@ -6,6 +6,7 @@ using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using Privizo.SQLite.CodeFirst.DBEntities.Bases;
 using Privizo.SQLite.DBEntities;
+using Privizo.Types;
 
 namespace Privizo.SQLite.CodeFirst.DBEntities
 {
@@ -24,17 +25,14 @@ namespace Privizo.SQLite.CodeFirst.DBEntities
 
         public short PriceTableType { get; set; }
 
-        public string ElementType { get; set; }
+        public short ElementType { get; set; }
 
         /// <summary>Whether the row is a yardstick (own or special); ElementType holds the number of a PriceTableElementType.</summary>
-        public bool IsYardstick => IsElementType(Privizo.Types.PriceTableElementType.OriginalYardstick, Privizo.Types.PriceTableElementType.SpecialYardstick);
+        public bool IsYardstick => ElementType == (short)PriceTableElementType.OriginalYardstick || ElementType == (short)PriceTableElementType.SpecialYardstick;
 
-        public bool IsMachineOperation => IsElementType(Privizo.Types.PriceTableElementType.OriginalMachineOperation, Privizo.Types.PriceTableElementType.SpecialMachineOperation);
+        public bool IsMachineOperation => ElementType == (short)PriceTableElementType.OriginalMachineOperation || ElementType == (short)PriceTableElementType.SpecialMachineOperation;
 
-        public bool IsConstructionPackage => IsElementType(Privizo.Types.PriceTableElementType.OriginalConstructionPackage, Privizo.Types.PriceTableElementType.SpecialConstructionPackage);
-
-        private bool IsElementType(params Privizo.Types.PriceTableElementType[] types)
-            => short.TryParse(ElementType, out var value) && Array.IndexOf(types, (Privizo.Types.PriceTableElementType)value) >= 0;
+        public bool IsConstructionPackage => ElementType == (short)PriceTableElementType.OriginalConstructionPackage || ElementType == (short)PriceTableElementType.SpecialConstructionPackage;
 
         public string Unit { get; set; }
 

@@ -21,7 +21,7 @@ namespace Privizo.SQLite.CodeFirst.DBEntities
 
         public long ParentNode { get; set; }
 
-        public string ElementType { get; set; }
+        public short ElementType { get; set; }
 
         public string CategoryCode { get; set; }
 

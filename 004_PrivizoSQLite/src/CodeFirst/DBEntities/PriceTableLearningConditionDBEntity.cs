@@ -54,7 +54,7 @@ namespace Privizo.SQLite.CodeFirst.DBEntities
 
         public string Unit { get; set; }
 
-        public string UnitPrice { get; set; }
+        public decimal UnitPrice { get; set; }
 
         public string Quantity { get; set; }
     }

@@ -162,7 +162,7 @@ namespace Privizo.Model.OriginalPriceTables
             {
                 var hierarchyDbEntity = new OriginalPriceTableHierarchyDBEntity()
                 {
-                    StandardCategoryCode = GetStandardCategoryCode((PriceTableElementType)short.Parse(entity.ElementType)),
+                    StandardCategoryCode = GetStandardCategoryCode((PriceTableElementType)entity.ElementType),
                     Node = 0,
                     ParentNode = 0,
                     ElementType = entity.ElementType,
@@ -403,7 +403,7 @@ namespace Privizo.Model.OriginalPriceTables
                 // A missing source, as a special stack without Source can have, stores price table
                 // type 0.
                 ret.PriceTableType = yardstick != null ? (short)yardstick.PriceTableType.Value : (short)0;
-                ret.ElementType = ((short)(isSpecial ? PriceTableElementType.SpecialYardstick : PriceTableElementType.OriginalYardstick)).ToString();
+                ret.ElementType = (short)(isSpecial ? PriceTableElementType.SpecialYardstick : PriceTableElementType.OriginalYardstick);
                 ret.UnitPriceRoundFormula = yardstickDbEntity?.UnitPriceRoundFormula ?? "{1}";
                 ret.Remarks = yardstickDbEntity?.Remarks ?? string.Empty;
 
@@ -415,7 +415,7 @@ namespace Privizo.Model.OriginalPriceTables
                 var machineOperationDbEntity = !isSpecial && (machineOperation != null) ? machineOperation.GetMachineOperationDBEntity() : null;
 
                 ret.PriceTableType = machineOperation != null ? (short)machineOperation.PriceTableType.Value : (short)0;
-                ret.ElementType = ((short)(isSpecial ? PriceTableElementType.SpecialMachineOperation : PriceTableElementType.OriginalMachineOperation)).ToString();
+                ret.ElementType = (short)(isSpecial ? PriceTableElementType.SpecialMachineOperation : PriceTableElementType.OriginalMachineOperation);
                 ret.UnitPriceRoundFormula = machineOperationDbEntity?.UnitPriceRoundFormula ?? "{1}";
                 ret.Remarks = machineOperationDbEntity?.Remarks ?? string.Empty;
 
@@ -429,7 +429,7 @@ namespace Privizo.Model.OriginalPriceTables
                 // Construction package tables always store price table type 0, whatever the source
                 // holds.
                 ret.PriceTableType = 0;
-                ret.ElementType = ((short)(isSpecial ? PriceTableElementType.SpecialConstructionPackage : PriceTableElementType.OriginalConstructionPackage)).ToString();
+                ret.ElementType = (short)(isSpecial ? PriceTableElementType.SpecialConstructionPackage : PriceTableElementType.OriginalConstructionPackage);
                 ret.UnitPriceRoundFormula = constructionPackageDbEntity?.UnitPriceRoundFormula ?? "{1}";
                 ret.Remarks = constructionPackageDbEntity?.Remarks ?? string.Empty;
 
@@ -724,11 +724,11 @@ namespace Privizo.Model.OriginalPriceTables
                     var ret = new OriginalConstructionPackageContitutionRateTableDBEntity
                     {
                         PriceTableCode = parentEntity.PriceTableCode,
-                        StandardUnitPrice = entity.StandardUnitPrice.ToDecimal().ToString(),
+                        StandardUnitPrice = entity.StandardUnitPrice.ToDecimal(),
                         Remarks = entity.Remarks.Value,
 
-                        AdjustmentNumerator = "1",
-                        AdjustmentDenominator = "1",
+                        AdjustmentNumerator = 1,
+                        AdjustmentDenominator = 1,
 
                         DisplayOrder = tableDisplayOrder++,
                     };
@@ -756,8 +756,8 @@ namespace Privizo.Model.OriginalPriceTables
                         EstimateAreaUnitPriceRoundFormula = string.Empty,
                         RepresentativeMachineLaborMaterialStandardName = string.Empty,
 
-                        AdjustmentNumerator = "1",
-                        AdjustmentDenominator = "1",
+                        AdjustmentNumerator = 1,
+                        AdjustmentDenominator = 1,
 
                         DisplayOrder = (long)entity.ConstructionPackageDetailType.Value,
                     };
@@ -828,8 +828,8 @@ namespace Privizo.Model.OriginalPriceTables
                         EstimateAreaUnitPriceRoundFormula = string.IsNullOrEmpty(refUnitPrice) ? string.Empty : "{0}",
                         RepresentativeMachineLaborMaterialStandardName = refName ?? string.Empty,
 
-                        AdjustmentNumerator = "1",
-                        AdjustmentDenominator = "1",
+                        AdjustmentNumerator = 1,
+                        AdjustmentDenominator = 1,
 
                         DisplayOrder = (long)entity.ConstructionPackageDetailType.Value,
                     };

@@ -205,7 +205,7 @@ namespace Privizo.Function.EditOriginalPriceTable.ViewModel
                     // Each row is wrapped with the combo-box price table type whose numeric value
                     // matches its stored type; a row whose type matches none of them gets a null
                     // type.
-                    var elementUnitPriceList = allUnitPriceList.Where(x => x.ElementType == ((int)elementType.ElementType).ToString())
+                    var elementUnitPriceList = allUnitPriceList.Where(x => x.ElementType == (int)elementType.ElementType)
                                                                 .Select(x => new OriginalPriceTableDataViewModel(x, typeList.FirstOrDefault(y => x.PriceTableType == (int)y.PriceTableType)))
                                                                 .ToList();
 
@@ -831,7 +831,7 @@ namespace Privizo.Function.EditOriginalPriceTable.ViewModel
                             PriceTableName = item.RpPriceTableName.Value,
                             PriceTableStandardName = item.RpPriceTableStandardName.Value,
                             PriceTableType = (short)item.RpPriceTableType.Value.PriceTableType,
-                            ElementType = ((short)item.ElementType).ToString(),
+                            ElementType = (short)item.ElementType,
                             Unit = item.RpUnit.Value,
                             QuantitySurveyFormula = item.RpQuantitySurvey.Value.ToString("0." + new string('#', 14)),
                             UpdateDate = System.DateTime.Today,

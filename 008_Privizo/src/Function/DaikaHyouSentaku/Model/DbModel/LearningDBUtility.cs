@@ -158,7 +158,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.DbModel
                         StandardName = item.StandardName,
                         Quantity = item.Quantity,
                         Unit = item.Unit,
-                        UnitPrice = item.UnitPrice.ToString()
+                        UnitPrice = item.UnitPrice
                     };
 
                     dbEntities.Add(dbEntity);

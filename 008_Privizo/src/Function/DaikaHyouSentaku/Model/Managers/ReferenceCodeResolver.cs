@@ -216,7 +216,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Managers
                 // gives 2 mapped to a price of 1500, while a row holding a reference expression
                 // gives none, so GetStandardArea returns null for it.
                 var tmpStandardAreas = details.SelectMany(x => decimal.TryParse(x.StandardAreaUnitPriceFormula, out var value) ? new[] { ((int)x.DisplayOrder, value) } : Enumerable.Empty<(int, decimal)>()).ToArray();
-                this.StandardAreas = tmpStandardAreas.Select(x => (x.Item1, new ConstructionPackageTokyoAreaBasicUnitPriceDBEntity { TokyoAreaBasicUnitPriceCode = string.Empty, TokyoAreaBasicUnitPrice = x.Item2.ToString() })).ToDictionary(x => x.Item1, y => y.Item2);
+                this.StandardAreas = tmpStandardAreas.Select(x => (x.Item1, new ConstructionPackageTokyoAreaBasicUnitPriceDBEntity { TokyoAreaBasicUnitPriceCode = string.Empty, TokyoAreaBasicUnitPrice = x.Item2 })).ToDictionary(x => x.Item1, y => y.Item2);
             }
 
             // Uses the same join on Sequence as the first constructor, but against the

@@ -70,7 +70,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.Learnings
             this.StandardName = learningCondition.StandardName;
             this.Unit = learningCondition.Unit;
             this.Quantity = learningCondition.Quantity;
-            this.UnitPrice = learningCondition.UnitPrice.ToDecimal();
+            this.UnitPrice = learningCondition.UnitPrice;
         }
 
         /// <summary>

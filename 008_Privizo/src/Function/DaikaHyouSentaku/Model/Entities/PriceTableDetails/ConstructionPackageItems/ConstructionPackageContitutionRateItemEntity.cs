@@ -104,8 +104,8 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails.Con
             this.EstimateAreaUnitPriceFormula = constructionPackageDetail.EstimateAreaUnitPriceFormula;
             this.EstimateAreaUnitPriceRoundFormula = constructionPackageDetail.EstimateAreaUnitPriceRoundFormula;
             this.RepresentativeMachineLaborMaterialStandardName = constructionPackageDetail.RepresentativeMachineLaborMaterialStandardName;
-            this.AdjustmentNumerator = decimal.Parse(constructionPackageDetail.AdjustmentNumerator);
-            this.AdjustmentDenominator = decimal.Parse(constructionPackageDetail.AdjustmentDenominator);
+            this.AdjustmentNumerator = constructionPackageDetail.AdjustmentNumerator;
+            this.AdjustmentDenominator = constructionPackageDetail.AdjustmentDenominator;
             this.DisplayOrder = constructionPackageDetail.DisplayOrder;
             this.Sequence = (int)this.ConstitutionItemKey;
         }
