@@ -19,6 +19,7 @@ namespace XMLParserLibrary.Entities
         TokubetuKisotanka,
         Jigyosonsitu,
         Kasetuhi,
-        Kumiawase,
+        /// <summary>Default under the name the 008 import reads: the parsers write Default for an ordinary line.</summary>
+        Kumiawase = Default,
     }
 }
