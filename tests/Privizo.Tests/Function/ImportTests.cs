@@ -1,0 +1,130 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Xml.Linq;
+using Privizo.Core.Elements;
+using Privizo.Core.Entities.Master.Corrections;
+using Privizo.Core.Entities.PDFSource;
+using Privizo.Core.Entities.Stack;
+using Privizo.Core.Entities.UnitPriceKind;
+using Privizo.Core.Managers;
+using Privizo.Function.NewCreatePDFExcel.Model;
+using Privizo.Pages.Start.ViewModel;
+using Privizo.SQLite.DBFiles;
+using Privizo.SQLite.SqliteTemplates;
+using Reactive.Bindings;
+using Xunit;
+
+namespace Privizo.Tests.Function
+{
+    public class ImportTests
+    {
+        static readonly XNamespace A = "http://www.antennahouse.com/names/PDF/AHPDFXML";
+
+        /// <summary>
+        /// A document read as XML (the 007 tests' statement, its breakdown row 表層工 pointing at
+        /// price table 第1号 in its remarks) built into the estimate as
+        /// ProgressBarViewModel.ToTsumiageDataAsync does: the breakdown rows become nested headings
+        /// tied to their document rows, and the price table's lines, which match no catalogue
+        /// price, unknown lines under 表層工.
+        /// </summary>
+        [SQLiteFact]
+        public void BreakdownBecomesHeadingsWithThePriceTableLinesBelow()
+        {
+            var nodes = Import(false).Construction.StackNodes;
+
+            Assert.Equal(new[]
+            {
+                "Classification 道路改良工事 式 1",
+                "Classification 舗装工 式 1",
+                "Classification 表層工 m2 100",
+                "Unknown アスファルト混合物 t 12",
+                "Unknown 普通作業員 人 2",
+            }, Rows(nodes));
+            var source = (ClassificationPDFSourceEntity)((ClassificationStackEntity)nodes.GetDescendants(nodes.RootStackId).ElementAt(2)).PDFSource;
+            Assert.Equal((6000.0, "第1号"), (source.UchiwakeEntity.UnitPrice.Value, source.DaikahyouEntity.PriceTableTitleEntity.TitleNumberCode));
+        }
+
+        /// <summary>
+        /// With the import option "unit empty to memo", a price-table line without a unit that matches nothing becomes
+        /// a memo line; without it, an unknown line.
+        /// </summary>
+        [SQLiteFact]
+        public void LineWithoutUnitBecomesMemoWhenAsked()
+        {
+            Assert.Equal("Memo 普通作業員  2", Rows(Import(true, lineWithoutUnit: true).Construction.StackNodes).Last());
+            Assert.Equal("Unknown 普通作業員  2", Rows(Import(false, lineWithoutUnit: true).Construction.StackNodes).Last());
+        }
+
+        /// <summary>
+        /// Runs the steps of ToTsumiageDataAsync that build stack nodes, after the file has been
+        /// parsed as ToXMLDataAsync parses it, into a new estimate.
+        /// </summary>
+        static ConstructionManager Import(bool unitEmptyToMemo, bool lineWithoutUnit = false)
+        {
+            TestFolder.Reset();
+            var manager = Estimate.Open();
+            var construction = manager.Construction;
+            // A new estimate: no headings; its master files as the updaters make them, holding only the
+            // direct construction cost area; no corrections.
+            manager.StackManager.Remove(construction.StackNodes.GetChildStacks(construction.StackNodes.RootStackId).Single().StackId);
+            construction.UnitPriceKind.StackArea = new StackAreaUnitPriceKindEntity(new StackAreaYearElement("2024"), new StackAreaMonthElement("04"), new StackAreaRevisionElement(1), new StackAreaOrdererCategoryCodeElement("01"));
+            Master(new BasicUnitPriceCategoryDBFile("2024", "04", 1).DatabaseFilePath);
+            Master(new BasicUnitPriceDBFile("2024", "04", 1, "01").DatabaseFilePath);
+            TestFolder.Execute(Master(new StackAreaDBFile("2024", "04", 1, "01").DatabaseFilePath),
+                "INSERT INTO M_StackAreas VALUES('01', '直接工事費', 1); INSERT INTO M_StackAreaHierarchies VALUES(1, 0, '01', 1);");
+            construction.Expense.LoadStackArea(construction.UnitPriceKind);
+            construction.ExistsUnitPriceKindDB.Value = true;
+            construction.BasicUnitPriceAccessor.Create();
+            construction.DynamicMasterData.CorrectionMasterData.Corrections = new Correction[0];
+
+            var document = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../XMLParserLibrary.Tests/Data/rentarix.xml"));
+            // The breakdown row 表層工 points at price table 第1号 in its remarks, placed like its name.
+            var remarks = Cell(document, "表層工", 7);
+            var text = new XElement(Cell(document, "表層工", 0).Element(A + "p"));
+            foreach (var e in text.DescendantsAndSelf())
+            {
+                e.SetAttributeValue(A + "l", (int)remarks.Attribute(A + "l") + 1);
+                e.SetAttributeValue(A + "r", (int)remarks.Attribute(A + "r") - 1);
+            }
+            text.Descendants(A + "run").Single().Value = "内訳第1号";
+            remarks.Add(text);
+            if (lineWithoutUnit)
+                Cell(document, "普通作業員", 2).RemoveNodes();
+            var path = Path.GetFullPath("ClientTestData/statement.xml");
+            document.Save(path);
+            var parse = new XMLExcelParse(new OriginalToParseTargetFile(path).PDFExcelImportPath, new[] { 1, 2, 3, 4, 5, 6 });
+            var data = new MergedXMLPurseData(new[] { parse });
+
+            var model = new NewCreatePDFExcelDialogModel();
+            model.RpIsUnitEmptyToMemo.Value = unitEmptyToMemo;
+            var progress = new ReactiveProperty<ProgressViewModel>(new ProgressViewModel(100));
+            var detail = new ReactiveProperty<string>();
+            model.UchiwakeNodeConstruct(data, manager, progress, detail, CancellationToken.None);
+            model.DaikahyouNodeConstruct(data, manager, progress, detail, CancellationToken.None);
+            var root = construction.StackNodes.RootStackId;
+            manager.StackManager.CalculateLower(root, false);
+            manager.StackManager.AggregateLower(root);
+            manager.StackManager.CalculateUpper(root, false);
+            return manager;
+        }
+
+        static string Master(string path)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            using (var file = File.Create(path))
+                new SqliteTemplateLoader().Load(path).CopyTo(file);
+            return path;
+        }
+
+        static string[] Rows(StackNodeCollection nodes) =>
+            nodes.GetDescendants(nodes.RootStackId).OfType<StackEntity>().Select(x => $"{x.StackType.Value} {x.Name.Value} {x.Unit.Value} {x.Quantity.Value}").ToArray();
+
+        /// <summary>
+        /// The cell at a column of the table row whose first cell reads the given text.
+        /// </summary>
+        static XElement Cell(XDocument document, string rowName, int column) =>
+            document.Descendants(A + "row").First(x => x.Element(A + "cell").Value == rowName).Elements(A + "cell").ElementAt(column);
+    }
+}
