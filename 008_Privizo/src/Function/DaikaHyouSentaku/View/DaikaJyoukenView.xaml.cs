@@ -489,6 +489,28 @@ namespace Privizo.Function.DaikaHyouSentaku.View
             }
         }
 
+        /// <summary>
+        /// Shows the view model's learning and recommendation choices on the popup's radio buttons.
+        /// </summary>
+        private void LearningPopup_Opened(object sender, EventArgs e)
+        {
+            rdoLearning.IsChecked = ViewModelObj.RpLearning.Value == Model.Types.PriceTableLearningType.Learning;
+            rdoClear.IsChecked = ViewModelObj.RpLearning.Value == Model.Types.PriceTableLearningType.Clear;
+            rdoUseRecommend.IsChecked = ViewModelObj.RpRecommendLearning.Value == Model.Types.PriceTableRecommendLearningType.UseRecommend;
+            rdoNotUseRecommend.IsChecked = ViewModelObj.RpRecommendLearning.Value == Model.Types.PriceTableRecommendLearningType.NotUseRecommend;
+        }
+
+        /// <summary>
+        /// Hands the checked radio button's choice to the view model.
+        /// </summary>
+        private void LearningRadioButton_Checked(object sender, RoutedEventArgs e)
+        {
+            if (sender == rdoLearning) ViewModelObj.RpLearning.Value = Model.Types.PriceTableLearningType.Learning;
+            else if (sender == rdoClear) ViewModelObj.RpLearning.Value = Model.Types.PriceTableLearningType.Clear;
+            else if (sender == rdoUseRecommend) ViewModelObj.RpRecommendLearning.Value = Model.Types.PriceTableRecommendLearningType.UseRecommend;
+            else if (sender == rdoNotUseRecommend) ViewModelObj.RpRecommendLearning.Value = Model.Types.PriceTableRecommendLearningType.NotUseRecommend;
+        }
+
         private void Button_Click(object sender, RoutedEventArgs e)
         {
             popup1.IsOpen = !popup1.IsOpen;
