@@ -149,6 +149,21 @@ namespace Privizo.Pages.ReportExpenseDetails.ViewModel
 
         #endregion Properties
 
+        /// <summary>
+        /// The grid is filled by Initialize (RcInitialize, or a reflected construction), not here.
+        /// </summary>
+        public ReportExpenseDetailsViewModel()
+        {
+            RpCombineType = new ReactivePropertySlim<CombineType>();
+            RpIsSiteClosingCorrectionVisibility = new ReactivePropertySlim<bool>(false);
+            RpIsSiteClosingCorrectionState = new ReactivePropertySlim<bool>(false);
+
+            RcInitialize.Subscribe(Initialize);
+            RcDocumentCopy.Subscribe(ReportDocumentManager.DocumentCopy);
+            RcOpenSupportWindow.Subscribe(OpenSupportWindow);
+            RcOpenReportSettingWindow.Subscribe(OpenReportSetting);
+        }
+
         #region  Methods
 
         /// <summary>

@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Reactive.Linq;
 using GrapeCity.ActiveReports;
 using GrapeCity.ActiveReports.Rendering.IO;
 using Prism.Mvvm;
@@ -145,6 +146,27 @@ namespace Privizo.Pages.ReportTemplate.ViewModel
 
 		public ReportTemplateViewModel()
 		{
+			this.RpTabPageIndex = new ReactivePropertySlim<int>((int)PageTabIndex.General);
+			this.RpReportItems = new ReactivePropertySlim<IEnumerable<ReportTemplateItemViewModel>>();
+			this.RpRecentlyReportItems = new ReactivePropertySlim<IEnumerable<ReportTemplateItemViewModel>>();
+			this.RpSelectedItem = new ReactivePropertySlim<ReportTemplateItemViewModel>();
+			this.RpRecentlySelectedItem = new ReactivePropertySlim<ReportTemplateItemViewModel>();
+			this.RpIsReportItemEmpty = this.RpReportItems.Select(x => x?.Any() != true).ToReadOnlyReactivePropertySlim();
+			this.RpIsRecentlyItemEmpty = this.RpRecentlyReportItems.Select(x => x?.Any() != true).ToReadOnlyReactivePropertySlim();
+			this.RpCurrentHandleReportVM = new ReactivePropertySlim<ReportTemplateItemViewModel>();
+			this.RpIsCreatingData = new ReactivePropertySlim<bool>(false);
+
+			this.RcBackReportView = new ReactiveCommand().WithSubscribe(() => ReportDocumentManager.BackBeforeReportView());
+			this.RcOpenReportSettingWindow = new ReactiveCommand().WithSubscribe(this.OpenReportSetting);
+			this.RcOutputPDFReport = new ReactiveCommand().WithSubscribe(this.OutputPDFFile);
+			this.RcOutputExcelReport = new ReactiveCommand().WithSubscribe(this.OutputExcelFile);
+			this.RcPrintReport = new ReactiveCommand().WithSubscribe(this.PrintReport);
+
+			this.UpdateReportTemplateNotifier = new UpdateReportTemplateNotifier();
+
+			// The current index is delivered at once, so the General list's selection handler is
+			// attached before Init preselects a report.
+			this.RpTabPageIndex.Subscribe(this.ChangedTabPageIndex);
 		}
 
 		public event EventHandler Dispoing;

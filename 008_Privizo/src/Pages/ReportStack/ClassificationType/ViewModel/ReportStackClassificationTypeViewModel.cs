@@ -10,6 +10,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
@@ -125,6 +126,33 @@ namespace Privizo.Pages.ReportStack.ClassificationType.ViewModel {
         /// </summary>
         public ReactivePropertySlim<bool> RpIsSiteClosingCorrectionState { get; private set; }
 
+
+        /*コンストラクタ*/
+
+        public ReportStackClassificationTypeViewModel() {
+            this.RcMoveToUpperLevel = new ReactiveCommand().WithSubscribe(this.MoveToUpperLevel);
+            this.RcSelectTitle = new ReactiveCommand().WithSubscribe(this.SelectTitle);
+            this.RcDocumentCopy = new ReactiveCommand().WithSubscribe(ReportDocumentManager.DocumentCopy);
+            this.RcOpenReportSettingWindow = new ReactiveCommand().WithSubscribe(this.OpenReportSetting);
+
+            this.RpIsVisibleDisplayStackNode = new ReactivePropertySlim<bool>(false);
+            this.RpIsSelectedTitle = new ReactivePropertySlim<bool>(false);
+            this.EmptyCollection = new ObservableCollection<BaseStackNodeViewModel>().ToFilteredReadOnlyObservableCollection(_ => false);
+            this.RpStackNodes = new ReactivePropertySlim<IFilteredReadOnlyObservableCollection<BaseStackNodeViewModel>>(this.EmptyCollection);
+            // Mode None: selecting the title again still reaches the handler.
+            this.RpSelectedStackNode = new ReactivePropertySlim<BaseStackNodeViewModel>(null, ReactivePropertyMode.None);
+            this.RpBreadcrumb = new ReactivePropertySlim<BreadcrumbViewModel>();
+            this.ScrollToSelectedStackNodeRequest = new InteractionRequest<Confirmation>();
+            this.FixInputValueRequest = new InteractionRequest<Confirmation>();
+            this.Disposable = new CompositeDisposable();
+
+            // The output type starts from the report manager's and is written back on each change.
+            this.RpReportOutputType = new ReactivePropertySlim<StackOutputRange>(App.ReportManager.ReportDataManager.ReportOutputType);
+            this.RpReportOutputType.PropertyChanged += this.RpReportOutputType_PropertyChanged;
+            this.RpStackFixLevel = Construction.StackFixLevel.ToReactivePropertyAsSynchronized(x => x.Value).AddTo(this.Disposable);
+            this.RpIsSiteClosingCorrectionVisibility = new ReactivePropertySlim<bool>(Construction.SiteClosingCorrectionState.HasSiteClosingCorrectionData.Value);
+            this.RpIsSiteClosingCorrectionState = new ReactivePropertySlim<bool>(Construction.SiteClosingCorrectionState.IsTarget.Value);
+        }
 
         /*メソッド*/
 

@@ -15,6 +15,7 @@ using System.Reactive.Disposables;
 using System.Windows;
 using Prism.Commands;
 using Reactive.Bindings;
+using Reactive.Bindings.Extensions;
 using System.Reactive.Subjects;
 using System.Reactive;
 using Prism.Mvvm;
@@ -108,7 +109,18 @@ namespace Privizo.Pages.ReportStack.HierarchicalType.ViewModel
 
         public ReportStackHierarchicalTypeViewModel()
         {
+            ScrollToSelectedStackNodeRequest = new();
+            FixInputValueRequest = new();
+            RpStackFixLevel = Construction!.StackFixLevel.ToReactivePropertyAsSynchronized(x => x.Value).AddTo(Disposable);
+            RcDocumentCopy = new ReactiveCommand().WithSubscribe(Privizo.Common.ReportDocumentManager.DocumentCopy);
+            RcOpenReportSettingWindow = new ReactiveCommand().WithSubscribe(OpenReportSetting);
+            RpIsSiteClosingCorrectionVisibility = new();
+            RpIsSiteClosingCorrectionState = new();
+
             Initialize();
+            // Attached once Initialize has copied the manager's value in.
+            RpReportOutputType.PropertyChanged += RpReportOutputType_PropertyChanged;
+            App.RpReportConstructionManager.Value.Reflected += Construction_Reflected;
         }
 
         private void Initialize()

@@ -19,6 +19,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Reactive.Disposables;
+using System.Reactive.Linq;
 using Privizo.Common;
 using Privizo.Core;
 using Privizo.Model;
@@ -162,6 +163,36 @@ namespace Privizo.Pages.Stack.HierarchicalType.ViewModel
         /// this always reaches the current one.
         /// </summary>
         static ConstructionEntity Construction => App.RpConstructionManager.Value.Construction;
+
+        #endregion
+
+
+        #region コンストラクタ
+
+        /// <summary>
+        /// The view builds this in code, so the commands and properties are made here once; the
+        /// event subscriptions that follow the construction are made in OnNavigatedTo.
+        /// </summary>
+        public HierarchicalTypeViewModel()
+        {
+            RpSelectedStackNode = new ReactivePropertySlim<BaseStackNodeViewModel>();
+            RpIsCancelItemSelecting = new ReactivePropertySlim<bool>(false);
+            RpIsModifyKeyPressing = new ReactivePropertySlim<bool>(false);
+            // Rows take clicks while neither Shift nor Ctrl is held (the view sets the flag on
+            // every key, DocumentManager.ResetIsHitTestVisibleRow clears it).
+            RpIsHitTestVisibleRow = RpIsModifyKeyPressing.Select(x => !x).ToReadOnlyReactivePropertySlim(true);
+            RpIsHitTestVisibleRow.PropertyChanged += RpIsHitTestVisibleRow_PropertyChanged;
+            RpExistUnusedRegistrationBasicUnitPrice = new ReactiveProperty<bool>();
+            RpExistUnusedRegistrationBasicUnitPriceObserver = new ReactiveProperty<bool>();
+            // Two-way with the main window's mode, which the other views read.
+            RpStackEditMode = App.PrivizoMainWindowViewModel.RpStackEditMode.ToReactivePropertySlimAsSynchronized(x => x.Value);
+
+            RcChangeUnitPriceKind = new ReactiveCommand().WithSubscribe(() => App.PrivizoMainWindow.ShowUnitPriceKindSetting());
+            RcExistUnusedRegistrationBasicUnitPriceMessage = new ReactiveCommand().WithSubscribe(() => App.PrivizoMainWindow.SwitchPanelByUnusedRegistrationBasicUnitPrice());
+            RcChangeSiteClosingCorrection = new ReactiveCommand<bool>().WithSubscribe(ChangeSiteClosingCorrection);
+            RcChangeStackEditMode = new ReactiveCommand<StackEditMode>().WithSubscribe(ChangeStackEditMode);
+            RcAddStack = new ReactiveCommand<CreateStackType>().WithSubscribe(AddStack);
+        }
 
         #endregion
 
