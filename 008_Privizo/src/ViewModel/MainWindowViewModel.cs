@@ -401,6 +401,10 @@ namespace Privizo.ViewModel
         /// <param name="e">イベント引数</param>
         private void UndoRedo_UndoRedoStateChanged(object sender, UndoRedoStateChangedEventArgs e)
         {
+            // 元に戻す・やり直しの活性状態（Undo()/Redo()が参照する）
+            RpUndoEnabled.Value = UndoRedo.PrivizoUndoRedoHistory.CurrentStackIndex.Value >= 0;
+            RpRedoEnabled.Value = UndoRedo.PrivizoUndoRedoHistory.CurrentStackIndex.Value + 1 < UndoRedo.PrivizoUndoRedoHistory.UndoRedoStacks.Count;
+
             switch (e.EventType)
             {
                 case UndoRedoEventType.AddUndo:
