@@ -33,6 +33,7 @@ using Privizo.Core.UndoRedo;
 using Privizo.Core.Util;
 using GrapeCity.Viewer.Common;
 using System.Reactive.Disposables;
+using System.Reactive.Linq;
 using Privizo.Core.Elements;
 using Prism.Regions;
 using Privizo.Core.Entities.Report;
@@ -190,6 +191,44 @@ namespace Privizo.Panels.BasicUnitPriceAggregatePanel.ViewModel
         public ReactiveCommand RcClickCreateReportBasicUnitPriceAggregateData { get; }
 
         #endregion
+
+        /// <summary>
+        /// Made by the view once an estimate is open: loads the category filter, follows the
+        /// construction, the tabs, the filters and the notifiers that Dispose detaches, and builds
+        /// the first tree. The item button of page 1 needs a selected row.
+        /// </summary>
+        public BasicUnitPriceAggregatePanelViewModel()
+        {
+            _EventWait = 500;
+
+            RcClickReturn = new ReactiveCommand().WithSubscribe(OnRcClickReturn).AddTo(Disposable);
+            RcClickInit = new ReactiveCommand().WithSubscribe(Initialize).AddTo(Disposable);
+            RcClickCreateReportBasicUnitPriceAggregateData = new ReactiveCommand().WithSubscribe(OnRcClickCreateReportBasicUnitPriceAggregateData).AddTo(Disposable);
+            RcDoubleClick = new ReactiveCommand<bool>().WithSubscribe(OnDoubleClick).AddTo(Disposable);
+            RpIsEnablePage1FooterButton = RpSelectedTreeItem.Select(x => x != null).ToReadOnlyReactivePropertySlim().AddTo(Disposable);
+
+            CorrectionNotifier = new CorrectionNotifier();
+            CorrectionNotifier.Received += CorrectionNotifier_Received;
+            UnitPriceCorrectionNotifier = new UnitPriceCorrectionNotifier();
+            CopyBasicUnitPriceAggregateNotifier = new CopyBasicUnitPriceAggregateNotifier();
+            CopyBasicUnitPriceAggregateNotifier.Received += CopyBasicUnitPriceAggregateNotifier_Received;
+
+            RpSelectedAggregateRangeTabTypeTab.PropertyChanged += RpSelectedAggregateRangeTabTypeTab_PropertyChanged;
+            RpSelectedAggregateContentsTabTypeTab.PropertyChanged += RpSelectedAggregateContentsTabTypeTab_PropertyChanged;
+            RpMitumoriTankaNomi.Skip(1).Subscribe(_ => RpMitumoriTankaNomiChanged()).AddTo(Disposable);
+            RpIsFilterItemAllSelected.Skip(1).Subscribe(OnIsFilterItemAllSelectedChanged).AddTo(Disposable);
+
+            BasicUnitPriceAggregateNotifierSingleton.Instance.CreateRequested += BasicUnitPriceAggregate_CreateRequested;
+            Core.CoreContext.Construction.RpSelectedStackId.PropertyChanged += RpSelectedStackId_PropertyChanged;
+            Core.CoreContext.Construction.StackNodes.CollectionChanged += StackNodes_CollectionChanged;
+            Core.CoreContext.StackManager.Calculated += StackManager_Calculated;
+            UndoRedoNotifierSingleton.Instance.RemoveReferenceRaised += UndoRedo_RemoveReferenceRaised;
+            UndoRedoNotifierSingleton.Instance.RefreshRaised += UndoRedo_RefreshRaised;
+            Core.CoreContext.Construction.UserBasicUnitPriceAggregatesChanged += OnDynamicMasterDataBasicUnitPriceAggregateCategoriesChanged;
+
+            LoadCategories();
+            Initialize();
+        }
 
         #region プライベートメソッド
 

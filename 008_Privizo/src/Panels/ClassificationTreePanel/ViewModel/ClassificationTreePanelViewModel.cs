@@ -91,6 +91,38 @@ namespace Privizo.Panels.ClassificationTreePanel.ViewModel
 
         #endregion
 
+        /// <summary>
+        /// Made by the view's XAML once an estimate is open: builds both trees, selects the
+        /// construction's selected classification and attaches the handlers that Dispose detaches.
+        /// A menu command that needs an item runs only while the view's flag says an item was hit.
+        /// </summary>
+        public ClassificationTreePanelViewModel()
+        {
+            RootTreeItem = new ReactivePropertySlim<ClassificationTreeItemViewModel>();
+            RpSelectedTreeItem = new ReactivePropertySlim<ClassificationTreeItemViewModel>();
+            RootSubTreeItem = new ReactivePropertySlim<ClassificationTreeItemViewModel>();
+            RpSelectedSubTreeItem = new ReactivePropertySlim<ClassificationTreeItemViewModel>();
+            RpDummyTreeItem = new ReactivePropertySlim<ClassificationTreeItemViewModel>();
+            RpIsSubTreeVisible = new ReactivePropertySlim<bool>(false);
+            RpIsSubTreeExpand = new ReactivePropertySlim<bool>(false);
+
+            RcMoveToSelect = new ReactiveCommand().WithSubscribe(MoveToSelectCommand);
+            RcAddNewStackToSameLevel = new ReactiveCommand().WithSubscribe(() => AddNewStack(true));
+            RcAddNewStackToChildLevel = RpIsItemSelecting.ToReactiveCommand().WithSubscribe(() => AddNewStack(false));
+            RcRemoveStack = RpIsItemSelecting.ToReactiveCommand().WithSubscribe(RemoveStackCommand);
+            RcDuplicatePDFStackToSameLevel = RpIsItemSelectingPDF.ToReactiveCommand().WithSubscribe(() => DuplicatePDFStack(true));
+            RcDuplicatePDFStackToChildLevel = RpIsItemSelectingPDF.ToReactiveCommand().WithSubscribe(() => DuplicatePDFStack(false));
+            RcExpandSubTree = new ReactiveCommand().WithSubscribe(() => RpIsSubTreeExpand.Value = !RpIsSubTreeExpand.Value);
+
+            InitializeTreeItem();
+            UpdateTreeItem();
+
+            UndoRedoNotifierSingleton.Instance.RemoveReferenceRaised += UndoRedo_RemoveReferenceRaised;
+            UndoRedoNotifierSingleton.Instance.RefreshRaised += UndoRedo_RefreshRaised;
+            CoreContext.Construction.StackNodes.CollectionChanged += StackNodes_CollectionChanged;
+            CoreContext.StackManager.RefreshStackNodeViewModelsEvent += RefreshStackNodeViewModels;
+        }
+
         #region RefreshTree
 
         /// <summary>

@@ -106,6 +106,41 @@ namespace Privizo.Panels.InverseCalculationPanel.ViewModel
         /// is true.
         /// </summary>
         private bool IsCalculationComplete { get; set; }
+
+        /// <summary>
+        /// Made by the view once an estimate is open: follows the construction, the site-closing
+        /// correction and undo/redo until Dispose, then selects an area, which sets the mode and
+        /// loads the tree and the item rows. Reset runs only while a row has a fixed price.
+        /// </summary>
+        public InverseCalculationPanelViewModel()
+        {
+            this.RpOperationMode = new ReactiveProperty<InverseCalculationOperationMode>(InverseCalculationOperationMode.Init);
+            this.RpMessage = new ReactiveProperty<string>();
+            this.ExpenseTargetAreas = new ObservableCollection<ExpenseTargetAreaViewModel>();
+            this.RpSelectedExpenseTargetArea = new ReactiveProperty<ExpenseTargetAreaViewModel>();
+            this.ExpenseItems = new ObservableCollection<ExpenseItemViewModel>();
+            this.AggregateTree = new AggregateTreeViewModel();
+            this.RpPlannedPrice = new ReactiveProperty<decimal>();
+            this.IsCalculating = new ReactiveProperty<bool>(false);
+            this.Debugger = new InverseCalculationDebuggerViewModel();
+            this.SiteClosingCorrectionSettingNotifier = new SiteClosingCorrectionSettingNotifier();
+            this.RpCombineType = CoreContext.Construction.Expense.CombineType.ToReactivePropertyAsSynchronized(x => x.Value);
+
+            this.RcChangeOperationMode = new ReactiveCommand<InverseCalculationOperationMode>().WithSubscribe(this.ChangeOperationMode);
+            this.RcResetExpenseItems = this.ExpenseItems.ObserveElementObservableProperty(x => x.IsChanged).Select(this.HasChangedExpenseItem).ToReactiveCommand(false).WithSubscribe(this.ResetExpenseItems);
+            this.RcDisplayExpenseKindSettingPanel = new ReactiveCommand().WithSubscribe(this.DisplayExpenseKindSettingPanel);
+            this.RcCalculate = new AsyncReactiveCommand().WithSubscribe(this.Calculate);
+            this.RcCancelCalculate = new ReactiveCommand().WithSubscribe(this.CancelCalculate);
+
+            this.RpSelectedExpenseTargetArea.Pairwise().Subscribe(this.SelectedExpenseTargetAreaChanged);
+            this.SiteClosingCorrectionSettingNotifier.Received += this.SiteClosingCorrectionSettingNotifier_Received;
+            CoreContext.StackManager.Calculated += this.OnStackManagerCalculated;
+            CoreContext.Construction.Expense.ExpenseTargetAreasReseted += this.Expense_ExpenseTargetAreasReset;
+            UndoRedoNotifierSingleton.Instance.RemoveReferenceRaised += this.UndoRedo_RemoveReferenceRaised;
+            UndoRedoNotifierSingleton.Instance.RefreshRaised += this.UndoRedo_RefreshRaised;
+
+            this.InitializeExpenseTargetArea();
+        }
         
 
         /// <summary>
