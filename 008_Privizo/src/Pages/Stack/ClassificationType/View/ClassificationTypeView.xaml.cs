@@ -38,6 +38,7 @@ namespace Privizo.Pages.Stack.ClassificationType.View
 				if (e.NewValue is ClassificationTypeViewModel)
 				{
 					(e.NewValue as ClassificationTypeViewModel).CtlDataGridItemList_SelectionChangedAction = CtlDataGridItemList_SelectionChangedAction;
+					(e.NewValue as ClassificationTypeViewModel).CtlDataGridItemList_SelectedItems = () => CtlDataGridItemList?.SelectedItems;
 				}
 			};
 

@@ -29,11 +29,14 @@ using Privizo.Core.Elements;
 using Privizo.Core.Entities.Construction;
 using Privizo.Core.Entities.Stack;
 using Privizo.Core.UndoRedo;
+using Privizo.Function.ConditionLink.Model.Manager;
+using Privizo.Model.DocumentRegistration;
 using Privizo.Model.Notifiers;
 using Privizo.Model.Notifiers.Singletons;
 using Privizo.Pages.Stack.Common.ViewModels;
 using Privizo.Properties;
 using Privizo.Types;
+using static Privizo.Types.CopyType;
 
 namespace Privizo.Pages.Stack.ClassificationType.ViewModel
 {
@@ -184,6 +187,11 @@ namespace Privizo.Pages.Stack.ClassificationType.ViewModel
         public Action CtlDataGridItemList_SelectionChangedAction { get; set; }
 
         /// <summary>
+        /// Viewが渡す、データグリッドで選択されている行（複数選択を含む。全選択で行を加える）
+        /// </summary>
+        public Func<System.Collections.IList> CtlDataGridItemList_SelectedItems { get; set; }
+
+        /// <summary>
         /// 選択されたスタック行を表示するリクエスト
         /// </summary>
         public InteractionRequest<Confirmation> ScrollToSelectedStackNodeRequest { get; private set; } = new InteractionRequest<Confirmation>();
@@ -304,6 +312,7 @@ namespace Privizo.Pages.Stack.ClassificationType.ViewModel
             // The title row is highlighted only when the selected id equals the displayed id, e.g.
             // display 12 and selected 12 gives true, selected 15 gives false.
             RpIsSelectedTitle.Value = Construction.RpDisplayStackId.Value.Value == Construction.RpSelectedStackId.Value.Value;
+            SetEditEnabled(CtlDataGridItemList_SelectedItems);
         }
 
         /// <summary>
@@ -319,6 +328,7 @@ namespace Privizo.Pages.Stack.ClassificationType.ViewModel
             // ConstructionRpSelectedStackId_PropertyChanged in turn.
             Construction.RpSelectedStackId.Value = RpSelectedStackNode.Value.StackId;
             RpIsSelectedTitle.Value = Construction.RpDisplayStackId.Value.Value == Construction.RpSelectedStackId.Value.Value;
+            SetEditEnabled(CtlDataGridItemList_SelectedItems);
         }
 
         /// <summary>
@@ -551,6 +561,7 @@ namespace Privizo.Pages.Stack.ClassificationType.ViewModel
             // is emptied.
             FixInputValueRequest.Raise(null);
             OnLeavingView();
+            SetEditEnabled(null, false);
         }
 
         /// <summary>
@@ -622,6 +633,7 @@ namespace Privizo.Pages.Stack.ClassificationType.ViewModel
             RpExistUnusedRegistrationBasicUnitPriceObserver.PropertyChanged += RpExistUnusedRegistrationBasicUnitPriceObserver_PropertyChanged;
             RpExistUnusedRegistrationBasicUnitPrice.Value = RpExistUnusedRegistrationBasicUnitPriceObserver.Value;
             RpIsExistUnusedRegistrationBasicUnitPriceEnabled.Value = Construction.ExistsUnitPriceKindDB.Value;
+            SetEditActions(() => CtlDataGridItemList_SelectedItems?.Invoke(), () => RpStackNodes.Value);
             
             // After all state is set, the view is asked to scroll the selected row into sight.
             ScrollToSelectedStackNodeRequest.Raise(null);
@@ -647,6 +659,76 @@ namespace Privizo.Pages.Stack.ClassificationType.ViewModel
             FixInputValueRequest = new InteractionRequest<Confirmation>();
             FocusThemedDataGridRequest = new InteractionRequest<Confirmation>();
         }
+
+        /// <summary>
+        /// メインウィンドウの編集メニュー（切り取り・コピー・貼り付け・条件リンク貼り付け・全選択・削除）を、
+        /// 表示階層（貼り付け先）と選択行に向ける。画面を離れる時は DocumentManager.OnBeforeNavigate が外す。
+        /// </summary>
+        internal static void SetEditActions(Func<System.Collections.IList> selectedItems, Func<IEnumerable<BaseStackNodeViewModel>> rows)
+        {
+            var copyManager = App.RpConstructionManager.Value.CopyManager;
+            var stackManager = App.RpConstructionManager.Value.StackManager;
+            copyManager.CutAction = () => { copyManager.Cut(SelectedStackIds(selectedItems)); SetEditEnabled(selectedItems); };
+            copyManager.CopyAction = () => { copyManager.Copy(SelectedStackIds(selectedItems)); SetEditEnabled(selectedItems); };
+            copyManager.PasteAction = () => Paste(false);
+            copyManager.ConditionLinkPasteAction = () => Paste(true);
+            copyManager.SelectAllAction = () =>
+            {
+                var items = selectedItems();
+                if (items is null) { return; }
+                foreach (var row in rows().Where(x => !items.Contains(x)).ToArray()) { items.Add(row); }
+            };
+            stackManager.RemoveAction = () =>
+            {
+                var ids = SelectedStackIds(selectedItems);
+                if (ids.Length == 0) { return; }
+                var (guid, displayId, selectedId) = (UndoRedo.StartTransactionMode(), Construction.RpDisplayStackId.Value, Construction.RpSelectedStackId.Value);
+                var conditionLinkManager = new ConditionLinkManager(stackManager);
+                foreach (var id in ids)
+                {
+                    // 削除前の集計（元に戻す時に削除した行の集計をやり直す）
+                    UndoRedo.AddUndo(() => { }, () => { stackManager.CalculateLowerAndUpper(id); stackManager.AggregateLower(id); stackManager.EvaluateUpperErrors(id); });
+                    stackManager.Remove(id, x => conditionLinkManager.RemoveLink(x.Stack), DocumentRegistrationUtility.RemoveSundryExpenseKindSelection);
+                }
+                UndoRedo.AddUndo(() => { stackManager.CalculateUpper(displayId); stackManager.EvaluateUpperErrors(displayId); }, () => { });
+                UndoRedo.ExitTransactionMode(guid, AddUndoStackReasonType.Delete, new UndoRedoStackView(Construction.DocumentViewType.DocumentViewType.Value, DocumentViewType.Stack, displayId, selectedId, Construction.RpDisplayStackId.Value, Construction.RpSelectedStackId.Value));
+                SetEditEnabled(selectedItems);
+            };
+            SetEditEnabled(selectedItems);
+
+            // 表示階層に貼り付ける。条件リンク貼り付けは、コピー元の積算基準の条件リンクをコピー先に引き継ぐ
+            void Paste(bool isConditionLink)
+            {
+                if (!copyManager.CanPaste(Construction.RpDisplayStackId.Value)) { return; }
+                var reason = copyManager.CopyType == EnumCopyType.Cut ? AddUndoStackReasonType.CutPaste : AddUndoStackReasonType.CopyPaste;
+                var sources = copyManager.StackNodes.SelectMany(WithDescendants).ToArray();
+                var (guid, displayId, selectedId) = (UndoRedo.StartTransactionMode(), Construction.RpDisplayStackId.Value, Construction.RpSelectedStackId.Value);
+                var pasted = copyManager.Paste(displayId).ToArray();
+                if (isConditionLink && reason == AddUndoStackReasonType.CopyPaste) { new ConditionLinkManager(stackManager).PasteConditionLinkStack(sources, pasted.SelectMany(WithDescendants).ToArray()); }
+                UndoRedo.ExitTransactionMode(guid, reason, new UndoRedoStackView(Construction.DocumentViewType.DocumentViewType.Value, DocumentViewType.Stack, displayId, selectedId, Construction.RpDisplayStackId.Value, Construction.RpSelectedStackId.Value));
+                SetEditEnabled(selectedItems);
+            }
+            IEnumerable<StackNodeEntity> WithDescendants(StackNodeEntity node) => new[] { node }.Concat(Construction.StackNodes.GetChildStackNodes(node.Stack.StackId).SelectMany(WithDescendants));
+        }
+
+        /// <summary>
+        /// メインウィンドウの編集メニューの活性状態を、選択行とコピー状態から設定する（画面を離れる時はすべて非活性）
+        /// </summary>
+        internal static void SetEditEnabled(Func<System.Collections.IList> selectedItems, bool isActive = true)
+        {
+            var main = App.PrivizoMainWindowViewModel;
+            main.RpCutEnabled.Value = main.RpCopyEnabled.Value = main.RpRemoveEnabled.Value = isActive && SelectedStackIds(selectedItems).Any();
+            main.RpPasteEnabled.Value = isActive && Construction.RpDisplayStackId.Value is not null && App.RpConstructionManager.Value.CopyManager.CanPaste(Construction.RpDisplayStackId.Value);
+            main.RpConditionLinkPasteEnabled.Value = main.RpPasteEnabled.Value && App.RpConstructionManager.Value.CopyManager.CopyType == EnumCopyType.Copy;
+            main.RpSelectAllEnabled.Value = isActive;
+        }
+
+        /// <summary>
+        /// 選択行のスタックID（表示階層の表題行は除く）
+        /// </summary>
+        private static StackIdElement[] SelectedStackIds(Func<System.Collections.IList> selectedItems) =>
+            (selectedItems?.Invoke()?.OfType<BaseStackNodeViewModel>() ?? Enumerable.Empty<BaseStackNodeViewModel>())
+                .Where(x => x.StackId.Value != Construction.RpDisplayStackId.Value?.Value).Select(x => x.StackId).ToArray();
 
         /// <summary>
         /// 次に移動するスタック情報が存在するかどうか

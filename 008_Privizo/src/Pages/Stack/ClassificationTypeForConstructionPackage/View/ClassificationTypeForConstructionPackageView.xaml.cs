@@ -36,6 +36,7 @@ namespace Privizo.Pages.Stack.ClassificationTypeForConstructionPackage.View
                 {
                     (e.NewValue as ClassificationTypeForConstructionPackageViewModel).CtlDataGridItemList_SelectionChangedAction =
                         CtlDataGridItemList_SelectionChangedAction;
+                    (e.NewValue as ClassificationTypeForConstructionPackageViewModel).CtlDataGridItemList_SelectedItems = () => CtlDataGridItemList?.SelectedItems;
                 }
             };
 

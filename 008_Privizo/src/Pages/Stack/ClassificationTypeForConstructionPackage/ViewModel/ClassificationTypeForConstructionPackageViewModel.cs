@@ -39,6 +39,7 @@ using Privizo.Core.UndoRedo;
 using Privizo.Model.Notifiers;
 using Privizo.Model.Notifiers.Singletons;
 using Privizo.Pages.Stack.Common;
+using Privizo.Pages.Stack.ClassificationType.ViewModel;
 using Privizo.Pages.Stack.Common.ViewModels;
 using Privizo.Types;
 using Privizo.Common.Utility;
@@ -257,6 +258,7 @@ namespace Privizo.Pages.Stack.ClassificationTypeForConstructionPackage.ViewModel
                 return;
             }
             this.CtlDataGridItemList_SelectionChangedAction?.Invoke();
+            ClassificationTypeViewModel.SetEditEnabled(CtlDataGridItemList_SelectedItems);
         }
 
         /// <summary>
@@ -271,12 +273,18 @@ namespace Privizo.Pages.Stack.ClassificationTypeForConstructionPackage.ViewModel
             }
             Construction.RpSelectedStackId.Value = this.RpSelectedStackNode.Value.StackId;
             this.RpIsSelectedTitle.Value = Construction.RpDisplayStackId.Value.Value == Construction.RpSelectedStackId.Value.Value;
+            ClassificationTypeViewModel.SetEditEnabled(CtlDataGridItemList_SelectedItems);
         }
 
         /// <summary>
         /// Assigned by the view; it stays null until then, which is why it is invoked with ?.
         /// </summary>
         public Action CtlDataGridItemList_SelectionChangedAction { get; set; } = null;
+
+        /// <summary>
+        /// Viewが渡す、データグリッドで選択されている行（複数選択を含む。全選択で行を加える）
+        /// </summary>
+        public Func<System.Collections.IList> CtlDataGridItemList_SelectedItems { get; set; }
 
         /// <summary>
         /// Leaves the view only when the row chosen as the next selection is one of the rows listed
@@ -483,6 +491,7 @@ namespace Privizo.Pages.Stack.ClassificationTypeForConstructionPackage.ViewModel
         {
             this.FixInputValueRequest.Raise(null);
             OnLeavingView();
+            ClassificationTypeViewModel.SetEditEnabled(null, false);
         }
 
         /// <summary>
@@ -540,6 +549,7 @@ namespace Privizo.Pages.Stack.ClassificationTypeForConstructionPackage.ViewModel
             this.RpExistUnusedRegistrationBasicUnitPrice.Value = this.RpExistUnusedRegistrationBasicUnitPriceObserver.Value;
 
             this.RpIsExistUnusedRegistrationBasicUnitPriceEnabled.Value = Construction.ExistsUnitPriceKindDB.Value;
+            ClassificationTypeViewModel.SetEditActions(() => CtlDataGridItemList_SelectedItems?.Invoke(), () => RpStackNodes.Value);
 
             this.ScrollToSelectedStackNodeRequest.Raise(null);
         }
