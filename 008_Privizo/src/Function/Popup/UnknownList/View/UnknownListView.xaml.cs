@@ -36,6 +36,9 @@ namespace Privizo.Function.Popup.UnknownList.View
 			// InitializeComponent must run first because it creates ViewModelObj from the XAML
 			// DataContext; the assignments below act on that instance.
 			InitializeComponent();
+			// The view model asks for focus and scrolling through these two requests.
+			ViewModelObj.FocusSearchWordTextBoxRequest.Raised += (_, _) => FocusSearchWordTextBox();
+			ViewModelObj.SearchItemScrollIntoViewRequest.Raised += (_, _) => ScrollToSearchSelectedItem();
 			// The selected stack id is read once here; later selection changes are not passed on
 			// by this view.
 			ViewModelObj.CurrentNodeStackId      = CoreContext.Construction.RpSelectedStackId.Value;
@@ -59,6 +62,9 @@ namespace Privizo.Function.Popup.UnknownList.View
 		public UnknownListView(UnknownPopup popupWrapper)
 		{
 			InitializeComponent();
+			// The view model asks for focus and scrolling through these two requests.
+			ViewModelObj.FocusSearchWordTextBoxRequest.Raised += (_, _) => FocusSearchWordTextBox();
+			ViewModelObj.SearchItemScrollIntoViewRequest.Raised += (_, _) => ScrollToSearchSelectedItem();
 			// Only this constructor stores the wrapper; in the modal constructor it stays null, so
 			// every popupWrapper?. call there does nothing.
 			this.popupWrapper = popupWrapper;
