@@ -100,10 +100,14 @@ namespace Privizo.Tests.Function
             Master(DBFilePath.GetYardstickCommonTable("2024", "04", 1, "01", "S1"), (c, t) => { });
             Master(DBFilePath.GetMachineOperationStandardCategory("2024", "04", 1, "01"), (c, t) => { });
             Master(DBFilePath.GetConstructionPackageStandardCategory("2024", "04", 1, "01"), (c, t) => { });
-            // The own price tables' user file, as the first use of its store in a run makes it.
-            using (var context = new OriginalPriceTableDbContext())
+            // The user stores the selection reads, as their first use in a run makes them (here
+            // again after the folder was emptied).
+            foreach (var store in new System.Data.Entity.DbContext[] { new OriginalPriceTableDbContext(), new PriceTableLearningDbContext() })
             {
-                context.Database.Initialize(true);
+                using (store)
+                {
+                    store.Database.Initialize(true);
+                }
             }
         }
 
@@ -190,6 +194,31 @@ namespace Privizo.Tests.Function
             Assert.Equal(new[] { "砕石", "型枠" }, construction.StackNodes.GetChildStacks(construction.RpDisplayStackId.Value).OfType<StackEntity>().Select(x => x.Name.Value));
             var row = Assert.IsType<BasicUnitPriceStackEntity>(Assert.Single(construction.StackNodes.GetChildStacks(yardstick.StackId)));
             Assert.Equal(("生コンクリート", 0.5m, 15000m), (row.Name.Value, decimal.Parse(row.SourceQuantity.Value), decimal.Parse(row.UnitPrice.Value)));
+        }
+        /// <summary>
+        /// Several tables registered at once in overwrite mode (RcTemporaryRegistrationButton):
+        /// the first takes the selected row's place and keeps its quantity, the one past the last
+        /// row is added after it.
+        /// </summary>
+        [SQLiteFact]
+        public void TablesRegisteredInOverwriteModeReplaceFromTheSelectedRow()
+        {
+            TestFolder.Reset();
+            App.LoadSettings();
+            BasicUnitPriceMasters();
+            PriceTableMasters();
+            var manager = OpenWithMasters();
+            var construction = manager.Construction;
+            var standard = construction.UnitPriceKind.SelectedPriceTableStandard;
+            var years = new YearMonthRevisionListItemViewModel(standard.PriceTableStandardYear.Value, standard.PriceTableStandardMonth.Value, standard.PriceTableStandardRevision.Value);
+            var item = new PriceTableListItemViewModel(new PriceTableListItemAdapter(construction.PriceTableAccessor.GetPriceTableListBySearch(standard, "型枠", CancellationToken.None).Single(), null), years);
+
+            var stacks = new PriceTableSelectionManager(manager.StackManager).TemporaryMultiRegistToDocument(years, new[] { item, item }, Privizo.Common.StackEditMode.Overwrite).ToArray();
+
+            Assert.Equal(2, stacks.Length);
+            var rows = construction.StackNodes.GetChildStacks(construction.RpDisplayStackId.Value).OfType<YardstickStackEntity>().ToArray();
+            Assert.Equal(new[] { "型枠", "型枠" }, construction.StackNodes.GetChildStacks(construction.RpDisplayStackId.Value).OfType<StackEntity>().Select(x => x.Name.Value));
+            Assert.Equal(new[] { 3m, 1m }, rows.Select(x => decimal.Parse(x.SourceQuantity.Value)));
         }
     }
 }

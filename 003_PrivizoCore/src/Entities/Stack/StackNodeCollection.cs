@@ -90,9 +90,10 @@ namespace Privizo.Core.Entities.Stack
         }
 
         /// <summary>
-        /// The other rows under the same parent.
+        /// The rows under the same parent, the row itself among them (callers take its index there,
+        /// or leave it out themselves).
         /// </summary>
         public IEnumerable<BaseStackEntity> GetSiblings(StackIdElement stackId)
-            => GetChildStacks(GetParentStackId(stackId)).Where(x => x.StackId.Value != stackId.Value).ToArray();
+            => GetChildStacks(GetParentStackId(stackId)).ToArray();
     }
 }
