@@ -1,6 +1,7 @@
 using System;
 using System.Data.SQLite;
 using System.IO;
+using Privizo.SQLite.CodeFirst.DBContexts;
 using Privizo.SQLite.Configurations;
 using Xunit;
 
@@ -24,6 +25,21 @@ namespace Privizo.Tests
             }
             Directory.CreateDirectory(SQLiteConfiguration.InitialDirectory);
             Directory.CreateDirectory(SQLiteConfiguration.InitialUserDirectory);
+        }
+
+        /// <summary>
+        /// The user stores that price-table searches read, made as their first use in a run makes
+        /// them (Entity Framework does that once per process, and Reset deletes them).
+        /// </summary>
+        public static void MakePriceTableStores()
+        {
+            foreach (var store in new System.Data.Entity.DbContext[] { new OriginalPriceTableDbContext(), new PriceTableLearningDbContext() })
+            {
+                using (store)
+                {
+                    store.Database.Initialize(true);
+                }
+            }
         }
 
         public static void Execute(string path, string sql)

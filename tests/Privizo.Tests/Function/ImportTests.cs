@@ -11,6 +11,7 @@ using Privizo.Core.Entities.UnitPriceKind;
 using Privizo.Core.Managers;
 using Privizo.Function.NewCreatePDFExcel.Model;
 using Privizo.Pages.Start.ViewModel;
+using Privizo.SQLite.Configurations;
 using Privizo.SQLite.DBFiles;
 using Privizo.SQLite.SqliteTemplates;
 using Reactive.Bindings;
@@ -72,11 +73,19 @@ namespace Privizo.Tests.Function
             construction.UnitPriceKind.StackArea = new StackAreaUnitPriceKindEntity(new StackAreaYearElement("2024"), new StackAreaMonthElement("04"), new StackAreaRevisionElement(1), new StackAreaOrdererCategoryCodeElement("01"));
             Master(new BasicUnitPriceCategoryDBFile("2024", "04", 1).DatabaseFilePath);
             Master(new BasicUnitPriceDBFile("2024", "04", 1, "01").DatabaseFilePath);
+            // The price-table kinds' category lists, which the price-table search reads first.
+            foreach (var file in new[] { DBFilePath.GetPriceTableStandardCategory("2024", "04", 1, "01"), DBFilePath.GetYardstickStandardCategory("2024", "04", 1, "01"),
+                DBFilePath.GetMachineOperationStandardCategory("2024", "04", 1, "01"), DBFilePath.GetConstructionPackageStandardCategory("2024", "04", 1, "01") })
+            {
+                Master(Path.Combine(SQLiteConfiguration.InitialDirectory, file));
+            }
             TestFolder.Execute(Master(new StackAreaDBFile("2024", "04", 1, "01").DatabaseFilePath),
                 "INSERT INTO M_StackAreas VALUES('01', '直接工事費', 1); INSERT INTO M_StackAreaHierarchies VALUES(1, 0, '01', 1);");
             construction.Expense.LoadStackArea(construction.UnitPriceKind);
             construction.ExistsUnitPriceKindDB.Value = true;
             construction.BasicUnitPriceAccessor.Create();
+            TestFolder.MakePriceTableStores();
+            construction.PriceTableAccessor.Recreate();
             construction.DynamicMasterData.CorrectionMasterData.Corrections = new Correction[0];
 
             var document = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../XMLParserLibrary.Tests/Data/rentarix.xml"));

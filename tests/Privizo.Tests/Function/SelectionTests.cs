@@ -100,15 +100,7 @@ namespace Privizo.Tests.Function
             Master(DBFilePath.GetYardstickCommonTable("2024", "04", 1, "01", "S1"), (c, t) => { });
             Master(DBFilePath.GetMachineOperationStandardCategory("2024", "04", 1, "01"), (c, t) => { });
             Master(DBFilePath.GetConstructionPackageStandardCategory("2024", "04", 1, "01"), (c, t) => { });
-            // The user stores the selection reads, as their first use in a run makes them (here
-            // again after the folder was emptied).
-            foreach (var store in new System.Data.Entity.DbContext[] { new OriginalPriceTableDbContext(), new PriceTableLearningDbContext() })
-            {
-                using (store)
-                {
-                    store.Database.Initialize(true);
-                }
-            }
+            TestFolder.MakePriceTableStores();
         }
 
         /// <summary>
