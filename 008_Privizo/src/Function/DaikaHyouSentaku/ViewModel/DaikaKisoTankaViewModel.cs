@@ -162,6 +162,36 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel {
         public ReactiveCommand RcNextView { get; } = new ReactiveCommand();
 
         /// <summary>
+        /// Binds the commands and the tab and edit-field handlers; outside the designer it also
+        /// attaches the RpContent handler, the undo/redo notifications and the observer over the
+        /// construction's registered basic unit prices that Dispose releases.
+        /// </summary>
+        public DaikaKisoTankaViewModel() {
+            RpTabPageIndex.Subscribe(RpTabPageIndex_SelectChanged);
+            RcSearch.Subscribe(_ => ApplySearch());
+            RcClearSearchWord.Subscribe(_ => ClearSearchWord());
+            RcAddOriginalMaterial.Subscribe(_ => On_AddOriginalMaterial());
+            RcOpenKisotankaSentaku.Subscribe(_ => On_OpenKisotankaSentaku());
+            RcDeleteOriginalMaterial.Subscribe(_ => On_RcDeleteMaterial());
+            RcGoBack.Subscribe(_ => On_RcGoBack());
+            RcBreadCrumbs.Subscribe(x => On_GoTo(x));
+            RcSelectMaterial.Subscribe(_ => On_RcSelectMaterial());
+            RcNextView.Subscribe(_ => On_RcNextView());
+            RpEditMaterialUnitPrice.PropertyChanged += RpEditMaterialUnitPrice_PropertyChanged;
+            RpEditMaterialQuantity.PropertyChanged += RpEditMaterialQuantity_PropertyChanged;
+            if (System.ComponentModel.DesignerProperties.GetIsInDesignMode(new System.Windows.DependencyObject())) return;
+
+            RpContent.PropertyChanged += RpContent_PropertyChanged;
+            RpRegistrationBasicUnitPriceStackedIdListObserver = App.RpConstructionManager.Value.Construction.RegistrationBasicUnitPrices
+                .ObserveEveryValueChanged(_ => App.RpConstructionManager.Value.Construction.RegistrationBasicUnitPrices
+                                                   .Select(x => x.Item2).Where(x => !x.Any()).Count())
+                .ToReactiveProperty();
+            RpRegistrationBasicUnitPriceStackedIdListObserver.PropertyChanged += RpRegistrationBasicUnitPriceStackedIdListObserver_PropertyChanged;
+            UndoRedoNotifierSingleton.Instance.RemoveReferenceRaised += UndoRedo_RemoveReferenceRaised;
+            UndoRedoNotifierSingleton.Instance.RefreshRaised += UndoRedo_RefreshRaised;
+        }
+
+        /// <summary>
         /// Empties the search word and refilters only the current tab; the other tabs are
         /// refiltered when the user switches to them.
         /// </summary>
