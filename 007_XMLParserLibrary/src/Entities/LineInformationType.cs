@@ -14,7 +14,8 @@ namespace XMLParserLibrary.Entities
         RituSentaku,
         Marume,
         Memogyo,
-        SummaryOrMemo,
+        /// <summary>Memogyo as MimenixDoboku's statement names it: a MemogyoWord row without figures or rows below, which MimenixDobokuItaku writes as Memogyo by the same rule.</summary>
+        SummaryOrMemo = Memogyo,
         KoujitankaUchiwakeKoushu,
         TokubetuKisotanka,
         Jigyosonsitu,
