@@ -44,6 +44,39 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel
         public ReactiveCommand RcGoBack { get; }
         public ReactiveCommand RcCalculationBasis { get; }
 
+        /// <summary>
+        /// Creates the properties and binds the commands (next and back only while their buttons
+        /// are enabled); the designer gets the sample node instead of the content handlers.
+        /// </summary>
+        public DaikaSekopaMeisaiViewModel()
+        {
+            RpContent = new ReactiveProperty<ScreenLayerManager>();
+            RpCurrentNode = new ReactiveProperty<PriceTableConstructionPackageViewModel>();
+            RpKijyunNendo = new ReactiveProperty<string>();
+            RpItems = new ReactiveProperty<ReadOnlyCollection<PriceTableConstructionPackageDetailViewModel>>();
+            RpSelectedItem = new ReactiveProperty<PriceTableConstructionPackageDetailViewModel>();
+            RpStandardString = new ReactiveProperty<string>();
+            DisplayFormulas = new ObservableCollection<DisplayFormulaViewModel>();
+            RpIsEnableGoNextButton = new ReactiveProperty<bool>();
+            RpIsEnableGoBackButton = new ReactiveProperty<bool>();
+            RcBreadCrumbs = new ReactiveCommand<StackIdElement>();
+            RcBreadCrumbs.Subscribe(x => On_GoTo(x));
+            RcNextView = RpIsEnableGoNextButton.ToReactiveCommand();
+            RcNextView.Subscribe(_ => On_RcNextView());
+            RcGoBack = RpIsEnableGoBackButton.ToReactiveCommand();
+            RcGoBack.Subscribe(_ => On_RcGoBack());
+            RcCalculationBasis = new ReactiveCommand();
+            RcCalculationBasis.Subscribe(_ => On_RcCalculationBasis());
+            if (DesignerProperties.GetIsInDesignMode(new System.Windows.DependencyObject()))
+            {
+                SetDesignDummyData();
+                return;
+            }
+
+            RpContent.PropertyChanged += RpContent_PropertyChanged;
+            RpSelectedItem.PropertyChanged += RpSelectedItem_PropertyChanged;
+        }
+
         private void RpContent_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // Only construction-package selection screens are valid here; any other screen source
