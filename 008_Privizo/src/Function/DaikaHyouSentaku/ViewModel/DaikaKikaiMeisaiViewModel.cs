@@ -44,6 +44,28 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel
         public ReactiveCommand RcGoBack { get; } = new ReactiveCommand();
         private RoundSettingNotifier RoundSettingNotifier { get; } = new RoundSettingNotifier();
 
+        /// <summary>
+        /// Binds the commands; outside the designer it attaches the content and selection handlers
+        /// and the undo/redo and rounding notifications that Dispose releases, and the designer
+        /// gets the sample header instead.
+        /// </summary>
+        public DaikaKikaiMeisaiViewModel()
+        {
+            RcBreadCrumbs.Subscribe(x => On_GoTo(x));
+            RcNextView.Subscribe(_ => On_RcNextView());
+            RcGoBack.Subscribe(_ => On_RcGoBack());
+            if (DesignerProperties.GetIsInDesignMode(new System.Windows.DependencyObject()))
+            {
+                SetDesignDummyData();
+                return;
+            }
+
+            RpContent.PropertyChanged += RpContent_PropertyChanged;
+            RpSelectedItem.PropertyChanged += RpSelectedItem_PropertyChanged;
+            UndoRedoNotifierSingleton.Instance.RefreshRaised += UndoRedo_RefreshRaised;
+            RoundSettingNotifier.Received += RoundSettingNotifier_Received;
+        }
+
         private void RpContent_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // Only a MachineOperationPriceTableSelectionEntity is accepted as the current screen
