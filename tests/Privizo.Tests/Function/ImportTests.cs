@@ -59,10 +59,21 @@ namespace Privizo.Tests.Function
         }
 
         /// <summary>
+        /// A MimenixDoboku price table whose code marks a lower classification (AM), which no line links to, comes in as a
+        /// floated heading holding its lines.
+        /// </summary>
+        [SQLiteFact]
+        public void UnlinkedLowerClassificationBecomesFloatedHeading()
+        {
+            var construction = Import(false, dataFile: "md.xml", edit: d => d.Descendants(A + "run").Single(x => x.Value == "第1号").Value = "AM1").Construction;
+            Assert.Equal(new[] { "Classification 表層工 m2 1", "Unknown アスファルト混合物 t 12" }, Rows(construction.PDFFloatedStackNodes));
+        }
+
+        /// <summary>
         /// Runs the steps of ToTsumiageDataAsync that build stack nodes, after the file has been
         /// parsed as ToXMLDataAsync parses it, into a new estimate.
         /// </summary>
-        static ConstructionManager Import(bool unitEmptyToMemo, bool lineWithoutUnit = false)
+        static ConstructionManager Import(bool unitEmptyToMemo, bool lineWithoutUnit = false, string dataFile = "rentarix.xml", Action<XDocument> edit = null)
         {
             TestFolder.Reset();
             var manager = Estimate.Open();
@@ -88,21 +99,13 @@ namespace Privizo.Tests.Function
             construction.PriceTableAccessor.Recreate();
             construction.DynamicMasterData.CorrectionMasterData.Corrections = new Correction[0];
 
-            var document = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../XMLParserLibrary.Tests/Data/rentarix.xml"));
-            // The breakdown row 表層工 points at price table 第1号 in its remarks, placed like its name.
-            var remarks = Cell(document, "表層工", 7);
-            var text = new XElement(Cell(document, "表層工", 0).Element(A + "p"));
-            foreach (var e in text.DescendantsAndSelf())
-            {
-                e.SetAttributeValue(A + "l", (int)remarks.Attribute(A + "l") + 1);
-                e.SetAttributeValue(A + "r", (int)remarks.Attribute(A + "r") - 1);
-            }
-            text.Descendants(A + "run").Single().Value = "内訳第1号";
-            remarks.Add(text);
-            if (lineWithoutUnit)
-                Cell(document, "普通作業員", 2).RemoveNodes();
+            var document = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../XMLParserLibrary.Tests/Data/" + dataFile));
+            (edit ?? (d => PointAtPriceTable(d, lineWithoutUnit)))(document);
             var path = Path.GetFullPath("ClientTestData/statement.xml");
             document.Save(path);
+            var style = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../XMLParserLibrary.Tests/Data/" + dataFile.Replace(".xml", "_style.xml"));
+            if (File.Exists(style))
+                File.Copy(style, path.Replace(".xml", "_style.xml"), true);
             var parse = new XMLExcelParse(new OriginalToParseTargetFile(path).PDFExcelImportPath, new[] { 1, 2, 3, 4, 5, 6 });
             var data = new MergedXMLPurseData(new[] { parse });
 
@@ -117,6 +120,22 @@ namespace Privizo.Tests.Function
             manager.StackManager.AggregateLower(root);
             manager.StackManager.CalculateUpper(root, false);
             return manager;
+        }
+
+        static void PointAtPriceTable(XDocument document, bool lineWithoutUnit)
+        {
+            // The breakdown row 表層工 points at price table 第1号 in its remarks, placed like its name.
+            var remarks = Cell(document, "表層工", 7);
+            var text = new XElement(Cell(document, "表層工", 0).Element(A + "p"));
+            foreach (var e in text.DescendantsAndSelf())
+            {
+                e.SetAttributeValue(A + "l", (int)remarks.Attribute(A + "l") + 1);
+                e.SetAttributeValue(A + "r", (int)remarks.Attribute(A + "r") - 1);
+            }
+            text.Descendants(A + "run").Single().Value = "内訳第1号";
+            remarks.Add(text);
+            if (lineWithoutUnit)
+                Cell(document, "普通作業員", 2).RemoveNodes();
         }
 
         static string Master(string path)
