@@ -172,6 +172,16 @@ namespace Privizo.Function.NewCreatePDFExcel.Model
 					memoStackEntity.Locations = LocationUtility.GetBasicUnitPriceLocation( stackManager.Construction, memoStackEntity );
 				}
 
+				// Placed like a heading: through the stack manager, or under the floating root.
+				if ( !isFloatStack )
+				{
+					this.stackManager.Add( parentStackId, memoStackEntity, null );
+				}
+				else
+				{
+					stackManager.Construction.PDFFloatedStackNodes.Add( StackNodeEntity.Create( parentStackId, memoStackEntity ) );
+				}
+
 				return memoStackEntity;
 			}
 			else
