@@ -75,11 +75,9 @@ namespace Privizo.Model.DocumentRegistration
 
         /// <summary>
         /// For a sundry expense or rate detail stack that has a sundry expense number from 1 to 6,
-        /// visits the StackEntity children of the stack's parent. For each child it records an
-        /// entry through UndoRedo.AddUndo for that number's IsSundryExpenseTargets flag. The
-        /// entry's undo action sets the flag to false, and its redo action writes back the value
-        /// read before the entry was recorded. The flags themselves are not assigned directly in
-        /// this method.
+        /// visits the StackEntity children of the stack's parent. For each child it clears that
+        /// number's IsSundryExpenseTargets flag through UndoRedo.AddUndo; undo writes back the
+        /// value read before the entry was recorded.
         /// </summary>
         public static void RemoveSundryExpenseKindSelection(ConstructionEntity construction, BaseStackEntity baseStackEntity)
         {
@@ -122,15 +120,15 @@ namespace Privizo.Model.DocumentRegistration
             var sundryExpenseStacks = construction.StackNodes.GetChildStacks(classificationStack.StackId).OfType<StackEntity>();
             foreach (var child in sundryExpenseStacks)
             {
-                // The flag is read before the entry is recorded, so the redo action restores this
-                // snapshot rather than whatever value the flag holds when redo runs.
+                // The flag is read before the entry is recorded, so the undo action restores this
+                // snapshot rather than whatever value the flag holds when undo runs.
                 var beforeIsSundryExpenseTargetsValue = child.IsSundryExpenseTargets[number].Value;
                 // Each lambda captures child and number. In C# 5 and later a foreach variable is
                 // fresh on every iteration, so each recorded entry refers to its own sibling and
                 // not to the last one visited.
                 Core.UndoRedo.UndoRedo.AddUndo
-                    (undo: () => { child.IsSundryExpenseTargets[number].Value = false; },
-                     redo: () => { child.IsSundryExpenseTargets[number].Value = beforeIsSundryExpenseTargetsValue; });
+                    (redo: () => { child.IsSundryExpenseTargets[number].Value = false; },
+                     undo: () => { child.IsSundryExpenseTargets[number].Value = beforeIsSundryExpenseTargetsValue; });
             }
         }
 
@@ -177,19 +175,19 @@ namespace Privizo.Model.DocumentRegistration
             lowerClassificationReWriteSummaryType: (ReWriteSummaryType)App.SettingsData[nameof(Properties.Settings.Default.SetLowerClassificationToSummarySetting_ReWriteSummaryType)]
             );
 
-            // Recorded just before the add, this entry has only a redo action, while the entry
-            // after the add has only an undo action. Together they bracket StackManager.Add: redo
-            // calls EvaluateUpperErrors on the parent id, and undo calls it on the new
-            // classification.
+            // Recorded just before the add, this entry has only an undo action, while the entry
+            // after the add has only a redo action. Together they bracket StackManager.Add: undo
+            // calls EvaluateUpperErrors on the parent id once the add is undone, and redo calls it
+            // on the new classification once it is added.
             Core.UndoRedo.UndoRedo.AddUndo
-                (undo: () => { },
-                 redo: () => StackManager.EvaluateUpperErrors(parentStackId));
+                (redo: () => { },
+                 undo: () => StackManager.EvaluateUpperErrors(parentStackId));
             // Only classifications pass summary conditions to StackManager.Add. The special stack
             // methods call the overload without them.
             StackManager.Add(parentStackId, classification, classificationToSummaryConditions);
             Core.UndoRedo.UndoRedo.AddUndo
-                (undo: () => StackManager.EvaluateUpperErrors(classification),
-                 redo: () => { });
+                (redo: () => StackManager.EvaluateUpperErrors(classification),
+                 undo: () => { });
             return classification.StackId;
         }
 
@@ -216,12 +214,12 @@ namespace Privizo.Model.DocumentRegistration
             FocusRequestIdStore.Set(specialYardstick.StackId);
 
             Core.UndoRedo.UndoRedo.AddUndo
-                (undo: () => { },
-                 redo: () => StackManager.EvaluateUpperErrors(parentStackId));
+                (redo: () => { },
+                 undo: () => StackManager.EvaluateUpperErrors(parentStackId));
             StackManager.Add(parentStackId, specialYardstick);
             Core.UndoRedo.UndoRedo.AddUndo
-                (undo: () => StackManager.EvaluateUpperErrors(specialYardstick),
-                 redo: () => { });
+                (redo: () => StackManager.EvaluateUpperErrors(specialYardstick),
+                 undo: () => { });
             return specialYardstick.StackId;
         }
 
@@ -249,22 +247,22 @@ namespace Privizo.Model.DocumentRegistration
 
             fromInheritence.Inherit(specialBasicUnitPrice);
 
-            // In this method the redo-only entry is recorded before the focus request is set, but
+            // In this method the undo-only entry is recorded before the focus request is set, but
             // still before StackManager.Add, so it keeps the same bracketing of the add.
             Core.UndoRedo.UndoRedo.AddUndo
-                (undo: () => { },
-                 redo: () => StackManager.EvaluateUpperErrors(parentStackId));
+                (redo: () => { },
+                 undo: () => StackManager.EvaluateUpperErrors(parentStackId));
 
             FocusRequestIdStore.Set(specialBasicUnitPrice.StackId);
 
             StackManager.Add(parentStackId, specialBasicUnitPrice);
-            // The sync runs after the stack has been added and before the undo-only entry is
+            // The sync runs after the stack has been added and before the redo-only entry is
             // recorded.
             Core.CoreContext.BasicUnitPriceAggregateManager.SyncUnitPrice(specialBasicUnitPrice);
 
             Core.UndoRedo.UndoRedo.AddUndo
-                (undo: () => StackManager.EvaluateUpperErrors(specialBasicUnitPrice),
-                 redo: () => { });
+                (redo: () => StackManager.EvaluateUpperErrors(specialBasicUnitPrice),
+                 undo: () => { });
             return specialBasicUnitPrice.StackId;
         }
 
