@@ -57,13 +57,14 @@ namespace Privizo.Function.KisoTankaSentaku.Model
 
 			var upperPackageDetailStack = StackManager.GetUpperConstructionPackageDetail(selectedStack.StackId);
 
-			// Registered before any per-item entry. Its redo recalculates upward and lower totals
-			// and errors around the selected stack, and its undo does nothing.
+			// Registered before any per-item entry. Its undo, run after the additions are undone,
+			// recalculates upward and lower totals and errors around the selected stack, and its
+			// redo does nothing.
 			UndoRedo.AddUndo(
-				undo: () =>
+				redo: () =>
 				{
 				},
-				redo: () =>
+				undo: () =>
 				{
 					StackManager.CalculateLowerAndUpper(selectedStack.StackId);
 
@@ -186,14 +187,14 @@ namespace Privizo.Function.KisoTankaSentaku.Model
 						{
 							// Runs when the overwritten row was a processing sundry expense and
 							// the new stack is a plain one. Each stack at that level gets an entry
-							// for its target flag under the new sundry number: undo sets the flag
-							// false, and redo restores the value read here.
+							// for its target flag under the new sundry number: it sets the flag
+							// false, and undo restores the value read here.
 							foreach (var sameLevelStack in Construction.StackNodes.GetChildStacks(targetStackNode.ParentStackId).OfType<Core.Entities.Stack.StackEntity>())
 							{
 								var beforeIsSundryExpenseTargetsValue = sameLevelStack.IsSundryExpenseTargets[sundry.SundryExpenseNumber.Value].Value;
 								UndoRedo.AddUndo(
-									undo: () => sameLevelStack.IsSundryExpenseTargets[sundry.SundryExpenseNumber.Value].Value = false,
-									redo: () => sameLevelStack.IsSundryExpenseTargets[sundry.SundryExpenseNumber.Value].Value = beforeIsSundryExpenseTargetsValue);
+									redo: () => sameLevelStack.IsSundryExpenseTargets[sundry.SundryExpenseNumber.Value].Value = false,
+									undo: () => sameLevelStack.IsSundryExpenseTargets[sundry.SundryExpenseNumber.Value].Value = beforeIsSundryExpenseTargetsValue);
 							}
 						}
 					}
@@ -210,11 +211,11 @@ namespace Privizo.Function.KisoTankaSentaku.Model
 
 				#region Undo/Redo処理を登録
 
-				// Undo recalculates the correction only for types with direct correction values,
-				// recalculates upper totals for every type except Memo, and always re-evaluates
-				// upper errors; redo does nothing.
+				// Once the stack is added (and on redo) the correction is recalculated only for types
+				// with direct correction values, upper totals for every type except Memo, and upper
+				// errors always; undo does nothing.
 				UndoRedo.AddUndo(
-					undo: () => // Undo
+					redo: () => // Redo
 					{
 						if (HasDirectlyCorrectionValue(selectedItem))
 						{
@@ -228,7 +229,7 @@ namespace Privizo.Function.KisoTankaSentaku.Model
 
 						StackManager.EvaluateUpperErrors(stack.StackId);
 					},
-					redo: () => // Redo
+					undo: () => // Undo
 					{
 					});
 
