@@ -210,7 +210,7 @@ namespace Privizo.Model.DocumentRegistration
 
                 // 数量補正を掛けない
                 UndoRedo.AddUndo(
-                    undo: () =>
+                    redo: () =>
                     {
                         // Re-reads the corrections when the action runs, instead of using the
                         // snapshot, so it changes whatever correction objects the stack holds at
@@ -230,7 +230,7 @@ namespace Privizo.Model.DocumentRegistration
                             targetCorrection.IsSelected.Value = false;
                         }
                     },
-                    redo: () =>
+                    undo: () =>
                     {
                         // Matches each snapshot entry to the current correction by CorrectionCode,
                         // then copies back both flags.
