@@ -23,6 +23,14 @@ namespace Privizo.Pages.ExpenseDetails.ViewModel
 
         public bool IsReadOnly { get; set; }
 
+        public AggregateTreeViewModel()
+        {
+            TreeRoot = new ReactiveProperty<AggregateTreeListItemViewModel>();
+            TreeFilter = new PredicateFilter();
+            RpIsVisible0Yen = new ReactiveProperty<bool>(false);
+            RpIsVisible0Yen.Subscribe(OnIsVisible0YenChanged);
+        }
+
         private bool FilterTreeList(object obj)
         {
             // Non-item rows always pass; with the flag off, an item priced 0 is hidden and one
