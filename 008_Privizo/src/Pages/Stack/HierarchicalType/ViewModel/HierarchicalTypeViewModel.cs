@@ -65,7 +65,7 @@ namespace Privizo.Pages.Stack.HierarchicalType.ViewModel
         /// <summary>
         /// 追加編集モード切替ボタンの表示可否
         /// </summary>
-        public ReactivePropertySlim<bool> RpIsVisibleAddStackEditModeButton { get; } = new();
+        public ReactivePropertySlim<bool> RpIsVisibleAddStackEditModeButton { get; } = new(true);
 
         /// <summary>
         /// 分類追加可否
@@ -213,6 +213,7 @@ namespace Privizo.Pages.Stack.HierarchicalType.ViewModel
             var parentId = Construction.StackNodes.GetParentStackId(RpSelectedStackNode.Value.StackId) ?? RpSelectedStackNode.Value.StackId;
             Construction.RpSelectedStackId.Value = RpSelectedStackNode.Value.StackId;
             Construction.RpDisplayStackId.Value = parentId;
+            RpIsAddableClassification.Value = CoreContext.StackManager.IsAddable(parentId, StackType.Classification);
         }
 
         private void RowHolder_StackEvent(object sender, StackEventArgs e)
@@ -539,6 +540,8 @@ namespace Privizo.Pages.Stack.HierarchicalType.ViewModel
             // Assigned before the change handler is attached; the lookup has already written the
             // IDs to the construction.
             RpSelectedStackNode.Value = GetSelectedStackNodeViewModel();
+            // A classification is added under the displayed row, as on the classification page.
+            RpIsAddableClassification.Value = Construction.RpDisplayStackId.Value is not null && CoreContext.StackManager.IsAddable(Construction.RpDisplayStackId.Value, StackType.Classification);
             RpSelectedStackNode.PropertyChanged += RpSelectedStackNode_PropertyChanged;
             DocumentManager.RowHolder.StackEvent += RowHolder_StackEvent;
             Construction.SiteClosingCorrectionState.IsTarget.PropertyChanged += IsTargetSiteClosingCorrection_PropertyChanged;
