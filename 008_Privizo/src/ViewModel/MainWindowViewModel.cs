@@ -57,6 +57,11 @@ namespace Privizo.ViewModel
             App.RpServerStatus.PropertyChanged += RpServerStatus_PropertyChanged;
             App.RpValidTemporaryTerm.PropertyChanged += RpValidTemporaryTerm_PropertyChanged;
 
+            // ウィンドウタイトル：システム名、バージョン、接続先（変更・オフライン表示は RpIsChanged_PropertyChanged が付け足す）
+            SystemName = Assembly.GetExecutingAssembly().GetName().Name;
+            SystemNamePlusVerPlusConnection = $"{SystemName} Ver.{FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion} 接続先:{System.Configuration.ConfigurationManager.AppSettings["WebApi:RootUrl"]}";
+            RpIsChanged_PropertyChanged(this, null);
+
 
             UndoRedo.UndoRedoStateChanged += UndoRedo_UndoRedoStateChanged;
 

@@ -34,8 +34,9 @@ namespace Privizo.Tests.Function
         internal static void AnswerWpf()
         {
             // Mono has no WPF: the one WPF call of the screen (a binding hint for the lists that the
-            // worker task fills) is answered by an empty method here, where no list is bound. Set
-            // when the test assembly loads, since Mono keeps a failed load for the whole run.
+            // worker task fills) is answered by an empty method here, where no list is bound, and
+            // the start screen's designer check answers false. Set when the test assembly loads,
+            // since Mono keeps a failed load for the whole run.
             AppDomain.CurrentDomain.AssemblyResolve += (sender, args) =>
             {
                 if (!args.Name.StartsWith("PresentationFramework,"))
@@ -43,9 +44,15 @@ namespace Privizo.Tests.Function
                     return null;
                 }
                 var assembly = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName(args.Name), AssemblyBuilderAccess.Run);
-                var type = assembly.DefineDynamicModule("PresentationFramework").DefineType("System.Windows.Data.BindingOperations", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
+                var module = assembly.DefineDynamicModule("PresentationFramework");
+                var type = module.DefineType("System.Windows.Data.BindingOperations", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
                 type.DefineMethod("EnableCollectionSynchronization", MethodAttributes.Public | MethodAttributes.Static, null, new[] { typeof(System.Collections.IEnumerable), typeof(object) }).GetILGenerator().Emit(OpCodes.Ret);
                 type.CreateType();
+                var designer = module.DefineType("System.ComponentModel.DesignerProperties", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
+                var il = designer.DefineMethod("GetIsInDesignMode", MethodAttributes.Public | MethodAttributes.Static, typeof(bool), new[] { typeof(System.Windows.DependencyObject) }).GetILGenerator();
+                il.Emit(OpCodes.Ldc_I4_0);
+                il.Emit(OpCodes.Ret);
+                designer.CreateType();
                 return assembly;
             };
         }

@@ -1,12 +1,12 @@
 /*
  * Runs the startup screen. The constructor wires up the reactive properties and commands, then
  * starts Initialize. Initialize works on a pool thread: it copies the license database to a backup
- * when no backup exists yet, creates the user databases, and on success moves the main region to
- * the start view. If creating a database fails, the screen shows that error and the retry command
- * calls Initialize again. The other members download and launch the updater, start under a
- * temporary license, open the license list, create the auto-download settings database and show
- * its window, collect unit-price years that are missing locally, and restore or swap backup
- * database files.
+ * when no backup exists yet, creates the user databases, installs a newer version through the
+ * updater (and closes the client for it), checks the licenses (a valid system license, else a
+ * temporary one, else the license list), opens the auto-download settings when they are missing,
+ * collects the unit-price years that are missing locally, refreshes the data (restoring the backup
+ * when the refresh is cancelled or fails), and on success moves the main region to the start view.
+ * If a step fails, the screen shows that error and the retry command calls Initialize again.
  */
 using System;
 using System.Collections.Generic;
@@ -166,6 +166,7 @@ namespace Privizo.Pages.Start.ViewModel
 
             // データダウンロード中止要求のコマンドを設定する
             RcCancel.Subscribe(Cancel);
+            DataDownloadAllowCancelNotifier.Received += DataDownloadAllowCancelNotifier_Received;
 
             Logger.Info($"起動 {LocalVersion}");
 
@@ -242,19 +243,92 @@ namespace Privizo.Pages.Start.ViewModel
             RpErrorMessage.Value = null;
             RpProgress.Value = null;
             App.RpValidTemporaryTerm.Value = string.Empty;
+            TemporaryLicenseManager.IsStartAtTemporaryLicenseMode = false;
 
-            // The backup and database creation run on the thread pool; the task yields true only
-            // when every user database was created.
+            // The steps run on the thread pool; the task yields true only when the start may go
+            // on to the start view.
             var r = await Task.Run(async () =>
             {
                 // バックアップファイルを作成する
                 CreateUnitPriceYearsBackup();
 
-                // Only InitializeException is handled here; a failure in
+                // InitializeException and network failures are handled here; a failure in
                 // CreateUnitPriceYearsBackup propagates out of Task.Run and out of Initialize.
                 try
                 {
                     CreateUserDatabase();
+
+                    // 新しいバージョンがあれば、アップデーターがインストールして再起動するので終了する
+                    try
+                    {
+                        if (!IsStandalone && await UpdateSystem())
+                        {
+                            Shutdown();
+                            return false;
+                        }
+                    }
+                    catch (HttpRequestException ex)
+                    {
+                        // オフラインでも一時ライセンスで起動できるよう、確認できなければそのまま続ける
+                        Logger.Info(ex, "アップデート確認失敗");
+                    }
+
+                    // ライセンスを確認する（スタンドアロンでは一時ライセンスのみ）
+                    var licenseMessage = "有効なシステムライセンスがありません。";
+                    try
+                    {
+                        if (!IsStandalone)
+                        {
+                            await LicenseManager.LoadLicense();
+                        }
+                    }
+                    catch (InitializeException ex)
+                    {
+                        licenseMessage = ex.InnerException is HttpRequestException hex ? CreateNetworkErrorMessage(hex) : ex.Message;
+                    }
+                    if (LicenseManager.HasMultiSystemLicense)
+                    {
+                        NavigateLicense("有効なシステムライセンスが複数あります。不要なライセンスは解除してください。");
+                        return false;
+                    }
+                    if (!LicenseManager.HasValidSystemLicense && !await StartUpByTemporaryLicense())
+                    {
+                        NavigateLicense(licenseMessage);
+                        return false;
+                    }
+                    App.RpValidPeriod.Value = (LicenseManager.SystemLicense?.ValidEndDate ?? TemporaryLicenseManager.TemporaryValidEndDate)?.ToString("yyyy年M月d日") ?? string.Empty;
+
+                    // 一時ライセンスではサーバーに接続しないので、データを更新せずに開始する
+                    if (TemporaryLicenseManager.IsStartAtTemporaryLicenseMode)
+                    {
+                        App.RpServerStatus.Value = ServerStatus.NotConnection;
+                        return true;
+                    }
+
+                    WebClientFactory.ProductKey = LicenseManager.ProductKey;
+                    if (!File.Exists(AutoDownloadSettingDBFile.DatabaseFilePath))
+                    {
+                        await OpenAutoDownloadSetting();
+                    }
+                    await SetUpdateRequiredData();
+
+                    // データを更新する（中止・失敗したらバックアップから戻す）
+                    RpMessage.Value = "データ更新中";
+                    RpProgress.Value = DataUpdater.Progress;
+                    try
+                    {
+                        await DataUpdater.Update();
+                        await DataUpdater.UpdateNotification();
+                        DeleteUnitPriceYearsBackup();
+                    }
+                    catch (Exception ex)
+                    {
+                        RestoreBackup(IsLicenseChanged);
+                        if (!(ex is OperationCanceledException))
+                        {
+                            throw;
+                        }
+                    }
                 }
                 catch (InitializeException ex)
                 {
@@ -264,9 +338,11 @@ namespace Privizo.Pages.Start.ViewModel
                     // run Initialize again after reading the error.
                     return false;
                 }
-
-                //ライセンス回りの処理を仮置きにする。
-                App.RpValidPeriod.Value = "2022年6月1日";
+                catch (HttpRequestException ex)
+                {
+                    RpErrorMessage.Value = CreateNetworkErrorMessage(ex);
+                    return false;
+                }
 
                 return true;
             });
@@ -277,6 +353,14 @@ namespace Privizo.Pages.Start.ViewModel
                 RegionManager.RequestNavigate(ViewRegions.MainViewFull,
                     nameof(StartView));
             }
+        }
+
+        /// <summary>
+        /// アップデーターがインストールして再起動するので、クライアントを終了する
+        /// </summary>
+        void Shutdown()
+        {
+            Application.Current.Dispatcher.Invoke((Action)Application.Current.Shutdown);
         }
 
         /// <summary>
