@@ -237,10 +237,8 @@ namespace Privizo.Types
         StackReplace = 104,
         [System.ComponentModel.DataAnnotations.Display(Name = "分類同期")]
         SynchronizeClassification = 105,
-        [System.ComponentModel.DataAnnotations.Display(Name = "基礎単価の追加・入替")]
-        AddOrExchangeBasicUnitPrice = 106,
-        [System.ComponentModel.DataAnnotations.Display(Name = "基礎単価グループの追加・入替")]
-        AddOrExchangeBasicUnitPriceGroup = 107,
+        AddOrExchangeBasicUnitPrice = AddStack,
+        AddOrExchangeBasicUnitPriceGroup = ReplaceStack,
     }
 
 }

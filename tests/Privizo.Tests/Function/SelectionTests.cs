@@ -7,6 +7,7 @@ using Privizo.Core.Elements;
 using Privizo.Core.Entities.RoundSetting;
 using Privizo.Core.Entities.Stack;
 using Privizo.Core.Entities.UnitPriceKind;
+using Privizo.Core.UndoRedo;
 using Privizo.Function.Common.ViewModel;
 using Privizo.Function.DaikaHyouSentaku.Model.Entities;
 using Privizo.Function.DaikaHyouSentaku.Model.Managers;
@@ -154,6 +155,29 @@ namespace Privizo.Tests.Function
             Assert.Equal(new[] { "砕石", "生コンクリート" }, construction.StackNodes.GetChildStacks(construction.RpDisplayStackId.Value).OfType<StackEntity>().Select(x => x.Name.Value));
             Assert.Equal(15000m, decimal.Parse(stack.UnitPrice.Value));
             Assert.Equal("m3", stack.Unit.Value);
+        }
+
+        /// <summary>
+        /// The basic unit price registration as KisoTankaSentakuViewModelBase.Entry joins it around
+        /// Register (made and added as the test above does): the step, closed under the reason
+        /// Register gives in add mode, is the added stack that Entry records, and undo removes it.
+        /// </summary>
+        [SQLiteFact]
+        public void ARegisteredBasicUnitPriceClosesAnAddStackStepThatUndoRemoves()
+        {
+            TestFolder.Reset();
+            App.LoadSettings();
+            BasicUnitPriceMasters();
+            var manager = OpenWithMasters();
+            var construction = manager.Construction;
+            var found = Assert.Single(construction.BasicUnitPriceAccessor.GetBasicUnitPriceListBySearch("ｺﾝｸﾘｰﾄ", CancellationToken.None));
+
+            var id = UndoRedo.StartTransactionMode();
+            manager.StackManager.Add(construction.RpDisplayStackId.Value, found.BasicUnitPriceInformation.CreateStack(manager.StackManager, null));
+            UndoRedo.ExitTransactionMode(id, AddUndoStackReasonType.AddOrExchangeBasicUnitPrice, new UndoRedoStackView(DocumentViewType.Stack, DocumentViewType.Stack));
+
+            Assert.Equal(AddUndoStackReasonType.AddStack, UndoRedo.Undo());
+            Assert.Equal(new[] { "砕石" }, construction.StackNodes.GetChildStacks(construction.RpDisplayStackId.Value).OfType<StackEntity>().Select(x => x.Name.Value));
         }
 
         /// <summary>
