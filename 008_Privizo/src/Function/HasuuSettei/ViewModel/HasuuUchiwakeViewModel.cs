@@ -382,9 +382,9 @@ namespace Privizo.Function.HasuuSettei.ViewModel
                 // currently being visited.
                 void ApplyForHigherLower(ReferencePriceGroup title, ReferencePriceGroup round, ReferencePriceGroup rateRound)
                 {
-                    if (roundSetting.IsIndividualRoundSettingTitleUnitPrice.Value) title.ReflectPriceRoundSetting(roundSetting.TitleUnitPriceRoundSetting);
-                    if (roundSetting.IsIndividualRoundSettingTitleSundryExpenseRound.Value) round.ReflectPriceRoundSetting(roundSetting.TitleSundryExpenseRoundRoundSetting);
-                    if (roundSetting.IsIndividualRoundSettingTitleSundryExpenseRateRound.Value) rateRound.ReflectPriceRoundSetting(roundSetting.TitleSundryExpenseRateRoundRoundSetting);
+                    if (!roundSetting.IsIndividualRoundSettingTitleUnitPrice.Value) title.ReflectPriceRoundSetting(roundSetting.TitleUnitPriceRoundSetting);
+                    if (!roundSetting.IsIndividualRoundSettingTitleSundryExpenseRound.Value) round.ReflectPriceRoundSetting(roundSetting.TitleSundryExpenseRoundRoundSetting);
+                    if (!roundSetting.IsIndividualRoundSettingTitleSundryExpenseRateRound.Value) rateRound.ReflectPriceRoundSetting(roundSetting.TitleSundryExpenseRateRoundRoundSetting);
                     // The details unit price and details price rules are not split by level. Every
                     // stack whose own flag is false gets the same two groups whichever side of the
                     // divide it sits on, and a stack with the flag set keeps its own values.
