@@ -36,25 +36,23 @@ namespace Privizo.Tests.Function
             // Mono has no WPF: the one WPF call of the screen (a binding hint for the lists that the
             // worker task fills) is answered by an empty method here, where no list is bound, and
             // the start screen's designer check answers false. Set when the test assembly loads,
-            // since Mono keeps a failed load for the whole run.
-            AppDomain.CurrentDomain.AssemblyResolve += (sender, args) =>
-            {
-                if (!args.Name.StartsWith("PresentationFramework,"))
-                {
-                    return null;
-                }
-                var assembly = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName(args.Name), AssemblyBuilderAccess.Run);
-                var module = assembly.DefineDynamicModule("PresentationFramework");
-                var type = module.DefineType("System.Windows.Data.BindingOperations", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
-                type.DefineMethod("EnableCollectionSynchronization", MethodAttributes.Public | MethodAttributes.Static, null, new[] { typeof(System.Collections.IEnumerable), typeof(object) }).GetILGenerator().Emit(OpCodes.Ret);
-                type.CreateType();
-                var designer = module.DefineType("System.ComponentModel.DesignerProperties", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
-                var il = designer.DefineMethod("GetIsInDesignMode", MethodAttributes.Public | MethodAttributes.Static, typeof(bool), new[] { typeof(System.Windows.DependencyObject) }).GetILGenerator();
-                il.Emit(OpCodes.Ldc_I4_0);
-                il.Emit(OpCodes.Ret);
-                designer.CreateType();
-                return assembly;
-            };
+            // since Mono keeps a failed load for the whole run. Saved and loaded from its file, since
+            // Mono at times aborts when a compiled method resolves a type of a dynamic assembly.
+            var folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            var builder = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("PresentationFrameworkAnswers"), AssemblyBuilderAccess.Save, folder);
+            var module = builder.DefineDynamicModule("PresentationFrameworkAnswers", "PresentationFrameworkAnswers.dll");
+            var type = module.DefineType("System.Windows.Data.BindingOperations", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
+            type.DefineMethod("EnableCollectionSynchronization", MethodAttributes.Public | MethodAttributes.Static, null, new[] { typeof(System.Collections.IEnumerable), typeof(object) }).GetILGenerator().Emit(OpCodes.Ret);
+            type.CreateType();
+            var designer = module.DefineType("System.ComponentModel.DesignerProperties", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
+            var il = designer.DefineMethod("GetIsInDesignMode", MethodAttributes.Public | MethodAttributes.Static, typeof(bool), new[] { typeof(System.Windows.DependencyObject) }).GetILGenerator();
+            il.Emit(OpCodes.Ldc_I4_0);
+            il.Emit(OpCodes.Ret);
+            designer.CreateType();
+            builder.Save("PresentationFrameworkAnswers.dll");
+            var assembly = Assembly.LoadFile(Path.Combine(folder, "PresentationFrameworkAnswers.dll"));
+            AppDomain.CurrentDomain.AssemblyResolve += (sender, args) => args.Name.StartsWith("PresentationFramework,") ? assembly : null;
         }
 
         /// <summary>
