@@ -18,9 +18,11 @@ namespace Privizo.WebClient
         public async Task<Version> GetLatestVersion()
         {
             Version version;
-            var response = await Client.GetAsync(this.baseUrl + "/Version.txt");
-            this.EnsureSuccessStatusCode(response);
-            version = Version.Parse(await response.Content.ReadAsStringAsync());
+            using (var response = await Client.GetAsync(this.baseUrl + "/Version.txt"))
+            {
+                this.EnsureSuccessStatusCode(response);
+                version = Version.Parse(await response.Content.ReadAsStringAsync());
+            }
             return version;
         }
 
