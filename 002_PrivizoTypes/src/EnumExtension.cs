@@ -134,7 +134,7 @@ namespace Privizo.Types
             where TEnum : System.Enum
         {
             var enumItem = (TEnum)Enum.ToObject(typeof(TEnum), value);
-            if (!Enum.IsDefined(typeof(TEnum), enumItem))
+            if (!Enum.IsDefined(typeof(TEnum), enumItem) && !IsDefinedFlags(enumItem))
             {
                 // 未定義
                 System.Diagnostics.Debug.WriteLine($"指定された{value}は列挙型{typeof(TEnum).Name}に存在しません。");
@@ -142,6 +142,21 @@ namespace Privizo.Types
             }
 
             return enumItem;
+        }
+
+        /// <summary>
+        /// Flags列挙型で定義済みの値の組み合わせか判定する
+        /// </summary>
+        private static bool IsDefinedFlags<TEnum>(TEnum value)
+            where TEnum : System.Enum
+        {
+            if (!typeof(TEnum).IsDefined(typeof(FlagsAttribute), false))
+            {
+                return false;
+            }
+
+            var text = value.ToString();
+            return !char.IsDigit(text[0]) && text[0] != '-';
         }
 
         /// <summary>
