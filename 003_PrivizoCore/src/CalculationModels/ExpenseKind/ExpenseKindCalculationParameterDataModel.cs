@@ -377,7 +377,7 @@ namespace Privizo.Core.CalculationModels.ExpenseKind
 
             // One library is created per basic unit price kind, and the libraries are searched in
             // the order the kinds are given.
-            var db = basicUnitPriceKinds.Select(x => new BasicUnitPriceDetailDBLibrary(x.BasicUnitPriceYear.Value, x.BasicUnitPriceMonth.Value, x.BasicUnitPriceRevision.Value, x.BasicUnitPriceCategoryCode.Value));
+            var db = basicUnitPriceKinds.Select(x => new BasicUnitPriceDetailDBLibrary(x.BasicUnitPriceYear.Value, x.BasicUnitPriceMonth.Value, x.BasicUnitPriceRevision.Value, x.BasicUnitPriceCategoryCode.Value)).ToArray();
 
             try
             {
@@ -425,10 +425,13 @@ namespace Privizo.Core.CalculationModels.ExpenseKind
                 // Every random coefficient row of this expense code is read. Their maximum and
                 // minimum later become RMAX and RMIN.
                 var dbEntities = dbLibrary.Select(expenseKind.ExpenseKindCode);
-                var limitRoundFormulaEntity = new ExpenseKindLimitPriceRoundFormulaDBLibrary(expenseKind.ExpenseKindYear, expenseKind.ExpenseKindMonth, expenseKind.ExpenseKindRevision, expenseKind.ExpenseKindCategoryCode).Select(expenseKind.ExpenseKindCode);
-                // A missing limit-price rounding row passes a null formula through, and the
-                // adjustment converter maps it to an empty LROUND.
-                return new ExpenseKindAdjustmentSupportEntity(dbEntities.Select(x => x.Coefficient).ToArray(), limitRoundFormulaEntity?.RoundFormula);
+                using (var limitDbLibrary = new ExpenseKindLimitPriceRoundFormulaDBLibrary(expenseKind.ExpenseKindYear, expenseKind.ExpenseKindMonth, expenseKind.ExpenseKindRevision, expenseKind.ExpenseKindCategoryCode))
+                {
+                    var limitRoundFormulaEntity = limitDbLibrary.Select(expenseKind.ExpenseKindCode);
+                    // A missing limit-price rounding row passes a null formula through, and the
+                    // adjustment converter maps it to an empty LROUND.
+                    return new ExpenseKindAdjustmentSupportEntity(dbEntities.Select(x => x.Coefficient).ToArray(), limitRoundFormulaEntity?.RoundFormula);
+                }
             }
         }
 
