@@ -104,7 +104,7 @@ namespace Privizo.Core.CalculationModels.SundryExpense
 			}
 			else
 			{
-				this.ResultPrice = decimal.One;
+				this.ResultPrice = decimal.Zero;
 			}
 		}
 
