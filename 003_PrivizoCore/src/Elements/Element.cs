@@ -41,7 +41,7 @@ namespace Privizo.Core.Elements
 
         public void ForceNotify()
         {
-            RaisePropertyChanged("value");
+            RaisePropertyChanged(nameof(Value));
         }
 
         public override string ToString()
