@@ -21,8 +21,8 @@ namespace Privizo.Core.Entities.Expenses
     public class AggregateTreeListItem : Common.ICloneable<AggregateTreeListItem>, IDisposable
     {
         /// <summary>
-        /// Raised by the redo and undo actions after InputAggregatePrice changes; the parent item
-        /// listens to it to recompute its total.
+        /// Raised by the redo and undo actions after InputAggregatePrice changes, and after this
+        /// item recomputes its total; the parent item listens to it to recompute its total.
         /// </summary>
         public event EventHandler InputAggregatePriceChanged;
 
@@ -82,9 +82,10 @@ namespace Privizo.Core.Entities.Expenses
         private void ChildrenInputAggregatePriceChanged(object sender, EventArgs e)
         {
             // A child's override wins over its own AggregatePrice. For example, one child with
-            // override 120 and another with no override and AggregatePrice 80 give 200. Only this
-            // item's total changes here; no event is raised.
+            // override 120 and another with no override and AggregatePrice 80 give 200. The event
+            // is raised so that the parent of this item recomputes its total too.
             AggregatePrice = Children.Select(x => x.InputAggregatePrice.Value ?? x.AggregatePrice).Sum();
+            InputAggregatePriceChanged?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>
