@@ -118,7 +118,7 @@ namespace Privizo.Core.Entities.Expenses
         /// <summary>
         /// Builds the entity for a construction with a new unit price kind. Every old area and the
         /// old combined area are copied under the new unit price kind. The collection handler is
-        /// attached only after the copies are added.
+        /// attached before the copies are added.
         /// </summary>
         internal ExpenseEntity(ConstructionEntity newUnitPriceKindConstruction, ExpenseEntity oldExpenseEntity)
         {
@@ -127,14 +127,19 @@ namespace Privizo.Core.Entities.Expenses
             this.SiteClosingCorrectionState = newUnitPriceKindConstruction.SiteClosingCorrectionState;
             newUnitPriceKindConstruction.StackNodes.CollectionChanged += this.StackNodes_CollectionChanged;
 
+            this.CombineType.Value = oldExpenseEntity.CombineType.Value;
+            this.IsAutoSelectMainArea.Value = oldExpenseEntity.IsAutoSelectMainArea.Value;
+            this.UserSelectMainAreaId.Value = oldExpenseEntity.UserSelectMainAreaId.Value;
+
             this.ExpenseTargetAreas = new ObservableCollection<ExpenseTargetAreaEntity>();
+            this.ExpenseTargetAreas.CollectionChanged += this.ExpenseTargetAreas_CollectionChanged;
             foreach (var oldArea in oldExpenseEntity.ExpenseTargetAreas)
             {
                 this.ExpenseTargetAreas.Add(new ExpenseTargetAreaEntity(this.UnitPriceKind, oldArea));
             }
 
             this.CombinedArea = new ExpenseTargetAreaEntity(this.UnitPriceKind, oldExpenseEntity.CombinedArea);
-            this.ExpenseTargetAreas.CollectionChanged += this.ExpenseTargetAreas_CollectionChanged;
+            this.UpdateStatus();
             this.ExpenseTargetAreasReseted?.Invoke(this, EventArgs.Empty);
         }
 
