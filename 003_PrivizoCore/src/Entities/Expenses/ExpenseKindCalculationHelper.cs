@@ -145,12 +145,12 @@ namespace Privizo.Core.Entities.Expenses
                     // 整調金額があったらそれをもってくる
                     result = diffResults.First(x => x.Item1 == i).Item2;
                 }
-                else if (displayOrder == 1 && diff > 0)
+                else if (displayOrder == 1 && diff != 0)
                 {
                     // 本処理対象ではないけど差額は最初に入ってくる「材料費」に足しておく
                     result = ((amounts.ElementAt(i).Result == null ? 0 : amounts.ElementAt(i).Result.ToDecimal()) + diff);
                      // Clearing diff means only the first qualifying order-1 line receives it.
-                     // Only a positive total is moved, and if no such line follows, no line
+                     // Any nonzero total is moved, and if no such line follows, no line
                      // receives it.
                      diff = 0;
                 }
