@@ -163,10 +163,10 @@ namespace Privizo.Core.Entities.Expenses
             // DisplayOrder, a long, is stored apart from ConstitutionSequence, a short, and the
             // class never relates the two values.
             this.DisplayOrder = displayOrder;
-            // These four flags default to false. Only the constructor that takes a source plus new
-            // formulas passes them, while the database and plain copy constructors pass only the
-            // first twenty arguments. For example, an instance built from a database entity always
-            // has IsCombinedArea false, and so does its Clone.
+            // These four flags default to false. The two constructors that take a source pass
+            // them, while the database constructor passes only the first twenty arguments. For
+            // example, an instance built from a database entity always has IsCombinedArea false,
+            // and so does its Clone.
             this.IsCombinedArea = isCombinedArea;
             this.IsChanged = isChanged;
             this.IsRebated = isRebated;
@@ -224,7 +224,8 @@ namespace Privizo.Core.Entities.Expenses
         /// <param name="source"><see cref="ExpenseKindConstitutionEntity" />です。</param>
         public ExpenseKindConstitutionEntity(ExpenseKindConstitutionEntity source)
             : this(source.ExpenseKindCode, source.ConstitutionSequence, source.ExpenseKindItemCode, source.ExpenseKindItemLevel, source.ExpenseKindItemName, source.ConstructionCostConstitutionType, source.CombineAdditionTargetType, source.IsDeemedAssignLine, source.IsReferSingleColumn,
-                  source.EditableType, source.IsHiddenReportMainAreaItem, source.IsHiddenReportNotMainAreaItem, source.HiddenFormula, source.Formula, source.RoundFormula, source.CommentFormula, source.CommentRoundFormula, source.ConstructionPriceAdjustmentSequenceFormula, source.ConstructionPriceAdjustmentMinimumLimit, source.DisplayOrder)
+                  source.EditableType, source.IsHiddenReportMainAreaItem, source.IsHiddenReportNotMainAreaItem, source.HiddenFormula, source.Formula, source.RoundFormula, source.CommentFormula, source.CommentRoundFormula, source.ConstructionPriceAdjustmentSequenceFormula, source.ConstructionPriceAdjustmentMinimumLimit, source.DisplayOrder,
+                  source.IsCombinedArea, source.IsChanged, source.IsRebated, source.IsConstructionPriceRebated)
         {
         }
         /// <summary>
