@@ -115,17 +115,19 @@ namespace Privizo.Core.Entities.Expenses
         {
             if (other is null) return false;
             if (!this.EqualsExpenseKindKeys(other)) return false;
-            // The counts must agree first. Count enumerates each sequence, and each lookup below
-            // enumerates the other sequence again.
+            // The counts must agree first. Count enumerates each sequence, and the lookups below
+            // search a copy of the other sequence.
             if (this.SelectedConditions.Count() != other.SelectedConditions.Count()) return false;
+            var remaining = other.SelectedConditions.ToList();
             foreach (var condition in this.SelectedConditions)
             {
-                // Each condition is looked up in other by ConditionCode with FirstOrDefault, so
-                // with duplicate codes the first match is used. For example, {A, A} against {A, B}
-                // passes the count check, both A entries match the first A, and the method returns
-                // true.
-                var otherCondition = other.SelectedConditions.FirstOrDefault(x => x.ConditionCode == condition.ConditionCode);
+                // Each condition is looked up in the not yet matched conditions of other by
+                // ConditionCode, and a matched entry is removed, so each entry of other is used
+                // only once.
+                var index = remaining.FindIndex(x => x.ConditionCode == condition.ConditionCode);
+                var otherCondition = index < 0 ? null : remaining[index];
                 if (otherCondition is null) return false;
+                remaining.RemoveAt(index);
                 // Title, value and input type must all agree, and the order of the conditions does
                 // not matter.
                 if (condition.ConditionTitle != otherCondition.ConditionTitle) return false;
