@@ -321,7 +321,7 @@ namespace Privizo.Core.Entities.Expenses
             ExpenseTargetAreaEntity oldExpenseArea)
             : this(oldExpenseArea.ExpenseTargetAreaId, oldExpenseArea.IsCombinedArea,
                   oldExpenseArea.ExpenseTargetAreaName, oldExpenseArea.ExpenseTargetAreaNameAlias,
-                  oldExpenseArea.stackAreas, oldExpenseArea.UnitPriceKind, oldExpenseArea.SiteClosingCorrectionState)
+                  oldExpenseArea.stackAreas, newUnitPriceKind, oldExpenseArea.SiteClosingCorrectionState)
         {
             // The kind is assigned to the field directly, so unlike the plain copy no reset or
             // recalculation runs and the old area's cached prices are kept.
