@@ -80,9 +80,9 @@ namespace Privizo.Core.Entities.Stack
 
             Source = null;
 
-            // Replaces the SpecialYardstick type set by the initializer with the type of the given
-            // stack.
-            StackType = stack.StackType;
+            // Keeps the SpecialYardstick type in its own element rather than taking the type of the
+            // given stack.
+            StackType = new StackTypeElement(Privizo.Types.StackType.SpecialYardstick);
 
             PriceTableType.Value = stack.PriceTableType.Value;
 
