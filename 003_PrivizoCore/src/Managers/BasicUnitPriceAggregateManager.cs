@@ -174,30 +174,30 @@ namespace Privizo.Core.Managers
 
 						// One undo entry is recorded per matching line, so undoing a single step
 						// reverts a single line.
-						Parallel.ForEach(
-							targets,
-							x => SetUnitPrice(x, input, false)
-						);
+						foreach (var x in targets)
+						{
+							SetUnitPrice(x, input, false);
+						}
 
-						Parallel.ForEach(
-							PDFfloatTargets,
-							x => SetUnitPrice(x, input, true)
-						);
+						foreach (var x in PDFfloatTargets)
+						{
+							SetUnitPrice(x, input, true);
+						}
 
 						break;
 					}
 
 				case TypeUpdate.REMOVE:
 					{
-						Parallel.ForEach(
-							targets,
-							x => RestoreUnitPrice(x, false)
-						);
+						foreach (var x in targets)
+						{
+							RestoreUnitPrice(x, false);
+						}
 
-						Parallel.ForEach(
-							PDFfloatTargets,
-							x => RestoreUnitPrice(x, true)
-						);
+						foreach (var x in PDFfloatTargets)
+						{
+							RestoreUnitPrice(x, true);
+						}
 
 						break;
 					}
