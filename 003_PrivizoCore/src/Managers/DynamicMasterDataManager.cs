@@ -1056,11 +1056,10 @@ namespace Privizo.Core.Managers
                 && x.BasicUnitPriceMonth.Value == rateDetailStack.BasicUnitPriceMonth.Value
                 && x.BasicUnitPriceRevision.Value == rateDetailStack.BasicUnitPriceRevision.Value
                 && x.BasicUnitPriceCategoryCode.Value == rateDetailStack.BasicUnitPriceCategoryCode.Value
-                && x.BasicUnitPriceCode.Value == rateDetailStack.BasicUnitPriceCode.Value
-                && x.BasicUnitPriceSequence.Value == 1).ToArray())
+                && x.BasicUnitPriceCode.Value == rateDetailStack.BasicUnitPriceCode.Value).ToArray())
             {
-                // Removal targets rows that match all five key values and have
-                // BasicUnitPriceSequence 1. The matches are materialised with ToArray first,
+                // Removal targets rows that match all five key values, whatever their
+                // BasicUnitPriceSequence. The matches are materialised with ToArray first,
                 // because removing from a List while enumerating a live query over it throws
                 // InvalidOperationException.
                 items.Remove(target);
