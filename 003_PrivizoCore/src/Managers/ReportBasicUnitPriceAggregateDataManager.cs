@@ -53,9 +53,9 @@ namespace Privizo.Core.Managers {
 
             var results = new List<ReportBasicUnitPriceAggregateOutputEntity>();
             // Row count on the current page as SetPageNumber sees it before the loop increments
-            // it. Starting at 1 means the row that sees 23 is the first one stamped page 2, so
-            // page 1 holds 22 rows.
-            int groupRowCount = 1;
+            // it. Starting at 0 means the row that sees 23 is the first one stamped page 2, so
+            // page 1 holds 23 rows.
+            int groupRowCount = 0;
             int pageNumber = 1;
             // Each header text is the configured value when its print flag is on, and an empty
             // string otherwise. The same values go into every row.
@@ -188,16 +188,15 @@ namespace Privizo.Core.Managers {
             // グループの行数からページ番号を決定
             int SetPageNumber(string aggregateCategoryName) {
 
-                // With summary printing on, a subtotal row adds one to the page count. A detail
+                // With summary printing on, a subtotal row is checked like a detail row. A detail
                 // row of a new classification starts a new page and restarts the count at 0.
                 if (ReportSettingBasicUnitPriceAggregateEntity.IsPrintClassificationSummary) {
 
-                    // 小計行の場合は行数を追加
+                    // 小計行の場合は行数を初期化しない
                     if (aggregateCategoryName is string t && t == AggregateCategoryNameSubTotal) {
 
-                        // Only the subtotal call passes this label in place of a category name, so
-                        // the subtotal row counts toward the page limit.
-                        groupRowCount++;
+                        // Only the subtotal call passes this label in place of a category name; the
+                        // subtotal row is counted after its page check, as detail rows are.
                     }
                     // 集計分類名称が異なれば初期化
                     else if (tempAggregateCategory != SetAggregateCategoryName(aggregateCategoryName)) {
@@ -272,6 +271,7 @@ namespace Privizo.Core.Managers {
                         );
 
                 results.Add(basicUnitPriceAggregateOutputEntity);
+                groupRowCount++;
             }
         }
 
