@@ -122,6 +122,9 @@ namespace Privizo.Core.Managers
                 // 現場基本情報 / 総括表
                 this.OverView = this.CreateOverViewData();
 
+                // 経費情報リスト / 経費内訳書
+                this.ExpenseInformations = this.CreateExpenseInformationsTypeData();
+
                 // The selected stack becomes the output root only when the range is Selected and
                 // RpSelectedStackId has a value; a Selected range with no selection falls back to
                 // the tree root, the same as All.
@@ -575,7 +578,7 @@ namespace Privizo.Core.Managers
             #region "基準点となる建を並び替える"
 
             // 工種マスター
-            var pickupClassificationTypeTypes1 = list.Where(x => x.ClassificationTypeTitleStackType == (int)StackType.JuusyuZousyu_SubHeader);
+            var pickupClassificationTypeTypes1 = list.Where(x => x.ClassificationTypeTitleStackType == (int)StackType.JuusyuZousyu_SubHeader && !x.ClassificationTypeIsLowerClassification);
             // Rows whose title type is JuusyuZousyu_SubHeader come first, in the order they were
             // accepted.
             ReportClassificationTypeClassificationEntityList.AddRange(pickupClassificationTypeTypes1);
