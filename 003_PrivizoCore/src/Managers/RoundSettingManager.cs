@@ -166,6 +166,7 @@ namespace Privizo.Core.Managers
                 Construction.RoundSetting.MachineOperations.Add(GetMachineOperationTapWater(dbEntities));
 
                 // 施工パッケージ_端数設定
+                Construction.RoundSetting.ConstructionPackages.Clear();
                 foreach (var entity in GetConstructionPackageRoundSettings(dbEntities))
                 {
                     // Package settings are added one by one, in the order the matching detail rows
