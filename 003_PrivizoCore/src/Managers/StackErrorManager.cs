@@ -78,6 +78,12 @@ namespace Privizo.Core.Managers
         private StackManager StackManager { get; set; }
         private ConstructionEntity Construction { get; set; }
 
+        /// <summary>
+        /// True only while a node taken from the PDF floated nodes is being evaluated on an upward
+        /// walk, so its children are read from the same collection.
+        /// </summary>
+        private bool isEvaluatingFloatStack;
+
         public StackErrorManager(StackManager stackManager, ConstructionEntity construction)
         {
             // Both dependencies are required; ArgumentNullException is thrown without a parameter
@@ -221,7 +227,16 @@ namespace Privizo.Core.Managers
 
             // Evaluation comes before the parent lookup so the parent's summary reads this node's
             // fresh statuses.
-            var isChanged = Evaluate(baseStack);
+            bool isChanged;
+            isEvaluatingFloatStack = isFloatStack;
+            try
+            {
+                isChanged = Evaluate(baseStack);
+            }
+            finally
+            {
+                isEvaluatingFloatStack = false;
+            }
             if (isChanged || isForceEvaluateUpper)
             {
                 var parentStack = isFloatStack ? StackManager.Construction.PDFFloatedStackNodes.GetParentStack(baseStack.StackId) : StackManager.Construction.StackNodes.GetParentStack(baseStack.StackId);
@@ -311,7 +326,8 @@ namespace Privizo.Core.Managers
         /// </summary>
         private void GetOneLowerStatuses(BaseStackEntity baseStack, List<StatusEntity> statuses)
         {
-            foreach (var childStack in StackManager.Construction.StackNodes.GetChildStacks(baseStack.StackId).AsParallel())
+            var childStacks = isEvaluatingFloatStack ? StackManager.Construction.PDFFloatedStackNodes.GetChildStacks(baseStack.StackId) : StackManager.Construction.StackNodes.GetChildStacks(baseStack.StackId);
+            foreach (var childStack in childStacks.AsParallel())
             {
                 if (childStack.Status != null)
                 {
@@ -394,7 +410,7 @@ namespace Privizo.Core.Managers
 
             // Any branch with no children at all, not only a classification, reports
             // ERR_CLASSIFICATION_EMPTY here.
-            if (Construction.StackNodes.GetChildStacks(target.StackId).Count() == 0)
+            if ((isEvaluatingFloatStack ? Construction.PDFFloatedStackNodes : Construction.StackNodes).GetChildStacks(target.StackId).Count() == 0)
             {
                 statuses.Add(CreateStatus(StatusType.EnumStatusType.Error, ERR_CLASSIFICATION_EMPTY));
             }
@@ -502,7 +518,7 @@ namespace Privizo.Core.Managers
                 statuses.Add(CreateStatus(StatusType.EnumStatusType.Error, ERR_NAME_EMPTY));
             }
 
-            if (Construction.StackNodes.GetChildStacks(target.StackId).Count() == 0)
+            if ((isEvaluatingFloatStack ? Construction.PDFFloatedStackNodes : Construction.StackNodes).GetChildStacks(target.StackId).Count() == 0)
             {
                 statuses.Add(CreateStatus(StatusType.EnumStatusType.Error, ERR_PRICETABLE_EMPTY));
             }
@@ -574,7 +590,7 @@ namespace Privizo.Core.Managers
 
             // Only the first child is considered; further children are neither checked nor
             // trimmed.
-            var childStack = Construction.StackNodes.GetChildStacks(parentStack.StackId).FirstOrDefault();
+            var childStack = (isEvaluatingFloatStack ? Construction.PDFFloatedStackNodes : Construction.StackNodes).GetChildStacks(parentStack.StackId).FirstOrDefault();
 
             if (childStack == null || !(childStack is IStack target))
             {
