@@ -150,7 +150,7 @@ namespace Privizo.Core.Managers {
             foreach (var child in (isFloatStack ? Construction.PDFFloatedStackNodes : Construction.StackNodes).GetChildStacks(stackId)) {
                 CalculateLower(child.StackId, isFloatStack);
             }
-            CalculateUpper(stackId);
+            CalculateUpper(stackId, isFloatStack);
         }
 
         /// <summary>
