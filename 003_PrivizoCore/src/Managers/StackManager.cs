@@ -200,7 +200,7 @@ namespace Privizo.Core.Managers {
                 // 自身が要約区分に入力があるか、区分設定が階層レベル内であるかをチェック.
                 if (!string.IsNullOrEmpty(stack.Summary.Value)
                     || GetLevel(stack.StackId) == stackFixLevel
-                    || CoreContext.Construction.StackNodes.GetChildStacks(stack.StackId).OfType<ClassificationStackEntity>().Where(x => x.IsLowerClassification.Value == false).Count() == 0)
+                    || this.Construction.StackNodes.GetChildStacks(stack.StackId).OfType<ClassificationStackEntity>().Where(x => x.IsLowerClassification.Value == false).Count() == 0)
                 {
                     return true;
                 }
