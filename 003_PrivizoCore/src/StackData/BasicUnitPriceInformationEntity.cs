@@ -387,6 +387,7 @@ namespace Privizo.Core.StackData
             Unit = registration.Unit.Value;
             // The registered price is converted with ToDecimal and used as UnitPrice with no
             // rounding step.
+            SourceUnitPrice = registration.UnitPrice.ToDecimal();
             UnitPrice = registration.UnitPrice.ToDecimal();
             UnitPriceType = registration.UnitPriceType.Value;
             UpdateDate = registration.UpdateDate.Value;
