@@ -469,6 +469,10 @@ namespace Privizo.Core.StackData
                         }
                         break;
                     }
+                case PriceTableElementType.NewProductItem:
+                case PriceTableElementType.MaterialPrice:
+                case PriceTableElementType.ConsumptionTax:
+                    return (null, null);
                 case PriceTableElementType.OriginalConstructionPackage:
                     {
                         var data = GetPriceTableData(OriginalConstructionPackageGroups, constructionPackageStandardCategory, x => ((PriceTableInformationEntity) x).Code == hierarchy.PriceTableCode);
