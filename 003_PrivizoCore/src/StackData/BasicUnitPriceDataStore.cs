@@ -92,7 +92,7 @@ namespace Privizo.Core.StackData
         private static Task CreateOriginalBasicUnitPriceDataTask { get; set; } = null;
 
         /// <summary>
-        /// Cancels the current run without waiting for it, forgets its tasks, and empties the key
+        /// Cancels the current run and waits for it to end, forgets its tasks, and empties the key
         /// and all nine lists, so the next Get call with a non-empty key starts a new run.
         /// </summary>
         internal static void Reset()
@@ -102,6 +102,14 @@ namespace Privizo.Core.StackData
             Cancellation.Cancel();
             Cancellation.Dispose();
             Cancellation = new CancellationTokenSource();
+            try
+            {
+                Task.WaitAll(new[] { CreateBasicUnitPriceDataTask, CreateRegistrationBasicUnitPriceDataTask, CreateOriginalBasicUnitPriceDataTask }.Where(x => x != null).ToArray());
+            }
+            catch (AggregateException)
+            {
+                // The discarded run's faults were already handed to the dispatcher.
+            }
 
             CreateBasicUnitPriceDataTask = null;
             CreateRegistrationBasicUnitPriceDataTask = null;

@@ -136,7 +136,7 @@ namespace Privizo.Core.StackData
             }
         }
         /// <summary>
-        /// Cancels and discards the running build without waiting for it, then drops the task
+        /// Cancels the running build and waits for it to end, then drops the task
         /// reference and clears the kind and every list. Because CreateDataTask becomes null, any
         /// getter called before the next Create throws from CommonGet.
         /// </summary>
@@ -145,6 +145,14 @@ namespace Privizo.Core.StackData
             Cancellation.Cancel();
             Cancellation.Dispose();
             Cancellation = new CancellationTokenSource();
+            try
+            {
+                CreateDataTask?.Wait();
+            }
+            catch (AggregateException)
+            {
+                // The discarded build's faults were already handed to the dispatcher.
+            }
             CreateDataTask = default!;
             ClearUnitPriceKind();
             ClearLists();
@@ -668,6 +676,8 @@ namespace Privizo.Core.StackData
         /// </summary>
         internal static IEnumerable<PriceTableGroupEntity> GetOlderYardstickGroups(ConstructionEntity construction, PriceTableStandardEntity priceTableStandard)
         {
+            CreateIfConstructionChanged(construction);
+            WaitTask(CreateDataTask);
             return GetOlder(
                 construction,
                 priceTableStandard,
@@ -683,6 +693,8 @@ namespace Privizo.Core.StackData
         /// </summary>
         internal static IEnumerable<PriceTableGroupEntity> GetOlderMachineOperationGroups(ConstructionEntity construction, PriceTableStandardEntity priceTableStandard)
         {
+            CreateIfConstructionChanged(construction);
+            WaitTask(CreateDataTask);
             return GetOlder(
                 construction,
                 priceTableStandard,
@@ -697,6 +709,8 @@ namespace Privizo.Core.StackData
         /// </summary>
         internal static IEnumerable<PriceTableGroupEntity> GetOlderConstructionPackageGroups(ConstructionEntity construction, PriceTableStandardEntity priceTableStandard)
         {
+            CreateIfConstructionChanged(construction);
+            WaitTask(CreateDataTask);
             return GetOlder(
                 construction,
                 priceTableStandard,
