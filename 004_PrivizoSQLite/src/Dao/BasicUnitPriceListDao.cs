@@ -276,9 +276,8 @@ namespace Privizo.SQLite.Dao
 			// 「WITH RECURSIVE 」はRECURSIVEが無いと少し動作が変わることに注意すること
 			var query = new StringBuilder();
 
-			// Unlike the exact-word Select, this outer list omits
-			// BasicUnitPriceAggregateCategoryCode, so that property of the returned entities keeps
-			// its default value.
+			// Like the exact-word Select, this outer list returns
+			// BasicUnitPriceAggregateCategoryCode from the subquery.
 			query.Append(" SELECT");
 			query.Append(" MBUP.Node AS Node,");
 			query.Append(" MBUP.ParentNode AS ParentNode,");
@@ -287,6 +286,7 @@ namespace Privizo.SQLite.Dao
 			query.Append(" MBUP.BasicUnitPriceDisplayCode AS BasicUnitPriceDisplayCode,");
 			query.Append(" MBUP.BasicUnitPriceName AS BasicUnitPriceName,");
 			query.Append(" MBUP.BasicUnitPriceStandardName AS BasicUnitPriceStandardName,");
+			query.Append(" MBUP.BasicUnitPriceAggregateCategoryCode AS BasicUnitPriceAggregateCategoryCode,");
 			query.Append(" MBUP.BasicUnitPriceType AS BasicUnitPriceType,");
 			query.Append(" MBUP.Unit AS Unit,");
 			query.Append(" MBUP.UnitPrice AS UnitPrice,");
