@@ -65,9 +65,15 @@ namespace Privizo.SQLite.Dao
 
             // Dapper's Query buffers rows by default, so all results are already in memory when
             // the detach below removes the tables.
-            var entities = this.Connection.Query<ExpenseKindAggregateDBEntity>(sql.ToString(), param);
-
-            this.DetachDatabase();
+            IEnumerable<ExpenseKindAggregateDBEntity> entities;
+            try
+            {
+                entities = this.Connection.Query<ExpenseKindAggregateDBEntity>(sql.ToString(), param);
+            }
+            finally
+            {
+                this.DetachDatabase();
+            }
 
             return entities;
         }
@@ -105,9 +111,15 @@ namespace Privizo.SQLite.Dao
                 DefaultSetting = defaultSetting
             };
 
-            var entities = this.Connection.Query<ExpenseKindAggregateDBEntity>(sql.ToString(), param);
-
-            this.DetachDatabase();
+            IEnumerable<ExpenseKindAggregateDBEntity> entities;
+            try
+            {
+                entities = this.Connection.Query<ExpenseKindAggregateDBEntity>(sql.ToString(), param);
+            }
+            finally
+            {
+                this.DetachDatabase();
+            }
 
             return entities;
         }
