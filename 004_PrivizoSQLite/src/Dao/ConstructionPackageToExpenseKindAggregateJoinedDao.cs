@@ -63,13 +63,18 @@ namespace Privizo.SQLite.Dao
 
             // Dapper's Query buffers all rows by default, so the result is fully read before the
             // databases are detached below.
-            var result = Connection.Query<ExpenseKindAggregateDBEntity>(sql.ToString(), param);
+            try
+            {
+                var result = Connection.Query<ExpenseKindAggregateDBEntity>(sql.ToString(), param);
 
-            // Detach runs only after Query returns. If Query throws, both aliases stay attached to
-            // the connection, and a later AttachDatabase with the same names fails.
-            DetachDatabase();
-
-            return result;
+                return result;
+            }
+            finally
+            {
+                // Detach runs whether or not Query throws, so both aliases are removed from the
+                // connection and a later AttachDatabase with the same names can succeed.
+                DetachDatabase();
+            }
         }
 
         /// <summary>
@@ -106,11 +111,16 @@ namespace Privizo.SQLite.Dao
                 DefaultSetting = defaultSetting
             };
 
-            var result = Connection.Query<ExpenseKindAggregateDBEntity>(sql.ToString(), param);
+            try
+            {
+                var result = Connection.Query<ExpenseKindAggregateDBEntity>(sql.ToString(), param);
 
-            DetachDatabase();
-
-            return result;
+                return result;
+            }
+            finally
+            {
+                DetachDatabase();
+            }
         }
 
         /// <summary>
