@@ -2,7 +2,7 @@
  * Lists the expense-kind aggregates linked to one machine operation code, optionally narrowed by a
  * DefaultSetting value. It attaches two extra database files to the shared connection, runs a
  * join, and detaches them again. Both SelectList overloads follow the same attach, query and
- * detach order, so the EKA and MO aliases are freed before each call returns normally.
+ * detach order, so the EKA and MO aliases are freed before each call returns.
  */
 using Dapper;
 using Privizo.SQLite.DBEntities;
@@ -49,11 +49,16 @@ namespace Privizo.SQLite.Dao
                 MachineOperationCode = machineOperationCode
             };
 
-            var result = Connection.Query<ExpenseKindAggregateDBEntity>(sql.ToString(), param);
+            try
+            {
+                var result = Connection.Query<ExpenseKindAggregateDBEntity>(sql.ToString(), param);
 
-            DetachDatabase();
-
-            return result;
+                return result;
+            }
+            finally
+            {
+                DetachDatabase();
+            }
         }
 
         /// <summary>
@@ -87,11 +92,16 @@ namespace Privizo.SQLite.Dao
                 DefaultSetting = defaultSetting
             };
 
-            var result = Connection.Query<ExpenseKindAggregateDBEntity>(sql.ToString(), param);
+            try
+            {
+                var result = Connection.Query<ExpenseKindAggregateDBEntity>(sql.ToString(), param);
 
-            DetachDatabase();
-
-            return result;
+                return result;
+            }
+            finally
+            {
+                DetachDatabase();
+            }
         }
 
         /// <summary>
