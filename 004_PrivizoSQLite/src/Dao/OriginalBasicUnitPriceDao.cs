@@ -56,7 +56,7 @@ namespace Privizo.SQLite.Dao
             sql.Append(@" MAX(MBUP.DisplayOrder)");
             sql.Append(@" FROM M_OriginalBasicUnitPrices MBUP");
 
-            return this.Connection.Query<int>(sql.ToString()).First();
+            return this.Connection.Query<int?>(sql.ToString()).First() ?? 0;
         }
 
         /// <summary>
