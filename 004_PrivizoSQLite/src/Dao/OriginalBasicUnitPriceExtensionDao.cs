@@ -110,20 +110,26 @@ namespace Privizo.SQLite.Dao
         {
             AttachDatabase(basicUnitPriceAggregateDBFile);
 
-            var query = new StringBuilder();
-            SetSelectAllSQL(query);
-            query.Append(@" WHERE MBUP.BasicUnitPriceCode = @BasicUnitPriceCode");
-
-            var parameters = new
+            IEnumerable<BasicUnitPriceExtensionDBEntity> getInfoList;
+            try
             {
-                BasicUnitPriceCode = basicUnitPriceCode
-            };
+                var query = new StringBuilder();
+                SetSelectAllSQL(query);
+                query.Append(@" WHERE MBUP.BasicUnitPriceCode = @BasicUnitPriceCode");
 
-            // There is no ORDER BY, so when several rows share the code, First below takes
-            // whichever row SQLite yields first.
-            var getInfoList = Connection.Query<BasicUnitPriceExtensionDBEntity>(query.ToString(), parameters);
+                var parameters = new
+                {
+                    BasicUnitPriceCode = basicUnitPriceCode
+                };
 
-            DetachDatabase();
+                // There is no ORDER BY, so when several rows share the code, First below takes
+                // whichever row SQLite yields first.
+                getInfoList = Connection.Query<BasicUnitPriceExtensionDBEntity>(query.ToString(), parameters);
+            }
+            finally
+            {
+                DetachDatabase();
+            }
 
             // No match gives null rather than an exception. A null code also ends here, because an
             // SQL comparison with NULL is never true.
@@ -157,9 +163,15 @@ namespace Privizo.SQLite.Dao
                 BasicUnitPriceDisplayCode = displayCode
             };
 
-            var getInfoList = Connection.Query<BasicUnitPriceExtensionDBEntity>(query.ToString(), parameters);
-
-            DetachDatabase();
+            IEnumerable<BasicUnitPriceExtensionDBEntity> getInfoList;
+            try
+            {
+                getInfoList = Connection.Query<BasicUnitPriceExtensionDBEntity>(query.ToString(), parameters);
+            }
+            finally
+            {
+                DetachDatabase();
+            }
 
             return getInfoList;
         }
@@ -185,9 +197,15 @@ namespace Privizo.SQLite.Dao
                 BasicUnitPriceName = name
             };
 
-            var getInfoList = Connection.Query<BasicUnitPriceExtensionDBEntity>(query.ToString(), parameters);
-
-            DetachDatabase();
+            IEnumerable<BasicUnitPriceExtensionDBEntity> getInfoList;
+            try
+            {
+                getInfoList = Connection.Query<BasicUnitPriceExtensionDBEntity>(query.ToString(), parameters);
+            }
+            finally
+            {
+                DetachDatabase();
+            }
 
             return getInfoList;
         }
@@ -206,9 +224,15 @@ namespace Privizo.SQLite.Dao
 
             // With no WHERE clause every price that joins to BUAOC is returned. A price whose
             // category code is in neither branch of the CTE is dropped by the inner join.
-            var getInfoList = Connection.Query<BasicUnitPriceExtensionDBEntity>(query.ToString());
-
-            DetachDatabase();
+            IEnumerable<BasicUnitPriceExtensionDBEntity> getInfoList;
+            try
+            {
+                getInfoList = Connection.Query<BasicUnitPriceExtensionDBEntity>(query.ToString());
+            }
+            finally
+            {
+                DetachDatabase();
+            }
 
             return getInfoList;
         }
