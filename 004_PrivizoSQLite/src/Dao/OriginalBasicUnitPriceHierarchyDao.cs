@@ -44,7 +44,7 @@ namespace Privizo.SQLite.Dao
             query.Append(@" MAX(MBUPH.Node)");
             query.Append(@" FROM M_OriginalBasicUnitPriceHierarchies MBUPH");
 
-            return Connection.Query<int>(query.ToString()).First();
+            return Connection.Query<int?>(query.ToString()).First() ?? 0;
             
         }
 
