@@ -120,12 +120,18 @@ namespace Privizo.SQLite.Dao
 
             // Dapper buffers rows by default, so the query has fully run before the detach that
             // follows and the returned sequence no longer needs BUPA attached.
-            var result = Connection.Query<BasicUnitPriceListDBEntity>(
-                sql: sql.ToString(),
-                param: parameters
-                );
-
-            DetachDatabase();
+            IEnumerable<BasicUnitPriceListDBEntity> result;
+            try
+            {
+                result = Connection.Query<BasicUnitPriceListDBEntity>(
+                    sql: sql.ToString(),
+                    param: parameters
+                    );
+            }
+            finally
+            {
+                DetachDatabase();
+            }
 
             return result;
         }
@@ -235,15 +241,21 @@ namespace Privizo.SQLite.Dao
 
             // The rows are buffered, so they are read before the collation is unbound and the
             // database detached.
-            var result = Connection.Query<BasicUnitPriceListDBEntity>(
-                            sql: sql.ToString(),
-                            param: parameters
-                            );
-
-            // Unbinding keeps the collation from staying on the shared connection, and the detach
-            // frees the BUPA alias for the next attach.
-            Connection.UnbindFunction(collationIgnoreCaseWidth.FunctionAttribute);
-            DetachDatabase();
+            IEnumerable<BasicUnitPriceListDBEntity> result;
+            try
+            {
+                result = Connection.Query<BasicUnitPriceListDBEntity>(
+                                sql: sql.ToString(),
+                                param: parameters
+                                );
+            }
+            finally
+            {
+                // Unbinding keeps the collation from staying on the shared connection, and the detach
+                // frees the BUPA alias for the next attach.
+                Connection.UnbindFunction(collationIgnoreCaseWidth.FunctionAttribute);
+                DetachDatabase();
+            }
 
             return result;
         }
@@ -359,13 +371,19 @@ namespace Privizo.SQLite.Dao
                 SearchStandardName = searchStandardName,
             };
 
-            var result = Connection.Query<BasicUnitPriceListDBEntity>(
-                            sql: sql.ToString(),
-                            param: parameters
-                            );
-
-            Connection.UnbindFunction(collationIgnoreCaseWidth.FunctionAttribute);
-            DetachDatabase();
+            IEnumerable<BasicUnitPriceListDBEntity> result;
+            try
+            {
+                result = Connection.Query<BasicUnitPriceListDBEntity>(
+                                sql: sql.ToString(),
+                                param: parameters
+                                );
+            }
+            finally
+            {
+                Connection.UnbindFunction(collationIgnoreCaseWidth.FunctionAttribute);
+                DetachDatabase();
+            }
 
             return result;
         }
