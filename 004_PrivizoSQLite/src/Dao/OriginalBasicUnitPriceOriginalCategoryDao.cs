@@ -56,7 +56,7 @@ namespace Privizo.SQLite.Dao
             sql.Append(" MAX(MBUPOC.DisplayOrder)");
             sql.Append(" FROM M_OriginalBasicUnitPriceOriginalCategories MBUPOC");
 
-            return Connection.Query<int>(sql: sql.ToString()).First();
+            return Connection.Query<int?>(sql: sql.ToString()).First() ?? 0;
         }
 
         /// <summary>
