@@ -54,7 +54,7 @@ namespace Privizo.SQLite.Dao
             sql.Append("SELECT");
             sql.Append(" MAX(MOMT.DisplayOrder)");
             sql.Append(" FROM M_OriginalMaterials MOMT");
-            return this.Connection.Query<int>(sql.ToString()).First();
+            return this.Connection.Query<int?>(sql.ToString()).First() ?? 0;
         }
 
         /// <summary>
