@@ -110,11 +110,12 @@ namespace Privizo.SQLite.Dao
             queryBuilder.Append(" AND ReportMonth = @ReportMonth");
             queryBuilder.Append(" AND ReportRevision = @ReportRevision");
             queryBuilder.Append(" AND ReportCategoryCode = @ReportCategoryCode");
+            queryBuilder.Append(" AND ReportCode = @ReportCode");
             // The SQL is built once and reused for every item in the loop.
             var query = queryBuilder.ToString();
 
-            // Each item supplies both the new ReportCode and DisplayOrder and the four group
-            // values that select the rows to change.
+            // Each item supplies the new DisplayOrder and the four group values and ReportCode
+            // that select the row to change.
             foreach (var info in updateData)
             {
                 var param = new
