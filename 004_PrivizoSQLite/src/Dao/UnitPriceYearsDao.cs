@@ -228,7 +228,7 @@ namespace Privizo.SQLite.Dao
             var sql = new StringBuilder();
             // No WHERE clause, so every district's rows are removed.
             sql.Append("DELETE FROM M_UnitPriceYears;");
-            Connection.Execute(sql.ToString(), Transaction);
+            Connection.Execute(sql.ToString(), null, Transaction);
         }
     }
 }
