@@ -62,11 +62,17 @@ namespace Privizo.SQLite.Dao
 
             // Dapper's Query buffers all rows by default, so the result is fully read before the
             // files are detached below.
-            var result = Connection.Query<ExpenseKindAggregateDBEntity>(sql.ToString(), param);
-
-            // Detaching frees the EKA and Y names so the next call can attach under them again,
-            // because SQLite refuses to attach a database under a name already in use.
-            DetachDatabase();
+            IEnumerable<ExpenseKindAggregateDBEntity> result;
+            try
+            {
+                result = Connection.Query<ExpenseKindAggregateDBEntity>(sql.ToString(), param);
+            }
+            finally
+            {
+                // Detaching frees the EKA and Y names so the next call can attach under them again,
+                // because SQLite refuses to attach a database under a name already in use.
+                DetachDatabase();
+            }
 
             return result;
         }
@@ -100,9 +106,15 @@ namespace Privizo.SQLite.Dao
                 DefaultSetting = defaultSetting
             };
 
-            var result = Connection.Query<ExpenseKindAggregateDBEntity>(sql.ToString(), param);
-
-            DetachDatabase();
+            IEnumerable<ExpenseKindAggregateDBEntity> result;
+            try
+            {
+                result = Connection.Query<ExpenseKindAggregateDBEntity>(sql.ToString(), param);
+            }
+            finally
+            {
+                DetachDatabase();
+            }
 
             return result;
         }
