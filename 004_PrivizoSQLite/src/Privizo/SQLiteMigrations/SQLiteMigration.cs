@@ -5,8 +5,8 @@
  * every file of the given name anywhere under the directory tree, and after each success it writes
  * the caller name, step number and file path to a separate NLog log. When that log exists at
  * construction, the last method it names and the steps it recorded for that method become resume
- * state. HasInterruption then makes that one method rerun all its guarded blocks, and ExecuteSql
- * skips the steps already logged. Execute stops at the first failing method and deletes the log
+ * state. That one method then reruns each guarded block that logged a step, and ExecuteSql skips
+ * the steps already logged. Execute stops at the first failing method and deletes the log
  * only after every method has finished.
  */
 using Privizo.Common.Format;
@@ -25,8 +25,8 @@ using System.Text.RegularExpressions;
 namespace Privizo.SQLiteMigrations {
     /// <summary>
     /// Every UpgradeN method follows one pattern. A guard passes either when HasInterruption names
-    /// this method as the interrupted one or when ExistTable or ExistColumn finds the target schema
-    /// missing. The guard is followed by ExecuteSql calls that carry step numbers. Those numbers
+    /// this method as the interrupted one and the log holds a step of this block, or when
+    /// ExistTable or ExistColumn finds the target schema missing. The guard is followed by ExecuteSql calls that carry step numbers. Those numbers
     /// must stay unique within one method for a given file, because the resume log identifies a
     /// step only by method, number and path.
     /// </summary>
@@ -110,17 +110,18 @@ namespace Privizo.SQLiteMigrations {
                     // Peek returns -1 at the end of the stream, which ends the loop after the last
                     // line, including a final line without a newline.
                     while (sr.Peek() >= 0) {
-                        // Fields are taken counting from the end of the split line, so whatever
-                        // the log layout puts before the message has no effect on parsing. Each
-                        // line must still have at least four space-separated fields; otherwise the
-                        // index throws out of the constructor.
+                        // The message is located by its caller method name field, so whatever
+                        // the log layout puts before it has no effect on parsing. Each line must
+                        // still hold that name followed by a step number, a path and one last
+                        // field; otherwise the index throws out of the constructor.
                         var logList = sr.ReadLine().Split(' ');
+                        var methodIndex = Array.FindIndex(logList, s => MethodNameRegex.IsMatch(s));
 
-                        // The fourth-last field is the caller method name that ExecuteSql wrote,
+                        // The located field is the caller method name that ExecuteSql wrote,
                         // such as Upgrade29. It is turned into a number with
                         // FromTheBeginningNumbers, the same conversion HasInterruption applies to
                         // caller names, so the two sides compare like for like.
-                        var methodStr = logList[logList.Length - 4];
+                        var methodStr = logList[methodIndex];
                         var methodNumber = methodStr.FromTheBeginningNumbers();
 
                         // A change of method number starts a new group: the list is emptied, so
@@ -134,10 +135,11 @@ namespace Privizo.SQLiteMigrations {
                             AlreadyUpdatedDatabaseInfList.Clear();
                         }
 
-                        // The third-last field is the step number and the second-last is the file
-                        // path. int.Parse throws on a step field that is not numeric, and that
-                        // failure ends construction.
-                        AlreadyUpdatedDatabaseInfList.Add((int.Parse(logList[logList.Length - 3]), logList[logList.Length - 2]));
+                        // The next field is the step number, and the fields between it and the
+                        // last field form the file path, which may contain spaces. int.Parse
+                        // throws on a step field that is not numeric, and that failure ends
+                        // construction.
+                        AlreadyUpdatedDatabaseInfList.Add((int.Parse(logList[methodIndex + 1]), string.Join(" ", logList, methodIndex + 2, logList.Length - methodIndex - 3)));
                     }
                 }
             }
@@ -148,6 +150,7 @@ namespace Privizo.SQLiteMigrations {
                 .Select(m => new { m, match = MethodNameRegex.Match(m.Name) })
                 .Where(m => m.match.Success)
                 .Select(m => new UpgradeMethod { Version = long.Parse(m.match.Groups["Version"].Value), Execute = () => m.m.Invoke(this, null) })
+                .OrderBy(m => m.Version)
                 .ToArray();
         }
 
@@ -258,9 +261,9 @@ namespace Privizo.SQLiteMigrations {
                             else { dbLibrary.Execute(sql); }
 
                             // Written only after the execute, and after the commit when there is
-                            // one. A logged step is therefore one that took effect, and the three
-                            // values are the fields the constructor reads back by position from
-                            // the end of the line.
+                            // one. A logged step is therefore one that took effect, and the
+                            // constructor finds the method name among the line's fields and reads
+                            // the step after it and the path up to the last field.
                             SQLiteMigrationLogger.Info($"{callerMethodName} {sqlSequence} {file}");
                             // Tells Execute that a log file now exists and should be deleted once
                             // every upgrade has finished.
@@ -372,9 +375,9 @@ namespace Privizo.SQLiteMigrations {
                 // Upgrade method passes its own name literally, and ExecuteSql passes the caller
                 // through CallerMemberName.
                 var methodNumber = callerMethodName.FromTheBeginningNumbers();
-                // True for exactly one method per run, the last one in the log. All of that
-                // method's guards then pass, and ExecuteSql decides step by step what still needs
-                // to run.
+                // True for exactly one method per run, the last one in the log. Those of that
+                // method's guards whose block logged a step then pass, and ExecuteSql decides step
+                // by step what still needs to run.
                 if (methodNumber == LastUpdatedMethodNumber) { return true; }
             }
 
@@ -489,7 +492,7 @@ namespace Privizo.SQLiteMigrations {
                 var yardStickDetailTableName = "M_Yardsticks"; //M_Yardsticks
 
                 //列が存在しなかったらALTERを実行
-                if (HasInterruption("Upgrade22") || ExistColumn(databaseName, yardStickDetailTableName, tableName) == ExistStatus.NotExist) {
+                if (ExistColumn(databaseName, yardStickDetailTableName, tableName) == ExistStatus.NotExist || (HasInterruption("Upgrade22") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence == 1))) {
                     // Existing rows receive the default text. NOT NULL needs that non-null default
                     // for ADD COLUMN to be accepted.
                     var sql = " ALTER TABLE " + yardStickDetailTableName + " ADD COLUMN " + tableName + " TEXT NOT NULL DEFAULT '0001-01-01 00:00:00';";
@@ -505,12 +508,12 @@ namespace Privizo.SQLiteMigrations {
                 var machineOperationTableName = "M_MachineOperations"; //M_MachineOperations
 
                 //列が存在しなかったらALTERを実行
-                if (HasInterruption("Upgrade22") || ExistColumn(databaseName, machineOperationTableName, tableName) == ExistStatus.NotExist) {
+                if (ExistColumn(databaseName, machineOperationTableName, tableName) == ExistStatus.NotExist || (HasInterruption("Upgrade22") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence == 2))) {
                     var sql = " ALTER TABLE " + machineOperationTableName + " ADD COLUMN " + tableName + " TEXT NOT NULL DEFAULT '0001-01-01 00:00:00';";
 
                     // Step 2 for MachineOperation.sqlite3. It runs only when this table lacks the
-                    // column, or whenever Upgrade22 is being resumed and the step is not logged
-                    // for this file.
+                    // column, or when Upgrade22 is being resumed, the step was logged for some
+                    // file, and it is not logged for this file.
                     ExecuteSql(databaseName, sql, 2);
                 }
             }
@@ -520,7 +523,7 @@ namespace Privizo.SQLiteMigrations {
                 var constructionPackageTableName = "M_ConstructionPackages"; //M_ConstructionPackages
 
                 //列が存在しなかったらALTERを実行
-                if (HasInterruption("Upgrade22") || ExistColumn(databaseName, constructionPackageTableName, tableName) == ExistStatus.NotExist) {
+                if (ExistColumn(databaseName, constructionPackageTableName, tableName) == ExistStatus.NotExist || (HasInterruption("Upgrade22") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence == 3))) {
                     var sql = " ALTER TABLE " + constructionPackageTableName + " ADD COLUMN " + tableName + " TEXT NOT NULL DEFAULT '0001-01-01 00:00:00';";
 
                     // Step 3 for ConstructionPackage.sqlite3, guarded and logged independently of
@@ -589,7 +592,7 @@ namespace Privizo.SQLiteMigrations {
                 var tableName = "M_YardstickCorrectionConditions"; //テーブル名
 
                 // CorrectionTargetConstitutionSequenceカラムが存在しなかったら実行
-                if (HasInterruption("Upgrade25") || ExistColumn(databaseName, tableName, "CorrectionTargetConstitutionSequence") == ExistStatus.NotExist) {
+                if ((HasInterruption("Upgrade25") && AlreadyUpdatedDatabaseInfList.Any(x => Path.GetFileName(x.file) == databaseName)) || ExistColumn(databaseName, tableName, "CorrectionTargetConstitutionSequence") == ExistStatus.NotExist) {
                     // Temporary name used by the rename step and later by the drop step. No table
                     // with this name may exist beforehand, or the rename fails.
                     var tableNameTemp = $"{tableName}_TMP"; // 一時テーブル名
@@ -638,7 +641,7 @@ namespace Privizo.SQLiteMigrations {
                 var tableName = "M_MachineOperationCorrectionConditions"; //テーブル名
 
                 // CorrectionTargetConstitutionSequenceカラムが存在しなかったら実行
-                if (HasInterruption("Upgrade25") || ExistColumn(databaseName, tableName, "CorrectionTargetConstitutionSequence") == ExistStatus.NotExist) {
+                if ((HasInterruption("Upgrade25") && AlreadyUpdatedDatabaseInfList.Any(x => Path.GetFileName(x.file) == databaseName)) || ExistColumn(databaseName, tableName, "CorrectionTargetConstitutionSequence") == ExistStatus.NotExist) {
                     var tableNameTemp = $"{tableName}_TMP"; // 一時テーブル名
 
                     //列を追加して新しいテーブルを作成
@@ -680,7 +683,7 @@ namespace Privizo.SQLiteMigrations {
                 var tableName = "M_ConstructionPackageCorrectionConditions"; //テーブル名
 
                 // CorrectionTargetConstitutionSequenceカラムが存在しなかったら実行
-                if (HasInterruption("Upgrade25") || ExistColumn(databaseName, tableName, "CorrectionTargetConstitutionSequence") == ExistStatus.NotExist) {
+                if ((HasInterruption("Upgrade25") && AlreadyUpdatedDatabaseInfList.Any(x => Path.GetFileName(x.file) == databaseName)) || ExistColumn(databaseName, tableName, "CorrectionTargetConstitutionSequence") == ExistStatus.NotExist) {
                     var tableNameTemp = $"{tableName}_TMP"; // 一時テーブル名
 
                     //列を追加して新しいテーブルを作成
@@ -729,7 +732,7 @@ namespace Privizo.SQLiteMigrations {
                 var tableName = "M_ExpenseKindRandomCoefficients"; //テーブル名
 
                 //テーブルが無かったらテーブルを作成
-                if (HasInterruption("Upgrade27") || ExistTable(databaseName, tableName) == ExistStatus.NotExist) {
+                if ((HasInterruption("Upgrade27") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence == 1)) || ExistTable(databaseName, tableName) == ExistStatus.NotExist) {
                     var createSql = @"
                             CREATE TABLE M_ExpenseKindRandomCoefficients (
                              ExpenseKindCode TEXT NOT NULL,
@@ -750,7 +753,7 @@ namespace Privizo.SQLiteMigrations {
                 var tableName = "M_ExpenseKindLimitPriceRoundFormulas"; //テーブル名
 
                 //テーブルが無かったらテーブルを作成
-                if (HasInterruption("Upgrade27") || ExistTable(databaseName, tableName) == ExistStatus.NotExist) {
+                if ((HasInterruption("Upgrade27") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence >= 2)) || ExistTable(databaseName, tableName) == ExistStatus.NotExist) {
                     var createSql = @"
                             CREATE TABLE M_ExpenseKindLimitPriceRoundFormulas (
                              ExpenseKindCode TEXT NOT NULL,
@@ -871,7 +874,7 @@ namespace Privizo.SQLiteMigrations {
             var databaseName = "BasicUnitPrice.sqlite3"; //物価資料データベースファイル名
 
             // M_MarketUnitPriceSiteClosingCoefficientsなければ作成 //現場経費調整係数
-            if (HasInterruption("Upgrade29") || ExistTable(databaseName, "M_MarketUnitPriceSiteClosingCoefficients") == ExistStatus.NotExist) {
+            if ((HasInterruption("Upgrade29") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence == 1)) || ExistTable(databaseName, "M_MarketUnitPriceSiteClosingCoefficients") == ExistStatus.NotExist) {
                 // Step 1 creates the first of five BasicUnitPrice.sqlite3 tables, keyed on
                 // coefficient code and accomplishment code.
                 var createSql = @"
@@ -890,7 +893,7 @@ namespace Privizo.SQLiteMigrations {
                 ExecuteSql(databaseName, createSql, 1);
             }
             // M_MarketUnitPriceSiteClosingCorrectionsなければ作成 //現場経費調整係数種別
-            if (HasInterruption("Upgrade29") || ExistTable(databaseName, "M_MarketUnitPriceSiteClosingCorrections") == ExistStatus.NotExist) {
+            if ((HasInterruption("Upgrade29") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence == 2)) || ExistTable(databaseName, "M_MarketUnitPriceSiteClosingCorrections") == ExistStatus.NotExist) {
                 var createSql = @"
                             create table M_MarketUnitPriceSiteClosingCorrections (
                              BasicUnitPriceCode TEXT not null,
@@ -905,7 +908,7 @@ namespace Privizo.SQLiteMigrations {
                 ExecuteSql(databaseName, createSql, 2);
             }
             // M_StandardUnitPricesテーブルがなかったら作成
-            if (HasInterruption("Upgrade29") || ExistTable("BasicUnitPrice.sqlite3", "M_StandardUnitPrices") == ExistStatus.NotExist) {
+            if ((HasInterruption("Upgrade29") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence == 3)) || ExistTable("BasicUnitPrice.sqlite3", "M_StandardUnitPrices") == ExistStatus.NotExist) {
                 var createSql = @"
                             create table M_StandardUnitPrices (
                              BasicUnitPriceCode TEXT not null,
@@ -926,7 +929,7 @@ namespace Privizo.SQLiteMigrations {
                 ExecuteSql(databaseName, createSql, 3);
             }
             //M_BasicUnitPriceAdditionRatesテーブルがなかったら作成
-            if (HasInterruption("Upgrade29") || ExistTable("BasicUnitPrice.sqlite3", "M_BasicUnitPriceAdditionRates") == ExistStatus.NotExist) {
+            if ((HasInterruption("Upgrade29") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence == 4)) || ExistTable("BasicUnitPrice.sqlite3", "M_BasicUnitPriceAdditionRates") == ExistStatus.NotExist) {
                 var createSql = @"
                             create table M_BasicUnitPriceAdditionRates (
                              BasicUnitPriceCode TEXT not null,
@@ -943,7 +946,7 @@ namespace Privizo.SQLiteMigrations {
                 ExecuteSql(databaseName, createSql, 4);
             }
             //M_BasicUnitPriceCoefficientsテーブルがなかったら作成
-            if (HasInterruption("Upgrade29") || ExistTable("BasicUnitPrice.sqlite3", "M_BasicUnitPriceCoefficients") == ExistStatus.NotExist) {
+            if ((HasInterruption("Upgrade29") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence >= 5 && x.sequence <= 6)) || ExistTable("BasicUnitPrice.sqlite3", "M_BasicUnitPriceCoefficients") == ExistStatus.NotExist) {
                 var createSql = @"
                             create table M_BasicUnitPriceCoefficients (
                              BasicUnitPriceCode TEXT not null,
@@ -960,7 +963,7 @@ namespace Privizo.SQLiteMigrations {
                 ExecuteSql(databaseName, createSql, 5);
 
                 // Step 6 sits inside the fifth block, so BasicUnitPrice.sqlite3 is compacted only
-                // when M_BasicUnitPriceCoefficients is created or when this method is resumed.
+                // when M_BasicUnitPriceCoefficients is created or when this block is resumed.
                 ExecuteSql(databaseName, vacuum, 6, false);
             }
 
@@ -970,7 +973,7 @@ namespace Privizo.SQLiteMigrations {
             var correctionDatabaseName = "Correction.sqlite3"; //修正規定データベースファイル名
 
             // M_CorrectionsにCorrectionName列が残っていたら作り直し
-            if (HasInterruption("Upgrade29") || ExistColumn(correctionDatabaseName, "M_Corrections", "CorrectionName") == ExistStatus.Exist) {
+            if ((HasInterruption("Upgrade29") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence >= 7 && x.sequence <= 10)) || ExistColumn(correctionDatabaseName, "M_Corrections", "CorrectionName") == ExistStatus.Exist) {
                 // Triggered by a column that is still present. The rebuild keeps only
                 // CorrectionCode, Priority and DisplayOrder, so CorrectionName and any other old
                 // column are dropped together with their data.
@@ -1007,7 +1010,7 @@ namespace Privizo.SQLiteMigrations {
                 ExecuteSql(correctionDatabaseName, sqlTmpDrop, 10);
             }
             // M_CorrectionSelectionValuesにSelectionIconFileName列がなかったら作り直し
-            if (HasInterruption("Upgrade29") || ExistColumn(correctionDatabaseName, "M_CorrectionSelectionValues", "SelectionIconFileName") == ExistStatus.NotExist) {
+            if ((HasInterruption("Upgrade29") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence >= 11 && x.sequence <= 15)) || ExistColumn(correctionDatabaseName, "M_CorrectionSelectionValues", "SelectionIconFileName") == ExistStatus.NotExist) {
                 // Rebuild triggered when SelectionIconFileName is missing. It adds the column
                 // between SelectionDisplayValue and DisplayOrder.
                 var sqlTmpAlter = "alter table M_CorrectionSelectionValues rename to M_CorrectionSelectionValues_TMP;";
@@ -1054,7 +1057,7 @@ namespace Privizo.SQLiteMigrations {
             // every existing row section 0.
             var siteClosingDatabaseName = "SiteClosingCorrection.sqlite3"; //現場管理費補正データベースファイル名
             // M_SiteClosingCorrectionsテーブルがなかったら作成
-            if (HasInterruption("Upgrade29") || ExistTable(siteClosingDatabaseName, "M_SiteClosingCorrections") == ExistStatus.NotExist) {
+            if ((HasInterruption("Upgrade29") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence >= 16 && x.sequence <= 17)) || ExistTable(siteClosingDatabaseName, "M_SiteClosingCorrections") == ExistStatus.NotExist) {
                 var sqlCreate = @"
                             create table M_SiteClosingCorrections (
                              SiteClosingSection INTEGER not null,
@@ -1087,7 +1090,7 @@ namespace Privizo.SQLiteMigrations {
                 ExecuteSql(siteClosingDatabaseName, sqlInsert, 17);
             }
             // M_SiteClosingCorrectionAccomplishesにSiteClosingSection列がなかったら作り直し
-            if (HasInterruption("Upgrade29") || ExistColumn(siteClosingDatabaseName, "M_SiteClosingCorrectionAccomplishes", "SiteClosingSection") == ExistStatus.NotExist) {
+            if ((HasInterruption("Upgrade29") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence >= 18 && x.sequence <= 21)) || ExistColumn(siteClosingDatabaseName, "M_SiteClosingCorrectionAccomplishes", "SiteClosingSection") == ExistStatus.NotExist) {
                 // Rebuild triggered by the missing SiteClosingSection column. The primary key
                 // changes to section and accomplishment code.
                 var sqlAlter = "alter table M_SiteClosingCorrectionAccomplishes rename to M_SiteClosingCorrectionAccomplishes_TMP;";
@@ -1129,7 +1132,7 @@ namespace Privizo.SQLiteMigrations {
                 ExecuteSql(siteClosingDatabaseName, sqlDrop, 21);
             }
             // M_SiteClosingCorrectionKindsにSiteClosingSection列がなかったら作り直し
-            if (HasInterruption("Upgrade29") || ExistColumn(siteClosingDatabaseName, "M_SiteClosingCorrectionKinds", "SiteClosingSection") == ExistStatus.NotExist) {
+            if ((HasInterruption("Upgrade29") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence >= 22 && x.sequence <= 25)) || ExistColumn(siteClosingDatabaseName, "M_SiteClosingCorrectionKinds", "SiteClosingSection") == ExistStatus.NotExist) {
                 // Same pattern for M_SiteClosingCorrectionKinds. The key becomes section plus
                 // CorrectionKindSequence.
                 var sqlAlter = "alter table M_SiteClosingCorrectionKinds rename to M_SiteClosingCorrectionKinds_TMP;";
@@ -1162,7 +1165,7 @@ namespace Privizo.SQLiteMigrations {
                 ExecuteSql(siteClosingDatabaseName, sqlDrop, 25);
             }
             // M_SiteClosingCorrectionRatesにSiteClosingSection列がなかったら作り直し
-            if (HasInterruption("Upgrade29") || ExistColumn(siteClosingDatabaseName, "M_SiteClosingCorrectionRates", "SiteClosingSection") == ExistStatus.NotExist) {
+            if ((HasInterruption("Upgrade29") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence >= 26 && x.sequence <= 29)) || ExistColumn(siteClosingDatabaseName, "M_SiteClosingCorrectionRates", "SiteClosingSection") == ExistStatus.NotExist) {
                 // Rebuild of M_SiteClosingCorrectionRates. Rates are now keyed by section,
                 // accomplishment code and kind instead of by accomplishment sequence.
                 var sqlAlter = "alter table M_SiteClosingCorrectionRates rename to M_SiteClosingCorrectionRates_TMP;";
@@ -1198,7 +1201,7 @@ namespace Privizo.SQLiteMigrations {
                 ExecuteSql(siteClosingDatabaseName, sqlDrop, 29);
             }
             // M_SiteClosingBasicUnitPriceCorrectionsにSiteClosingSection列がなかったら作り直し
-            if (HasInterruption("Upgrade29") || ExistColumn(siteClosingDatabaseName, "M_SiteClosingBasicUnitPriceCorrections", "SiteClosingSection") == ExistStatus.NotExist) {
+            if ((HasInterruption("Upgrade29") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence >= 30 && x.sequence <= 33)) || ExistColumn(siteClosingDatabaseName, "M_SiteClosingBasicUnitPriceCorrections", "SiteClosingSection") == ExistStatus.NotExist) {
                 // Rebuild of M_SiteClosingBasicUnitPriceCorrections. It adds the section and a
                 // UnitPriceRoundFormula column.
                 var sqlAlter = "alter table M_SiteClosingBasicUnitPriceCorrections rename to M_SiteClosingBasicUnitPriceCorrections_TMP;";
@@ -1240,7 +1243,7 @@ namespace Privizo.SQLiteMigrations {
                 ExecuteSql(siteClosingDatabaseName, sqlDrop, 33);
             }
             // M_SiteClosingExpenseCorrectionsにSiteClosingSection列がなかったら作り直し
-            if (HasInterruption("Upgrade29") || ExistColumn(siteClosingDatabaseName, "M_SiteClosingExpenseCorrections", "SiteClosingSection") == ExistStatus.NotExist) {
+            if ((HasInterruption("Upgrade29") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence >= 34)) || ExistColumn(siteClosingDatabaseName, "M_SiteClosingExpenseCorrections", "SiteClosingSection") == ExistStatus.NotExist) {
                 // Rebuild of M_SiteClosingExpenseCorrections. It adds the section to the key.
                 var sqlAlter = "alter table M_SiteClosingExpenseCorrections rename to M_SiteClosingExpenseCorrections_TMP;";
 
@@ -1530,7 +1533,7 @@ namespace Privizo.SQLiteMigrations {
                 var tableName = "M_YardstickConditions"; //テーブル名
 
                 // ConditionConvertDataカラムが存在しなかったら実行
-                if (HasInterruption("Upgrade33") || ExistColumn(databaseName, tableName, "ConditionConvertData") == ExistStatus.NotExist) {
+                if ((HasInterruption("Upgrade33") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence == 1)) || ExistColumn(databaseName, tableName, "ConditionConvertData") == ExistStatus.NotExist) {
                     // The new column is declared with DEFAULT '', and the copy also writes ''
                     // explicitly, so existing rows get an empty value. The primary key is still
                     // code, condition and node.
@@ -1597,7 +1600,7 @@ namespace Privizo.SQLiteMigrations {
                 var tableName = "M_MachineOperationConditions"; //テーブル名
 
                 // ConditionConvertDataカラムが存在しなかったら実行
-                if (HasInterruption("Upgrade33") || ExistColumn(databaseName, tableName, "ConditionConvertData") == ExistStatus.NotExist) {
+                if ((HasInterruption("Upgrade33") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence == 2)) || ExistColumn(databaseName, tableName, "ConditionConvertData") == ExistStatus.NotExist) {
                     // Column list and positional values match the Yardstick version; only the
                     // leading code column differs.
                     var createSql = @"
@@ -1663,7 +1666,7 @@ namespace Privizo.SQLiteMigrations {
                 var tableName = "M_ConstructionPackageConditions"; //テーブル名
 
                 // ConditionConvertDataカラムが存在しなかったら実行
-                if (HasInterruption("Upgrade33") || ExistColumn(databaseName, tableName, "ConditionConvertData") == ExistStatus.NotExist) {
+                if ((HasInterruption("Upgrade33") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence == 3)) || ExistColumn(databaseName, tableName, "ConditionConvertData") == ExistStatus.NotExist) {
                     // The primary-key constraint name differs from the table name, but the key
                     // columns are the package code, condition code and node.
                     var createSql = @"
@@ -1790,7 +1793,7 @@ namespace Privizo.SQLiteMigrations {
                 var tableName = "M_SiteClosingBasicUnitPriceCorrections"; //テーブル名
 
                 // TargetBasicUnitPriceTypeカラムが存在しなかったら実行
-                if (HasInterruption("Upgrade36") || ExistColumn(databaseName, tableName, "TargetBasicUnitPriceType") == ExistStatus.NotExist) {
+                if ((HasInterruption("Upgrade36") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence == 1)) || ExistColumn(databaseName, tableName, "TargetBasicUnitPriceType") == ExistStatus.NotExist) {
                     // Replaces BasicUnitPriceAggregateCategoryCode with TargetBasicUnitPriceType.
                     // Each listed code becomes a fixed type value, any other code becomes 0, and
                     // the old code column is not kept.
@@ -1846,7 +1849,7 @@ namespace Privizo.SQLiteMigrations {
                 var tableName = "M_BasicUnitPriceDetails"; //テーブル名
 
                 // IsNotSiteClosingCorrectionTargetカラムが存在しなかったら実行
-                if (HasInterruption("Upgrade36") || ExistColumn(databaseName, tableName, "IsNotSiteClosingCorrectionTarget") == ExistStatus.NotExist) {
+                if ((HasInterruption("Upgrade36") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence == 2)) || ExistColumn(databaseName, tableName, "IsNotSiteClosingCorrectionTarget") == ExistStatus.NotExist) {
                     // Adds IsNotSiteClosingCorrectionTarget after UnitPriceType, NOT NULL and
                     // filled with 0 for existing rows. It is step 2.
                     var createSql = @"
@@ -1904,7 +1907,7 @@ namespace Privizo.SQLiteMigrations {
                 var tableName = "M_Yardsticks"; //テーブル名
 
                 // PriceRoundFormulaカラムが存在したら実行
-                if (HasInterruption("Upgrade36") || ExistColumn(databaseName, tableName, "PriceRoundFormula") == ExistStatus.Exist) {
+                if ((HasInterruption("Upgrade36") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence == 3)) || ExistColumn(databaseName, tableName, "PriceRoundFormula") == ExistStatus.Exist) {
                     // The new table keeps StatementYearMonth from Upgrade22 and declares Unit,
                     // which Upgrade38 later renames.
                     var createSql = @"
@@ -1972,7 +1975,7 @@ namespace Privizo.SQLiteMigrations {
                 var tableName = "M_MachineOperations"; //テーブル名
 
                 // PriceRoundFormulaカラムが存在したら実行
-                if (HasInterruption("Upgrade36") || ExistColumn(databaseName, tableName, "PriceRoundFormula") == ExistStatus.Exist) {
+                if ((HasInterruption("Upgrade36") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence == 4)) || ExistColumn(databaseName, tableName, "PriceRoundFormula") == ExistStatus.Exist) {
                     // The column list and the SELECT list must stay in the same order, since the
                     // copy pairs them by position.
                     var createSql = @"
@@ -2043,7 +2046,7 @@ namespace Privizo.SQLiteMigrations {
                 var tableName = "M_ConstructionPackages"; //テーブル名
 
                 // PriceRoundFormulaカラムが存在したら実行
-                if (HasInterruption("Upgrade36") || ExistColumn(databaseName, tableName, "PriceRoundFormula") == ExistStatus.Exist) {
+                if ((HasInterruption("Upgrade36") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence == 5)) || ExistColumn(databaseName, tableName, "PriceRoundFormula") == ExistStatus.Exist) {
                     var createSql = @"
                         ALTER TABLE M_ConstructionPackages RENAME TO M_ConstructionPackages_temp;
                         CREATE TABLE M_ConstructionPackages
@@ -2112,7 +2115,7 @@ namespace Privizo.SQLiteMigrations {
                 var tableName = "M_BasicUnitPriceRoundSettings"; //テーブル名
 
                 //テーブルが無かったらテーブルを作成
-                if (HasInterruption("Upgrade37") || ExistTable(databaseName, tableName) == ExistStatus.NotExist) {
+                if ((HasInterruption("Upgrade37") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence == 1)) || ExistTable(databaseName, tableName) == ExistStatus.NotExist) {
                     var createSql = @"create table M_BasicUnitPriceRoundSettings (
                     BasicUnitPriceCode TEXT not null
                     , IsYenStop INTEGER not null
@@ -2138,7 +2141,7 @@ namespace Privizo.SQLiteMigrations {
                 var columnName = "PriorityOrder"; //列名
 
                 //列が存在しなかったらカラムを追加
-                if (HasInterruption("Upgrade37") || ExistColumn(databaseName, tableName, columnName) == ExistStatus.NotExist) {
+                if ((HasInterruption("Upgrade37") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence == 2)) || ExistColumn(databaseName, tableName, columnName) == ExistStatus.NotExist) {
                     // The non-null default gives every existing correction code PriorityOrder 0.
                     var alterSql = @"ALTER TABLE M_CorrectionCodes ADD COLUMN PriorityOrder INTEGER NOT NULL DEFAULT 0;";
 
@@ -2151,7 +2154,7 @@ namespace Privizo.SQLiteMigrations {
                 var tableName = "M_CorrectionRoundSettings"; //テーブル名
 
                 //テーブルが無かったらテーブルを作成
-                if (HasInterruption("Upgrade37") || ExistTable(databaseName, tableName) == ExistStatus.NotExist) {
+                if ((HasInterruption("Upgrade37") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence == 3)) || ExistTable(databaseName, tableName) == ExistStatus.NotExist) {
                     var createSql = @"create table M_CorrectionRoundSettings (
                     CorrectionCode TEXT not null
                     , IsYenStop INTEGER not null
@@ -2180,7 +2183,7 @@ namespace Privizo.SQLiteMigrations {
             {
                 var databaseName = "Yardstick.sqlite3"; //データベースファイル
                 //UnitFormula列が存在しなかったらUnit列をリネームする
-                if (HasInterruption("Upgrade38") || ExistColumn(databaseName, "M_Yardsticks", "UnitFormula") == ExistStatus.NotExist) {
+                if ((HasInterruption("Upgrade38") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence == 1)) || ExistColumn(databaseName, "M_Yardsticks", "UnitFormula") == ExistStatus.NotExist) {
                     // RENAME COLUMN keeps the column's data and declared type in place, so no copy
                     // through a temporary table is needed.
                     var createSql = $"ALTER TABLE M_Yardsticks RENAME COLUMN Unit TO UnitFormula;";
@@ -2190,7 +2193,7 @@ namespace Privizo.SQLiteMigrations {
             {
                 var databaseName = "MachineOperation.sqlite3"; //データベースファイル
                 //UnitFormula列が存在しなかったらUnit列をリネームする
-                if (HasInterruption("Upgrade38") || ExistColumn(databaseName, "M_MachineOperations", "UnitFormula") == ExistStatus.NotExist) {
+                if ((HasInterruption("Upgrade38") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence == 2)) || ExistColumn(databaseName, "M_MachineOperations", "UnitFormula") == ExistStatus.NotExist) {
                     var createSql = $"ALTER TABLE M_MachineOperations RENAME COLUMN Unit TO UnitFormula;";
                     // Step 2 for MachineOperation.sqlite3, guarded independently of the Yardstick
                     // block.
