@@ -135,7 +135,7 @@ namespace Privizo.Updater
                         using (var library = new UnitPriceYearsDBLibrary())
                         {
                             // ローカル更新情報が存在しない場合は行わない
-                            var tLocalMaxRev = library.Select(unitPriceDistrict.UnitPriceDistrictCode).GroupBy(x => new { x.UnitPriceDistrictCode, x.UnitPriceMonth }).Select(y => y.OrderByDescending(z => z.UnitPriceRevision).First());
+                            var tLocalMaxRev = library.Select(unitPriceDistrict.UnitPriceDistrictCode).GroupBy(x => new { x.UnitPriceDistrictCode, x.UnitPriceYear, x.UnitPriceMonth }).Select(y => y.OrderByDescending(z => z.UnitPriceRevision).First());
                             foreach (UnitPriceYearsDBEntity wLocalMaxRev in tLocalMaxRev)
                             {
 
