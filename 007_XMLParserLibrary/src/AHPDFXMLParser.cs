@@ -94,9 +94,9 @@ namespace XMLParserLibrary {
             this.OriginalPath = originalPath;
 
             // The style file sits beside the main file, for example "C:\work\a.xml" gives
-            // "C:\work\a_style.xml". If either file is missing or unreadable, GetXElement passes
-            // null on to the readers.
-            var xmlStylePath = xmlPath.Replace(".xml", "_style.xml");
+            // "C:\work\a_style.xml"; a path without that extension has no style file. If either file
+            // is missing or unreadable, GetXElement passes null on to the readers.
+            var xmlStylePath = xmlPath.EndsWith(".xml", StringComparison.OrdinalIgnoreCase) ? xmlPath.Substring(0, xmlPath.Length - 4) + "_style.xml" : null;
 
             //関数を呼び出して、条件に合致するようにアダプテーションした際のリーダーを持ってくる
             var result = this.AdaptedReader(GetXElement(xmlPath), GetXElement(xmlStylePath), formatKinds);
