@@ -359,13 +359,17 @@ namespace XMLParserLibrary.Core
 
             double currentXElement_r = double.Parse(xElement.Attribute(AHPDFXMLNamespace("r")).Value);
 
-            double currentXElemen_b = double.Parse(xElement.Attribute(AHPDFXMLNamespace("t")).Value);
+            double currentXElemen_b = double.Parse(xElement.Attribute(AHPDFXMLNamespace("b")).Value);
 
-            // Among runs starting at or right of this element's r edge, the one with the smallest
-            // t is chosen, so it can sit on a different row from the element.
+            double currentXElement_t = double.Parse(xElement.Attribute(AHPDFXMLNamespace("t")).Value);
+
+            // Among runs starting at or right of this element's r edge and overlapping it
+            // vertically, the one with the smallest l is chosen, so it sits on the same row.
             xElementResult = parentXElement.Descendants(AHPDFXMLNamespace("run"))
-                .Where(x => double.Parse(x.Attribute(AHPDFXMLNamespace("l")).Value) >= currentXElement_r)
-                .OrderBy(x => double.Parse(x.Attribute(AHPDFXMLNamespace("t")).Value)).FirstOrDefault();
+                .Where(x => double.Parse(x.Attribute(AHPDFXMLNamespace("l")).Value) >= currentXElement_r
+                    && double.Parse(x.Attribute(AHPDFXMLNamespace("t")).Value) < currentXElemen_b
+                    && double.Parse(x.Attribute(AHPDFXMLNamespace("b")).Value) > currentXElement_t)
+                .OrderBy(x => double.Parse(x.Attribute(AHPDFXMLNamespace("l")).Value)).FirstOrDefault();
 
             return xElementResult;
         }
