@@ -450,12 +450,13 @@ namespace XMLParserLibrary.Core
                 return false;
             }
 
-            // founds starts true and is only ever set to false. Every table must contain every
-            // search string, and an empty confRuns array gives true.
-            bool founds = true;
+            // founds starts false and is set to true when any one table contains every search
+            // string. An empty confRuns array gives true.
+            bool founds = false;
 
             foreach (var tableElement in pageXElement.Descendants(AHPDFXMLReaderCore.AHPDFXMLNamespace("table")))
             {
+                bool tableFound = true;
                 // The first-column texts are cleaned with ReplacePrivizoFormatStringEx. The Select
                 // is lazy, so it is re-run for every search string.
                 var yAArea = AHPDFXMLReaderGridUtility.GetColumnToBottomCells(GetTableLeftTopCell(tableElement), tableElement).Select(n => PrivizoFormating.ReplacePrivizoFormatStringEx(n));
@@ -466,13 +467,12 @@ namespace XMLParserLibrary.Core
                     // checks.
                     if (!yAArea.Any(x => x.Equals(confRun)))
                     {
-                        founds = false;
-                        // The break only leaves the inner loop. Later tables are still scanned,
-                        // but founds cannot become true again.
+                        tableFound = false;
+                        // The break only leaves the inner loop, so later tables are still scanned.
                         break;
                     }
                 }
-
+                if (tableFound) founds = true;
             }
 
             return founds;
