@@ -34,13 +34,13 @@ namespace XMLParserLibrary.Parsers.Common
 
             // Both marks must be present; otherwise the name comes back unchanged with a null
             // index.
-            if (syozappiGyouKakuteiMarkSelectedIndex >= 0 && syozappiRituMarkSelectedIndex >= 0)
+            if (syozappiGyouKakuteiMarkSelectedIndex >= 0 && syozappiRituMarkSelectedIndex > syozappiGyouKakuteiMarkSelectedIndex)
             {
                 var indexNameString = originalNameString.Substring(syozappiGyouKakuteiMarkSelectedIndex + 1, syozappiRituMarkSelectedIndex - syozappiGyouKakuteiMarkSelectedIndex - 1);
 
                 // Replace strips every occurrence of the mark and of the index text anywhere in
                 // the name, not only the pair read above.
-                var syozappiRituNameString = originalNameString.Replace(syozappiGyouKakuteiMark, string.Empty).Replace(indexNameString, string.Empty);
+                var syozappiRituNameString = indexNameString.Length > 0 ? originalNameString.Replace(syozappiGyouKakuteiMark, string.Empty).Replace(indexNameString, string.Empty) : originalNameString.Replace(syozappiGyouKakuteiMark, string.Empty);
 
                 return (Core.Utility.TakeOutInt(indexNameString), syozappiRituNameString);
             }
@@ -80,7 +80,7 @@ namespace XMLParserLibrary.Parsers.Common
                     return (syozappiRitu / 100, originalName.Replace(syozappiRituMark, string.Empty).Replace(syozappiRituUnitMark, string.Empty).Replace(numberOnlyStringBuilder.ToString(), string.Empty));
                 }
 
-                return (syozappiRitu, originalName.Replace(syozappiRituMark, string.Empty).Replace(numberOnlyStringBuilder.ToString(), string.Empty));
+                return (syozappiRitu, numberOnlyStringBuilder.Length > 0 ? originalName.Replace(syozappiRituMark, string.Empty).Replace(numberOnlyStringBuilder.ToString(), string.Empty) : originalName.Replace(syozappiRituMark, string.Empty));
             }
 
             return (null, originalName);
@@ -182,10 +182,10 @@ namespace XMLParserLibrary.Parsers.Common
                 var syozappiGyouKakuteiMarkSelectedIndex = summaryOfPrivizo.LastIndexOf(syozappiGyouKakuteiMark);
                 var syozappiRituMarkSelectedIndex = summaryOfPrivizo.LastIndexOf(syozappiRituMark);
 
-                if (syozappiGyouKakuteiMarkSelectedIndex >= 0 && syozappiRituMarkSelectedIndex >= 0)
+                if (syozappiGyouKakuteiMarkSelectedIndex >= 0 && syozappiRituMarkSelectedIndex > syozappiGyouKakuteiMarkSelectedIndex)
                 {
                     var indexNameString = summaryOfPrivizo.Substring(syozappiGyouKakuteiMarkSelectedIndex + 1, syozappiRituMarkSelectedIndex - syozappiGyouKakuteiMarkSelectedIndex - 1);
-                    var summaryOfPrivizoRemoveIndexAndMark = summary.Replace(syozappiGyouKakuteiMark, string.Empty).Replace(indexNameString, string.Empty);
+                    var summaryOfPrivizoRemoveIndexAndMark = indexNameString.Length > 0 ? summary.Replace(syozappiGyouKakuteiMark, string.Empty).Replace(indexNameString, string.Empty) : summary.Replace(syozappiGyouKakuteiMark, string.Empty);
 
                     keisanyoSyozappiSyuukeiMark = Core.Utility.TakeOutInt(indexNameString);
 
@@ -255,7 +255,7 @@ namespace XMLParserLibrary.Parsers.Common
                     {
                         syozappiRitu = syozappiRituTmp;
 
-                        var summaryOfPrivizoRemoveSyozappiRituAndMark = summary.Replace(syozappiRituMark, string.Empty).Replace(numberOnlyStringBuilder.ToString(), string.Empty);
+                        var summaryOfPrivizoRemoveSyozappiRituAndMark = numberOnlyStringBuilder.Length > 0 ? summary.Replace(syozappiRituMark, string.Empty).Replace(numberOnlyStringBuilder.ToString(), string.Empty) : summary.Replace(syozappiRituMark, string.Empty);
 
                         if (!string.IsNullOrEmpty(summaryOfPrivizoRemoveSyozappiRituAndMark))
                         {
