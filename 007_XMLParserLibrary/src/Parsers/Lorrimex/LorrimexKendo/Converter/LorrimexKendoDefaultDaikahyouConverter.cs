@@ -732,8 +732,8 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendo.Converter
         {
             // Candidates are the other tables with the same title number code, name and code,
             // ordered by page. tempcountpage starts at this table's page and goes up by one after
-            // each candidate that is not skipped. A candidate on page tempcountpage + 1 has its
-            // rows and conditions appended to this table.
+            // each merge. A candidate on page tempcountpage + 1 has its rows and conditions
+            // appended to this table; a candidate on the page before this table ends the walk.
             var targets = beforeData.Where(x => x != priceTableDocumentElement && x.TitleContentsElement != null &&
             x.TitleContentsElement.TitleNumberCode == priceTableDocumentElement.TitleContentsElement.TitleNumberCode &&
             x.TitleContentsElement.TitleName == priceTableDocumentElement.TitleContentsElement.TitleName &&
@@ -750,9 +750,8 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendo.Converter
                 {
                     // Example: same-titled tables on pages 3, 4 and 5. For page 3, candidates 4
                     // and 5 each match the next page and are merged, so the method returns true.
-                    // For page 4, candidate 3 fails first and sets flagb, tempcountpage becomes 5,
-                    // and candidate 5 is then compared with 6, so the method returns false and
-                    // page 4 is skipped as a continuation.
+                    // For page 4, candidate 3 is on the previous page and sets flagb, so the
+                    // method returns false and page 4 is skipped as a continuation.
                     if (tempcountpage + 1 == target.TitleContentsElement.Page)
                     {
                         priceTableDocumentElement.GridContentsElements.AddRange(target.GridContentsElements);
@@ -761,16 +760,22 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendo.Converter
                     }
                     else
                     {
-                        // Once a merge has happened, a non-adjacent candidate is passed over
-                        // without advancing the page counter.
+                        // A non-adjacent candidate is passed over without advancing the page
+                        // counter.
                         if (flage)
                         {
                             // タイトルにページを飛ばしたものは除外
                             continue;
                         }
 
+                        if (target.TitleContentsElement.Page != priceTableDocumentElement.TitleContentsElement.Page - 1)
+                        {
+                            continue;
+                        }
+
                         // 最初の見つかったタイトルまでページが離れてなければ削除
                         flagb = true;
+                        break;
                     }
 
                     tempcountpage++;
@@ -778,7 +783,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendo.Converter
             }
 
             // Returns true when there were no candidates or at least one merge happened. It
-            // returns false only when candidates existed and none was merged.
+            // returns false only when a candidate on the previous page existed and none was merged.
             if (!flage && !flagb)
             {
                 return true;
@@ -830,8 +835,14 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendo.Converter
                             continue;
                         }
 
+                        if (target.TitleContentsElement.Page != constructionPackageDocumentElement.TitleContentsElement.Page - 1)
+                        {
+                            continue;
+                        }
+
                         // 最初の見つかったタイトルまでページが離れてなければ削除
                         flagb = true;
+                        break;
                     }
 
                     tempcountpage++;
