@@ -31,7 +31,17 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendo.Converter
         /// <summary>
         /// カルチャー
         /// </summary>
-        private static readonly CultureInfo DefaultCulture = new CultureInfo("ja-JP", true);
+        private static readonly CultureInfo DefaultCulture = CreateDefaultCulture();
+
+        /// <summary>
+        /// 和暦カレンダーを使うカルチャーを作成
+        /// </summary>
+        private static CultureInfo CreateDefaultCulture()
+        {
+            var culture = new CultureInfo("ja-JP", true);
+            culture.DateTimeFormat.Calendar = new JapaneseCalendar();
+            return culture;
+        }
         #endregion
 
         #region property
