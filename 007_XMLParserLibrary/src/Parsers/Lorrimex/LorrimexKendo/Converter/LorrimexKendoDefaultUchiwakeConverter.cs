@@ -218,11 +218,14 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendo.Converter
                    readTreeDocumentElements.Where(x => x.Level == 0 && x.TotalLineNumber < treeDocument.TotalLineNumber);
 
                 LorrimexKendoTreeDocumentEntity parent =
-                    candidates.First(x =>
+                    candidates.FirstOrDefault(x =>
                         x.TotalLineNumber == candidates.Max(g => g.TotalLineNumber));
 
-                summary_list.Add(PrivizoFormating.ReplacePrivizoFormatStringEx(parent.Name));
-                if (!string.IsNullOrEmpty(treeDocument.Summary))
+                if (parent != null)
+                {
+                    summary_list.Add(PrivizoFormating.ReplacePrivizoFormatStringEx(parent.Name));
+                }
+                if (parent != null && !string.IsNullOrEmpty(parent.Summary))
                 {
                     summary_list.Add(PrivizoFormating.ReplacePrivizoFormatStringEx(parent.Summary));
                 }
@@ -356,11 +359,14 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendo.Converter
                 // The parent is again the nearest preceding level-0 row. Because the search runs
                 // over the full row array, that parent may lie outside the expense range.
                 LorrimexKendoTreeDocumentEntity parent =
-                    candidates.First(x =>
+                    candidates.FirstOrDefault(x =>
                         x.TotalLineNumber == candidates.Max(g => g.TotalLineNumber));
 
-                summary_list.Add(PrivizoFormating.ReplacePrivizoFormatStringEx(parent.Name));
-                if (!string.IsNullOrEmpty(treeDocument.Summary))
+                if (parent != null)
+                {
+                    summary_list.Add(PrivizoFormating.ReplacePrivizoFormatStringEx(parent.Name));
+                }
+                if (parent != null && !string.IsNullOrEmpty(parent.Summary))
                 {
                     summary_list.Add(PrivizoFormating.ReplacePrivizoFormatStringEx(parent.Summary));
                 }
