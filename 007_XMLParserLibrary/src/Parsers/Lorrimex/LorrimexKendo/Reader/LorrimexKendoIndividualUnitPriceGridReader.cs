@@ -38,16 +38,14 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendo.Reader
           // never raises indexCell.
           if (isFirst) { isFirst = false; continue; } // 先頭は読み捨て
 
-          // Rows whose first cell reads empty are skipped, yet they still count in cells.Count(),
-          // which is used below.
+          // Rows whose first cell reads empty are skipped and take no index.
           if (string.IsNullOrEmpty(AHPDFXMLReaderGridCore.GetRowOrCellRun(cell))) { continue; } // string.Empty なら読み捨て
 
           indexCell += 1;
           int gridPage = AHPDFXMLReaderCore.GetXElementPage(gridXElement);
-          // Example with tables starting on page 10 and eight matching cells per table: the third
-          // kept row of a page-11 table gets (11 - 10) * 8 + 3 = 11. indexCell restarts at 0 for
-          // each table.
-          int index = ((gridPage - AHPDFXMLReaderCore.IEnumerableXElementPages(gridXElements).Min()) * cells.Count()) + indexCell;
+          // The running index counts kept rows across all tables in order, starting at 1.
+          // indexCell restarts at 0 for each table.
+          int index = documents.Count + 1;
           int indexXPath = indexCell;
 
           string gridNumber = AHPDFXMLReaderGridCore.GetRowOrCellRun(cell).ReplacePrivizoFormatStringEx();

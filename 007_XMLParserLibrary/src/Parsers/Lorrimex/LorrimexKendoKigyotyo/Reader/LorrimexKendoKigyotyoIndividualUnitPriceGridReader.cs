@@ -4,8 +4,8 @@
  * cells sharing the table's t attribute serve as headers, and the left-edge cells below them start
  * the rows. Each row is walked rightward one cell per header, and the header text, matched against
  * conf titles, decides which field the reached cell fills. Some columns are split into groups and
- * spread over two or three fields. Each row gets a per-table index and a page-offset running
- * number.
+ * spread over two or three fields. Each row gets a per-table index and a running number across
+ * all tables.
  */
 using System.Collections.Generic;
 using System.Linq;
@@ -77,10 +77,8 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendoKigyotyo.Reader
                     // count restarts for each table, so after this increment it is the 1-based row
                     // index within the current table; totalCellNumber keeps that value.
                     count++;
-                    // The row index is offset by whole pages: page minus the lowest page of all
-                    // tables, times this table's row count, plus count. With tables of 10 rows on
-                    // pages 3 and 4, row 2 on page 4 gives (4 - 3) * 10 + 2 = 12.
-                    int totalCount = (page - AHPDFXMLReaderCore.IEnumerableXElementPages(individualUnitPriceGridXElements).Min()) * leftOutsidXElements.Count() + count;
+                    // The running row index counts the rows of all tables in order, starting at 1.
+                    int totalCount = individualUnitPricesA.Count + 1;
 
                     int totalCellNumber = count;
 

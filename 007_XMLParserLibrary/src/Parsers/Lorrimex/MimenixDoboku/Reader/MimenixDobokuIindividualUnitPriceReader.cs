@@ -52,12 +52,10 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDoboku.Reader
                     var unitPrice = string.Empty;//単価
                     var remarks = Enumerable.Empty<string>();//備考
                     z++;
-                    // The id adds whole pages of rows, counted from the first page among all
-                    // tables. For example, with tables starting on page 5, the third row of a
-                    // 10-row table on page 6 gets (6 - 5) * 10 + 3 = 13.
-                    int id = (page - AHPDFXMLReaderCore.IEnumerableXElementPages(tables).Min()) * columnsCells.Count() + z;
+                    // The id counts the rows across all tables in order, starting at 1.
+                    int id = documents.Count + 1;
                     // i keeps the row number within its table and is passed along with the
-                    // page-based id.
+                    // running id.
                     int i = z;
                     foreach (var rowCell in rowCells)
                     {

@@ -73,7 +73,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Reader
                     var sRemarks = Enumerable.Empty<string>();
 
                     iLineNo += 1;
-                    int DocumentOrder = ((pageOrder - AHPDFXMLReaderCore.IEnumerableXElementPages(GridTablesXElements).Min()) * firstLineColumn.Count()) + iLineNo;
+                    int DocumentOrder = list.Count + 1;
                     // BaseOrder is the 1-based row position within this table alone.
                     int BaseOrder = iLineNo;
 
