@@ -172,9 +172,9 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendo.Reader
                     // 見出し直下の条件を、直前の単価表の条件として追加する
                     List<LorrimexKendoPriceTableConditionEntity> addPriceTableConditionEntites = GetConditionContentsEntity(priceTableTitleHeader_p, null, pageXElement, conf);
                     // The conditions under a grid-less heading are appended to the most recently
-                    // built document, so a document must already exist. No title entity is created
+                    // built document, when one exists. No title entity is created
                     // for this heading.
-                    returnDocumentEntitys.Last().ConditionContentsElements.AddRange(addPriceTableConditionEntites);
+                    returnDocumentEntitys.LastOrDefault()?.ConditionContentsElements.AddRange(addPriceTableConditionEntites);
                     continue;
                 }
 
