@@ -376,18 +376,18 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendo.Reader
                             // Each further hop uses the span of the cell it starts from, which
                             // gives the 2nd to 5th value cells of the row. The 2nd and 3rd cells
                             // are only stepped over and never stored.
-                            var rightCell2Offset = (rightCell.Attributes().FirstOrDefault(x => x.Name == AHPDFXMLReaderCore.AHPDFXMLNamespace("bound-horizontal-num")) != null) ?
+                            var rightCell2Offset = (rightCell?.Attributes().FirstOrDefault(x => x.Name == AHPDFXMLReaderCore.AHPDFXMLNamespace("bound-horizontal-num")) != null) ?
                                  int.Parse(rightCell.Attribute(AHPDFXMLReaderCore.AHPDFXMLNamespace("bound-horizontal-num")).Value) : 1;
                             var rightCell2 = AHPDFXMLReaderGridUtility.ManyTimesRightCellMove(rightCell, table, rightCell2Offset);
-                            var rightCell3Offset = (rightCell2.Attributes().FirstOrDefault(x => x.Name == AHPDFXMLReaderCore.AHPDFXMLNamespace("bound-horizontal-num")) != null) ?
+                            var rightCell3Offset = (rightCell2?.Attributes().FirstOrDefault(x => x.Name == AHPDFXMLReaderCore.AHPDFXMLNamespace("bound-horizontal-num")) != null) ?
                                  int.Parse(rightCell2.Attribute(AHPDFXMLReaderCore.AHPDFXMLNamespace("bound-horizontal-num")).Value) : 1;
-                            var rightCell3 = AHPDFXMLReaderGridUtility.ManyTimesRightCellMove(rightCell2, table, rightCell3Offset);
-                            var rightCell4Offset = (rightCell3.Attributes().FirstOrDefault(x => x.Name == AHPDFXMLReaderCore.AHPDFXMLNamespace("bound-horizontal-num")) != null) ?
+                            var rightCell3 = rightCell2 == null ? null : AHPDFXMLReaderGridUtility.ManyTimesRightCellMove(rightCell2, table, rightCell3Offset);
+                            var rightCell4Offset = (rightCell3?.Attributes().FirstOrDefault(x => x.Name == AHPDFXMLReaderCore.AHPDFXMLNamespace("bound-horizontal-num")) != null) ?
                                  int.Parse(rightCell3.Attribute(AHPDFXMLReaderCore.AHPDFXMLNamespace("bound-horizontal-num")).Value) : 1;
-                            var rightCell4 = AHPDFXMLReaderGridUtility.ManyTimesRightCellMove(rightCell3, table, rightCell4Offset);
-                            var rightCell5Offset = (rightCell4.Attributes().FirstOrDefault(x => x.Name == AHPDFXMLReaderCore.AHPDFXMLNamespace("bound-horizontal-num")) != null) ?
+                            var rightCell4 = rightCell3 == null ? null : AHPDFXMLReaderGridUtility.ManyTimesRightCellMove(rightCell3, table, rightCell4Offset);
+                            var rightCell5Offset = (rightCell4?.Attributes().FirstOrDefault(x => x.Name == AHPDFXMLReaderCore.AHPDFXMLNamespace("bound-horizontal-num")) != null) ?
                                  int.Parse(rightCell4.Attribute(AHPDFXMLReaderCore.AHPDFXMLNamespace("bound-horizontal-num")).Value) : 1;
-                            var rightCell5 = AHPDFXMLReaderGridUtility.ManyTimesRightCellMove(rightCell4, table, rightCell5Offset);
+                            var rightCell5 = rightCell4 == null ? null : AHPDFXMLReaderGridUtility.ManyTimesRightCellMove(rightCell4, table, rightCell5Offset);
                             // DirectConstractionCostVariationCoefficient and
                             // ApplicableTaxAmountSubtotal come from the 4th and 5th value cells.
                             // They are set only when this check passes and otherwise keep their
