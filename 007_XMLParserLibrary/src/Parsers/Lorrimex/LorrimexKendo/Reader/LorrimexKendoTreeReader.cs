@@ -43,6 +43,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendo.Reader
                 && n.Attribute(AHPDFXMLReaderCore.AHPDFXMLNamespace("bound-first"))?.Value == "true")),
                 0.50);
 
+            int totalLineNumberOffset = 0;
             foreach (XElement gridXElement in gridXElements)
             {
                 var headerCells = gridXElement
@@ -69,11 +70,11 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendo.Reader
                         continue;
                     }
 
-                    // Running number = (table page - lowest table page) * this table's
-                    // first-column cell count + position on the page. For example, lowest page 3,
-                    // a table on page 5, 20 cells and the 4th cell give (5-3)*20+4 = 44.
+                    // Running number = first-column cell count of all earlier tables + position
+                    // in this table. For example, earlier tables with 20 and 15 cells and the 4th
+                    // cell give 20+15+4 = 39.
                     var unprocessedTotalLineNumber =
-                    (gridXElementPage - AHPDFXMLReaderCore.IEnumerableXElementPages(gridXElements).Min()) * headerCells.Count() + pageLineNumberTemp;
+                    totalLineNumberOffset + pageLineNumberTemp;
                     var pageLineNumber = pageLineNumberTemp;
                     var level = levelInformation.GetLevel(headerCell);
 
@@ -103,6 +104,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendo.Reader
                         PrivizoFormating.ReplacePrivizoFormatString(headerString), frameNumber,
                         frameNumber2, frameNumber1, frameNumber3, frameNumber4));
                 }
+                totalLineNumberOffset += pageLineNumberTemp;
             }
 
             // Sorting by the running number puts rows from different tables and pages into
