@@ -242,8 +242,16 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendo.Reader
                 // The previous page is found among all pages by page number, and the top row of
                 // its last table is compared with this page's.
                 var preTableColumn = pages.First(x => x.GetXElementPage() == pageNumber - 1)
-                    .DescendantsAndSelf("table".AHPDFXMLNamespace()).Last();
+                    .DescendantsAndSelf("table".AHPDFXMLNamespace()).LastOrDefault();
+                if (preTableColumn == null)
+                {
+                    return false;
+                }
                 var gridPreColumns = preTableColumn.GetTableLeftTopCell().GetTableRowCells(preTableColumn).ToArray();
+                if (gridPreColumns.Length < gridColumns.Length)
+                {
+                    return false;
+                }
 
 
                 for (int i = 0; i < gridColumns.Count(); i++)
