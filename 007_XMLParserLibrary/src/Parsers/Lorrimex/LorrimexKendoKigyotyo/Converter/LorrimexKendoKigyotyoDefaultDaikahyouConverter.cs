@@ -78,6 +78,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendoKigyotyo.Converter
 					var gokei_kingaku = grandTotalPriceContent != null && (double.TryParse(grandTotalPriceContent.UnitPrice, out double temp) || !string.IsNullOrEmpty(grandTotalPriceContent.UnitPrice)) ? new ApproximateDoubleElemnt(temp, false, !string.IsNullOrEmpty(grandTotalPriceContent.UnitPrice)) : null;
 
 					var titleEntity = CreateTitleEntity(originalPath, totalLineNumber, pageLineCount, pageNumber, targetPriceTable.Title, gokei_kingaku, beforeData);
+					AdvanceCounters(ref totalLineNumber, ref pageLineCount, ref pageNumber, targetPriceTable.Title.Page);
 
 					// Conditions are taken only for Genba titles; Shochuko titles get an empty
 					// sequence, which then flows into the grid entity.
@@ -95,6 +96,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendoKigyotyo.Converter
 				{
 					// Package tables have no total row, so the title total is passed as null.
 					var titleEntity = CreateTitleEntity(originalPath, totalLineNumber, pageLineCount, pageNumber, targetPriceTable.Title, null, beforeData);
+					AdvanceCounters(ref totalLineNumber, ref pageLineCount, ref pageNumber, targetPriceTable.Title.Page);
 
 					// The same Genba-only rule for conditions applies to package titles.
 					IEnumerable<PDFConditionEntity> conditions = titleEntity.TitleStackKind == PDFTitleStackKind.Genba ? GetConditions(targetPriceTable.Title.TitleStandardNameOrConditions) : Enumerable.Empty<PDFConditionEntity>();
@@ -154,12 +156,12 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendoKigyotyo.Converter
 			{
 				// Takes the first title document on the nearest page before the current page
 				// number, which is the title page that governs this table.
-				var targetTitleDocument = beforeData.TitleDocuments.First(
-					x => x.Page == beforeData.TitleDocuments.Where(y => y.Page < pageNumber).Max(z => z.Page));
+				var targetTitleDocument = beforeData.TitleDocuments.FirstOrDefault(
+					x => x.Page == beforeData.TitleDocuments.Where(y => y.Page < pageNumber).Max(z => (int?)z.Page));
 
 				// Finds the first site item whose non-blank construction name appears inside that
 				// title page's construction name, with both sides normalized before comparing.
-				var setti = beforeData.ExpenseInformationByConstructionSites.ExpensesInformationByConstructionSiteItems.FirstOrDefault(x => !string.IsNullOrEmpty(x.ConstructionName) && !string.IsNullOrWhiteSpace(x.ConstructionName) && targetTitleDocument.TitlePageConstructionName.ReplacePrivizoFormatStringEx().Contains(x.ConstructionName.ReplacePrivizoFormatStringEx()));
+				var setti = beforeData.ExpenseInformationByConstructionSites.ExpensesInformationByConstructionSiteItems.FirstOrDefault(x => targetTitleDocument != null && !string.IsNullOrEmpty(x.ConstructionName) && !string.IsNullOrWhiteSpace(x.ConstructionName) && targetTitleDocument.TitlePageConstructionName.ReplacePrivizoFormatStringEx().Contains(x.ConstructionName.ReplacePrivizoFormatStringEx()));
 				if (setti != null)
 				{
 					// The design title's FromTheBeginningNumbers result becomes the number, or -1
@@ -172,8 +174,8 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendoKigyotyo.Converter
 				// This branch is reached only when the tree documents carry more than one distinct
 				// number; the number then comes from the tree document on the nearest earlier
 				// page.
-				keihitaisyoNumber = beforeData.TreeDocuments.First(
-					x => x.Page == beforeData.TreeDocuments.Where(y => y.Page < pageNumber).Max(z => z.Page)).KeihitaisyouryouikiNumber;
+				keihitaisyoNumber = beforeData.TreeDocuments.FirstOrDefault(
+					x => x.Page == beforeData.TreeDocuments.Where(y => y.Page < pageNumber).Max(z => (int?)z.Page))?.KeihitaisyouryouikiNumber ?? (-1);
 			}
 
 			// The quantity defaults to 1 for a blank survey quantity; text that fails to parse
@@ -241,6 +243,23 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendoKigyotyo.Converter
 				titleGoukeikingaku, tryTitleUnitDouble,
 				titleKind,
 				titleKindText.Contains(ConverterConf.TitleStackKindWord2), keihitaisyoNumber);
+		}
+
+		/// <summary>
+		/// Advances the caller's counters the same way CreateTitleEntity does for its title.
+		/// </summary>
+		private static void AdvanceCounters(ref int totalLineNumber, ref int pageLineCount, ref int pageNumber, int page)
+		{
+			totalLineNumber++;
+			if (page != pageNumber)
+			{
+				pageNumber = page;
+				pageLineCount = 1;
+			}
+			else
+			{
+				pageLineCount++;
+			}
 		}
 
 		/// <summary>
