@@ -341,7 +341,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendoKigyotyo.Converter
         // contains the site name or the alias. No match, or several matches, leaves both empty.
         if (beforeData.TitleDocuments.Any())
         {
-          var titleInformation = beforeData.TitleDocuments.Where((x) => x.TitlePageConstructionName.Contains(expenseAreaName) || x.TitlePageConstructionName.Contains(expenseAreaNameAlias));
+          var titleInformation = beforeData.TitleDocuments.Where((x) => x.TitlePageConstructionName.Contains(expenseAreaName) || (!string.IsNullOrEmpty(expenseAreaNameAlias) && x.TitlePageConstructionName.Contains(expenseAreaNameAlias)));
           if (titleInformation.Count() == 1)
           {
             if (!string.IsNullOrEmpty(titleInformation.First().Hatyumoto1))
