@@ -76,9 +76,8 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendoKigyotyo.Converter
                     // flag are worked out separately per area.
                     foreach (var segmentParent in candidateDirectSpecifiedCosSegment.GroupBy(x => x.KeihitaisyouryouikiNumber))
                     {
-                        // Smallest TotalLineNumber in this group that opens the expense area. A
-                        // group with no such element makes Min throw, so every group is expected
-                        // to contain one.
+                        // Smallest TotalLineNumber in this group that opens the expense area, or
+                        // int.MaxValue for a group with no such element.
                         var first = this.GetFirstExpenseAreaTotalLineNumber(segmentParent);
                         // Reset per group, so the KanzaihiWord entry can be attached once in each
                         // area.
@@ -96,8 +95,8 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendoKigyotyo.Converter
                             {
                                 //自分の一つ1つ前のレベル0のツリー文章要素を取得する。
                                 var candidates = candidateDirectSpecifiedCosSegment.Where(x => x.Level == 0 && x.TotalLineNumber < treeDocument.TotalLineNumber);
-                                var latestLevel0SegnmentParent = candidates.First(x => x.TotalLineNumber == candidates.Max(g => g.TotalLineNumber));
-                                parents.Add(PrivizoFormating.ReplacePrivizoFormatStringEx(latestLevel0SegnmentParent.Name));
+                                var latestLevel0SegnmentParent = candidates.FirstOrDefault(x => x.TotalLineNumber == candidates.Max(g => g.TotalLineNumber));
+                                if (latestLevel0SegnmentParent != null) { parents.Add(PrivizoFormating.ReplacePrivizoFormatStringEx(latestLevel0SegnmentParent.Name)); }
                             }
 
                             // Lines above the boundary are ordinary breakdown items; lines at or
@@ -273,10 +272,10 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendoKigyotyo.Converter
                         {
                             //自分の一つ1つ前のレベル0のツリー文章要素を取得する。
                             var candidates = candidateDirectSpecifiedCosSegment.Where(x => x.Level == 0 && x.TotalLineNumber < treeDocument.TotalLineNumber);
-                            // Same nearest-preceding level-0 lookup as in the grouped path, with
-                            // the same requirement that such an element exists.
-                            var latestLevel0SegnmentParent = candidates.First(x => x.TotalLineNumber == candidates.Max(g => g.TotalLineNumber));
-                            parents.Add(PrivizoFormating.ReplacePrivizoFormatStringEx(latestLevel0SegnmentParent.Name));
+                            // Same nearest-preceding level-0 lookup as in the grouped path; a row
+                            // without such an element gets no parent.
+                            var latestLevel0SegnmentParent = candidates.FirstOrDefault(x => x.TotalLineNumber == candidates.Max(g => g.TotalLineNumber));
+                            if (latestLevel0SegnmentParent != null) { parents.Add(PrivizoFormating.ReplacePrivizoFormatStringEx(latestLevel0SegnmentParent.Name)); }
                         }
                         var summaryText = PrivizoFormating.ReplacePrivizoFormatStringEx(string.Join(string.Empty,treeDocument.Summaries));
                         // Elements whose joined summary contains any ExpenseAreaSummariesWords
@@ -402,7 +401,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendoKigyotyo.Converter
                                                 treeDocumentNameExX = treeDocumentNameExX.Replace(removeConstructionName.DesignTitle, string.Empty);
                                             }
 
-                                            contain = PaseMatchString(treeDocumentNameExX, addCandidatePriceTable.Title.TitleName);
+                                            contain |= PaseMatchString(treeDocumentNameExX, addCandidatePriceTable.Title.TitleName);
                                         }
                                         // Excludes the table when any element other than this
                                         // heading has a formatted name that matches the table
@@ -541,8 +540,9 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendoKigyotyo.Converter
         private int GetFirstExpenseAreaTotalLineNumber(IEnumerable<LorrimexKendoKigyotyoTreeDocumentEntity> readTreeDocumentElements)
         {
             // && binds tighter than ||, so the test reads as (name present and matching) or
-            // (summaries present and matching). Min throws when nothing matches.
-            return readTreeDocumentElements.Where(x=>(!string.IsNullOrEmpty(x.Name) && ConverterConf.ExpenseAreaNameWords.Any(y=>x.Name.Contains(y)) || (!string.IsNullOrEmpty(string.Join(string.Empty, x.Summaries)) && ConverterConf.ExpenseAreaSummariesWords.Any(y => PrivizoFormating.ReplacePrivizoFormatStringEx(string.Join(string.Empty, x.Summaries)).Contains(y))))).Min(x => x.TotalLineNumber);
+            // (summaries present and matching). When nothing matches, int.MaxValue is returned, so
+            // every element lies before the boundary.
+            return readTreeDocumentElements.Where(x=>(!string.IsNullOrEmpty(x.Name) && ConverterConf.ExpenseAreaNameWords.Any(y=>x.Name.Contains(y)) || (!string.IsNullOrEmpty(string.Join(string.Empty, x.Summaries)) && ConverterConf.ExpenseAreaSummariesWords.Any(y => PrivizoFormating.ReplacePrivizoFormatStringEx(string.Join(string.Empty, x.Summaries)).Contains(y))))).Select(x => x.TotalLineNumber).DefaultIfEmpty(int.MaxValue).Min();
         }
         /// <summary>
         /// Decides whether the price table on the given page belongs to the area numbered
@@ -557,11 +557,11 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendoKigyotyo.Converter
                 {
                     // Uses the title document on the latest page before the table's page. Example:
                     // titles on pages 3, 8 and 15 with a table on page 12 select page 8. When no
-                    // title precedes the page, Max over an empty set throws.
-                    var targetTitleDocument = beforeData.TitleDocuments.First(x => x.Page == beforeData.TitleDocuments.Where(y => y.Page < page).Max(z => z.Page));
+                    // title precedes the page, there is none and no expense item fits.
+                    var targetTitleDocument = beforeData.TitleDocuments.FirstOrDefault(x => x.Page == beforeData.TitleDocuments.Where(y => y.Page < page).Max(z => (int?)z.Page));
                     // Takes the first expense item whose formatted construction name appears in
                     // the formatted TitlePageConstructionName of that title document.
-                    var chosenExpenseTitle = beforeData.ExpenseInformationByConstructionSites.ExpensesInformationByConstructionSiteItems.FirstOrDefault(x => !string.IsNullOrEmpty(x.ConstructionName) && !string.IsNullOrWhiteSpace(x.ConstructionName) && PrivizoFormating.ReplacePrivizoFormatStringEx(targetTitleDocument.TitlePageConstructionName).Contains(PrivizoFormating.ReplacePrivizoFormatStringEx(x.ConstructionName)));
+                    var chosenExpenseTitle = beforeData.ExpenseInformationByConstructionSites.ExpensesInformationByConstructionSiteItems.FirstOrDefault(x => targetTitleDocument != null && !string.IsNullOrEmpty(x.ConstructionName) && !string.IsNullOrWhiteSpace(x.ConstructionName) && PrivizoFormating.ReplacePrivizoFormatStringEx(targetTitleDocument.TitlePageConstructionName).Contains(PrivizoFormating.ReplacePrivizoFormatStringEx(x.ConstructionName)));
                     if (chosenExpenseTitle != null)
                     {
                         // Compares the number from the item's design title, or -1 when there is
