@@ -69,7 +69,10 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendoKigyotyo.Reader
             // below removes the same cells, so both sets match.
             if (isTenzai)
             {
-                ignoreTreeWrodPageCellTitleXElements.RemoveAt(0);
+                if (ignoreTreeWrodPageCellTitleXElements.Count > 0)
+                {
+                    ignoreTreeWrodPageCellTitleXElements.RemoveAt(0);
+                }
                 var removeRows = ignoreTreeWrodPageCellTitleXElements
                     .Where(
                         x => !string.IsNullOrEmpty(x.Value) &&
@@ -135,7 +138,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendoKigyotyo.Reader
 
                 if (isTenzai)
                 {
-                    if (treeDocPageCount == 1)
+                    if (treeDocPageCount == 1 && rowCellXElements.Count > 0)
                     {
                         // Only the first kept page loses its first row, matching the RemoveAt(0)
                         // done on the whole-document list.
