@@ -103,7 +103,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDoboku.Converter
 
                     // Strips the matched bracket text so the rest of the line can be classified
                     // below; a line that held nothing else stops here.
-                    summaryLine = summaryLine.Replace( Regex.Match( summaryLine, syozappiSyuukeiMark ).Value, "" );
+                    summaryLine = Regex.Replace( summaryLine, syozappiSyuukeiMark, "" );
                     if ( string.IsNullOrEmpty(summaryLine) ) continue;
                 }
 
