@@ -163,10 +163,10 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDoboku.Converter
                             .Where(x => priceTableDocumentElement.GridContentsElement.GridContentsCoreElements.First().Page - x > 0).Max();
                         // The nearest title is the highest title page strictly below the page of
                         // the element's first grid row. This needs at least one grid row and a
-                        // title on an earlier page. When several titles share that page, First
-                        // picks the earliest: with titles A and B on page 3 and a continuation on
-                        // page 4, the rows go to A.
-                        var targetDaikahyouData = daikahyouDatas.First(x => x.PriceTableTitleEntity.Page == mostRecentExistTitleDocumentPage);
+                        // title on an earlier page. When several titles share that page, Last
+                        // picks the latest: with titles A and B on page 3 and a continuation on
+                        // page 4, the rows go to B.
+                        var targetDaikahyouData = daikahyouDatas.Last(x => x.PriceTableTitleEntity.Page == mostRecentExistTitleDocumentPage);
 
                         //表題配下の情報を格納
                         ApproximateDoubleElemnt titleGoukeikingaku = new ApproximateDoubleElemnt();
@@ -621,7 +621,9 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDoboku.Converter
                             attachConfirmHosei.HoseiInformations.Add(new HoseiInformation(tmpHoseiOnly));
                         }
                         // ------------ここまで補正情報分解が行われる箇所
-                        attachConfirmHosei.HoseiInformations.Distinct();
+                        var distinctHoseiInformations = attachConfirmHosei.HoseiInformations.Distinct().ToList();
+                        attachConfirmHosei.HoseiInformations.Clear();
+                        attachConfirmHosei.HoseiInformations.AddRange(distinctHoseiInformations);
                     }
                     else
                     {
@@ -664,12 +666,14 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDoboku.Converter
                     if (summaryKanrikuInformation.Any())
                     {
                         attachKanrikuInformations.AddRange(summaryKanrikuInformation);
-                        attachKanrikuInformations.Distinct();
+                        attachKanrikuInformations = attachKanrikuInformations.Distinct().ToList();
                     }
                     if (hoseis.Any())
                     {
                         attachConfirmHosei.HoseiInformations.AddRange(hoseis);
-                        attachConfirmHosei.HoseiInformations.Distinct();
+                        var distinctHoseiInformations = attachConfirmHosei.HoseiInformations.Distinct().ToList();
+                        attachConfirmHosei.HoseiInformations.Clear();
+                        attachConfirmHosei.HoseiInformations.AddRange(distinctHoseiInformations);
                     }
                     if (string.IsNullOrEmpty(naibuKoteiNo) && !string.IsNullOrEmpty(fImportPriceOrgRule))
                     {

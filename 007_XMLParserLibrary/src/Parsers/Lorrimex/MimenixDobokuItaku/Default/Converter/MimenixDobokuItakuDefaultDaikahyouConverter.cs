@@ -839,7 +839,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Converter
                                 attachConfirmHoseiInformation.HoseiInformations.Add(new HoseiInformation(correctionText, false));
                             }
 
-                            attachConfirmHoseiInformation.HoseiInformations.Distinct();
+                            attachConfirmHoseiInformation.HoseiInformations = attachConfirmHoseiInformation.HoseiInformations.Distinct().ToList();
                         }
                         else
                         {
@@ -875,7 +875,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Converter
                             // correction info. Management entries are added to a list that starts
                             // empty for each regular row.
                             attachKanrikuInformationEntities.AddRange(summaryInformations.kanrikuInformations);
-                            attachKanrikuInformationEntities.Distinct();
+                            attachKanrikuInformationEntities = attachKanrikuInformationEntities.Distinct().ToList();
                         }
 
                         //補正
@@ -885,7 +885,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Converter
                             // serial number, so both sources end up in one HoseiInformations list,
                             // serial-number entries first.
                             attachConfirmHoseiInformation.HoseiInformations.AddRange(summaryInformations.confirmHoseiInformations);
-                            attachConfirmHoseiInformation.HoseiInformations.Distinct();
+                            attachConfirmHoseiInformation.HoseiInformations = attachConfirmHoseiInformation.HoseiInformations.Distinct().ToList();
                         }
 
                         //条件
