@@ -36,7 +36,14 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDoboku.Converter
         /// <summary>
         /// 標準カルチャー
         /// </summary>
-        static readonly CultureInfo DefaultCulture = new CultureInfo("ja-JP", true);
+        static readonly CultureInfo DefaultCulture = CreateDefaultCulture();
+
+        private static CultureInfo CreateDefaultCulture()
+        {
+            var culture = new CultureInfo("ja-JP", true);
+            culture.DateTimeFormat.Calendar = new JapaneseCalendar();
+            return culture;
+        }
 
         /// <summary>
         /// コンストラクタ
@@ -108,8 +115,8 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDoboku.Converter
             PDFStringElement summary = new PDFStringElement();
             PDFStringElement reason = new PDFStringElement();
             // These plain strings are reused by every expense route below. Each route overwrites
-            // expenseName before it builds an entry, while expenseNameAlias is written only on a
-            // regex match.
+            // expenseName before it builds an entry, while expenseNameAlias is written only by the
+            // site-detail route.
             string expenseName = string.Empty;
             string expenseNameAlias = string.Empty;
             // isTwoDaysAWeekCorrection and consumptionTaxRate are set together from one
@@ -427,8 +434,8 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDoboku.Converter
                             //expenseName
                             expenseName = expenseInformationByConstructionSiteDetail.ExpenseInformationName;
                             // The alias is the first match of ExpenseAreaNameAliasWord in the
-                            // name. Because expenseNameAlias lives outside the loop, a detail with
-                            // no match carries the alias of the last detail that had one.
+                            // name. A detail with no match gets an empty alias.
+                            expenseNameAlias = string.Empty;
                             if (Regex.IsMatch(expenseInformationByConstructionSiteDetail.ExpenseInformationName, converterConf.ExpenseAreaNameAliasWord))
                             {
                                 expenseNameAlias = Regex.Match(expenseInformationByConstructionSiteDetail.ExpenseInformationName, converterConf.ExpenseAreaNameAliasWord).Value;
@@ -467,7 +474,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDoboku.Converter
 
                                 var test = beforeData.TreeDocumentElements.Where(n =>
                                                                   (n.Level == 1 || n.Level == 2) && n.TotalLineNumber > targetTreeDocumentElements.First().TotalLineNumber
-                                                                  && n.TotalLineNumber < beforeData.TreeDocumentElements.Where(x => x.TotalLineNumber > targetTreeDocumentElements.First().TotalLineNumber).Min(y => y.TotalLineNumber));
+                                                                  && n.TotalLineNumber < beforeData.TreeDocumentElements.Where(x => x.Level == 0 && x.TotalLineNumber > targetTreeDocumentElements.First().TotalLineNumber).Select(y => y.TotalLineNumber).DefaultIfEmpty(int.MaxValue).Min());
                                 // Names of the selected level 1 or 2 rows follow the level-0 name
                                 // in the item list.
                                 keiyakuKeihiValuesNotWorksPaymentRatio.AddRange(test.Select(n => n.Name));
@@ -599,7 +606,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDoboku.Converter
                                     // level-1 rows.
                                     keiyakuKeihiValuesNotWorksPaymentRatio.Add(treeDocument.Name);
                                     var test = beforeData.TreeDocumentElements.Where(n => n.Level == 1 && n.TotalLineNumber > treeDocument.TotalLineNumber
-                                                                      && n.TotalLineNumber < readTreeDocumentElements.Where(x => x.TotalLineNumber > treeDocument.TotalLineNumber).Min(y => y.TotalLineNumber));
+                                                                      && n.TotalLineNumber < readTreeDocumentElements.Where(x => x.TotalLineNumber > treeDocument.TotalLineNumber).Select(y => y.TotalLineNumber).DefaultIfEmpty(int.MaxValue).Min());
                                     keiyakuKeihiValuesNotWorksPaymentRatio.AddRange(test.Select(n => n.Name));
 
                                     return keiyakuKeihiValuesNotWorksPaymentRatio;
