@@ -96,7 +96,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDoboku.Converter
                     if (hoseiInfo.Item2.Any())
                     {
                         kanrikus.AddRange(hoseiInfo.Item2);
-                        kanrikus.Distinct();
+                        kanrikus = kanrikus.Distinct().ToList();
                     }
 
                     // Item5 and Item6 of the tuple pass into the entity unchanged.

@@ -156,7 +156,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Converter
                     if (analyzeSummaryResult.kanrikuInformations.Any())
                     {
                         attachKanrikuInformationList.AddRange(analyzeSummaryResult.kanrikuInformations);
-                        attachKanrikuInformationList.Distinct();
+                        attachKanrikuInformationList = attachKanrikuInformationList.Distinct().ToList();
                     }
 
                     // 追加単価補正
