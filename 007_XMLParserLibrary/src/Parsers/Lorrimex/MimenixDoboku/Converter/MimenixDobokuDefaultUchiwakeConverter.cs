@@ -87,9 +87,12 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDoboku.Converter
           // expense-zone words, so an expense heading never becomes a parent.
           IEnumerable<MimenixDobokuTreeDocumentEntity> candidates = treeDocumentElements.Where(x => x.Level == 0 && x.TotalLineNumber < treeDocument.TotalLineNumber && !ConverterConf.KeihiZoneWords.Any(y => PrivizoFormating.ReplacePrivizoFormatStringEx(x.Name).Contains(y)));
 
-          MimenixDobokuTreeDocumentEntity parentTreeDocument = candidates.First(x => x.TotalLineNumber == candidates.Max(g => g.TotalLineNumber));
-          matchs.Add(PrivizoFormating.ReplacePrivizoFormatStringEx(parentTreeDocument.Name));
-          if (!string.IsNullOrEmpty(parentTreeDocument.Summary))
+          MimenixDobokuTreeDocumentEntity parentTreeDocument = candidates.FirstOrDefault(x => x.TotalLineNumber == candidates.Max(g => g.TotalLineNumber));
+          if (parentTreeDocument != null)
+          {
+            matchs.Add(PrivizoFormating.ReplacePrivizoFormatStringEx(parentTreeDocument.Name));
+          }
+          if (parentTreeDocument != null && !string.IsNullOrEmpty(parentTreeDocument.Summary))
           {
             matchs.Add(PrivizoFormating.ReplacePrivizoFormatStringEx(parentTreeDocument.Summary));
             if (Regex.IsMatch(PrivizoFormating.ReplacePrivizoFormatStringEx(parentTreeDocument.Summary), ConverterConf.NameOrSummaryExpenseAreaNameAliasWord))
