@@ -65,10 +65,13 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDoboku.Reader
                                 // A cell's text is read only under a non-empty heading, and null
                                 // text becomes an empty string. Headings are matched by Contains
                                 // in this order, so a heading that contains two configured words
-                                // takes the first match.
+                                // takes the first match, except that a heading containing the
+                                // construction-site or cost word is never read as location.
                                 var currentValue = r.GetRowOrCellRun().ReplacePrivizoFormatStringEx() ?? string.Empty;
                                 //工事場所
-                                if (replaceRun.Contains(conf.ExpenseInformation_Location.ReplacePrivizoFormatStringEx()))
+                                if (replaceRun.Contains(conf.ExpenseInformation_Location.ReplacePrivizoFormatStringEx())
+                                    && !replaceRun.Contains(conf.ExpenseInformation_ConstructionSite.ReplacePrivizoFormatStringEx())
+                                    && !replaceRun.Contains(conf.ExpenseInformation_OnSiteEnvironmentImprovementCosts.ReplacePrivizoFormatStringEx()))
                                 {
                                     location = currentValue;
                                 }
