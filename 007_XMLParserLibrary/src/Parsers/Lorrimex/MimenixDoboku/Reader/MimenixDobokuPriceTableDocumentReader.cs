@@ -572,8 +572,8 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDoboku.Reader
             // Non-blank runs grouped by style id. A single style skips band detection entirely.
             var styleList = combiningNameCellXElement.Descendants(AHPDFXMLReaderCore.AHPDFXMLNamespace("run")).Where(x => !String.IsNullOrEmpty(x.Value) && !String.IsNullOrWhiteSpace(x.Value)).GroupBy(x => x.Attribute(AHPDFXMLReaderCore.AHPDFXMLNamespace("s-id")).Value);
 
-            // With several styles, the styles whose first font size text equals the minimum of
-            // those size texts are treated as the code font.
+            // With several styles, the styles whose first font size equals the minimum of
+            // those sizes are treated as the code font.
             if (styleList.Count() > 1)
             {
                 //フォントサイズ判定のため
@@ -581,7 +581,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDoboku.Reader
                     .Where(x => styleList.Select(y => y.Key).ToList().Contains(x.Attribute(AHPDFXMLReaderCore.AHPDFXMLNamespace("name")).Value));
 
                 //最小のフォントサイズを取得
-                var minFontSizeStyle = xmlStyles.Where(x => x.Descendants(AHPDFXMLReaderCore.AHPDFXMLNamespace("font")).Attributes(AHPDFXMLReaderCore.AHPDFXMLNamespace("size")).First().Value == xmlStyles.Min(y => y.Descendants(AHPDFXMLReaderCore.AHPDFXMLNamespace("font")).Attributes(AHPDFXMLReaderCore.AHPDFXMLNamespace("size")).First().Value));
+                var minFontSizeStyle = xmlStyles.Where(x => Double.Parse(x.Descendants(AHPDFXMLReaderCore.AHPDFXMLNamespace("font")).Attributes(AHPDFXMLReaderCore.AHPDFXMLNamespace("size")).First().Value) == xmlStyles.Min(y => Double.Parse(y.Descendants(AHPDFXMLReaderCore.AHPDFXMLNamespace("font")).Attributes(AHPDFXMLReaderCore.AHPDFXMLNamespace("size")).First().Value)));
 
                 //フォントサイズが最小になっているStyleのRunが連続している最小のflatten_cell_idGroup（コードセル）判定
                 var minFontSizeStyleIsContinue = styleList.Where(x => minFontSizeStyle.Attributes(AHPDFXMLReaderCore.AHPDFXMLNamespace("name")).Select(y => y.Value).Contains(x.Key));
