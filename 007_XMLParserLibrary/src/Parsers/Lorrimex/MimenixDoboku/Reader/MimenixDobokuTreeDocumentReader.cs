@@ -3,7 +3,7 @@
  * pages carry the site-grouping or merger-grouping phrase in their header band. It then derives
  * row levels from the leading cells of every table together. For each table it walks the leading
  * cells top to bottom, stepping right, and once down, across neighbouring cells to collect price
- * code, internal code, name, unit and quantity. Each row is tagged with its page, a page-based row
+ * code, internal code, name, unit and quantity. Each row is tagged with its page, a running row
  * number and the two grouping flags.
  */
 using System;
@@ -65,6 +65,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDoboku.Reader
             // The level cells of all tables feed one LevelInformation, so levels are derived
             // across every page together rather than per table.
             LevelInformation levelInformation = new LevelInformation(levelCells, 0.5);
+            int rowNumberBase = 0;
 
             foreach (var gridXElement in gridXElements)
             {
@@ -82,12 +83,9 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDoboku.Reader
                     // グリッドのサーチ実装-------------
                     var searchCellXElement = gridCellXElement.VerticalCombiningCell(gridXElement);
                     rowCount++;
-                    // The row number is the page offset times this table's leading-cell count,
-                    // plus the row position. For example, with the first page 3, this page 5, 20
-                    // cells and the fourth row: (5-3)*20+4 = 44. gridXElements and
-                    // gridCellXElements are lazy, so the Min and Count are re-evaluated on every
-                    // row.
-                    var rowNumber = (xelementPage - AHPDFXMLReaderCore.IEnumerableXElementPages(gridXElements).Min()) * gridCellXElements.Count() + rowCount;
+                    // The row number is the count of rows in all earlier tables plus the row
+                    // position, so it runs on across tables and pages without repeats.
+                    var rowNumber = rowNumberBase + rowCount;
                     // depth is the 1-based position within this table and restarts at 1 for each
                     // table.
                     var depth = rowCount;
@@ -122,6 +120,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDoboku.Reader
                         unit,
                         quantity));
                 }
+                rowNumberBase += rowCount;
             }
             // Rows come out in table order, then row order. Pages with no tables give an empty
             // array rather than null.

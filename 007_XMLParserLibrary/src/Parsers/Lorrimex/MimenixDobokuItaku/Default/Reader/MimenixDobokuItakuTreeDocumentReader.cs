@@ -52,6 +52,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Reader
             // Built once from the cells of all tables, so one level scale holds across every page
             // rather than being worked out per table.
             var levelInformation = new LevelInformation(allColumn, 0.5);
+            var serialNumberBase = 0;
 
             foreach (var gridXElement in gridXElements)
             {
@@ -67,8 +68,8 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Reader
                 var treePage = AHPDFXMLReaderCore.GetXElementPage(gridXElement);
 
                 // Restarts at 0 for each table, so serialNumberGrid counts rows from 1 within the
-                // table. serialNumberAll adds a page offset: with tables on pages 3 and 4, the
-                // third row of a 10-row table on page 4 gets (4 - 3) * 10 + 3 = 13.
+                // table. serialNumberAll adds the rows of all earlier tables, so it runs on across
+                // tables and pages without repeats.
                 var serialNumber = 0;
                 foreach (var targetCell in targetColumn)
                 {
@@ -77,9 +78,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Reader
 
                     //項番　リーディング空白なしcell最大値
                     serialNumber = serialNumber + 1;
-                    //ページ* グリッド数 + グリッド毎の項番 - (1:管理のしやすさ)
-                    //ページはベイスを１に持っていかないといけない
-                    var serialNumberAll = (treePage - AHPDFXMLReaderCore.IEnumerableXElementPages(gridXElements).Min()) * targetColumn.Count() + serialNumber;
+                    var serialNumberAll = serialNumberBase + serialNumber;
                     var serialNumberGrid = serialNumber;
 
 
@@ -138,6 +137,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Reader
                         serialNumberGrid, treeeDocumentLevel, expenseKindName, innerName, quantity, unit, unitPrice,
                         price));
                 }
+                serialNumberBase += serialNumber;
             }
 
             // Pages whose tables have no matching first-column cells give an empty array, unlike
