@@ -143,6 +143,10 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDoboku.Reader
                     .DescendantsAndSelf(AHPDFXMLReaderCore.AHPDFXMLNamespace("table"))
                     .Last();
                 XElement[] previousRowCells = AHPDFXMLReaderGridCore.GetTableRowCells(AHPDFXMLReaderGridCore.GetTableLeftTopCell(previousTable), previousTable, null).ToArray();
+                if (previousRowCells.Length < rowCells.Length)
+                {
+                    return false;
+                }
 
                 for (int i = 0; i < rowCells.Count(); i++)
                 {
