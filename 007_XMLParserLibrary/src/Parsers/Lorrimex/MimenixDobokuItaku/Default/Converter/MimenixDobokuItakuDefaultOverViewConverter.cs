@@ -611,6 +611,17 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Converter
         /// a static readonly field it is initialised before any instance is constructed, so the
         /// constructor can use it even though it is declared below.
         /// </summary>
-        private static readonly CultureInfo DefaultCulture = new ("ja-JP", true);
+        private static readonly CultureInfo DefaultCulture = CreateDefaultCulture();
+
+        /// <summary>
+        /// Creates the Japanese culture with the Japanese era calendar.
+        /// </summary>
+        /// <returns>Culture.</returns>
+        private static CultureInfo CreateDefaultCulture()
+        {
+            CultureInfo culture = new ("ja-JP", true);
+            culture.DateTimeFormat.Calendar = new JapaneseCalendar();
+            return culture;
+        }
     }
 }
