@@ -151,7 +151,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Reader
                 // Null whenever the constructor returned early, which is the case that yields 0.
                 if (XMLAssortmentPageData != null)
                 {
-                    return XMLAssortmentPageData.OverViewPages.Length + XMLAssortmentPageData.DesignMoneyPages.Length + XMLAssortmentPageData.ItakuhiGridPages.Length + XMLAssortmentPageData.ChokusetuGridPages.Length + XMLAssortmentPageData.ShokeihiGridPages.Length + XMLAssortmentPageData.PriceTablePages.Length + XMLAssortmentPageData.IndividualUnitPriceGridPages.Length + XMLAssortmentPageData.ExpensesStatementPages.Length + XMLAssortmentPageData.AdministrativeExpensesClassificationPages.Length;
+                    return XMLAssortmentPageData.OverViewPages.Length + XMLAssortmentPageData.DesignMoneyPages.Length + XMLAssortmentPageData.ExpenseInformationPages.Length + XMLAssortmentPageData.ItakuhiGridPages.Length + XMLAssortmentPageData.ChokusetuGridPages.Length + XMLAssortmentPageData.ShokeihiGridPages.Length + XMLAssortmentPageData.PriceTablePages.Length + XMLAssortmentPageData.IndividualUnitPriceGridPages.Length + XMLAssortmentPageData.ExpensesStatementPages.Length + XMLAssortmentPageData.AdministrativeExpensesClassificationPages.Length;
                 }
                 return 0;
             }
