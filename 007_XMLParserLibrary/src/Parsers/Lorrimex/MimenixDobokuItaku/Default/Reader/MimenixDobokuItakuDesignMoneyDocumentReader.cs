@@ -199,13 +199,12 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Reader
                             var LongArray = AHPDFXMLReaderGridUtility.GetRowRightCellsRun(firstCell
                                                         , GridTablesXElement
                                                         , 0)
-                                                      .Where(x => !string.IsNullOrEmpty(x))
+                                                      .Select(x => x ?? string.Empty)
                                                       .ToArray();
 
-                            // Columns are assigned by position in the filtered array, not by
-                            // on-page position. Because empty cells were removed, a blank cell
-                            // shifts later values left: if the code cell is blank, the name lands
-                            // in sIndividualUnitPriceCode.
+                            // Columns are assigned by cell position in the array. Blank cells
+                            // keep their place, so a blank code cell leaves
+                            // sIndividualUnitPriceCode empty.
                             string sNo = string.Empty,
                                 sIndividualUnitPriceCode = string.Empty,
                                 sIndividualUnitPriceName = string.Empty,
@@ -213,7 +212,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Reader
                                 sIndividualUnitPrice = string.Empty,
                                 sConstructionType = string.Empty;
 
-                            // Values beyond the sixth non-empty cell match no case and are
+                            // Values beyond the sixth cell match no case and are
                             // dropped.
                             for (int i = 0; i < LongArray.Count(); i++)
                             {
