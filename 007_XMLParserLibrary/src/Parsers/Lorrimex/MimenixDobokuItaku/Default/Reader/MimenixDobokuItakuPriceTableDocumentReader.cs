@@ -454,7 +454,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Reader
                 var xmlStyles = styleElement.Descendants(AHPDFXMLReaderCore.AHPDFXMLNamespace("style")).Where((x) => styleList.Select((y) => y.Key).ToList().Contains(x.Attribute(AHPDFXMLReaderCore.AHPDFXMLNamespace("name")).Value));
                 // The small group is made of the styles whose first font size attribute equals the
                 // Min of those attributes; every other style in the cell falls in the large group.
-                var minFontSizeStyle = xmlStyles.Where((x) => x.Descendants(AHPDFXMLReaderCore.AHPDFXMLNamespace("font")).Attributes(AHPDFXMLReaderCore.AHPDFXMLNamespace("size")).First().Value == xmlStyles.Min((y) => y.Descendants(AHPDFXMLReaderCore.AHPDFXMLNamespace("font")).Attributes(AHPDFXMLReaderCore.AHPDFXMLNamespace("size")).First().Value));
+                var minFontSizeStyle = xmlStyles.Where((x) => double.Parse(x.Descendants(AHPDFXMLReaderCore.AHPDFXMLNamespace("font")).Attributes(AHPDFXMLReaderCore.AHPDFXMLNamespace("size")).First().Value) == xmlStyles.Min((y) => double.Parse(y.Descendants(AHPDFXMLReaderCore.AHPDFXMLNamespace("font")).Attributes(AHPDFXMLReaderCore.AHPDFXMLNamespace("size")).First().Value)));
                 var minStyleGroup = styleList.Where((x) => minFontSizeStyle.Attributes(AHPDFXMLReaderCore.AHPDFXMLNamespace("name")).Select((y) => y.Value).Contains(x.Key));
                 var maxStyleGroup = styleList.Where((x) => !(minFontSizeStyle.Attributes(AHPDFXMLReaderCore.AHPDFXMLNamespace("name")).Select((y) => y.Value).Contains(x.Key)));
                 // boundaryLine lies DetailStatementGridNameCellSerialNumberCodeDistance_b below
