@@ -81,13 +81,15 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Suidokyoku.Conver
                 }
                 else
                 {
-                    // Candidates are the level-0 rows that come before this row. If a deeper row
-                    // has no level-0 row before it, First on the next line throws
-                    // InvalidOperationException.
+                    // Candidates are the level-0 rows that come before this row. A deeper row with
+                    // no level-0 row before it gets no work type names.
                     var candidates = honitakuhiGridPages.Where(x => x.Level == 0 && x.TotalLineNumber < treeDocument.TotalLineNumber);
-                    var gaisanSummaryRow = candidates.First(x => x.TotalLineNumber == candidates.Max(g => g.TotalLineNumber));
-                    koushumeis.Add(gaisanSummaryRow.Name.ReplacePrivizoFormatStringEx());
-                    if (!string.IsNullOrEmpty(treeDocument.Summary))
+                    var gaisanSummaryRow = candidates.FirstOrDefault(x => x.TotalLineNumber == candidates.Max(g => g.TotalLineNumber));
+                    if (gaisanSummaryRow != null)
+                    {
+                        koushumeis.Add(gaisanSummaryRow.Name.ReplacePrivizoFormatStringEx());
+                    }
+                    if (gaisanSummaryRow != null && !string.IsNullOrEmpty(gaisanSummaryRow.Summary))
                     {
                         koushumeis.Add(gaisanSummaryRow.Summary.ReplacePrivizoFormatStringEx());
                     }
