@@ -357,10 +357,10 @@ namespace XMLParserLibrary.Parsers.Lorrimex.RentarixDoboku.Converter
                         // 単価に乗する区
                         else if (summaryReplace.Contains(ConverterConf.UnitPriceCorrectionWord))
                         {
-                            // The leading number is read from the summary after the adjustment
-                            // keyword text is removed. When no number is found, tankaHosei stays
+                            // The leading number is read from the summary after the unit price
+                            // correction keyword text is removed. When no number is found, tankaHosei stays
                             // unselected and no rounding is set.
-                            var confirmTankaHosei = (summaryReplace.Replace(ConverterConf.HoseiWord, string.Empty)).FromTheBeginningDoubleNumbers();
+                            var confirmTankaHosei = (summaryReplace.Replace(ConverterConf.UnitPriceCorrectionWord, string.Empty)).FromTheBeginningDoubleNumbers();
 
                             // 小数点以下の情報を取得
                             if (confirmTankaHosei != null)
