@@ -71,9 +71,9 @@ namespace XMLParserLibrary.Parsers.Lorrimex.RentarixDoboku.Converter
                 #region CombineType.None or CombineType.Horizontal
 
                 // Counts the distinct area words among tree documents. For example, words X, X, Y
-                // give two groups and Horizontal, while X, X give one group and None. This step
-                // enumerates TreeDocuments, so it expects them to be non-null here.
-                if (beforeData.TreeDocuments.GroupBy(x => x.KeihitaisyouryouikiWord).Count() > 1)
+                // give two groups and Horizontal, while X, X give one group and None. Null
+                // TreeDocuments also give None.
+                if (beforeData.TreeDocuments != null && beforeData.TreeDocuments.GroupBy(x => x.KeihitaisyouryouikiWord).Count() > 1)
                 {
                     this.CombineType = CombineType.Horizontal;
                 }
