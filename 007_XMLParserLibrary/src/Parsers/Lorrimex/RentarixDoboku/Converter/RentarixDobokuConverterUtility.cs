@@ -275,15 +275,15 @@ namespace XMLParserLibrary.Parsers.Lorrimex.RentarixDoboku.Converter
 
         /// <summary>
         /// Returns the smallest TotalLineNumber among lines whose non-blank Name contains any of
-        /// the ExpenseAreaNameWords. If no name matches, Min on the empty int sequence throws
-        /// InvalidOperationException rather than returning a default.
+        /// the ExpenseAreaNameWords. If no name matches, int.MaxValue is returned, so every line
+        /// lies before the boundary.
         /// </summary>
         internal static int GetFirstExpenseAreaTotalLineNumber(IEnumerable<RentarixDobokuDataList> readTreeDocumentElements, RentarixDobokuConverterConf conf)
         {
             //経費区分情報で最初に出てくる文言を含むTOTAL_LINE_NUMBERを取得を試みる
             return readTreeDocumentElements
                 .Where(x => !string.IsNullOrEmpty(x.Name) && !string.IsNullOrWhiteSpace(x.Name) && conf.ExpenseAreaNameWords.Any(y=> x.Name.Contains(y)))
-                .Min(x=>x.TotalLineNumber);
+                .Select(x=>x.TotalLineNumber).DefaultIfEmpty(int.MaxValue).Min();
         }
 
         /// <summary>

@@ -530,8 +530,8 @@ namespace XMLParserLibrary.Parsers.Lorrimex.RentarixDoboku.Converter
                         keihitaisyouryouikiList[keihitaisyouryouiki.Key] : -1;
                     // Calls this class's own overload, which returns the smallest TotalLineNumber
                     // among rows whose Name contains any ExpenseAreaNameWords entry. A group with
-                    // no such row makes Min throw InvalidOperationException out of the
-                    // constructor.
+                    // no such row yields int.MaxValue, so all of its rows are treated as detail
+                    // rows.
                     var firstLineNumber = GetFirstExpenseAreaTotalLineNumber(keihitaisyouryouiki);
                     // Rows are visited in the order the grouping yields them, which is their order
                     // in TreeDocuments. There is no sort by TotalLineNumber here, unlike the
@@ -846,13 +846,13 @@ namespace XMLParserLibrary.Parsers.Lorrimex.RentarixDoboku.Converter
         private int GetFirstExpenseAreaTotalLineNumber(
             IEnumerable<RentarixDobokuTreeDocumentEntity> readTreeDocumentElements)
         {
-            // Rows with a null, empty or whitespace-only Name are ignored. Min over an empty match
-            // set throws InvalidOperationException rather than returning a default line number.
+            // Rows with a null, empty or whitespace-only Name are ignored. An empty match set
+            // returns int.MaxValue, which places every row of the group before the boundary.
             return readTreeDocumentElements.Where(x =>
                     !string.IsNullOrEmpty(x.Name)
                     && !string.IsNullOrWhiteSpace(x.Name)
                     && ConverterConf.ExpenseAreaNameWords.Any(y =>
-                    x.Name.Contains(y))).Min(x => x.TotalLineNumber);
+                    x.Name.Contains(y))).Select(x => x.TotalLineNumber).DefaultIfEmpty(int.MaxValue).Min();
         }
 
         /// <summary>
