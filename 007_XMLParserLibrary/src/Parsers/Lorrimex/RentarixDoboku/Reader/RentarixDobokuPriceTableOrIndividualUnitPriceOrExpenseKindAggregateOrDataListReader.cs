@@ -683,10 +683,19 @@ namespace XMLParserLibrary.Parsers.Lorrimex.RentarixDoboku.Reader
                                 else if (i == 1)
                                 {
                                     // Group 1 is cut into the four quantity fields by the column
-                                    // bands. Runs left of quantityUnit_l are not read here, so in
-                                    // this branch subCode and subName can only be filled by the
-                                    // continuation loop below.
+                                    // bands. Runs ending left of quantityUnit_l give the sub code
+                                    // or name, as for ordinary rows.
                                     var detailArea = detailAreas[i];
+
+                                    var subText = PrivizoFormating.ReplacePrivizoFormatStringEx(string.Join(string.Empty, detailArea.Where(x => double.Parse(x.Attribute(AHPDFXMLReaderCore.AHPDFXMLNamespace("r")).Value) < quantityUnit_l).Select(x => x.Value)));
+                                    if (IsSubCode(subText))
+                                    {
+                                        subCode = subText;
+                                    }
+                                    else
+                                    {
+                                        subName = subText;
+                                    }
 
                                     //数量
                                     quantity = PrivizoFormating.ReplacePrivizoFormatStringEx(string.Join(string.Empty, detailArea.Where(x => double.Parse(x.Attribute(AHPDFXMLReaderCore.AHPDFXMLNamespace("l")).Value) > quantityUnit_l).Where(x => double.Parse(x.Attribute(AHPDFXMLReaderCore.AHPDFXMLNamespace("r")).Value) < quantityUnit_r).Select(x => x.Value)));
