@@ -41,6 +41,14 @@ namespace XMLParserLibrary.Parsers.Lorrimex.RentarixDoboku.Reader
                     && !PageStyleDiscriminateUtility.IsMatchAspectRatio(page, conf.ExpectedHeight2, conf.ExpectedWidth2))
                 {
                     ++threatenousPages;
+                    if (xmlTotalNumber == ErrorThresholdPageNumber && threatenousPages == ErrorThresholdPageNumber)
+                    {
+                        titlePages = null;
+                        treePages = null;
+                        gridPages = null;
+                        isErrorThreshold = true;
+                        break;
+                    }
                     continue;
                 }
                 else if (titlePages.Any(x => x.Equals(page)))
@@ -71,8 +79,8 @@ namespace XMLParserLibrary.Parsers.Lorrimex.RentarixDoboku.Reader
 
                     // This fires only when the tenth page counted is unrecognised and all nine
                     // before it were too, so one recognised page among the first ten stops it for
-                    // good. Pages turned away by the shape check also raise threatenousPages, but
-                    // they skip this test.
+                    // good. Pages turned away by the shape check also raise threatenousPages, and
+                    // they run the same test.
                     if (xmlTotalNumber == ErrorThresholdPageNumber && threatenousPages == ErrorThresholdPageNumber)
                     {
                         titlePages = null;
