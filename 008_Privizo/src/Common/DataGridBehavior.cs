@@ -31,11 +31,13 @@ namespace Privizo.Common
             var dataGrid = d as DataGrid;
             if (dataGrid != null)
             {
-                // Removing before adding keeps exactly one subscription; the callback never looks
-                // at the new value, so it adds the handler whenever the property changes,
-                // including a change back to false.
+                // Removing before adding keeps exactly one subscription; the handler is added
+                // only when the new value is true, so a change back to false leaves it removed.
                 dataGrid.KeyDown -= IsKeyDownBeginEditDataGridKeyDown;
-                dataGrid.KeyDown += IsKeyDownBeginEditDataGridKeyDown;
+                if ((bool)e.NewValue)
+                {
+                    dataGrid.KeyDown += IsKeyDownBeginEditDataGridKeyDown;
+                }
             }
         }
 
