@@ -28,7 +28,7 @@ namespace Privizo.Common
                 }
                 if (targetType == typeof(decimal))
                 {
-                    return 0;
+                    return 0m;
                 }
             }
             return value;
