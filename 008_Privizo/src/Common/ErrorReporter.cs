@@ -85,7 +85,23 @@ namespace Privizo.Common
                             ErrorFile errorFile;
                             using (var sr = new StreamReader(filePath, Encoding.UTF8))
                             {
-                                errorFile = JsonConvert.DeserializeObject<ErrorFile>(await sr.ReadToEndAsync());
+                                try
+                                {
+                                    errorFile = JsonConvert.DeserializeObject<ErrorFile>(await sr.ReadToEndAsync());
+                                }
+                                catch (JsonException)
+                                {
+                                    errorFile = null;
+                                }
+                            }
+
+                            // A file that cannot be read back as a report is removed so the
+                            // files after it are still sent.
+                            if (errorFile == null)
+                            {
+                                Logger.Error($"エラーレポート ファイル読込み失敗 {filePath}");
+                                File.Delete(filePath);
+                                continue;
                             }
 
                             // A failed send keeps the file for the next pass; only a successful
