@@ -442,7 +442,7 @@ namespace Privizo.Common
 		private static (StackIdElement titleId, StackIdElement detailId) GetValidIdsForReportClassificationType(StackIdElement currentTitleId, StackIdElement currentDetailId)
 		{
 			// 親スタックで最初に見つけた要素の親
-			foreach (var stackNode in CoreContext.Construction.StackNodes.GetAncestorStackNodes(currentTitleId).ToArray())
+			foreach (var stackNode in ReportConstruction.StackNodes.GetAncestorStackNodes(currentTitleId).ToArray())
 			{
 				// Walks the title's ancestors in the order GetAncestorStackNodes yields them and
 				// looks only at price-table stacks.
@@ -585,7 +585,7 @@ namespace Privizo.Common
 		{
 			// Stacks that are not BranchStackEntity are ignored. A branch stack is used as both
 			// the title and the selected stack.
-			var entity = CoreContext.Construction.StackNodes.GetStack(titleStackId);
+			var entity = ReportConstruction.StackNodes.GetStack(titleStackId);
 			if (!(entity is BranchStackEntity))
 			{
 				return;
@@ -703,6 +703,11 @@ namespace Privizo.Common
 			// A null parameter is replaced with an empty NavigationParameters.
 			PrivizoRegionManager.RequestNavigate(tabName, viewName, param ?? new NavigationParameters());
 			OnAfterReportViewNavigate(beforeViewName, viewName);
+
+			if (beforeViewName != viewName)
+			{
+				BeforeViewName = beforeViewName;
+			}
 
 			ActivateReportTab();
 		}
