@@ -26,7 +26,7 @@ namespace Privizo.Common
 
             if (decimal.TryParse(value, out d))
             {
-                var dStr = d.ToString().TrimEnd('0');
+                var dStr = d.ToString(System.Globalization.CultureInfo.InvariantCulture).TrimEnd('0');
                 int idx = dStr.IndexOf('.');
 
                 if (idx == -1)
