@@ -28,6 +28,10 @@ namespace Privizo.Files
         /// </summary>
         private static readonly JsonSerializer<BackupInfoEntity> backupSerializer = new JsonSerializer<BackupInfoEntity>();
 
+        private static readonly object saveLock = new object();
+        private static readonly object busyLock = new object();
+        private static int pendingSaveCount = 0;
+
         public const string BackupExtension = ".bak";
         public const string BackupInfoExtension = ".bk2";
         /// <summary>
@@ -77,9 +81,21 @@ namespace Privizo.Files
             var currentFilePath = App.RpCurrentFilePath.Value;
             var currentBackupFilePath = CurrentBackupFilePath;
             var backUpReason = CurrentNewFileBackUpReason;
-            IsBusy = true;
+            lock (busyLock)
+            {
+                pendingSaveCount++;
+                IsBusy = true;
+            }
             Task.Run(() =>
             {
+                lock (saveLock)
+                {
+                try
+                {
+                if (string.IsNullOrWhiteSpace(currentBackupFilePath) && App.RpConstructionManager.Value == constructionManager)
+                {
+                    currentBackupFilePath = CurrentBackupFilePath;
+                }
                 if (!Directory.Exists(BackupDirectory))
                 {
                     Directory.CreateDirectory(BackupDirectory);
@@ -151,9 +167,18 @@ namespace Privizo.Files
                 }
                 // The info path is made from the backup path by swapping the extension.
                 Save(construction, currentFilePath, currentBackupFilePath, backUpReason, currentBackupFilePath.Replace(BackupExtension, BackupInfoExtension), serializeText, isEndSave);
-                IsBusy = false;
-                // Raised on the thread-pool thread that runs the task, not on the UI thread.
-                IsBusyStateChanged?.Invoke(null, EventArgs.Empty);
+                }
+                finally
+                {
+                    lock (busyLock)
+                    {
+                        pendingSaveCount--;
+                        IsBusy = pendingSaveCount > 0;
+                    }
+                    // Raised on the thread-pool thread that runs the task, not on the UI thread.
+                    IsBusyStateChanged?.Invoke(null, EventArgs.Empty);
+                }
+                }
             });
         }
 
