@@ -39,7 +39,11 @@ namespace Privizo.Files
                 // The plain XML must be on disk first because CryptFile reads its input from the
                 // file; input and output are the same path, so the encrypted bytes replace the
                 // plain file.
-                CryptFile(filePath, filePath, "EXPORT_FILE_PASSWORD_PLACEHOLDER", false);
+                if (!CryptFile(filePath, filePath, "EXPORT_FILE_PASSWORD_PLACEHOLDER", false))
+                {
+                    File.Delete(filePath);
+                    return false;
+                }
                 return true;
             }
             catch
