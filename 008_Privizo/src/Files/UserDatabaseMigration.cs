@@ -59,8 +59,8 @@ namespace Privizo.Files
         {
             // Scans private instance methods (inherited members such as Finalize never match) and
             // wraps each match in a closure that invokes it on this instance; Version is the
-            // parsed digit run, so Upgrade021 and Upgrade21 both give 21. Execute runs the array
-            // in the order GetMethods returns it, and Version feeds only log and error text.
+            // parsed digit run, so Upgrade021 and Upgrade21 both give 21. The array is sorted by
+            // Version so Execute runs it in ascending order, and Version also feeds log and error text.
             upgrades =
                 GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic)
                     .Select(m => new { m, match = MethodNameRegex.Match(m.Name) })
@@ -70,6 +70,7 @@ namespace Privizo.Files
                         Execute = () => { a.m.Invoke(this, null); },
                         Version = long.Parse(a.match.Groups["Version"].Value)
                     })
+                    .OrderBy(u => u.Version)
                     .ToArray();
             // Same scan for the context-taking pattern; Invoke passes the context as the only
             // argument, so a matching method with any other parameter list fails only when Execute
@@ -835,7 +836,7 @@ namespace Privizo.Files
             public Action Execute { get; set; }
 
             /// <summary>
-            /// Parsed from the digits in the method name; used only in log and error messages.
+            /// Parsed from the digits in the method name; used to order the upgrades and in log and error messages.
             /// </summary>
             public long Version { get; set; }
         }
