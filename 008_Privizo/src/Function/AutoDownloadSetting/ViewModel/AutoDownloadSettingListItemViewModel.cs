@@ -67,6 +67,7 @@ namespace Privizo.Function.AutoDownloadSetting.ViewModel
         {
             RcAdd.Subscribe(AddButtonClicked);
             RcRemove.Subscribe(RemoveButtonClicked);
+            ProjectKindCode = projectKindCode;
             Parent = parent;
             IsRegistered.PropertyChanged += IsRegistered_PropertyChanged;
         }
@@ -78,6 +79,7 @@ namespace Privizo.Function.AutoDownloadSetting.ViewModel
             IsRegistered.Value = isRegistered;
             RcAdd.Subscribe(AddButtonClicked);
             RcRemove.Subscribe(RemoveButtonClicked);
+            ProjectKindCode = projectKindCode;
             Parent = parent;
             IsRegistered.PropertyChanged += IsRegistered_PropertyChanged;
         }
