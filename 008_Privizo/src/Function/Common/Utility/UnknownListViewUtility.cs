@@ -77,10 +77,10 @@ namespace Privizo.Function.Common.Utility
                     case UnknownListViewType.Popup:
                         // In popup mode the popup's Child must also be set, so popup must then be
                         // passed.
-                        if (popup.Child == null || workAreaStack == null) return;
+                        if (popup.Child == null || workAreaStack == null) { UndoRedo.BreakTransactionMode(); return; }
                         break;
                     case UnknownListViewType.ModalWindow:
-                        if (workAreaStack == null) return;
+                        if (workAreaStack == null) { UndoRedo.BreakTransactionMode(); return; }
                         break;
 
                     default: throw new NotSupportedException();
