@@ -4,7 +4,7 @@
  * the popup stay in step: a click flips the popup's state, and closing the popup in any way
  * unchecks the toggle. Each menu item is enabled through its own property, and all three default
  * to false, so a host must enable them. AllMenuItemIsEnabled sets all three at once, and each
- * click handler uses it to disable the menu while its output call runs.
+ * click handler disables the items while its output call runs, then restores their earlier states.
  */
 using System.Windows;
 using System.Windows.Controls;
@@ -76,8 +76,7 @@ namespace Privizo.Function.Common.View
         }
 
         /// <summary>
-        /// Write-only. Setting it copies one value into all three per-item properties, so after any
-        /// output all three items end up enabled, even if Excel had been false before.
+        /// Write-only. Setting it copies one value into all three per-item properties.
         /// </summary>
         public bool AllMenuItemIsEnabled
         {
@@ -112,36 +111,46 @@ namespace Privizo.Function.Common.View
             expenceOutputHamburgerButton.IsChecked = false;
         }
 
+        private void SetMenuItemsCurrentValue(bool pdf, bool excel, bool print)
+        {
+            SetCurrentValue(OutputPDFMenuItemIsEnabledProperty, pdf);
+            SetCurrentValue(OutputExcelMenuItemIsEnabledProperty, excel);
+            SetCurrentValue(PrintMenuItemIsEnabledProperty, print);
+        }
+
         //PDF出力
         private void MenuItemPDF_Click(object sender, RoutedEventArgs e)
         {
-            // The items are disabled before the call and re-enabled only once OutputReport
-            // returns; if it throws, the re-enabling line is not reached.
-            AllMenuItemIsEnabled = false;
+            // The items are disabled before the call and restored only once OutputReport
+            // returns; if it throws, the restoring line is not reached.
+            bool pdf = OutputPDFMenuItemIsEnabled, excel = OutputExcelMenuItemIsEnabled, print = PrintMenuItemIsEnabled;
+            SetMenuItemsCurrentValue(false, false, false);
             // The MenuItem inherits its DataContext through the popup from this control, so the
             // report receives the host's data context; sender is always a MenuItem because these
             // handlers are attached only to menu items.
             OutputManager.OutputReport((sender as MenuItem).DataContext, ReportOutputType.PDF);
-            AllMenuItemIsEnabled = true;
+            SetMenuItemsCurrentValue(pdf, excel, print);
         }
 
         //Excel出力
         private void MenuItemExcel_Click(object sender, RoutedEventArgs e)
         {
-            AllMenuItemIsEnabled = false;
-            // Follows the same disable, output, re-enable order as the PDF handler, with the Excel
+            bool pdf = OutputPDFMenuItemIsEnabled, excel = OutputExcelMenuItemIsEnabled, print = PrintMenuItemIsEnabled;
+            SetMenuItemsCurrentValue(false, false, false);
+            // Follows the same disable, output, restore order as the PDF handler, with the Excel
             // type.
             OutputManager.OutputReport((sender as MenuItem).DataContext, ReportOutputType.EXCEL);
-            AllMenuItemIsEnabled = true;
+            SetMenuItemsCurrentValue(pdf, excel, print);
         }
 
         //印刷出力
         private void MenuItemPrinter_Click(object sender, RoutedEventArgs e)
         {
-            AllMenuItemIsEnabled = false;
+            bool pdf = OutputPDFMenuItemIsEnabled, excel = OutputExcelMenuItemIsEnabled, print = PrintMenuItemIsEnabled;
+            SetMenuItemsCurrentValue(false, false, false);
             // Follows the same order again, sending the report to the printer.
             OutputManager.OutputReport((sender as MenuItem).DataContext, ReportOutputType.PRINTER);
-            AllMenuItemIsEnabled = true;
+            SetMenuItemsCurrentValue(pdf, excel, print);
         }
     }
 }
