@@ -282,8 +282,8 @@ namespace Privizo.Function.Common.ViewModel
             if (!TryGetFilterDateTime(out DateTime startDate, out DateTime endDate))
             {
                 // Same range test as the string overload, and both ends are inclusive. Preset
-                // ranges end at today 00:00, so a time later today falls outside the range.
-                // Example: three months gives three months ago 00:00 through today 00:00.
+                // ranges end at the last moment of today, so any time today falls inside the range.
+                // Example: three months gives three months ago 00:00 through the end of today.
                 return false;
             }
 
@@ -306,24 +306,24 @@ namespace Privizo.Function.Common.ViewModel
                 // AddMonths clamps to the last day of a shorter month, so starting from the 31st
                 // can give the 30th, or the 28th or 29th.
                 startTime = DateTime.Today.AddMonths(0 - Month3);
-                endTime = DateTime.Today;
+                endTime = DateTime.Today.AddDays(1).AddTicks(-1);
             }
             else if (this.IsWithin6Month.Value == true)
             {
                 startTime = DateTime.Today.AddMonths(0 - Month6);
-                endTime = DateTime.Today;
+                endTime = DateTime.Today.AddDays(1).AddTicks(-1);
             }
             else if (this.IsWithin1Year.Value == true)
             {
                 startTime = DateTime.Today.AddYears(0 - Year1);
-                endTime = DateTime.Today;
+                endTime = DateTime.Today.AddDays(1).AddTicks(-1);
             }
             else if (this.IsWithinSelect.Value == true)
             {
-                // The explicit range is used as given. A start later than the end makes the
-                // inclusive test match nothing.
+                // The explicit range runs from the start date 00:00 to the end of the end date. A
+                // start later than the end makes the inclusive test match nothing.
                 startTime = this.StartDate.Value;
-                endTime = this.EndDate.Value;
+                endTime = this.EndDate.Value.AddDays(1).AddTicks(-1);
             }
             else
             {
