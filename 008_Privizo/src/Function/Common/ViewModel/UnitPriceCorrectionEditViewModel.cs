@@ -99,25 +99,26 @@ namespace Privizo.Function.Common.ViewModel
             // The snapshot is taken before the change so the undo action can restore the old flag
             // and value, since the surrogates may already hold new ones.
             var beforeValue = this.TargetStackEntity.UnitPriceCorrection.Clone();
+            var targetStackEntity = this.TargetStackEntity;
 
             UndoRedo.AddUndo(
                 new RecordableAction(() =>
                 {
                     // The entity is written only inside this recorded action, never by a direct
                     // assignment in this method.
-                    this.TargetStackEntity.UnitPriceCorrection.IsSelected.Value = this.RpIsAssignmentUnitPriceCorrection.Value;
-                    this.TargetStackEntity.UnitPriceCorrection.CorrectionValue.Value = this.RpAssignmentUnitPriceCorrectionValue.Value;
+                    targetStackEntity.UnitPriceCorrection.IsSelected.Value = this.RpIsAssignmentUnitPriceCorrection.Value;
+                    targetStackEntity.UnitPriceCorrection.CorrectionValue.Value = this.RpAssignmentUnitPriceCorrectionValue.Value;
 
                     // Recalculates after both fields are set, in both directions, so the totals
                     // above this item match the correction in force.
-                    CoreContext.StackManager.CalculateUpper(this.TargetStackEntity.StackId, false);
+                    CoreContext.StackManager.CalculateUpper(targetStackEntity.StackId, false);
                 }),
                 new RecordableAction(() =>
                 {
-                    this.TargetStackEntity.UnitPriceCorrection.IsSelected.Value = beforeValue.IsSelected.Value;
-                    this.TargetStackEntity.UnitPriceCorrection.CorrectionValue.Value = beforeValue.CorrectionValue.Value;
+                    targetStackEntity.UnitPriceCorrection.IsSelected.Value = beforeValue.IsSelected.Value;
+                    targetStackEntity.UnitPriceCorrection.CorrectionValue.Value = beforeValue.CorrectionValue.Value;
 
-                    CoreContext.StackManager.CalculateUpper(this.TargetStackEntity.StackId, false);
+                    CoreContext.StackManager.CalculateUpper(targetStackEntity.StackId, false);
                 }));
 
             // Closes the group tagged as a unit-price correction, with the current document view
