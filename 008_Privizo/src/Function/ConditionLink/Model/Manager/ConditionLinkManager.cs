@@ -134,6 +134,8 @@ namespace Privizo.Function.ConditionLink.Model.Manager
                     copiedPriceTable.SetConditionLinkSource(beforePriceTable);
                 }
             }
+
+            ConditionLinkNotifer.Notify();
         }
 
         /// <summary>
@@ -485,6 +487,8 @@ namespace Privizo.Function.ConditionLink.Model.Manager
                 var priceTableStacks = StackNodes.Select(x => x.Stack).OfType<PriceTableStackEntity>().Where(x => IsAutoConditionLinkTarget(x));
                 SetPriceTableConditionLink(priceTableStacks);
             }
+
+            ConditionLinkNotifer.Notify();
         }
 
         /// <summary>
