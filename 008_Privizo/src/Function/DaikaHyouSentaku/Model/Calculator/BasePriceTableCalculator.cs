@@ -266,7 +266,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Calculator
                             // Each recorded child is cast to
                             // BasicUnitPricePriceTableSelectionEntity, so registration rows must
                             // be of that type or the cast throws.
-                            usedRegistrationBasicUnitPriceCodes.AddRange(caluculatedByRegistration.children.Select(x => ((BasicUnitPricePriceTableSelectionEntity)x).BasicUnitPriceCode));
+                            usedRegistrationBasicUnitPriceCodes.Add(((BasicUnitPricePriceTableSelectionEntity)child).BasicUnitPriceCode);
                         }
                         // Replaces any list the node held before with the codes gathered in this
                         // pass.
