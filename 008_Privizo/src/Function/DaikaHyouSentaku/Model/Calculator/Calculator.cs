@@ -36,6 +36,8 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Calculator
 
         public List<ErrorEntity> Errors { get; private set; } = new List<ErrorEntity>();
 
+        private bool isMachineLossLogWritten;
+
 
         /// <summary>
         /// All work happens here, so a constructed instance already holds its results and errors.
@@ -221,9 +223,10 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Calculator
                 {
                     // The relative path depends on the working directory. The file is written as
                     // UTF-16, and any failure to write it is ignored so that evaluation continues.
-                    using (var writer = new StreamWriter(@".\Logs\_03_機械損料変数.log", false, Encoding.Unicode))
+                    using (var writer = new StreamWriter(@".\Logs\_03_機械損料変数.log", isMachineLossLogWritten, Encoding.Unicode))
                     {
                         writer.Write(unknownVariables);
+                        isMachineLossLogWritten = true;
                     }
                 }
                 catch (Exception) { }
