@@ -55,6 +55,11 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Calculator.SystemUnitPrice
         private PriceTableErrorManager ErrorManager { get; }
 
         /// <summary>
+        /// Rows on the current path of RecursiveCheckCalculatable.
+        /// </summary>
+        private HashSet<int> VisitingSequences { get; } = new HashSet<int>();
+
+        /// <summary>
         /// Read live on each access; the multi-rounding permission always comes from this
         /// construction's round setting, not from RoundSetting.
         /// </summary>
@@ -331,7 +336,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Calculator.SystemUnitPrice
                         info.HasError = true;
                         info.IsCalculated = true;
                         this.ErrorManager.SetSundryExpenseCalculationError(info.SystemUnitPrice);
-                        return;
+                        continue;
                     }
 
                     // The walk starts with this row as both the root and the current row.
@@ -380,29 +385,33 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Calculator.SystemUnitPrice
 
             //// HasError解除は行わいない
 
+            this.VisitingSequences.Add(currentSequence);
+
             var aggregateTargetSequenceList = currentInfo.Siblings.Where(x => x.IsSundryExpenseTargets[currentInfo.SystemUnitPrice.ConstitutionAggregateSequence].Value && !x.IsSuppliedGoodsTarget).Select(x => (int)x.UnitPriceTableConstitution.ConstitutionSequence).ToList();
 
             var aggregateTargetSequenceInfos = this.PriceTableCalculationDataSet.SystemUnitPriceInformations.Where(x => aggregateTargetSequenceList.Contains(x.ConstitutionSequence)).ToList();
 
-            // A cycle is found when a target is the root, the current row itself, or a row already
-            // in error. For example, with root 5 targeting 7 and 7 targeting 5, the check at
-            // current 7 finds 5, so rows 5 and 7 are both flagged.
-            if (aggregateTargetSequenceInfos.Any(x => x.ConstitutionSequence == rootSequense || x.ConstitutionSequence == currentSequence || x.HasError))
+            // A cycle is found when a target is the root, the current row itself, a row already in
+            // error or a row on the current path. For example, with root 5 targeting 7 and 7
+            // targeting 5, the check at current 7 finds 5, so rows 5 and 7 are both flagged.
+            if (aggregateTargetSequenceInfos.Any(x => x.ConstitutionSequence == rootSequense || x.ConstitutionSequence == currentSequence || x.HasError || this.VisitingSequences.Contains(x.ConstitutionSequence)))
             {
                 foreach (var info in this.PriceTableCalculationDataSet.SystemUnitPriceInformations.Where(x => x.ConstitutionSequence == rootSequense || x.ConstitutionSequence == currentSequence).ToList())
                 {
                     info.HasError = true;
                     info.IsCalculated = true;
-                    this.ErrorManager.SetSundryExpenseCirculateCalculationError(currentInfo.SystemUnitPrice);
+                    this.ErrorManager.SetSundryExpenseCirculateCalculationError(info.SystemUnitPrice);
                 }
             }
 
             // Only uncalculated targets are walked; flagged rows are set calculated, so the walk
             // stops at them.
-            foreach (var info in aggregateTargetSequenceInfos.Where(x => !x.IsCalculated))
+            foreach (var info in aggregateTargetSequenceInfos.Where(x => !x.IsCalculated && !this.VisitingSequences.Contains(x.ConstitutionSequence)))
             {
                 this.RecursiveCheckCalculatable(rootSequense, info.ConstitutionSequence, sequence);
             }
+
+            this.VisitingSequences.Remove(currentSequence);
         }
 
         /// <summary>
