@@ -55,6 +55,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails.Bas
         {
             this.StackId = new StackIdElement(Guid.NewGuid());
             this.stackType = new StackTypeElement(source.StackType.Value);
+            this.PriceTableSelectionManager = source.PriceTableSelectionManager;
 
             this.Status.Clear();
             foreach (var item in source.Status)
