@@ -143,6 +143,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails.Bas
             Memo.Value = source.Memo.Value;
             // コピー
             Node = source.Node;
+            NameItem = source.NameItem;
 
             DisplaySubCode.Value = source.DisplaySubCode.Value;
 
@@ -228,7 +229,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails.Bas
             // The recursive calls run on this same instance, so this check always reads this
             // entry's commit flag; when it is false the result is false without looking at any
             // child.
-            if (ConditionManager.IsConditionCommitted.Value)
+            if (ConditionManager?.IsConditionCommitted.Value == true)
             {
                 // Children that are not selection entities are dropped by OfType and never looked
                 // at.
@@ -270,8 +271,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails.Bas
             var conditionStandardName = ConditionManager?.CurrentConditionManager.GetStandardString();
             // Example: condition text "A" and default name "B" return "B"; condition text "A" with
             // an empty default returns "A"; empty condition text returns the name item's standard
-            // name, or the default name when NameItem is null, which is so for every entry made by
-            // the copy constructor.
+            // name, or the default name when NameItem is null.
             if (string.IsNullOrEmpty(conditionStandardName))
             {
                 ////文字が存在しない場合は、デフォルトを設定する。
