@@ -263,6 +263,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails.Bas
             ExpenseKindAggregates = source.ExpenseKindAggregates.Clone();
             IsSundryExpenseTargets.CopyFrom(source.IsSundryExpenseTargets);
             Remarks.Value = source.Remarks.Value;
+            Memo.Value = source.Memo.Value;
             // A null collection on the source becomes an empty sequence, so the copy never holds
             // null here.
             StackExpenseKindAggregateItems = source.StackExpenseKindAggregateItems?.Clone() ?? Enumerable.Empty<StackExpenseKindAggregateItemEntity>();
