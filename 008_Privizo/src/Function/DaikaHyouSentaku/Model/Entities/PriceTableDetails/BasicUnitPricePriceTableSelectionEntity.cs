@@ -318,6 +318,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails
             Remarks.Value = source.Remarks.Value;
             Memo.Value = source.Memo.Value;
             InputUnitPrice.Value = source.InputUnitPrice.Value;
+            ReferenceUnitPrice = source.ReferenceUnitPrice;
 
             MarketUnitPriceSiteClosingCoefficients = source.MarketUnitPriceSiteClosingCoefficients.Clone();
             IsStandardUnitPrice.Value = source.IsStandardUnitPrice.Value;
