@@ -209,7 +209,10 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails
                 // goods, IsSuppliedGoodsTarget becomes true after this call.
                 var stackExpenseAggregates = PriceTableSelectionManager.StackManager.GetExpenseKindAggregates(ContitutionRateItem.ConstitutionItemKey);
                 foreach (var inheritExpenseKindAggregate in EstimateArea.ExpenseKindAggregates.Where(x => x.IsSelected.Value)) {
-                    stackExpenseAggregates.FirstOrDefault(x => x.ExpenseKindAggregateCode.Value == inheritExpenseKindAggregate.ExpenseKindAggregateCode.Value).IsSelected.Value = true;
+                    var matchedAggregate = stackExpenseAggregates.FirstOrDefault(x => x.ExpenseKindAggregateCode.Value == inheritExpenseKindAggregate.ExpenseKindAggregateCode.Value);
+                    if (matchedAggregate != null) {
+                        matchedAggregate.IsSelected.Value = true;
+                    }
                 }
                 ExpenseKindAggregates = stackExpenseAggregates;
             }
