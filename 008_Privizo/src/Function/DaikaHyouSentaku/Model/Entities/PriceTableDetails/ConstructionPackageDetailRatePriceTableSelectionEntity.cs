@@ -45,9 +45,9 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Entities.PriceTableDetails
         public ConstructionPackageDetailRatePriceTableSelectionEntity(ConstructionPackageDetailRatePriceTableSelectionEntity source, RegistrationInheritence inheritItem)
             : base(source, inheritItem)
         {
-            // The copy reparses the rate from the source's item but does not keep the item, so
+            // The copy takes the source's current rate but does not keep the item, so
             // ContitutionRateItem is null on the copy.
-            ConstitutionRate.Value = decimal.TryParse(source.ContitutionRateItem?.MachineLaborMaterialConstitutionRate, out var val) ? val.ToString() : "0";
+            ConstitutionRate.Value = source.ConstitutionRate.Value;
         }
 
         public override Core.Interfaces.Stack.IBaseStack ResolveAsDocument(RegistrationInheritence inheritItem)
