@@ -1157,12 +1157,13 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Managers
                     var evaluation = GetPriceTableError((short)constructionPackageDetailUnitPrice.ContitutionRateItem.DisplayOrder);
                     SettleEvaluation(detail, evaluation);
                     // After the row is settled, its StandardArea loses its statuses and HasError.
-                    // HasErrorOrWarning is not reset here.
+                    // HasErrorOrWarning is reset here as well.
                     if(constructionPackageDetailUnitPrice.StandardArea != null)
                     {
                         // 歩掛項目のエラーはクリアする
                         constructionPackageDetailUnitPrice.StandardArea.Status.Clear();
                         constructionPackageDetailUnitPrice.StandardArea.HasError.Value = false;
+                        constructionPackageDetailUnitPrice.StandardArea.HasErrorOrWarning.Value = false;
                     }
                     continue;
                 }
