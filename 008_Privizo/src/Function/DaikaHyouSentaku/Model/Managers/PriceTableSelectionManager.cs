@@ -806,7 +806,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Managers
 
                 // The standard comes from the year list and is shared by every entry. The standard
                 // category and the list value come from the entry itself.
-                var node = CreateNewPriceTableWithoutApplingLearning(new PriceTableStandardEntity(yearsList), p.ToStandardCategoryEntity(), p.ToPriceTableListValueEntity(), isLogEnabled: true);
+                var node = CreateNewPriceTableWithoutApplingLearning(new PriceTableStandardEntity(yearsList), p.ToStandardCategoryEntity(), p.ToPriceTableListValueEntity(), isLogEnabled: isLogEnabled);
 
                 if (node == null)
                 {
