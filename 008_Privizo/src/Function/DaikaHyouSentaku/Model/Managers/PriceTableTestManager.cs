@@ -69,6 +69,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Managers
         /// 使用した入力値保持ディクショナリー
         /// </summary>
         private static Dictionary<string, decimal> UseInputHoldValueDic { get; } = new Dictionary<string, decimal>();
+        private static readonly object UseInputHoldValueLock = new object();
         #endregion
 
         #region //定数
@@ -98,17 +99,19 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Managers
         public static void Excute(int stardIndex, int endIndex, double conditionInputValue, PriceTableStandardEntity standard, StandardCategoryEntity standardCategory, bool sendSlackFlg)
         {
             // The manager lists the tables and builds the stack for each one inside the background
-            // task below, which reaches it through the closure.
-            using (var priceTableSelectionManager = new PriceTableSelectionManager(CoreContext.StackManager))
+            // task below, which reaches it through the closure, and is released when that task ends,
+            // fails or is cancelled before it starts.
+            var priceTableSelectionManager = new PriceTableSelectionManager(CoreContext.StackManager);
             {
                 // Fallback value typed into input conditions that have no default, formatted with
                 // the current culture.
                 ConditionInputTestValue = conditionInputValue.ToString();
-                UseInputHoldValueDic.Clear();
+                lock (UseInputHoldValueLock) { UseInputHoldValueDic.Clear(); }
                 // Must run before the new token source is created, because it disposes and nulls
                 // whatever source a previous run left behind.
                 Reset();
                 Cancellation = new CancellationTokenSource();
+                var runCancellation = Cancellation;
                 //仮積マスタ用
                 BasicUnitPriceDBConnectionPool = new BasicUnitPriceDBConnectionPool(CoreContext.Construction.UnitPriceKind.BasicUnitPrices);
                 // Runs detached, so Excute returns at once and progress, errors and completion
@@ -191,9 +194,12 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Managers
                         FinishedDataTest(null, null);
                     }
                     // Releases the token source and connection pool at the end of every run,
-                    // cancelled or not.
-                    Reset();
-                }, Cancellation.Token);
+                    // cancelled or not, unless a newer run has already replaced them.
+                    if (Cancellation == runCancellation)
+                    {
+                        Reset();
+                    }
+                }, Cancellation.Token).ContinueWith(_ => priceTableSelectionManager.Dispose());
             }
         }
 
@@ -223,7 +229,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Managers
             // it.
             if (conditionManager.HasAnyConditions)
             {
-                var level0conditions = conditionManager.GetLevel0Conditions();
+                var level0conditions = conditionManager.GetLevel0Conditions().Where(x => x.IsVisible.Value);
                 if (level0conditions.Any())
                 {
                     //子代価表由来の場合は前回状態を戻す
@@ -247,7 +253,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Managers
                     // The held input values are static, so starting a child test here also drops
                     // the values the parent walk was holding; the parent recomputes them the next
                     // time it visits the same key.
-                    UseInputHoldValueDic.Clear();
+                    lock (UseInputHoldValueLock) { UseInputHoldValueDic.Clear(); }
                     var isError = false;
                     // The walk starts at the first option of the first level-0 condition with no
                     // parent, and any problem reported anywhere in it sets isError.
@@ -256,7 +262,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Managers
                 }
                 else
                 {
-                    // Conditions exist but none is at level 0, so no walk is possible and the
+                    // Conditions exist but none is visible at level 0, so no walk is possible and the
                     // table counts as failed.
                     OccurredError(null, $"[条件レべル０]未設定 ⇒ {GetHandleStackName(headerStack)}");
                     return true;
@@ -338,9 +344,14 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Managers
                             var inputHoldValueKey = $"{selectEntity.ConditionCode.Value}.{selectEntity.Node}.{selectEntity.ConditionItemCode}:{placeHolderValue}";
                             // Defaults to 0; if no numbers are found below, 0 is what gets stored
                             // and entered.
-                            var useInputHoldValue = UseInputHoldValueDic.ContainsKey(inputHoldValueKey) ? UseInputHoldValueDic[inputHoldValueKey] : (decimal)0;
+                            var useInputHoldValue = (decimal)0;
+                            bool hasInputHoldValue;
+                            lock (UseInputHoldValueLock)
+                            {
+                                hasInputHoldValue = UseInputHoldValueDic.TryGetValue(inputHoldValueKey, out useInputHoldValue);
+                            }
                             //同じ入力による条件チェックに対して、すでに入力された場合は値を取得
-                            if (!UseInputHoldValueDic.ContainsKey(inputHoldValueKey))
+                            if (!hasInputHoldValue)
                             {
                                 var formula = selectEntity.InputCheckFormula;
                                 // With a placeholder, the numbers shared by placeholder and
@@ -385,12 +396,12 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Managers
                                         // gives 6 and 0.5 gives 0.6; for ＞ it is stepped down,
                                         // e.g. 5 gives 4; any other formula uses the number as it
                                         // is.
-                                        if (formula.Contains("＜"))
+                                        if (formula.Contains("＜") || formula.Contains("<"))
                                         {
                                             //より小さい(<)
                                             useInputHoldValue = Utility.AddDecimal(num, addValue);
                                         }
-                                        else if (formula.Contains("＞"))
+                                        else if (formula.Contains("＞") || formula.Contains(">"))
                                         {
                                             //より大きい(＞)
                                             useInputHoldValue = Utility.SubtractDecimal(num, addValue);
@@ -404,14 +415,14 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Managers
                                 // The derived value is held so that every later visit with the
                                 // same key enters the identical number.
                                 inputValue = useInputHoldValue.ToString();
-                                UseInputHoldValueDic.Add(inputHoldValueKey, useInputHoldValue);
+                                lock (UseInputHoldValueLock) { UseInputHoldValueDic.Add(inputHoldValueKey, useInputHoldValue); }
                                 // Overwrites the default or test value entered above.
                                 conditionManager.SetInputValue(selectEntity, inputValue, false);
                             }
                             //同じ条件に対して入力値は一致するはず
                             else
                             {
-                                conditionManager.SetInputValue(selectEntity, UseInputHoldValueDic[inputHoldValueKey].ToString(), false);
+                                conditionManager.SetInputValue(selectEntity, useInputHoldValue.ToString(), false);
                             }
                         }
                         #endregion
@@ -801,7 +812,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Managers
         {
             // 変数の値を抽出する事は出来ない為記号付き数値だけを抽出するしか出来ない
             // そのため計算式に記号が付いていない変数値が就線項目に用いられた場合は対象外とする
-            var symbolNumbers = Regex.Matches(inputCheckFormula, @"([><=][0-9]+(\.[0-9]*)+)|([0-9]+(\.[0-9]*)+[><=])").Cast<Match>().Select(x=>x.Value);
+            var symbolNumbers = Regex.Matches(inputCheckFormula, @"([><=＜＞][0-9]+(\.[0-9]*)?)|([0-9]+(\.[0-9]*)?[><=＜＞])").Cast<Match>().Select(x=>x.Value);
             // 記号付き数値から数値だけのリストにする。
             var numberList = Regex.Matches(string.Join(",", symbolNumbers), @"[+-]?[0-9]+(\.[0-9]*)?([eE][+-]?[0-9]+)?")
                 .Cast<Match>().Select(m => Utility.ConvertToRoundDecimal(m.Value)).Distinct().ToList();
@@ -870,7 +881,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Managers
                 Cancellation.Cancel();
             }
 
-            UseInputHoldValueDic.Clear();
+            lock (UseInputHoldValueLock) { UseInputHoldValueDic.Clear(); }
             // Clearing the pause lets a paused task leave its wait loop and see the cancellation.
             IsWaitTask = false;
         }
@@ -890,7 +901,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Managers
                 TestTask = null;
             }
 
-            UseInputHoldValueDic.Clear();
+            lock (UseInputHoldValueLock) { UseInputHoldValueDic.Clear(); }
             // Disposes the pool at the end of a run and before a new run opens its own.
             BasicUnitPriceDBConnectionPool?.Dispose();
             IsWaitTask = false;
