@@ -206,7 +206,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Managers
             // Works from the top down so the indexes still to visit stay valid. For [A, B, C, D]
             // with target B, index 1, it removes D and then C, leaving [A, B].
             for (int i = ScreenLayers.Count() - 1; i >= (targetIndex + 1); i--)
-                ScreenLayers.Remove(ScreenLayers.ElementAt(i));
+                ScreenLayers.RemoveAt(i);
 
             CollectionChangeRaise(this);
         }
