@@ -89,6 +89,10 @@ namespace Privizo.Function.DaikaHyouSentaku.View
             {
                 MeisaiData =  ViewModelObj.RpConditionManager.Value.CurrentConditionManager,
             };
+            foreach (var oldView in CtlGenJyoukenGrid.Children.OfType<IDisposable>().ToList())
+            {
+                oldView.Dispose();
+            }
             CtlGenJyoukenGrid.Children.Clear();
             CtlGenJyoukenGrid.Children.Add(view);
         }

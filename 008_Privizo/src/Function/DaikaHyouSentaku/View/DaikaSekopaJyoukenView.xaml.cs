@@ -104,6 +104,10 @@ namespace Privizo.Function.DaikaHyouSentaku.View
 
             // 区分値条件を描画する
             var grid = CtlGenJyoukenGrid;
+            foreach (var oldView in grid.Children.OfType<IDisposable>().ToList())
+            {
+                oldView.Dispose();
+            }
             grid.Children.Clear();
             grid.Children.Add(genJyoukenView);
         }
