@@ -300,7 +300,7 @@ namespace Privizo.Function.DaikaHyouSentaku.View
             { return; }
 
             // 表の行の上でマウスダウンしていれば処理実行。そうでなければ（余白部分でマウスダウン）すれば何もしない
-            if (sender is DataGrid)
+            if (sender is DataGrid && this.ViewModelObj.DaikaSentakuVM.RpListSelectedPriceTables.Value?.Any() == true)
             {
                 GoToPriceTableDetail.Invoke(this.ViewModelObj.DaikaSentakuVM.RpListSelectedPriceTables.Value.First());
             }
@@ -324,7 +324,7 @@ namespace Privizo.Function.DaikaHyouSentaku.View
             { return; }
 
             // 表の行の上でマウスダウンしていれば処理実行。そうでなければ（余白部分でマウスダウン）すれば何もしない
-            if (sender is DataGrid)
+            if (sender is DataGrid && this.ViewModelObj.DaikaSentakuVM.RpSearchSelectedPriceTables.Value?.Any() == true)
             {
                 GoToPriceTableDetail.Invoke(this.ViewModelObj.DaikaSentakuVM.RpSearchSelectedPriceTables.Value.First());
             }
