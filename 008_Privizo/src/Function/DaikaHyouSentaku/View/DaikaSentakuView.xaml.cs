@@ -16,6 +16,7 @@ using Privizo.Function.DaikaHyouSentaku.ViewModel;
 using Privizo.Function.DaikaHyouSentaku.ViewModel.MaterialSelections;
 using Privizo.Model.Location.Entities;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -43,6 +44,11 @@ namespace Privizo.Function.DaikaHyouSentaku.View {
         /// Set once by Dispose(bool), so a second Dispose call does nothing.
         /// </summary>
         private bool disposedValue = false;
+
+        /// <summary>
+        /// 価格表一覧のViewごとの購読
+        /// </summary>
+        private readonly Dictionary<DaikaSentakuTableView, List<IDisposable>> tableSubscriptions = new Dictionary<DaikaSentakuTableView, List<IDisposable>>();
 
         /// <summary>
         /// 価格表一覧に戻った際、指定したロケーションを選択する
@@ -245,23 +251,25 @@ namespace Privizo.Function.DaikaHyouSentaku.View {
             tableViewModel.GoToPriceTableDetail = this.ViewModelObj.GoToPriceTable;
             tableViewModel.DataGridEnterDownAction = this.ViewModelObj.DataGridEnterDownActionImpl;
             // Page information from the table view model flows up to the main view model.
-            tableViewModel.RcSetPageInformation.Subscribe(this.ViewModelObj.SetPageInformation);
+            var subscriptions = new List<IDisposable>();
+            subscriptions.Add(tableViewModel.RcSetPageInformation.Subscribe(this.ViewModelObj.SetPageInformation));
             // The temporary registration button first runs the table's registration command in
             // this subscription, then the main view model's own handler in the next one.
-            this.ViewModelObj.RcTemporaryRegistrationButton.Subscribe(() => {
+            subscriptions.Add(this.ViewModelObj.RcTemporaryRegistrationButton.Subscribe(() => {
                 tableViewModel.RcTemporaryRegistration.Execute();
-            });
-            this.ViewModelObj.RcTemporaryRegistrationButton.Subscribe(() => {
+            }));
+            subscriptions.Add(this.ViewModelObj.RcTemporaryRegistrationButton.Subscribe(() => {
                 this.ViewModelObj.OnTemporaryRegistrationButton();
-            });
-            this.ViewModelObj.RcPreviousList.Subscribe(() => {
+            }));
+            subscriptions.Add(this.ViewModelObj.RcPreviousList.Subscribe(() => {
                 // Previous and next move one page from the current index, for example index 3
                 // gives SetPage(2, 0) or SetPage(4, 0).
                 tableViewModel.SetPage(this.ViewModelObj.RpCurrentPageIndex.Value - 1, 0);
-            });
-            this.ViewModelObj.RcNextList.Subscribe(() => {
+            }));
+            subscriptions.Add(this.ViewModelObj.RcNextList.Subscribe(() => {
                 tableViewModel.SetPage(this.ViewModelObj.RpCurrentPageIndex.Value + 1, 0);
-            });
+            }));
+            this.tableSubscriptions[table] = subscriptions;
 
         }
 
@@ -272,6 +280,13 @@ namespace Privizo.Function.DaikaHyouSentaku.View {
         private void RemoveTableViewSettings(DaikaSentakuTableView table) {
             // The casts assume the DataContext is the DaikaSentakuTableViewModel given at
             // construction.
+            List<IDisposable> subscriptions;
+            if (this.tableSubscriptions.TryGetValue(table, out subscriptions)) {
+                foreach (var subscription in subscriptions) {
+                    subscription.Dispose();
+                }
+                this.tableSubscriptions.Remove(table);
+            }
             table.GoToPriceTableDetail = null;
             (table.DataContext as DaikaSentakuTableViewModel).GoToPriceTableDetail = null;
             (table.DataContext as DaikaSentakuTableViewModel).DataGridEnterDownAction = null;
