@@ -353,6 +353,14 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel.Bases
             // this handler throws.
             if (RpContent.Value.CurrentScreen.ScreenSource is not ConditionScreenSourceEntity screenEntity) throw new Exception();
 
+            var previousManager = this.RpConditionManager.Value;
+            if (previousManager != null)
+            {
+                previousManager.IsConditionCommitted.PropertyChanged -= this.PriceTableIsConditionCommitted_PropertyChanged;
+                previousManager.PriceTable.HasError.PropertyChanged -= this.PriceTableHasError_PropertyChanged;
+                previousManager.PriceTable.HasErrorOrWarning.PropertyChanged -= this.PriceTableHasError_PropertyChanged;
+            }
+
             // The screen's ConditionManager becomes the shared state that every other method reads
             // through RpConditionManager.Value.
             this.RpConditionManager.Value = screenEntity.ConditionManager;
@@ -576,6 +584,11 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel.Bases
             // rebuilds the lists without applying the recommendation again. It is reset to false
             // afterwards, so the recommendation applies the next time the user picks that item.
             // The method returns because the handler has already rebuilt the lists.
+            if (applied == null)
+            {
+                this.SelectLevel0Condition(null);
+                return;
+            }
             if (applied == null || applied.ConditionCode.Value != this.RpSelectedLevel0Item.Value.Value.ConditionCode.Value)
             {
                 var item = this.RpLevel0Items.Value.First(x => x.Value.ConditionCode.Value == applied.ConditionCode.Value);
