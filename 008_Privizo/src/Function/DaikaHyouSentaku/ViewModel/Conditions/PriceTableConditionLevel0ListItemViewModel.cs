@@ -89,10 +89,11 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel.Conditions
         /// </summary>
         public void Dispose()
         {
-            // Releases the visible, enabled and error flags.
+            // Releases the visible, enabled, error and recommend-apply flags.
             RpIsVisible.Dispose();
             RpIsEnabled.Dispose();
             RpIsErrorVisible.Dispose();
+            RpIsIgnoreRecommendAppling.Dispose();
         }
 
         #endregion
