@@ -74,7 +74,9 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel
             if (screen == null) { throw new Exception(); }
 
             var node = screen.GetNode();
+            var oldNode = RpCurrentNode.Value;
             RpCurrentNode.Value = new PriceTableDetailViewModel(node);
+            oldNode?.Dispose();
             RpKijyunNendo.Value = RpContent.Value.PriceTableSelectionManager.PriceTableStandard.JapaneseCalendarYear;
 
             // The children are looked up through a new StackIdElement built from the current
@@ -82,15 +84,24 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel
             var items = RpContent.Value.PriceTableSelectionManager.GetPriceTableChildrenNodes(new StackIdElement(RpCurrentNode.Value.PriceTableStackId.Value));
             // Each child gets its own new view model, and the list is exposed read-only, so the
             // view cannot add or remove entries.
+            var oldItems = RpItems.Value;
             RpItems.Value = items.Select(x => new PriceTableDetailViewModel(x)).ToList().AsReadOnly();
+            if (oldItems != null)
+            {
+                foreach (var oldItem in oldItems) { oldItem.Dispose(); }
+            }
             RpStandardString.Value = screen.ResolveStandardName();
             RpIsEnableGoBackButton.Value = RpContent.Value.IsCurrentScreenBackable();
 
-            // An empty child list leaves RpSelectedItem as it was.
+            // An empty child list clears the selection.
             if (RpItems.Value != null && RpItems.Value.Count() > 0)
             {
                 //変な話だけどもここでEntityにいれてるコードが集約されてしまっている
-                RpSelectedItem.Value = RpItems.Value.Where(x => !x.RpIsHidden.Value).First();
+                RpSelectedItem.Value = RpItems.Value.Where(x => !x.RpIsHidden.Value).FirstOrDefault();
+            }
+            else
+            {
+                RpSelectedItem.Value = null;
             }
         }
         public void On_GoTo(object param)
@@ -187,6 +198,7 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel
             {
                 foreach (var item in RpItems.Value) { item.Dispose(); }
             }
+            RpCurrentNode.Value?.Dispose();
         }
     }
 }
