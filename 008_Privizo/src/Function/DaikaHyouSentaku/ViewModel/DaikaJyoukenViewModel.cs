@@ -51,6 +51,8 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel
             // on every RpContent change.
             base.RpContent_PropertyChanged(sender, e);
             //子単価表と実際にやり取りするタイトルは違うので作り直しをする
+            FormalTitle?.Dispose();
+            DummyTitle?.Dispose();
             FormalTitle = new PriceTableDetailViewModel(RpConditionManager.Value.PriceTable.GetNode());
             // DummyTitle is a new object built from FormalTitle rather than from the node, so the
             // two start out describing the same table but can be swapped in independently.
@@ -91,8 +93,8 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel
                     RpContent.Value = null;
                     // Both titles belong to this class because RpContent_PropertyChanged created
                     // them.
-                    FormalTitle.Dispose();
-                    DummyTitle.Dispose();
+                    FormalTitle?.Dispose();
+                    DummyTitle?.Dispose();
                 }
 
                 disposedValue = true;

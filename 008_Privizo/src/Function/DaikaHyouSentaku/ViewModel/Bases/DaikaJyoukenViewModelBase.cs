@@ -1138,11 +1138,14 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel.Bases
 
                     this.RpLearning.PropertyChanged -= this.RpLearning_PropertyChanged;
                     this.RpRecommendLearning.PropertyChanged -= this.RpRecommendLearning_PropertyChanged;
-                    // These detach from the current manager and price table, so
-                    // RpConditionManager.Value must be set when Dispose runs.
-                    this.RpConditionManager.Value.IsConditionCommitted.PropertyChanged -= this.PriceTableIsConditionCommitted_PropertyChanged;
-                    this.RpConditionManager.Value.PriceTable.HasError.PropertyChanged -= this.PriceTableHasError_PropertyChanged;
-                    this.RpConditionManager.Value.PriceTable.HasErrorOrWarning.PropertyChanged -= this.PriceTableHasError_PropertyChanged;
+                    // These detach from the current manager and price table, if a condition
+                    // screen was ever shown.
+                    if (this.RpConditionManager.Value != null)
+                    {
+                        this.RpConditionManager.Value.IsConditionCommitted.PropertyChanged -= this.PriceTableIsConditionCommitted_PropertyChanged;
+                        this.RpConditionManager.Value.PriceTable.HasError.PropertyChanged -= this.PriceTableHasError_PropertyChanged;
+                        this.RpConditionManager.Value.PriceTable.HasErrorOrWarning.PropertyChanged -= this.PriceTableHasError_PropertyChanged;
+                    }
                     this.RpContent.PropertyChanged -= this.RpContent_PropertyChanged;
                     this.RpSelectedLevel0Item.PropertyChanged -= this.RpSelectLevel0Item_PropertyChanged;
 
