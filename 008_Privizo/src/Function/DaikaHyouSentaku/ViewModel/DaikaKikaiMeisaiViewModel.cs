@@ -74,7 +74,9 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel
             if (screen == null) { throw new Exception(); }
 
             var node = screen.GetNode();
+            var oldNode = RpCurrentNode.Value;
             RpCurrentNode.Value = new PriceTableDetailViewModel(node);
+            oldNode?.Dispose();
             RpKijyunNendo.Value = RpContent.Value.PriceTableSelectionManager.PriceTableStandard.JapaneseCalendarYear;
 
             // The children are fetched with the stack id of the node just wrapped, so
@@ -82,16 +84,26 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel
             var items = RpContent.Value.PriceTableSelectionManager.GetPriceTableChildrenNodes(RpCurrentNode.Value.PriceTableStackId);
             // Every child is wrapped in a new view model, and the read-only list stops the view
             // from adding or removing entries.
+            var oldItems = RpItems.Value;
             RpItems.Value = items.Select(x => new PriceTableDetailViewModel(x)).ToList().AsReadOnly();
 
             RpStandardString.Value = screen.ResolveStandardName();
             RpIsEnableGoBackButton.Value = RpContent.Value.IsCurrentScreenBackable();
 
-            // When the child list is empty, the previous selection stays in place.
+            // When the child list is empty, the selection is cleared.
             if (RpItems.Value != null && RpItems.Value.Count() > 0)
             {
                 //変な話だけどもここでEntityにいれてるコードが集約されてしまっている
-                RpSelectedItem.Value = RpItems.Value.Where(x => !x.RpIsHidden.Value).First();
+                RpSelectedItem.Value = RpItems.Value.Where(x => !x.RpIsHidden.Value).FirstOrDefault();
+            }
+            else
+            {
+                RpSelectedItem.Value = null;
+            }
+
+            if (oldItems != null)
+            {
+                foreach (var item in oldItems) { item.Dispose(); }
             }
         }
 
@@ -190,6 +202,7 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel
             UndoRedoNotifierSingleton.Instance.RefreshRaised -= UndoRedo_RefreshRaised;
             RoundSettingNotifier.Received -= RoundSettingNotifier_Received;
             RoundSettingNotifier.Dispose();
+            RpCurrentNode.Value?.Dispose();
 
             if (RpItems.Value != null)
             {
