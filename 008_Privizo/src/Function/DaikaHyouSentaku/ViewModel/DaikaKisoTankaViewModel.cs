@@ -792,6 +792,7 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel {
         /// </summary>
         protected virtual void UndoRedo_RefreshRaised(object sender, AddUndoStackEventArgs e) {
             // ReactorPropertyとして登録する
+            RpRegistrationBasicUnitPriceStackedIdListObserver?.Dispose();
             RpRegistrationBasicUnitPriceStackedIdListObserver = App.RpConstructionManager.Value.Construction.RegistrationBasicUnitPrices
                 .ObserveEveryValueChanged(_ => App.RpConstructionManager.Value.Construction.RegistrationBasicUnitPrices
                                                    .Select(x => x.Item2).Where(x => !x.Any()).Count())
