@@ -41,9 +41,13 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel
 
             // The placeholder is constructed from the new formal heading, so the formal one must
             // exist first.
+            var oldFormalTitle = FormalTitle;
+            var oldDummyTitle = DummyTitle;
             FormalTitle = new PriceTableConstructionPackageViewModel(RpConditionManager.Value.PriceTable.GetNode());
             DummyTitle = new PriceTableConstructionPackageViewModel(FormalTitle);
             RpCurrentNode.Value = FormalTitle;
+            oldDummyTitle?.Dispose();
+            oldFormalTitle?.Dispose();
         }
 
         private void RcMatchingTestButton_PropertyChanged()
