@@ -88,14 +88,24 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel
 
             // This must be set before RefreshDisplayFormulas, which reads the current node's error
             // flag, formulas and unit price.
+            var previousNode = RpCurrentNode.Value;
             RpCurrentNode.Value = new PriceTableConstructionPackageViewModel(node);
+            previousNode?.Dispose();
             RpKijyunNendo.Value = RpContent.Value.PriceTableSelectionManager.PriceTableStandard.JapaneseCalendarYear;
 
             // The node's StackId is the key for finding its child detail rows in the selection
             // manager.
             var priceTableChildren = RpContent.Value.PriceTableSelectionManager.GetPriceTableChildrenNodes(RpCurrentNode.Value.StackId);
 
+            var previousItems = RpItems.Value;
             RpItems.Value = priceTableChildren.Select(x => new PriceTableConstructionPackageDetailViewModel(x)).ToList().AsReadOnly();
+            if (previousItems != null)
+            {
+                foreach (var item in previousItems)
+                {
+                    item.Dispose();
+                }
+            }
 
             RefreshDisplayFormulas();
 
@@ -223,7 +233,8 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel
         }
         #endregion
         /// <summary>
-        /// Removes both handlers and disposes every detail row built from the last content change.
+        /// Removes both handlers and disposes the node and every detail row built from the last
+        /// content change.
         /// </summary>
         public void Dispose()
         {
@@ -236,6 +247,7 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel
                     item.Dispose();
                 }
             }
+            RpCurrentNode.Value?.Dispose();
         }
 
         /// <summary>
