@@ -515,8 +515,8 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel
             //選択値が更新されたので、これより下にあるコンボボックスアイテムを再生成する
 
             //下位コンボボックスを消去
-            RpPriceTableOrdererCategories = new ObservableCollection<PriceTableOrdererCategoryListItemViewModel>();
-            RpPriceTableStandardCategories = new ObservableCollection<PriceTableStandardCategoryListItemViewModel>();
+            RpPriceTableOrdererCategories.Clear();
+            RpPriceTableStandardCategories.Clear();
 
             //下位階層コンボボックスを消去
             ClearHierarchyCategories();
@@ -793,10 +793,13 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel
             // The standard is resolved on the calling thread before the background task starts.
             var standard = GetCurrentPriceTableStandard();
             var result = Enumerable.Empty<PriceTableHeaderEntity>();
+            var searchToken = CancellationToken.None;
             try
             {
                 //メインスレッドにていくつかの設定変更ををしているかもしれないのでConfigureAwaitしない
-                result = await CreateSearchData(standard, searchWord);
+                var searchTask = CreateSearchData(standard, searchWord);
+                searchToken = CancellationTokenSource.Token;
+                result = await searchTask;
             }
             catch (Exception e)
             {
@@ -807,11 +810,11 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel
                     throw;
                 }
             }
-            RpIsBusy.Value = false;
-            // Checks the token source currently held, which Dispose cancels; results and the empty
-            // flag are published only while it is not cancelled.
-            if (!CancellationTokenSource.IsCancellationRequested)
+            // Checks this search's own token, which a newer search or Dispose cancels; the busy
+            // flag, results and the empty flag are published only while it is not cancelled.
+            if (!searchToken.IsCancellationRequested)
             {
+                RpIsBusy.Value = false;
                 SearchPriceTables = result;
                 SetPage();
                 // Set after SetPage, so it overrides the flag SetPage leaves for the search view.
