@@ -825,7 +825,7 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel
             }
 
             // 施工パッケージ編集中
-            if (displayStack.StackType.Value is StackType.ConstructionPackage or StackType.SpecialConstructionPackage or StackType.OriginalConstructionPackage)
+            if (displayStack?.StackType.Value is StackType.ConstructionPackage or StackType.SpecialConstructionPackage or StackType.OriginalConstructionPackage)
             {
                 return CanNotRegisterToConstructionPackage;
             }
