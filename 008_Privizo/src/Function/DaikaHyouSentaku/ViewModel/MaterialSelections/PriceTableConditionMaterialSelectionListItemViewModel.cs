@@ -72,7 +72,6 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel.MaterialSelections
 			:
 			this(new PriceTableConditionMaterialSelectionExtensionEntity(value))
 		{
-			RcOpenedInformationPopup.Subscribe(OpenedInformationPopup);
 		}
 
 		/// <summary>
