@@ -1283,10 +1283,10 @@ namespace Privizo.Function.EditOriginalBasicUnitPrice.ViewModel
                     // shared price data is rebuilt.
                     OriginalBasicUnitPriceDBManager.BulkUpdate(bulkInsert, bulkUpdate, deleteGroup);
                 }
-                catch
+                catch (Exception ex)
                 {
                     MessageBox.Show(App.PrivizoMainWindow, ErrorMessageResource.DB0006);
-                    throw new Exception();
+                    throw new Exception(ex.Message, ex);
                 }
                 // 一式単価リストを更新
                 Privizo.Core.CoreContext.Construction.BasicUnitPriceAccessor.RecreateOriginalBasicUnitPriceData();

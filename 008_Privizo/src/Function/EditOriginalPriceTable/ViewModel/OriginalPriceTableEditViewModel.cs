@@ -848,14 +848,14 @@ namespace Privizo.Function.EditOriginalPriceTable.ViewModel
                     // Updates and deletions are handed over together in a single call.
                     OriginalPriceTableDBManager.UpdateAndDelete(updateList, trashList);
                 }
-                catch
+                catch (Exception ex)
                 {
 
                     // On a database failure this message is shown, and the new exception passes
                     // control to the outer catch, which returns false; Apply then shows its own
                     // failure message as well.
                     MessageBox.Show(App.PrivizoMainWindow, ErrorMessageResource.DB0006);
-                    throw new Exception();
+                    throw new Exception(ex.Message, ex);
                 }
                 // Reached only after a successful write.
                 CoreContext.Construction.PriceTableAccessor.Recreate();
