@@ -15,7 +15,8 @@ namespace Privizo.Function.KisoTankaSentaku.View
 	{
 		protected override void Invoke( Object parameter )
 		{
-			AssociatedObject.ScrollIntoView( AssociatedObject.SelectedItem );
+			if ( AssociatedObject.SelectedItem != null )
+				AssociatedObject.ScrollIntoView( AssociatedObject.SelectedItem );
 		}
 	}
 }
