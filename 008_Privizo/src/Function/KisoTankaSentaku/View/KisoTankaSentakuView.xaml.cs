@@ -283,12 +283,13 @@ namespace Privizo.Function.KisoTankaSentaku.View
                 if ((targetListBox.DataContext as BunruiListBoxViewModel).RpSelectedItem.Value.HasChild)
                 {
                     // 選択アイテムをクリックした扱いで下位階層を作成し、描画を待つ
+                    int senderIndex = this.gdHierarchyCategories.Children.IndexOf(targetListBox);
                     this.ListBox_MouseLeftButtonUp(sender, null);
-                    // The click path adds the child list box through the collection; after
-                    // DoEvents the list box at Count - 2 is the new one and its first item gets
-                    // focus.
+                    // The click path adds the child list box through the collection when needed;
+                    // after DoEvents the list box two children after the sender is the child level
+                    // and its first item gets focus.
                     this.DoEvents();
-                    ((BunruiListBox)this.gdHierarchyCategories.Children[this.gdHierarchyCategories.Children.Count - 2]).SetFocusOnListItem(0);
+                    ((BunruiListBox)this.gdHierarchyCategories.Children[senderIndex + 2]).SetFocusOnListItem(0);
                 }
                 else
                 {
