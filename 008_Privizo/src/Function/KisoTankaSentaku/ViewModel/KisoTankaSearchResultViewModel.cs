@@ -111,9 +111,12 @@ namespace Privizo.Function.KisoTankaSentaku.ViewModel
 			this.RpIsListEmpty.Value = false;
 
 			var resultList = Enumerable.Empty<Privizo.Core.StackData.BasicUnitPriceHeaderEntity>();
+			var searchToken = CancellationToken.None;
 			try
 			{
-				resultList = await this.CreateSearchData(searchWord);
+				var searchTask = this.CreateSearchData(searchWord);
+				searchToken = this.CancellationTokenSource.Token;
+				resultList = await searchTask;
 			}
 			catch (Exception ex)
 			{
@@ -127,9 +130,9 @@ namespace Privizo.Function.KisoTankaSentaku.ViewModel
 				}
 			}
 
-			this.RpIsBusy.Value = false;
-			if (!CancellationTokenSource.IsCancellationRequested)
+			if (!searchToken.IsCancellationRequested)
 			{
+				this.RpIsBusy.Value = false;
 				this.RpBasicUnitPrices.Value = resultList;
 				this.SetPage();
 				this.RpIsListEmpty.Value = !resultList.Any();
