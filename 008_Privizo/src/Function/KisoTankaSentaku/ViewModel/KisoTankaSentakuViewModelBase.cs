@@ -430,18 +430,18 @@ namespace Privizo.Function.KisoTankaSentaku.ViewModel
         }
 
         /// <summary>
-        /// The timer fires on a worker thread, so the timer is discarded first, letting the next
-        /// change create a fresh one, and the update is posted to the WPF dispatcher because it
-        /// touches bound properties.
+        /// The timer fires on a worker thread, so the work is posted to the WPF dispatcher, where the
+        /// timer is discarded first, letting the next change create a fresh one, and the update then
+        /// runs because it touches bound properties.
         /// </summary>
         protected void EvTimerStackNodes_Elapsed(object sender, ElapsedEventArgs e)
         {
-            EvTimerStackNodes?.Stop();
-            EvTimerStackNodes?.Dispose();
-            EvTimerStackNodes = null;
-
             Application.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
+                EvTimerStackNodes?.Stop();
+                EvTimerStackNodes?.Dispose();
+                EvTimerStackNodes = null;
+
                 UpdateInputTanka();
             }));
         }
@@ -502,7 +502,7 @@ namespace Privizo.Function.KisoTankaSentaku.ViewModel
         {
             var selectedItem = RpSelectedBasicUnitPrices.Value;
             var count = selectedItem == null ? 0 : selectedItem.Count();
-            if (count < 0)
+            if (count == 0)
             {
                 return;
             }
@@ -557,6 +557,7 @@ namespace Privizo.Function.KisoTankaSentaku.ViewModel
 
             // A new observer is built each time it is reattached and added to Disposable; its
             // value is the count of registration prices whose Item2 sequence is empty.
+            RpRegistrationBasicUnitPriceStackedIdListObserver?.Dispose();
             RpRegistrationBasicUnitPriceStackedIdListObserver =
                App.RpConstructionManager.Value.Construction.RegistrationBasicUnitPrices
                                         .ObserveEveryValueChanged(_ =>
