@@ -223,10 +223,11 @@ namespace Privizo.Function.NewCreatePDFExcel.Model
                     );
 
                 //対象の選択補正が２つ以上ある場合はどれが適正か分からないので古いルールに従う
-                if (corrections.Count() > 1)
+                if (corrections.Count() != 1)
                 {
                     // With several candidates there is no way to tell which one should absorb the
-                    // coefficient, so the old rule decides instead.
+                    // coefficient, and with none there is nothing to select, so the old rule
+                    // decides instead.
                     ApplyCorrectionFromOldRule(targetStack, decimalConfirmHoseiInformationCoefficient, stackManager);
                 }
                 //対象の選択補正が１つの場合
