@@ -184,9 +184,9 @@ namespace Privizo.Function.NewCreatePDFExcel.Model
                 x => PrivizoFormating.ReplacePrivizoFormatStringExRemoveComma(x.ConditionTitle) == pdfConditionString
                 || PrivizoFormating.ReplacePrivizoFormatStringExRemoveComma(x.ConditionTitleAlias) == pdfConditionString)) {
 
-                var findItems = childrenItem.Where(x =>
-                                                    PrivizoFormating.ReplacePrivizoFormatStringExRemoveComma(x.ConditionTitle) == pdfConditionString
-                                                    || PrivizoFormating.ReplacePrivizoFormatStringExRemoveComma(x.ConditionTitleAlias) == pdfConditionString);
+                var findItems = childrenItem.Where(x => x.InputType.Type == ExpenseKindConditionInputType.Types.Selection
+                                                    && (PrivizoFormating.ReplacePrivizoFormatStringExRemoveComma(x.ConditionTitle) == pdfConditionString
+                                                    || PrivizoFormating.ReplacePrivizoFormatStringExRemoveComma(x.ConditionTitleAlias) == pdfConditionString));
                 // When the name is found but more than one child matches, the else-if skips the
                 // regex branch, and only the numeric fallback below can still select something.
                 if (findItems.Count() == 1) {
