@@ -1459,7 +1459,7 @@ namespace Privizo.Function.NewCreatePDFExcel.Model
                         {
                             var targetSundryExpenseStack = (SundryExpenseStackEntity)childStackNode.Stack;
                             var gridContentsCoreEntity = GetSubPriceTablesByBasicUnitPriceStackElement(pdfSource, targetSundryExpenseStack, usedList);
-                            if (targetSundryExpenseStack != null)
+                            if (gridContentsCoreEntity != null)
                             {
                                 targetSundryExpenseStack.PDFSource = new UnitPricePDFSourceEntity(gridContentsCoreEntity);
                             }
@@ -1488,7 +1488,7 @@ namespace Privizo.Function.NewCreatePDFExcel.Model
                         {
                             var targetRateDetailStack = (RateDetailStackEntity)childStackNode.Stack;
                             var gridContentsCoreEntity = GetSubPriceTablesByBasicUnitPriceStackElement(pdfSource, targetRateDetailStack, usedList);
-                            if (targetRateDetailStack != null)
+                            if (gridContentsCoreEntity != null)
                             {
                                 targetRateDetailStack.PDFSource = new UnitPricePDFSourceEntity(gridContentsCoreEntity);
                             }
@@ -1523,7 +1523,7 @@ namespace Privizo.Function.NewCreatePDFExcel.Model
                 if (childStackNode.Stack is PriceTableStackEntity priceTableStackEntity)
                 {
                     //値引きは考えない
-                    var matchSubPriceTable = daikahyouNotTopDatas
+                    var matchSubPriceTable = daikahyouNotTopDatas?
                         .FirstOrDefault(x => x.PriceTableTitleEntity.TitleCode == priceTableStackEntity.DisplayCode.Value && !x.PriceTableTitleEntity.TitleIsSpecial);
 
                     SubRegistToDocument(priceTableStackEntity, matchSubPriceTable);
@@ -1541,7 +1541,7 @@ namespace Privizo.Function.NewCreatePDFExcel.Model
         {
             if (gridContentsCoreEntity is GridContentsCoreEntity gridContentsCore)
             {
-                return daikahyouNotTopDatas.FirstOrDefault(x => ((!string.IsNullOrEmpty(x.PriceTableTitleEntity.TitleCode) && x.PriceTableTitleEntity.TitleCode.Contains(gridContentsCore.LinkInformation))
+                return daikahyouNotTopDatas?.FirstOrDefault(x => ((!string.IsNullOrEmpty(x.PriceTableTitleEntity.TitleCode) && x.PriceTableTitleEntity.TitleCode.Contains(gridContentsCore.LinkInformation))
                 || (!string.IsNullOrEmpty(x.PriceTableTitleEntity.TitleNumberCode) && x.PriceTableTitleEntity.TitleNumberCode.Contains(gridContentsCore.LinkInformation)))
                 //値引きは考えない
                 && !x.PriceTableTitleEntity.TitleIsSpecial);
