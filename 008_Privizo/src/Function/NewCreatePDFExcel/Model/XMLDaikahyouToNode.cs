@@ -99,8 +99,8 @@ namespace Privizo.Function.NewCreatePDFExcel.Model
             // AddClassificationStack are never found by GetContactUchiwakeLeafStacks.
             this.Classifications = constructionManager.Construction.StackNodes.Select(x => x.Stack).OfType<ClassificationStackEntity>().ToArray();
 
-            // The pool is created before the early return below and is disposed only in the
-            // finally block further down. Every CreateStackByPDFCandidate call that receives it
+            // The pool is created before the early return below, which disposes it, and is
+            // otherwise disposed in the finally block further down. Every CreateStackByPDFCandidate call that receives it
             // runs inside that try.
             this.BasicUnitPriceDBConnectionPool = new BasicUnitPriceDBConnectionPool(constructionManager.Construction.UnitPriceKind.BasicUnitPrices);
             var daikahyouDatas = xmlParse.DaikahyouDatas;
@@ -108,6 +108,7 @@ namespace Privizo.Function.NewCreatePDFExcel.Model
             // numbers are not resolved and no condition links are set.
             if (daikahyouDatas.Count() < 1)
             {
+                this.BasicUnitPriceDBConnectionPool.Dispose();
                 return;
             }
 
@@ -237,11 +238,12 @@ namespace Privizo.Function.NewCreatePDFExcel.Model
                     var parentStackId = this.constructionManager.StackManager.Construction.PDFFloatedStackNodes.RootNode.Stack.StackId;
 
                     // This pass runs last because usedLowerClassificationDatas is only complete
-                    // after all the recursion above. Lower classification tables that no link
-                    // reached get their own floated classification here, and ToArray fixes the
-                    // list before any stacks are added.
+                    // after all the recursion above. When uchiwake leaves exist, lower classification
+                    // tables that no link reached get their own floated classification here, and
+                    // ToArray fixes the list before any stacks are added.
                     foreach (var childDaikahyouTopData in notTopDaikahyouDatas
                                                             .Where(x =>
+                                                                uchiwakeLeafDatas.Any() &&
                                                                 x.PriceTableTitleEntity.TitleStackKind == PDFTitleStackKind.LowerClassificasion &&
                                                                 !usedLowerClassificationDatas.Contains(x))
                                                             .ToArray())
