@@ -128,7 +128,7 @@ namespace Privizo.Function.NewCreatePDFExcel.Model
                         if (string.IsNullOrEmpty(resultExpenseKind.ExpenseKindNameRegex) == false)
                         {
                             // 名称とパターンが合致していれば取得し、条件は無視する、条件加味するはこれより前にしておく。
-                            if (System.Text.RegularExpressions.Regex.IsMatch(expenseValueEntity.Hattyumoto1.Value, resultExpenseKind.ExpenseKindNameRegex) && !resultExpenseKinds.Any(y => y.ExpenseKindCode == resultExpenseKind.ExpenseKindCode))
+                            if (System.Text.RegularExpressions.Regex.IsMatch(expenseValueEntity.Hattyumoto1.Value, resultExpenseKind.ExpenseKindNameRegex) && !resultExpenseKindNames.Any(y => y.ExpenseKindCode == resultExpenseKind.ExpenseKindCode))
                             {
                                 resultExpenseKindNames.Add(resultExpenseKind);
                             }
@@ -144,9 +144,9 @@ namespace Privizo.Function.NewCreatePDFExcel.Model
                     // only the "X" candidate is kept. If neither text appears, both are kept.
                     if (resultExpenseKindNames.Any(x => string.IsNullOrEmpty(x.OrderingSourceAncillaryInformation) == false))
                     {
-                        if (resultExpenseKindNames.Any(x => expenseValueEntity.ExpenseAreaName.Contains(x.OrderingSourceAncillaryInformation) || expenseValueEntity.HattyumotoAccompanyingInformations.Any(n => n.Contains(x.OrderingSourceAncillaryInformation))))
+                        if (resultExpenseKindNames.Any(x => !string.IsNullOrEmpty(x.OrderingSourceAncillaryInformation) && (expenseValueEntity.ExpenseAreaName.Contains(x.OrderingSourceAncillaryInformation) || expenseValueEntity.HattyumotoAccompanyingInformations.Any(n => n.Contains(x.OrderingSourceAncillaryInformation)))))
                         {
-                            resultFiltered = resultExpenseKindNames.Where(x => expenseValueEntity.ExpenseAreaName.Contains(x.OrderingSourceAncillaryInformation) || expenseValueEntity.HattyumotoAccompanyingInformations.Any(n => n.Contains(x.OrderingSourceAncillaryInformation))).ToList();
+                            resultFiltered = resultExpenseKindNames.Where(x => !string.IsNullOrEmpty(x.OrderingSourceAncillaryInformation) && (expenseValueEntity.ExpenseAreaName.Contains(x.OrderingSourceAncillaryInformation) || expenseValueEntity.HattyumotoAccompanyingInformations.Any(n => n.Contains(x.OrderingSourceAncillaryInformation)))).ToList();
                         }
                         else
                         {
