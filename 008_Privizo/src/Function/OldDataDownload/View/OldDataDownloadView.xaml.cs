@@ -19,6 +19,7 @@ namespace Privizo.Function.OldDataDownload.View
         private Privizo.Function.OldDataDownload.ViewModel.OldDataDownloadProgressBarViewModel OldDataDownloadProgressBarVM { get; }
         public Privizo.Model.Notifiers.DataDownloadCancelCompletedNotifier DataDownloadCancelCompletedNotifier { get; } = new Privizo.Model.Notifiers.DataDownloadCancelCompletedNotifier();
         private System.Reactive.Disposables.CompositeDisposable Disposable { get; } = new System.Reactive.Disposables.CompositeDisposable();
+        private bool isCancelRequested;
         public OldDataDownloadView()
         {
             InitializeComponent();
@@ -85,8 +86,10 @@ namespace Privizo.Function.OldDataDownload.View
             {
                 // Subscribes before cancelling, so a completion notice raised during Cancel is not
                 // missed.
-                this.DataDownloadCancelCompletedNotifier.Received += this.DataDownloadCancelCompletedNotifier_Received;
                 e.Cancel = true;
+                if (this.isCancelRequested) return;
+                this.isCancelRequested = true;
+                this.DataDownloadCancelCompletedNotifier.Received += this.DataDownloadCancelCompletedNotifier_Received;
                 this.OldDataDownloadProgressBarVM.Cancel();
             }
         }
