@@ -1139,7 +1139,10 @@ namespace Privizo.Function.OldDataDownload.ViewModel
             using (var select = new UnitPriceKindToExpenseKindAggregateDBLibrary(this.UpdatingYears.UnitPriceDistrictCode, this.UpdatingYears.UnitPriceYear, this.UpdatingYears.UnitPriceMonth, this.UpdatingYears.UnitPriceRevision))
             {
                 var record = select.Select();
-                result.Add(new GeneralYears(record.ExpenseKindAggregateYear, record.ExpenseKindAggregateMonth, record.ExpenseKindAggregateRevision));
+                if (record != null)
+                {
+                    result.Add(new GeneralYears(record.ExpenseKindAggregateYear, record.ExpenseKindAggregateMonth, record.ExpenseKindAggregateRevision));
+                }
                 return result;
             }
         }
