@@ -87,7 +87,7 @@ namespace Privizo.Function.Panels.DebugPanel.ViewModel
         /// Is emptied and refilled in full by UndoRedo_UndoRedoStateChanged, so its rows always
         /// match the current order of the history stacks.
         /// </summary>
-        public IList<UndoRedoItemViewModel> UndoRedoItems { get; } = new List<UndoRedoItemViewModel>();
+        public IList<UndoRedoItemViewModel> UndoRedoItems { get; } = new System.Collections.ObjectModel.ObservableCollection<UndoRedoItemViewModel>();
 
         /// <summary>
         /// Gates SendSlackMessage and is also passed to both test managers when a run starts, so
@@ -466,7 +466,8 @@ namespace Privizo.Function.Panels.DebugPanel.ViewModel
         private void ExcutePriceTableTest()
         {
             if (this.RpSelectedPriceTableYear.Value != null
-                && this.RpSelectedPriceTableOrderCategory.Value != null)
+                && this.RpSelectedPriceTableOrderCategory.Value != null
+                && this.RpSelectedPriceTableStandardCategory.Value != null)
             {
                 var orderCategory = this.RpSelectedPriceTableOrderCategory.Value.PriceTableOrdererCategoryName;
                 var standarCategory = this.RpSelectedPriceTableStandardCategory.Value.PriceTableStandardCategoryName;
