@@ -230,14 +230,9 @@ namespace Privizo.Function.Panels.ErrorPanel.ViewModel
                     foreach (var removeItem in e.OldItems)
                     {
                         var removeStatus = removeItem as StatusEntity ?? throw new Exception();
-                        // Every entry equal to the removed code is dropped, not just one. For
-                        // example, with codes E1, E1, E2, removing one E1 status leaves only E2.
-                        // The matches are copied with ToArray first because removing from a List
-                        // while enumerating it throws.
-                        foreach (string errorId in removeList.Where(x => x == removeStatus.StatusCode.Value).ToArray())
-                        {
-                            removeList.Remove(errorId);
-                        }
+                        // Only one entry equal to the removed code is dropped. For example, with
+                        // codes E1, E1, E2, removing one E1 status leaves E1, E2.
+                        removeList.Remove(removeStatus.StatusCode.Value);
                     }
 
                     RpErrorIds.Value = removeList.ToArray();
