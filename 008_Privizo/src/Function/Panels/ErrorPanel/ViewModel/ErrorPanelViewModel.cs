@@ -102,7 +102,7 @@ namespace Privizo.Function.Panels.ErrorPanel.ViewModel {
 			ErrorAggregationSingleton.SetInstanceConstruction(CoreContext.Construction);
 			// The snapshot is taken before the handler is attached, so changes reach the handler
 			// only after the full list is in place.
-			RpErrorStatus.Value = ErrorAggregationSingleton.Instance.Status.AsParallel().Select(x => new ErrorItemViewModel(x)).ToArray();
+			RpErrorStatus.Value = ErrorAggregationSingleton.Instance.Status.AsParallel().AsOrdered().Select(x => new ErrorItemViewModel(x)).ToArray();
 			ErrorAggregationSingleton.Instance.Status.CollectionChanged += Status_CollectionChanged;
 		}
 
