@@ -14,8 +14,11 @@ namespace Privizo.Function.Popup.Bases.ViewModel {
         public abstract BaseStackEntity GetTargetStack();
 
         /// <summary>
-        /// This event starts with an empty handler, so invoking it never meets a null delegate.
+        /// This event passes its handlers on to the base event, which raises the change notifications.
         /// </summary>
-        public virtual event PropertyChangedEventHandler PropertyChanged = (_, __) => { };
+        public virtual new event PropertyChangedEventHandler PropertyChanged {
+            add { base.PropertyChanged += value; }
+            remove { base.PropertyChanged -= value; }
+        }
     }
 }
