@@ -107,10 +107,14 @@ namespace Privizo.Function.Popup.Correction.ViewModel.Items
             {
                 // Runs only when the tick has just been cleared, no choice or text exists and
                 // options exist. It picks the option with the lowest DisplayOrder: with orders 3,
-                // 1, 2 it picks the one with 1. While the handlers are attached, this assignment
-                // fires RpSelectionValue_PropertyChanged, which writes that option's sequence and
-                // value to the entry before IsSelected is written here.
+                // 1, 2 it picks the one with 1. Its handler is detached for this assignment so it
+                // stays inside this transaction, and the option's sequence and value are written
+                // to the entry here before IsSelected.
+                RpSelectionValue.PropertyChanged -= RpSelectionValue_PropertyChanged;
                 RpSelectionValue.Value = RpSelectionList.Value.First(x => x.DisplayOrder.Value == RpSelectionList.Value.Min(y => y.DisplayOrder.Value));
+                RpSelectionValue.PropertyChanged += RpSelectionValue_PropertyChanged;
+                RpContent.Value.SelectionSequence = RpSelectionValue.Value.SelectionSequence.Value;
+                RpContent.Value.InputValue = RpSelectionValue.Value.SelectionValue.Value;
             }
 
             // StackBoardに補正情報を設定する
@@ -239,6 +243,8 @@ namespace Privizo.Function.Popup.Correction.ViewModel.Items
             if (RpContent.Value.SelectionSequence == null)
             {
                 // 選択肢選択値が無い場合は、手入力値を表示
+                RpSelectionValue.Value = null;
+                InitialSelectionSequence = null;
                 RpHoseiTextValue.Value = CreateTextForLostFocus(RpContent.Value.InputValue);
                 // The baseline text is the normalized text, so reopening an unchanged value such
                 // as "5.0" does not count as a change.
@@ -247,13 +253,20 @@ namespace Privizo.Function.Popup.Correction.ViewModel.Items
             else
             {
                 // 選択肢選択値を再設定
+                RpHoseiTextValue.Value = string.Empty;
+                InitialHoseiText = string.Empty;
                 CorrectionSelectionValue value = RpSelectionList.Value.FirstOrDefault(x => x.SelectionSequence.Value == (RpContent.Value.SelectionSequence) && x.SelectionValue.Value == RpContent.Value.InputValue);
                 // The option must match both the sequence and the stored value. If none matches,
-                // RpSelectionValue and InitialSelectionSequence keep what they held before.
+                // no option is shown as chosen.
                 if (value != null)
                 {
                     RpSelectionValue.Value = value;
                     InitialSelectionSequence = value.SelectionSequence.Value;
+                }
+                else
+                {
+                    RpSelectionValue.Value = null;
+                    InitialSelectionSequence = null;
                 }
             }
         }
