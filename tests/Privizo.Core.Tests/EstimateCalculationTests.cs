@@ -54,5 +54,19 @@ namespace Privizo.Core.Tests
             Assert.Equal(900m, sundry.Price.ToDecimal());
             Assert.Equal(8500m, heading.TotalPrice.ToDecimal());
         }
+
+        [Fact]
+        public void AnAggregatePriceInputIsTotalledUpEveryLevelAndUndone()
+        {
+            UndoRedo.UndoRedo.UndoRedoInitialize(DocumentViewType.Stack, null, null);
+            var leaf = new AggregateTreeListItem("[A.1]", "A1", "S1", "Materials", 100m, new AggregateTreeListItem[0]);
+            var group = new AggregateTreeListItem("[A.2]", "A2", "S1", "Direct cost", 100m, new[] { leaf });
+            var top = new AggregateTreeListItem("[A.3]", "A3", "S1", "Construction price", 100m, new[] { group });
+
+            leaf.ChangeAggregatePrice(150m);
+            Assert.Equal(new[] { 150m, 150m }, new[] { group.AggregatePrice, top.AggregatePrice });
+            UndoRedo.UndoRedo.Undo();
+            Assert.Equal(new[] { 100m, 100m }, new[] { group.AggregatePrice, top.AggregatePrice });
+        }
     }
 }

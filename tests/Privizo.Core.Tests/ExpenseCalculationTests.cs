@@ -37,6 +37,24 @@ namespace Privizo.Core.Tests
         }
 
         [Fact]
+        public void ARebatedLineRoundedUpTakesItsDifferenceFromTheFirstAdjustmentLine()
+        {
+            var materials = new ExpenseKindConstitutionEntity(new ExpenseKindConstitutionDBEntity
+            {
+                ExpenseKindCode = "E1", ConstitutionSequence = 1, ExpenseKindItemCode = "1", ExpenseKindItemLevel = 1,
+                ExpenseKindItemName = "材料費", ConstructionCostConstitutionType = ConstructionCostConstitutionType.Normal, HiddenFormula = "", Formula = "1000", RoundFormula = "{0}",
+                CommentFormula = "", CommentRoundFormula = "{0}", ConstructionPriceAdjustmentSequenceFormula = "1", DisplayOrder = 1,
+            });
+            // Overheads of 123.4 rounded up to 124 yen.
+            var overheads = new ExpenseKindConstitutionEntity(Line(2, "諸経費", ConstructionCostConstitutionType.Others, "", "{0}"), "123.4", "{2:4:0}", false, false, false, true);
+            var price = Line(3, "工事価格", ConstructionCostConstitutionType.ConstructionPrice, "[1]+[2]", "{0}");
+
+            var items = ExpenseKindCalculationHelper.Execute(new[] { materials, overheads, price }, new Dictionary<string, string>(), false).ToArray();
+
+            Assert.Equal(new[] { 999.4m, 124m, 1123.4m }, items.Select(x => x.Price).ToArray());
+        }
+
+        [Fact]
         public void InverseCalculationFindsTheDirectCostsThatGiveThePlannedPrice()
         {
             var results = new InverseCalculationModel().Execute(Constitutions("0"), new Dictionary<string, string>(), 120000m, CancellationToken.None).Result.ToArray();

@@ -62,6 +62,30 @@ namespace Privizo.SQLite.Tests
         }
 
         [SQLiteFact]
+        public void AResumeLeavesAFileThatAlreadyHadTheChangeAloneAndReadsAPathWithSpaces()
+        {
+            TestFiles.Reset();
+            File.Delete(ResumeLog);
+            TestFiles.CreateMaster(DBFilePath.GetVersion(), (c, t) => { });
+
+            // Upgrade22 stopped after its step on the machine operation file; the yardstick file
+            // already had the column, so no step was logged for it. An earlier line names a path
+            // with spaces.
+            TestFiles.CreateMaster(Yardstick, (c, t) => { });
+            var machineOperation = TestFiles.CreateMaster(DBFilePath.GetMachineOperation("2024", "04", 1, "O", "S"), (c, t) => { });
+            LogManager.GetLogger("SQLiteMigrationLog").Info(@"Upgrade21 1 C:\Program Files\Privizo\BasicUnitPrice.sqlite3");
+            LogManager.GetLogger("SQLiteMigrationLog").Info($"Upgrade22 2 {machineOperation}");
+            LogManager.Flush();
+
+            Migrate();
+
+            using (var library = new UniversalDBLibrary(Path.Combine(SQLiteConfiguration.InitialDirectory, Yardstick)))
+            {
+                Assert.Equal(1, library.Query<int>("SELECT COUNT(*) FROM pragma_table_info('M_Yardsticks') WHERE name = 'StatementYearMonth'").Single());
+            }
+        }
+
+        [SQLiteFact]
         public void FilesMadeFromTheSchemaScriptsNeedNoUpgradeAndAFailingStepGivesSQLiteUpgradeException()
         {
             TestFiles.Reset();

@@ -28,6 +28,8 @@ namespace Privizo.Types.Tests
             Assert.Equal(ConstructionPackageFormulaType.DEFAULT, 99L.ToEnum<ConstructionPackageFormulaType>());
             Assert.Equal(LicenseKind.Data, "1".ToEnum(LicenseKind.System));
             Assert.Equal(LicenseKind.System, ((long?)null).ToEnum(LicenseKind.System));
+            // A combination of defined flags is kept.
+            Assert.Equal(ExpenseItemEditableType.ExpenseDetails | ExpenseItemEditableType.InverseCalculation, ((short)3).ToEnum<ExpenseItemEditableType>());
         }
 
         [Fact]

@@ -125,6 +125,31 @@ namespace XMLParserLibrary.Tests
         }
 
         [Fact]
+        public void LorrimexKendoTreeOverTwoPagesKeepsDocumentOrder()
+        {
+            var parser = new AHPDFXMLParser("lk.pdf", DataPath("lk_tree.xml"), AllKinds);
+
+            Assert.Equal(FormatKind.FormatKinds.LORRIMEX_LORRIMEX_DOBOKU_LORRIMEXKENDO_2023, parser.FormatKind);
+            Assert.Equal(new[] { "道路改良工事", "舗装工", "表層工", "区画線工" }, parser.UchiwakeDatas.Select(x => x.Name));
+            Assert.Equal(new[] { 0, 1, 2, 2 }, parser.UchiwakeDatas.Select(x => x.Level));
+        }
+
+        [Fact]
+        public void LorrimexKendoSameTitledTablesMergeOnlyOverFollowingPages()
+        {
+            var parser = new AHPDFXMLParser("lk.pdf", DataPath("lk_merge.xml"), AllKinds);
+
+            Assert.Equal(FormatKind.FormatKinds.LORRIMEX_LORRIMEX_DOBOKU_LORRIMEXKENDO_2023, parser.FormatKind);
+            Assert.Equal(new[] { "表層工", "区画線工", "表層工" }, parser.DaikahyouDatas.Select(x => x.PriceTableTitleEntity.TitleName));
+
+            // The same table over pages 4 to 7 is one table holding the rows of all four pages.
+            parser = new AHPDFXMLParser("lk.pdf", DataPath("lk_cont.xml"), AllKinds);
+
+            var priceTable = Assert.Single(parser.DaikahyouDatas);
+            Assert.Equal(8, priceTable.GridContentsEntity.GridContentsCoreEntities.Count());
+        }
+
+        [Fact]
         public void MimenixDobokuItakuDocumentGivesEstimateData()
         {
             var parser = new AHPDFXMLParser("mdi.pdf", DataPath("mdi.xml"), AllKinds);
@@ -137,6 +162,7 @@ namespace XMLParserLibrary.Tests
 
             var expense = Assert.Single(parser.Expenses);
             Assert.Contains(expense.ExpenseKindRootConditions, x => x.RootText == "施工地域・工事場所区分" && x.Conditions.Single() == "市街地");
+            Assert.Equal(new System.DateTime(2024, 6, 1), expense.ApplicableYearVersion.Value);
 
             Assert.Equal(new[] { "道路設計", "詳細設計", "図面作成" }, parser.UchiwakeDatas.Select(x => x.Name));
             Assert.Equal(new[] { 0, 1, 2 }, parser.UchiwakeDatas.Select(x => x.Level));
@@ -194,6 +220,7 @@ namespace XMLParserLibrary.Tests
 
             Assert.Equal(new[] { "道路改良", "舗装工", "表層工" }, parser.UchiwakeDatas.Select(x => x.Name));
             Assert.Equal(new[] { 0, 1, 2 }, parser.UchiwakeDatas.Select(x => x.Level));
+            Assert.Equal(new[] { 1, 2, 3 }, parser.UchiwakeDatas.Select(x => x.TotalLineNumber));
 
             var priceTable = Assert.Single(parser.DaikahyouDatas);
             Assert.Equal("表層工", priceTable.PriceTableTitleEntity.TitleName);

@@ -70,6 +70,23 @@ namespace Privizo.Tests.Function
         }
 
         /// <summary>
+        /// The same price table in a document whose breakdown has no rows, where every table comes in
+        /// as a floated heading: it comes in once.
+        /// </summary>
+        [SQLiteFact]
+        public void LowerClassificationOfADocumentWithoutBreakdownComesInOnce()
+        {
+            var construction = Import(false, dataFile: "md.xml", edit: d =>
+            {
+                d.Descendants(A + "run").Single(x => x.Value == "第1号").Value = "AM1";
+                var breakdown = d.Descendants(A + "row").Single(x => x.Element(A + "cell").Value == "道路改良");
+                breakdown.ElementsAfterSelf().Remove();
+                breakdown.Remove();
+            }).Construction;
+            Assert.Equal(new[] { "Classification 表層工 m2 1", "Unknown アスファルト混合物 t 12" }, Rows(construction.PDFFloatedStackNodes));
+        }
+
+        /// <summary>
         /// Runs the steps of ToTsumiageDataAsync that build stack nodes, after the file has been
         /// parsed as ToXMLDataAsync parses it, into a new estimate.
         /// </summary>
