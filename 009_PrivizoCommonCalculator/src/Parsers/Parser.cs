@@ -32,10 +32,13 @@ namespace Privizo.Common.Calculator.Parsers {
             {
                 // Check cache first
                 var key = new Tuple<StringKindForParse, string>(kind, exp);
-                if (ResultCache.TryGetValue(key, out ParseResult cachedtResult))
+                lock (ResultCache)
                 {
-                    Result = cachedtResult;
-                    return;
+                    if (ResultCache.TryGetValue(key, out ParseResult cachedtResult))
+                    {
+                        Result = cachedtResult;
+                        return;
+                    }
                 }
 
                 switch (kind) {

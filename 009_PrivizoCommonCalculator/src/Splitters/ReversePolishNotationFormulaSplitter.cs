@@ -22,10 +22,13 @@ namespace Privizo.Common.Calculator.Splitters
 
         public void Split()
         {
-            if (resultCache.TryGetValue(Formula.Value, out FormulaSplitResultEntity result))
+            lock (resultCache)
             {
-                FormulaSplitResult = result;
-                return;
+                if (resultCache.TryGetValue(Formula.Value, out FormulaSplitResultEntity result))
+                {
+                    FormulaSplitResult = result;
+                    return;
+                }
             }
 
             var si = new StringInfo(Formula.Value);
