@@ -90,94 +90,94 @@ namespace Privizo.Files
             {
                 lock (saveLock)
                 {
-                try
-                {
-                if (string.IsNullOrWhiteSpace(currentBackupFilePath) && App.RpConstructionManager.Value == constructionManager)
-                {
-                    currentBackupFilePath = CurrentBackupFilePath;
-                }
-                if (!Directory.Exists(BackupDirectory))
-                {
-                    Directory.CreateDirectory(BackupDirectory);
-                }
-                var backupInfos = Directory.GetFiles(BackupDirectory, $"*{BackupInfoExtension}");
-                // Pruning is needed once the count of info files reaches MaxHoldingNum; for
-                // example, with 5 allowed and 5 present, one must go before a new pair is added.
-                var isNeedDeleteOld = backupInfos.Length >= BackupMaxHoldingNum;
-                // The directory is scanned only when pruning or when no backup path is known yet;
-                // otherwise the known .bak is simply overwritten.
-                if (isNeedDeleteOld || string.IsNullOrWhiteSpace(currentBackupFilePath))
-                {
-                    var backupInfoList = new List<BackupInfoEntity>();
-                    var isExsitCurrentFilePath = false;
-                    foreach (var backupInfo in backupInfos)
+                    try
                     {
-                        if (TryLoadBackUpInfo(backupInfo, out var readBackupInfoEntity))
+                        if (string.IsNullOrWhiteSpace(currentBackupFilePath) && App.RpConstructionManager.Value == constructionManager)
                         {
-                            backupInfoList.Add(readBackupInfoEntity);
-                            // A record for the same source file gives the backup path to reuse, so
-                            // one estimate file keeps a single backup pair.
-                            if (currentFilePath != readBackupInfoEntity.FilePath)
+                            currentBackupFilePath = CurrentBackupFilePath;
+                        }
+                        if (!Directory.Exists(BackupDirectory))
+                        {
+                            Directory.CreateDirectory(BackupDirectory);
+                        }
+                        var backupInfos = Directory.GetFiles(BackupDirectory, $"*{BackupInfoExtension}");
+                        // Pruning is needed once the count of info files reaches MaxHoldingNum; for
+                        // example, with 5 allowed and 5 present, one must go before a new pair is added.
+                        var isNeedDeleteOld = backupInfos.Length >= BackupMaxHoldingNum;
+                        // The directory is scanned only when pruning or when no backup path is known yet;
+                        // otherwise the known .bak is simply overwritten.
+                        if (isNeedDeleteOld || string.IsNullOrWhiteSpace(currentBackupFilePath))
+                        {
+                            var backupInfoList = new List<BackupInfoEntity>();
+                            var isExsitCurrentFilePath = false;
+                            foreach (var backupInfo in backupInfos)
                             {
-                                continue;
+                                if (TryLoadBackUpInfo(backupInfo, out var readBackupInfoEntity))
+                                {
+                                    backupInfoList.Add(readBackupInfoEntity);
+                                    // A record for the same source file gives the backup path to reuse, so
+                                    // one estimate file keeps a single backup pair.
+                                    if (currentFilePath != readBackupInfoEntity.FilePath)
+                                    {
+                                        continue;
+                                    }
+                                    isExsitCurrentFilePath = true;
+                                    currentBackupFilePath = readBackupInfoEntity.BackupFilePath;
+                                    // Without pruning, the scan stops at the first match; with pruning,
+                                    // every record is loaded so all of them can be ranked by date.
+                                    if (isNeedDeleteOld)
+                                    {
+                                        continue;
+                                    }
+                                    break;
+                                }
+                                // Info files that fail to load are deleted together with their .bak
+                                // partner, so damaged pairs stop counting toward the limit.
+                                File.Delete(backupInfo);
+                                File.Delete(backupInfo.Replace(BackupInfoExtension,BackupExtension));
                             }
-                            isExsitCurrentFilePath = true;
-                            currentBackupFilePath = readBackupInfoEntity.BackupFilePath;
-                            // Without pruning, the scan stops at the first match; with pruning,
-                            // every record is loaded so all of them can be ranked by date.
-                            if (isNeedDeleteOld)
+                            if (string.IsNullOrWhiteSpace(currentBackupFilePath))
                             {
-                                continue;
+                                // Path.GetRandomFileName is used without its random extension, and a new
+                                // name is drawn until no file of that name exists.
+                                currentBackupFilePath = Path.Combine(BackupDirectory, Path.GetRandomFileName().Split('.')[0] + BackupExtension);
+                                while (File.Exists(currentBackupFilePath))
+                                {
+                                    currentBackupFilePath = Path.Combine(BackupDirectory, Path.GetRandomFileName().Split('.')[0] + BackupExtension);
+                                }
                             }
-                            break;
+                            // The path is published only if the captured construction manager is still the
+                            // current one, so a backup for an estimate that is no longer open does not
+                            // become current.
+                            if (App.RpConstructionManager.Value == constructionManager)
+                            {
+                                CurrentBackupFilePath = currentBackupFilePath;
+                            }
+                            // Deletion happens only when a new pair is about to be added. Records are
+                            // sorted newest first and all but the newest MaxHoldingNum - 1 are removed;
+                            // for example, 5 allowed and 6 present keeps 4, and the new pair makes 5.
+                            if (isNeedDeleteOld && !isExsitCurrentFilePath)
+                            {
+                                foreach (var oldBackupInfo in backupInfoList.OrderByDescending(x => x.UpdateDate).Skip(BackupMaxHoldingNum - 1))
+                                {
+                                    File.Delete(oldBackupInfo.BackupFilePath);
+                                    File.Delete(oldBackupInfo.BackupFilePath.Replace(BackupExtension,BackupInfoExtension));
+                                }
+                            }
                         }
-                        // Info files that fail to load are deleted together with their .bak
-                        // partner, so damaged pairs stop counting toward the limit.
-                        File.Delete(backupInfo);
-                        File.Delete(backupInfo.Replace(BackupInfoExtension,BackupExtension));
+                        // The info path is made from the backup path by swapping the extension.
+                        Save(construction, currentFilePath, currentBackupFilePath, backUpReason, currentBackupFilePath.Replace(BackupExtension, BackupInfoExtension), serializeText, isEndSave);
                     }
-                    if (string.IsNullOrWhiteSpace(currentBackupFilePath))
+                    finally
                     {
-                        // Path.GetRandomFileName is used without its random extension, and a new
-                        // name is drawn until no file of that name exists.
-                        currentBackupFilePath = Path.Combine(BackupDirectory, Path.GetRandomFileName().Split('.')[0] + BackupExtension);
-                        while (File.Exists(currentBackupFilePath))
+                        lock (busyLock)
                         {
-                            currentBackupFilePath = Path.Combine(BackupDirectory, Path.GetRandomFileName().Split('.')[0] + BackupExtension);
+                            pendingSaveCount--;
+                            IsBusy = pendingSaveCount > 0;
                         }
+                        // Raised on the thread-pool thread that runs the task, not on the UI thread.
+                        IsBusyStateChanged?.Invoke(null, EventArgs.Empty);
                     }
-                    // The path is published only if the captured construction manager is still the
-                    // current one, so a backup for an estimate that is no longer open does not
-                    // become current.
-                    if (App.RpConstructionManager.Value == constructionManager)
-                    {
-                        CurrentBackupFilePath = currentBackupFilePath;
-                    }
-                    // Deletion happens only when a new pair is about to be added. Records are
-                    // sorted newest first and all but the newest MaxHoldingNum - 1 are removed;
-                    // for example, 5 allowed and 6 present keeps 4, and the new pair makes 5.
-                    if (isNeedDeleteOld && !isExsitCurrentFilePath)
-                    {
-                        foreach (var oldBackupInfo in backupInfoList.OrderByDescending(x => x.UpdateDate).Skip(BackupMaxHoldingNum - 1))
-                        {
-                            File.Delete(oldBackupInfo.BackupFilePath);
-                            File.Delete(oldBackupInfo.BackupFilePath.Replace(BackupExtension,BackupInfoExtension));
-                        }
-                    }
-                }
-                // The info path is made from the backup path by swapping the extension.
-                Save(construction, currentFilePath, currentBackupFilePath, backUpReason, currentBackupFilePath.Replace(BackupExtension, BackupInfoExtension), serializeText, isEndSave);
-                }
-                finally
-                {
-                    lock (busyLock)
-                    {
-                        pendingSaveCount--;
-                        IsBusy = pendingSaveCount > 0;
-                    }
-                    // Raised on the thread-pool thread that runs the task, not on the UI thread.
-                    IsBusyStateChanged?.Invoke(null, EventArgs.Empty);
-                }
                 }
             });
         }

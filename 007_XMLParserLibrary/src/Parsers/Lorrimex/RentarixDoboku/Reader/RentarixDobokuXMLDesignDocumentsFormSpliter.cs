@@ -41,22 +41,12 @@ namespace XMLParserLibrary.Parsers.Lorrimex.RentarixDoboku.Reader
                     && !PageStyleDiscriminateUtility.IsMatchAspectRatio(page, conf.ExpectedHeight2, conf.ExpectedWidth2))
                 {
                     ++threatenousPages;
-                    if (xmlTotalNumber == ErrorThresholdPageNumber && threatenousPages == ErrorThresholdPageNumber)
-                    {
-                        titlePages = null;
-                        treePages = null;
-                        gridPages = null;
-                        isErrorThreshold = true;
-                        break;
-                    }
-                    continue;
                 }
                 else if (titlePages.Any(x => x.Equals(page)))
                 {
                     continue;
                 }
-                
-                if (PageStyleDiscriminateUtility.IsMatchAspectRatio(page, conf.ExpectedHeight1, conf.ExpectedWidth1) && IsOverView(page))
+                else if (PageStyleDiscriminateUtility.IsMatchAspectRatio(page, conf.ExpectedHeight1, conf.ExpectedWidth1) && IsOverView(page))
                 {
                     titlePages.Add(page);
                     // Takes the page whose number is one higher, and First throws if the title
@@ -76,19 +66,18 @@ namespace XMLParserLibrary.Parsers.Lorrimex.RentarixDoboku.Reader
                 else
                 {
                     ++threatenousPages;
+                }
 
-                    // This fires only when the tenth page counted is unrecognised and all nine
-                    // before it were too, so one recognised page among the first ten stops it for
-                    // good. Pages turned away by the shape check also raise threatenousPages, and
-                    // they run the same test.
-                    if (xmlTotalNumber == ErrorThresholdPageNumber && threatenousPages == ErrorThresholdPageNumber)
-                    {
-                        titlePages = null;
-                        treePages = null;
-                        gridPages = null;
-                        isErrorThreshold = true;
-                        break;
-                    }
+                // This fires only when the tenth page counted is unrecognised and all nine before
+                // it were too, so one recognised page among the first ten stops it for good. Pages
+                // turned away by the shape check also raise threatenousPages and run the same test.
+                if (xmlTotalNumber == ErrorThresholdPageNumber && threatenousPages == ErrorThresholdPageNumber)
+                {
+                    titlePages = null;
+                    treePages = null;
+                    gridPages = null;
+                    isErrorThreshold = true;
+                    break;
                 }
             }
 
