@@ -102,105 +102,103 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Managers
             // task below, which reaches it through the closure, and is released when that task ends,
             // fails or is cancelled before it starts.
             var priceTableSelectionManager = new PriceTableSelectionManager(CoreContext.StackManager);
+            // Fallback value typed into input conditions that have no default, formatted with
+            // the current culture.
+            ConditionInputTestValue = conditionInputValue.ToString();
+            lock (UseInputHoldValueLock) { UseInputHoldValueDic.Clear(); }
+            // Must run before the new token source is created, because it disposes and nulls
+            // whatever source a previous run left behind.
+            Reset();
+            Cancellation = new CancellationTokenSource();
+            var runCancellation = Cancellation;
+            //仮積マスタ用
+            BasicUnitPriceDBConnectionPool = new BasicUnitPriceDBConnectionPool(CoreContext.Construction.UnitPriceKind.BasicUnitPrices);
+            // Runs detached, so Excute returns at once and progress, errors and completion
+            // reach the caller only through the static events; passing the token keeps the
+            // task from starting at all if cancelled first.
+            TestTask = Task.Run(() =>
             {
-                // Fallback value typed into input conditions that have no default, formatted with
-                // the current culture.
-                ConditionInputTestValue = conditionInputValue.ToString();
-                lock (UseInputHoldValueLock) { UseInputHoldValueDic.Clear(); }
-                // Must run before the new token source is created, because it disposes and nulls
-                // whatever source a previous run left behind.
-                Reset();
-                Cancellation = new CancellationTokenSource();
-                var runCancellation = Cancellation;
-                //仮積マスタ用
-                BasicUnitPriceDBConnectionPool = new BasicUnitPriceDBConnectionPool(CoreContext.Construction.UnitPriceKind.BasicUnitPrices);
-                // Runs detached, so Excute returns at once and progress, errors and completion
-                // reach the caller only through the static events; passing the token keeps the
-                // task from starting at all if cancelled first.
-                TestTask = Task.Run(() =>
+                var priceTables = priceTableSelectionManager.Construction.PriceTableAccessor.GetPriceTableList(standard.ToPriceTableStandardCore(), standardCategory, 0);
+                // Original yardstick, machine operation and construction package tables are
+                // excluded before slicing. Take then Skip keeps zero-based positions
+                // stardIndex to endIndex-1, e.g. start 10 and end 20 test the eleventh to
+                // twentieth remaining tables, and an end at or below the start tests nothing.
+                foreach (var priceTable in priceTables.Where(x => x.ElementType != PriceTableElementType.OriginalYardstick && x.ElementType != PriceTableElementType.OriginalMachineOperation && x.ElementType != PriceTableElementType.OriginalConstructionPackage).ToArray().Take(endIndex).Skip(stardIndex))
                 {
-                    var priceTables = priceTableSelectionManager.Construction.PriceTableAccessor.GetPriceTableList(standard.ToPriceTableStandardCore(), standardCategory, 0);
-                    // Original yardstick, machine operation and construction package tables are
-                    // excluded before slicing. Take then Skip keeps zero-based positions
-                    // stardIndex to endIndex-1, e.g. start 10 and end 20 test the eleventh to
-                    // twentieth remaining tables, and an end at or below the start tests nothing.
-                    foreach (var priceTable in priceTables.Where(x => x.ElementType != PriceTableElementType.OriginalYardstick && x.ElementType != PriceTableElementType.OriginalMachineOperation && x.ElementType != PriceTableElementType.OriginalConstructionPackage).ToArray().Take(endIndex).Skip(stardIndex))
+                    // Waits in one-second steps while paused; Cancel clears the flag so a
+                    // paused run can reach the cancellation check below.
+                    while (IsWaitTask)
                     {
-                        // Waits in one-second steps while paused; Cancel clears the flag so a
-                        // paused run can reach the cancellation check below.
-                        while (IsWaitTask)
+                        Task.Delay(1000).Wait();
+                    }
+                    // Stops the whole run without the finished event once cancelled, or once
+                    // Reset has nulled the source.
+                    if (Cancellation?.Token.IsCancellationRequested ?? true)
+                    {
+                        break;
+                    }
+                    // Any exception, whether from stack creation or from the recursive
+                    // condition test, lands in the catch below and is reported as a creation
+                    // failure for this table, after which the loop moves on.
+                    try
+                    {
+                        //積上作成
+                        if (priceTableSelectionManager.CreateNewPriceTableByDebugExecuting(priceTable, standard, standardCategory).Stack is PriceTablePriceTableSelectionEntity priceTableSelectionEntity)
                         {
-                            Task.Delay(1000).Wait();
-                        }
-                        // Stops the whole run without the finished event once cancelled, or once
-                        // Reset has nulled the source.
-                        if (Cancellation?.Token.IsCancellationRequested ?? true)
-                        {
-                            break;
-                        }
-                        // Any exception, whether from stack creation or from the recursive
-                        // condition test, lands in the catch below and is reported as a creation
-                        // failure for this table, after which the loop moves on.
-                        try
-                        {
-                            //積上作成
-                            if (priceTableSelectionManager.CreateNewPriceTableByDebugExecuting(priceTable, standard, standardCategory).Stack is PriceTablePriceTableSelectionEntity priceTableSelectionEntity)
+                            //通知
+                            var handleName = GetHandleStackName(priceTableSelectionEntity);
+                            // Tells listeners, by handle name, which table is now under test.
+                            ChangedTestDataName(null, handleName);
+                            //代価表作成テスト
+                            var isError = PriceTableGenerateTest(priceTableSelectionEntity, false);
+                            // ⇒異常有のときSlack通知
+                            if (isError && sendSlackFlg)
                             {
-                                //通知
-                                var handleName = GetHandleStackName(priceTableSelectionEntity);
-                                // Tells listeners, by handle name, which table is now under test.
-                                ChangedTestDataName(null, handleName);
-                                //代価表作成テスト
-                                var isError = PriceTableGenerateTest(priceTableSelectionEntity, false);
-                                // ⇒異常有のときSlack通知
-                                if (isError && sendSlackFlg)
-                                {
-                                    // Sent only for tables whose walk reported at least one
-                                    // condition, stage or detail problem.
-                                    SendSlackManager.Send("Privizo", $"[エラー発生] {handleName}");
-                                }
-                            }
-                            else
-                            {
-                                // Routes a stack that is not a price table selection into the same
-                                // failure report as a creation exception.
-                                throw new Exception();
+                                // Sent only for tables whose walk reported at least one
+                                // condition, stage or detail problem.
+                                SendSlackManager.Send("Privizo", $"[エラー発生] {handleName}");
                             }
                         }
-                        catch
+                        else
                         {
-                            // Built from the list entry rather than the stack, because no usable
-                            // stack exists at this point.
-                            var displayCode = string.IsNullOrEmpty(priceTable.DisplayCode) ? NoDisplayCodeHandleName : priceTable.DisplayCode;
-                            var name = string.IsNullOrEmpty(priceTable.Name) ? NoNameHandleName : priceTable.Name;
-                            OccurredError(null, $"[積上生成]失敗 ⇒ {priceTable.PriceTableCode}【[{displayCode}]:[{name}]】");
-                            // ⇒Slack通知
-                            if (sendSlackFlg)
-                            {
-                                SendSlackManager.Send("Privizo", $"[エラー発生] {priceTable.PriceTableCode}【[{displayCode}]:[{name}]】");
-                            }
-                        }
-                        // Progress is raised once per processed table, failed ones included,
-                        // unless the run was cancelled meanwhile.
-                        if (!(Cancellation?.Token.IsCancellationRequested ?? true))
-                        {
-                            ProgressDataTest(null, null);
+                            // Routes a stack that is not a price table selection into the same
+                            // failure report as a creation exception.
+                            throw new Exception();
                         }
                     }
+                    catch
+                    {
+                        // Built from the list entry rather than the stack, because no usable
+                        // stack exists at this point.
+                        var displayCode = string.IsNullOrEmpty(priceTable.DisplayCode) ? NoDisplayCodeHandleName : priceTable.DisplayCode;
+                        var name = string.IsNullOrEmpty(priceTable.Name) ? NoNameHandleName : priceTable.Name;
+                        OccurredError(null, $"[積上生成]失敗 ⇒ {priceTable.PriceTableCode}【[{displayCode}]:[{name}]】");
+                        // ⇒Slack通知
+                        if (sendSlackFlg)
+                        {
+                            SendSlackManager.Send("Privizo", $"[エラー発生] {priceTable.PriceTableCode}【[{displayCode}]:[{name}]】");
+                        }
+                    }
+                    // Progress is raised once per processed table, failed ones included,
+                    // unless the run was cancelled meanwhile.
                     if (!(Cancellation?.Token.IsCancellationRequested ?? true))
                     {
-                        // Raised only when the loop ended without cancellation, so listeners can
-                        // tell a completed run from a stopped one.
-                        FinishedDataTest(null, null);
+                        ProgressDataTest(null, null);
                     }
-                    // Releases the token source and connection pool at the end of every run,
-                    // cancelled or not, unless a newer run has already replaced them.
-                    if (Cancellation == runCancellation)
-                    {
-                        Reset();
-                    }
-                }, Cancellation.Token).ContinueWith(_ => priceTableSelectionManager.Dispose());
-            }
+                }
+                if (!(Cancellation?.Token.IsCancellationRequested ?? true))
+                {
+                    // Raised only when the loop ended without cancellation, so listeners can
+                    // tell a completed run from a stopped one.
+                    FinishedDataTest(null, null);
+                }
+                // Releases the token source and connection pool at the end of every run,
+                // cancelled or not, unless a newer run has already replaced them.
+                if (Cancellation == runCancellation)
+                {
+                    Reset();
+                }
+            }, Cancellation.Token).ContinueWith(_ => priceTableSelectionManager.Dispose());
         }
 
         #region //子代価表テストメソッド
