@@ -297,9 +297,8 @@ namespace Privizo.Function.Popup.Correction.ViewModel.Items
                 return string.Empty;
             }
 
-            // Every "-" and "%" is removed before parsing, so "-5%" becomes "5" and "1-2" becomes
-            // "12".
-            value = value.Replace("-", string.Empty).Replace("%", string.Empty);
+            // Every "%" is removed before parsing, so "-5%" becomes "-5".
+            value = value.Replace("%", string.Empty);
 
             if (decimal.TryParse(value, out var result))
             {

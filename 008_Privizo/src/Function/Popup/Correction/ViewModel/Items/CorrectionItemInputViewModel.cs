@@ -197,9 +197,9 @@ namespace Privizo.Function.Popup.Correction.ViewModel.Items
                 return string.Empty;
             }
 
-            // Strips every "-" and "%" before parsing, so "-2.5%" becomes "2.5". Empty input
+            // Strips every "%" before parsing, so "-2.5%" becomes "-2.5". Empty input
             // returns empty without parsing.
-            value = value.Replace("-", string.Empty).Replace("%", string.Empty);
+            value = value.Replace("%", string.Empty);
 
             if (decimal.TryParse(value, out var result))
             {
@@ -220,12 +220,17 @@ namespace Privizo.Function.Popup.Correction.ViewModel.Items
             // collection yields null through the ?. operator.
             var correctionInputValue = CoreContext.Construction.DynamicMasterData.CorrectionMasterData.CorrectionInputValues?.Where(x => x.CorrectionCode.Value == RpContent.Value.CorrectionCode).FirstOrDefault();
 
-            // When no definition matches, the placeholder and formula keep whatever they held
-            // before.
+            // When no definition matches, the placeholder and formula are cleared to null, as a new
+            // item starts.
             if (correctionInputValue != null)
             {
                 RpPlaceHolderValue.Value = correctionInputValue.PlaceHolderValue.Value;
                 RpInputCheckFormula.Value = correctionInputValue.InputCheckFormula.Value;
+            }
+            else
+            {
+                RpPlaceHolderValue.Value = null;
+                RpInputCheckFormula.Value = null;
             }
         }
 
