@@ -164,13 +164,14 @@ namespace Privizo.Function.Popup.Correction.ViewModel.Items
             SetBorderColor();
 
             // 選択肢選択値を再設定
+            RpSelectionValue.Value = null;
+            InitialSelectionSequence = null;
             if (RpContent.Value.SelectionSequence.HasValue && !string.IsNullOrEmpty(RpContent.Value.InputValue))
             {
                 // A stored choice is restored only when both a sequence and a non-empty value
                 // exist and an option matches both of them.
                 CorrectionSelectionValue value = RpSelectionList.Value.FirstOrDefault(x => x.SelectionSequence.Value == (RpContent.Value.SelectionSequence) && x.SelectionValue.Value == RpContent.Value.InputValue);
-                // With no match, RpSelectionValue and InitialSelectionSequence keep their previous
-                // values.
+                // With no match, RpSelectionValue and InitialSelectionSequence stay cleared.
                 if (value != null)
                 {
                     RpSelectionValue.Value = value;
