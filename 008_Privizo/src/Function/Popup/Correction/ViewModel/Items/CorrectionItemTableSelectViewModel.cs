@@ -116,10 +116,10 @@ namespace Privizo.Function.Popup.Correction.ViewModel.Items
 			}
 			else
 			{
-				// Clearing the selection empties both the reference and the value, but leaves
-				// RpHoseiTextValue as it was.
+				// Clearing the selection empties the reference, the value and the display text.
 				this.RpContent.Value.Cell = string.Empty;
 				this.RpContent.Value.InputValue = string.Empty;
+				this.RpHoseiTextValue.Value = this.CreateTextForView(string.Empty);
 			}
 			this.RpContent.Value.ApplyValues();
 			this.UpdateExitUndo();
@@ -224,7 +224,7 @@ namespace Privizo.Function.Popup.Correction.ViewModel.Items
 										  x.CellValue.Value == this.RpContent.Value.InputValue);
 				// The stored cell is restored only when a master row matches its code, reference
 				// and value together. Otherwise the display text and InitialCell are reset to
-				// empty, and RpSelectedCell is left untouched.
+				// empty, and RpSelectedCell is cleared.
 				if (selectCellData != null)
 				{
 					// 補正文字列取得
@@ -237,6 +237,7 @@ namespace Privizo.Function.Popup.Correction.ViewModel.Items
 				}
 				else
 				{
+					this.RpSelectedCell.Value = null;
 					this.RpHoseiTextValue.Value = this.CreateTextForView(string.Empty);
 					this.InitialHoseiText = this.RpHoseiTextValue.Value;
 					this.InitialCell = string.Empty;
@@ -246,6 +247,7 @@ namespace Privizo.Function.Popup.Correction.ViewModel.Items
 			{
 				// Without both a stored reference and a stored value, nothing is selected and the
 				// baseline text is empty.
+				this.RpSelectedCell.Value = null;
 				this.RpHoseiTextValue.Value = this.CreateTextForView(string.Empty);
 				this.InitialHoseiText = this.RpHoseiTextValue.Value;
 				this.InitialCell = string.Empty;
@@ -293,14 +295,14 @@ namespace Privizo.Function.Popup.Correction.ViewModel.Items
 		{
 			// In popup mode no transaction was started, so instead of closing one, the method only
 			// flags whether the checkbox, the company-specified flag, the display text or the
-			// selected cell differs from its restored value.
+			// selected cell differs from its restored value; no cell counts as the empty one.
 			if (this.IsPopup)
 			{
 				// チェックボックス、当社指定、入力内容に変更が有るなら、
 				if (InitialSelect != this.RpSelect.Value ||
 					InitialInvalidSelect != this.RpIsInvalid.Value ||
 					InitialHoseiText != this.RpHoseiTextValue.Value ||
-					InitialCell != this.RpSelectedCell.Value?.Cell)
+					InitialCell != (this.RpSelectedCell.Value?.Cell ?? string.Empty))
 				{
 					IsChanged = true;
 				}
