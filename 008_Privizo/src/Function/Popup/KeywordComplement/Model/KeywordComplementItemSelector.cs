@@ -85,6 +85,12 @@ namespace Privizo.Function.Popup.KeywordComplement.Model
         public IEnumerable<int> CurrentSearchItemKinds { get; private set; } = Enumerable.Empty<int>();
 
         /// <summary>
+        /// Counts the searches that got past the empty-word check, so that one still loading knows
+        /// when a newer one has started.
+        /// </summary>
+        private int selectSequence;
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="KeywordComplementItemSelector"/> class.
         /// </summary>
         /// <param name="construction">施工.</param>
@@ -121,6 +127,7 @@ namespace Privizo.Function.Popup.KeywordComplement.Model
             }
 
             // Items load once and are reused by every later search until Dispose clears them.
+            var sequence = ++this.selectSequence;
             if (this.KeywordItems == null)
             {
                 this.KeywordItems = await CreateData(this.construction, cancellationToken);
@@ -130,6 +137,12 @@ namespace Privizo.Function.Popup.KeywordComplement.Model
                 {
                     return KeywordComplementSearchResult.Empty;
                 }
+            }
+
+            // A newer search started while this one was loading; its word, kinds and paging stand.
+            if (sequence != this.selectSequence)
+            {
+                return KeywordComplementSearchResult.Empty;
             }
 
             // Null kinds become an empty array, and the kind filter then matches nothing.

@@ -242,6 +242,8 @@ namespace Privizo.Function.Popup.KeywordComplement.ViewModel
             this.RpStatusString.Value = $"{RpTakeItemsCount.Value} / {RpTotalItemsCount.Value}項目";
         }
 
+        private int searchSequence;
+
         private async Task Search()
         {
             // DataBase must be assigned before any search. Without it a plain Exception is thrown
@@ -264,7 +266,13 @@ namespace Privizo.Function.Popup.KeywordComplement.ViewModel
             }
             // RpToggleStatus.Value must be non-null here. The shared token lets Dispose cancel a
             // query that is still running.
+            var currentSearch = ++this.searchSequence;
             var result = await DataBase.Select(displayCode, this.RpToggleStatus.Value.GetSelectionSet(), CancellationTokenSource.Token);
+            // A newer search has started meanwhile; its result and loading flag take precedence.
+            if (currentSearch != this.searchSequence)
+            {
+                return;
+            }
             // result.Count feeds the total and TakeCount feeds the loaded count. With zero matches
             // the list is emptied and both counters are reset to 0.
             if (result.Count > 0)
