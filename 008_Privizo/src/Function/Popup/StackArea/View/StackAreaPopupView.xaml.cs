@@ -3,7 +3,8 @@
  * Loaded it opens an undo transaction and stores the displayed and selected stack ids. UpdateUndo
  * is handed to the view model, and also runs once on Unloaded. It commits the session as one Area
  * undo step when the view model reports IsChanged, and otherwise breaks the transaction off. After
- * unloading, the view disposes itself and its view model.
+ * unloading, a popup view disposes itself and its view model; in a property panel, which may load
+ * it again, the panel disposes it.
  */
 using Reactive.Bindings.Notifiers;
 using Privizo.Core.Elements;

@@ -48,11 +48,12 @@ namespace Privizo.Function.PropertyPanel.SystemKisotanka.View
         #region -- Public Method ---
 
         /// <summary>
-        /// Disposes and drops the view model and clears DataContext; ChangeLatestSelectedTabIndex
-        /// keeps whatever value it had.
+        /// Disposes the area view, disposes and drops the view model and clears DataContext;
+        /// ChangeLatestSelectedTabIndex keeps whatever value it had.
         /// </summary>
         public void Dispose()
         {
+            StackAreaPopupView?.Dispose();
             JigyosonsituVM.Dispose();
             JigyosonsituVM = null;
             this.DataContext = null;
