@@ -228,6 +228,7 @@ namespace Privizo.Function.Popup.StackArea.ViewModel
                     {
                         StackAreaNotifier?.Notify();
                     }, () => { }, AddUndoStackReasonType.None, null);
+                    UpdateExitUndo();
                 }
 
                 //詳細ポップアップで、L2の項目が無い場合はそのままL1を設定する
@@ -411,8 +412,8 @@ namespace Privizo.Function.Popup.StackArea.ViewModel
 
         /// <summary>
         /// Selects the level 0 item and records it as the baseline, then fills and selects level 1
-        /// only when a level 0 item matched. If nothing matches, RpL1Items keeps its earlier
-        /// contents.
+        /// only when a level 0 item matched. If nothing matches, RpL1Items is left empty with no
+        /// selection.
         /// </summary>
         private void RestoreSelections(long stackArea1Node, long stackArea2Node)
         {
@@ -420,9 +421,10 @@ namespace Privizo.Function.Popup.StackArea.ViewModel
             RpL0SelectedItem.Value = level0Item;
             InitialL0SelectesItem = level0Item;
 
+            RpL1SelectedItem.Value = null;
+            RpL1Items.Clear();
             if (level0Item != null)
             {
-                RpL1Items.Clear();
                 RpL1Items.AddRange(GetLevel1Items(level0Item, false));
                 var level1Item = RestoreSelection(RpL1Items, stackArea2Node);
                 RpL1SelectedItem.Value = level1Item;
