@@ -477,14 +477,14 @@ namespace Privizo.Function.Popup.SundryExpenseKind.ViewModel
         /// </summary>
         private void SetEmptySundryExpenseKindItems()
         {
-            // All six items are unselected and disabled with empty names, and all six opening
-            // flags are false. Closing still compares correctly against these.
+            // All six items are unselected and disabled with empty names, and the opening flags are
+            // the target's own (false without a target), which closing compares against.
             var initialSelections = new List<(int, bool)>();
             for (int index = 1; index <= 6; index++)
             {
                 this.GetSundryExpenseKindItem(index).Value =
                     new SundryExpenseKindPopupItemViewModel(index, false, false, string.Empty, this.SundryExpenseItemSelectionChanged);
-                initialSelections.Add((index, false));
+                initialSelections.Add((index, this.TargetStack != null && this.GetSundryExpenseTarget(index).Value));
             }
             this.InitialSelections = initialSelections.ToArray();
         }
