@@ -118,9 +118,9 @@ namespace Privizo.Function.Popup.Unit.ViewModel
                 // Contains is a case-sensitive substring test over the list units followed by the
                 // ordered units, so a name found in both lists appears twice.
                 FilteredUnits.AddRange(ListUnits.Concat(OriginalUnits).Where(x => x.Name.Contains(text)));
-                // The filtered selection is taken from ListUnits: the entry named like the current
-                // list selection, otherwise the first list unit.
-                RpSelectedFilteredUnit.Value = ListUnits.Where(x => x.Name == selected?.Name).FirstOrDefault() ?? ListUnits.FirstOrDefault();
+                // The filtered selection is taken from FilteredUnits: the entry named like the current
+                // list selection, otherwise the first filtered unit.
+                RpSelectedFilteredUnit.Value = FilteredUnits.Where(x => x.Name == selected?.Name).FirstOrDefault() ?? FilteredUnits.FirstOrDefault();
             }
             // Stored even when empty, so typing the earlier text again after clearing still
             // rebuilds the list.
