@@ -626,7 +626,7 @@ namespace Privizo.Function.Popup.UnknownList.ViewModel
                 RpSearchTotalItemsCount.Value = 0;
             }
 
-            RpIsListEmpty.Value = !RpSearchItemsList.Value.Any();
+            RpIsListEmpty.Value = RpIsCandidateMode.Value ? !RpItemsList.Value.Any() : !RpSearchItemsList.Value.Any();
 
             UpdateStatusString();
 
