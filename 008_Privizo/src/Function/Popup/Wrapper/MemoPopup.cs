@@ -103,7 +103,7 @@ namespace Privizo.Function.Popup.Wrapper
 			}
 
 			var vm = this.Popup.Child is not null ? PopupView.ViewModelObj : null;
-			if (vm.TargetStack != null)
+			if (vm?.TargetStack != null)
 			{
 				var stack = vm.TargetStack;
 				if (stack != null && stack.Memo.Value != vm.RpMemoText.Value)
