@@ -260,13 +260,16 @@ namespace Privizo.Function.PropertyPanel.Bugakari.ViewModel
             var beforeIsIndividualRoundSettingDetailsQuantityValue = YardstickStackRoundSetting
                 .IsIndividualRoundSettingDetailsQuantity.Clone().Value;
 
+            // 変更後の値
+            var afterIsIndividualRoundSettingDetailsQuantityValue = RpIsHasuuMeisaiSuuryo.Value;
+
             // Undo登録
             UndoRedo.AddUndo(
                 () =>
                 {
-                    // This action writes the panel's current value, read when the action runs,
+                    // This action writes the edited value, captured when the change was made,
                     // into the entity.
-                    YardstickStackRoundSetting.IsIndividualRoundSettingDetailsQuantity.Value = RpIsHasuuMeisaiSuuryo.Value;
+                    YardstickStackRoundSetting.IsIndividualRoundSettingDetailsQuantity.Value = afterIsIndividualRoundSettingDetailsQuantityValue;
                     UpdateTitleTotalPrice();
                 },
                 () =>
@@ -314,6 +317,10 @@ namespace Privizo.Function.PropertyPanel.Bugakari.ViewModel
                 .RoundMethod.Clone()
                 .Value;
 
+            // 変更後の値
+            int afterRoundLengthValue = RpMeisaiSuuryoMarumeRoundPosition.Value;
+            var afterRoundTypeValue = RpMeisaiSuuryoMarumeRoundType.Value;
+
             // Undo登録
             UndoRedo.AddUndo(
                 () =>
@@ -321,8 +328,8 @@ namespace Privizo.Function.PropertyPanel.Bugakari.ViewModel
                     // The edited position and type are converted back to the entity's round-method
                     // type and written as a pair.
                     YardstickStackRoundSetting.DetailsQuantityRoundSetting.SetValues(
-                        RpMeisaiSuuryoMarumeRoundPosition.Value,
-                        Privizo.Common.HasuuSuuryoMarumeConverter.ToRoundMethodType(RpMeisaiSuuryoMarumeRoundType.Value)
+                        afterRoundLengthValue,
+                        Privizo.Common.HasuuSuuryoMarumeConverter.ToRoundMethodType(afterRoundTypeValue)
                         );
 
                     // The total price is recalculated after every write in either direction, so it

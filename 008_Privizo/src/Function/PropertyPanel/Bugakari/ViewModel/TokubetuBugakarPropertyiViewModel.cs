@@ -118,11 +118,12 @@ namespace Privizo.Function.PropertyPanel.Bugakari.ViewModel
             var id = Core.UndoRedo.UndoRedo.StartTransactionMode();
 
             var beforeIsIndividualRoundSettingDetailsQuantityValue = YardstickStackRoundSetting.IsIndividualRoundSettingDetailsQuantity.Clone().Value;
-            // The redo action applies the checkbox value as it stands when the action runs. The
-            // undo action restores the value captured just above. Both refresh the title total.
+            var afterIsHasuuMeisaiSuuryoValue = RpIsHasuuMeisaiSuuryo.Value;
+            // The redo action applies the checkbox value captured when the change was made. The
+            // undo action restores the value captured before it. Both refresh the title total.
             Core.UndoRedo.UndoRedo.AddUndo(() =>
             {
-                YardstickStackRoundSetting.IsIndividualRoundSettingDetailsQuantity.Value = RpIsHasuuMeisaiSuuryo.Value;
+                YardstickStackRoundSetting.IsIndividualRoundSettingDetailsQuantity.Value = afterIsHasuuMeisaiSuuryoValue;
 
                 UpdateTitleTotalPrice();
             }, () =>
@@ -149,11 +150,13 @@ namespace Privizo.Function.PropertyPanel.Bugakari.ViewModel
             // SetValues call.
             var beforeRoundLengthValue = YardstickStackRoundSetting.DetailsQuantityRoundSetting.RoundLength.Clone().Value;
             var beforeRoundMethodValue = YardstickStackRoundSetting.DetailsQuantityRoundSetting.RoundMethod.Clone().Value;
+            var afterRoundLengthValue = RpMeisaiSuuryoMarumeRoundPosition.Value;
+            var afterRoundTypeValue = RpMeisaiSuuryoMarumeRoundType.Value;
             Core.UndoRedo.UndoRedo.AddUndo(() =>
             {
                 // The panel's rounding type is mapped to the entity's method type before the
                 // position and method are written as a pair.
-                YardstickStackRoundSetting.DetailsQuantityRoundSetting.SetValues(RpMeisaiSuuryoMarumeRoundPosition.Value, HasuuSuuryoMarumeConverter.ToRoundMethodType(RpMeisaiSuuryoMarumeRoundType.Value));
+                YardstickStackRoundSetting.DetailsQuantityRoundSetting.SetValues(afterRoundLengthValue, HasuuSuuryoMarumeConverter.ToRoundMethodType(afterRoundTypeValue));
 
                 UpdateTitleTotalPrice();
             }, () =>
