@@ -158,12 +158,13 @@ namespace Privizo.Function.PropertyPanel.Bugakari.ViewModel
             // The current model value is captured now, before any change is applied, so the undo
             // action can restore it.
             var beforeIsIndividualRoundSettingDetailsQuantityValue = YardstickStackRoundSetting.IsIndividualRoundSettingDetailsQuantity.Clone().Value;
-            // The first action writes the checkbox value read at the time it runs, and the second
+            var afterIsHasuuMeisaiSuuryoValue = RpIsHasuuMeisaiSuuryo.Value;
+            // The first action writes the checkbox value captured when the change was made, and the second
             // restores the captured value. Both then recompute the title total so the displayed
             // price follows the rounding change.
             Core.UndoRedo.UndoRedo.AddUndo(() =>
             {
-                YardstickStackRoundSetting.IsIndividualRoundSettingDetailsQuantity.Value = RpIsHasuuMeisaiSuuryo.Value;
+                YardstickStackRoundSetting.IsIndividualRoundSettingDetailsQuantity.Value = afterIsHasuuMeisaiSuuryoValue;
 
                 UpdateTitleTotalPrice();
             }, () =>
@@ -192,11 +193,13 @@ namespace Privizo.Function.PropertyPanel.Bugakari.ViewModel
             // though only one of them was edited.
             var beforeRoundLengthValue = YardstickStackRoundSetting.DetailsQuantityRoundSetting.RoundLength.Clone().Value;
             var beforeRoundMethodValue = YardstickStackRoundSetting.DetailsQuantityRoundSetting.RoundMethod.Clone().Value;
+            var afterRoundLengthValue = RpMeisaiSuuryoMarumeRoundPosition.Value;
+            var afterRoundTypeValue = RpMeisaiSuuryoMarumeRoundType.Value;
             Core.UndoRedo.UndoRedo.AddUndo(() =>
             {
                 // The dropdown type is converted back to the entity's rounding method, and
                 // SetValues writes the position and the method together.
-                YardstickStackRoundSetting.DetailsQuantityRoundSetting.SetValues(RpMeisaiSuuryoMarumeRoundPosition.Value, HasuuSuuryoMarumeConverter.ToRoundMethodType(RpMeisaiSuuryoMarumeRoundType.Value));
+                YardstickStackRoundSetting.DetailsQuantityRoundSetting.SetValues(afterRoundLengthValue, HasuuSuuryoMarumeConverter.ToRoundMethodType(afterRoundTypeValue));
 
                 UpdateTitleTotalPrice();
             }, () =>
