@@ -674,16 +674,16 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel
             // The old flag is read before anything is recorded so the restore action can put it
             // back. For example, turning the flag from false to true captures false here.
             var beforeIsIndividualRoundSettingTitleUnitPriceValue = RoundSettings.IsIndividualRoundSettingTitleUnitPrice.Clone().Value;
+            var afterIsIndividualRoundSettingTitleUnitPriceValue = this.RpIsHasuuTitleTanka.Value;
             // The first action applies the flag taken from RpIsHasuuTitleTanka and the second
             // restores the captured value; both then refresh through UpdateLowerAndUpper.
             // RoundSettings is written only inside these actions, so the model changes only when
             // the undo system runs one of them.
             Core.UndoRedo.UndoRedo.AddUndo(new Core.UndoRedo.UndoRedoHistoryAction.RecordableAction(() =>
             {
-                // Reads the reactive property at the moment the action runs, not a copy taken when
-                // the handler ran. The value applied is whatever the property holds at that
-                // moment.
-                this.RoundSettings.IsIndividualRoundSettingTitleUnitPrice.Value = this.RpIsHasuuTitleTanka.Value;
+                // Applies the copy of the reactive property taken when the handler ran, not the
+                // value the property holds at the moment the action runs.
+                this.RoundSettings.IsIndividualRoundSettingTitleUnitPrice.Value = afterIsIndividualRoundSettingTitleUnitPriceValue;
                 UpdateLowerAndUpper();
             }), new Core.UndoRedo.UndoRedoHistoryAction.RecordableAction(() =>
             {
@@ -717,7 +717,15 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel
             var beforeRoundLengthValue = RoundSettings.TitleUnitPriceRoundSetting.RoundLength.Clone().Value;
             var beforeRoundMethodValue = RoundSettings.TitleUnitPriceRoundSetting.RoundMethod.Clone().Value;
 
-            // The apply action writes the group from the current Rp values, converting position
+            var afterIsYenStopValue = RpIsTitleTankaEnableEndome.Value;
+            var afterYenStopLengthValue = RpTitleTankaEndomeRoundPosition.Value;
+            var afterYenStopMethodValue = RpTitleTankaEndomeRoundType.Value;
+            var afterIsSignificantDigitsValue = RpIsTitleTankaEnableYuukouketa.Value;
+            var afterSignificantDigitsLengthValue = RpTitleTankaYuukouketaRoundPosition.Value;
+            var afterSignificantDigitsMethodValue = RpTitleTankaYuukouketaRoundType.Value;
+            var afterRoundLengthValue = RpTitleTankaMarumeRoundPosition.Value;
+            var afterRoundMethodValue = RpTitleTankaMarumeRoundType.Value;
+            // The apply action writes the group from the copied Rp values, converting position
             // and method enums back to model types. The restore action writes the eight snapshots.
             // Both then call UpdateTitleUnitPrice.
             Core.UndoRedo.UndoRedo.AddUndo(new Core.UndoRedo.UndoRedoHistoryAction.RecordableAction(() =>
@@ -727,14 +735,14 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel
                 // lengths and all three methods from their Rp properties, together with
                 // roundLength 2.
                 RoundSettings.TitleUnitPriceRoundSetting.SetValues(
-                        isYenStop: RpIsTitleTankaEnableEndome.Value,
-                        yenStopLength: HasuuEndomeConverter.ToYenStopLengthType(RpTitleTankaEndomeRoundPosition.Value),
-                        yenStopMethod: HasuuMarumeConverter.ToRoundMethodType(RpTitleTankaEndomeRoundType.Value),
-                        isSignificantDigits: RpIsTitleTankaEnableYuukouketa.Value,
-                        significantDigitsLength: RpTitleTankaYuukouketaRoundPosition.Value,
-                        significantDigitsMethod: HasuuMarumeConverter.ToRoundMethodType(RpTitleTankaYuukouketaRoundType.Value),
-                        roundLength: RpTitleTankaMarumeRoundPosition.Value,
-                        roundMethod: HasuuMarumeConverter.ToRoundMethodType(RpTitleTankaMarumeRoundType.Value));
+                        isYenStop: afterIsYenStopValue,
+                        yenStopLength: HasuuEndomeConverter.ToYenStopLengthType(afterYenStopLengthValue),
+                        yenStopMethod: HasuuMarumeConverter.ToRoundMethodType(afterYenStopMethodValue),
+                        isSignificantDigits: afterIsSignificantDigitsValue,
+                        significantDigitsLength: afterSignificantDigitsLengthValue,
+                        significantDigitsMethod: HasuuMarumeConverter.ToRoundMethodType(afterSignificantDigitsMethodValue),
+                        roundLength: afterRoundLengthValue,
+                        roundMethod: HasuuMarumeConverter.ToRoundMethodType(afterRoundMethodValue));
 
                 // Runs after SetValues, so the refresh works with the rules just written rather
                 // than the previous ones.
@@ -779,11 +787,11 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel
             // For example, if the sundry expense flag was true before the user cleared it, true is
             // captured here and restored on undo.
             var beforeIsIndividualRoundSettingTitleSundryExpenseRoundValue = RoundSettings.IsIndividualRoundSettingTitleSundryExpenseRound.Clone().Value;
+            var afterIsIndividualRoundSettingTitleSundryExpenseRoundValue = this.RpIsHasuuTitleSyozappiMarume.Value;
             Core.UndoRedo.UndoRedo.AddUndo(new Core.UndoRedo.UndoRedoHistoryAction.RecordableAction(() =>
             {
-                // RpIsHasuuTitleSyozappiMarume is read when the action runs, so a redo applies the
-                // property's value at that moment.
-                this.RoundSettings.IsIndividualRoundSettingTitleSundryExpenseRound.Value = this.RpIsHasuuTitleSyozappiMarume.Value;
+                // Applies the copy of RpIsHasuuTitleSyozappiMarume taken when the handler ran.
+                this.RoundSettings.IsIndividualRoundSettingTitleSundryExpenseRound.Value = afterIsIndividualRoundSettingTitleSundryExpenseRoundValue;
                 UpdateLowerAndUpper();
             }), new Core.UndoRedo.UndoRedoHistoryAction.RecordableAction(() =>
             {
@@ -812,6 +820,14 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel
             var beforeRoundLengthValue = RoundSettings.TitleSundryExpenseRoundRoundSetting.RoundLength.Clone().Value;
             var beforeRoundMethodValue = RoundSettings.TitleSundryExpenseRoundRoundSetting.RoundMethod.Clone().Value;
 
+            var afterIsYenStopValue = RpIsTitleSyozappiMarumeEnableEndome.Value;
+            var afterYenStopLengthValue = RpTitleSyozappiMarumeEndomeRoundPosition.Value;
+            var afterYenStopMethodValue = RpTitleSyozappiMarumeEndomeRoundType.Value;
+            var afterIsSignificantDigitsValue = RpIsTitleSyozappiMarumeEnableYuukouketa.Value;
+            var afterSignificantDigitsLengthValue = RpTitleSyozappiMarumeYuukouketaRoundPosition.Value;
+            var afterSignificantDigitsMethodValue = RpTitleSyozappiMarumeYuukouketaRoundType.Value;
+            var afterRoundLengthValue = RpTitleSyozappiMarumeMarumeRoundPosition.Value;
+            var afterRoundMethodValue = RpTitleSyozappiMarumeMarumeRoundType.Value;
             // Registers the apply and restore pair for the sundry expense rules. The model is
             // touched only inside these two closures.
             Core.UndoRedo.UndoRedo.AddUndo(new Core.UndoRedo.UndoRedoHistoryAction.RecordableAction(() =>
@@ -820,14 +836,14 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel
                 // position goes through ToYenStopLengthType and the three methods go through
                 // ToRoundMethodType, mirroring the conversions in SetValues.
                 RoundSettings.TitleSundryExpenseRoundRoundSetting.SetValues(
-                        isYenStop: RpIsTitleSyozappiMarumeEnableEndome.Value,
-                        yenStopLength: HasuuEndomeConverter.ToYenStopLengthType(RpTitleSyozappiMarumeEndomeRoundPosition.Value),
-                        yenStopMethod: HasuuMarumeConverter.ToRoundMethodType(RpTitleSyozappiMarumeEndomeRoundType.Value),
-                        isSignificantDigits: RpIsTitleSyozappiMarumeEnableYuukouketa.Value,
-                        significantDigitsLength: RpTitleSyozappiMarumeYuukouketaRoundPosition.Value,
-                        significantDigitsMethod: HasuuMarumeConverter.ToRoundMethodType(RpTitleSyozappiMarumeYuukouketaRoundType.Value),
-                        roundLength: RpTitleSyozappiMarumeMarumeRoundPosition.Value,
-                        roundMethod: HasuuMarumeConverter.ToRoundMethodType(RpTitleSyozappiMarumeMarumeRoundType.Value));
+                        isYenStop: afterIsYenStopValue,
+                        yenStopLength: HasuuEndomeConverter.ToYenStopLengthType(afterYenStopLengthValue),
+                        yenStopMethod: HasuuMarumeConverter.ToRoundMethodType(afterYenStopMethodValue),
+                        isSignificantDigits: afterIsSignificantDigitsValue,
+                        significantDigitsLength: afterSignificantDigitsLengthValue,
+                        significantDigitsMethod: HasuuMarumeConverter.ToRoundMethodType(afterSignificantDigitsMethodValue),
+                        roundLength: afterRoundLengthValue,
+                        roundMethod: HasuuMarumeConverter.ToRoundMethodType(afterRoundMethodValue));
 
                 // The sundry expense rules also refresh through UpdateTitleUnitPrice, the same
                 // refresh the unit price group uses.
@@ -868,11 +884,12 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel
             // The old rate flag is captured before the transaction records anything, so undo can
             // return to it.
             var beforeIsIndividualRoundSettingTitleSundryExpenseRateRoundValue = RoundSettings.IsIndividualRoundSettingTitleSundryExpenseRateRound.Clone().Value;
+            var afterIsIndividualRoundSettingTitleSundryExpenseRateRoundValue = this.RpIsHasuuTitleSyozappiRitsuMarume.Value;
             Core.UndoRedo.UndoRedo.AddUndo(new Core.UndoRedo.UndoRedoHistoryAction.RecordableAction(() =>
             {
-                // Reads RpIsHasuuTitleSyozappiRitsuMarume when the action runs and writes it to
-                // the rate flag on RoundSettings.
-                this.RoundSettings.IsIndividualRoundSettingTitleSundryExpenseRateRound.Value = this.RpIsHasuuTitleSyozappiRitsuMarume.Value;
+                // Writes the copy of RpIsHasuuTitleSyozappiRitsuMarume taken when the handler ran
+                // to the rate flag on RoundSettings.
+                this.RoundSettings.IsIndividualRoundSettingTitleSundryExpenseRateRound.Value = afterIsIndividualRoundSettingTitleSundryExpenseRateRoundValue;
                 UpdateLowerAndUpper();
             }), new Core.UndoRedo.UndoRedoHistoryAction.RecordableAction(() =>
             {
@@ -901,6 +918,14 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel
             var beforeRoundLengthValue = RoundSettings.TitleSundryExpenseRateRoundRoundSetting.RoundLength.Clone().Value;
             var beforeRoundMethodValue = RoundSettings.TitleSundryExpenseRateRoundRoundSetting.RoundMethod.Clone().Value;
 
+            var afterIsYenStopValue = RpIsTitleSyozappiRitsuMarumeEnableEndome.Value;
+            var afterYenStopLengthValue = RpTitleSyozappiRitsuMarumeEndomeRoundPosition.Value;
+            var afterYenStopMethodValue = RpTitleSyozappiRitsuMarumeEndomeRoundType.Value;
+            var afterIsSignificantDigitsValue = RpIsTitleSyozappiRitsuMarumeEnableYuukouketa.Value;
+            var afterSignificantDigitsLengthValue = RpTitleSyozappiRitsuMarumeYuukouketaRoundPosition.Value;
+            var afterSignificantDigitsMethodValue = RpTitleSyozappiRitsuMarumeYuukouketaRoundType.Value;
+            var afterRoundLengthValue = RpTitleSyozappiRitsuMarumeMarumeRoundPosition.Value;
+            var afterRoundMethodValue = RpTitleSyozappiRitsuMarumeMarumeRoundType.Value;
             // The apply action reads the SyozappiRitsu properties and the restore action writes
             // the snapshots. Both target TitleSundryExpenseRateRoundRoundSetting.
             Core.UndoRedo.UndoRedo.AddUndo(new Core.UndoRedo.UndoRedoHistoryAction.RecordableAction(() =>
@@ -909,14 +934,14 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel
                 // to true writes isSignificantDigits true, along with the current length and
                 // method and the other five fields unchanged.
                 RoundSettings.TitleSundryExpenseRateRoundRoundSetting.SetValues(
-                        isYenStop: RpIsTitleSyozappiRitsuMarumeEnableEndome.Value,
-                        yenStopLength: HasuuEndomeConverter.ToYenStopLengthType(RpTitleSyozappiRitsuMarumeEndomeRoundPosition.Value),
-                        yenStopMethod: HasuuMarumeConverter.ToRoundMethodType(RpTitleSyozappiRitsuMarumeEndomeRoundType.Value),
-                        isSignificantDigits: RpIsTitleSyozappiRitsuMarumeEnableYuukouketa.Value,
-                        significantDigitsLength: RpTitleSyozappiRitsuMarumeYuukouketaRoundPosition.Value,
-                        significantDigitsMethod: HasuuMarumeConverter.ToRoundMethodType(RpTitleSyozappiRitsuMarumeYuukouketaRoundType.Value),
-                        roundLength: RpTitleSyozappiRitsuMarumeMarumeRoundPosition.Value,
-                        roundMethod: HasuuMarumeConverter.ToRoundMethodType(RpTitleSyozappiRitsuMarumeMarumeRoundType.Value));
+                        isYenStop: afterIsYenStopValue,
+                        yenStopLength: HasuuEndomeConverter.ToYenStopLengthType(afterYenStopLengthValue),
+                        yenStopMethod: HasuuMarumeConverter.ToRoundMethodType(afterYenStopMethodValue),
+                        isSignificantDigits: afterIsSignificantDigitsValue,
+                        significantDigitsLength: afterSignificantDigitsLengthValue,
+                        significantDigitsMethod: HasuuMarumeConverter.ToRoundMethodType(afterSignificantDigitsMethodValue),
+                        roundLength: afterRoundLengthValue,
+                        roundMethod: HasuuMarumeConverter.ToRoundMethodType(afterRoundMethodValue));
 
                 // Like the unit price and sundry expense groups, the rate rules refresh through
                 // UpdateTitleUnitPrice.
@@ -956,10 +981,12 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel
             // and later writes to the model cannot change it. A flag that was false stays false
             // here after the apply action sets the model to true.
             var beforeIsIndividualRoundSettingDetailsUnitPriceValue = RoundSettings.IsIndividualRoundSettingDetailsUnitPrice.Value;
+            var afterIsIndividualRoundSettingDetailsUnitPriceValue = this.RpIsHasuuMeisaiTanka.Value;
             Core.UndoRedo.UndoRedo.AddUndo(new Core.UndoRedo.UndoRedoHistoryAction.RecordableAction(() =>
             {
-                // Writes RpIsHasuuMeisaiTanka to the detail unit price flag when the action runs.
-                this.RoundSettings.IsIndividualRoundSettingDetailsUnitPrice.Value = this.RpIsHasuuMeisaiTanka.Value;
+                // Writes the copy of RpIsHasuuMeisaiTanka taken when the handler ran to the detail
+                // unit price flag.
+                this.RoundSettings.IsIndividualRoundSettingDetailsUnitPrice.Value = afterIsIndividualRoundSettingDetailsUnitPriceValue;
                 UpdateLowerAndUpper();
             }), new Core.UndoRedo.UndoRedoHistoryAction.RecordableAction(() =>
             {
@@ -988,6 +1015,14 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel
             var beforeRoundLengthValue = RoundSettings.DetailsUnitPriceRoundSetting.RoundLength.Clone().Value;
             var beforeRoundMethodValue = RoundSettings.DetailsUnitPriceRoundSetting.RoundMethod.Clone().Value;
 
+            var afterIsYenStopValue = RpIsMeisaiTankaEnableEndome.Value;
+            var afterYenStopLengthValue = RpMeisaiTankaEndomeRoundPosition.Value;
+            var afterYenStopMethodValue = RpMeisaiTankaEndomeRoundType.Value;
+            var afterIsSignificantDigitsValue = RpIsMeisaiTankaEnableYuukouketa.Value;
+            var afterSignificantDigitsLengthValue = RpMeisaiTankaYuukouketaRoundPosition.Value;
+            var afterSignificantDigitsMethodValue = RpMeisaiTankaYuukouketaRoundType.Value;
+            var afterRoundLengthValue = RpMeisaiTankaMarumeRoundPosition.Value;
+            var afterRoundMethodValue = RpMeisaiTankaMarumeRoundType.Value;
             // Registers the detail unit price apply and restore pair. The model is written only
             // inside these closures.
             Core.UndoRedo.UndoRedo.AddUndo(new Core.UndoRedo.UndoRedoHistoryAction.RecordableAction(() =>
@@ -995,14 +1030,14 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel
                 // Writes the Meisai Tanka properties into the detail unit price rules, using the
                 // same converters as the title groups.
                 RoundSettings.DetailsUnitPriceRoundSetting.SetValues(
-                        isYenStop: RpIsMeisaiTankaEnableEndome.Value,
-                        yenStopLength: HasuuEndomeConverter.ToYenStopLengthType(RpMeisaiTankaEndomeRoundPosition.Value),
-                        yenStopMethod: HasuuMarumeConverter.ToRoundMethodType(RpMeisaiTankaEndomeRoundType.Value),
-                        isSignificantDigits: RpIsMeisaiTankaEnableYuukouketa.Value,
-                        significantDigitsLength: RpMeisaiTankaYuukouketaRoundPosition.Value,
-                        significantDigitsMethod: HasuuMarumeConverter.ToRoundMethodType(RpMeisaiTankaYuukouketaRoundType.Value),
-                        roundLength: RpMeisaiTankaMarumeRoundPosition.Value,
-                        roundMethod: HasuuMarumeConverter.ToRoundMethodType(RpMeisaiTankaMarumeRoundType.Value));
+                        isYenStop: afterIsYenStopValue,
+                        yenStopLength: HasuuEndomeConverter.ToYenStopLengthType(afterYenStopLengthValue),
+                        yenStopMethod: HasuuMarumeConverter.ToRoundMethodType(afterYenStopMethodValue),
+                        isSignificantDigits: afterIsSignificantDigitsValue,
+                        significantDigitsLength: afterSignificantDigitsLengthValue,
+                        significantDigitsMethod: HasuuMarumeConverter.ToRoundMethodType(afterSignificantDigitsMethodValue),
+                        roundLength: afterRoundLengthValue,
+                        roundMethod: HasuuMarumeConverter.ToRoundMethodType(afterRoundMethodValue));
 
                 // The detail rules refresh through UpdateLowerAndUpper instead of
                 // UpdateTitleUnitPrice, both when applying and when restoring.
@@ -1037,10 +1072,12 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel
             // As with the detail unit price flag, this bool is captured by value. Undo therefore
             // restores the flag exactly as it was before the edit.
             var beforeIsIndividualRoundSettingDetailsPriceValue = RoundSettings.IsIndividualRoundSettingDetailsPrice.Value;
+            var afterIsIndividualRoundSettingDetailsPriceValue = this.RpIsHasuuMeisaiKingaku.Value;
             Core.UndoRedo.UndoRedo.AddUndo(new Core.UndoRedo.UndoRedoHistoryAction.RecordableAction(() =>
             {
-                // Writes RpIsHasuuMeisaiKingaku to the model flag when the action runs.
-                this.RoundSettings.IsIndividualRoundSettingDetailsPrice.Value = this.RpIsHasuuMeisaiKingaku.Value;
+                // Writes the copy of RpIsHasuuMeisaiKingaku taken when the handler ran to the
+                // model flag.
+                this.RoundSettings.IsIndividualRoundSettingDetailsPrice.Value = afterIsIndividualRoundSettingDetailsPriceValue;
                 UpdateLowerAndUpper();
             }), new Core.UndoRedo.UndoRedoHistoryAction.RecordableAction(() =>
             {
@@ -1068,6 +1105,14 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel
             var beforeRoundLengthValue = RoundSettings.DetailsPriceRoundSetting.RoundLength.Clone().Value;
             var beforeRoundMethodValue = RoundSettings.DetailsPriceRoundSetting.RoundMethod.Clone().Value;
 
+            var afterIsYenStopValue = RpIsMeisaiKingakuEnableEndome.Value;
+            var afterYenStopLengthValue = RpMeisaiKingakuEndomeRoundPosition.Value;
+            var afterYenStopMethodValue = RpMeisaiKingakuEndomeRoundType.Value;
+            var afterIsSignificantDigitsValue = RpIsMeisaiKingakuEnableYuukouketa.Value;
+            var afterSignificantDigitsLengthValue = RpMeisaiKingakuYuukouketaRoundPosition.Value;
+            var afterSignificantDigitsMethodValue = RpMeisaiKingakuYuukouketaRoundType.Value;
+            var afterRoundLengthValue = RpMeisaiKingakuMarumeRoundPosition.Value;
+            var afterRoundMethodValue = RpMeisaiKingakuMarumeRoundType.Value;
             // Registers the detail amount apply and restore pair under the transaction opened
             // above.
             Core.UndoRedo.UndoRedo.AddUndo(new Core.UndoRedo.UndoRedoHistoryAction.RecordableAction(() =>
@@ -1075,14 +1120,14 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel
                 // Writes the Meisai Kingaku properties into the detail amount rules. For example,
                 // a rounding position of 3 is passed as roundLength 3 without conversion.
                 RoundSettings.DetailsPriceRoundSetting.SetValues(
-                        isYenStop: RpIsMeisaiKingakuEnableEndome.Value,
-                        yenStopLength: HasuuEndomeConverter.ToYenStopLengthType(RpMeisaiKingakuEndomeRoundPosition.Value),
-                        yenStopMethod: HasuuMarumeConverter.ToRoundMethodType(RpMeisaiKingakuEndomeRoundType.Value),
-                        isSignificantDigits: RpIsMeisaiKingakuEnableYuukouketa.Value,
-                        significantDigitsLength: RpMeisaiKingakuYuukouketaRoundPosition.Value,
-                        significantDigitsMethod: HasuuMarumeConverter.ToRoundMethodType(RpMeisaiKingakuYuukouketaRoundType.Value),
-                        roundLength: RpMeisaiKingakuMarumeRoundPosition.Value,
-                        roundMethod: HasuuMarumeConverter.ToRoundMethodType(RpMeisaiKingakuMarumeRoundType.Value));
+                        isYenStop: afterIsYenStopValue,
+                        yenStopLength: HasuuEndomeConverter.ToYenStopLengthType(afterYenStopLengthValue),
+                        yenStopMethod: HasuuMarumeConverter.ToRoundMethodType(afterYenStopMethodValue),
+                        isSignificantDigits: afterIsSignificantDigitsValue,
+                        significantDigitsLength: afterSignificantDigitsLengthValue,
+                        significantDigitsMethod: HasuuMarumeConverter.ToRoundMethodType(afterSignificantDigitsMethodValue),
+                        roundLength: afterRoundLengthValue,
+                        roundMethod: HasuuMarumeConverter.ToRoundMethodType(afterRoundMethodValue));
 
                 // Refreshes through UpdateLowerAndUpper, like the detail unit price group.
                 UpdateLowerAndUpper();
