@@ -4,7 +4,7 @@
  * setting in a RoundingItem keyed by ConstructionPackageRoundingType, and then selects P.
  * SetViewValues copies the chosen setting into the Rp properties while the change handlers are
  * detached, so loading records nothing. Each of the nine handlers opens an undo transaction, saves
- * the prior value of one field, and registers an action pair. One action writes the panel value to
+ * the prior and new values of one field, and registers an action pair. One action writes the new value to
  * the entity and the other writes back the saved value; each then rebuilds that item's summary
  * string and calls UpdateLowerAndUpper. RpSelectItemType is the state shared by all of them and
  * decides which setting a change edits.
@@ -182,6 +182,7 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel.ConstructionPackages
 
             // 変更前の値を退避
             var beforeIsIndividualRoundSettingValue = target.Clone().IsIndividualRoundSetting.Value;
+            var afterIsIndividualRoundSettingValue = RpIsHasuu.Value;
             // Captured now, so a later undo or redo rebuilds this item's string even after the
             // panel has moved to another item.
             var setRoundSettingStringTargetItem = Items[RpSelectItemType.Value];
@@ -191,10 +192,10 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel.ConstructionPackages
                new RecordableAction(
                    () =>
                    {
-                       // Writes the panel's current value to the entity, then rebuilds the summary
+                       // Writes the value chosen at edit time to the entity, then rebuilds the summary
                        // and notifies the owner. The rebuild must follow the write, or the summary
                        // would still describe the old setting.
-                       target.IsIndividualRoundSetting.Value = RpIsHasuu.Value;
+                       target.IsIndividualRoundSetting.Value = afterIsIndividualRoundSettingValue;
                        setRoundSettingStringTargetItem.SetRoundSettingString();
                        UpdateLowerAndUpper?.Invoke();
                    }),
@@ -229,6 +230,7 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel.ConstructionPackages
 
             // 変更前の値を退避
             var beforeConstitutionItemRoundSettingIsYenStopValue = target.Clone().ConstitutionItemRoundSetting.IsYenStop.Value;
+            var afterIsEnableEndomeValue = RpIsEnableEndome.Value;
             var setRoundSettingStringTargetItem = Items[RpSelectItemType.Value];
 
             // 変更前設定値
@@ -236,7 +238,7 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel.ConstructionPackages
                new RecordableAction(
                    () =>
                    {
-                       target.ConstitutionItemRoundSetting.IsYenStop.Value = RpIsEnableEndome.Value;
+                       target.ConstitutionItemRoundSetting.IsYenStop.Value = afterIsEnableEndomeValue;
                        setRoundSettingStringTargetItem.SetRoundSettingString();
                        UpdateLowerAndUpper?.Invoke();
                    }),
@@ -266,6 +268,7 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel.ConstructionPackages
 
             // 変更前の値を退避
             var beforeConstitutionItemRoundSettingYenStopLengthValue = target.Clone().ConstitutionItemRoundSetting.YenStopLength.Value;
+            var afterEndomeRoundPositionValue = RpEndomeRoundPosition.Value;
             var setRoundSettingStringTargetItem = Items[RpSelectItemType.Value];
 
             // 変更前設定値
@@ -277,7 +280,7 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel.ConstructionPackages
                        // ToHasuuEndomeType. The two conversions must map each value back to
                        // itself, or a reloaded panel would show a different position from the one
                        // stored.
-                       target.ConstitutionItemRoundSetting.YenStopLength.Value = RpEndomeRoundPosition.Value.ToYenStopLengthType();
+                       target.ConstitutionItemRoundSetting.YenStopLength.Value = afterEndomeRoundPositionValue.ToYenStopLengthType();
                        setRoundSettingStringTargetItem.SetRoundSettingString();
                        UpdateLowerAndUpper?.Invoke();
                    }),
@@ -309,6 +312,7 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel.ConstructionPackages
 
             // 変更前の値を退避
             var beforeConstitutionItemRoundSettingYenStopMethodValue = target.Clone().ConstitutionItemRoundSetting.YenStopMethod.Value;
+            var afterEndomeRoundTypeValue = RpEndomeRoundType.Value;
             var setRoundSettingStringTargetItem = Items[RpSelectItemType.Value];
 
             // 変更前設定値
@@ -318,7 +322,7 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel.ConstructionPackages
                    {
                        // The counterpart of ToHasuuMarumeType in SetViewValues, and that round
                        // trip must also preserve every value.
-                       target.ConstitutionItemRoundSetting.YenStopMethod.Value = RpEndomeRoundType.Value.ToRoundMethodType();
+                       target.ConstitutionItemRoundSetting.YenStopMethod.Value = afterEndomeRoundTypeValue.ToRoundMethodType();
                        setRoundSettingStringTargetItem.SetRoundSettingString();
                        UpdateLowerAndUpper?.Invoke();
                    }),
@@ -349,6 +353,7 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel.ConstructionPackages
 
             // 変更前の値を退避
             var beforeConstitutionItemRoundSettingIsSignificantDigitsValue = target.Clone().ConstitutionItemRoundSetting.IsSignificantDigits.Value;
+            var afterIsEnableYuukouketaValue = RpIsEnableYuukouketa.Value;
             var setRoundSettingStringTargetItem = Items[RpSelectItemType.Value];
 
             // 変更前設定値
@@ -356,7 +361,7 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel.ConstructionPackages
                new RecordableAction(
                    () =>
                    {
-                       target.ConstitutionItemRoundSetting.IsSignificantDigits.Value = RpIsEnableYuukouketa.Value;
+                       target.ConstitutionItemRoundSetting.IsSignificantDigits.Value = afterIsEnableYuukouketaValue;
                        setRoundSettingStringTargetItem.SetRoundSettingString();
                        UpdateLowerAndUpper?.Invoke();
                    }),
@@ -387,6 +392,7 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel.ConstructionPackages
 
             // 変更前の値を退避
             var beforeConstitutionItemRoundSettingSignificantDigitsLengthValue = target.Clone().ConstitutionItemRoundSetting.SignificantDigitsLength.Value;
+            var afterYuukouketaRoundPositionValue = RpYuukouketaRoundPosition.Value;
             var setRoundSettingStringTargetItem = Items[RpSelectItemType.Value];
 
             // 変更前設定値
@@ -396,7 +402,7 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel.ConstructionPackages
                    {
                        // No range check is applied here, so any int the panel holds, including
                        // zero or a negative number, is stored as is.
-                       target.ConstitutionItemRoundSetting.SignificantDigitsLength.Value = RpYuukouketaRoundPosition.Value;
+                       target.ConstitutionItemRoundSetting.SignificantDigitsLength.Value = afterYuukouketaRoundPositionValue;
                        setRoundSettingStringTargetItem.SetRoundSettingString();
                        UpdateLowerAndUpper?.Invoke();
                    }),
@@ -426,6 +432,7 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel.ConstructionPackages
 
             // 変更前の値を退避
             var beforeConstitutionItemRoundSettingSignificantDigitsMethodValue = target.Clone().ConstitutionItemRoundSetting.SignificantDigitsMethod.Value;
+            var afterYuukouketaRoundTypeValue = RpYuukouketaRoundType.Value;
             var setRoundSettingStringTargetItem = Items[RpSelectItemType.Value];
 
             // 変更前設定値
@@ -433,7 +440,7 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel.ConstructionPackages
                new RecordableAction(
                    () =>
                    {
-                       target.ConstitutionItemRoundSetting.SignificantDigitsMethod.Value = RpYuukouketaRoundType.Value.ToRoundMethodType();
+                       target.ConstitutionItemRoundSetting.SignificantDigitsMethod.Value = afterYuukouketaRoundTypeValue.ToRoundMethodType();
                        setRoundSettingStringTargetItem.SetRoundSettingString();
                        UpdateLowerAndUpper?.Invoke();
                    }),
@@ -464,6 +471,7 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel.ConstructionPackages
 
             // 変更前の値を退避
             var beforeConstitutionItemRoundSettingRoundLengthValue = target.Clone().ConstitutionItemRoundSetting.RoundLength.Value;
+            var afterMarumeRoundPositionValue = RpMarumeRoundPosition.Value;
             var setRoundSettingStringTargetItem = Items[RpSelectItemType.Value];
 
             // 変更前設定値
@@ -472,7 +480,7 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel.ConstructionPackages
                    () =>
                    {
                        // Stored unchecked, like the significant-digit count.
-                       target.ConstitutionItemRoundSetting.RoundLength.Value = RpMarumeRoundPosition.Value;
+                       target.ConstitutionItemRoundSetting.RoundLength.Value = afterMarumeRoundPositionValue;
                        setRoundSettingStringTargetItem.SetRoundSettingString();
                        UpdateLowerAndUpper?.Invoke();
                    }),
@@ -502,6 +510,7 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel.ConstructionPackages
 
             // 変更前の値を退避
             var beforeConstitutionItemRoundSettingRoundMethodValue = target.Clone().ConstitutionItemRoundSetting.RoundMethod.Value;
+            var afterMarumeRoundTypeValue = RpMarumeRoundType.Value;
             var setRoundSettingStringTargetItem = Items[RpSelectItemType.Value];
 
             // 変更前設定値
@@ -509,7 +518,7 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel.ConstructionPackages
                new RecordableAction(
                    () =>
                    {
-                       target.ConstitutionItemRoundSetting.RoundMethod.Value = RpMarumeRoundType.Value.ToRoundMethodType();
+                       target.ConstitutionItemRoundSetting.RoundMethod.Value = afterMarumeRoundTypeValue.ToRoundMethodType();
                        setRoundSettingStringTargetItem.SetRoundSettingString();
                        UpdateLowerAndUpper?.Invoke();
                    }),
