@@ -309,6 +309,7 @@ namespace Privizo.Function.PropertyPanel.Kikai.ViewModel
             // entity still holds the old value. Clone().Value takes a copy of the value rather
             // than keeping a reference to the entity's reactive object.
             bool beforeIsIndividualRoundSettingDetailsQuantityValue = this.RoundSetting.IsIndividualRoundSettingDetailsQuantity.Clone().Value;
+            bool afterIsHasuuMeisaiSuuryoValue = this.RpIsHasuuMeisaiSuuryo.Value;
 
             // The first action writes the panel's flag into the entity, and the second restores
             // the captured value. Both then call UpdateTitleTotalPrice, so the title total follows
@@ -317,7 +318,7 @@ namespace Privizo.Function.PropertyPanel.Kikai.ViewModel
             (
                 () =>
                 {
-                    this.RoundSetting.IsIndividualRoundSettingDetailsQuantity.Value = RpIsHasuuMeisaiSuuryo.Value;
+                    this.RoundSetting.IsIndividualRoundSettingDetailsQuantity.Value = afterIsHasuuMeisaiSuuryoValue;
                     UpdateTitleTotalPrice();
                 },
                 () =>
@@ -361,18 +362,27 @@ namespace Privizo.Function.PropertyPanel.Kikai.ViewModel
             int beforeRoundOtherLengthValue = this.RoundSetting.DetailsQuantityOtherRoundSetting.RoundLength.Clone().Value;
             RoundMethodType beforeRoundOtherMethodValue = this.RoundSetting.DetailsQuantityOtherRoundSetting.RoundMethod.Clone().Value;
 
-            // The first action writes all four categories from the panel, and the second restores
-            // the eight snapshot values.
+            var afterSonryoPosition = this.RpMeisaiSuuryoMarumeRoundPosition_Sonryo.Value;
+            var afterSonryoType = this.RpMeisaiSuuryoMarumeRoundType_Sonryo.Value;
+            var afterSonmouPosition = this.RpMeisaiSuuryoMarumeRoundPosition_Sonmou.Value;
+            var afterSonmouType = this.RpMeisaiSuuryoMarumeRoundType_Sonmou.Value;
+            var afterRoumuPosition = this.RpMeisaiSuuryoMarumeRoundPosition_Roumu.Value;
+            var afterRoumuType = this.RpMeisaiSuuryoMarumeRoundType_Roumu.Value;
+            var afterSonotaPosition = this.RpMeisaiSuuryoMarumeRoundPosition_Sonota.Value;
+            var afterSonotaType = this.RpMeisaiSuuryoMarumeRoundType_Sonota.Value;
+
+            // The first action writes all four categories as the panel held them at the edit, and
+            // the second restores the eight snapshot values.
             UndoRedo.AddUndo
             (
                 () =>
                 {
                     // Each SetValues call takes the length first and then the method converted
                     // back to RoundMethodType.
-                    this.RoundSetting.DetailsQuantityLossRoundSetting.SetValues(this.RpMeisaiSuuryoMarumeRoundPosition_Sonryo.Value, this.RpMeisaiSuuryoMarumeRoundType_Sonryo.Value.ToRoundMethodType());
-                    this.RoundSetting.DetailsQuantityWearCostRoundSetting.SetValues(this.RpMeisaiSuuryoMarumeRoundPosition_Sonmou.Value, this.RpMeisaiSuuryoMarumeRoundType_Sonmou.Value.ToRoundMethodType());
-                    this.RoundSetting.DetailsQuantityLaborCostRoundSetting.SetValues(this.RpMeisaiSuuryoMarumeRoundPosition_Roumu.Value, this.RpMeisaiSuuryoMarumeRoundType_Roumu.Value.ToRoundMethodType());
-                    this.RoundSetting.DetailsQuantityOtherRoundSetting.SetValues(this.RpMeisaiSuuryoMarumeRoundPosition_Sonota.Value, this.RpMeisaiSuuryoMarumeRoundType_Sonota.Value.ToRoundMethodType());
+                    this.RoundSetting.DetailsQuantityLossRoundSetting.SetValues(afterSonryoPosition, afterSonryoType.ToRoundMethodType());
+                    this.RoundSetting.DetailsQuantityWearCostRoundSetting.SetValues(afterSonmouPosition, afterSonmouType.ToRoundMethodType());
+                    this.RoundSetting.DetailsQuantityLaborCostRoundSetting.SetValues(afterRoumuPosition, afterRoumuType.ToRoundMethodType());
+                    this.RoundSetting.DetailsQuantityOtherRoundSetting.SetValues(afterSonotaPosition, afterSonotaType.ToRoundMethodType());
 
                     // Called once after all four categories are set, so the total is computed from
                     // a consistent set of settings.

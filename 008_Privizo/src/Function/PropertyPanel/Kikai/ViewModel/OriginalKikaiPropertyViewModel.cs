@@ -189,11 +189,12 @@ namespace Privizo.Function.PropertyPanel.Kikai.ViewModel
             // Taken from a clone before anything is written, so the undo closure keeps the
             // pre-edit value, not a live reference to the entity.
             var beforeIsIndividualRoundSettingDetailsQuantityValue = this.RoundSetting.IsIndividualRoundSettingDetailsQuantity.Clone().Value;
+            var afterIsHasuuMeisaiSuuryoValue = this.RpIsHasuuMeisaiSuuryo.Value;
 
             UndoRedo.AddUndo(
                 () =>
                 {
-                    this.RoundSetting.IsIndividualRoundSettingDetailsQuantity.Value = this.RpIsHasuuMeisaiSuuryo.Value;
+                    this.RoundSetting.IsIndividualRoundSettingDetailsQuantity.Value = afterIsHasuuMeisaiSuuryoValue;
                     this.UpdateTitleTotalPrice();
                 },
                 () =>
@@ -231,15 +232,24 @@ namespace Privizo.Function.PropertyPanel.Kikai.ViewModel
             var beforeRoundOtherLengthValue = this.RoundSetting.DetailsQuantityOtherRoundSetting.RoundLength.Clone().Value;
             var beforeRoundOtherMethodValue = this.RoundSetting.DetailsQuantityOtherRoundSetting.RoundMethod.Clone().Value;
 
+            var afterSonryoPosition = this.RpMeisaiSuuryoMarumeRoundPosition_Sonryo.Value;
+            var afterSonryoType = this.RpMeisaiSuuryoMarumeRoundType_Sonryo.Value;
+            var afterSonmouPosition = this.RpMeisaiSuuryoMarumeRoundPosition_Sonmou.Value;
+            var afterSonmouType = this.RpMeisaiSuuryoMarumeRoundType_Sonmou.Value;
+            var afterRoumuPosition = this.RpMeisaiSuuryoMarumeRoundPosition_Roumu.Value;
+            var afterRoumuType = this.RpMeisaiSuuryoMarumeRoundType_Roumu.Value;
+            var afterSonotaPosition = this.RpMeisaiSuuryoMarumeRoundPosition_Sonota.Value;
+            var afterSonotaType = this.RpMeisaiSuuryoMarumeRoundType_Sonota.Value;
+
             UndoRedo.AddUndo(
                 () =>
                 {
                     // Round types are converted back to RoundMethod here; the snapshot values are
                     // already RoundMethod, so the restore delegate needs no conversion.
-                    this.RoundSetting.DetailsQuantityLossRoundSetting.SetValues(this.RpMeisaiSuuryoMarumeRoundPosition_Sonryo.Value, HasuuSuuryoMarumeConverter.ToRoundMethodType(this.RpMeisaiSuuryoMarumeRoundType_Sonryo.Value));
-                    this.RoundSetting.DetailsQuantityWearCostRoundSetting.SetValues(this.RpMeisaiSuuryoMarumeRoundPosition_Sonmou.Value, HasuuSuuryoMarumeConverter.ToRoundMethodType(this.RpMeisaiSuuryoMarumeRoundType_Sonmou.Value));
-                    this.RoundSetting.DetailsQuantityLaborCostRoundSetting.SetValues(this.RpMeisaiSuuryoMarumeRoundPosition_Roumu.Value, HasuuSuuryoMarumeConverter.ToRoundMethodType(this.RpMeisaiSuuryoMarumeRoundType_Roumu.Value));
-                    this.RoundSetting.DetailsQuantityOtherRoundSetting.SetValues(this.RpMeisaiSuuryoMarumeRoundPosition_Sonota.Value, HasuuSuuryoMarumeConverter.ToRoundMethodType(this.RpMeisaiSuuryoMarumeRoundType_Sonota.Value));
+                    this.RoundSetting.DetailsQuantityLossRoundSetting.SetValues(afterSonryoPosition, HasuuSuuryoMarumeConverter.ToRoundMethodType(afterSonryoType));
+                    this.RoundSetting.DetailsQuantityWearCostRoundSetting.SetValues(afterSonmouPosition, HasuuSuuryoMarumeConverter.ToRoundMethodType(afterSonmouType));
+                    this.RoundSetting.DetailsQuantityLaborCostRoundSetting.SetValues(afterRoumuPosition, HasuuSuuryoMarumeConverter.ToRoundMethodType(afterRoumuType));
+                    this.RoundSetting.DetailsQuantityOtherRoundSetting.SetValues(afterSonotaPosition, HasuuSuuryoMarumeConverter.ToRoundMethodType(afterSonotaType));
                     this.UpdateTitleTotalPrice();
                 },
                 () =>

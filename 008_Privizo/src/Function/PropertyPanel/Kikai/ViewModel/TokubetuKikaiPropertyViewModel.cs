@@ -220,10 +220,9 @@ namespace Privizo.Function.PropertyPanel.Kikai.ViewModel
             //操作セットでまとめてUndo/Redoができるように操作セットを開始する
             var transactionGuid = UndoRedo.StartTransactionMode();
 
-            // The previous flag value is captured here for Undo. The Redo action instead reads
-            // RpIsHasuuMeisaiSuuryo.Value each time it runs, so it applies whatever the panel
-            // holds at that moment.
+            // The previous flag value is captured here for Undo, and the new one for Redo.
             var beforeIsIndiviualRoundSettingDetailsQuantityValue = RoundSetting.IsIndividualRoundSettingDetailsQuantity.Clone().Value;
+            var afterIsHasuuMeisaiSuuryoValue = RpIsHasuuMeisaiSuuryo.Value;
 
 
             //　Undo/Redo用アクション登録
@@ -231,7 +230,7 @@ namespace Privizo.Function.PropertyPanel.Kikai.ViewModel
                 //Redoアクション
                 new UndoRedoHistoryAction.RecordableAction(() =>
                 {
-                    RoundSetting.IsIndividualRoundSettingDetailsQuantity.Value = RpIsHasuuMeisaiSuuryo.Value;
+                    RoundSetting.IsIndividualRoundSettingDetailsQuantity.Value = afterIsHasuuMeisaiSuuryoValue;
 
                     // Each action recalculates the displayed total because the rounding flag
                     // affects the priced quantities.
@@ -278,6 +277,15 @@ namespace Privizo.Function.PropertyPanel.Kikai.ViewModel
             var beforeRoundOtherLengthValue = RoundSetting.DetailsQuantityOtherRoundSetting.RoundLength.Clone().Value;
             var beforeRoundOtherMethodValue = RoundSetting.DetailsQuantityOtherRoundSetting.RoundMethod.Clone().Value;
 
+            var afterSonryoPosition = RpMeisaiSuuryoMarumeRoundPosition_Sonryo.Value;
+            var afterSonryoType = RpMeisaiSuuryoMarumeRoundType_Sonryo.Value;
+            var afterSonmouPosition = RpMeisaiSuuryoMarumeRoundPosition_Sonmou.Value;
+            var afterSonmouType = RpMeisaiSuuryoMarumeRoundType_Sonmou.Value;
+            var afterRoumuPosition = RpMeisaiSuuryoMarumeRoundPosition_Roumu.Value;
+            var afterRoumuType = RpMeisaiSuuryoMarumeRoundType_Roumu.Value;
+            var afterSonotaPosition = RpMeisaiSuuryoMarumeRoundPosition_Sonota.Value;
+            var afterSonotaType = RpMeisaiSuuryoMarumeRoundType_Sonota.Value;
+
 
             //　Undo/Redo用アクション登録
             UndoRedo.AddUndo(
@@ -286,10 +294,10 @@ namespace Privizo.Function.PropertyPanel.Kikai.ViewModel
                 {
                     // Position and method are written together through SetValues, with the panel
                     // method converted back to the entity's round-method type.
-                    RoundSetting.DetailsQuantityLossRoundSetting.SetValues(RpMeisaiSuuryoMarumeRoundPosition_Sonryo.Value, HasuuSuuryoMarumeConverter.ToRoundMethodType(RpMeisaiSuuryoMarumeRoundType_Sonryo.Value));
-                    RoundSetting.DetailsQuantityWearCostRoundSetting.SetValues(RpMeisaiSuuryoMarumeRoundPosition_Sonmou.Value, HasuuSuuryoMarumeConverter.ToRoundMethodType(RpMeisaiSuuryoMarumeRoundType_Sonmou.Value));
-                    RoundSetting.DetailsQuantityLaborCostRoundSetting.SetValues(RpMeisaiSuuryoMarumeRoundPosition_Roumu.Value, HasuuSuuryoMarumeConverter.ToRoundMethodType(RpMeisaiSuuryoMarumeRoundType_Roumu.Value));
-                    RoundSetting.DetailsQuantityOtherRoundSetting.SetValues(RpMeisaiSuuryoMarumeRoundPosition_Sonota.Value, HasuuSuuryoMarumeConverter.ToRoundMethodType(RpMeisaiSuuryoMarumeRoundType_Sonota.Value));
+                    RoundSetting.DetailsQuantityLossRoundSetting.SetValues(afterSonryoPosition, HasuuSuuryoMarumeConverter.ToRoundMethodType(afterSonryoType));
+                    RoundSetting.DetailsQuantityWearCostRoundSetting.SetValues(afterSonmouPosition, HasuuSuuryoMarumeConverter.ToRoundMethodType(afterSonmouType));
+                    RoundSetting.DetailsQuantityLaborCostRoundSetting.SetValues(afterRoumuPosition, HasuuSuuryoMarumeConverter.ToRoundMethodType(afterRoumuType));
+                    RoundSetting.DetailsQuantityOtherRoundSetting.SetValues(afterSonotaPosition, HasuuSuuryoMarumeConverter.ToRoundMethodType(afterSonotaType));
 
                     UpdateTitleTotalPrice();
                 }),
