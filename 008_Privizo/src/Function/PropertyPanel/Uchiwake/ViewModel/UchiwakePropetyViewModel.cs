@@ -112,14 +112,15 @@ namespace Privizo.Function.PropertyPanel.Uchiwake.ViewModel
             // Snapshots the old flag before anything writes to the entity; the second delegate
             // restores this copy, for example false when the user has just ticked the box.
             var beforeIsOverallQuantityValue = selectedStack.IsOverallQuantity.Clone().Value;
+            var afterIsOverallQuantityValue = RpIsSoukatuSuuryo.Value;
 
             UndoRedo.AddUndo(
                 () =>
                 {
-                    // Reads RpIsSoukatuSuuryo.Value when the delegate runs, not when it is
+                    // Uses RpIsSoukatuSuuryo.Value as captured when the delegate is
                     // registered. UpdateUpper follows the write in both delegates, so either
                     // direction refreshes the same way.
-                    selectedStack.IsOverallQuantity.Value = RpIsSoukatuSuuryo.Value;
+                    selectedStack.IsOverallQuantity.Value = afterIsOverallQuantityValue;
 
                     UpdateUpper();
                 },
