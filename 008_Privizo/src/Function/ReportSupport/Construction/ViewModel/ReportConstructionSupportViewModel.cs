@@ -60,7 +60,7 @@ namespace Privizo.Function.ReportSupport.Construction.ViewModel
         /// <summary>
         /// 常備福濃工事金額の上限金額
         /// </summary>
-        decimal ConstructionDiffPrice => RandomMinPrice - AdjustmentSupportAssortment.DefaultConstructionPrice;
+        decimal ConstructionDiffPrice => AdjustmentSupportAssortment.DefaultConstructionPrice - RandomMaxPrice;
 
         /// <summary>
         /// ランダム係数のTick
