@@ -185,8 +185,8 @@ namespace Privizo.Function.StackSetting.ViewModel
                 || Construction.TelephoneNumber.Value != RpTelephoneNumber.Value
                 || Construction.IsPerformancePeriod.Value != RpIsPerformancePeriod.Value
                 || Construction.PerformancePeriodOrDeadlineContents.Value != RpPerformancePeriodOrDeadlineContents.Value
-                || (RpConstructionPeriodStart.Value.HasValue && Construction.ConstructionPeriodStart.Value != RpConstructionPeriodStart.Value)
-                || (RpConstructionPeriodEnd.Value.HasValue && Construction.ConstructionPeriodEnd.Value != RpConstructionPeriodEnd.Value)
+                || Construction.ConstructionPeriodStart.Value != (RpConstructionPeriodStart.Value ?? DateTime.MinValue)
+                || Construction.ConstructionPeriodEnd.Value != (RpConstructionPeriodEnd.Value ?? DateTime.MinValue)
                 || Construction.IsFixedContract.Value != RpIsFixedContract.Value
                 || Construction.OtherSpecialProvisions.Value != RpOtherSpecialProvisions.Value
                 || Construction.IsSiteExplanation.Value != RpIsSiteExplanation.Value
