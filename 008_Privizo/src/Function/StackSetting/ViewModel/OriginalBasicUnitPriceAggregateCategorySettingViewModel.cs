@@ -201,9 +201,21 @@ namespace Privizo.Function.StackSetting.ViewModel
         /// <returns></returns>
         public override bool IsUpdateTarget()
         {
-            // Only pending additions or deletions count as changes here; renaming or retyping an
-            // existing category alone does not make this true.
-            return RegistTargetList.Any() || DeleteCodeList.Any();
+            // Pending additions or deletions count as changes here, as does any category whose
+            // name or price type differs from the stored row.
+            if (RegistTargetList.Any() || DeleteCodeList.Any())
+            {
+                return true;
+            }
+
+            using (var db = new OriginalBasicUnitPriceCategoryDBLibrary())
+            {
+                var stored = db.SelectOriginal().ToArray();
+                return Categories.Any(category => !stored.Any(x =>
+                    x.BasicUnitPriceAggregateCategoryCode == category.AggregateCategoryCode
+                    && x.BasicUnitPriceAggregateCategoryName == category.RpName.Value
+                    && Equals(x.BasicUnitPriceType, category.RpBasicUnitPriceType.Value)));
+            }
         }
 
         /// <summary>
