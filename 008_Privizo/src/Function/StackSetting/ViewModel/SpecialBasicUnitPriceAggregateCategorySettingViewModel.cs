@@ -125,6 +125,7 @@ namespace Privizo.Function.StackSetting.ViewModel
 				{
 					// Rows are rebuilt as entities in display order, with positions 1, 2, 3 and so
 					// on taken from the incremented counter.
+					order = 0;
 					Construction.SpecialBasicUnitPriceAggregateCategories = Categories.Select(x => new BasicUnitPriceAggregateItemEntity(
 						x.AggregateCategoryCode ?? throw new Exception(),//ここはありえない想定。万が一、nullのまま保存されると、積上の単価分類が参照できなくなって大変なことになります。
 						x.RpName.Value,
