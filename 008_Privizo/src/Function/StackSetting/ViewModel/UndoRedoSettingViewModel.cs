@@ -36,7 +36,7 @@ namespace Privizo.Function.StackSetting.ViewModel
 			UndoRedo.UndoRedoInitialize(Core.CoreContext.Construction.DocumentViewType.DocumentViewType.Value, App.RpConstructionManager.Value.Construction.RpDisplayStackId.Value, App.RpConstructionManager.Value.Construction.RpSelectedStackId.Value);
 			UndoRedo.SetUndoRedoLength(RpUndoRedoLength.Value);
 			System.Configuration.Configuration config = System.Configuration.ConfigurationManager.OpenMappedExeConfiguration(
-				new System.Configuration.ExeConfigurationFileMap { ExeConfigFilename = "Privizo.exe.config" },
+				new System.Configuration.ExeConfigurationFileMap { ExeConfigFilename = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Privizo.exe.config") },
 				System.Configuration.ConfigurationUserLevel.None);
 
 			// The key must already exist in appSettings, because the indexer returns null for an
