@@ -190,7 +190,7 @@ namespace Privizo.Function.UnitPriceKindSetting.Model
                     // are normalized with commas removed before comparing.
                     if (childrenItem.Where(x => x.InputType.Type == ExpenseKindConditionInputType.Types.Selection).Any(x => x.ConditionTitle.ReplacePrivizoFormatStringExRemoveComma() == targetBeforeItemCondition.ConditionTitle.ReplacePrivizoFormatStringExRemoveComma() || x.ConditionTitleAlias.ReplacePrivizoFormatStringExRemoveComma() == targetBeforeItemCondition.ConditionTitle.ReplacePrivizoFormatStringExRemoveComma()))
                     {
-                        var match = childrenItem.Where(x => x.ConditionTitle.ReplacePrivizoFormatStringExRemoveComma() == targetBeforeItemCondition.ConditionTitle.ReplacePrivizoFormatStringExRemoveComma() || x.ConditionTitleAlias.ReplacePrivizoFormatStringExRemoveComma() == targetBeforeItemCondition.ConditionTitle.ReplacePrivizoFormatStringExRemoveComma());
+                        var match = childrenItem.Where(x => x.InputType.Type == ExpenseKindConditionInputType.Types.Selection && (x.ConditionTitle.ReplacePrivizoFormatStringExRemoveComma() == targetBeforeItemCondition.ConditionTitle.ReplacePrivizoFormatStringExRemoveComma() || x.ConditionTitleAlias.ReplacePrivizoFormatStringExRemoveComma() == targetBeforeItemCondition.ConditionTitle.ReplacePrivizoFormatStringExRemoveComma()));
                         // Exactly one child must match the text. With two or more, nothing is
                         // selected and the pattern fallback is not tried.
                         if (match.Count() == 1)
