@@ -335,7 +335,7 @@ namespace Privizo.Function.UnitPriceKindSetting.Model
             var oldlevel0StackAreaEntity = stackAreaLevel0Items.First(x => x.StackAreaCode.Value == canChangeStackAreaStack.StackArea1.StackAreaCode.Value);
 
             //工区②を元に判定する。
-            var stackAreaLevel1Items = StackManager.GetStackAreaLevel1Items(canChangeStackAreaStack.StackArea1.Node.Value);
+            var stackAreaLevel1Items = StackManager.GetStackAreaLevel1Items(oldlevel0StackAreaEntity.Node.Value);
 
             // The level-0 node now has no level-1 areas, so StackArea2 is cleared to
             // StackAreaEntity.Empty.
@@ -409,8 +409,7 @@ namespace Privizo.Function.UnitPriceKindSetting.Model
                     //該当がない場合は、Unknownを作る。
                     var targetStack = CreateUnknownStack(stack, stack.PDFSource, isFloatedStacks);
                     // With no candidate, the unknown stack is rebuilt as a fresh unknown stack,
-                    // with the tree flag passed on. The other callers of CreateUnknownStack use
-                    // the default of false.
+                    // with the tree flag passed on.
                     targetStacks.Add(targetStack);
                 }
             }
@@ -461,7 +460,7 @@ namespace Privizo.Function.UnitPriceKindSetting.Model
                 else
                 {
                     //代価表だが、該当がない場合は、Unknownを作る。
-                    var targetStack = CreateUnknownStack(oldPriceTable, oldPriceTable.PDFSource);
+                    var targetStack = CreateUnknownStack(oldPriceTable, oldPriceTable.PDFSource, isFloatedStacks);
                     // Zero matches and several matches both end here, so an ambiguous code is
                     // treated like a missing one.
                     targetStacks.Add(targetStack);
@@ -589,7 +588,7 @@ namespace Privizo.Function.UnitPriceKindSetting.Model
                 else
                 {
                     //見つからなかったらUnknown
-                    var targetStack = CreateUnknownStack(oldStack, oldStack.PDFSource);
+                    var targetStack = CreateUnknownStack(oldStack, oldStack.PDFSource, isFloatedStacks);
                     // With no single match, the special package is replaced by an unknown stack.
                     targetStacks.Add(targetStack);
                 }
@@ -627,7 +626,7 @@ namespace Privizo.Function.UnitPriceKindSetting.Model
                 else
                 {
                     //見つからなかったらUnknown
-                    var targetStack = CreateUnknownStack(oldStack, oldStack.PDFSource);
+                    var targetStack = CreateUnknownStack(oldStack, oldStack.PDFSource, IsInPDFFloatedStackNodes(oldStack));
                     // Zero or several matches both produce an unknown stack.
                     targetStacks.Add(targetStack);
                 }
@@ -665,7 +664,7 @@ namespace Privizo.Function.UnitPriceKindSetting.Model
                 else
                 {
                     //見つからなかったらUnknown
-                    var targetStack = CreateUnknownStack(oldStack, oldStack.PDFSource);
+                    var targetStack = CreateUnknownStack(oldStack, oldStack.PDFSource, IsInPDFFloatedStackNodes(oldStack));
                     // No single match gives an unknown stack.
                     targetStacks.Add(targetStack);
                 }
@@ -1393,7 +1392,7 @@ namespace Privizo.Function.UnitPriceKindSetting.Model
                     specialConstructionPackageDetailEstimateAreaUnitPriceStackEntity.UpdateSource((ConstructionPackageDetailEstimateAreaUnitPriceStackEntity)newStackEntity);
 
                     //配下の基本単価を置き換える。
-                    var targets = StackNodes.GetDescendants(specialConstructionPackageDetailEstimateAreaUnitPriceStackEntity).OfType<BasicUnitPriceStackEntity>().ToArray();
+                    var targets = (isFloatedStacks ? PDFFloatedStackNodes : StackNodes).GetDescendants(specialConstructionPackageDetailEstimateAreaUnitPriceStackEntity).OfType<BasicUnitPriceStackEntity>().ToArray();
 
                     // The basic unit prices under the detail are matched again by code, and every
                     // result, matched or unknown, replaces the old stack directly through
@@ -1425,7 +1424,7 @@ namespace Privizo.Function.UnitPriceKindSetting.Model
             CorrectionsChange(oldSpecialConstructionPackageStackEntity.Corrections, newSpecialConstructionPackageStackEntity.Corrections);
 
             //過去の単価がある場合は、過去の単価置き換え処理を入れる。
-            var oldChildren = StackNodes.GetChildStacks(oldSpecialConstructionPackageStackEntity.StackId).ToArray();
+            var oldChildren = (isFloatedStacks ? PDFFloatedStackNodes : StackNodes).GetChildStacks(oldSpecialConstructionPackageStackEntity.StackId).ToArray();
             // Old children and the manager's top-level children are paired by position.
             // CreateStackByCandidateSpecialConstructionPackage accepted the manager only after
             // checking that the detail counts and the estimate-area detail types line up.
@@ -1439,6 +1438,14 @@ namespace Privizo.Function.UnitPriceKindSetting.Model
 
                 UpdateConstructionPackageDetail(targetOldStack, targetNewPriceTableSelectionEntity);
             }
+        }
+
+        /// <summary>
+        /// True when the stack is held in the PDF-floated tree.
+        /// </summary>
+        private bool IsInPDFFloatedStackNodes(IStack stack)
+        {
+            return PDFFloatedStackNodes.Any(x => x.Stack.StackId.Value == stack.StackId.Value);
         }
 
         /// <summary>
@@ -1634,9 +1641,11 @@ namespace Privizo.Function.UnitPriceKindSetting.Model
         {
             var newStack = candidate.CreateStackByPDFCandidate(StackManager, BasicUnitPriceDBConnectionPool);
 
+            var isFloatedStacks = IsInPDFFloatedStackNodes(oldStack);
+
             // A code match that builds some other type is treated as no match.
             if (newStack.StackType.Value != StackType.ConstructionPackage)
-                return CreateUnknownStack(oldStack, oldStack.PDFSource);
+                return CreateUnknownStack(oldStack, oldStack.PDFSource, isFloatedStacks);
 
             var newConstructionPackageStackEntity = (ConstructionPackageStackEntity)(newStack);
             // Conditions are replayed from the old stack's Source, the package it wraps, and not
@@ -1658,10 +1667,10 @@ namespace Privizo.Function.UnitPriceKindSetting.Model
                 //本登録可
 
                 //旧データと変更予定
-                var oldChildren = StackNodes.GetChildStacks(oldStack.StackId);
+                var oldChildren = (isFloatedStacks ? PDFFloatedStackNodes : StackNodes).GetChildStacks(oldStack.StackId);
 
-                // The old children are taken from StackNodes and split by detail class for the
-                // structural comparison.
+                // The old children are taken from the tree holding the package and split by
+                // detail class for the structural comparison.
                 var oldPackageDetailRateStacks = oldChildren.OfType<ConstructionPackageDetailRateStackEntity>();
                 var oldPackageDetailStandardUnitPriceStacks = oldChildren.OfType<ConstructionPackageDetailStandardUnitPriceStackEntity>();
 
@@ -1712,11 +1721,11 @@ namespace Privizo.Function.UnitPriceKindSetting.Model
 
                 // The structure differs, so the package becomes unknown instead of being updated
                 // with mismatched details.
-                return CreateUnknownStack(oldStack, oldStack.PDFSource);
+                return CreateUnknownStack(oldStack, oldStack.PDFSource, isFloatedStacks);
             }
 
             // A temporary root or uncommitted conditions also give an unknown stack.
-            return CreateUnknownStack(oldStack, oldStack.PDFSource);
+            return CreateUnknownStack(oldStack, oldStack.PDFSource, isFloatedStacks);
         }
 
         /// <summary>
