@@ -89,11 +89,12 @@ namespace Privizo.Model.BasicUnitPriceAggregateOutput
             #endregion
             #region 帳票出力
             // Assemblyで読み込み
-            Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(customFileName);
+            using (Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(customFileName))
+            using (StreamReader reader = new StreamReader(stream))
             using (PageReport report = new PageReport())
             {
                 // レポートにStreamを読み込ませる
-                report.Load(new StreamReader(stream));
+                report.Load(reader);
                 // 帳票出力エンティティ取得
                 reportDatas = App.ReportManager.ReportBasicUnitPriceAggregateDataManager.GetOutputReportData(reportBasicUnitPriceAggregateItemEntities);
                 // The rows were fetched once, just above, and this handler captures them, so every
