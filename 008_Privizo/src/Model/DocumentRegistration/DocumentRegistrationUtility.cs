@@ -708,6 +708,8 @@ namespace Privizo.Model.DocumentRegistration
             // standard first. For example, candidates under the standards at index 2 and index 0
             // sort with the index 0 candidate first, and that candidate is taken.
             var temp = sorted.FirstOrDefault();
+            if (sorted.Length == 0)
+                return (null, null);
             var resultStandard = CopyStandard(temp.s.value);
             // The category combines the kind's price table edition and orderer code with the
             // standard category code taken from the stack.
