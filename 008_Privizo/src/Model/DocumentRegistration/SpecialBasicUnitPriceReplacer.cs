@@ -94,7 +94,7 @@ namespace Privizo.Model.DocumentRegistration
             // table after it.
             foreach (var t in replaceTargetList)
             {
-                ReplaceNode(t.Item1, t.Item2);
+                replacedStackIds.Add(ReplaceNode(t.Item1, t.Item2));
             }
 
             return replacedStackIds;
