@@ -185,7 +185,7 @@ namespace Privizo.Model.ExpenseOutput
                 case ReportOutputType.PRINTER:
                     // *******以下は出力する帳票*******
 
-                    var st = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(templateFIleName);
+                    using (var st = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(templateFIleName))
 
                     // The report is disposed when output ends, on every path including the early
                     // return after a print failure.
@@ -193,7 +193,10 @@ namespace Privizo.Model.ExpenseOutput
                     {
                         // The template is loaded before any layout change, since the resize code
                         // below edits this loaded report definition.
-                        report.Load(new StreamReader(st));
+                        using (var reader = new StreamReader(st))
+                        {
+                            report.Load(reader);
+                        }
 
                         // Only detail-type reports load data here; the inverse-calculation data is
                         // produced later, inside the data-source handler.
