@@ -191,7 +191,7 @@ namespace Privizo.Model.OriginalBasicUnitPrice
                         // file.
                         connection.Close();
                         File.Delete(OriginalBasicUnitPriceDBFile.DatabaseFilePath);
-                        throw new Exception();
+                        throw;
                     }
                 }
             }
@@ -322,12 +322,13 @@ namespace Privizo.Model.OriginalBasicUnitPrice
             {
                 categoryCodes.AddRange(library.SelectOriginal().Select(x => x.BasicUnitPriceAggregateCategoryCode));
 
+                int nextDisplayOrder = GetNewDisplayOrder();
                 foreach (IBaseStack stack in stacks)
                 {
                     // Every stack must implement IBasicUnitPriceCore; any other stack makes the
                     // whole call throw before anything is saved.
                     IBasicUnitPriceCore item = (stack as IBasicUnitPriceCore) ?? throw new Exception();
-                    int displayOrder = GetNewDisplayOrder();
+                    int displayOrder = nextDisplayOrder++;
 
                     OriginalBasicUnitPriceDBEntity dbEntity = new OriginalBasicUnitPriceDBEntity();
                     // The display code falls back from DisplayCode to NotationCode to an empty
