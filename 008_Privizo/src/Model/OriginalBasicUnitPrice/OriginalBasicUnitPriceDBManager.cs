@@ -459,10 +459,6 @@ namespace Privizo.Model.OriginalBasicUnitPrice
                     }
 
                     transaction.Commit();
-
-                    // Vacuum runs after Commit because SQLite cannot VACUUM inside an open
-                    // transaction.
-                    library.Vacuum();
                 }
                 catch
                 {
@@ -471,6 +467,10 @@ namespace Privizo.Model.OriginalBasicUnitPrice
                     transaction.Rollback();
                     throw;
                 }
+
+                // Vacuum runs after Commit because SQLite cannot VACUUM inside an open
+                // transaction.
+                library.Vacuum();
             }
         }
 
@@ -496,14 +496,14 @@ namespace Privizo.Model.OriginalBasicUnitPrice
                     expenseKindAggregateLibrary.DeleteRecord(basicUnitPriceCodeList);
 
                     transaction.Commit();
-
-                    library.Vacuum();
                 }
                 catch
                 {
                     transaction.Rollback();
                     throw;
                 }
+
+                library.Vacuum();
             }
         }
 
@@ -567,14 +567,14 @@ namespace Privizo.Model.OriginalBasicUnitPrice
                     }
 
                     transaction.Commit();
-
-                    library.Vacuum();
                 }
                 catch
                 {
                     transaction.Rollback();
                     throw;
                 }
+
+                library.Vacuum();
             }
         }
 

@@ -131,7 +131,7 @@ namespace Privizo.Model.OriginalMaterial
                                 // call starts again from an empty state.
                                 connection.Close();
                                 File.Delete(OriginalMaterialDBFile.DatabaseFilePath);
-                                throw new Exception();
+                                throw;
                             }
                         }
 
@@ -334,16 +334,16 @@ namespace Privizo.Model.OriginalMaterial
                         {
                             dbLibrary.DeleteRecord(priceTableCode, conditionCode, conditionItemCode, basicUnitPriceCodeList);
                             transaction.Commit();
-
-                            // Runs only after Commit, because SQLite cannot vacuum inside an open
-                            // transaction.
-                            dbLibrary.Vacuum();   // ファイルが肥大化するのを防ぐ
                         }
                         catch
                         {
                             transaction.Rollback();
                             throw;
                         }
+
+                        // Runs only after Commit, because SQLite cannot vacuum inside an open
+                        // transaction.
+                        dbLibrary.Vacuum();   // ファイルが肥大化するのを防ぐ
                     }
                 }
             }
