@@ -60,7 +60,7 @@ namespace Privizo.Model.OriginalPriceTables
             using (var dbcontext = new OriginalPriceTableDbContext())
             {
                 return dbcontext.OriginalConstructionPackageContitutionRateTables.Any() ?
-                    dbcontext.OriginalConstructionPackageContitutionRateTables.Max(x => x.DisplayOrder) :
+                    dbcontext.OriginalConstructionPackageContitutionRateTables.Max(x => x.DisplayOrder) + 1 :
                     1;
             }
         }
