@@ -133,7 +133,7 @@ namespace Privizo.Model.RecentStackOrders
                 sourceItems,
                 (source) => new RecentItemJoinKey(source.Code, source.DisplayCode, source.Kind),
                 (recent) => new RecentItemJoinKey(recent.Code, recent.DisplayCode, recent.Kind),
-                (source, recents) => new CrossSearchItemAdapter(source, recents.FirstOrDefault()?.LatestStackedDateTime));
+                (source, recents) => new CrossSearchItemAdapter(source, isTopRecentStack ? recents.FirstOrDefault()?.LatestStackedDateTime : null));
         }
 
         /// <summary>

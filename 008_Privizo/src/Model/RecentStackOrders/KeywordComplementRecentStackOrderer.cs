@@ -149,7 +149,7 @@ namespace Privizo.Model.RecentStackOrders
                 sourceItems,
                 (source) => new RecentItemJoinKey(source.Code, source.DisplayCode, source.Kind),
                 (recent) => new RecentItemJoinKey(recent.Code, recent.DisplayCode, recent.Kind),
-                (source, recents) => new KeywordComplementItemAdapter(source, recents.FirstOrDefault()?.LatestStackedDateTime));
+                (source, recents) => new KeywordComplementItemAdapter(source, isTopRecentStack ? recents.FirstOrDefault()?.LatestStackedDateTime : null));
         }
 
 

@@ -69,7 +69,7 @@ namespace Privizo.Model.RecentStackOrders {
 				sourceItems,
 				OuterKeySelector,
 				recent => new RecentItemJoinKey(recent.Code, recent.DisplayCode, recent.Kind),
-				(source, recents) => new UnknownListItemAdapter(source, recents.FirstOrDefault()?.LatestStackedDateTime));
+				(source, recents) => new UnknownListItemAdapter(source, isTopRecentStack ? recents.FirstOrDefault()?.LatestStackedDateTime : null));
 
 			// A stack picks up a date only when this key equals the key built from a history
 			// entry.
