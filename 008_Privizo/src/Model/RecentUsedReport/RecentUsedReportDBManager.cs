@@ -171,7 +171,7 @@ namespace Privizo.Model.RecentUsedReport
                             File.Delete(RecentUsedReportDBFile.DatabaseFilePath);
 
                             // 以後は許容しない
-                            throw new Exception();
+                            throw;
                         }
                     }
                 }
@@ -357,6 +357,12 @@ namespace Privizo.Model.RecentUsedReport
         /// <param name="reportCategoryCode">区分コード</param>
         public static void DeleteRecord(string reportYear, string reportMonth, short reportRevision, string reportCategoryCode)
         {
+            // ファイルが存在しない場合は、なにもしない
+            if (!IsFileExists())
+            {
+                return;
+            }
+
             // データベース接続を開く
             using (var conn = GenerateConnection())
             {
@@ -376,9 +382,6 @@ namespace Privizo.Model.RecentUsedReport
 
                             // トランザクションをコミット
                             tr.Commit();
-
-                            // Vacuum実行
-                            lib.Vacuum();
                         }
                         catch
                         {
@@ -388,6 +391,9 @@ namespace Privizo.Model.RecentUsedReport
                             // 情報をスルー
                             throw;
                         }
+
+                        // Vacuum実行
+                        lib.Vacuum();
                     }
                 }
             }
