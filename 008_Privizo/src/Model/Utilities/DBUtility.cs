@@ -383,11 +383,13 @@ namespace Privizo.Model.Utilities
         {
             // Looks up the user-defined row by code and converts it with ToConstructionPackage.
             // The result is null when the code is absent.
-            var dbContext = new OriginalPriceTableDbContext();
-            var originalConstructionPackageDBEntity = dbContext.OriginalPriceTables
-                .FirstOrDefault(x => x.PriceTableCode == constructionPackageCode)?
-                .ToConstructionPackage();
-            return originalConstructionPackageDBEntity;
+            using (var dbContext = new OriginalPriceTableDbContext())
+            {
+                var originalConstructionPackageDBEntity = dbContext.OriginalPriceTables
+                    .FirstOrDefault(x => x.PriceTableCode == constructionPackageCode)?
+                    .ToConstructionPackage();
+                return originalConstructionPackageDBEntity;
+            }
         }
 
         /// <summary>
