@@ -57,9 +57,14 @@ namespace Privizo.Pages.ExpenseDetails.ViewModel
 
             // True exactly while the entity holds a user-entered price, and it follows later
             // changes to InputAggregatePrice.
-            RpIsChanged = currentItem.InputAggregatePrice.ObserveProperty(x => x.Value).Select(x => x.HasValue).ToReactiveProperty<bool>(false);
+            RpIsChanged = currentItem.InputAggregatePrice.ObserveProperty(x => x.Value).Select(x => x.HasValue).ToReactiveProperty<bool>(false).AddTo(Disposable);
 
             var children = currentItem.Children.Select(x => new AggregateTreeListItemViewModel(x, expenseKindToExpenseKindAggregateEntity)).ToList();
+
+            foreach (var child in children)
+            {
+                Disposable.Add(child.Disposable);
+            }
 
             // Filtering runs on the mutable list before it becomes the array, because the array
             // cannot shrink afterwards.

@@ -53,6 +53,7 @@ namespace Privizo.Pages.ExpenseDetails.ViewModel
 
         private void SetRootTree(AggregateTreeListItemViewModel root)
         {
+            TreeRoot.Value?.Dispose();
             TreeRoot.Value = root;
             InitializeIsVisible0Yen();
         }
