@@ -196,7 +196,8 @@ namespace Privizo.Pages.ExpenseDetails.ViewModel
             {
                 foreach (var y in x.ExpenseItems)
                 {
-                    y.Price.PropertyChanged -= ExpenseItem_PriceChanged;
+                    y.PriceChanged -= ExpenseItem_PriceChanged;
+                    y.PriceChanged -= ConstructionPrice_PriceChanged;
                 }
             }
 
@@ -272,6 +273,10 @@ namespace Privizo.Pages.ExpenseDetails.ViewModel
             // Recalculates before rebuilding the area view models so they are created from
             // up-to-date totals, then reloads the grid.
             Expense.CalculateAll();
+            foreach (var x in ExpenseTargetAreas)
+            {
+                x.Entity.ExpenseKindChanged -= ExpenseTargetArea_ExpenseKindChanged;
+            }
             InitializeExpenseTargetArea();
             LoadExpenseItems();
         }
