@@ -60,6 +60,7 @@ namespace Privizo.Pages.Home.ViewModel {
 
             UndoRedoNotifierSingleton.Instance.RemoveReferenceRaised += UndoRedo_RemoveReferenceRaised;
             UndoRedoNotifierSingleton.Instance.RefreshRaised += UndoRedo_RefreshRaised;
+             this.Disposable.Remove(this.RpExistUnusedRegistrationBasicUnitPriceObserver);
              this.RpExistUnusedRegistrationBasicUnitPriceObserver = this.Construction.RegistrationBasicUnitPrices.ObserveEveryValueChanged(_ => this.Construction.RegistrationBasicUnitPrices.Select(x => x.Item2).Any(x => !x.Any())).ToReactiveProperty().AddTo(Disposable);
              this.RpExistUnusedRegistrationBasicUnitPriceObserver.PropertyChanged += RpExistUnusedRegistrationBasicUnitPriceObserver_PropertyChanged;
              this.RpExistUnusedRegistrationBasicUnitPrice.Value = this.RpExistUnusedRegistrationBasicUnitPriceObserver.Value;
