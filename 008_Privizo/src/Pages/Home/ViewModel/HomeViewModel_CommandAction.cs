@@ -267,10 +267,11 @@ namespace Privizo.Pages.Home.ViewModel {
         }            
 
         private void UndoRedo_RefreshRaised(object sender, AddUndoStackEventArgs e) {
+             this.Disposable.Remove(this.RpExistUnusedRegistrationBasicUnitPriceObserver);
              // The lambda is true when any registration's Item2 sequence is empty, meaning a
              // registered basic unit price that no item uses; for example, entries with 3 and 0
-             // users give true. The observer is added to Disposable so it is released with the
-             // view model.
+             // users give true. The previous observer is removed from Disposable, which disposes
+             // it; the new one is added to Disposable so it is released with the view model.
              this.RpExistUnusedRegistrationBasicUnitPriceObserver = this.Construction.RegistrationBasicUnitPrices.ObserveEveryValueChanged(_ => this.Construction.RegistrationBasicUnitPrices.Select(x => x.Item2).Any(x => !x.Any())).ToReactiveProperty().AddTo(Disposable);
                this.RpExistUnusedRegistrationBasicUnitPriceObserver.PropertyChanged += RpExistUnusedRegistrationBasicUnitPriceObserver_PropertyChanged;
                // Seeds the flag at once, because the handler attached above only sees later
