@@ -473,10 +473,12 @@ namespace Privizo.Pages.ExpenseDetails.ViewModel
                     {
                         if (differencePrice == decimal.Zero) break;
 
-                        // Every sequence number from 1 to the column's maximum must exist in some
-                        // row, or First throws. The row is matched on any column, but the cell
-                        // taken is this column's.
-                        var item = adjustmentItems.First(x => x.ExpenseItems.Any(y => y.ConstructionPriceAdjustmentSequence == i)).ExpenseItems[expenseItemsIndex];
+                        // The row is matched on this column's sequence and its cell is taken
+                        // from this column; a sequence number absent from this column is skipped.
+                        var row = adjustmentItems.FirstOrDefault(x => x.ExpenseItems[expenseItemsIndex].ConstructionPriceAdjustmentSequence == i);
+                        if (row == null) continue;
+
+                        var item = row.ExpenseItems[expenseItemsIndex];
                         var min = decimal.ToInt64(item.SourcePrice * (decimal)item.ConstructionPriceAdjustmentMinimumLimit);
                         decimal setPrice = 0;
                         // The test is strictly greater. Landing exactly on the floor takes the

@@ -321,10 +321,15 @@ namespace Privizo.Pages.ReportExpenseDetails.ViewModel
                                 break;
                             }
 
-                            // Each sequence number from 1 to the maximum must appear in some row,
-                            // or First throws InvalidOperationException. The row is matched on any
-                            // column, but its cell is taken from this column.
-                            var item = adjustmentItems.First(x => x.ExpenseItems.Any(y => y.ConstructionPriceAdjustmentSequence == i)).ExpenseItems[expenseItemsIndex];
+                            // The row is matched on this column's sequence and its cell is taken
+                            // from this column; a sequence number absent from this column is skipped.
+                            var row = adjustmentItems.FirstOrDefault(x => x.ExpenseItems[expenseItemsIndex].ConstructionPriceAdjustmentSequence == i);
+                            if (row == null)
+                            {
+                                continue;
+                            }
+
+                            var item = row.ExpenseItems[expenseItemsIndex];
                             long minimumPrice = decimal.ToInt64(item.SourcePrice * (decimal)item.ConstructionPriceAdjustmentMinimumLimit);
                             decimal adjustedPrice;
 
