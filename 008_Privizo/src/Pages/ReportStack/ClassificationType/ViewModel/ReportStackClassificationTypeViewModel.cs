@@ -281,6 +281,7 @@ namespace Privizo.Pages.ReportStack.ClassificationType.ViewModel {
             if(this.RpBreadcrumb.Value != null) {
                 this.RpBreadcrumb.Value.Selected -= this.Breadcrumb_Selected;
                 this.RpBreadcrumb.Value.Dispose();
+                this.RpBreadcrumb.Value = null;
             }
         }
 
@@ -340,7 +341,6 @@ namespace Privizo.Pages.ReportStack.ClassificationType.ViewModel {
             // EmptyCollection is disposed only after OnLeavingView has assigned it to
             // RpStackNodes.
             this.EmptyCollection.Dispose();
-            this.RpDisplayStackNode.Dispose();
             this.Disposable.Dispose();
 
             // New instances have no handlers, so later Raise calls on these requests reach no

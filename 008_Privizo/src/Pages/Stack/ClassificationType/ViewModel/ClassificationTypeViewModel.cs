@@ -533,13 +533,13 @@ namespace Privizo.Pages.Stack.ClassificationType.ViewModel
             RpStackNodes.Value = EmptyCollection;
             RpIsVisibleDisplayStackNode.Value = false;
 
-            // A breadcrumb exists only when a non-root level was shown. It is unhooked and
-            // disposed, but the property keeps the disposed instance until the next navigation
-            // replaces it.
+            // A breadcrumb exists only when a non-root level was shown. It is unhooked, disposed
+            // and cleared.
             if (RpBreadcrumb.Value is not null)
             {
                 RpBreadcrumb.Value.Selected -= Breadcrumb_Selected;
                 RpBreadcrumb.Value.Dispose();
+                RpBreadcrumb.Value = null;
             }
         }
 
@@ -649,9 +649,6 @@ namespace Privizo.Pages.Stack.ClassificationType.ViewModel
             OnLeavingView();
 
             EmptyCollection.Dispose();
-            // RpDisplayStackNode returns DocumentManager.RowHolder.RpDisplayStack, so this
-            // disposes that shared property itself.
-            RpDisplayStackNode.Dispose();
             Disposable.Dispose();
             // Fresh request objects have no view handlers attached, so the views stop receiving
             // raises from this instance.
