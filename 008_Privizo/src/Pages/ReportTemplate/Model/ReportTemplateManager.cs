@@ -372,6 +372,7 @@ namespace Privizo.Pages.ReportTemplate.Model
                 tempPath = tempFile + Path.GetRandomFileName();
                 while (File.Exists(tempPath))
                     tempPath = tempFile + Path.GetRandomFileName();
+                File.Delete(tempFile);
                 File.Move(filePath, tempPath);
             }
             try
