@@ -508,6 +508,7 @@ namespace Privizo.Pages.ReportTemplate.ViewModel
 		public void OnNavigatedFrom(NavigationContext navigationContext)
 		{
 			this.ReportDataManager.Loaded -= ReportSetting_Loaded;
+			this.ReportDataManager.LoadingStart -= ReportSetting_LoadingStart;
 		}
 
 		public void OnNavigatedTo(NavigationContext navigationContext)
@@ -519,6 +520,7 @@ namespace Privizo.Pages.ReportTemplate.ViewModel
 		public void Dispose()
 		{
 			this.ReportDataManager.Loaded -= ReportSetting_Loaded;
+			this.ReportDataManager.LoadingStart -= ReportSetting_LoadingStart;
 			// The report is only released here. The view disposes it.
 			PageReportData = null;
 			this.RpTabPageIndex.Dispose();
@@ -532,7 +534,9 @@ namespace Privizo.Pages.ReportTemplate.ViewModel
 			this.RcBackReportView.Dispose();
 			this.RcOpenReportSettingWindow.Dispose();
 			this.RcOutputExcelReport.Dispose();
+			this.RcOutputPDFReport.Dispose();
 			this.RcPrintReport.Dispose();
+			this.RpIsCreatingData.Dispose();
 			// Raised after the properties are disposed, so the view disposes the viewer and
 			// current report and removes its message filter.
 			this.Dispoing?.Invoke(this, EventArgs.Empty);
