@@ -24,11 +24,11 @@ namespace Privizo.Pages.Stack.ClassificationType.View
 	public partial class ClassificationTypeView : UserControl
 	{
 		/// <summary>
-		/// Static, so every instance shares the last sender and args of a View-origin selection
+		/// Per instance, so each view keeps its own last sender and args of a View-origin selection
 		/// change.
 		/// </summary>
-		private static object tempSender;
-		private static SelectionChangedEventArgs selectionChangedEventArgs;
+		private object tempSender;
+		private SelectionChangedEventArgs selectionChangedEventArgs;
 
 		public ClassificationTypeView()
 		{
