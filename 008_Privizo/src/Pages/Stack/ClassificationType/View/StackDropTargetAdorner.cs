@@ -270,6 +270,7 @@ namespace Privizo.Pages.Stack.ClassificationType.View
             drawingContext.PushTransform(new RotateTransform(rotation));
             drawingContext.DrawGeometry(this.Pen.Brush, null, m_Triangle);
             drawingContext.Pop();
+            drawingContext.Pop();
         }
         #endregion
 
