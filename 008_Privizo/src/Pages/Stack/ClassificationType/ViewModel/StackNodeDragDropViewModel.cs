@@ -178,8 +178,10 @@ namespace Privizo.Pages.Stack.ClassificationType.ViewModel
                 (dropInfo.KeyStates & DragDropKeyStates.ShiftKey) == DragDropKeyStates.ShiftKey)
             {
                 // Holding Ctrl or Shift always refuses the drop; this return leaves
-                // dropInfo.Effects and the caches untouched.
+                // dropInfo.Effects untouched and drops the cached target, so the next call
+                // validates again.
                 this.CurrentEffect = DragDropEffects.None;
+                this.TargetList = null;
                 return;
             }
 
