@@ -1,6 +1,6 @@
 /*
  * Shows a grid of package classification rows whose selection the view model can ask to restore.
- * Each user selection change is cached in static fields. A view model that becomes the DataContext
+ * Each user selection change is cached in instance fields. A view model that becomes the DataContext
  * receives a callback that replays the cached event. The replay selects the grid item whose
  * StackId matches the currently selected stack. Enter commits the grid's pending edit.
  */
@@ -20,11 +20,11 @@ namespace Privizo.Pages.Stack.ClassificationTypeForConstructionPackage.View
     public partial class ClassificationTypeForConstructionPackageView : UserControl
     {
         /// <summary>
-        /// These fields are static, so every instance of this view shares the last cached selection
+        /// Each instance of this view keeps its own last cached selection
         /// event, and both stay null until the first user selection.
         /// </summary>
-        static object tempSender;
-        static SelectionChangedEventArgs selectionChangedEventArgs;
+        object tempSender;
+        SelectionChangedEventArgs selectionChangedEventArgs;
 
         public ClassificationTypeForConstructionPackageView()
         {
