@@ -434,7 +434,9 @@ namespace Privizo.Pages.Stack.ClassificationType.ViewModel
 
             // This builds a new observer over the construction's registered basic unit prices. Its
             // value is true when any of them has an empty childStackIds list, e.g. prices with {3,
-            // 7} and {} give true. It is added to Disposable so Dispose releases it.
+            // 7} and {} give true. The previous observer is removed from Disposable, which disposes
+            // it; the new one is added to Disposable so Dispose releases it.
+            Disposable.Remove(RpExistUnusedRegistrationBasicUnitPriceObserver);
             RpExistUnusedRegistrationBasicUnitPriceObserver = Construction.RegistrationBasicUnitPrices.ObserveEveryValueChanged(_ => Construction.RegistrationBasicUnitPrices.Select(x => x.Users).Any(x => !x.Any())).ToReactiveProperty().AddTo(Disposable);
             RpExistUnusedRegistrationBasicUnitPriceObserver.PropertyChanged += RpExistUnusedRegistrationBasicUnitPriceObserver_PropertyChanged;
             // The flag is set at once, because the new observer only raises PropertyChanged on
@@ -525,6 +527,7 @@ namespace Privizo.Pages.Stack.ClassificationType.ViewModel
             UndoRedoNotifierSingleton.Instance.RemoveReferenceRaised -= UndoRedo_RemoveReferenceRaised;
             UndoRedoNotifierSingleton.Instance.RefreshRaised -= UndoRedo_RefreshRaised;
             RpExistUnusedRegistrationBasicUnitPriceObserver.PropertyChanged -= RpExistUnusedRegistrationBasicUnitPriceObserver_PropertyChanged;
+            Disposable.Remove(RpExistUnusedRegistrationBasicUnitPriceObserver);
 
             // The row holder is told the classification view is being left before the list is
             // replaced with the empty collection.
@@ -627,8 +630,8 @@ namespace Privizo.Pages.Stack.ClassificationType.ViewModel
             UndoRedoNotifierSingleton.Instance.RefreshRaised += UndoRedo_RefreshRaised;
 
             // The same unused-price check as in UndoRedo_RefreshRaised, read through
-            // App.RpConstructionManager's construction. Each navigation adds another observer to
-            // Disposable.
+            // App.RpConstructionManager's construction. It is added to Disposable and is disposed
+            // on leaving the view or at Dispose.
             RpExistUnusedRegistrationBasicUnitPriceObserver = App.RpConstructionManager.Value.Construction.RegistrationBasicUnitPrices.ObserveEveryValueChanged(_ => App.RpConstructionManager.Value.Construction.RegistrationBasicUnitPrices.Select(x => x.Users).Any(x => !x.Any())).ToReactiveProperty().AddTo(Disposable);
             RpExistUnusedRegistrationBasicUnitPriceObserver.PropertyChanged += RpExistUnusedRegistrationBasicUnitPriceObserver_PropertyChanged;
             RpExistUnusedRegistrationBasicUnitPrice.Value = RpExistUnusedRegistrationBasicUnitPriceObserver.Value;

@@ -356,6 +356,7 @@ namespace Privizo.Pages.Stack.ClassificationTypeForConstructionPackage.ViewModel
         /// </summary>
         private void UndoRedo_RefreshRaised(object sender, AddUndoStackEventArgs e)
         {
+            this.Disposable.Remove(this.RpExistUnusedRegistrationBasicUnitPriceObserver);
             this.RpExistUnusedRegistrationBasicUnitPriceObserver = Construction.RegistrationBasicUnitPrices.ObserveEveryValueChanged(_ => Construction.RegistrationBasicUnitPrices.Select(x => x.Item2).Any(x => x.Any() == false)).ToReactiveProperty().AddTo(this.Disposable);
 
             this.RpExistUnusedRegistrationBasicUnitPriceObserver.PropertyChanged += this.RpExistUnusedRegistrationBasicUnitPriceObserver_PropertyChanged;
@@ -469,6 +470,7 @@ namespace Privizo.Pages.Stack.ClassificationTypeForConstructionPackage.ViewModel
             UndoRedoNotifierSingleton.Instance.RemoveReferenceRaised -= UndoRedo_RemoveReferenceRaised;
             UndoRedoNotifierSingleton.Instance.RefreshRaised -= UndoRedo_RefreshRaised;
             this.RpExistUnusedRegistrationBasicUnitPriceObserver.PropertyChanged -= this.RpExistUnusedRegistrationBasicUnitPriceObserver_PropertyChanged;
+            this.Disposable.Remove(this.RpExistUnusedRegistrationBasicUnitPriceObserver);
 
             DocumentManager.RowHolder.LeavingClassification();
             this.RpStackNodes.Value = this.EmptyCollection;
@@ -476,6 +478,7 @@ namespace Privizo.Pages.Stack.ClassificationTypeForConstructionPackage.ViewModel
             {
                 this.RpBreadcrumb.Value.Selected -= Breadcrumb_Selected;
                 this.RpBreadcrumb.Value.Dispose();
+                this.RpBreadcrumb.Value = null;
             }
         }
 
@@ -541,7 +544,7 @@ namespace Privizo.Pages.Stack.ClassificationTypeForConstructionPackage.ViewModel
             UndoRedoNotifierSingleton.Instance.RefreshRaised += UndoRedo_RefreshRaised;
 
             // Same condition as in UndoRedo_RefreshRaised, read through App.RpConstructionManager.
-            // It is added to Disposable, so it lives until Dispose.
+            // It is added to Disposable and is disposed on leaving the view or at Dispose.
             this.RpExistUnusedRegistrationBasicUnitPriceObserver = App.RpConstructionManager.Value.Construction.RegistrationBasicUnitPrices.ObserveEveryValueChanged(_ => App.RpConstructionManager.Value.Construction.RegistrationBasicUnitPrices.Select(x => x.Item2).Any(x => x.Any() == false)).ToReactiveProperty().AddTo(this.Disposable);
 
             this.RpExistUnusedRegistrationBasicUnitPriceObserver.PropertyChanged += this.RpExistUnusedRegistrationBasicUnitPriceObserver_PropertyChanged;
@@ -563,16 +566,14 @@ namespace Privizo.Pages.Stack.ClassificationTypeForConstructionPackage.ViewModel
         }
 
         /// <summary>
-        /// Runs the leaving steps, disposes the placeholder collection, the display node property
-        /// and every observer collected in Disposable, and then gives both interaction requests new
-        /// instances.
+        /// Runs the leaving steps, disposes the placeholder collection and every observer collected
+        /// in Disposable, and then gives both interaction requests new instances.
         /// </summary>
         public void Dispose()
         {
             this.OnLeavingView();
 
             this.EmptyCollection.Dispose();
-            this.RpDisplayStackNode.Dispose();
 
             Disposable.Dispose();
 
