@@ -748,7 +748,7 @@ namespace Privizo.Pages.Stack.Common.Behaviors
 						if (adjustmentPriceViewModel != null)
 						{
 							// 調整金額
-							var element = GetNextFocusTextBoxMoveUnder(nextFocusElement, adjustmentPriceViewModel, NextFocusTextBoxMoveUndeType.TextBox);
+							var element = GetNextFocusTextBoxMoveUnder(nextFocusElement, ctl.DataContext as BaseStackNodeViewModel, NextFocusTextBoxMoveUndeType.TextBox);
 							if (element != null)
 							{
 								element.Focus();
@@ -784,7 +784,7 @@ namespace Privizo.Pages.Stack.Common.Behaviors
 							if (adjustmentPriceViewModel != null)
 							{
 								// 調整金額
-								var element = GetNextFocusTextBoxMoveUnder(nextFocusElement, adjustmentPriceViewModel, NextFocusTextBoxMoveUndeType.TextBox);
+								var element = GetNextFocusTextBoxMoveUnder(nextFocusElement, ctl.DataContext as BaseStackNodeViewModel, NextFocusTextBoxMoveUndeType.TextBox);
 								if (element != null)
 								{
 									element.Focus();
