@@ -331,7 +331,7 @@ namespace Privizo.Pages.Stack.Common.ViewModels
             if (!this.IsReport)
             {
                 var childStackNodes = CoreContext.Construction.StackNodes.GetChildStackNodes(this.StackId)
-                    .AsParallel()
+                    .AsParallel().AsOrdered()
                     .Select(x => CreateStackViewModel(x, this.IsReport))
                     .ToArray();
                 return childStackNodes;
@@ -339,7 +339,7 @@ namespace Privizo.Pages.Stack.Common.ViewModels
             else
             {
                 var childStackNodes = ReportCoreContext.Construction.StackNodes.GetChildStackNodes(this.StackId)
-                    .AsParallel()
+                    .AsParallel().AsOrdered()
                     .Select(x => CreateStackViewModel(x, this.IsReport))
                     .ToArray();
                 return childStackNodes;
