@@ -103,6 +103,7 @@ namespace Privizo.Pages.Stack.Common.ViewModels.Corrections
                 RpIsSelected.PropertyChanged -= RpIsSelectedOrInvalid_PropertyChanged;
                 RpIsInvalid.PropertyChanged -= RpIsSelectedOrInvalid_PropertyChanged;
                 RpSelectedSequence.PropertyChanged -= RpSelectedSequence_PropertyChanged;
+                RpSelectedCell.PropertyChanged -= RpSelectedCell_PropertyChanged;
                 // The delegates are invoked with null checks, so once they are cleared here any
                 // notification arriving later calls nothing.
                 ApplySelectedItems = null;
