@@ -56,7 +56,7 @@ namespace Privizo.Pages.Stack.Common.ViewModels.Corrections
         private void ModelCorrections_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             // Only Reset, Remove and Add are handled; Replace and Move leave Items unchanged, and
-            // none of these branches rebuilds SelectedItems.
+            // Remove and Add rebuild SelectedItems.
             switch (e.Action)
             {
                 // Reset disposes and drops every item without rebuilding Items from the sheet.
@@ -66,18 +66,22 @@ namespace Privizo.Pages.Stack.Common.ViewModels.Corrections
                     {
                         var correction = removeItem as CorrectionEntity ?? throw new Exception();
                         // Items are matched to the removed correction by code value, not by
-                        // reference; First throws InvalidOperationException when no item carries
-                        // that code.
-                        var item = Items.First(x => x.Correction.CorrectionCode.Value == correction.CorrectionCode.Value);
+                        // reference; a correction with no item carrying that code is skipped.
+                        var item = Items.FirstOrDefault(x => x.Correction.CorrectionCode.Value == correction.CorrectionCode.Value);
+                        if (item == null) { continue; }
                         Items.Remove(item);
+                        item.Dispose();
                     }
+                    ApplySelectedItems();
                     break;
                 case NotifyCollectionChangedAction.Add:
                     foreach (var addItem in e.NewItems)
                     {
                         var correction = addItem as CorrectionEntity ?? throw new Exception();
+                        if (!GetTargetCorrections().Contains(correction)) { continue; }
                         Items.Add(new CorrectionItemViewModel(correction, ApplySelectedItems, GetIconFileName));
                     }
+                    ApplySelectedItems();
                     break;
             }
         }
