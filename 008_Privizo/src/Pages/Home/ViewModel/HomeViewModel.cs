@@ -81,7 +81,6 @@ namespace Privizo.Pages.Home.ViewModel {
         private void Dispose(bool disposing) {
             if (disposing) {
 				this.OnLeavingView();
-                this.RpRootStackNode.Dispose();
                 this.RpExistUnusedRegistrationBasicUnitPrice.Dispose();
                 this.Disposable.Dispose();
                 this.ScrollToSelectedStackNodeRequest = new InteractionRequest<Confirmation>();

@@ -253,7 +253,6 @@ namespace Privizo.Pages.ReportStack.HierarchicalType.ViewModel
             if (disposing)
             {
                 OnLeavingView();
-                RpRootStackNode.Dispose();
                 Disposable.Dispose();
                 ScrollToSelectedStackNodeRequest = new();
                 FixInputValueRequest = new();

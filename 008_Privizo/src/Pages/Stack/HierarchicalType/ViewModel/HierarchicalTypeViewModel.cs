@@ -335,6 +335,7 @@ namespace Privizo.Pages.Stack.HierarchicalType.ViewModel
             // UndoRedo_RefreshRaised attaches to whatever construction is current afterwards.
             Construction.SiteClosingCorrectionState.IsTarget.PropertyChanged -= IsTargetSiteClosingCorrection_PropertyChanged;
             RpExistUnusedRegistrationBasicUnitPriceObserver.PropertyChanged -= RpExistUnusedRegistrationBasicUnitPriceObserver_PropertyChanged;
+            Disposable.Remove(RpExistUnusedRegistrationBasicUnitPriceObserver);
         }
 
         private void UndoRedo_RefreshRaised(object sender, AddUndoStackEventArgs e)
@@ -342,6 +343,7 @@ namespace Privizo.Pages.Stack.HierarchicalType.ViewModel
             // Attaches to the construction as it stands after undo/redo; the Construction property
             // resolves it again here.
             Construction.SiteClosingCorrectionState.IsTarget.PropertyChanged += IsTargetSiteClosingCorrection_PropertyChanged;
+            RpIsTargetSiteClosingCorrection.Value = Construction.SiteClosingCorrectionState.IsTarget.Value;
 
             // Same check as in OnNavigatedTo: true when any registered basic unit price has an
             // empty second item, for example entries (p1, [a]) and (p2, []) give true.
@@ -481,6 +483,8 @@ namespace Privizo.Pages.Stack.HierarchicalType.ViewModel
             Construction.SiteClosingCorrectionState.IsTarget.PropertyChanged -= IsTargetSiteClosingCorrection_PropertyChanged;
             UndoRedoNotifierSingleton.Instance.RemoveReferenceRaised -= UndoRedo_RemoveReferenceRaised;
             UndoRedoNotifierSingleton.Instance.RefreshRaised -= UndoRedo_RefreshRaised;
+            RpExistUnusedRegistrationBasicUnitPriceObserver.PropertyChanged -= RpExistUnusedRegistrationBasicUnitPriceObserver_PropertyChanged;
+            Disposable.Remove(RpExistUnusedRegistrationBasicUnitPriceObserver);
         }
 
         private void AddStack(CreateStackType createStackType)
@@ -577,7 +581,6 @@ namespace Privizo.Pages.Stack.HierarchicalType.ViewModel
             {
                 // Detaches every handler first, as on navigation away.
                 OnLeavingView();
-                RpRootStackNode.Dispose();
                 RpIsHitTestVisibleRow.Dispose();
                 RpExistUnusedRegistrationBasicUnitPrice.Dispose();
                 Disposable.Dispose();
