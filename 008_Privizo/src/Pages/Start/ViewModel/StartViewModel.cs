@@ -75,6 +75,8 @@ namespace Privizo.Pages.Start.ViewModel
         IRegionManager RegionManager { get; }
         public Privizo.Files.PrivizoFileMigration FileMigration { get; }
 
+        bool isLastLoadSucceeded;
+
         Microsoft.Practices.ServiceLocation.IServiceLocator ServiceLocator { get; }
 
         [Obsolete("デザイン用")]
@@ -178,6 +180,10 @@ namespace Privizo.Pages.Start.ViewModel
             if (!string.IsNullOrEmpty(backUpFilePath))
             {
                 await LoadFile(backUpFilePath, true);
+                if (!this.isLastLoadSucceeded)
+                {
+                    return;
+                }
                 App.RpCurrentFilePath.Value = filePath;
                 BackupFile.CurrentBackupFilePath = backUpFilePath;
                 BackupFile.CurrentNewFileBackUpReason = backUpReason;
@@ -304,6 +310,8 @@ namespace Privizo.Pages.Start.ViewModel
                 errorMessag = string.Format(Privizo.Properties.ErrorMessageResource.D01001, filePath);
             }
 
+            this.isLastLoadSucceeded = errorMessag == null;
+
             if (errorMessag != null)
             {
                 MessageBox.Show(App.PrivizoMainWindow, errorMessag, "通知", MessageBoxButton.OK, MessageBoxImage.Error);
@@ -392,6 +400,10 @@ namespace Privizo.Pages.Start.ViewModel
                     // Same order as ReadBackup: load with no current path, then point the current
                     // path at the original file and keep the backup path and reason.
                     await LoadFile(backupInfo.BackupFilePath, isLoadBackup: true);
+                    if (!this.isLastLoadSucceeded)
+                    {
+                        return;
+                    }
                     App.RpCurrentFilePath.Value = backupInfo.FilePath;
                     BackupFile.CurrentBackupFilePath = backupInfo.BackupFilePath;
                     BackupFile.CurrentNewFileBackUpReason = backupInfo.BackupReason;
