@@ -32,7 +32,7 @@ namespace Privizo.Pages.Start.ViewModel
                     // error is only logged.
                     versionDbLibrary.BeginTransaction();
 
-                    versionDbLibrary.ResetVersion("PrivizoData");
+                    versionDbLibrary.ResetVersion(fileName);
                     versionDbLibrary.Commit();
                 }
             }
