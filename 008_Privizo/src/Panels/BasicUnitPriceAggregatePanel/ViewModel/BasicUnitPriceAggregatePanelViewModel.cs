@@ -409,17 +409,19 @@ namespace Privizo.Panels.BasicUnitPriceAggregatePanel.ViewModel
         /// </summary>
         private void EvTimerStackNodes_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
-            // Dropping the timer here makes the next notification go through the creation branch
-            // of BeginEvTimer.
-            EvTimerStackNodes.Stop();
-            EvTimerStackNodes.Dispose();
-            EvTimerStackNodes = null;
-
-            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            Application.Current.Dispatcher.BeginInvoke(new Action(async () =>
             {
-                // The returned Task is not awaited. CreateListItems contains no await, so it runs
-                // to the end inside this dispatcher callback.
-                CreateListItems();
+                // Dropping the timer here makes the next notification go through the creation branch
+                // of BeginEvTimer.
+                if (ReferenceEquals(EvTimerStackNodes, sender))
+                {
+                    EvTimerStackNodes.Stop();
+                    EvTimerStackNodes.Dispose();
+                    EvTimerStackNodes = null;
+                }
+
+                // The returned Task is awaited, so an exception reaches the dispatcher.
+                await CreateListItems();
             }));
         }
 
@@ -614,17 +616,21 @@ namespace Privizo.Panels.BasicUnitPriceAggregatePanel.ViewModel
         /// <summary>
         /// 入力単価反映の処理が終わったとき
         /// </summary>
-        private void EventHandlerAfterInputUnitPriceReflection(object sender, EventArgs e)
+        private async void EventHandlerAfterInputUnitPriceReflection(object sender, EventArgs e)
         {
-            // Not awaited, but CreateListItems has no await, so the rebuild finishes before the
-            // flag is cleared.
-            CreateListItems();
+            try
+            {
+                // Awaited, so the rebuild finishes before the flag is cleared.
+                await CreateListItems();
+            }
+            finally
+            {
+                // Cleared only after the rebuild, so the recount state covers the whole reflection.
+                RpIsRecounting.Value = false;
 
-            // Cleared only after the rebuild, so the recount state covers the whole reflection.
-            RpIsRecounting.Value = false;
-
-            // 循環参照でInit処理が正常に終わらないため
-            CoreContext.StackManager.Calculated += StackManager_Calculated;
+                // 循環参照でInit処理が正常に終わらないため
+                CoreContext.StackManager.Calculated += StackManager_Calculated;
+            }
         }
 
         /// <summary>
