@@ -155,24 +155,24 @@ namespace Privizo.Panels.ClassificationTreePanel.ViewModel
             // children as the first build.
             var stacks = stackNodes.GetChildStacks(this.StackId).Where(x => x.StackType.Value == StackType.Classification).OfType<StackEntity>();
 
+            var oldItems = ObChildTreeItems.ToList();
             ObChildTreeItems.Clear(); // 子アイテムを初期化する
 
             foreach (var child in stacks)
             {
                 ClassificationTreeItemViewModel newItem = new ClassificationTreeItemViewModel(child, this, IsFloatedTreeItem);
 
-                ClassificationTreeItemViewModel targetOldItem = ObChildTreeItems.FirstOrDefault(x => x.StackId.Value == child.StackId.Value);
+                ClassificationTreeItemViewModel targetOldItem = oldItems.FirstOrDefault(x => x.StackId.Value == child.StackId.Value);
 
                 if (targetOldItem != null)
                 {
-                    // RpIsExpanded here belongs to this node, not to the new child, so after the
-                    // loop it holds the value set for the last child.
-                    RpIsExpanded.Value = targetOldItem.RpIsExpanded.Value;
+                    // The new child keeps the expansion state of the old child for the same stack.
+                    newItem.RpIsExpanded.Value = targetOldItem.RpIsExpanded.Value;
                     ObChildTreeItems.Remove(targetOldItem);
                 }
                 else
                 {
-                    RpIsExpanded.Value = true;
+                    newItem.RpIsExpanded.Value = true;
                 }
 
                 ObChildTreeItems.Add(newItem);
@@ -180,6 +180,10 @@ namespace Privizo.Panels.ClassificationTreePanel.ViewModel
                 // them the same way, down to the leaves.
                 newItem.UpdateChildTreeItem(); // 再帰
     }
+            foreach (var oldItem in oldItems)
+            {
+                oldItem.Dispose();
+            }
 }
 
         public void Dispose()
