@@ -145,7 +145,10 @@ namespace Privizo.Panels.ClassificationTreePanel.ViewModel
         private void InitializeTreeItem()
         {
             var stackManager = CoreContext.StackManager;
+            var oldRootTreeItem = RootTreeItem.Value;
+            var oldRootSubTreeItem = RootSubTreeItem.Value;
             RootTreeItem.Value = new ClassificationTreeItemViewModel(stackManager.Construction.StackNodes.RootNode.Stack as BaseStackEntity, null, false);
+            oldRootTreeItem?.Dispose();
             RpSelectedTreeItem.Value = null;
 
             // Only the first Root-typed node is used; if several exist, the rest are not shown in
@@ -155,6 +158,11 @@ namespace Privizo.Panels.ClassificationTreePanel.ViewModel
             {
                 RootSubTreeItem.Value = firstSubRootTreeNode.Stack is BaseStackEntity stackEntity ? new ClassificationTreeItemViewModel(stackEntity, null, true) : null;
             }
+            else
+            {
+                RootSubTreeItem.Value = null;
+            }
+            oldRootSubTreeItem?.Dispose();
             RpSelectedSubTreeItem.Value = null;
 
             // When RootSubTreeItem is null the lifted comparison null > 0 yields false, so the
@@ -469,6 +477,7 @@ namespace Privizo.Panels.ClassificationTreePanel.ViewModel
                 {
                     _ = System.Windows.MessageBox.Show(App.PrivizoMainWindow, $"「{selectedVM.RpName.Value}」が積上編集画面に表示されている為、削除できません。", "削除できません", MessageBoxButton.OK, MessageBoxImage.Warning);
                     UndoRedo.BreakTransactionMode();
+                    CoreContext.Construction.StackNodes.CollectionChanged += StackNodes_CollectionChanged;
                     return;
                 }
 
@@ -478,6 +487,7 @@ namespace Privizo.Panels.ClassificationTreePanel.ViewModel
                 {
                     _ = System.Windows.MessageBox.Show(App.PrivizoMainWindow, $"「{selectedVM.RpName.Value}」に含まれてる子要素が積上編集画面に表示されている為、削除できません。", "削除できません", MessageBoxButton.OK, MessageBoxImage.Warning);
                     UndoRedo.BreakTransactionMode();
+                    CoreContext.Construction.StackNodes.CollectionChanged += StackNodes_CollectionChanged;
                     return;
                 }
 
@@ -488,6 +498,7 @@ namespace Privizo.Panels.ClassificationTreePanel.ViewModel
                     if (MessageBox.Show(App.PrivizoMainWindow, $@"「{selectedVM.RpName.Value}」には子要素が含まれてます" + Environment.NewLine + "子要素ごと削除してもよろしいですか？", "削除確認", MessageBoxButton.OKCancel, MessageBoxImage.Question) != MessageBoxResult.OK)
                     {
                         UndoRedo.BreakTransactionMode();
+                        CoreContext.Construction.StackNodes.CollectionChanged += StackNodes_CollectionChanged;
                         return;
                     }
                 }
