@@ -104,6 +104,7 @@ namespace Privizo.Panels.ExpenseKindSettingPanel.Managers
             // conditions, so no executor run is needed and the result arrays stay empty.
             if (grossFormulas.Count() == 0) //計算要素がない場合は、計算正常扱い
             {
+                this.DoInputCheck();
                 this.IsCalculated = true;
                 return;
             }
