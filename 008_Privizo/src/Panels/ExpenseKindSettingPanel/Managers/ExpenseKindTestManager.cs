@@ -306,7 +306,10 @@ namespace Privizo.Panels.ExpenseKindSettingPanel.Managers
             var visibleRootConditions = rootConditions.Where(x => x.RpIsVisible.Value);
 
             /// 全部コンボボックスの選択状態を変更し、経費区分組み合わせテスト実施
-            ExpenseKindConditionCheck(0, rootConditions, visibleRootConditions, conditions, null, 0, 0, ref isError);
+            if (visibleRootConditions.Any())
+            {
+                ExpenseKindConditionCheck(0, rootConditions, visibleRootConditions, conditions, null, 0, 0, ref isError);
+            }
 
             // The managers are dropped once the recursion returns, so they do not outlive the run.
             CurrentConditionGrossCalculationManager = null;
@@ -425,7 +428,7 @@ namespace Privizo.Panels.ExpenseKindSettingPanel.Managers
 
                     // A chosen node that has children is refined first, depth-first at index 0
                     // under the same root, before the next root is tried.
-                    if (childCondition.HasChild)
+                    if (childCondition.HasChild && conditions.Any(x => x.ConditionCode == childCondition.ConditionCode && x.ParentNode == childCondition.Node))
                     {
                         /// 子テーブルが存在する場合は、再帰処理を回す(正しい条件が作成されるまで再帰処理で行う)
                         ExpenseKindConditionCheck(childCondition.Node, rootConditions, visibleRootConditions, conditions, null, 0, rootIndex, ref isError);
