@@ -64,6 +64,13 @@ namespace Privizo.Panels.ExpenseKindSettingPanel.View
 
     private void ExpenseKindSelectConditionView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
     {
+      if (e.OldValue is Panels.ExpenseKindSettingPanel.ViewModel.ExpenseKindSettingCoreViewModel oldViewModel)
+      {
+        oldViewModel.HierarchyConditions.CollectionChanged -= this.RpHierarchyConditionListBoxs_CollectionChanged;
+        this.gdLowerConditions.Children.Clear();
+        this.gdLowerConditions.ColumnDefinitions.Clear();
+      }
+
       if (this.ViewModel != null)
       {
         foreach (var x in this.ViewModel.HierarchyConditions)
@@ -349,7 +356,7 @@ namespace Privizo.Panels.ExpenseKindSettingPanel.View
             var selectedItem = (Panels.ExpenseKindSettingPanel.ViewModel.ConditionListItemViewModel)sendListView.ListBoxSecondItems.SelectedItem;
             // Items at level 2 or deeper step back to the previous list box, two children back
             // past its splitter; level 1 items return to the root list.
-            if (selectedItem.Level >= 2)
+            if (selectedItem != null ? selectedItem.Level >= 2 : idx >= 2)
             {
               var prevListBox = (Panels.ExpenseKindSettingPanel.Controls.ConditionListBox.Views.ConditionListBoxView)this.gdLowerConditions.Children[idx - 2];
               this.SetFocusOnListBoxItem(prevListBox.ListBoxSecondItems, prevListBox.ListBoxSecondItems.SelectedIndex);
@@ -416,6 +423,11 @@ namespace Privizo.Panels.ExpenseKindSettingPanel.View
 
     public void Dispose()
     {
+      if (this.ViewModel != null)
+      {
+        this.ViewModel.HierarchyConditions.CollectionChanged -= this.RpHierarchyConditionListBoxs_CollectionChanged;
+      }
+
       if (this.gdLowerConditions.Children.Count > 0)
       {
         // Children are removed from the end so earlier indices stay valid, and each one that
