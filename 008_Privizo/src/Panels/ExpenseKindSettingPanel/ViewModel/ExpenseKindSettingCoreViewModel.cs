@@ -303,8 +303,8 @@ namespace Privizo.Panels.ExpenseKindSettingPanel.ViewModel
             RpSelectedRootCondition.PropertyChanged += OnSelectedRootConditionPropertyChanged;
             HierarchyConditions.CollectionChanged += OnHierarchyConditionsCollectionChanged;
 
-            // The year list is built by Initialize after it selects the first area, so the area's
-            // settings are loaded only once both exist.
+            // The handler is attached after Initialize has built the year list and the areas, so
+            // the selected area's settings are loaded once, when both exist.
             Initialize(expense);
             RpSelectedExpenseTargetArea.Subscribe(OnSelectedExpenseTargetAreaChanged).AddTo(Disposable);
             OnSelectedExpenseTargetAreaChanged(RpSelectedExpenseTargetArea.Value);
@@ -320,13 +320,9 @@ namespace Privizo.Panels.ExpenseKindSettingPanel.ViewModel
         {
             // Initialize must run before any other member, because the target areas, the year
             // list, the category-code lookup and Dispose all read this stored expense. It rebuilds
-            // the areas first, which also selects one area. It then builds the year list and only
-            // afterwards stores UnitPriceExpenseKinds, which UnitPriceExpenseKindCategoryCode
-            // reads.
+            // the year list and stores UnitPriceExpenseKinds, which UnitPriceExpenseKindCategoryCode
+            // reads, before rebuilding the areas, which also selects one area.
             this.expense = expense;
-
-            //経費対象範囲
-            InitializeExpenseTargetArea();
 
             //経費区分年度リスト
             ExpenseKindYears = expense.UnitPriceKind.ExpenseKinds
@@ -347,10 +343,18 @@ namespace Privizo.Panels.ExpenseKindSettingPanel.ViewModel
             //経費区分単価区分
             UnitPriceExpenseKinds = expense.UnitPriceKind.ExpenseKinds;
 
+            //経費対象範囲
+            InitializeExpenseTargetArea();
+
             //対象現場締後処理区分名リスト
             RecreateCurrentRootConditions();
 
             //対象現場締後処理区分設定通知受信機能
+            if (SiteClosingCorrectionSettingNotifier is object)
+            {
+                SiteClosingCorrectionSettingNotifier.Received -= SiteClosingCorrectionSettingNotifier_Received;
+                SiteClosingCorrectionSettingNotifier.Dispose();
+            }
             SiteClosingCorrectionSettingNotifier = new SiteClosingCorrectionSettingNotifier();
             // A new notifier is created on each call. Its Received event rebuilds
             // CurrentRootConditions, and Dispose detaches and disposes it.
@@ -508,6 +512,11 @@ namespace Privizo.Panels.ExpenseKindSettingPanel.ViewModel
                 // which was saved at the top of this method, so the stored answers are reapplied.
                 // The first visible root that still has an error is then selected, or none if
                 // every root is complete.
+                InitLearningManager(RpSelectedExpenseKindYears.Value.Year,
+                    RpSelectedExpenseKindYears.Value.Month,
+                    RpSelectedExpenseKindYears.Value.Revision,
+                    RpSelectedExpenseKind.Value.ExpenseKindCategoryCode,
+                    RpSelectedExpenseKind.Value.ExpenseKindCode);
                 InitConditions();
                 RestoreConditions();
 
@@ -796,6 +805,10 @@ namespace Privizo.Panels.ExpenseKindSettingPanel.ViewModel
             // the property is DistinctUntilChanged, assigning the same root again raises no
             // further change. The boxes are then rebuilt from the resulting root's node and level,
             // following its saved answers downward.
+            foreach (var condition in HierarchyConditions.SelectMany(x => x.RpItems))
+            {
+                condition.Dispose();
+            }
             HierarchyConditions.Clear();
 
             //外した時
