@@ -78,7 +78,10 @@ namespace Privizo.Panels.InverseCalculationPanel.ViewModel
         public void Clear()
         {
             RpCalculationTime.Value = TimeSpan.Zero;
-            CalculationHistories.Clear();
+            lock (HistoryInsertLock)
+            {
+                CalculationHistories.Clear();
+            }
             RpCalculationCount.Value = 0;
         }
 
