@@ -457,12 +457,12 @@ namespace Privizo.Panels.SimulationPanel.ViewModel
             {
 
                 // 工事価格調整シーケンスの最小値を検索し、合致する調整項目を取得する
-                var targetAdjustmentItemConstructionPriceAdjustmentSequence = adjustmentItems.Min(x => x.ConstructionPriceAdjustmentSequence);
+                var targetAdjustmentItemConstructionPriceAdjustmentSequence = adjustmentItems.Select(x => x.ConstructionPriceAdjustmentSequence).DefaultIfEmpty().Min();
                 // adjustmentItems is a deferred query over the area's current rows and is
                 // evaluated again at every use. All uses here run before LoadExpenseItems clears
                 // those rows. The item with the lowest sequence number is the one that absorbs
                 // increases.
-                var targetAdjustmentItem = adjustmentItems.First(x => x.ConstructionPriceAdjustmentSequence == targetAdjustmentItemConstructionPriceAdjustmentSequence);
+                var targetAdjustmentItem = adjustmentItems.FirstOrDefault(x => x.ConstructionPriceAdjustmentSequence == targetAdjustmentItemConstructionPriceAdjustmentSequence);
 
                 // 工種に工事価格調整がされているか、否かで変更する
                 if (adjustmentItems.Any())
@@ -593,11 +593,11 @@ namespace Privizo.Panels.SimulationPanel.ViewModel
             bool CombinedExpenseArea_CalculateNewParameter(ExpenseTargetAreaEntity area)
             {
                 // 工事価格調整シーケンスの最小値を検索し、合致する調整項目を取得する
-                var targetAdjustmentItemConstructionPriceAdjustmentSequence = adjustmentItems.Min(x => x.ConstructionPriceAdjustmentSequence);
+                var targetAdjustmentItemConstructionPriceAdjustmentSequence = adjustmentItems.Select(x => x.ConstructionPriceAdjustmentSequence).DefaultIfEmpty().Min();
                 // The combined area differs from the single-area rules only on decreases. Just the
                 // lowest-sequence item absorbs a decrease, and its floor is zero rather than its
                 // minimum limit.
-                var targetAdjustmentItem = adjustmentItems.First(x => x.ConstructionPriceAdjustmentSequence == targetAdjustmentItemConstructionPriceAdjustmentSequence);
+                var targetAdjustmentItem = adjustmentItems.FirstOrDefault(x => x.ConstructionPriceAdjustmentSequence == targetAdjustmentItemConstructionPriceAdjustmentSequence);
 
                 // 工種に工事価格調整がされているか、否かで変更する
                 if (adjustmentItems.Any())
