@@ -466,11 +466,13 @@ namespace Privizo.View{
 
             // Only one dimension of the size is used: width for Left and Right, height for Top and
             // Bottom. So Right gets a 756 width, Bottom a 600 height and Left a 250 width; Top
-            // throws. Only Left also sets DefaultDockSide.
+            // throws. Each supported side also sets DefaultDockSide.
             if(side == ActiproSoftware.Windows.Controls.Side.Right) {
                 toolWindow.ContainerDockedSize = new Size(756, 600);      // ContainerDockedSizeはSideがLeftとRightの時はWidth、TopとBottomの時はHeightのみ指定する
+                toolWindow.DefaultDockSide = ActiproSoftware.Windows.Controls.Side.Right;
             } else if(side == ActiproSoftware.Windows.Controls.Side.Bottom) {
                 toolWindow.ContainerDockedSize = new Size(756, 600);      // ContainerDockedSizeはSideがLeftとRightの時はWidth、TopとBottomの時はHeightのみ指定する
+                toolWindow.DefaultDockSide = ActiproSoftware.Windows.Controls.Side.Bottom;
             } else if(side == ActiproSoftware.Windows.Controls.Side.Left) {
                 toolWindow.ContainerDockedSize = new Size(250, 600);      // ContainerDockedSizeはSideがLeftとRightの時はWidth、TopとBottomの時はHeightのみ指定する
                 toolWindow.DefaultDockSide = ActiproSoftware.Windows.Controls.Side.Left;
