@@ -1115,6 +1115,8 @@ namespace Privizo.ViewModel
             var msgResult = MessageBox.Show(App.PrivizoMainWindow, @"変更内容を保存しますか？", "変更データ保存確認", MessageBoxButton.YesNoCancel);
             if (msgResult == MessageBoxResult.Yes)
                 RcSave.Execute();
+            if (msgResult == MessageBoxResult.Yes && App.RpIsChanged.Value)
+                return MessageBoxResult.Cancel;
 
             return msgResult;
         }
