@@ -9,7 +9,7 @@ namespace Privizo.Common.Calculator.Entities
     {
         public Exception InnerException { get; set; }
         public List<ErrorEntity> Errors { get; set; } = new List<ErrorEntity>();
-        public bool HasError { get => Errors != null; }
+        public bool HasError { get => Errors != null && Errors.Count > 0; }
         public RowNumberElement RowNumber { get; set; }
         public IEnumerable<VariableEntity> Variables { get; set; }
         public FormulaElement Formula { get; set; }
