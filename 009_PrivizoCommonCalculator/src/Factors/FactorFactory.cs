@@ -212,8 +212,8 @@ namespace Privizo.Common.Calculator.Factors
                 throw new ArgumentException();
             }
 
-            // 1文字以上ある　→　すべての文字がドットか、ドットの数が1個以下の文字列中の数字　→　trueを返す。
-            return str.Length > 0 && str.All(c =>
+            // 数字を1文字以上含む　→　すべての文字がドットか、ドットの数が1個以下の文字列中の数字　→　trueを返す。
+            return str.Length > 0 && str.Any(c => '0' <= c && c <= '9') && str.All(c =>
                 c == '.' || ( // ドットか
                     '0' <= c && c <= '9' && // 数字で
                     !(str.Count(a => a == '.') > 1) // ドットが1個以下なら
