@@ -43,8 +43,9 @@ namespace Privizo.Common.Calculator.Factors
 			// factorsがnullの場合、スタックからの取得に失敗したことを意味する。
 			if (factors == null) { return false; }
 
-			NumericFactor factor0 = (NumericFactor)factors[0];
-			NumericFactor factor1 = (NumericFactor)factors[1];
+			NumericFactor factor0 = factors[0] as NumericFactor;
+			NumericFactor factor1 = factors[1] as NumericFactor;
+			if (factor0 == null || factor1 == null) { return false; }
 			// 取得したfactorの値を処理してスタックに返す。
 			stack.Push(factor0.RoundJIS(factor1));
 
