@@ -45,7 +45,12 @@ namespace Privizo.Common.Calculator.Factors
         public override bool Eval(Stack<Factor> stack, Dictionary<string, Factor> variables,
             FormulaSet formulas = null)
         {
-            string ans = string.Join("", GetFactors(stack).Select(x => x.ToString()));
+            List<Factor> factors = GetFactors(stack);
+            if (factors == null)
+            {
+                return false;
+            }
+            string ans = string.Join("", factors.Select(x => x.ToString()));
             stack.Push(new StringFactor(ans, false));
             return true;
         }
@@ -99,7 +104,7 @@ namespace Privizo.Common.Calculator.Factors
                 stack.Push(lazy);
                 return true;
             }
-            if (result is BigDecimalFactor)
+            if (result is Factor)
             {
                 stack.Push(result);
                 return true;
