@@ -74,7 +74,7 @@ namespace Privizo.Common.Calculator.Factors
         public override double ToDouble()
         {
             double val;
-            if (!double.TryParse(BaseValue, out val))
+            if (!double.TryParse(BaseValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out val))
                 return 0;
             else
                 return val;
