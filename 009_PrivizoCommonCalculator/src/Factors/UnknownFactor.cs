@@ -35,7 +35,7 @@ namespace Privizo.Common.Calculator.Factors
                 stack.Push(result);
                 formulas.SetResult(Value, result);
             }
-            catch
+            catch (Exception) when (IgnoreUnknown)
             {
                 Factor errFactor = new BigDecimalFactor(0.0);
                 stack.Push(errFactor);
