@@ -73,7 +73,9 @@ namespace Privizo.Common.Calculator.Factors
                     }
                     catch (Exception)
                     {
-                        stack.Push(new BigDecimalFactor(0.0));
+                        var error = new ErrorFactor(-1, "計算に失敗しました", -1);
+                        stack.Push(error);
+                        formula.SetResult(error);
                     }
                 }
             }
