@@ -211,9 +211,14 @@ namespace Privizo.Common.Calculator.Formulas
             IsCalculated = true;
         }
 
-        // 計算結果はNULL。計算済みもfalse
+        // 計算結果はNULL。計算済みもfalse (構文解析エラー時は結果を保持する)
         public void ClearResult()
         {
+            if (string.IsNullOrEmpty(ReversePolishNotationFormula.Value))
+            {
+                return;
+            }
+
             Result = null;
             IsCalculated = false;
         }
