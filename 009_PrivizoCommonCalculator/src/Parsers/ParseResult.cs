@@ -11,7 +11,7 @@ namespace Privizo.Common.Calculator.Parsers {
             return String.Format(@"ParseResult : Result = {0}, HasError = {1}, Message = {2}, Pos = {3}, Id = {4}", String.Join(":", Result), HasError, Message, Pos, Id);
         }
 
-        public String[] Result => _reversePolishNotation.ToArray();
+        public String[] Result => _reversePolishNotation?.ToArray() ?? new String[0];
         public bool HasError { get; }
         public int Pos { get; }
         public String Message { get; }
@@ -31,7 +31,7 @@ namespace Privizo.Common.Calculator.Parsers {
             this._reversePolishNotation = rpn;
             this.HasError = error;
             this.Pos = pos;
-            this.Id = 0;
+            this.Id = id;
             this.Message = msg;
         }
 
