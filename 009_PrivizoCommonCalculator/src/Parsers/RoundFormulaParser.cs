@@ -142,7 +142,7 @@ namespace Privizo.Common.Calculator.Parsers
 
         private bool ValidBetweenBrackets(string formula, char firstBracket = '{', char lastBracket = '}')
         {
-            if (formula.First() != firstBracket || formula.Last() != lastBracket)
+            if (formula.Length == 0 || formula.First() != firstBracket || formula.Last() != lastBracket)
             {
                 SetResultError(string.Format("{0}{1}で括られていません。", firstBracket, lastBracket));
                 return false;
