@@ -129,7 +129,7 @@ namespace Privizo.Common.Encryptor
                 aes.IV = readedIV;
 
                 // 復号化した結果を取得する
-                using (var ms = new MemoryStream())
+                var ms = new MemoryStream();
                 using (var cs = new CryptoStream(cfs, aes.CreateDecryptor(aes.Key, aes.IV), CryptoStreamMode.Read))
                 using (DeflateStream ds = new DeflateStream(cs, CompressionMode.Decompress))
                 {
@@ -139,6 +139,7 @@ namespace Privizo.Common.Encryptor
                     {
                         ms.Write(buf, 0, len);
                     }
+                    ms.Position = 0;
                     return ms;
                 }
             }
