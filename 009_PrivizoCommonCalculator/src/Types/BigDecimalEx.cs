@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Deveel.Math;
 namespace Privizo.Common.Calculator.Types
 {
@@ -31,11 +32,11 @@ namespace Privizo.Common.Calculator.Types
 
         public static BigDecimal ToBigDecimal(decimal value)
         {
-            return BigDecimal.Parse(value.ToString());
+            return BigDecimal.Parse(value.ToString(CultureInfo.InvariantCulture));
         }
         public static BigDecimal ToBigDecimal(decimal value, int scl)
         {
-            return BigDecimal.Parse(value.ToString(), new MathContext(scl));
+            return BigDecimal.Parse(value.ToString(CultureInfo.InvariantCulture), new MathContext(scl));
         }
 
 

@@ -76,7 +76,7 @@ namespace Privizo.Common.Calculator.Types
         /// Goes through Init, so trailing fractional zeros are dropped: 1.50m becomes the string
         /// "1.50" and is stored as 1.5.
         /// </summary>
-        public BigDecimalGm(decimal num) : this(Init(num.ToString())) { }
+        public BigDecimalGm(decimal num) : this(Init(num.ToString(CultureInfo.InvariantCulture))) { }
 
         public BigDecimalGm(BigDecimalGm num) : this(num.BaseValue) { }
 
