@@ -87,7 +87,8 @@ namespace Privizo.MariaDB.Dao
             sql.Append(" WHERE MCPCT.ConstructionPackageYear = @ConstructionPackageYear");
             sql.Append(" AND MCPCT.ConstructionPackageMonth = @ConstructionPackageMonth");
             sql.Append(" AND MCPCT.ConstructionPackageRevision = @ConstructionPackageRevision");
-            sql.Append(" AND MCPCT.ConstructionPackageOrdererCategoryCode = @ConstructionPackageOrdererCategoryCode),");
+            sql.Append(" AND MCPCT.ConstructionPackageOrdererCategoryCode = @ConstructionPackageOrdererCategoryCode");
+            sql.Append(" AND MCPCT.ConstructionPackageStandardCategoryCode = @ConstructionPackageStandardCategoryCode),");
             sql.Append(" @Enabled,");
             sql.Append(" @UpdateUserCode,");
             sql.Append(" @UpdateTimestamp)");
