@@ -134,15 +134,15 @@ namespace Privizo.MariaDB.Dao
             sql.Replace("@ConstructionPackageCode", EscapeStringLiteral(entity.ConstructionPackageCode));
             sql.Replace("@ConstitutionSequence", entity.ConstitutionSequence.ToString());
             sql.Replace("@ConstitutionItemKey", EscapeStringLiteral(entity.ConstitutionItemKey));
-            sql.Replace("@MachineLaborMaterialConstitutionRate", EscapeStringLiteral(entity.MachineLaborMaterialConstitutionRate));
-            sql.Replace("@ReferenceType", EscapeStringLiteral(entity.ReferenceType));
-            sql.Replace("@StandardAreaReferenceCodeFormula", EscapeStringLiteral(entity.StandardAreaReferenceCodeFormula));
-            sql.Replace("@StandardAreaUnitPriceFormula", EscapeStringLiteral(entity.StandardAreaUnitPriceFormula));
-            sql.Replace("@StandardAreaUnitPriceRoundFormula", EscapeStringLiteral(entity.StandardAreaUnitPriceRoundFormula));
-            sql.Replace("@EstimateAreaReferenceCodeFormula", EscapeStringLiteral(entity.EstimateAreaReferenceCodeFormula));
-            sql.Replace("@EstimateAreaUnitPriceFormula", EscapeStringLiteral(entity.EstimateAreaUnitPriceFormula));
-            sql.Replace("@EstimateAreaUnitPriceRoundFormula", EscapeStringLiteral(entity.EstimateAreaUnitPriceRoundFormula));
-            sql.Replace("@RepresentativeMachineLaborMaterialStandardName", EscapeStringLiteral(entity.RepresentativeMachineLaborMaterialStandardName));
+            sql.Replace("'@MachineLaborMaterialConstitutionRate'", ToNullableLiteral(entity.MachineLaborMaterialConstitutionRate));
+            sql.Replace("'@ReferenceType'", ToNullableLiteral(entity.ReferenceType));
+            sql.Replace("'@StandardAreaReferenceCodeFormula'", ToNullableLiteral(entity.StandardAreaReferenceCodeFormula));
+            sql.Replace("'@StandardAreaUnitPriceFormula'", ToNullableLiteral(entity.StandardAreaUnitPriceFormula));
+            sql.Replace("'@StandardAreaUnitPriceRoundFormula'", ToNullableLiteral(entity.StandardAreaUnitPriceRoundFormula));
+            sql.Replace("'@EstimateAreaReferenceCodeFormula'", ToNullableLiteral(entity.EstimateAreaReferenceCodeFormula));
+            sql.Replace("'@EstimateAreaUnitPriceFormula'", ToNullableLiteral(entity.EstimateAreaUnitPriceFormula));
+            sql.Replace("'@EstimateAreaUnitPriceRoundFormula'", ToNullableLiteral(entity.EstimateAreaUnitPriceRoundFormula));
+            sql.Replace("'@RepresentativeMachineLaborMaterialStandardName'", ToNullableLiteral(entity.RepresentativeMachineLaborMaterialStandardName));
             sql.Replace("@AdjustmentNumerator", entity.AdjustmentNumerator.ToString());
             sql.Replace("@AdjustmentDenominator", entity.AdjustmentDenominator.ToString());
             sql.Replace("@DisplayOrder", entity.DisplayOrder.ToString());
@@ -155,6 +155,11 @@ namespace Privizo.MariaDB.Dao
             return QueryHelper.EscapeSingleQuote(value?.Replace("\\", "\\\\"));
         }
 
+        private static string ToNullableLiteral(string value)
+        {
+            return value == null ? "NULL" : "'" + EscapeStringLiteral(value) + "'";
+        }
+
         private static string AddBulkParameter(DynamicParameters parameters, string name, int index, object value)
         {
             var parameterName = "@" + name + index.ToString();
@@ -164,6 +169,11 @@ namespace Privizo.MariaDB.Dao
 
         public int BulkInsert(List<string> values, bool enabled, int updateUserCode, DateTime updateTimestamp)
         {
+            if (!values.Any())
+            {
+                return 0;
+            }
+
             var sql = new StringBuilder();
             sql.Append("INSERT INTO M_ConstructionPackageContitutionRateItems");
             sql.Append(" VALUES ");
