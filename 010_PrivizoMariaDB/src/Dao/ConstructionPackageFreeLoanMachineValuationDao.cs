@@ -161,8 +161,8 @@ namespace Privizo.MariaDB.Dao
             values.Replace("@ConstitutionItemKey", EscapeSqlValue(entity.ConstitutionItemKey));
             values.Replace("@FormulaType", entity.FormulaType.ToString());
             values.Replace("@FormulaSequence", entity.FormulaSequence.ToString());
-            values.Replace("@Formula", EscapeSqlValue(entity.Formula));
-            values.Replace("@RoundFormula", EscapeSqlValue(entity.RoundFormula));
+            values.Replace("'@Formula'", entity.Formula == null ? "NULL" : "'" + EscapeSqlValue(entity.Formula) + "'");
+            values.Replace("'@RoundFormula'", entity.RoundFormula == null ? "NULL" : "'" + EscapeSqlValue(entity.RoundFormula) + "'");
 
             return values.ToString();
         }
@@ -191,6 +191,11 @@ namespace Privizo.MariaDB.Dao
             int updateUserCode,
             DateTime updateTimestamp)
         {
+            if (!values.Any())
+            {
+                return 0;
+            }
+
             var sql = new StringBuilder();
 
             sql.Append("INSERT INTO M_ConstructionPackageFreeLoanMachineValuations");
