@@ -34,7 +34,7 @@ namespace Privizo.MariaDB.Dao
             sql.Append(" MERABUPY.UpdateTimestamp AS UpdateTimestamp");
             sql.Append(" FROM M_ERABasicUnitPriceYears MERABUPY");
             sql.Append(" WHERE MERABUPY.Enabled = True");
-            sql.Append(" ORDER BY CONCAT(MERABUPY.ERABasicUnitPriceYear, MERABUPY.ERABasicUnitPriceMonth, MERABUPY.ERABasicUnitPriceRevision) DESC");
+            sql.Append(" ORDER BY CONCAT(MERABUPY.ERABasicUnitPriceYear, MERABUPY.ERABasicUnitPriceMonth) DESC, MERABUPY.ERABasicUnitPriceRevision DESC");
 
             var entity = Connection.Query<ERABasicUnitPriceYearsDBEntity>
             (
