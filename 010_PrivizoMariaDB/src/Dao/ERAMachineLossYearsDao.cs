@@ -34,7 +34,7 @@ namespace Privizo.MariaDB.Dao
             sql.Append(" MERAMLY.UpdateTimestamp AS UpdateTimestamp");
             sql.Append(" FROM M_ERAMachineLossYears MERAMLY");
             sql.Append(" WHERE MERAMLY.Enabled = True");
-            sql.Append(" ORDER BY CONCAT(MERAMLY.ERAMachineLossYear, MERAMLY.ERAMachineLossMonth, MERAMLY.ERAMachineLossRevision) DESC");
+            sql.Append(" ORDER BY CONCAT(MERAMLY.ERAMachineLossYear, MERAMLY.ERAMachineLossMonth) DESC, MERAMLY.ERAMachineLossRevision DESC");
 
             var entity = Connection.Query<ERAMachineLossYearsDBEntity>
             (
