@@ -39,9 +39,15 @@ namespace Privizo.MariaDB.Dao
 
             SetCharacterSetDatabase();
             CreateTemporaryTable();
-            LoadDataLocalInFile();
-            Insert();
-            DropTemporaryTable();
+            try
+            {
+                LoadDataLocalInFile();
+                Insert();
+            }
+            finally
+            {
+                DropTemporaryTable();
+            }
         }
 
         public void Delete(
@@ -69,7 +75,7 @@ namespace Privizo.MariaDB.Dao
             builder.Append(" DefaultSettingValue VARCHAR(64),");
             builder.Append(" DefaultInvalidSetting TINYINT)");
 
-            return Connection.Execute(builder.ToString(), Transaction);
+            return Connection.Execute(builder.ToString(), null, Transaction);
         }
 
         private int LoadDataLocalInFile()
@@ -144,7 +150,7 @@ namespace Privizo.MariaDB.Dao
 
             builder.Append("DROP TEMPORARY TABLE W_BasicUnitPricesToCorrections");
 
-            return Connection.Execute(builder.ToString(), Transaction);
+            return Connection.Execute(builder.ToString(), null, Transaction);
         }
     }
 }
