@@ -32,9 +32,15 @@ namespace Privizo.MariaDB.Dao
 
             SetCharacterSetDatabase();
             CreateTemporaryTable();
-            LoadDataLocalInFile();
-            Insert();
-            DropTemporaryTable();
+            try
+            {
+                LoadDataLocalInFile();
+                Insert();
+            }
+            finally
+            {
+                DropTemporaryTable();
+            }
         }
 
         public void Delete(
@@ -58,7 +64,7 @@ namespace Privizo.MariaDB.Dao
             sb.Append(" ExpenseKindAggregateCode VARCHAR(16),");
             sb.Append(" DefaultSetting TINYINT)");
             string query = sb.ToString();
-            return Connection.Execute(query, Transaction);
+            return Connection.Execute(query, transaction: Transaction);
         }
 
         private int LoadDataLocalInFile()
@@ -124,7 +130,7 @@ namespace Privizo.MariaDB.Dao
             StringBuilder sb = new StringBuilder();
             sb.Append("DROP TEMPORARY TABLE W_BasicUnitPricesToExpenseKindAggregates");
             string query = sb.ToString();
-            return Connection.Execute(query, Transaction);
+            return Connection.Execute(query, transaction: Transaction);
         }
     }
 }
