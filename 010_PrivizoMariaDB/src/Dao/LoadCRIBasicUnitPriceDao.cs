@@ -53,14 +53,19 @@ namespace Privizo.MariaDB.Dao
             //一時テーブルを作成
             CreateTemporaryTable();
 
-            //CSVファイルの内容を反映
-            LoadDataLocalInFile(inFile);
+            try
+            {
+                //CSVファイルの内容を反映
+                LoadDataLocalInFile(inFile);
 
-            //本テーブルに登録
-            Insert(criBasicUnitPriceYear, criBasicUnitPriceMonth, criBasicUnitPriceRevision, criBasicUnitPriceDistrictCode, criOperationYears, criProvidedCityCode, updateUserCode);
-
-            //一時テーブルを削除
-            DropTemporaryTable();
+                //本テーブルに登録
+                Insert(criBasicUnitPriceYear, criBasicUnitPriceMonth, criBasicUnitPriceRevision, criBasicUnitPriceDistrictCode, criOperationYears, criProvidedCityCode, updateUserCode);
+            }
+            finally
+            {
+                //一時テーブルを削除
+                DropTemporaryTable();
+            }
         }
 
         /// <summary>

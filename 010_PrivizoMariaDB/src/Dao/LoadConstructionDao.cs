@@ -24,9 +24,15 @@ namespace Privizo.MariaDB.Dao
         {
             SetCharacterSetDatabase();
             CreateTemporaryTable();
-            LoadDataLocalInFile(inFile);
-            Insert(criBasicUnitPriceYear, criBasicUnitPriceMonth, criBasicUnitPriceRevision, criBasicUnitPriceDistrictCode, updateUserCode);
-            DropTemporaryTable();
+            try
+            {
+                LoadDataLocalInFile(inFile);
+                Insert(criBasicUnitPriceYear, criBasicUnitPriceMonth, criBasicUnitPriceRevision, criBasicUnitPriceDistrictCode, updateUserCode);
+            }
+            finally
+            {
+                DropTemporaryTable();
+            }
         }
 
         private int SetCharacterSetDatabase()
@@ -135,9 +141,15 @@ namespace Privizo.MariaDB.Dao
         {
             SetCharacterSetDatabase();
             CreateTemporaryTable();
-            LoadDataLocalInFile(inFile);
-            Insert(criBasicUnitPriceYear, criBasicUnitPriceMonth, criBasicUnitPriceRevision, criBasicUnitPriceDistrictCode, updateUserCode);
-            DropTemporaryTable();
+            try
+            {
+                LoadDataLocalInFile(inFile);
+                Insert(criBasicUnitPriceYear, criBasicUnitPriceMonth, criBasicUnitPriceRevision, criBasicUnitPriceDistrictCode, updateUserCode);
+            }
+            finally
+            {
+                DropTemporaryTable();
+            }
         }
 
         private int SetCharacterSetDatabase()

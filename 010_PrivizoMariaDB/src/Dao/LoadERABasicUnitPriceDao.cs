@@ -25,14 +25,20 @@ namespace Privizo.MariaDB.Dao
         {
             SetCharacterSetDatabase();
             CreateTemporaryTable();
-            LoadDataLocalInFile(inFile);
-            Insert(
-                eraBasicUnitPriceYear,
-                eraBasicUnitPriceMonth,
-                eraBasicUnitPriceRevision,
-                eraBasicUnitPriceDistrictCode,
-                updateUserCode);
-            DropTemporaryTable();
+            try
+            {
+                LoadDataLocalInFile(inFile);
+                Insert(
+                    eraBasicUnitPriceYear,
+                    eraBasicUnitPriceMonth,
+                    eraBasicUnitPriceRevision,
+                    eraBasicUnitPriceDistrictCode,
+                    updateUserCode);
+            }
+            finally
+            {
+                DropTemporaryTable();
+            }
         }
 
         private int SetCharacterSetDatabase()

@@ -30,11 +30,16 @@ namespace Privizo.MariaDB.Dao
 
             CreateTemporaryTable();
 
-            LoadDataLocalInFile(inFile);
+            try
+            {
+                LoadDataLocalInFile(inFile);
 
-            Insert(basicUnitPriceYear, basicUnitPriceMonth, basicUnitPriceRevision, updateUserCode);
-
-            DropTemporaryTable();
+                Insert(basicUnitPriceYear, basicUnitPriceMonth, basicUnitPriceRevision, updateUserCode);
+            }
+            finally
+            {
+                DropTemporaryTable();
+            }
         }
 
         private int SetCharacterSetDatabase()
