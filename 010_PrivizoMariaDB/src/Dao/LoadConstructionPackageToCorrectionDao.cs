@@ -35,9 +35,15 @@ namespace Privizo.MariaDB.Dao
 
             SetCharacterSetDatabase();
             CreateTemporaryTable();
-            LoadDataLocalInFile();
-            Insert();
-            DropTemporaryTable();
+            try
+            {
+                LoadDataLocalInFile();
+                Insert();
+            }
+            finally
+            {
+                DropTemporaryTable();
+            }
         }
 
         public void Delete(
@@ -64,7 +70,7 @@ namespace Privizo.MariaDB.Dao
             sb.Append(" DefaultSetting TINYINT,");
             sb.Append(" DefaultSettingValue VARCHAR(64))");
             string query = sb.ToString();
-            return Connection.Execute(query, Transaction);
+            return Connection.Execute(query, transaction: Transaction);
         }
 
         private int LoadDataLocalInFile()
@@ -135,7 +141,7 @@ namespace Privizo.MariaDB.Dao
             StringBuilder sb = new StringBuilder();
             sb.Append("DROP TEMPORARY TABLE W_ConstructionPackagesToCorrections");
             string query = sb.ToString();
-            return Connection.Execute(query, Transaction);
+            return Connection.Execute(query, transaction: Transaction);
         }
     }
 }
