@@ -35,9 +35,15 @@ namespace Privizo.MariaDB.Dao
 
             SetCharacterSetDatabase();
             CreateTemporaryTable();
-            LoadDataLocalInFile();
-            Insert();
-            DropTemporaryTable();
+            try
+            {
+                LoadDataLocalInFile();
+                Insert();
+            }
+            finally
+            {
+                DropTemporaryTable();
+            }
         }
 
         public void Delete(
@@ -63,7 +69,7 @@ namespace Privizo.MariaDB.Dao
             sb.Append(" ExpenseKindAggregateCode VARCHAR(16),");
             sb.Append(" DefaultSetting TINYINT)");
             string query = sb.ToString();
-            return Connection.Execute(query, Transaction);
+            return Connection.Execute(query, transaction: Transaction);
         }
 
         private int LoadDataLocalInFile()
@@ -133,7 +139,7 @@ namespace Privizo.MariaDB.Dao
             StringBuilder sb = new StringBuilder();
             sb.Append("DROP TEMPORARY TABLE W_ConstructionPackagesToExpenseKindAggregates");
             string query = sb.ToString();
-            return Connection.Execute(query, Transaction);
+            return Connection.Execute(query, transaction: Transaction);
         }
     }
 }
