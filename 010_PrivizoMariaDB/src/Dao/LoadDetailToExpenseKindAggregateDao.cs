@@ -53,14 +53,19 @@ namespace Privizo.MariaDB.Dao
             // 一時テーブルを作成
             CreateTemporaryTable();
 
-            // CSVファイルの内容を反映
-            LoadDataLocalInFile();
+            try
+            {
+                // CSVファイルの内容を反映
+                LoadDataLocalInFile();
 
-            // 本テーブルに登録
-            Insert();
-
-            // 一時テーブルを削除
-            DropTemporaryTable();
+                // 本テーブルに登録
+                Insert();
+            }
+            finally
+            {
+                // 一時テーブルを削除
+                DropTemporaryTable();
+            }
         }
 
         /// <summary>
@@ -89,7 +94,7 @@ namespace Privizo.MariaDB.Dao
             query.Append(" (ExpenseKindAggregateCode VARCHAR(16),");
             query.Append(" DefaultSetting TINYINT)");
 
-            return Connection.Execute(query.ToString(), Transaction);
+            return Connection.Execute(query.ToString(), transaction: Transaction);
         }
 
         /// <summary>
@@ -163,7 +168,7 @@ namespace Privizo.MariaDB.Dao
 
             query.Append("DROP TEMPORARY TABLE W_DetailsToExpenseKindAggregates");
 
-            return Connection.Execute(query.ToString(), Transaction);
+            return Connection.Execute(query.ToString(), transaction: Transaction);
         }
     }
 }
