@@ -27,14 +27,20 @@ namespace Privizo.MariaDB.Dao
         {
             SetCharacterSetDatabase();
             CreateTemporaryTable();
-            LoadDataLocalInFile(inFile);
-            Insert(
-                eraMachineLossYear,
-                eraMachineLossMonth,
-                eraMachineLossRevision,
-                eraMachineLossDistrictCode,
-                updateUserCode);
-            DropTemporaryTable();
+            try
+            {
+                LoadDataLocalInFile(inFile);
+                Insert(
+                    eraMachineLossYear,
+                    eraMachineLossMonth,
+                    eraMachineLossRevision,
+                    eraMachineLossDistrictCode,
+                    updateUserCode);
+            }
+            finally
+            {
+                DropTemporaryTable();
+            }
         }
 
         private int SetCharacterSetDatabase()
