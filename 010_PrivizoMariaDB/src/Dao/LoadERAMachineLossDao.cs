@@ -27,20 +27,26 @@ namespace Privizo.MariaDB.Dao
         {
             SetCharacterSetDatabase();
             CreateTemporaryTable();
-            LoadDataLocalInFile(inFile);
-            InsertMachineLosses(
-                eraMachineLossYear,
-                eraMachineLossMonth,
-                eraMachineLossRevision,
-                eraMachineLossDistrictCode,
-                updateUserCode);
-            InsertMachineLossDetails(
-                eraMachineLossYear,
-                eraMachineLossMonth,
-                eraMachineLossRevision,
-                eraMachineLossDistrictCode,
-                updateUserCode);
-            DropTemporaryTable();
+            try
+            {
+                LoadDataLocalInFile(inFile);
+                InsertMachineLosses(
+                    eraMachineLossYear,
+                    eraMachineLossMonth,
+                    eraMachineLossRevision,
+                    eraMachineLossDistrictCode,
+                    updateUserCode);
+                InsertMachineLossDetails(
+                    eraMachineLossYear,
+                    eraMachineLossMonth,
+                    eraMachineLossRevision,
+                    eraMachineLossDistrictCode,
+                    updateUserCode);
+            }
+            finally
+            {
+                DropTemporaryTable();
+            }
         }
 
         private int SetCharacterSetDatabase()
