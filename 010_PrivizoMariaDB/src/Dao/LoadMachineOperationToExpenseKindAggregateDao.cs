@@ -52,14 +52,19 @@ namespace Privizo.MariaDB.Dao {
             //テンポラリテーブル作成処理実行
             CreateTemporaryTable();
 
-            //LOAD DATA LOCAL INFILE処理実行
-            LoadDataLocalInFile();
+            try
+            {
+                //LOAD DATA LOCAL INFILE処理実行
+                LoadDataLocalInFile();
 
-            //本テーブル登録処理実行
-            Insert();
-
-            //テンポラリテーブル削除処理実行
-            DropTemporaryTable();
+                //本テーブル登録処理実行
+                Insert();
+            }
+            finally
+            {
+                //テンポラリテーブル削除処理実行
+                DropTemporaryTable();
+            }
         }
 
         /// <summary>
@@ -96,7 +101,7 @@ namespace Privizo.MariaDB.Dao {
             builder.Append(" DefaultSetting TINYINT)");
 
             //処理実行
-            return Connection.Execute(builder.ToString(), Transaction);
+            return Connection.Execute(builder.ToString(), transaction: Transaction);
         }
 
         /// <summary>
@@ -187,7 +192,7 @@ namespace Privizo.MariaDB.Dao {
             builder.Append("DROP TEMPORARY TABLE W_MachineOperationsToExpenseKindAggregates");
 
             //処理実行
-            return Connection.Execute(builder.ToString(), Transaction);
+            return Connection.Execute(builder.ToString(), transaction: Transaction);
         }
     }
 }
