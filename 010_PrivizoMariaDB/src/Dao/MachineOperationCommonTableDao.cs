@@ -78,7 +78,8 @@ namespace Privizo.MariaDB.Dao
             sb.Append(" WHERE MMOCT.MachineOperationYear = @MachineOperationYear");
             sb.Append(" AND MMOCT.MachineOperationMonth = @MachineOperationMonth");
             sb.Append(" AND MMOCT.MachineOperationRevision = @MachineOperationRevision");
-            sb.Append(" AND MMOCT.MachineOperationOrdererCategoryCode = @MachineOperationOrdererCategoryCode),");
+            sb.Append(" AND MMOCT.MachineOperationOrdererCategoryCode = @MachineOperationOrdererCategoryCode");
+            sb.Append(" AND MMOCT.MachineOperationStandardCategoryCode = @MachineOperationStandardCategoryCode),");
             sb.Append(" @Enabled,");
             sb.Append(" @UpdateUserCode,");
             sb.Append(" @UpdateTimestamp)");
