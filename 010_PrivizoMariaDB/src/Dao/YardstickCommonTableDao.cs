@@ -90,7 +90,8 @@ namespace Privizo.MariaDB.Dao
             sql.Append(" WHERE MYCT.YardstickYear = @YardstickYear");
             sql.Append(" AND MYCT.YardstickMonth = @YardstickMonth");
             sql.Append(" AND MYCT.YardstickRevision = @YardstickRevision");
-            sql.Append(" AND MYCT.YardstickOrdererCategoryCode = @YardstickOrdererCategoryCode),");
+            sql.Append(" AND MYCT.YardstickOrdererCategoryCode = @YardstickOrdererCategoryCode");
+            sql.Append(" AND MYCT.YardstickStandardCategoryCode = @YardstickStandardCategoryCode),");
             sql.Append(" @Enabled,");
             sql.Append(" @UpdateUserCode,");
             sql.Append(" @UpdateTimestamp)");
