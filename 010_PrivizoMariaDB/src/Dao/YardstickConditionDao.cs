@@ -113,6 +113,7 @@ namespace Privizo.MariaDB.Dao
                 sql.Append(" FROM M_YardstickConditions MYC");
                 sql.Append(" WHERE MYC.ParentNode = @ParentNode");
                 sql.Append(" AND MYC.YardstickCode = @YardstickCode");
+                sql.Append(" AND MYC.YardstickStandardCategoryCode = @YardstickStandardCategoryCode");
                 sql.Append(" AND MYC.YardstickOrdererCategoryCode = @YardstickOrdererCategoryCode");
                 sql.Append(" AND MYC.YardstickRevision = @YardstickRevision");
                 sql.Append(" AND MYC.YardstickMonth = @YardstickMonth");
@@ -125,6 +126,7 @@ namespace Privizo.MariaDB.Dao
                 sql.Append(" FROM M_YardstickConditions MYC");
                 sql.Append(" WHERE MYC.ParentNode = @ParentNode");
                 sql.Append(" AND MYC.ConditionCode = @ConditionCode");
+                sql.Append(" AND MYC.YardstickStandardCategoryCode = @YardstickStandardCategoryCode");
                 sql.Append(" AND MYC.YardstickCode = @YardstickCode");
                 sql.Append(" AND MYC.YardstickOrdererCategoryCode = @YardstickOrdererCategoryCode");
                 sql.Append(" AND MYC.YardstickRevision = @YardstickRevision");
