@@ -105,6 +105,7 @@ namespace Privizo.MariaDB.Dao
             sb.Append(" WHERE MYCMS.ConditionItemCode = @ConditionItemCode");
             sb.Append(" AND MYCMS.ConditionCode = @ConditionCode");
             sb.Append(" AND MYCMS.YardstickCode = @YardstickCode");
+            sb.Append(" AND MYCMS.YardstickStandardCategoryCode = @YardstickStandardCategoryCode");
             sb.Append(" AND MYCMS.YardstickOrdererCategoryCode = @YardstickOrdererCategoryCode");
             sb.Append(" AND MYCMS.YardstickRevision = @YardstickRevision");
             sb.Append(" AND MYCMS.YardstickMonth = @YardstickMonth");
