@@ -287,6 +287,8 @@ namespace Privizo.MasterMaintenance.Pages.LoadBasicUnitPriceCategory.ViewModels
             // 選択されていない場合終了
             if (this.SelectedBasicUnitPriceYears.Value == null)
             {
+                // コントロールの表示をクリア
+                this.BasicUnitPriceCategories.Value = null;
                 return;
             }
 

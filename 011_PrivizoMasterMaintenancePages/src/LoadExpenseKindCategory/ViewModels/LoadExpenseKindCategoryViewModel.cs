@@ -188,7 +188,7 @@ namespace Privizo.MasterMaintenance.Pages.LoadExpenseKindCategory.ViewModels
 
         private void GetExpenseKindCategories()
         {
-            if (this.SelectedExpenseKindYears.Value == null) { return; }
+            if (this.SelectedExpenseKindYears.Value == null) { this.ExpenseKindCategories.Value = null; return; }
 
             var model = new ExpenseKindModel();
             var entities = model.GetExpenseKindCategories(this.SelectedExpenseKindYears.Value.Year, this.SelectedExpenseKindYears.Value.Month, this.SelectedExpenseKindYears.Value.Revision);

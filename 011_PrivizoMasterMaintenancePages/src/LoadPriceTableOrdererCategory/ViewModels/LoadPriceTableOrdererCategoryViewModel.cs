@@ -191,6 +191,7 @@ namespace Privizo.MasterMaintenance.Pages.LoadPriceTableOrdererCategory.ViewMode
 		{
 			if (SelectedPriceTableYears.Value == null)
 			{
+				PriceTableOrdererCategories.Value = null;
 				return;
 			}
 

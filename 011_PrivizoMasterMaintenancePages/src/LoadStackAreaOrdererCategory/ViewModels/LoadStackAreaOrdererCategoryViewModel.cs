@@ -176,6 +176,7 @@ namespace Privizo.MasterMaintenance.Pages.LoadStackAreaOrdererCategory.ViewModel
             var selectStackAreaYears = this.SelectedStackAreaYears.Value;
             if (selectStackAreaYears == null)
             {
+                this.StackAreaOrdererCategories.Value = null;
                 return;
             }
 
