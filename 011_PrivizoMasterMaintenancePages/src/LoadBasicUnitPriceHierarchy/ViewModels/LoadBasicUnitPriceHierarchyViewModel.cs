@@ -139,7 +139,16 @@ namespace Privizo.MasterMaintenance.Pages.LoadBasicUnitPriceHierarchy.ViewModels
                 // 表示メッセージを"□確認データ取得中..."をセットする
                 RpMessage.Value = "□確認データ取得中...";
 
-                await GetBasicUnitPriceHierarchies();
+                try
+                {
+                    await GetBasicUnitPriceHierarchies();
+                }
+                catch (Exception ex)
+                {
+                    // メッセージボックス表示
+                    var messageBox = new MessageBoxView("Privizo", ex.Message);
+                    messageBox.ShowDialog();
+                }
 
                 RpMessage.Value = "";
                 RpContorolIsEnable.Value = true;
