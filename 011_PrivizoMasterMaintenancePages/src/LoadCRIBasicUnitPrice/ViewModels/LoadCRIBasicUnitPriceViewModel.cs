@@ -245,6 +245,10 @@ namespace Privizo.MasterMaintenance.Pages.LoadCRIBasicUnitPrice.ViewModels
         /// </summary>
         private void DeleteCRIBasicUnitPriceYears()
         {
+            if (this.SelectedCRIBasicUnitPriceYears.Value == null)
+            {
+                return;
+            }
             var model = new CRIBasicUnitPriceModel();
             model.DeleteCRIBasicUnitPriceYears(
                 this.SelectedCRIBasicUnitPriceYears.Value.Year,
@@ -262,6 +266,10 @@ namespace Privizo.MasterMaintenance.Pages.LoadCRIBasicUnitPrice.ViewModels
         /// </summary>
         private void EntryCRIBasicUnitPriceDistrict()
         {
+            if (this.SelectedCRIBasicUnitPriceYears.Value == null)
+            {
+                return;
+            }
             var window = new Windows.CreateDistrict.Views.CreateDistrictView();
             if (window.ShowDialog() == true)
             {
@@ -294,6 +302,10 @@ namespace Privizo.MasterMaintenance.Pages.LoadCRIBasicUnitPrice.ViewModels
         /// </summary>
         private void DeleteCRIBasicUnitPriceDistrict()
         {
+            if (this.SelectedCRIBasicUnitPriceYears.Value == null || this.SelectedCRIBasicUnitPriceDistrict.Value == null)
+            {
+                return;
+            }
             var model = new CRIBasicUnitPriceModel();
             model.DeleteCRIBasicUnitPriceDistrict(
                 this.SelectedCRIBasicUnitPriceYears.Value.Year,
@@ -441,6 +453,10 @@ namespace Privizo.MasterMaintenance.Pages.LoadCRIBasicUnitPrice.ViewModels
         /// </summary>
         private void RemoveCSVFileCRIBasicUnitPrice()
         {
+            if (this.CRIBasicUnitPricePaths.Value == null)
+            {
+                return;
+            }
             var items = new List<PathListViewModel>();
             foreach (var item in this.CRIBasicUnitPricePaths.Value)
             {
