@@ -233,7 +233,7 @@ namespace Privizo.MasterMaintenance.Pages.LoadCorrection.ViewModels
                     this.SelectedCorrectionYears.Value.Year,
                     this.SelectedCorrectionYears.Value.Month,
                     this.SelectedCorrectionYears.Value.Revision,
-                    this.CorrectionFilePaths.Value.Select(x => x.Path).ToList(),
+                    (this.CorrectionFilePaths.Value ?? new List<PathListViewModel>()).Select(x => x.Path).ToList(),
                     this.ExcelVersion.GetVersion(),
                     DataManagerModel.GetInstance().ManagemenetUser.ManagementUserCode
                 );
