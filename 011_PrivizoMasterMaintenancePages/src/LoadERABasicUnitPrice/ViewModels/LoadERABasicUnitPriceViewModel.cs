@@ -233,6 +233,12 @@ namespace Privizo.MasterMaintenance.Pages.LoadERABasicUnitPrice.ViewModels
         /// </summary>
         private void DeleteERABasicUnitPriceYears()
         {
+            //年度未選択の場合は処理しない
+            if (null == SelectedERABasicUnitPriceYears.Value)
+            {
+                return;
+            }
+
             //ERA積算単価年度を削除
             var erABasicUnitPriceModel = new ERABasicUnitPriceModel();
             erABasicUnitPriceModel.DeleteERABasicUnitPriceYears(
@@ -252,6 +258,12 @@ namespace Privizo.MasterMaintenance.Pages.LoadERABasicUnitPrice.ViewModels
         /// </summary>
         private void EntryERABasicUnitPriceDistrict()
         {
+            //年度未選択の場合は処理しない
+            if (null == SelectedERABasicUnitPriceYears.Value)
+            {
+                return;
+            }
+
             //入力画面を起動
             var createDistrictView = new CreateDistrictView();
             if (true == createDistrictView.ShowDialog())
@@ -286,6 +298,12 @@ namespace Privizo.MasterMaintenance.Pages.LoadERABasicUnitPrice.ViewModels
         /// </summary>
         private void DeleteERABasicUnitPriceDistrict()
         {
+            //年度または地区未選択の場合は処理しない
+            if (null == SelectedERABasicUnitPriceYears.Value || null == SelectedERABasicUnitPriceDistrict.Value)
+            {
+                return;
+            }
+
             //ERA積算単価地区を削除
             var erABasicUnitPriceModel = new ERABasicUnitPriceModel();
             erABasicUnitPriceModel.DeleteERABasicUnitPriceDistrict(
@@ -362,6 +380,12 @@ namespace Privizo.MasterMaintenance.Pages.LoadERABasicUnitPrice.ViewModels
         /// </summary>
         private void RemoveCSVFileERABasicUnitPrice()
         {
+            //パス未設定の場合は処理しない
+            if (null == ERABasicUnitPricePaths.Value)
+            {
+                return;
+            }
+
             var paths = new List<PathListViewModel>();
 
             foreach (var path in ERABasicUnitPricePaths.Value)
