@@ -113,6 +113,9 @@ namespace Privizo.MasterMaintenance.Pages.LoadERAMachineLoss.ViewModels {
 		/// ERA機器くずし育成年度削除
 		/// </summary>
 		private void DeleteERAMachineLossYears() {
+			if (SelectedERAMachineLossYears.Value == null) {
+				return;
+			}
 			// ERA機器くずし育成年度の削除
 			new ERAMachineLossModel().DeleteERAMachineLossYears(
 				SelectedERAMachineLossYears.Value.Year,
@@ -131,6 +134,9 @@ namespace Privizo.MasterMaintenance.Pages.LoadERAMachineLoss.ViewModels {
 		/// ERA機器くずし育成地方区分登録
 		/// </summary>
 		private void EntryERAMachineLossDistrict() {
+			if (SelectedERAMachineLossYears.Value == null) {
+				return;
+			}
 			var view = new CreateDistrictView();
 			if (view.ShowDialog() == true) {
 				var model = new ERAMachineLossModel();
@@ -164,6 +170,9 @@ namespace Privizo.MasterMaintenance.Pages.LoadERAMachineLoss.ViewModels {
 		/// ERA機器くずし育成地方区分削除
 		/// </summary>
 		private void DeleteERAMachineLossDistrict() {
+			if (SelectedERAMachineLossYears.Value == null || SelectedERAMachineLossDistrict.Value == null) {
+				return;
+			}
 			// ERA機器くずし育成地方区分の削除
 			new ERAMachineLossModel().DeleteERAMachineLossDistrict(
 				SelectedERAMachineLossYears.Value.Year,
