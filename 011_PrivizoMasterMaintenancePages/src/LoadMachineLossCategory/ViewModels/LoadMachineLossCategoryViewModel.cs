@@ -261,6 +261,7 @@ namespace Privizo.MasterMaintenance.Pages.LoadMachineLossCategory.ViewModels
         {
             if (this.SelectedMachineLossYears.Value == null)
             {
+                this.MachineLossCategories.Value = null;
                 return;
             }
 
