@@ -548,6 +548,10 @@ namespace Privizo.MasterMaintenance.Pages.LoadSiteClosingCorrection.ViewModels
                             row.Add(string.Empty);
                             row.Add(expense.FormulaParameter);
                         }
+                        else
+                        {
+                            row.AddRange(Enumerable.Repeat(string.Empty, 7));
+                        }
                     }
 
                     // 進捗率は"進捗順"になるようにソート
