@@ -262,6 +262,7 @@ namespace Privizo.MasterMaintenance.Pages.LoadSiteClosingCorrectionOrdererCatego
         {
             if (this.SelectedSiteClosingCorrectionYears.Value == null)
             {
+                this.SiteClosingCorrectionOrdererCategories.Value = null;
                 return;
             }
 
