@@ -22,7 +22,7 @@ namespace Privizo.MasterMaintenance.Pages.UpdateVersion.ViewModels
                 DBSnapshotIdentifier = dbSnapshotIdentifier
             };
             await client.CreateDBSnapshotAsync(req);
-            await WaitSnapshotStatus(dbSnapshotIdentifier, "available");
+            if (!await WaitSnapshotStatus(dbSnapshotIdentifier, "available")) throw new InvalidOperationException("スナップショット" + dbSnapshotIdentifier + "の状態を確認できませんでした。");
         }
 
         /// <summary>
@@ -38,7 +38,7 @@ namespace Privizo.MasterMaintenance.Pages.UpdateVersion.ViewModels
                 ApplyImmediately = true
             };
             await client.ModifyDBInstanceAsync(req);
-            await WaitDBStatus(srcId, "notfound");
+            if (!await WaitDBStatus(srcId, "notfound")) throw new InvalidOperationException("DBインスタンス" + srcId + "の状態を確認できませんでした。");
         }
 
         /// <summary>
@@ -53,7 +53,7 @@ namespace Privizo.MasterMaintenance.Pages.UpdateVersion.ViewModels
                 ApplyImmediately = true
             };
             await client.ModifyDBInstanceAsync(req);
-            await WaitDBStatus(destId, "available");
+            if (!await WaitDBStatus(destId, "available")) throw new InvalidOperationException("DBインスタンス" + destId + "の状態を確認できませんでした。");
         }
 
         /// <summary>
@@ -75,7 +75,7 @@ namespace Privizo.MasterMaintenance.Pages.UpdateVersion.ViewModels
             req.DBParameterGroupName = oldSrv.DBParameterGroups.First().DBParameterGroupName;
 
             await client.RestoreDBInstanceFromDBSnapshotAsync(req);
-            await WaitDBStatus(destId, "available");
+            if (!await WaitDBStatus(destId, "available")) throw new InvalidOperationException("DBインスタンス" + destId + "の状態を確認できませんでした。");
         }
 
         /// <summary>
@@ -89,7 +89,7 @@ namespace Privizo.MasterMaintenance.Pages.UpdateVersion.ViewModels
                 SkipFinalSnapshot = true
             };
             await client.DeleteDBInstanceAsync(req);
-            await WaitDBStatus(dbId, "notfound");
+            if (!await WaitDBStatus(dbId, "notfound")) throw new InvalidOperationException("DBインスタンス" + dbId + "の状態を確認できませんでした。");
         }
 
         /// <summary>
@@ -102,7 +102,7 @@ namespace Privizo.MasterMaintenance.Pages.UpdateVersion.ViewModels
                 DBSnapshotIdentifier = snapshotId
             };
             await client.DeleteDBSnapshotAsync(req);
-            await WaitSnapshotStatus(snapshotId, "notfound");
+            if (!await WaitSnapshotStatus(snapshotId, "notfound")) throw new InvalidOperationException("スナップショット" + snapshotId + "の状態を確認できませんでした。");
         }
 
         /// <summary>
