@@ -45,7 +45,7 @@ namespace Privizo.MasterMaintenance.Excels.Bases
                         // while the empty column 2 is skipped.
                         if (j % 2 == 0 && value != "")
                         {
-                            writeStream.WriteLine(string.Format("\"{0}\",\"{1}\",\"{2}\"", header.ElementAt(j), value, line.ElementAt(j + 1)));
+                            writeStream.WriteLine(string.Format("\"{0}\",\"{1}\",\"{2}\"", header.ElementAt(j), value, j + 1 < line.Length ? line[j + 1] : ""));
                         }
                         j++;
                     }
