@@ -547,11 +547,12 @@ namespace Privizo.MasterMaintenance.Excels
                     struct_row.BasicUnitPriceStandardName               = ( worksheet.Cell( row, 6 ).Value ).ToString();
                     struct_row.BasicUnitPriceAggregateCategoryCode      = ( worksheet.Cell( row, 7 ).Value ).ToString();
                     struct_row.Unit                                     = ( worksheet.Cell( row, 8 ).Value ).ToString();
-                    // A blank price becomes 0. Any other text goes to decimal.Parse, which throws
-                    // FormatException for non-numeric text such as "abc"; that exception leaves
-                    // the constructor directly rather than being added to DataErrors. For example,
-                    // "1250" gives 1250.
-                    struct_row.UnitPrice                                = ( ( worksheet.Cell( row, 9 ).Value ).ToString() != "" ) ? decimal.Parse( ( worksheet.Cell( row, 9 ).Value ).ToString() ) : 0;
+                    // A blank price becomes 0. Any other text goes to decimal.TryParse; non-numeric
+                    // text such as "abc" adds an error to DataErrors and leaves the price at 0.
+                    // For example, "1250" gives 1250.
+                    string unitPriceStr                                 = ( worksheet.Cell( row, 9 ).Value ).ToString();
+                    if ( unitPriceStr != "" && !decimal.TryParse( unitPriceStr, out struct_row.UnitPrice ) )
+                        DataErrors.Add( $"基礎単価シート{row}行目 入力された単価が数値ではありません。 ({unitPriceStr})" );
 
                     // Only the two exact labels are accepted: 標準単価 gives 0 and 見積単価 gives 1. Any
                     // other text, blank included, adds an error and leaves UnitPriceType at its
@@ -575,10 +576,12 @@ namespace Privizo.MasterMaintenance.Excels
                     struct_row.IsNotSiteClosingCorrectionTarget         = ( ( worksheet.Cell( row, 11 ).Value ).ToString() == "〇" ) ? true : false;
                     struct_row.Document                                 = ( worksheet.Cell( row, 12 ).Value ).ToString();
                     struct_row.SelectionUnitPrice                       = ( worksheet.Cell( row, 13 ).Value ).ToString();
-                    // DateTime.Parse throws on blank or unreadable text, so a missing update date
-                    // aborts construction with that exception instead of a collected data error.
+                    // DateTime.TryParse fails on blank or unreadable text, so a missing update date
+                    // adds a data error and leaves UpdateDate at its default.
                     // The text is parsed with the current culture.
-                    struct_row.UpdateDate                               = DateTime.Parse( ( worksheet.Cell( row, 14 ).Value ).ToString() );
+                    string updateDateStr                                = ( worksheet.Cell( row, 14 ).Value ).ToString();
+                    if ( !DateTime.TryParse( updateDateStr, out struct_row.UpdateDate ) )
+                        DataErrors.Add( $"基礎単価シート{row}行目 更新日を日付に変換できません。 ({updateDateStr})" );
                     struct_row.Remarks                                  = ( worksheet.Cell( row, 15 ).Value ).ToString();
 
                     // Rows are added even when the unit price type was rejected, so a failing file
