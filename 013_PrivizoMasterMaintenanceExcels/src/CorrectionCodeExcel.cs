@@ -189,9 +189,13 @@ namespace Privizo.MasterMaintenance.Excels
                         DataErrors.Add("補正名称正規表現エラー：" + correctionNameRegex + " 補正コードマスタ");
                     }
 
-                    var priorityOrder = !string.IsNullOrEmpty(worksheet.Cell(row, 8).Value.ToString())
-                        ? int.Parse(worksheet.Cell(row, 8).Value.ToString())
-                        : 0;
+                    var priorityOrder = 0;
+                    if (!string.IsNullOrEmpty(worksheet.Cell(row, 8).Value.ToString())
+                        && !int.TryParse(worksheet.Cell(row, 8).Value.ToString(), out priorityOrder))
+                    {
+                        DataErrors.Add(string.Format("補正優先順位は整数で入力してください。 [補正コードマスタ]シート, {0}行目, 入力値：{1}"
+                            , row, worksheet.Cell(row, 8).Value.ToString()));
+                    }
 
                     var correctionCodeStruct = new CorrectionCodeStruct
                     {
