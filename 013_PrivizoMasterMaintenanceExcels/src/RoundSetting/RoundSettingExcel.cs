@@ -411,8 +411,8 @@ namespace Privizo.MasterMaintenance.Excels.RoundSetting
 				{
 					isDivideLevel = false;
 				}
-				int positionDirect = int.Parse(worksheet.Cell(3, 2).Value.ToString());
-				int positionTemporary = int.Parse(worksheet.Cell(4, 2).Value.ToString());
+				int positionDirect = ConvertStringToInt(worksheet.Cell(3, 2).Value.ToString());
+				int positionTemporary = ConvertStringToInt(worksheet.Cell(4, 2).Value.ToString());
 
 				// エントリの読込み
 				List<ClassificationRoundSettingEntity> classificationRoundSettings = new List<ClassificationRoundSettingEntity>();
