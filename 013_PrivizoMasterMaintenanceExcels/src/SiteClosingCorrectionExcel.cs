@@ -348,7 +348,7 @@ namespace Privizo.MasterMaintenance.Excels
                     }
                     else
                     {
-                        return;
+                        continue;
                     }
                 }
 
