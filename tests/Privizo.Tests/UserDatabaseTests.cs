@@ -109,6 +109,21 @@ namespace Privizo.Tests
             Assert.True(File.Exists(User("RecentUsedReport.sqlite3")));
         }
 
+        /// <summary>
+        /// As the report page stores the recent reports: a delete before the file exists makes
+        /// no file, so the registration after it makes the file with its table.
+        /// </summary>
+        [SQLiteFact]
+        public void RecentReportsAreRegisteredAfterADeleteOnAFreshFolder()
+        {
+            TestFolder.Reset();
+
+            Model.RecentUsedReport.RecentUsedReportDBManager.DeleteRecord("2020", "04", 0, "R1");
+            Model.RecentUsedReport.RecentUsedReportDBManager.Regist(new[] { new SQLite.DBEntities.RecentUsedReportDBEntity { ReportYear = "2020", ReportMonth = "04", ReportRevision = 0, ReportCategoryCode = "R1", ReportCode = "T1" } });
+
+            Assert.Equal("T1", TestFolder.Scalar(User("RecentUsedReport.sqlite3"), "SELECT group_concat(ReportCode) FROM M_RecentUsedReports"));
+        }
+
         [SQLiteFact]
         public void AMissingUserFileStopsTheStartWithAnInitializeException()
         {

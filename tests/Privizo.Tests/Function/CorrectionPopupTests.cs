@@ -120,5 +120,22 @@ namespace Privizo.Tests.Function
             Assert.True(correction.IsFixedByParent.Value);
             Assert.Equal(1440m, decimal.Parse(price.UnitPrice.Value));
         }
+
+        /// <summary>
+        /// The row's correction list: a ticked correction taken off the row leaves its selected
+        /// items.
+        /// </summary>
+        [Fact]
+        public void ATickedCorrectionTakenOffTheRowLeavesTheSelectedItems()
+        {
+            var (_, price) = Open();
+            var list = new Pages.Stack.Common.ViewModels.Corrections.CorrectionViewModel(price, false);
+            price.Corrections.Single().IsSelected.Value = true;
+            Assert.Single(list.SelectedItems);
+
+            price.Corrections.RemoveAt(0);
+
+            Assert.Empty(list.SelectedItems);
+        }
     }
 }
