@@ -2,6 +2,9 @@ using System.Linq;
 using Privizo.Core.Entities.Expenses;
 using Privizo.Core.Entities.Stack;
 using Privizo.Panels.ClassificationTreePanel.ViewModel;
+using Privizo.Panels.ExpenseKindSettingPanel.Entities;
+using Privizo.Panels.ExpenseKindSettingPanel.Managers;
+using Privizo.SQLite.DBEntities;
 using Xunit;
 
 namespace Privizo.Tests
@@ -35,6 +38,22 @@ namespace Privizo.Tests
             {
                 panel.Dispose();
             }
+        }
+
+        /// <summary>
+        /// The expense-kind panel's check of an entered condition: a selected input condition left
+        /// empty asks for a value, also for a kind whose conditions have no formula to calculate.
+        /// </summary>
+        [Fact]
+        public void ExpenseKindInputLeftEmptyAsksForAValue()
+        {
+            var condition = new ExpenseKindConditionExtensionEntity(new ExpenseKindConditionExtensionDBEntity { ExpenseKindCode = "01", ConditionCode = "01", Node = 1, InputType = "10" }, false);
+            condition.IsSelected.Value = true;
+            var manager = new ExpenseKindConditionGrossCalculationManager(new ExpenseKindCommonTableEntity[0], new ExpenseKindConditionDisableConditionEntity[0], new[] { condition });
+
+            manager.Calculate();
+
+            Assert.Equal("入力してください", condition.InputValueErrorMassage);
         }
     }
 }
