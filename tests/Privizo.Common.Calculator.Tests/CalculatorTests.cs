@@ -112,5 +112,18 @@ namespace Privizo.Common.Calculator.Tests
             // A round formula outside the grammar stops the calculation.
             Assert.ThrowsAny<Exception>(() => Calculate(new Dictionary<string, string>(), new FormulaSet { new PartialFormula("[1]", "1", "{9}") }));
         }
+
+        [Fact]
+        public void AFormulaThatFailsIsReportedWhereItIsReferencedToo()
+        {
+            // An empty formula is an empty text, which its round formula cannot round.
+            var results = Calculate(new Dictionary<string, string>(), new FormulaSet
+            {
+                new PartialFormula("[1]", "", "{2:1:2}"),
+                new PartialFormula("[2]", "[1]+1", "{0}"),
+            });
+
+            Assert.Equal(new[] { "計算に失敗しました", "計算に失敗しました" }, results.Select(x => x.Message).ToArray());
+        }
     }
 }
