@@ -118,6 +118,41 @@ namespace Privizo.MariaDB.Tests
         }
 
         [Fact]
+        public void AFailedImportLeavesNoWorkTableForTheNextImport()
+        {
+            var path = Path.Combine(Path.GetTempPath(), "privizo-era-machine-loss-categories-again.csv");
+            File.WriteAllBytes(path, Encoding.GetEncoding("shift_jis").GetBytes("\"1\",\"01\",\"\",\"\",\"\",\"掘削機械\"\r\n"));
+            var dao = new LoadERAMachineLossCategoryDao(connection);
+            dao.Delete(Year, Month, Revision, "98");
+            dao.LoadDataLocalInFile(Year, Month, Revision, "98", path, 7);
+
+            var error = Assert.Throws<MySqlException>(() => dao.LoadDataLocalInFile(Year, Month, Revision, "98", path, 7));
+            dao.Delete(Year, Month, Revision, "98");
+            dao.LoadDataLocalInFile(Year, Month, Revision, "98", path, 7);
+
+            Assert.Equal(1062, error.Number);
+            dao.Delete(Year, Month, Revision, "98");
+            File.Delete(path);
+        }
+
+        [Fact]
+        public void EraVersionListsShowRevisionTenBeforeNine()
+        {
+            var prices = new ERABasicUnitPriceYearsDao(connection);
+            var losses = new ERAMachineLossYearsDao(connection);
+            foreach (var revision in new short[] { 9, 10 })
+            {
+                prices.Delete(Year, Month, revision);
+                prices.Insert(new ERABasicUnitPriceYearsDBEntity { ERABasicUnitPriceYear = Year, ERABasicUnitPriceMonth = Month, ERABasicUnitPriceRevision = revision, Enabled = true });
+                losses.Delete(Year, Month, revision);
+                losses.Insert(new ERAMachineLossYearsDBEntity { ERAMachineLossYear = Year, ERAMachineLossMonth = Month, ERAMachineLossRevision = revision, Enabled = true });
+            }
+
+            Assert.Equal(new short[] { 10, 9 }, prices.Select().Where(r => r.ERABasicUnitPriceYear == Year && r.ERABasicUnitPriceMonth == Month).Select(r => r.ERABasicUnitPriceRevision));
+            Assert.Equal(new short[] { 10, 9 }, losses.Select().Where(r => r.ERAMachineLossYear == Year && r.ERAMachineLossMonth == Month).Select(r => r.ERAMachineLossRevision));
+        }
+
+        [Fact]
         public void LoginReadsAnEnabledManagementUserAndItsSalt()
         {
             connection.Execute("DELETE FROM M_ManagementUsers WHERE ManagementUserCode IN (901, 902)");
