@@ -58,6 +58,8 @@ namespace Privizo.MasterMaintenance.Excels.Tests
         [InlineData("YardstickPDFConditionExcel", "PDF条件 | C2=(", "条件タイトル正規表現が不正です：PDF条件 C2")]
         [InlineData("BasicUnitPriceExcel", "加算率 | A2=B500 | B2=AD1 | C2=加算 | D2=多め", "加算率シート2行目 入力された加算率が数値ではありません。 (多め)")]
         [InlineData("SiteClosingCorrectionExcel", "現場閉所補正 | I7=高め", "補正率の入力値が不正です。 シート：現場閉所補正, 行：7, 列：9, 入力値：高め")]
+        [InlineData("SiteClosingCorrectionExcel", "現場閉所補正 | B6= | I7=高め", "補正率の入力値が不正です。 シート：現場閉所補正, 行：7, 列：9, 入力値：高め")]
+        [InlineData("BasicUnitPriceExcel", "基礎単価 | I2=高い", "基礎単価シート2行目 入力された単価が数値ではありません。 (高い)")]
         [InlineData("OrdererExcel", "発注元 | D4=深い", "4行目：階層形式のレベル固定・初期値の値が正しくありません。")]
         [InlineData("ExpenseKindAggregateExcel", "PDF照合正規表現 | A2=[", "照合正規表現エラー：[  PDF照合正規表現シート 2行目")]
         public void ReaderNamesTheCellOfAWrongValue(string reader, string change, string error)
@@ -65,6 +67,12 @@ namespace Privizo.MasterMaintenance.Excels.Tests
             var ex = Assert.ThrowsAny<Exception>(() => Book.Read(reader, Book.Write(reader, change)));
 
             Assert.Contains(error, ex.Message);
+        }
+
+        [Fact]
+        public void RoundSettingWithoutSplitLevelsIsRead()
+        {
+            Book.Read("RoundSettingExcel", Book.Write("RoundSettingExcel", "内訳 | B2=無 | B3= | B4="));
         }
 
         [Theory]
