@@ -1,10 +1,18 @@
+using System;
 using System.Linq;
+using Privizo.Core.Elements;
+using Privizo.Core.Entities;
 using Privizo.Core.Entities.Expenses;
+using Privizo.Core.Entities.RoundSetting;
 using Privizo.Core.Entities.Stack;
+using Privizo.Core.UndoRedo;
+using Privizo.Function.HasuuSettei.Model;
+using Privizo.Function.PropertyPanel.Common.ViewModel.ConstructionPackages;
 using Privizo.Panels.ClassificationTreePanel.ViewModel;
 using Privizo.Panels.ExpenseKindSettingPanel.Entities;
 using Privizo.Panels.ExpenseKindSettingPanel.Managers;
 using Privizo.SQLite.DBEntities;
+using Privizo.Types;
 using Xunit;
 
 namespace Privizo.Tests
@@ -54,6 +62,38 @@ namespace Privizo.Tests
             manager.Calculate();
 
             Assert.Equal("入力してください", condition.InputValueErrorMassage);
+        }
+
+        /// <summary>
+        /// The rounding part of a construction package's property panel: the rounding position of
+        /// the item shown first edited twice, both edits undone and the first redone: the package
+        /// takes the first edit's position.
+        /// </summary>
+        [Fact]
+        public void RedoOfAPackageRoundingEditWritesThatEditsValue()
+        {
+            var manager = Estimate.Open();
+            var construction = manager.Construction;
+            // Each item's rule as the round-setting master gives it: its cut-off a real unit.
+            var roundSettings = Enum.GetValues(typeof(ConstructionPackageRoundingType)).Cast<ConstructionPackageRoundingType>().Select(x =>
+            {
+                var rule = new PriceRoundSettingEntity();
+                rule.YenStopLength.Value = YenStopLengthType.YenStop1;
+                return new ConstructionPackageRoundSettingEntity(new ConstitutionItemKeyElement(x.GetKey()), rule);
+            });
+            var package = new ConstructionPackageStackEntity(roundSettings, StackType.ConstructionPackage);
+            manager.StackManager.Add(construction.StackNodes.RootStackId, package);
+            construction.RpSelectedStackId.Value = package.StackId;
+            var panel = new ConstructionPackageRoundingPropertyViewModel();
+
+            panel.RpMarumeRoundPosition.Value = 2;
+            panel.RpMarumeRoundPosition.Value = 3;
+            UndoRedo.Undo();
+            UndoRedo.Undo();
+            UndoRedo.Redo();
+
+            var shown = package.RoundSettings.Single(x => x.ConstitutionItemKey.Value == ConstructionPackageRoundingType.P.GetKey());
+            Assert.Equal(2, shown.ConstitutionItemRoundSetting.RoundLength.Value);
         }
     }
 }
