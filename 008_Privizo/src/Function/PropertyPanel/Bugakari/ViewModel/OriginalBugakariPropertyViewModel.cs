@@ -159,9 +159,9 @@ namespace Privizo.Function.PropertyPanel.Bugakari.ViewModel
             // action can restore it.
             var beforeIsIndividualRoundSettingDetailsQuantityValue = YardstickStackRoundSetting.IsIndividualRoundSettingDetailsQuantity.Clone().Value;
             var afterIsHasuuMeisaiSuuryoValue = RpIsHasuuMeisaiSuuryo.Value;
-            // The first action writes the checkbox value captured when the change was made, and the second
-            // restores the captured value. Both then recompute the title total so the displayed
-            // price follows the rounding change.
+            // The first action writes the checkbox value captured when the change was made, and
+            // the second restores the value captured before it. Both then recompute the title
+            // total so the displayed price follows the rounding change.
             Core.UndoRedo.UndoRedo.AddUndo(() =>
             {
                 YardstickStackRoundSetting.IsIndividualRoundSettingDetailsQuantity.Value = afterIsHasuuMeisaiSuuryoValue;
