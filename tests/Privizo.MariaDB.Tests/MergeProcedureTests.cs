@@ -13,7 +13,7 @@ namespace Privizo.MariaDB.Tests
 {
     /// <summary>
     /// The merge jobs of the master-maintenance tool (MergeCRIAndERABasicUnitPrice, MergeERAMachineLoss): vendor files
-    /// loaded through the Load DAOs, then the DAOs' stored procedures (010_PrivizoMariaDB/sql/procedures.sql).
+    /// loaded through the Load DAOs, then the DAOs' stored procedures (Privizo.MariaDB/sql/procedures.sql).
     /// </summary>
     public sealed class MergeProcedureTests : IDisposable
     {
