@@ -221,7 +221,7 @@ namespace Privizo.Types
         [System.ComponentModel.DataAnnotations.Display(Name = "下位内訳状態変更")]
         LowerClassification,
 
-        // Members added for the callers of 003/007/008/011/013 (see the gap list); aliases share the value, the other numbers are new.
+        // Members added for the callers of 003/007/008/011/013; aliases share the value, the other numbers are new.
         /// <summary>None の別名（003）</summary>
         [System.ComponentModel.DataAnnotations.Display(Name = "")]
         Undefined = None,

@@ -11,7 +11,7 @@ namespace Privizo.Types
         [Description("施工パッケージ明細")]
         ConstructionPackageDetail = 2,
 
-        // Members added for the callers of 003/007/008/011/013 (see the gap list); aliases share the value, the other numbers are new.
+        // Members added for the callers of 003/007/008/011/013; aliases share the value, the other numbers are new.
         /// <summary>全て</summary>
         All = 3,
         /// <summary>材料全て</summary>

@@ -18,7 +18,7 @@ namespace Privizo.Types
         /// </summary>
         BasicUnitPrice = 2,
 
-        // Members added for the callers of 003/007/008/011/013 (see the gap list); aliases share the value, the other numbers are new.
+        // Members added for the callers of 003/007/008/011/013; aliases share the value, the other numbers are new.
         /// <summary>無効（DB の値が不正）</summary>
         Invalid = -1,
         /// <summary>Category の別名（大分類行）</summary>

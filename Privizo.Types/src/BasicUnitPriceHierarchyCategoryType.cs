@@ -20,7 +20,7 @@ namespace Privizo.Types
         /// </summary>
         OriginalBasicUnitPrice = 2,
 
-        // Members added for the callers of 003/007/008/011/013 (see the gap list); aliases share the value, the other numbers are new.
+        // Members added for the callers of 003/007/008/011/013; aliases share the value, the other numbers are new.
         /// <summary>RegistrationBasicUnitPrice の別名</summary>
         REGISTRATION = RegistrationBasicUnitPrice,
         /// <summary>OriginalBasicUnitPrice の別名</summary>

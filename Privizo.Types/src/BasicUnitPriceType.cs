@@ -80,7 +80,7 @@ namespace Privizo.Types
         [System.ComponentModel.DataAnnotations.Display(Name = "材料費")]
         Material = 17,
 
-        // Members added for the callers of 003/007/008/011/013 (see the gap list); aliases share the value, the other numbers are new. Numbers 18-27 are not in the master reader (013 BaseExcel); they are 003-only kinds.
+        // Members added for the callers of 003/007/008/011/013; aliases share the value, the other numbers are new. Numbers 18-27 are not in the master reader (013 BaseExcel); they are 003-only kinds.
         /// <summary>未設定（011/013）</summary>
         [System.ComponentModel.DataAnnotations.Display(Name = "")]
         None = -1,

@@ -30,7 +30,7 @@ namespace Privizo.Types
         /// </summary>
         ReferenceQuantityInput = 31,
 
-        // Members added for the callers of 003/007/008/011/013 (see the gap list); aliases share the value, the other numbers are new.
+        // Members added for the callers of 003/007/008/011/013; aliases share the value, the other numbers are new.
         /// <summary>未設定（003）</summary>
         NotSet = -1,
         /// <summary>NotSet の別名（008）</summary>

@@ -34,7 +34,7 @@ namespace Privizo.Types
         /// </summary>
         LimitPriceMin = 7040,
 
-        // Members added for the callers of 003/007/008/011/013 (see the gap list); aliases share the value, the other numbers are new.
+        // Members added for the callers of 003/007/008/011/013; aliases share the value, the other numbers are new.
         /// <summary>None の別名（003: 未設定 = 0）</summary>
         Normal = None,
         /// <summary>工事価格(単位)</summary>

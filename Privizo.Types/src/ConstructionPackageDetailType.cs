@@ -95,7 +95,7 @@ namespace Privizo.Types
         [System.ComponentModel.DataAnnotations.Display(Name = "市場単価（S）")]
         S = 15,
 
-        // Members added for the callers of 003/007/008/011/013 (see the gap list); aliases share the value, the other numbers are new. 0-15 are the detail codes of the master (P, K, K1 ... S); 100 and up are the client-side rows and formula targets of 003/008.
+        // Members added for the callers of 003/007/008/011/013; aliases share the value, the other numbers are new. 0-15 are the detail codes of the master (P, K, K1 ... S); 100 and up are the client-side rows and formula targets of 003/008.
         [System.ComponentModel.DataAnnotations.Display(Name = "標準単価")]
         StandardUnitPrice = 100,
         /// <summary>StandardUnitPrice の別名（003）</summary>

@@ -35,7 +35,7 @@ namespace Privizo.Types
         [System.ComponentModel.DataAnnotations.Display(Name = "無償貸付機械（経費・損耗費無し）")]
         MUSYOKASITUKE = 6,
 
-        // Members added for the callers of 003/007/008/011/013 (see the gap list); aliases share the value, the other numbers are new.
+        // Members added for the callers of 003/007/008/011/013; aliases share the value, the other numbers are new.
         /// <summary>008</summary>
         NISAGOKINZEIKOMI = 7,
         /// <summary>008</summary>

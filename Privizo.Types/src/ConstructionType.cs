@@ -19,7 +19,7 @@ namespace Privizo.Types
         [System.ComponentModel.DataAnnotations.Display(Name = "合併")]
         Merger = 1,
 
-        // Members added for the callers of 003/007/008/011/013 (see the gap list); aliases share the value, the other numbers are new.
+        // Members added for the callers of 003/007/008/011/013; aliases share the value, the other numbers are new.
         [System.ComponentModel.DataAnnotations.Display(Name = "通常")]
         Normal = 2,
         [System.ComponentModel.DataAnnotations.Display(Name = "委託")]

@@ -33,7 +33,7 @@ namespace Privizo.Types
         /// </summary>
         StandardUnitPrice = 0b_0000_1000,
 
-        // Members added for the callers of 003/007/008/011/013 (see the gap list); aliases share the value, the other numbers are new.
+        // Members added for the callers of 003/007/008/011/013; aliases share the value, the other numbers are new.
         /// <summary>SiteClosingCorrection の別名（003）</summary>
         SiteClosing = SiteClosingCorrection,
         /// <summary>基礎単価の週休二日補正（003）</summary>

@@ -47,7 +47,7 @@ namespace Privizo.Types
         [System.ComponentModel.DataAnnotations.Display(Name = "加算率")]
         AdditionRate = 70,
 
-        // Members added for the callers of 003/007/008/011/013 (see the gap list); aliases share the value, the other numbers are new.
+        // Members added for the callers of 003/007/008/011/013; aliases share the value, the other numbers are new.
         /// <summary>未設定（008/011）</summary>
         [System.ComponentModel.DataAnnotations.Display(Name = "")]
         None = 0,

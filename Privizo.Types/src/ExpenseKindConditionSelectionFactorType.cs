@@ -45,7 +45,7 @@ namespace Privizo.Types
         [System.ComponentModel.DataAnnotations.Display(Name = "積算設定で選択")]
         StackSeting,
 
-        // Members added for the callers of 003/007/008/011/013 (see the gap list); aliases share the value, the other numbers are new.
+        // Members added for the callers of 003/007/008/011/013; aliases share the value, the other numbers are new.
         /// <summary>Default の別名（003）</summary>
         [System.ComponentModel.DataAnnotations.Display(Name = "")]
         Unspecified = Default,

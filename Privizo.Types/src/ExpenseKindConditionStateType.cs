@@ -23,7 +23,7 @@ namespace Privizo.Types
         [System.ComponentModel.DataAnnotations.Display(Name = "部分有効")]
         PartValid = 2,
 
-        // Members added for the callers of 003/007/008/011/013 (see the gap list); aliases share the value, the other numbers are new.
+        // Members added for the callers of 003/007/008/011/013; aliases share the value, the other numbers are new.
         /// <summary>NotValid の別名（008: 既定の状態）</summary>
         Default = NotValid,
         /// <summary>通常（003）</summary>

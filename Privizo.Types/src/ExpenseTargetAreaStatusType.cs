@@ -24,7 +24,7 @@ namespace Privizo.Types
         [System.ComponentModel.DataAnnotations.Display(Name = "未使用")]
         NotUsed = 2,
 
-        // Members added for the callers of 003/007/008/011/013 (see the gap list); aliases share the value, the other numbers are new.
+        // Members added for the callers of 003/007/008/011/013; aliases share the value, the other numbers are new.
         /// <summary>警告（003）</summary>
         Warn = 3,
         /// <summary>エラー（003）</summary>

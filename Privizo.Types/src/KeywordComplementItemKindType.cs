@@ -60,7 +60,7 @@ namespace Privizo.Types
         /// </summary>
         SYSTEM_UNIT_PRICE = 10,
 
-        // Members added for the callers of 003/007/008/011/013 (see the gap list); aliases share the value, the other numbers are new.
+        // Members added for the callers of 003/007/008/011/013; aliases share the value, the other numbers are new.
         /// <summary>DEFAULT の別名（003）</summary>
         Other = DEFAULT,
         /// <summary>BASIC_UNIT_PRICE の別名（003）</summary>
