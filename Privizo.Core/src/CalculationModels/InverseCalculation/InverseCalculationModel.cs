@@ -134,8 +134,7 @@ namespace Privizo.Core.CalculationModels.InverseCalculation
                 {
                     var newFormulaAppliedConstitutions = GetNewFormulaAppliedConstitutions(
                         constitutions, IsDirectConstructionCost, trialPrice.ToString());
-                    var newFormulaAppliedExpenseItems = (ExpenseKindCalculationHelper.Execute(newFormulaAppliedConstitutions, variables, false));
-                    return newFormulaAppliedExpenseItems;
+                    return ExpenseKindCalculationHelper.Execute(newFormulaAppliedConstitutions, variables, false);
                 });
 
                 var l = found.Select(r =>

@@ -435,8 +435,7 @@ namespace Privizo.Core.CalculationModels.UnitPrice
 				{
 					if (basicUnitPriceStack.RoundSetting.IsIndividualRoundSettingUnitPrice.Value == true)
 					{
-						var roundResult = new BasicUnitPriceRoundUnitPriceCalculationModel(beforeValue, basicUnitPriceStack.RoundSetting.UnitPriceRoundSetting.ToString()).UnitPriceResult.RoundedValue;
-						return roundResult;
+						return new BasicUnitPriceRoundUnitPriceCalculationModel(beforeValue, basicUnitPriceStack.RoundSetting.UnitPriceRoundSetting.ToString()).UnitPriceResult.RoundedValue;
 					}
 				}
 			}
