@@ -229,7 +229,7 @@ namespace Privizo.Core.Managers
                     lib.SelectClassificationsToExpenseKindAggregates().Select(x =>
                         new DetailToExpenseKindAggregate(
                             new ExpenseKindAggregateCodeElement(x.ExpenseKindAggregateCode),
-                            new Element<bool>(x.DefaultSetting == 1)
+                            new Element<bool>(x.DefaultSetting == (int)DefaultSetting.IsDefault)
                         )).ToArray();
             }
         }
