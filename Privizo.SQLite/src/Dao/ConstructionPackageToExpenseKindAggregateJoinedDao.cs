@@ -65,9 +65,7 @@ namespace Privizo.SQLite.Dao
             // databases are detached below.
             try
             {
-                var result = Connection.Query<ExpenseKindAggregateDBEntity>(sql.ToString(), param);
-
-                return result;
+                return Connection.Query<ExpenseKindAggregateDBEntity>(sql.ToString(), param);
             }
             finally
             {
@@ -113,9 +111,7 @@ namespace Privizo.SQLite.Dao
 
             try
             {
-                var result = Connection.Query<ExpenseKindAggregateDBEntity>(sql.ToString(), param);
-
-                return result;
+                return Connection.Query<ExpenseKindAggregateDBEntity>(sql.ToString(), param);
             }
             finally
             {

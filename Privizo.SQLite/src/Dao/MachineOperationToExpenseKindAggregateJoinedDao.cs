@@ -51,9 +51,7 @@ namespace Privizo.SQLite.Dao
 
             try
             {
-                var result = Connection.Query<ExpenseKindAggregateDBEntity>(sql.ToString(), param);
-
-                return result;
+                return Connection.Query<ExpenseKindAggregateDBEntity>(sql.ToString(), param);
             }
             finally
             {
@@ -94,9 +92,7 @@ namespace Privizo.SQLite.Dao
 
             try
             {
-                var result = Connection.Query<ExpenseKindAggregateDBEntity>(sql.ToString(), param);
-
-                return result;
+                return Connection.Query<ExpenseKindAggregateDBEntity>(sql.ToString(), param);
             }
             finally
             {

@@ -87,9 +87,7 @@ namespace Privizo.SQLite.Dao
                 MachineOperationCode = machineOperationCode
             };
 
-            var result = Connection.Query<MachineOperationUnitPriceTableConstitutionExtensionDBEntity>(sql.ToString(), param);
-
-            return result;
+            return Connection.Query<MachineOperationUnitPriceTableConstitutionExtensionDBEntity>(sql.ToString(), param);
         }
     }
 }

@@ -96,8 +96,7 @@ namespace Privizo.SQLite.Dao
             // The four codes together identify a row, so the four-code Select returns at most one
             // row and UpdateRecord touches at most one row per entity.
             sql.Append(" PRIMARY KEY(PriceTableCode, ConditionCode, ConditionItemCode, BasicUnitPriceCode));");
-            var aaa = sql.ToString();
-            this.Connection.Execute(aaa);
+            this.Connection.Execute(sql.ToString());
         }
 
         /// <summary>

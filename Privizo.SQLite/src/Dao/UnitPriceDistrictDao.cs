@@ -67,9 +67,7 @@ namespace Privizo.SQLite.Dao
 
             // An unknown orderer, or one with no linked districts, yields an empty sequence, not
             // null.
-            var result = Connection.Query<UnitPriceDistrictDBEntity>(query.ToString(), param);
-
-            return result;
+            return Connection.Query<UnitPriceDistrictDBEntity>(query.ToString(), param);
         }
 
         /// <summary>
@@ -146,9 +144,7 @@ namespace Privizo.SQLite.Dao
             query.Append(" COALESCE(MAX(MUPD.DisplayOrder) + 1, 1) AS DisplayOrder");
             query.Append(" FROM M_UnitPriceDistricts MUPD))");
 
-            var affected = Connection.Execute(query.ToString(), entity, Transaction);
-
-            return affected;
+            return Connection.Execute(query.ToString(), entity, Transaction);
         }
 
         /// <summary>
@@ -165,9 +161,7 @@ namespace Privizo.SQLite.Dao
             query.Append(" UnitPriceDistrictName = @UnitPriceDistrictName");
             query.Append(" WHERE UnitPriceDistrictCode = @UnitPriceDistrictCode");
 
-            var affected = Connection.Execute(query.ToString(), entity, Transaction);
-
-            return affected;
+            return Connection.Execute(query.ToString(), entity, Transaction);
         }
 
         #endregion

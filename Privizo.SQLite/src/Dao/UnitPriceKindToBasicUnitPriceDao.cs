@@ -54,9 +54,7 @@ namespace Privizo.SQLite.Dao {
             query.Append(" ORDER BY Priority");
 
             // An empty table gives an empty sequence, never null.
-            var result = Connection.Query<UnitPriceKindToBasicUnitPriceDBEntity>(query.ToString());
-
-            return result;
+            return Connection.Query<UnitPriceKindToBasicUnitPriceDBEntity>(query.ToString());
         }
 
         /// <summary>

@@ -52,9 +52,7 @@ namespace Privizo.SQLite.Dao {
             query.Append(" FROM C_UnitPriceKindsToSiteClosingCorrections");
             // QueryFirstOrDefault takes only the first row. An empty table yields null, and extra
             // rows are ignored rather than turning the result into null.
-            var result = Connection.QueryFirstOrDefault<UnitPriceKindToSiteClosingCorrectionDBEntity>(query.ToString());
-
-            return result;
+            return Connection.QueryFirstOrDefault<UnitPriceKindToSiteClosingCorrectionDBEntity>(query.ToString());
         }
 
         /// <summary>
