@@ -37,8 +37,7 @@ namespace Privizo.WebClient
                 var sw = Stopwatch.StartNew();
                 try
                 {
-                    var msg = await base.SendAsync(request, cancellationToken);
-                    return msg;
+                    return await base.SendAsync(request, cancellationToken);
                 }
                 catch (Exception)
                 {

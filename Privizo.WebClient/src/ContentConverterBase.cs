@@ -66,8 +66,7 @@ namespace Privizo.WebClient
             var buff = await response.Content.ReadAsByteArrayAsync();
             try
             {
-                var result = MessagePackSerializer.Deserialize<T>(buff, options);
-                return result;
+                return MessagePackSerializer.Deserialize<T>(buff, options);
             }
             catch (Exception)
             {
