@@ -167,24 +167,24 @@ namespace Privizo.SQLite.Dao
             // four-code key; IsNotSiteClosingCorrectionTarget, the rounding columns and
             // DisplayOrder keep their stored values. The key columns appear only in WHERE, so this
             // method cannot move a record to a different key.
-            var aaa = new StringBuilder();
-            aaa.Append("UPDATE M_OriginalMaterials");
-            aaa.Append(" SET");
-            aaa.Append(" BasicUnitPriceDisplayCode = @BasicUnitPriceDisplayCode,");
-            aaa.Append(" BasicUnitPriceDisplaySubCode = @BasicUnitPriceDisplaySubCode,");
-            aaa.Append(" BasicUnitPriceName = @BasicUnitPriceName,");
-            aaa.Append(" BasicUnitPriceStandardName = @BasicUnitPriceStandardName,");
-            aaa.Append(" Unit = @Unit,");
-            aaa.Append(" UnitPrice = @UnitPrice,");
-            aaa.Append(" BasicUnitPriceAggregateCategoryCode = @BasicUnitPriceAggregateCategoryCode,");
-            aaa.Append(" BasicUnitPriceType = @BasicUnitPriceType,");
-            aaa.Append(" UpdateDate = @UpdateDate,");
-            aaa.Append(" Remarks = @Remarks");
-            aaa.Append(" WHERE PriceTableCode = @PriceTableCode");
-            aaa.Append(" AND ConditionCode = @ConditionCode");
-            aaa.Append(" AND ConditionItemCode = @ConditionItemCode");
-            aaa.Append(" AND BasicUnitPriceCode = @BasicUnitPriceCode");
-            var bbb = aaa.ToString();
+            var sql = new StringBuilder();
+            sql.Append("UPDATE M_OriginalMaterials");
+            sql.Append(" SET");
+            sql.Append(" BasicUnitPriceDisplayCode = @BasicUnitPriceDisplayCode,");
+            sql.Append(" BasicUnitPriceDisplaySubCode = @BasicUnitPriceDisplaySubCode,");
+            sql.Append(" BasicUnitPriceName = @BasicUnitPriceName,");
+            sql.Append(" BasicUnitPriceStandardName = @BasicUnitPriceStandardName,");
+            sql.Append(" Unit = @Unit,");
+            sql.Append(" UnitPrice = @UnitPrice,");
+            sql.Append(" BasicUnitPriceAggregateCategoryCode = @BasicUnitPriceAggregateCategoryCode,");
+            sql.Append(" BasicUnitPriceType = @BasicUnitPriceType,");
+            sql.Append(" UpdateDate = @UpdateDate,");
+            sql.Append(" Remarks = @Remarks");
+            sql.Append(" WHERE PriceTableCode = @PriceTableCode");
+            sql.Append(" AND ConditionCode = @ConditionCode");
+            sql.Append(" AND ConditionItemCode = @ConditionItemCode");
+            sql.Append(" AND BasicUnitPriceCode = @BasicUnitPriceCode");
+            var sqlStr = sql.ToString();
 
             // One Execute runs per entity, and the affected count is not checked, so an entity
             // whose key matches no row changes nothing and raises no error.
@@ -210,7 +210,7 @@ namespace Privizo.SQLite.Dao
                     entity.Remarks
                 };
 
-                this.Connection.Execute(bbb, parameter);
+                this.Connection.Execute(sqlStr, parameter);
             }
         }
 
@@ -252,10 +252,10 @@ namespace Privizo.SQLite.Dao
             sql.Append(" MOMT.DisplayOrder AS DisplayOrder");
             sql.Append(" FROM M_OriginalMaterials MOMT");
             sql.Append(" ORDER BY MOMT.DisplayOrder");
-            var aaa = sql.ToString();
+            var sqlStr = sql.ToString();
             // Dapper's Query buffers by default, so all rows are read before the method returns
             // and the result can be enumerated more than once.
-            return this.Connection.Query<OriginalMaterialDBEntity>(aaa);
+            return this.Connection.Query<OriginalMaterialDBEntity>(sqlStr);
         }
 
         /// <summary>

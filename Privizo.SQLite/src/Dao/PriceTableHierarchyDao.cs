@@ -96,17 +96,17 @@ namespace Privizo.SQLite.Dao
         {
             // The VALUES list is positional, so the table's columns must be in the order Node,
             // ParentNode, ElementType, CategoryCode, CategoryName, PriceTableCode, DisplayOrder.
-            var aaa = new StringBuilder();
-            aaa.Append("INSERT INTO M_PriceTableHierarchies");
-            aaa.Append(" VALUES(");
-            aaa.Append(" @Node,");
-            aaa.Append(" @ParentNode,");
-            aaa.Append(" @ElementType,");
-            aaa.Append(" @CategoryCode,");
-            aaa.Append(" @CategoryName,");
-            aaa.Append(" @PriceTableCode,");
-            aaa.Append(" @DisplayOrder)");
-            var sql = aaa.ToString();
+            var builder = new StringBuilder();
+            builder.Append("INSERT INTO M_PriceTableHierarchies");
+            builder.Append(" VALUES(");
+            builder.Append(" @Node,");
+            builder.Append(" @ParentNode,");
+            builder.Append(" @ElementType,");
+            builder.Append(" @CategoryCode,");
+            builder.Append(" @CategoryName,");
+            builder.Append(" @PriceTableCode,");
+            builder.Append(" @DisplayOrder)");
+            var sql = builder.ToString();
 
             // Passing the list as the parameter makes Dapper run the insert once per entity and
             // return the total row count, and an empty list inserts nothing; the returned task
