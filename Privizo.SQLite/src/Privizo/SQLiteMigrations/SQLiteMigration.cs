@@ -62,7 +62,7 @@ namespace Privizo.SQLiteMigrations {
         /// reads this file and Execute deletes it, so it has to be the file that the NLog logger
         /// named "SQLiteMigrationLog" writes to; otherwise no resume information is ever found.
         /// </summary>
-        const string SQLiteMigrationLogfileDirectory = @".\Logs\SQLiteMigrationLog.log";
+        const string SQLiteMigrationLogfilePath = @".\Logs\SQLiteMigrationLog.log";
         /// <summary>
         /// Named NLog logger. Its lines, one per successful ExecuteSql step, form the resume record
         /// that the constructor parses on the next start.
@@ -102,11 +102,11 @@ namespace Privizo.SQLiteMigrations {
             SQLiteMigrationLogger = LogManager.GetLogger("SQLiteMigrationLog");
 
             //ログファイルがあったらログを読み込んで今回中断した番号と更新済みデータベースを読み込む
-            if (File.Exists(SQLiteMigrationLogfileDirectory)) {
+            if (File.Exists(SQLiteMigrationLogfilePath)) {
                 // Reads the whole log once, line by line. When the file is absent,
                 // LastUpdatedMethodNumber stays null and the list stays empty, so no method is
                 // treated as interrupted.
-                using (var sr = new StreamReader(SQLiteMigrationLogfileDirectory)) {
+                using (var sr = new StreamReader(SQLiteMigrationLogfilePath)) {
                     // Peek returns -1 at the end of the stream, which ends the loop after the last
                     // line, including a final line without a newline.
                     while (sr.Peek() >= 0) {
@@ -199,7 +199,7 @@ namespace Privizo.SQLiteMigrations {
             if (IsExistSQLiteMigrationLogfile) {
                 // Reached only after every upgrade has returned normally. The next start then
                 // finds no log and treats no method as interrupted.
-                File.Delete(SQLiteMigrationLogfileDirectory);
+                File.Delete(SQLiteMigrationLogfilePath);
             }
         }
 
@@ -484,18 +484,18 @@ namespace Privizo.SQLiteMigrations {
         /// others are still changed.
         /// </summary>
         private void Upgrade22() {
-            // Despite its name, this constant holds the column name added in every block below.
-            const string tableName = "StatementYearMonth"; //列名
+            // The column name added in every block below.
+            const string columnName = "StatementYearMonth"; //列名
 
             {
                 var databaseName = "Yardstick.sqlite3"; //Yardstick.sqlite3
                 var yardStickDetailTableName = "M_Yardsticks"; //M_Yardsticks
 
                 //列が存在しなかったらALTERを実行
-                if (ExistColumn(databaseName, yardStickDetailTableName, tableName) == ExistStatus.NotExist || (HasInterruption("Upgrade22") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence == 1))) {
+                if (ExistColumn(databaseName, yardStickDetailTableName, columnName) == ExistStatus.NotExist || (HasInterruption("Upgrade22") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence == 1))) {
                     // Existing rows receive the default text. NOT NULL needs that non-null default
                     // for ADD COLUMN to be accepted.
-                    var sql = " ALTER TABLE " + yardStickDetailTableName + " ADD COLUMN " + tableName + " TEXT NOT NULL DEFAULT '0001-01-01 00:00:00';";
+                    var sql = " ALTER TABLE " + yardStickDetailTableName + " ADD COLUMN " + columnName + " TEXT NOT NULL DEFAULT '0001-01-01 00:00:00';";
 
                     // The blocks use steps 1, 2 and 3. Each keeps a separate resume entry, and the
                     // file path in the log also tells them apart.
@@ -508,8 +508,8 @@ namespace Privizo.SQLiteMigrations {
                 var machineOperationTableName = "M_MachineOperations"; //M_MachineOperations
 
                 //列が存在しなかったらALTERを実行
-                if (ExistColumn(databaseName, machineOperationTableName, tableName) == ExistStatus.NotExist || (HasInterruption("Upgrade22") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence == 2))) {
-                    var sql = " ALTER TABLE " + machineOperationTableName + " ADD COLUMN " + tableName + " TEXT NOT NULL DEFAULT '0001-01-01 00:00:00';";
+                if (ExistColumn(databaseName, machineOperationTableName, columnName) == ExistStatus.NotExist || (HasInterruption("Upgrade22") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence == 2))) {
+                    var sql = " ALTER TABLE " + machineOperationTableName + " ADD COLUMN " + columnName + " TEXT NOT NULL DEFAULT '0001-01-01 00:00:00';";
 
                     // Step 2 for MachineOperation.sqlite3. It runs only when this table lacks the
                     // column, or when Upgrade22 is being resumed, the step was logged for some
@@ -523,8 +523,8 @@ namespace Privizo.SQLiteMigrations {
                 var constructionPackageTableName = "M_ConstructionPackages"; //M_ConstructionPackages
 
                 //列が存在しなかったらALTERを実行
-                if (ExistColumn(databaseName, constructionPackageTableName, tableName) == ExistStatus.NotExist || (HasInterruption("Upgrade22") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence == 3))) {
-                    var sql = " ALTER TABLE " + constructionPackageTableName + " ADD COLUMN " + tableName + " TEXT NOT NULL DEFAULT '0001-01-01 00:00:00';";
+                if (ExistColumn(databaseName, constructionPackageTableName, columnName) == ExistStatus.NotExist || (HasInterruption("Upgrade22") && AlreadyUpdatedDatabaseInfList.Any(x => x.sequence == 3))) {
+                    var sql = " ALTER TABLE " + constructionPackageTableName + " ADD COLUMN " + columnName + " TEXT NOT NULL DEFAULT '0001-01-01 00:00:00';";
 
                     // Step 3 for ConstructionPackage.sqlite3, guarded and logged independently of
                     // the two blocks above.
