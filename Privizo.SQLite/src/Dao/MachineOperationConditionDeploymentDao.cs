@@ -59,10 +59,9 @@ namespace Privizo.SQLite.Dao
         }
 
         /// <summary>
-        /// The parameter holds a list despite its singular name and is passed unchanged to
-        /// DaoExtension.ExecuteAsync.
+        /// The list is passed unchanged to DaoExtension.ExecuteAsync.
         /// </summary>
-        public Task<int> Insert(IList<MachineOperationConditionDeploymentDBEntity> entity, CancellationToken cancellationToken)
+        public Task<int> Insert(IList<MachineOperationConditionDeploymentDBEntity> entities, CancellationToken cancellationToken)
         {
             var builder = new StringBuilder();
             builder.Append("INSERT INTO M_MachineOperationConditionDeployments");
@@ -81,7 +80,7 @@ namespace Privizo.SQLite.Dao
             builder.Append(" @Quantity,");
             builder.Append(" @UnitPrice)");
 
-            return DaoExtension.ExecuteAsync(Connection, builder.ToString(), entity, Transaction, cancellationToken);
+            return DaoExtension.ExecuteAsync(Connection, builder.ToString(), entities, Transaction, cancellationToken);
         }
     }
 }
