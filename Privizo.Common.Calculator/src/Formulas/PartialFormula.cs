@@ -77,18 +77,18 @@ namespace Privizo.Common.Calculator.Formulas
                 RoundFormula = new FormulaElement("{0}");
             }
 
-            var astVisitor = new Privizo.Common.Calculator.Parsers.Parser(Formula.Value, Common.Calculator.Parsers.Parser.StringKindForParse.FOMULA);
+            var parser = new Privizo.Common.Calculator.Parsers.Parser(Formula.Value, Common.Calculator.Parsers.Parser.StringKindForParse.FOMULA);
 
-            if (astVisitor.Result.HasError)
+            if (parser.Result.HasError)
             {
                 ReversePolishNotationFormula = new FormulaElement("");
                 ReversePolishNotationFormulaWithRoundFormula = new FormulaElement("");
-                Result = new Factors.ErrorFactor(astVisitor.Result.Pos, astVisitor.Result.Message, astVisitor.Result.Id);
+                Result = new Factors.ErrorFactor(parser.Result.Pos, parser.Result.Message, parser.Result.Id);
                 IsCalculated = true;
             }
             else
             {
-                ReversePolishNotationFormula = new FormulaElement(astVisitor.GetString());
+                ReversePolishNotationFormula = new FormulaElement(parser.GetString());
 
                 Result = null;
                 IsCalculated = false;

@@ -16,7 +16,7 @@ namespace Privizo.Common.Calculator.Parsers
         {
             RoundFormula = roundFormula;
 
-            if (!IsNullOrEmpty(RoundFormula.Value))
+            if (!IsNotNullOrEmpty(RoundFormula.Value))
                 return;
 
             if (!ValidBetweenBrackets(RoundFormula.Value))
@@ -120,7 +120,7 @@ namespace Privizo.Common.Calculator.Parsers
             return;
         }
 
-        private bool IsNullOrEmpty(string formula)
+        private bool IsNotNullOrEmpty(string formula)
         {
             if (string.IsNullOrEmpty(formula))
             {
