@@ -96,9 +96,7 @@ namespace Privizo.Common.Calculator.Factors
 			Evaluator lazyFactorEvalFactor = new Evaluator(resultList);
 
 			// スタックに計算後の値を取り出す（再帰）。
-			Factor resultFactor = lazyFactorEvalFactor.Eval(variables, formulas);
-
-			return resultFactor;
+			return lazyFactorEvalFactor.Eval(variables, formulas);
 		}
 	}
 }

@@ -614,7 +614,7 @@ namespace Privizo.Common.Calculator.Types
                 return 0.0f;
             }
             // A float is reached through decimal rather than directly from BigDecimal.
-            return (float)(float)bd.BaseValue.ToDecimal();
+            return (float)bd.BaseValue.ToDecimal();
         }
         public static explicit operator double(BigDecimalGm bd)
         {
@@ -632,8 +632,7 @@ namespace Privizo.Common.Calculator.Types
                 return 0.0M;
             }
             // Non-zero values go through Utility.RoundToDecimal and do not convert on their own.
-            var d = Utility.Utility.RoundToDecimal(bd);
-            return d;
+            return Utility.Utility.RoundToDecimal(bd);
         }
         public static explicit operator Boolean(BigDecimalGm bd)
         {

@@ -70,9 +70,7 @@ namespace Privizo.Common.Converter
                 // 2019/5/1からは新年号へ切替
                 var culture = new System.Globalization.CultureInfo("ja-JP", false);
                 culture.DateTimeFormat.Calendar = new System.Globalization.JapaneseCalendar();
-                var jpYear = dateTime.ToString("ggyy年MM月", culture);
-
-                return jpYear;
+                return dateTime.ToString("ggyy年MM月", culture);
             }
             else
             {
@@ -100,9 +98,7 @@ namespace Privizo.Common.Converter
                     year = yearValue.ToString();
                 }
             }
-            var jpYear = dateTime.ToString("gg", culture) + year + "年" + dateTime.ToString("M月d日", culture);
-
-            return jpYear;
+            return dateTime.ToString("gg", culture) + year + "年" + dateTime.ToString("M月d日", culture);
         }
 
         /// <summary>
