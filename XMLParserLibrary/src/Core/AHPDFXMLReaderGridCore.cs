@@ -242,9 +242,7 @@ namespace XMLParserLibrary.Core
         public static IEnumerable<IEnumerable<XElement>> GetCellXElement_AreaSplit(XElement nowCell, int number = 1)
         {
             //TGroup
-            var tempXElementGroup = AHPDFXMLReaderCore.SideGrouping(GetCellXElement_AreaTGroup(nowCell), (double)number);
-
-            return tempXElementGroup;
+            return AHPDFXMLReaderCore.SideGrouping(GetCellXElement_AreaTGroup(nowCell), number);
         }
 
         /// <summary>
@@ -382,8 +380,7 @@ namespace XMLParserLibrary.Core
 
                 // The match is a substring test on the cleaned text, so "Price" also matches "Unit
                 // Price".
-                bool isContain = titleRowCellsRun.Any(n => n.Contains(confRun));
-                return isContain;
+                return titleRowCellsRun.Any(n => n.Contains(confRun));
             }).Any();
         }
 
@@ -420,7 +417,7 @@ namespace XMLParserLibrary.Core
                 return false;
             }
 
-            var isFounds = pageXElement.DescendantsAndSelf(AHPDFXMLReaderCore.AHPDFXMLNamespace("table")).Where(x =>
+            return pageXElement.DescendantsAndSelf(AHPDFXMLReaderCore.AHPDFXMLNamespace("table")).Where(x =>
             {
                 // The cell texts come from GetRowRightCellsRun, started at the table's top-left
                 // cell, so only the first row is compared.
@@ -428,11 +425,8 @@ namespace XMLParserLibrary.Core
 
                 // The cells are cleaned with ReplacePrivizoFormatStringEx before matching, while
                 // confRuns are used as given.
-                bool isContain = IsMatch(ccc.Select(n=> PrivizoFormating.ReplacePrivizoFormatStringEx(n) ).ToArray(), confRuns);
-                return isContain;
+                return IsMatch(ccc.Select(n=> PrivizoFormating.ReplacePrivizoFormatStringEx(n) ).ToArray(), confRuns);
             }).Any();
-
-            return isFounds;
         }
 
         /// <summary>

@@ -284,7 +284,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.RentarixDoboku.Converter
                                 fareTwoDaysAWeekCorrection.Page = dataListsItem.Page;
 
                                 //4週8休以上
-                                fareTwoDaysAWeekRatio.Value = (double)100;
+                                fareTwoDaysAWeekRatio.Value = 100;
                                 fareTwoDaysAWeekRatio.PDFSourcePath = originalPath;
                                 fareTwoDaysAWeekRatio.Page = dataListsItem.Page;
                             }
@@ -296,7 +296,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.RentarixDoboku.Converter
                                 fareTwoDaysAWeekCorrection.Page = dataListsItem.Page;
 
                                 //4週7休以上
-                                fareTwoDaysAWeekRatio.Value = (double)75;
+                                fareTwoDaysAWeekRatio.Value = 75;
                                 fareTwoDaysAWeekRatio.PDFSourcePath = originalPath;
                                 fareTwoDaysAWeekRatio.Page = dataListsItem.Page;
                             }
@@ -307,7 +307,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.RentarixDoboku.Converter
                                 fareTwoDaysAWeekCorrection.PDFSourcePath = originalPath;
                                 fareTwoDaysAWeekCorrection.Page = dataListsItem.Page;
                                 //4週6休以上
-                                fareTwoDaysAWeekRatio.Value = (double)50;
+                                fareTwoDaysAWeekRatio.Value = 50;
                                 fareTwoDaysAWeekRatio.PDFSourcePath = originalPath;
                                 fareTwoDaysAWeekRatio.Page = dataListsItem.Page;
                             }
@@ -319,7 +319,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.RentarixDoboku.Converter
                                 fareTwoDaysAWeekCorrection.Page = dataListsItem.Page;
                                 // Value 4 records an explicit false and 0, unlike an unmatched
                                 // value, which leaves the flag and the nullable ratio unset.
-                                fareTwoDaysAWeekRatio.Value = (double)0;
+                                fareTwoDaysAWeekRatio.Value = 0;
                                 fareTwoDaysAWeekRatio.PDFSourcePath = originalPath;
                                 fareTwoDaysAWeekRatio.Page = dataListsItem.Page;
                             }
