@@ -421,11 +421,11 @@ namespace XMLParserLibrary.Core
             {
                 // The cell texts come from GetRowRightCellsRun, started at the table's top-left
                 // cell, so only the first row is compared.
-                var ccc = AHPDFXMLReaderGridUtility.GetRowRightCellsRun(AHPDFXMLReaderGridCore.GetTableLeftTopCell(x), x);
+                var titleRowCellsRun = AHPDFXMLReaderGridUtility.GetRowRightCellsRun(AHPDFXMLReaderGridCore.GetTableLeftTopCell(x), x);
 
                 // The cells are cleaned with ReplacePrivizoFormatStringEx before matching, while
                 // confRuns are used as given.
-                return IsMatch(ccc.Select(n=> PrivizoFormating.ReplacePrivizoFormatStringEx(n) ).ToArray(), confRuns);
+                return IsMatch(titleRowCellsRun.Select(n=> PrivizoFormating.ReplacePrivizoFormatStringEx(n) ).ToArray(), confRuns);
             }).Any();
         }
 

@@ -55,7 +55,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendo.Converter
         {
             // Stays empty when the reader has no price tables, because the whole conversion,
             // construction packages included, sits inside the null check below.
-            List<DaikahyouEntity> af = new List<DaikahyouEntity>();
+            List<DaikahyouEntity> daikahyouDatas = new List<DaikahyouEntity>();
 
             if (beforeData.PriceTableDocumentElements != null)
             {
@@ -124,7 +124,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendo.Converter
 
                         // Pairs the title with grid cores built from the table's rows and
                         // conditions, which may include merged ones.
-                        af.Add(new DaikahyouEntity(
+                        daikahyouDatas.Add(new DaikahyouEntity(
                             title,
                             CreateGridContentsCoreEntity(originalPath, priceTableDocumentElement, beforeData)));
 
@@ -186,7 +186,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendo.Converter
 
                         // Grid cores here use the construction-package row shape, which carries a
                         // composition rate and a display code instead of a quantity.
-                        af.Add(new DaikahyouEntity(
+                        daikahyouDatas.Add(new DaikahyouEntity(
                             title,
                             CreateGridContentsCoreConstructionPackageEntity(originalPath, priceTableConstructionPackageDocumentElement)));
 
@@ -197,7 +197,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendo.Converter
 
             // Exposes the collected list as an enumerable. The reader's lists keep the rows and
             // conditions added to them during conversion.
-            DaikahyouDatas = af;
+            DaikahyouDatas = daikahyouDatas;
         }
 
         /// <summary>

@@ -280,15 +280,15 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDoboku.Converter
 
                 // Each grid row is matched against the configured titles in order; a row whose
                 // title matches one branch is never checked against the later branches.
-                foreach (var test in beforeData.DesignMoneyDocument.ExpenseGridConditions)
+                foreach (var expenseGridCondition in beforeData.DesignMoneyDocument.ExpenseGridConditions)
                 {
                     //適用年度版
-                    if (test.ConditionTitle == converterConf.ApplicableYearVersionWord)
+                    if (expenseGridCondition.ConditionTitle == converterConf.ApplicableYearVersionWord)
                     {
                         // The word 基準 is removed before the exact parse with the ja-JP culture. On
                         // failure the value is null, but the path and page are still set, so the
                         // element still records where the row was found.
-                        if (!DateTime.TryParseExact(test.ConditionValue.Replace("基準", ""), "ggyy年M月d日", DefaultCulture, DateTimeStyles.AllowWhiteSpaces, out DateTime isApplicableDateParse))
+                        if (!DateTime.TryParseExact(expenseGridCondition.ConditionValue.Replace("基準", ""), "ggyy年M月d日", DefaultCulture, DateTimeStyles.AllowWhiteSpaces, out DateTime isApplicableDateParse))
                         {
                             isApplicableDate.Value = null;
                             isApplicableDate.PDFSourcePath = originalPath;
@@ -302,19 +302,19 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDoboku.Converter
                         }
                     }
                     //設計造成調整者
-                    else if (test.ConditionTitle == converterConf.AdjustmentType)
+                    else if (expenseGridCondition.ConditionTitle == converterConf.AdjustmentType)
                     {
                         // The adjustment text is kept whole; later it decides, through
                         // GassanJudgmentWord, whether expenses are split into several entries.
-                        isApplicableAccidentFrontRear.Value = test.ConditionValue;
+                        isApplicableAccidentFrontRear.Value = expenseGridCondition.ConditionValue;
                         isApplicableAccidentFrontRear.PDFSourcePath = originalPath;
                         isApplicableAccidentFrontRear.Page = beforeData.DesignMoneyDocument.Page;
                     }
                     //工期半日単位の率計上
-                    else if (test.ConditionTitle == converterConf.IsTwoDaysAWeekCorrection)
+                    else if (expenseGridCondition.ConditionTitle == converterConf.IsTwoDaysAWeekCorrection)
                     {
                         //""(空のとき)は許容しませんプログラムが動きません
-                        if (test.ConditionValue.Contains("あり"))
+                        if (expenseGridCondition.ConditionValue.Contains("あり"))
                         {
                             isTwoDaysAWeekCorrection.Value = true;
                             isTwoDaysAWeekCorrection.PDFSourcePath = originalPath;
@@ -339,30 +339,30 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDoboku.Converter
                             consumptionTaxRate.Page = beforeData.DesignMoneyDocument.Page;
                         }
                         //Act.2023、横浜市特有処理
-                        expenseGridConditions.Add(new ExpenseKindConditionValueEntity(originalPath, beforeData.DesignMoneyDocument.Page, test.ConditionTitle, test.ConditionValue));
+                        expenseGridConditions.Add(new ExpenseKindConditionValueEntity(originalPath, beforeData.DesignMoneyDocument.Page, expenseGridCondition.ConditionTitle, expenseGridCondition.ConditionValue));
                     }
                     //適用区分
-                    else if (test.ConditionTitle == converterConf.ApplicationType)
+                    else if (expenseGridCondition.ConditionTitle == converterConf.ApplicationType)
                     {
                         // Besides filling isApplicableType, this row is added to the base
                         // condition list, as the correction row is; the applicable-year and
                         // adjustment rows are never added.
-                        isApplicableType.Value = test.ConditionValue;
+                        isApplicableType.Value = expenseGridCondition.ConditionValue;
                         isApplicableType.PDFSourcePath = originalPath;
                         isApplicableType.Page = beforeData.DesignMoneyDocument.Page;
 
                         //Act.2023、横浜市特有処理
-                        expenseGridConditions.Add(new ExpenseKindConditionValueEntity(originalPath, beforeData.DesignMoneyDocument.Page, test.ConditionTitle, test.ConditionValue));
+                        expenseGridConditions.Add(new ExpenseKindConditionValueEntity(originalPath, beforeData.DesignMoneyDocument.Page, expenseGridCondition.ConditionTitle, expenseGridCondition.ConditionValue));
                     }
                     //それ以外(※TitleとValueが空白でないとき)
                     else
                     {
                         // Rows that match no configured title are kept only when both title and
                         // value are non-empty, so blank grid lines never become conditions.
-                        if (!string.IsNullOrEmpty(test.ConditionTitle) && !string.IsNullOrEmpty(test.ConditionValue))
+                        if (!string.IsNullOrEmpty(expenseGridCondition.ConditionTitle) && !string.IsNullOrEmpty(expenseGridCondition.ConditionValue))
                         {
                             //Act.2023、横浜市特有処理
-                            expenseGridConditions.Add(new ExpenseKindConditionValueEntity(originalPath, beforeData.DesignMoneyDocument.Page, test.ConditionTitle, test.ConditionValue));
+                            expenseGridConditions.Add(new ExpenseKindConditionValueEntity(originalPath, beforeData.DesignMoneyDocument.Page, expenseGridCondition.ConditionTitle, expenseGridCondition.ConditionValue));
                         }
                     }
                 }
@@ -472,12 +472,12 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDoboku.Converter
                                 // element's name opens the list.
                                 keiyakuKeihiValuesNotWorksPaymentRatio.Add(targetTreeDocumentElements.First().Name);
 
-                                var test = beforeData.TreeDocumentElements.Where(n =>
+                                var childTreeDocuments = beforeData.TreeDocumentElements.Where(n =>
                                                                   (n.Level == 1 || n.Level == 2) && n.TotalLineNumber > targetTreeDocumentElements.First().TotalLineNumber
                                                                   && n.TotalLineNumber < beforeData.TreeDocumentElements.Where(x => x.Level == 0 && x.TotalLineNumber > targetTreeDocumentElements.First().TotalLineNumber).Select(y => y.TotalLineNumber).DefaultIfEmpty(int.MaxValue).Min());
                                 // Names of the selected level 1 or 2 rows follow the level-0 name
                                 // in the item list.
-                                keiyakuKeihiValuesNotWorksPaymentRatio.AddRange(test.Select(n => n.Name));
+                                keiyakuKeihiValuesNotWorksPaymentRatio.AddRange(childTreeDocuments.Select(n => n.Name));
 
                                 // When the detail already gave an improvement-cost value, that
                                 // value was added above, so the 改善費 condition is derived here only
@@ -605,9 +605,9 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDoboku.Converter
                                     // The heading's own name comes first in the list, ahead of its
                                     // level-1 rows.
                                     keiyakuKeihiValuesNotWorksPaymentRatio.Add(treeDocument.Name);
-                                    var test = beforeData.TreeDocumentElements.Where(n => n.Level == 1 && n.TotalLineNumber > treeDocument.TotalLineNumber
+                                    var childTreeDocuments = beforeData.TreeDocumentElements.Where(n => n.Level == 1 && n.TotalLineNumber > treeDocument.TotalLineNumber
                                                                       && n.TotalLineNumber < readTreeDocumentElements.Where(x => x.TotalLineNumber > treeDocument.TotalLineNumber).Select(y => y.TotalLineNumber).DefaultIfEmpty(int.MaxValue).Min());
-                                    keiyakuKeihiValuesNotWorksPaymentRatio.AddRange(test.Select(n => n.Name));
+                                    keiyakuKeihiValuesNotWorksPaymentRatio.AddRange(childTreeDocuments.Select(n => n.Name));
 
                                     return keiyakuKeihiValuesNotWorksPaymentRatio;
                                 }

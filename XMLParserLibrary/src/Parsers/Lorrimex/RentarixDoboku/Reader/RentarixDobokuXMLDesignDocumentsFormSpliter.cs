@@ -24,7 +24,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.RentarixDoboku.Reader
         {
             var startPages = xElement.Descendants(AHPDFXMLReaderCore.AHPDFXMLNamespace("page"));
             var xmlTotalNumber = 0;
-            var threatenousPages = 0;
+            var unrecognizedPages = 0;
             var isErrorThreshold = false;
 
             var titlePages = new List<XElement>();
@@ -40,7 +40,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.RentarixDoboku.Reader
                 if (!PageStyleDiscriminateUtility.IsMatchAspectRatio(page, conf.ExpectedHeight1, conf.ExpectedWidth1)
                     && !PageStyleDiscriminateUtility.IsMatchAspectRatio(page, conf.ExpectedHeight2, conf.ExpectedWidth2))
                 {
-                    ++threatenousPages;
+                    ++unrecognizedPages;
                 }
                 else if (titlePages.Any(x => x.Equals(page)))
                 {
@@ -65,13 +65,13 @@ namespace XMLParserLibrary.Parsers.Lorrimex.RentarixDoboku.Reader
                 }
                 else
                 {
-                    ++threatenousPages;
+                    ++unrecognizedPages;
                 }
 
                 // This fires only when the tenth page counted is unrecognised and all nine before
                 // it were too, so one recognised page among the first ten stops it for good. Pages
-                // turned away by the shape check also raise threatenousPages and run the same test.
-                if (xmlTotalNumber == ErrorThresholdPageNumber && threatenousPages == ErrorThresholdPageNumber)
+                // turned away by the shape check also raise unrecognizedPages and run the same test.
+                if (xmlTotalNumber == ErrorThresholdPageNumber && unrecognizedPages == ErrorThresholdPageNumber)
                 {
                     titlePages = null;
                     treePages = null;

@@ -77,10 +77,10 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Reader
                 pageCount++;
 
                 //まとめる文字を扱いやすいようにしておきます
-                string convertPckawImageCode1 = PrivizoFormating.ReplacePrivizoFormatStringEx(page.Value);
+                string formattedPageText = PrivizoFormating.ReplacePrivizoFormatStringEx(page.Value);
 
                 //必要言語を見る
-                if (!isDesignSheetPage && conf.NecessaryWords.Any(x => convertPckawImageCode1.Contains(PrivizoFormating.ReplacePrivizoFormatStringEx(x))))
+                if (!isDesignSheetPage && conf.NecessaryWords.Any(x => formattedPageText.Contains(PrivizoFormating.ReplacePrivizoFormatStringEx(x))))
                 {
                     isDesignSheetPage = true;
                 }
