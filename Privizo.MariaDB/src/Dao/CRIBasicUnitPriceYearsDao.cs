@@ -105,7 +105,7 @@ namespace Privizo.MariaDB.Dao
             {
                 return 0;
             }
-            return (short)result[0].CRIBasicUnitPriceRevision;
+            return result[0].CRIBasicUnitPriceRevision;
         }
 
         /// <summary>

@@ -107,7 +107,7 @@ namespace Privizo.MariaDB.Dao
                 return 0;
             }
 
-            return (short)result[0].PriceTableRevision;
+            return result[0].PriceTableRevision;
         }
 
 
