@@ -158,7 +158,7 @@ namespace Privizo.MasterMaintenance.Pages.MergeCRIAndERABasicUnitPrice.ViewModel
                 this.SelectedERABasicUnitPriceCategory.Select(x => x is KeyValueListViewModel),
                 this.SelectedERABasicUnitPriceYears.Select(x => x is YearsListViewModel),
                 this.SelectedERABasicUnitPriceDistrict.Select(x => x is KeyValueListViewModel)
-            }.CombineLatest(r => r.Aggregate((s, t) => (bool)s && (bool)t)).ToReactiveCommand();
+            }.CombineLatest(r => r.Aggregate((s, t) => s && t)).ToReactiveCommand();
             this.ExecuteCommand.Subscribe(_ => this.Execute());
 
             this.SelectedBasicUnitPriceYears.PropertyChanged += SelectedBasicUnitPriceYears_PropertyChanged;
