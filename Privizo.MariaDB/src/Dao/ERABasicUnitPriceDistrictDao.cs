@@ -46,7 +46,7 @@ namespace Privizo.MariaDB.Dao
             sql.Append(" AND MERABUPD.ERABasicUnitPriceMonth = @ERABasicUnitPriceMonth");
             sql.Append(" AND MERABUPD.ERABasicUnitPriceYear = @ERABasicUnitPriceYear");
 
-            var entity = Connection.Query<ERABasicUnitPriceDistrictDBEntity>
+            return Connection.Query<ERABasicUnitPriceDistrictDBEntity>
             (
                 sql.ToString(),
                 new
@@ -57,8 +57,6 @@ namespace Privizo.MariaDB.Dao
                 }
                 // buffered #true represent that Dapper read all data from server once.
             ).ToList();
-
-            return entity;
         }
         #endregion
 

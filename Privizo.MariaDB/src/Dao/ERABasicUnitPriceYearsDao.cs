@@ -36,13 +36,11 @@ namespace Privizo.MariaDB.Dao
             sql.Append(" WHERE MERABUPY.Enabled = True");
             sql.Append(" ORDER BY CONCAT(MERABUPY.ERABasicUnitPriceYear, MERABUPY.ERABasicUnitPriceMonth) DESC, MERABUPY.ERABasicUnitPriceRevision DESC");
 
-            var entity = Connection.Query<ERABasicUnitPriceYearsDBEntity>
+            return Connection.Query<ERABasicUnitPriceYearsDBEntity>
             (
                 sql.ToString()
                 // buffered #true represent that Dapper read all data from server once.
             ).ToList();
-
-            return entity;
         }
 
         public List<ERABasicUnitPriceYearsDBEntity> Select
@@ -66,7 +64,7 @@ namespace Privizo.MariaDB.Dao
             sql.Append(" AND MERABUPY.ERABasicUnitPriceMonth = @ERABasicUnitPriceMonth");
             sql.Append(" AND MERABUPY.ERABasicUnitPriceYear = @ERABasicUnitPriceYear");
 
-            var entity = Connection.Query<ERABasicUnitPriceYearsDBEntity>
+            return Connection.Query<ERABasicUnitPriceYearsDBEntity>
             (
                 sql.ToString(),
                 new
@@ -77,8 +75,6 @@ namespace Privizo.MariaDB.Dao
                 }
                 // buffered #true represent that Dapper read all data from server once.
             ).ToList();
-
-            return entity;
         }
         #endregion
 

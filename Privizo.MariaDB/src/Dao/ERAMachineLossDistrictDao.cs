@@ -46,7 +46,7 @@ namespace Privizo.MariaDB.Dao
             sql.Append(" AND MERAMLD.ERAMachineLossMonth = @ERAMachineLossMonth");
             sql.Append(" AND MERAMLD.ERAMachineLossYear = @ERAMachineLossYear");
 
-            var entity = Connection.Query<ERAMachineLossDistrictDBEntity>
+            return Connection.Query<ERAMachineLossDistrictDBEntity>
             (
                 sql.ToString(),
                 new
@@ -57,8 +57,6 @@ namespace Privizo.MariaDB.Dao
                 }
                 // buffered #true represent that Dapper read all data from server once.
             ).ToList();
-
-            return entity;
         }
         #endregion
 

@@ -36,13 +36,11 @@ namespace Privizo.MariaDB.Dao
             sql.Append(" WHERE MERAMLY.Enabled = True");
             sql.Append(" ORDER BY CONCAT(MERAMLY.ERAMachineLossYear, MERAMLY.ERAMachineLossMonth) DESC, MERAMLY.ERAMachineLossRevision DESC");
 
-            var entity = Connection.Query<ERAMachineLossYearsDBEntity>
+            return Connection.Query<ERAMachineLossYearsDBEntity>
             (
                 sql.ToString()
                 // buffered #true represent that Dapper read all data from server once.
             ).ToList();
-
-            return entity;
         }
 
         public List<ERAMachineLossYearsDBEntity> Select
@@ -66,7 +64,7 @@ namespace Privizo.MariaDB.Dao
             sql.Append(" AND MERAMLY.ERAMachineLossMonth = @ERAMachineLossMonth");
             sql.Append(" AND MERAMLY.ERAMachineLossYear = @ERAMachineLossYear");
 
-            var entity = Connection.Query<ERAMachineLossYearsDBEntity>
+            return Connection.Query<ERAMachineLossYearsDBEntity>
             (
                 sql.ToString(),
                 new
@@ -77,8 +75,6 @@ namespace Privizo.MariaDB.Dao
                 }
                 // buffered #true represent that Dapper read all data from server once.
             ).ToList();
-
-            return entity;
         }
         #endregion
 

@@ -49,7 +49,7 @@ namespace Privizo.MariaDB.Dao
             sql.Append(" AND ExpenseKindAggregateYear = @ExpenseKindAggregateYear");
             sql.Append(" ORDER BY MEKA.DisplayOrder");
 
-            var entity = Connection.Query<ExpenseKindAggregateDBEntity>
+            return Connection.Query<ExpenseKindAggregateDBEntity>
             (
                 sql.ToString(),
                 new
@@ -60,8 +60,6 @@ namespace Privizo.MariaDB.Dao
                 }
                 // buffered #true represent that Dapper read all data from server once.
             ).ToList();
-
-            return entity;
         }
         #endregion
 

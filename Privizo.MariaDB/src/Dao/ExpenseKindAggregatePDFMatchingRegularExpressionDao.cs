@@ -62,7 +62,7 @@ namespace Privizo.MariaDB.Dao
             stringBuilder.Append(" @UpdateUserCode,");
             stringBuilder.Append(" @UpdateTimestamp) ");
 
-            var result = Connection.Execute(stringBuilder.ToString(), new
+            return Connection.Execute(stringBuilder.ToString(), new
             {
                 ExpenseKindAggregateYear = entity.ExpenseKindAggregateYear,
                 ExpenseKindAggregateMonth = entity.ExpenseKindAggregateMonth,
@@ -74,8 +74,6 @@ namespace Privizo.MariaDB.Dao
                 UpdateUserCode = entity.UpdateUserCode,
                 UpdateTimestamp = entity.UpdateTimestamp
             });
-
-            return result;
         }
 
         public int Delete(string expenseKindAggregateYear, string expenseKindAggregateMonth, short expenseKindAggregateRevision)
@@ -87,14 +85,12 @@ namespace Privizo.MariaDB.Dao
             stringBuilder.Append(" AND ExpenseKindAggregateMonth = @ExpenseKindAggregateMonth");
             stringBuilder.Append(" AND ExpenseKindAggregateRevision = @ExpenseKindAggregateRevision");
 
-            var result = Connection.Execute(stringBuilder.ToString(), new
+            return Connection.Execute(stringBuilder.ToString(), new
             {
                 ExpenseKindAggregateYear = expenseKindAggregateYear,
                 ExpenseKindAggregateMonth = expenseKindAggregateMonth,
                 ExpenseKindAggregateRevision = expenseKindAggregateRevision,
             });
-
-            return result;
         }
     }
 }

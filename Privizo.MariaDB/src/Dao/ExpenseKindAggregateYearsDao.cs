@@ -75,7 +75,7 @@ namespace Privizo.MariaDB.Dao
             stringBuilder.Append(" @UpdateUserCode,");
             stringBuilder.Append(" @UpdateTimestamp)");
 
-            var result = Connection.Execute(stringBuilder.ToString(), new
+            return Connection.Execute(stringBuilder.ToString(), new
             {
                 ExpenseKindAggregateYear = entity.ExpenseKindAggregateYear,
                 ExpenseKindAggregateMonth = entity.ExpenseKindAggregateMonth,
@@ -84,8 +84,6 @@ namespace Privizo.MariaDB.Dao
                 UpdateUserCode = entity.UpdateUserCode,
                 UpdateTimestamp = entity.UpdateTimestamp
             });
-
-            return result;
         }
 
         public int Delete(string basicUnitPriceYear, string basicUnitPriceMonth, short basicUnitPriceRevision)
@@ -97,14 +95,12 @@ namespace Privizo.MariaDB.Dao
             stringBuilder.Append(" AND ExpenseKindAggregateMonth = @ExpenseKindAggregateMonth");
             stringBuilder.Append(" AND ExpenseKindAggregateYear = @ExpenseKindAggregateYear");
 
-            var result = Connection.Execute(stringBuilder.ToString(), new
+            return Connection.Execute(stringBuilder.ToString(), new
             {
                 ExpenseKindAggregateYear = basicUnitPriceYear,
                 ExpenseKindAggregateMonth = basicUnitPriceMonth,
                 ExpenseKindAggregateRevision = basicUnitPriceRevision
             });
-
-            return result;
         }
     }
 }

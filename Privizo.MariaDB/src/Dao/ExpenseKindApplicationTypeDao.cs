@@ -83,9 +83,7 @@ namespace Privizo.MariaDB.Dao
                 UpdateUserCode = entity.UpdateUserCode,
                 UpdateTimestamp = entity.UpdateTimestamp
             };
-            var result = Connection.Execute(stringBuilder.ToString(), listValue);
-
-            return result;
+            return Connection.Execute(stringBuilder.ToString(), listValue);
         }
 
         /// <summary>
@@ -109,9 +107,7 @@ namespace Privizo.MariaDB.Dao
                 ExpenseKindCategoryCode = expenseKindCategoryCode,
                 ExpenseKindCode = expenseKindCode,
             };
-            var result = Connection.Execute(stringBuilder.ToString(), listValue);
-
-            return result;
+            return Connection.Execute(stringBuilder.ToString(), listValue);
         }
     }
 }

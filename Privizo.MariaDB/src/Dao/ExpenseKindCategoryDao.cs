@@ -71,7 +71,7 @@ namespace Privizo.MariaDB.Dao
             stringBuilder.Append(" @UpdateUserCode,");
             stringBuilder.Append(" @UpdateTimestamp)");
 
-            var result = Connection.Execute(stringBuilder.ToString(), new
+            return Connection.Execute(stringBuilder.ToString(), new
             {
                 ExpenseKindYear = entity.ExpenseKindYear,
                 ExpenseKindMonth = entity.ExpenseKindMonth,
@@ -82,8 +82,6 @@ namespace Privizo.MariaDB.Dao
                 UpdateUserCode = entity.UpdateUserCode,
                 UpdateTimestamp = entity.UpdateTimestamp
             });
-
-            return result;
         }
 
         /// <summary>
@@ -98,14 +96,12 @@ namespace Privizo.MariaDB.Dao
             stringBuilder.Append(" AND ExpenseKindMonth = @ExpenseKindMonth");
             stringBuilder.Append(" AND ExpenseKindYear = @ExpenseKindYear");
 
-            var result = Connection.Execute(stringBuilder.ToString(), new
+            return Connection.Execute(stringBuilder.ToString(), new
             {
                 ExpenseKindYear = expenseKindYear,
                 ExpenseKindMonth = expenseKindMonth,
                 ExpenseKindRevision = expenseKindRevision
             });
-
-            return result;
         }
     }
 }

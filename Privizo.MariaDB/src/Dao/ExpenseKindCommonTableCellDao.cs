@@ -66,7 +66,7 @@ namespace Privizo.MariaDB.Dao
             stringBuilder.Append(" @UpdateUserCode,");
             stringBuilder.Append(" @UpdateTimestamp)");
 
-            var result = Connection.Execute(stringBuilder.ToString(), new
+            return Connection.Execute(stringBuilder.ToString(), new
             {
                 ExpenseKindYear = entity.ExpenseKindYear,
                 ExpenseKindMonth = entity.ExpenseKindMonth,
@@ -80,8 +80,6 @@ namespace Privizo.MariaDB.Dao
                 UpdateUserCode = entity.UpdateUserCode,
                 UpdateTimestamp = entity.UpdateTimestamp
             });
-
-            return result;
         }
 
         /// <summary>
@@ -106,9 +104,7 @@ namespace Privizo.MariaDB.Dao
                 ExpenseKindCategoryCode = expenseKindCategoryCode,
                 CommonTableCode = commonTableCode
             };
-            var result = Connection.Execute(stringBuilder.ToString(), listValue);
-
-            return result;
+            return Connection.Execute(stringBuilder.ToString(), listValue);
         }
     }
 }

@@ -92,9 +92,7 @@ namespace Privizo.MariaDB.Dao
                 UpdateUserCode = entity.UpdateUserCode,
                 UpdateTimestamp = entity.UpdateTimestamp
             };
-            var result = Connection.Execute(stringBuilder.ToString(), listValue);
-
-            return result;
+            return Connection.Execute(stringBuilder.ToString(), listValue);
         }
 
         /// <summary>
@@ -119,9 +117,7 @@ namespace Privizo.MariaDB.Dao
                 ExpenseKindCategoryCode = expenseKindCategoryCode,
                 CommonTableCode = commonTableCode
             };
-            var result = Connection.Execute(stringBuilder.ToString(), listValue);
-
-            return result;
+            return Connection.Execute(stringBuilder.ToString(), listValue);
         }
     }
 }

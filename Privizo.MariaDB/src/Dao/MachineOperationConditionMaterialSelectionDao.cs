@@ -71,9 +71,7 @@ namespace Privizo.MariaDB.Dao
                 MachineOperationStandardCategoryCode = machineOperationStandardCategoryCode,
             };
 
-            var rtn = Connection.Query<MachineOperationConditionMaterialSelectionDBEntity>(sql.ToString(), parameter).ToList();
-
-            return rtn;
+            return Connection.Query<MachineOperationConditionMaterialSelectionDBEntity>(sql.ToString(), parameter).ToList();
         }
 
         /// <summary>
@@ -132,9 +130,7 @@ namespace Privizo.MariaDB.Dao
                 UpdateTimestamp = entity.UpdateTimestamp,
             };
 
-            var rtn = Connection.Execute(sql.ToString(), parameter);
-
-            return rtn;
+            return Connection.Execute(sql.ToString(), parameter);
         }
 
         /// <summary>
@@ -183,9 +179,7 @@ namespace Privizo.MariaDB.Dao
                 UpdateTimestamp = entity.UpdateTimestamp,
             };
 
-            var rtn = Connection.Execute(sql.ToString(), parameter);
-
-            return rtn;
+            return Connection.Execute(sql.ToString(), parameter);
         }
 
         /// <summary>
@@ -226,9 +220,7 @@ namespace Privizo.MariaDB.Dao
                 MachineOperationCode = machineOperationCode,
             };
 
-            var rtn = Connection.Execute(sql.ToString(), parameter);
-
-            return rtn;
+            return Connection.Execute(sql.ToString(), parameter);
         }
     }
 }

@@ -68,9 +68,7 @@ namespace Privizo.MariaDB.Dao
                 MachineOperationStandardCategoryCode = machineOperationStandardCategoryCode,
             };
 
-            var rtn = Connection.Query<MachineOperationConditionSelectionValueDBEntity>(sql.ToString(), parameter).ToList();
-
-            return rtn;
+            return Connection.Query<MachineOperationConditionSelectionValueDBEntity>(sql.ToString(), parameter).ToList();
         }
 
         /// <summary>
@@ -113,9 +111,7 @@ namespace Privizo.MariaDB.Dao
                 UpdateTimestamp = entity.UpdateTimestamp,
             };
 
-            var rtn = Connection.Execute(sql.ToString(), parameter);
-
-            return rtn;
+            return Connection.Execute(sql.ToString(), parameter);
         }
 
         /// <summary>
@@ -156,9 +152,7 @@ namespace Privizo.MariaDB.Dao
                 MachineOperationCode = machineOperationCode,
             };
 
-            var rtn = Connection.Execute(sql.ToString(), parameter);
-
-            return rtn;
+            return Connection.Execute(sql.ToString(), parameter);
         }
     }
 }

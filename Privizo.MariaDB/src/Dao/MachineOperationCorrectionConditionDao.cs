@@ -70,9 +70,7 @@ namespace Privizo.MariaDB.Dao
                 MachineOperationStandardCategoryCode = machineOperationStandardCategoryCode,
             };
 
-            var rtn = Connection.Query<MachineOperationCorrectionConditionDBEntity>(sql.ToString(), parameter).ToList();
-
-            return rtn;
+            return Connection.Query<MachineOperationCorrectionConditionDBEntity>(sql.ToString(), parameter).ToList();
         }
 
         /// <summary>
@@ -127,9 +125,7 @@ namespace Privizo.MariaDB.Dao
                 UpdateTimestamp = entity.UpdateTimestamp
             };
 
-            var rtn = Connection.Execute(sql.ToString(), parameter);
-
-            return rtn;
+            return Connection.Execute(sql.ToString(), parameter);
         }
 
         /// <summary>
@@ -176,9 +172,7 @@ namespace Privizo.MariaDB.Dao
                 UpdateTimestamp = entity.UpdateTimestamp
             };
 
-            var rtn = Connection.Execute(sql.ToString(), parameter);
-
-            return rtn;
+            return Connection.Execute(sql.ToString(), parameter);
         }
 
         /// <summary>
@@ -219,9 +213,7 @@ namespace Privizo.MariaDB.Dao
                 MachineOperationCode = machineOperationCode,
             };
 
-            var rtn = Connection.Execute(sql.ToString(), parameter);
-
-            return rtn;
+            return Connection.Execute(sql.ToString(), parameter);
         }
     }
 }

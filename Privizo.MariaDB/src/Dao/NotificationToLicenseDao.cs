@@ -49,9 +49,7 @@ namespace Privizo.MariaDB.Dao
                 NotificationCode = notificationCode
             };
 
-            var results = Connection.Query<NotificationToLicenseDBEntity>(query.ToString(), parameters).ToArray();
-
-            return results;
+            return Connection.Query<NotificationToLicenseDBEntity>(query.ToString(), parameters).ToArray();
         }
 
         /// <summary>
@@ -77,8 +75,7 @@ namespace Privizo.MariaDB.Dao
                 ProductKey       = dbEntity.ProductKey
             };
 
-            var rowCount = Connection.Execute(query.ToString(), parameters);
-            return rowCount;
+            return Connection.Execute(query.ToString(), parameters);
         }
 
         /// <summary>
@@ -106,8 +103,7 @@ namespace Privizo.MariaDB.Dao
                 ProductKey       = productKey
             };
 
-            var rowCount = Connection.Execute(query.ToString(), parameters);
-            return rowCount;
+            return Connection.Execute(query.ToString(), parameters);
         }
     }
 }

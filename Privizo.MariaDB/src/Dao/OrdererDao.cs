@@ -48,9 +48,7 @@ namespace Privizo.MariaDB.Dao
             query.Append(" WHERE MO.Enabled = True");
             query.Append(" ORDER BY MO.DisplayOrder");
 
-            var results = Connection.Query<OrdererDBEntity>(query.ToString()).ToList();
-
-            return results;
+            return Connection.Query<OrdererDBEntity>(query.ToString()).ToList();
         }
 
         /// <summary>
@@ -86,9 +84,7 @@ namespace Privizo.MariaDB.Dao
                 LicenseDistrictCode = licenseDistrictCode
             };
 
-            var results = Connection.Query<OrdererDBEntity>(query.ToString(), parameters).ToList();
-
-            return results;
+            return Connection.Query<OrdererDBEntity>(query.ToString(), parameters).ToList();
         }
 
         /// <summary>
@@ -126,8 +122,7 @@ namespace Privizo.MariaDB.Dao
                 UpdateTimestamp       = entity.UpdateTimestamp
             };
 
-            var rowCount = Connection.Execute(query.ToString(), parameters);
-            return rowCount;
+            return Connection.Execute(query.ToString(), parameters);
         }
 
         /// <summary>
@@ -141,8 +136,7 @@ namespace Privizo.MariaDB.Dao
             var query = new StringBuilder();
             query.Append("DELETE FROM M_Orderers");
 
-            var rowCount = Connection.Execute(query.ToString());
-            return rowCount;
+            return Connection.Execute(query.ToString());
         }
     }
 }

@@ -40,9 +40,7 @@ namespace Privizo.MariaDB.Dao
             query.Append(" COTPDFP.PDFParserType AS PDFParserType");
             query.Append(" FROM C_OrderersToPDFParsers COTPDFP");
 
-            var results = Connection.Query<OrdererToPDFParserDBEntity>(query.ToString()).ToList();
-
-            return results;
+            return Connection.Query<OrdererToPDFParserDBEntity>(query.ToString()).ToList();
         }
 
         /// <summary>
@@ -67,8 +65,7 @@ namespace Privizo.MariaDB.Dao
                 PDFParserType  = entity.PDFParserType
             };
 
-            var rowCount = Connection.Execute(query.ToString(), parameters);
-            return rowCount;
+            return Connection.Execute(query.ToString(), parameters);
         }
 
         /// <summary>
@@ -82,8 +79,7 @@ namespace Privizo.MariaDB.Dao
             var query = new StringBuilder();
             query.Append("DELETE FROM C_OrderersToPDFParsers");
 
-            var rowCount = Connection.Execute(query.ToString());
-            return rowCount;
+            return Connection.Execute(query.ToString());
         }
     }
 }

@@ -40,9 +40,7 @@ namespace Privizo.MariaDB.Dao
             query.Append(" COTRS.RoundSettingCode AS RoundSettingCode");
             query.Append(" FROM C_OrderersToRoundSettings COTRS");
 
-            var results = Connection.Query<OrdererToRoundSettingDBEntity>(query.ToString());
-
-            return results;
+            return Connection.Query<OrdererToRoundSettingDBEntity>(query.ToString());
         }
 
         /// <summary>
@@ -68,9 +66,7 @@ namespace Privizo.MariaDB.Dao
                 OrdererCode = ordererCode
             };
 
-            var results = Connection.Query<OrdererToRoundSettingDBEntity>(query.ToString(), parameters);
-
-            return results;
+            return Connection.Query<OrdererToRoundSettingDBEntity>(query.ToString(), parameters);
         }
 
         /// <summary>
@@ -95,8 +91,7 @@ namespace Privizo.MariaDB.Dao
                 RoundSettingCode  = entity.RoundSettingCode
             };
 
-            var rowCount = Connection.Execute(query.ToString(), parameters);
-            return rowCount;
+            return Connection.Execute(query.ToString(), parameters);
         }
 
         /// <summary>
@@ -110,8 +105,7 @@ namespace Privizo.MariaDB.Dao
             var query = new StringBuilder();
             query.Append("DELETE FROM C_OrderersToRoundSettings");
 
-            var rowCount = Connection.Execute(query.ToString());
-            return rowCount;
+            return Connection.Execute(query.ToString());
         }
     }
 }

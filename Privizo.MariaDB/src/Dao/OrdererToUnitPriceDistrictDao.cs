@@ -40,9 +40,7 @@ namespace Privizo.MariaDB.Dao
             query.Append(" COTUPD.UnitPriceDistrictCode AS UnitPriceDistrictCode");
             query.Append(" FROM C_OrderersToUnitPriceDistricts COTUPD");
 
-            var results = Connection.Query<OrdererToUnitPriceDistrictDBEntity>(query.ToString()).ToList();
-
-            return results;
+            return Connection.Query<OrdererToUnitPriceDistrictDBEntity>(query.ToString()).ToList();
         }
 
         /// <summary>
@@ -67,8 +65,7 @@ namespace Privizo.MariaDB.Dao
                 UnitPriceDistrictCode  = entity.UnitPriceDistrictCode
             };
 
-            var rowCount = Connection.Execute(query.ToString(), parameters);
-            return rowCount;
+            return Connection.Execute(query.ToString(), parameters);
         }
 
         /// <summary>
@@ -82,8 +79,7 @@ namespace Privizo.MariaDB.Dao
             var query = new StringBuilder();
             query.Append("DELETE FROM C_OrderersToUnitPriceDistricts");
 
-            var rowCount = Connection.Execute(query.ToString());
-            return rowCount;
+            return Connection.Execute(query.ToString());
         }
     }
 }

@@ -42,9 +42,7 @@ namespace Privizo.MariaDB.Dao
             query.Append(" FROM C_OriginalBasicUnitPricesToAggregates COBUPTA");
             query.Append(" ORDER BY COBUPTA.DisplayOrder");
 
-            var results = Connection.Query<OriginalBasicUnitPriceToAggregateDBEntity>(query.ToString());
-
-            return results;
+            return Connection.Query<OriginalBasicUnitPriceToAggregateDBEntity>(query.ToString());
         }
 
         /// <summary>
@@ -74,8 +72,7 @@ namespace Privizo.MariaDB.Dao
                 DefaultSetting                      = entity.DefaultSetting
             };
 
-            var rowCount = Connection.Execute(query.ToString(), parameters);
-            return rowCount;
+            return Connection.Execute(query.ToString(), parameters);
         }
 
         /// <summary>
@@ -89,8 +86,7 @@ namespace Privizo.MariaDB.Dao
             var query = new StringBuilder();
             query.Append("DELETE FROM C_OriginalBasicUnitPricesToAggregates");
 
-            var rowCount = Connection.Execute(query.ToString());
-            return rowCount;
+            return Connection.Execute(query.ToString());
         }
     }
 }

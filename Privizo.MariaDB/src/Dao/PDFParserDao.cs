@@ -46,9 +46,7 @@ namespace Privizo.MariaDB.Dao
             query.Append(" FROM M_PDFParsers MPDFP");
             query.Append(" ORDER BY MPDFP.DisplayOrder");
 
-            var results = Connection.Query<PDFParserDBEntity>(query.ToString()).ToList();
-
-            return results;
+            return Connection.Query<PDFParserDBEntity>(query.ToString()).ToList();
         }
 
         /// <summary>
@@ -81,9 +79,7 @@ namespace Privizo.MariaDB.Dao
                 OrdererCode = ordererCode
             };
 
-            var results = Connection.Query<PDFParserDBEntity>(query.ToString(), parameters).ToList();
-
-            return results;
+            return Connection.Query<PDFParserDBEntity>(query.ToString(), parameters).ToList();
         }
 
         /// <summary>
@@ -120,8 +116,7 @@ namespace Privizo.MariaDB.Dao
                 UpdateTimestamp = entity.UpdateTimestamp
             };
 
-            var rowCount = Connection.Execute(query.ToString(), parameters);
-            return rowCount;
+            return Connection.Execute(query.ToString(), parameters);
         }
 
         /// <summary>
@@ -135,8 +130,7 @@ namespace Privizo.MariaDB.Dao
             var query = new StringBuilder();
             query.Append("DELETE FROM M_PDFParsers");
 
-            var rowCount = Connection.Execute(query.ToString());
-            return rowCount;
+            return Connection.Execute(query.ToString());
         }
     }
 }

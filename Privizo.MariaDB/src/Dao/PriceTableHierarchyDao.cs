@@ -90,9 +90,7 @@ namespace Privizo.MariaDB.Dao
                 PriceTableStandardCategoryCode  = priceTableStandardCategoryCode
             };
 
-            var results = Connection.Query<PriceTableHierarchyDBEntity>(query.ToString(), parameters).ToList();
-
-            return results;
+            return Connection.Query<PriceTableHierarchyDBEntity>(query.ToString(), parameters).ToList();
         }
 
         /// <summary>
@@ -143,8 +141,7 @@ namespace Privizo.MariaDB.Dao
                 UpdateTimestamp                 = entity.UpdateTimestamp
             };
 
-            var rowCount = Connection.Execute(query.ToString(), parameters);
-            return rowCount;
+            return Connection.Execute(query.ToString(), parameters);
         }
 
         /// <summary>
@@ -194,8 +191,7 @@ namespace Privizo.MariaDB.Dao
                 PriceTableStandardCategoryCode  = priceTableStandardCategoryCode
             };
 
-            var rowCount = Connection.Execute(query.ToString(), parameters);
-            return rowCount;
+            return Connection.Execute(query.ToString(), parameters);
         }
     }
 }
