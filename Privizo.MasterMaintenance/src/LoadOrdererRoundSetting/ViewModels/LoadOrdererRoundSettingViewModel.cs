@@ -117,8 +117,7 @@ namespace Privizo.MasterMaintenance.Pages.LoadOrdererRoundSetting.ViewModels
         private IEnumerable<Privizo.MariaDB.DBEntities.OrdererToRoundSettingDBEntity> GetOrderersToRoundSettings()
         {
             var model = new OrdererToRoundSettingModel();
-            var records = model.Get(SelectedOrderer.Value.Key);
-            return records;
+            return model.Get(SelectedOrderer.Value.Key);
         }
     }
 }
