@@ -10,7 +10,7 @@ namespace Privizo.MasterMaintenance.Models
 {
     /// <summary>
     /// 歩掛・機械運転・施工パッケージのように、年月・発注元分類・基準分類・コードで束ねた多数のテーブルを扱う読み込みモデルの共通処理。
-    /// テーブルは 010 の DAO（Privizo.MariaDB.Dao.{名前}Dao）の Select(年,月,版,発注元分類,基準分類) / Delete(…, コード) / Insert / CopyInsert で扱います。
+    /// テーブルは DAO（Privizo.MariaDB.Dao.{名前}Dao）の Select(年,月,版,発注元分類,基準分類) / Delete(…, コード) / Insert / CopyInsert で扱います。
     /// </summary>
     internal sealed class PriceTableDataHelper
     {
