@@ -256,15 +256,15 @@ namespace Privizo.MasterMaintenance.Pages.RegistrationUnitPriceKind.ViewModels
 
         void AddSiteClosingCorrection()
         {
-            string succesyear = SelectedSiteClosingCorrectionYears.Value.Year;
-            string succesmonth = SelectedSiteClosingCorrectionYears.Value.Month;
-            short succesrevision = SelectedSiteClosingCorrectionYears.Value.Revision;
+            string siteClosingCorrectionYear = SelectedSiteClosingCorrectionYears.Value.Year;
+            string siteClosingCorrectionMonth = SelectedSiteClosingCorrectionYears.Value.Month;
+            short siteClosingCorrectionRevision = SelectedSiteClosingCorrectionYears.Value.Revision;
 
-            string unitPriceOrdererCategoryCode = SelectedSiteClosingCorrectionOrdererCategory.Value.Key;
-            string unitPriceOrdererCategoryName = SelectedSiteClosingCorrectionOrdererCategory.Value.Value;
+            string siteClosingCorrectionOrdererCategoryCode = SelectedSiteClosingCorrectionOrdererCategory.Value.Key;
+            string siteClosingCorrectionOrdererCategoryName = SelectedSiteClosingCorrectionOrdererCategory.Value.Value;
 
 
-            if (RegisteredSiteClosingCorrections.Value.Where(x => x.SiteClosingCorrectionYear == succesyear && x.SiteClosingCorrectionMonth == succesmonth && x.SiteClosingCorrectionRevision == succesrevision && x.SiteClosingCorrectionOrdererCategoryCode == unitPriceOrdererCategoryCode).Count() != 0)
+            if (RegisteredSiteClosingCorrections.Value.Where(x => x.SiteClosingCorrectionYear == siteClosingCorrectionYear && x.SiteClosingCorrectionMonth == siteClosingCorrectionMonth && x.SiteClosingCorrectionRevision == siteClosingCorrectionRevision && x.SiteClosingCorrectionOrdererCategoryCode == siteClosingCorrectionOrdererCategoryCode).Count() != 0)
             {
                 MessageBoxView view = new MessageBoxView("Privizo", "既に追加されています");
                 view.Show();
@@ -272,7 +272,7 @@ namespace Privizo.MasterMaintenance.Pages.RegistrationUnitPriceKind.ViewModels
             }
 
             RegisteredSiteClosingCorrections.Value = new ObservableCollection<UnitPriceKindToSiteClosingCorrectionListItemViewModel>();
-            RegisteredSiteClosingCorrections.Value.Add(new UnitPriceKindToSiteClosingCorrectionListItemViewModel(succesyear, succesmonth, succesrevision, unitPriceOrdererCategoryCode, unitPriceOrdererCategoryName));
+            RegisteredSiteClosingCorrections.Value.Add(new UnitPriceKindToSiteClosingCorrectionListItemViewModel(siteClosingCorrectionYear, siteClosingCorrectionMonth, siteClosingCorrectionRevision, siteClosingCorrectionOrdererCategoryCode, siteClosingCorrectionOrdererCategoryName));
 
         }
 
