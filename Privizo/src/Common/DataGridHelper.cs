@@ -38,7 +38,7 @@ namespace Privizo.Common
                 var columnIndex = dg.Columns.IndexOf(cellInfo.Column);
                 if (columnIndex > -1)
                 {
-                    var columnPresenter = (global::System.Windows.Controls.Primitives.DataGridCellsPresenter)UIHelpers.TryFindChild<global::System.Windows.Controls.Primitives.DataGridCellsPresenter>(rowContainer);
+                    var columnPresenter = UIHelpers.TryFindChild<global::System.Windows.Controls.Primitives.DataGridCellsPresenter>(rowContainer);
                     var cellContainer = columnPresenter.ItemContainerGenerator.ContainerFromIndex(columnIndex) as DataGridCell;
                     return cellContainer;
                 }

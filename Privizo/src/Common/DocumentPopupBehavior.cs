@@ -172,7 +172,7 @@ namespace Privizo.Common
 					// the dispatcher reaches it.
 					Dispatcher.CurrentDispatcher.BeginInvoke(new Action(() =>
 					{
-						DocumentManager.UnknownPopup.Open((StackNodeViewModel)u);
+						DocumentManager.UnknownPopup.Open(u);
 					}));
 					return true;
 				case ConstructionPackageDetailStackNodeViewModel cp

@@ -90,7 +90,7 @@ namespace Privizo.Files
             {
                 // If the first acquisition of the named provider fails, it is retried once with
                 // flags 8u, and a second failure returns false before any other handle exists.
-                if (!advAPI32.CryptAcquireContext(ref hCryptProv, null, "Microsoft Enhanced Cryptographic Provider v1.0", ((uint)1), ((uint)0)))
+                if (!advAPI32.CryptAcquireContext(ref hCryptProv, null, "Microsoft Enhanced Cryptographic Provider v1.0", 1, 0))
                 {
                     if (!advAPI32.CryptAcquireContext(ref hCryptProv, null, "Microsoft Enhanced Cryptographic Provider v1.0", 1, 8u))
                     {
@@ -101,7 +101,7 @@ namespace Privizo.Files
                 // CryptDeriveKey turns the hash into an RC4 key. The same password therefore
                 // always gives the same key, and encrypting and decrypting with it undo each
                 // other.
-                if (!advAPI32.CryptCreateHash(hCryptProv, advAPI32.ALG_ID.CALG_MD5, IntPtr.Zero, ((uint)0), out hHash))
+                if (!advAPI32.CryptCreateHash(hCryptProv, advAPI32.ALG_ID.CALG_MD5, IntPtr.Zero, 0, out hHash))
                 {
                     return false;
                 }
@@ -255,7 +255,7 @@ namespace Privizo.Files
                         if (stackNode.Stack is Core.Interfaces.Stack.IConstructionPackageDetailEstimateAreaUnitPriceStack constructionPackageDetailEstimateAreaUnitPriceStack)
                         {
                             // 子を見てしまうと「作業区分」まで見てしまうので、今後のために直下を見る
-                            var btemp = stackManager.Construction.StackNodes.GetChildStacks(constructionPackageDetailEstimateAreaUnitPriceStack.StackId).First() as Core.Entities.Stack.BaseStackEntity;
+                            var btemp = stackManager.Construction.StackNodes.GetChildStacks(constructionPackageDetailEstimateAreaUnitPriceStack.StackId).First();
                             // When that child is a branch, one of its StackEntity children is
                             // chosen: the only exact name match, else the only one whose name
                             // contains or is contained in the branch's name, else the first. With

@@ -519,7 +519,7 @@ namespace Privizo.Model.OriginalPriceTables
                     ConstructionPackageOrdererCategoryCode = formulaSet.ConstructionPackageOrdererCategoryCode,
                     ConstructionPackageStandardCategoryCode = formulaSet.ConstructionPackageStandardCategoryCode,
 
-                    FormulaType = (long)formulaHeader.FormulaType,
+                    FormulaType = formulaHeader.FormulaType,
                     DisplayFormula = formulaHeader.DisplayFormula,
                     Remarks = formulaHeader.Remarks,
                     DisplayOrder = formulaHeader.DisplayOrder,
@@ -559,7 +559,7 @@ namespace Privizo.Model.OriginalPriceTables
                     ConstructionPackageOrdererCategoryCode = formulaSet.ConstructionPackageOrdererCategoryCode,
                     ConstructionPackageStandardCategoryCode = formulaSet.ConstructionPackageStandardCategoryCode,
 
-                    FormulaType = (long)type,
+                    FormulaType = type,
                     FormulaSequence = parameter.FormulaSequence,
                     Formula = parameter.Formula,
                     RoundInheritedType = parameter.RoundInheritedType,

@@ -154,13 +154,13 @@ namespace Privizo.Model.Corrections.Common
 				throw new ArgumentNullException();
 			}
 
-			// The enum casts take the stored number as it is, so a number with no matching member
+			// The enum values are taken as they are stored, so a number with no matching member
 			// is kept without an error. The same holds for CorrectionTargetType and
 			// CorrectionOrigin below.
-			this.CorrectionType = (CorrectionType)correction.CorrectionType.Value;
+			this.CorrectionType = correction.CorrectionType.Value;
 			this.IsSelected = intermediation.DefaultSetting;
 			this.CorrectionCode = correction.CorrectionCode.Value;
-			this.CorrectionTargetType = (CorrectionTargetType)correction.CorrectionTarget.Value;
+			this.CorrectionTargetType = correction.CorrectionTarget.Value;
 			this.InputValue = inputValue;
 			this.IsFixedByContext = isFixedByContext;
 			this.IsFixedByParent = isFixedByParent;
@@ -182,7 +182,7 @@ namespace Privizo.Model.Corrections.Common
 			this.DefaultSetting = intermediation.DefaultSetting;
 			this.DefaultSettingValue = intermediation.DefaultSettingValue;
 			this.DefaultInvalidSetting = intermediation.DefaultInvalidSetting;
-			this.CorrectionOrigin = (CorrectionOriginType)correction.CorrectionOrigin.Value;
+			this.CorrectionOrigin = correction.CorrectionOrigin.Value;
 			this.IsAlternativeCorrection = correction.IsAlternativeCorrection.Value;
 			// The characteristic-correction flag comes from the intermediation, not the
 			// correction, so the same correction can carry different flags for different price

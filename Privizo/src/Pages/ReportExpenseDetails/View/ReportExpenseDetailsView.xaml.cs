@@ -253,7 +253,7 @@ namespace Privizo.Pages.ReportExpenseDetails.View
 				var baseStyle = (Style)FindResource("CombinedConstructionCellPriceTextBlockStyle");
 
 				var style = new Style { TargetType = typeof(TextBlock) };
-				style.BasedOn = (Style)baseStyle;
+				style.BasedOn = baseStyle;
 
 				// [計算結果]が「工事の場合」（controll_typeが0).
 				var trigger_ConstructionError = new DataTrigger();

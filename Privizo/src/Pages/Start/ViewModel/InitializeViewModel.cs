@@ -360,7 +360,7 @@ namespace Privizo.Pages.Start.ViewModel
         /// </summary>
         void Shutdown()
         {
-            Application.Current.Dispatcher.Invoke((Action)Application.Current.Shutdown);
+            Application.Current.Dispatcher.Invoke(Application.Current.Shutdown);
         }
 
         /// <summary>
@@ -478,13 +478,13 @@ namespace Privizo.Pages.Start.ViewModel
 
             // Dispatcher.Invoke moves the navigation onto the UI thread, because callers may run
             // on a pool thread like the one Initialize uses.
-            Application.Current.Dispatcher.Invoke((Action)(() =>
+            Application.Current.Dispatcher.Invoke(() =>
             {
                 RegionManager.RequestNavigate(
                     ViewRegions.MainViewFull,
                     nameof(LicenseListView),
                     param);
-            }));
+            });
         }
 
         /// <summary>

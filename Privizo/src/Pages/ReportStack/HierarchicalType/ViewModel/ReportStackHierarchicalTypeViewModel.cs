@@ -143,7 +143,7 @@ namespace Privizo.Pages.ReportStack.HierarchicalType.ViewModel
             var vm = new ReportSettingView(ReportSettingViewType.Construction)
             {
                 ShowInTaskbar = false,
-                Owner = (Window)App.PrivizoMainWindow,
+                Owner = App.PrivizoMainWindow,
             };
 
             vm.ShowDialog();

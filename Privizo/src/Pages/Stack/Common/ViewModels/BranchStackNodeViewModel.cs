@@ -142,7 +142,7 @@ namespace Privizo.Pages.Stack.Common.ViewModels
             {
                 // The refresh is queued on the UI dispatcher and runs after this call returns, and
                 // only on the first pass; later calls only recurse.
-                Application.Current.Dispatcher.InvokeAsync((Action)(() => HomeChildren.Refresh(_ => true)));
+                Application.Current.Dispatcher.InvokeAsync(() => HomeChildren.Refresh(_ => true));
                 IsCreatedHomeChildren = true;
             }
             // The loop runs over a copy, so it is not affected if the collection changes while the
@@ -163,7 +163,7 @@ namespace Privizo.Pages.Stack.Common.ViewModels
             CreatePhysicalChildren();
             if (!IsCreatedHierarchicalChildren)
             {
-                Application.Current.Dispatcher.InvokeAsync((Action)(() => HierarchicalChildren.Refresh(_ => true)));
+                Application.Current.Dispatcher.InvokeAsync(() => HierarchicalChildren.Refresh(_ => true));
                 IsCreatedHierarchicalChildren = true;
             }
             foreach (var x in PhysicalChildren.ToArray())

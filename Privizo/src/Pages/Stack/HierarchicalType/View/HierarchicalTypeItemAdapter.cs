@@ -547,13 +547,13 @@ namespace Privizo.Pages.Stack.HierarchicalType.View
                         if (dragInfo.DataObject == null)
                         {
                             System.Windows.DataObject dataObject = new System.Windows.DataObject();
-                            dataObject.SetData("ActiproSoftware.TreeListBox.Items", (object)node.StackId);
+                            dataObject.SetData("ActiproSoftware.TreeListBox.Items", node.StackId);
                             dataObject.SetData(DataFormats.Text, node.RpName.Value);
                             dragInfo.DataObject = dataObject;
                         }
                         else if (dragInfo.DataObject is IDataObject data)
                         {
-                            data.SetData("ActiproSoftware.TreeListBox.Items", (object)node.StackId);
+                            data.SetData("ActiproSoftware.TreeListBox.Items", node.StackId);
                             data.SetData(DataFormats.Text, node.RpName.Value);
                         }
                     }
