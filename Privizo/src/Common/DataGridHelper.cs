@@ -39,8 +39,7 @@ namespace Privizo.Common
                 if (columnIndex > -1)
                 {
                     var columnPresenter = UIHelpers.TryFindChild<global::System.Windows.Controls.Primitives.DataGridCellsPresenter>(rowContainer);
-                    var cellContainer = columnPresenter.ItemContainerGenerator.ContainerFromIndex(columnIndex) as DataGridCell;
-                    return cellContainer;
+                    return columnPresenter.ItemContainerGenerator.ContainerFromIndex(columnIndex) as DataGridCell;
                 }
             }
             return null;

@@ -232,9 +232,8 @@ namespace Privizo.Common
 
         public static ToolWindow GetDocumentTabToolWindow()
         {
-            var activeCtl = MainWindow.CtlDockSite_MainViewFull
+            return MainWindow.CtlDockSite_MainViewFull
                 .ToolWindows.FirstOrDefault(x => x.Name.StartsWith(DocumentTabNamePrefix));
-            return activeCtl;
         }
 
         public static Boolean ExistsAnyDocument()

@@ -89,9 +89,7 @@ namespace Privizo.Common
                 throw new Exception("Documentタブが複数存在することが想定されていません。");
             }
 
-            var region = regions.FirstOrDefault();
-
-            return region;
+            return regions.FirstOrDefault();
         }
 
         /// <summary>

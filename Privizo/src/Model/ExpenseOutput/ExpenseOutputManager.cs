@@ -375,15 +375,13 @@ namespace Privizo.Model.ExpenseOutput
         {
             // Builds the dialog filter from the extension word, e.g. "pdf" gives "pdf files |
             // *.pdf".
-            var strSaveDialogFilter = exportType + " files | *." + exportType;
-            return strSaveDialogFilter;
+            return exportType + " files | *." + exportType;
         }
 
         private string GetSaveDialogExtension(string exportType)
         {
             // Adds the leading dot, e.g. "xlsx" gives ".xlsx", for the suggested file name.
-            var strSaveDialogExtension = "." + exportType;
-            return strSaveDialogExtension;
+            return "." + exportType;
         }
 
         private void ShowMessageBox(string filePath, ReportOutputType reportOutputState)

@@ -446,7 +446,7 @@ namespace Privizo.Model.OriginalPriceTables
                 // parent's reference and this table's key are the same string. Otherwise a fresh
                 // unique code is used. The display code falls back to the notation code when it is
                 // empty, and the update date is today's date with no time part.
-                var ret = new OriginalPriceTableDBEntity
+                return new OriginalPriceTableDBEntity
                 {
                     PriceTableCode = specialEntity?.Constitution.ReferenceCodeFormula ?? UniqueCode.Generate(),
                     PriceTableDisplayCode = !string.IsNullOrEmpty(stackEntity.DisplayCode.Value) ? stackEntity.DisplayCode.Value : stackEntity.NotationCode.Value,
@@ -460,7 +460,6 @@ namespace Privizo.Model.OriginalPriceTables
 
                     DisplayOrder = displayOrder++,
                 };
-                return ret;
             }
         }
         /// <summary>
@@ -721,7 +720,7 @@ namespace Privizo.Model.OriginalPriceTables
                 // display orders.
                 OriginalConstructionPackageContitutionRateTableDBEntity CreateRateTable(IConstructionPackageDetailStandardUnitPriceStack entity)
                 {
-                    var ret = new OriginalConstructionPackageContitutionRateTableDBEntity
+                    return new OriginalConstructionPackageContitutionRateTableDBEntity
                     {
                         PriceTableCode = parentEntity.PriceTableCode,
                         StandardUnitPrice = entity.StandardUnitPrice.ToDecimal(),
@@ -732,7 +731,6 @@ namespace Privizo.Model.OriginalPriceTables
 
                         DisplayOrder = tableDisplayOrder++,
                     };
-                    return ret;
                 }
                 // A rate detail becomes a rate item keyed by the name of its detail type. It has
                 // empty reference fields and a 1/1 adjustment. StackType.None is not listed in
@@ -740,7 +738,7 @@ namespace Privizo.Model.OriginalPriceTables
                 // detail type's numeric value, so items sort by detail kind.
                 OriginalConstructionPackageContitutionRateItemDBEntity CreateRateItem(IConstructionPackageDetailRateStack entity)
                 {
-                    var ret = new OriginalConstructionPackageContitutionRateItemDBEntity()
+                    return new OriginalConstructionPackageContitutionRateItemDBEntity()
                     {
                         PriceTableCode = parentEntity.PriceTableCode,
                         ConstitutionItemKey = Enum.GetName(typeof(ConstructionPackageDetailType), entity.ConstructionPackageDetailType.Value),
@@ -761,7 +759,6 @@ namespace Privizo.Model.OriginalPriceTables
 
                         DisplayOrder = (long)entity.ConstructionPackageDetailType.Value,
                     };
-                    return ret;
                 }
                 (RateItemSet, BaseStackEntity) CreateEstimateAreaRateItem(IConstructionPackageDetailEstimateAreaUnitPriceStack entity)
                 {
@@ -871,7 +868,7 @@ namespace Privizo.Model.OriginalPriceTables
                 // or, for estimate area items, the detail type's value.
                 OriginalUnitPriceTableSpecialConstitutionDBEntity CreateSpecialConstitution(IBasicUnitPriceCore entity, short constitutionSequence)
                 {
-                    var ret = new OriginalUnitPriceTableSpecialConstitutionDBEntity()
+                    return new OriginalUnitPriceTableSpecialConstitutionDBEntity()
                     {
                         PriceTableCode = parentEntity.PriceTableCode,
                         ConstitutionSequence = constitutionSequence,
@@ -879,7 +876,6 @@ namespace Privizo.Model.OriginalPriceTables
                         BasicUnitPriceType = (short)entity.BasicUnitPriceType,
                         BasicUnitPriceAggregateCategoryCode = entity.AggregateCategoryCode.Value,
                     };
-                    return ret;
                 }
                 // Builds the set for basic, system and special basic unit price stacks on top of
                 // CreateConstitutionDataBase. Basic prices set the quantity rounding kind, the

@@ -57,8 +57,7 @@ namespace Privizo.Model.Utilities
             var unitPriceMonthValue = construction.UnitPriceYear.UnitPriceKindMonth.Value;
             var unitPriceRevisionValue = construction.UnitPriceYear.UnitPriceKindRevision.Value;
 
-            var existsUnitPriceKindDB = ExistsUnitPriceKindDB(unitPriceDistrictCode, unitPriceYearValue, unitPriceMonthValue, unitPriceRevisionValue);
-            return existsUnitPriceKindDB;
+            return ExistsUnitPriceKindDB(unitPriceDistrictCode, unitPriceYearValue, unitPriceMonthValue, unitPriceRevisionValue);
         }
 
         /// <summary>
@@ -78,14 +77,11 @@ namespace Privizo.Model.Utilities
                 case IYardstickStack entity when entity.StackType.Value == Types.StackType.OriginalYardstick:
                     // Existence means the user-defined lookup for this code returned an entity
                     // rather than null.
-                    var existsInOriginalPriceDB = GetOriginalYardstickDBEntity(entity.YardstickCode.Value) != null;
-                    return existsInOriginalPriceDB;
+                    return GetOriginalYardstickDBEntity(entity.YardstickCode.Value) != null;
                 case IMachineOperationStack entity when entity.StackType.Value == Types.StackType.OriginalMachineOperation:
-                    existsInOriginalPriceDB = GetOriginalMachineOperationDBEntity(entity.MachineOperationCode.Value) != null;
-                    return existsInOriginalPriceDB;
+                    return GetOriginalMachineOperationDBEntity(entity.MachineOperationCode.Value) != null;
                 case IConstructionPackageStack entity when entity.StackType.Value == Types.StackType.OriginalConstructionPackage:
-                    existsInOriginalPriceDB = GetOriginalConstructionPackageDBEntity(entity.ConstructionPackageCode.Value) != null;
-                    return existsInOriginalPriceDB;
+                    return GetOriginalConstructionPackageDBEntity(entity.ConstructionPackageCode.Value) != null;
                 default:
                     return false;
             }
@@ -105,8 +101,7 @@ namespace Privizo.Model.Utilities
             // method only tests whether that path exists.
             var unitPriceKindDB = new SQLite.DBFiles.UnitPriceKindDBFile(unitPriceDistrictCode, unitPriceYearValue, unitPriceMonthValue, unitPriceRevisionValue);
 
-            var existsUnitPriceKindDB = System.IO.File.Exists(unitPriceKindDB.DatabaseFilePath);
-            return existsUnitPriceKindDB;
+            return System.IO.File.Exists(unitPriceKindDB.DatabaseFilePath);
         }
 
         #endregion
@@ -126,20 +121,17 @@ namespace Privizo.Model.Utilities
             switch (yardstick.StackType.Value)
             {
                 case Types.StackType.OriginalYardstick:
-                    var originalYardstickDBEntity = GetOriginalYardstickDBEntity(yardstick.YardstickCode.Value);
-                    return originalYardstickDBEntity;
+                    return GetOriginalYardstickDBEntity(yardstick.YardstickCode.Value);
                 default:
                     // Delegates to the key-based overload so that every standard yardstick lookup
                     // goes through one path.
-                    var selectedYardstickDbEntity = GetYardstickDBEntity(
+                    return GetYardstickDBEntity(
                         yardstick.YardstickYear.Value,
                         yardstick.YardstickMonth.Value,
                         yardstick.YardstickRevision.Value,
                         yardstick.YardstickOrdererCategoryCode.Value,
                         yardstick.YardstickStandardCategoryCode.Value,
                         yardstick.YardstickCode.Value);
-
-                    return selectedYardstickDbEntity;
             }
         }
 
@@ -165,8 +157,7 @@ namespace Privizo.Model.Utilities
             // category, and the using block disposes it once Select has picked the row by code.
             using (var yardstickDB = new YardstickDBLibrary(yardstickYear, yardstickMonth, yardstickRevision, yardstickOrdererCategoryCode, yardstickStandardCategoryCode))
             {
-                var selectedYardstickDbEntity = yardstickDB.Select(yardstickCode);
-                return selectedYardstickDbEntity;
+                return yardstickDB.Select(yardstickCode);
             }
         }
 
@@ -185,11 +176,9 @@ namespace Privizo.Model.Utilities
                 // The same OriginalPriceTables set backs yardsticks, machine operations and
                 // construction packages. The conversion method, not the query, decides which
                 // entity shape comes back.
-                var originalYardstickDBEntity = dbContext.OriginalPriceTables
+                return dbContext.OriginalPriceTables
                     .FirstOrDefault(x => x.PriceTableCode == yardstickCode)?
                     .ToYardstick();
-
-                return originalYardstickDBEntity;
             }
         }
 
@@ -213,8 +202,7 @@ namespace Privizo.Model.Utilities
                     using (var yardstickConditionDB = new YardstickConditionExtensionAllDBLibrary(yardstick.YardstickYear.Value, yardstick.YardstickMonth.Value,
                         yardstick.YardstickRevision.Value, yardstick.YardstickOrdererCategoryCode.Value, yardstick.YardstickStandardCategoryCode.Value))
                     {
-                        var selectedYardstickConditionDBEntities = yardstickConditionDB.Select(yardstick.YardstickCode.Value);
-                        return selectedYardstickConditionDBEntities;
+                        return yardstickConditionDB.Select(yardstick.YardstickCode.Value);
                     }
             }
         }
@@ -232,18 +220,15 @@ namespace Privizo.Model.Utilities
             switch (machineOperation.StackType.Value)
             {
                 case Types.StackType.OriginalMachineOperation:
-                    var originalMachineOperationDBEntity = GetOriginalMachineOperationDBEntity(machineOperation.MachineOperationCode.Value);
-                    return originalMachineOperationDBEntity;
+                    return GetOriginalMachineOperationDBEntity(machineOperation.MachineOperationCode.Value);
                 default:
-                    var selectedMachineOperationDbEntity = GetMachineOperationDBEntity(
+                    return GetMachineOperationDBEntity(
                         machineOperation.MachineOperationYear.Value,
                         machineOperation.MachineOperationMonth.Value,
                         machineOperation.MachineOperationRevision.Value,
                         machineOperation.MachineOperationOrdererCategoryCode.Value,
                         machineOperation.MachineOperationStandardCategoryCode.Value,
                         machineOperation.MachineOperationCode.Value);
-
-                    return selectedMachineOperationDbEntity;
             }
         }
 
@@ -271,8 +256,7 @@ namespace Privizo.Model.Utilities
             using (var machineOperationDB = new MachineOperationDBLibrary(machineOperationYear, machineOperationMonth, machineOperationRevision,
                 machineOpetarionOrdererCategoryCode, machineOperationStandardCategoryCode))
             {
-                var selectedMachineOperationDbEntity = machineOperationDB.Select(machineOperationCode);
-                return selectedMachineOperationDbEntity;
+                return machineOperationDB.Select(machineOperationCode);
             }
         }
 
@@ -287,11 +271,9 @@ namespace Privizo.Model.Utilities
             // by ToMachineOperation.
             using (var dbContext = new OriginalPriceTableDbContext())
             {
-                var originalMachineOperationDBEntity = dbContext.OriginalPriceTables
+                return dbContext.OriginalPriceTables
                     .FirstOrDefault(x => x.PriceTableCode == machineOperationCode)?
                     .ToMachineOperation();
-
-                return originalMachineOperationDBEntity;
             }
         }
 
@@ -313,8 +295,7 @@ namespace Privizo.Model.Utilities
                     using (var machineOperationConditionDB = new MachineOperationConditionExtensionDBLibrary(machineOperation.MachineOperationYear.Value, machineOperation.MachineOperationMonth.Value,
                         machineOperation.MachineOperationRevision.Value, machineOperation.MachineOperationOrdererCategoryCode.Value, machineOperation.MachineOperationStandardCategoryCode.Value))
                     {
-                        var selectedMachineOperationConditionDbEntities = machineOperationConditionDB.Select(machineOperation.MachineOperationCode.Value);
-                        return selectedMachineOperationConditionDbEntities;
+                        return machineOperationConditionDB.Select(machineOperation.MachineOperationCode.Value);
                     }
             }
         }
@@ -331,18 +312,15 @@ namespace Privizo.Model.Utilities
             switch (constructionPackage.StackType.Value)
             {
                 case Types.StackType.OriginalConstructionPackage:
-                    var originalConstructionPackageDBEntity = GetOriginalConstructionPackageDBEntity(constructionPackage.ConstructionPackageCode.Value);
-                    return originalConstructionPackageDBEntity;
+                    return GetOriginalConstructionPackageDBEntity(constructionPackage.ConstructionPackageCode.Value);
                 default:
-                    var selectedConstructionPackageDbEntity = GetConstructionPackageDBEntity(
+                    return GetConstructionPackageDBEntity(
                         constructionPackage.ConstructionPackageYear.Value,
                         constructionPackage.ConstructionPackageMonth.Value,
                         constructionPackage.ConstructionPackageRevision.Value,
                         constructionPackage.ConstructionPackageOrdererCategoryCode.Value,
                         constructionPackage.ConstructionPackageStandardCategoryCode.Value,
                         constructionPackage.ConstructionPackageCode.Value);
-
-                    return selectedConstructionPackageDbEntity;
             }
         }
 
@@ -369,8 +347,7 @@ namespace Privizo.Model.Utilities
             using (var constructionPackageDB = new ConstructionPackageDBLibrary(constructionPackageYear, constructionPackageMonth, constructionPackageRevision,
                 constructionPackageOrdererCategoryCode, constructionPackageStandardCategoryCode))
             {
-                var selectedConstructionPackageDbEntity = constructionPackageDB.Select(constructionPackageCode);
-                return selectedConstructionPackageDbEntity;
+                return constructionPackageDB.Select(constructionPackageCode);
             }
         }
 
@@ -385,10 +362,9 @@ namespace Privizo.Model.Utilities
             // The result is null when the code is absent.
             using (var dbContext = new OriginalPriceTableDbContext())
             {
-                var originalConstructionPackageDBEntity = dbContext.OriginalPriceTables
+                return dbContext.OriginalPriceTables
                     .FirstOrDefault(x => x.PriceTableCode == constructionPackageCode)?
                     .ToConstructionPackage();
-                return originalConstructionPackageDBEntity;
             }
         }
 
@@ -410,8 +386,7 @@ namespace Privizo.Model.Utilities
                         constructionPackage.ConstructionPackageMonth.Value, constructionPackage.ConstructionPackageRevision.Value,
                         constructionPackage.ConstructionPackageOrdererCategoryCode.Value, constructionPackage.ConstructionPackageStandardCategoryCode.Value))
                     {
-                        var selectedConstructionPackageConditionDbEntities = constructionPackageConditionDB.Select(constructionPackage.ConstructionPackageCode.Value);
-                        return selectedConstructionPackageConditionDbEntities;
+                        return constructionPackageConditionDB.Select(constructionPackage.ConstructionPackageCode.Value);
                     }
             }
         }
@@ -450,7 +425,7 @@ namespace Privizo.Model.Utilities
                     // The remaining slots get null or empty sequences of unit conversions,
                     // addition rates, coefficients and standard unit prices, so consumers of a
                     // user-defined set must not expect those parts.
-                    var basicUnitPriceDBEntitySet = new BasicUnitPriceDBEntitySet(
+                    return new BasicUnitPriceDBEntitySet(
                         originalBasicUnitPriceExtensionDBEntity,
                         originalBasicUnitPriceAggregateSettingDBEntities,
                         originalBasicUnitPriceToCorrectionDBEntities,
@@ -461,8 +436,6 @@ namespace Privizo.Model.Utilities
                         System.Linq.Enumerable.Empty<BasicUnitPriceCoefficientDBEntity>(),
                         null,
                         System.Linq.Enumerable.Empty<StandardUnitPriceDBEntity>());
-
-                    return basicUnitPriceDBEntitySet;
                 }
             }
 
@@ -479,9 +452,7 @@ namespace Privizo.Model.Utilities
             // The library is built from the year, month, revision and category code and handed to
             // BasicUnitPriceDBConnectionPool, which performs the read for the given code.
             var dbLibrary = new BasicUnitPriceCommonDBLibrary(basicUnitPriceYear, basicUnitPriceMonth, basicUnitPriceRevision, basicUnitPriceCategoryCode);
-            var basicUnitPriceDBEntitySet = BasicUnitPriceDBConnectionPool.SelectBasicUnitPrice(dbLibrary, basicUnitPriceCode);
-
-            return basicUnitPriceDBEntitySet;
+            return BasicUnitPriceDBConnectionPool.SelectBasicUnitPrice(dbLibrary, basicUnitPriceCode);
         }
 
         public static (System.Collections.Generic.IEnumerable<ExpenseKindAggregateSettingDBEntity>, System.Collections.Generic.IEnumerable<BasicUnitPriceToCorrectionDBEntity>)

@@ -83,10 +83,8 @@ namespace Privizo.Model.Utilities
                         using (var unitPriceYearsDBLibrary = new UnitPriceYearsDBLibrary())
                         {
                             // 単価表年
-                            var isDataUnitPriceYear = unitPriceYearsDBLibrary.Select(unitPriceDistrictCode)
+                            return unitPriceYearsDBLibrary.Select(unitPriceDistrictCode)
                                 .Any(x => x.UnitPriceDistrictCode == unitPriceDistrictCode && x.UnitPriceYear == unitPriceYear && x.UnitPriceMonth == unitPriceMonth && x.UnitPriceRevision > unitPriceRevision);
-
-                            return isDataUnitPriceYear;
                         }
                     }
                 }

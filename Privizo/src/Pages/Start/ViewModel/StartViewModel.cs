@@ -343,9 +343,7 @@ namespace Privizo.Pages.Start.ViewModel
             try
             {
                 using var noticationDBLibrary = new NotificationDBLibrary();
-                var result = noticationDBLibrary.Select(System.DateTime.Now);
-
-                return result;
+                return noticationDBLibrary.Select(System.DateTime.Now);
             }
             catch (FileNotFoundException)
             {

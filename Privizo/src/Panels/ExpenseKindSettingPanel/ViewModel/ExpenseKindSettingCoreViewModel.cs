@@ -1441,7 +1441,7 @@ namespace Privizo.Panels.ExpenseKindSettingPanel.ViewModel
             // fallback, and ToArray reads all rows before db is disposed.
             using var db = new ExpenseKindConditionDBLibrary(expenseKindYear, expenseKindMonth,
                 expenseKindRevision, expenseKindCategoryCode);
-            var dbEntities = db.Select(expenseKindCode).Select(x => new ExpenseKindConditionEntity(x.ConditionCode,
+            return db.Select(expenseKindCode).Select(x => new ExpenseKindConditionEntity(x.ConditionCode,
                 x.ParentNode,
                 x.Node,
                 x.ConditionItemCode,
@@ -1449,7 +1449,6 @@ namespace Privizo.Panels.ExpenseKindSettingPanel.ViewModel
                 x.ConditionTitle,
                 String.Empty,
                 ExpenseKindConditionSelectionFactorType.Default)).ToArray();
-            return dbEntities;
         }
         /// <summary>
         /// 経費区分条件拡張のリストを取得する
@@ -1480,10 +1479,9 @@ namespace Privizo.Panels.ExpenseKindSettingPanel.ViewModel
                 RpSelectedExpenseKindYears.Value.Month,
                 RpSelectedExpenseKindYears.Value.Revision,
                 RpSelectedExpenseKind.Value.ExpenseKindCategoryCode);
-            var dbEntities = db.Select().Select(x => new ExpenseKindCommonTableEntity(x.CommonTableCode,
+            return db.Select().Select(x => new ExpenseKindCommonTableEntity(x.CommonTableCode,
                 x.CommonTableCell,
                 x.CommonTableCellValue)).ToArray();
-            return dbEntities;
         }
         /// <summary>
         /// 経費区分条件の不可条件リストを取得する
@@ -1497,10 +1495,9 @@ namespace Privizo.Panels.ExpenseKindSettingPanel.ViewModel
                 RpSelectedExpenseKind.Value.ExpenseKindCategoryCode);
             // The disable rules for the selected kind are copied into entities before db is
             // disposed. Like the common table, they feed the calculation manager and PDF matching.
-            var dbEntities = db.SelectDisableCondition(RpSelectedExpenseKind.Value.ExpenseKindCode).Select(x => new ExpenseKindConditionDisableConditionEntity(x.DisableConditionFormula,
+            return db.SelectDisableCondition(RpSelectedExpenseKind.Value.ExpenseKindCode).Select(x => new ExpenseKindConditionDisableConditionEntity(x.DisableConditionFormula,
                 x.DisableConditionCode,
                 x.DisableConditionItemCode)).ToArray();
-            return dbEntities;
         }
         #endregion
         /// <summary>

@@ -1060,13 +1060,11 @@ namespace Privizo.Pages.Stack.Common.Behaviors
 				view = VisualTreeHelper.GetParent(view);
 			}
 
-			var textBox = UIHelpers.TryFindChilds<TextBox>((Visual)view)
+			return UIHelpers.TryFindChilds<TextBox>((Visual)view)
 							.Reverse()
 							.SkipWhile(t => (t.DataContext as BaseStackNodeViewModel).StackId.Value != vm.StackId.Value)
 							.Where(t => t.Name == "DetailNameTextBox" || t.Name == "DetailSystemUnitPriceNameTextBox")
 							.FirstOrDefault();
-
-			return textBox;
 		}
 
 		/// <summary>
@@ -1150,12 +1148,11 @@ namespace Privizo.Pages.Stack.Common.Behaviors
 				view = VisualTreeHelper.GetParent(view);
 			}
 
-			var textBox = UIHelpers.TryFindChilds<DoubleEditBox>((Visual)view)
+			return UIHelpers.TryFindChilds<DoubleEditBox>((Visual)view)
 							.Reverse()
 							.SkipWhile(t => (t.DataContext as BaseStackNodeViewModel).StackId.Value != vm.StackId.Value)
 							.Where(t => t.Name == "DetailSystemUnitPriceSundryExpenseRateDoubleEditBox" || (t.DataContext is MemoStackNodeViewModel && t.Name == "DetailNameTextBox"))
 							.FirstOrDefault();
-			return textBox;
 		}
 
 		/// <summary>
@@ -1177,12 +1174,11 @@ namespace Privizo.Pages.Stack.Common.Behaviors
 				view = VisualTreeHelper.GetParent(view);
 			}
 
-			var textBox = UIHelpers.TryFindChilds<TextBox>((Visual)view)
+			return UIHelpers.TryFindChilds<TextBox>((Visual)view)
 							.Reverse()
 							.SkipWhile(t => (t.DataContext as BaseStackNodeViewModel).StackId.Value != vm.StackId.Value)
 							.Where(t => t.Name == "DetailDisplayCodeTextBox")
 							.FirstOrDefault();
-			return textBox;
 		}
 
 		/// <summary>

@@ -330,19 +330,17 @@ namespace Privizo.Pages.Stack.Common.ViewModels
             // ToArray.
             if (!this.IsReport)
             {
-                var childStackNodes = CoreContext.Construction.StackNodes.GetChildStackNodes(this.StackId)
+                return CoreContext.Construction.StackNodes.GetChildStackNodes(this.StackId)
                     .AsParallel().AsOrdered()
                     .Select(x => CreateStackViewModel(x, this.IsReport))
                     .ToArray();
-                return childStackNodes;
             }
             else
             {
-                var childStackNodes = ReportCoreContext.Construction.StackNodes.GetChildStackNodes(this.StackId)
+                return ReportCoreContext.Construction.StackNodes.GetChildStackNodes(this.StackId)
                     .AsParallel().AsOrdered()
                     .Select(x => CreateStackViewModel(x, this.IsReport))
                     .ToArray();
-                return childStackNodes;
             }
         }
 
@@ -351,15 +349,13 @@ namespace Privizo.Pages.Stack.Common.ViewModels
             // Arms are tested in order, so RootStackEntity and IConstructionPackageDetailStack are
             // matched before the general IStack case, which goes through
             // StackNodeViewModelFactory; any other stack type throws NotSupportedException.
-            BaseStackNodeViewModel stackViewModel = stackNode.Stack switch
+            return stackNode.Stack switch
             {
                 RootStackEntity stack => new RootStackNodeViewModel(stackNode, isReport),
                 IConstructionPackageDetailStack stack => new ConstructionPackageDetailStackNodeViewModel(stackNode, isReport),
                 IStack stack => StackNodeViewModelFactory.Create(stackNode, isReport),
                 _ => throw new NotSupportedException(),
             };
-
-            return stackViewModel;
         }
 
         protected virtual void Dispose(bool disposing)
