@@ -473,9 +473,9 @@ namespace Privizo.Panels.ClassificationTreePanel.View
         /// </summary>
         private static StackIdElement GetFullPath(object item)
         {
-            if (!(item is ClassificationTreeItemViewModel test))
+            if (!(item is ClassificationTreeItemViewModel treeItem))
                 return null;
-            return test.StackId;
+            return treeItem.StackId;
         }
 
         /// <summary>

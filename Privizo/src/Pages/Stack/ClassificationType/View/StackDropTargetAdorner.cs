@@ -87,20 +87,19 @@ namespace Privizo.Pages.Stack.ClassificationType.View
             var itemsControl = dropInfo.VisualTarget as ItemsControl;
             if (itemsControl != null)
             {
-                ItemsControl itemsControl1;
+                ItemsControl destinationItemsControl;
                 // In a tree, the insert goes into the ItemsControl that owns the hovered item
                 // container, which can be a child TreeViewItem rather than the top-level control.
                 var visualTargetItem = dropInfo.VisualTargetItem;
                 if (visualTargetItem != null)
                 {
-                    itemsControl1 = ItemsControl.ItemsControlFromItemContainer(visualTargetItem);
+                    destinationItemsControl = ItemsControl.ItemsControlFromItemContainer(visualTargetItem);
                 }
                 else
                 {
-                    itemsControl1 = itemsControl;
+                    destinationItemsControl = itemsControl;
                 }
 
-                var destinationItemsControl = itemsControl1;
                 if (destinationItemsControl == null)
                 {
                     return;
