@@ -150,7 +150,7 @@ namespace Privizo.Files
                     db.Query<int>(sql);
                     Logger.Info("暗号化状態確認 ファイル=" + fileName);
                 }
-                catch (System.Data.SQLite.SQLiteException e) when (e.ErrorCode == 26)
+                catch (System.Data.SQLite.SQLiteException e) when (e.ErrorCode == (int)System.Data.SQLite.SQLiteErrorCode.NotADb)
                 {
                     // The exception filter lets only a SQLiteException with error code 26 reach
                     // this branch; every other error falls to the general handler below.
