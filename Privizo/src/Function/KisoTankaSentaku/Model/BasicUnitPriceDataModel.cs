@@ -234,7 +234,7 @@ namespace Privizo.Function.KisoTankaSentaku.Model
 				DisplayCode = basicUnitPrice.DisplayCode,
 				DisplaySubCode = (this.HierarchyCategoryType == BasicUnitPriceHierarchyCategoryType.RegistrationBasicUnitPrice)
 					? basicUnitPrice.DisplaySubCode
-					: (string)string.Empty,
+					: string.Empty,
 			};
 			this.BasicUnitPriceName = basicUnitPrice.Name;
 			this.BasicUnitPriceNameKana = basicUnitPrice.NameKana;
