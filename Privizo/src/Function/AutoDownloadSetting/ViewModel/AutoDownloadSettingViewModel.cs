@@ -493,7 +493,7 @@ namespace Privizo.Function.AutoDownloadSetting.ViewModel
         private void IsRegistered_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             //Falseの場合
-            if (!(bool)((ReactiveProperty<bool>)sender).Value)
+            if (!((ReactiveProperty<bool>)sender).Value)
             {
                 // An untick may remove the last ticked item, so the whole three-level tree is
                 // scanned. With districts X and Y ticked, unticking X still finds Y, and the value

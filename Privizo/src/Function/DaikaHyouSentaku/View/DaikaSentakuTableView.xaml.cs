@@ -528,7 +528,7 @@ namespace Privizo.Function.DaikaHyouSentaku.View
             // The sender is the inner ListBox. Its parent is a Grid whose parent is the
             // PriceTableHierarchyCategoryListBox, so this depends on that control's internal
             // layout.
-            DependencyObject control = (DependencyObject)((System.Windows.Controls.Grid)(((System.Windows.Controls.ListBox)sender).Parent)).Parent;
+            DependencyObject control = ((System.Windows.Controls.Grid)(((System.Windows.Controls.ListBox)sender).Parent)).Parent;
 
             int i = 0;
             bool bl = false;

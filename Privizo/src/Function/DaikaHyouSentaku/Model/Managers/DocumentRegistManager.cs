@@ -323,7 +323,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Managers
                     // from a condition-setting link.
                     rootStack.NotationCode.Value = baseFillown.NotationCode.Value;
                     rootStack.Name.Value = baseFillown.Name.Value;
-                    rootStack.SetConditionLinkSource(linkSource as PriceTableStackEntity);
+                    rootStack.SetConditionLinkSource(linkSource);
                 }
                 // PDFSource is copied through a cast chosen by StackType. A type not listed here
                 // leaves the root's PDFSource as resolved. A stack whose runtime type does not
@@ -584,7 +584,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Managers
                 else
                 {
                     // Any other row type is added as a leaf, with no recursion.
-                    var sexaBaseStack = selected as BasePriceTableSelectionEntity;
+                    var sexaBaseStack = selected;
                     var otherStack = sexaBaseStack.ResolveAsDocument(inheritItem);
                     if(isFloatStack)
                     {

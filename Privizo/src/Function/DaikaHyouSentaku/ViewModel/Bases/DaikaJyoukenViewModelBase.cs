@@ -858,9 +858,8 @@ namespace Privizo.Function.DaikaHyouSentaku.ViewModel.Bases
                 // The error type and title are refreshed to reflect the rebuilt table.
                 this.UpdateDisplayErrorState();
             }
-            // The move forward happens whether or not the conditions are committed. The node must
-            // be a PriceTableDetailNodeScreenSourceEntity, or the cast throws.
-            var nextScreenSource = (PriceTableDetailNodeScreenSourceEntity)this.RpConditionManager.Value.PriceTable.GetScreenSourceNode();
+            // The move forward happens whether or not the conditions are committed.
+            var nextScreenSource = this.RpConditionManager.Value.PriceTable.GetScreenSourceNode();
             this.RpContent.Value.GoToNext(nextScreenSource);
         }
         /// <summary>

@@ -399,7 +399,7 @@ namespace Privizo.Function.Popup.StackArea.ViewModel
         {
             var stackArea1Node = 0L;
             var stackArea2Node = 0L;
-            var stack = TargetStack as StackEntity;
+            var stack = TargetStack;
             if (stack != null)
             {
                 if (stack.StackArea1 != null)
