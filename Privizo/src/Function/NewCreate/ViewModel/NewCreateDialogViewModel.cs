@@ -491,12 +491,10 @@ namespace Privizo.Function.NewCreate.ViewModel
                 // Rows come back filtered by project kind, sorted by DisplayOrder and copied into
                 // a list before the library is disposed. Each item keeps the code as Key and the
                 // name for display.
-                var items = db.SelectList(projectKindCode)
+                return db.SelectList(projectKindCode)
                     .OrderBy(x => x.DisplayOrder)
                     .Select(x => new ListItemViewModel(x.LicenseDistrictCode, x.LicenseDistrictName))
                     .ToList();
-
-                return items;
             }
         }
 
@@ -553,12 +551,10 @@ namespace Privizo.Function.NewCreate.ViewModel
             {
                 // Besides code and name, each orderer item carries the orderer's
                 // DefaultStackViewType and DefaultStackFixLevel.
-                var items = db.SelectList(licenseDistrictCode)
+                return db.SelectList(licenseDistrictCode)
                     .OrderBy(x => x.DisplayOrder)
                     .Select(x => new OrdererListItemViewModel(x.OrdererCode, x.OrdererName, x.DefaultStackViewType, x.DefaultStackFixLevel))
                     .ToList();
-
-                return items;
             }
         }
 
@@ -613,12 +609,10 @@ namespace Privizo.Function.NewCreate.ViewModel
             using (var db = new UnitPriceDistrictDBLibrary())
             {
                 // District rows for the orderer, ordered by DisplayOrder, with code as Key.
-                var items = db.SelectList(ordererCode)
+                return db.SelectList(ordererCode)
                    .OrderBy(x => x.DisplayOrder)
                    .Select(x => new ListItemViewModel(x.UnitPriceDistrictCode, x.UnitPriceDistrictName))
                    .ToList();
-
-                return items;
             }
         }
 
@@ -647,10 +641,8 @@ namespace Privizo.Function.NewCreate.ViewModel
             {
                 // One item per distinct year, in the order its first row appears. For example,
                 // rows for 2020/4, 2020/10 and 2021/4 give the years 2020 and 2021.
-                var items = db.Select(unitPriceDistrictCode).GroupBy(x => x.UnitPriceYear)
+                return db.Select(unitPriceDistrictCode).GroupBy(x => x.UnitPriceYear)
                    .Select(x => new YearsListItemViewModel(x.Key));
-
-                return items;
             }
         }
 
@@ -677,10 +669,8 @@ namespace Privizo.Function.NewCreate.ViewModel
             using (var db = new UnitPriceYearsDBLibrary())
             {
                 // Rows for the district and year, grouped so each month appears once.
-                var items = db.Select(unitPriceDistrictCode, unitPriceYear).GroupBy(x => x.UnitPriceMonth)
+                return db.Select(unitPriceDistrictCode, unitPriceYear).GroupBy(x => x.UnitPriceMonth)
                    .Select(x => new MonthsListItemViewModel(x.Key));
-
-                return items;
             }
         }
 
@@ -703,10 +693,8 @@ namespace Privizo.Function.NewCreate.ViewModel
                 // Rows for the district, year and month, one revision item per row with no
                 // grouping. Choosing one satisfies the Required rule on
                 // RpSelectedUnitPriceRevision.
-                var items = db.Select(unitPriceDistrictCode, unitPriceYear, unitPriceMonth)
+                return db.Select(unitPriceDistrictCode, unitPriceYear, unitPriceMonth)
                    .Select(x => new RevisionsListItemViewModel(x.UnitPriceRevision));
-
-                return items;
             }
         }
         #endregion

@@ -52,7 +52,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.DbModel
 				var unitConversion = commonLibrary.SelectUnitConversions(basicUnitPriceCode).ToArray();
 
 				// データをEntityに提供、返却
-				var basicUnitPriceData = new BasicUnitPriceData(
+				return new BasicUnitPriceData(
 					new Privizo.Core.Entities.BasicUnitPriceCategoryEntity(year, month, revision, categoryCode),
 					basicUnitPriceExtension,
 					aggregates,
@@ -63,7 +63,6 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.DbModel
 					standardUnitPrices,
 					unitConversion
 				);
-				return basicUnitPriceData;
 			}
 		}
 

@@ -584,8 +584,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Managers
                 else
                 {
                     // Any other row type is added as a leaf, with no recursion.
-                    var sexaBaseStack = selected;
-                    var otherStack = sexaBaseStack.ResolveAsDocument(inheritItem);
+                    var otherStack = selected.ResolveAsDocument(inheritItem);
                     if(isFloatStack)
                     {
                         stackManager.AddPDFFloatedStackNodes(parentStackId, otherStack);

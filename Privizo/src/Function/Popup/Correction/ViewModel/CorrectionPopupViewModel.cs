@@ -237,8 +237,7 @@ namespace Privizo.Function.Popup.Correction.ViewModel
                 }
             }
 
-            var ret = extraction.AffectToCorrection(targetCorrection, isEffectedByUpper);
-            return ret;
+            return extraction.AffectToCorrection(targetCorrection, isEffectedByUpper);
         }
 
         private bool UpdateCorrectionValuesByUpper(BaseStackEntity targetBaseStack, CorrectionExtraction source)

@@ -40,9 +40,7 @@ namespace Privizo.Function.Popup.PriceTableCondition.ViewModel
                 return null;
             }
 
-            BaseStackEntity targetStack = Core.CoreContext.Construction.StackNodes.GetStack(targetStackId);
-
-            return targetStack;
+            return Core.CoreContext.Construction.StackNodes.GetStack(targetStackId);
         }
 
 

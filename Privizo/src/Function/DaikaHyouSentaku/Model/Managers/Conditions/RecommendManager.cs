@@ -407,9 +407,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Managers.Conditions {
             ConditionManager.SelectCondition(target, false, action.factorType);
             // The error state is read after the action, so a value that puts the condition in
             // error yields false.
-            var selectResult = action.action(target) && !target.HasError;
-
-            return selectResult;
+            return action.action(target) && !target.HasError;
         }
 
         private SelectedMaterialEntity GetRecommendMaterial(PriceTableConditionEntity target) {

@@ -85,8 +85,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Calculator.CalculationEntities
 		{
 			// Unlike the selection entities, the row number comes from FormulaSequence, not from
 			// the caller.
-			var result = new FormulaEntity((int)this.FormulaSequence, this.Formula, GetRoundForumlaString(this.RoundFormula));
-			return result;
+			return new FormulaEntity((int)this.FormulaSequence, this.Formula, GetRoundForumlaString(this.RoundFormula));
 
 			/*
 			 * 丸め式が未設定（空文字列）の場合、又は「{1}」のみの場合は、
