@@ -246,7 +246,7 @@ namespace Privizo.Function.KisoTankaSentaku.ViewModel
 
 			int total = this.RpBasicUnitPrices.Value.Count();
 			this.RpBasicUnitPriceCount.Value = total;
-			int maxPageIndex = (total - 1) / 100 + 1;
+			int maxPageIndex = (total - 1) / DisplayTableCount + 1;
 			if (targetPageIndex < 0 || targetPageIndex >= maxPageIndex)
 			{ throw new Exception($"指定ページ無し {targetPageIndex}page"); }
 
@@ -257,18 +257,18 @@ namespace Privizo.Function.KisoTankaSentaku.ViewModel
 			int min;
 			int max;
 			(min, max) = targetPageIndex == 0
-				? (1, Math.Min(total, 100))
-				: (targetPageIndex * 100 + 1, Math.Min(total, (targetPageIndex + 1) * 100));
+				? (1, Math.Min(total, DisplayTableCount))
+				: (targetPageIndex * DisplayTableCount + 1, Math.Min(total, (targetPageIndex + 1) * DisplayTableCount));
 
 			this.RpCurrentPageIndex.Value = targetPageIndex;
 			this.RpBasicUnitPriceCountFrom.Value = min;
 			this.RpBasicUnitPriceCountTo.Value = max;
-			this.RpHasPreviousList.Value = min > 100;
+			this.RpHasPreviousList.Value = min > DisplayTableCount;
 			this.RpHasNextList.Value = max < total;
 
 			this.RpDisplayBasicUnitPrices.Value = items
-				.Skip(targetPageIndex * 100)
-				.Take(100)
+				.Skip(targetPageIndex * DisplayTableCount)
+				.Take(DisplayTableCount)
 				.Select(x =>
 				{
 					return new BasicUnitPriceDataModel(x);

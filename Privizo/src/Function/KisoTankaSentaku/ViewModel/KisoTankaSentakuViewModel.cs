@@ -265,7 +265,7 @@ namespace Privizo.Function.KisoTankaSentaku.ViewModel
 
             // Page count, not a zero-based index: 250 items give (249 / 100) + 1 = 3 pages, so
             // valid indexes are 0 to 2.
-            var maxPageIndex = (allItemCount - 1) / 100 + 1;
+            var maxPageIndex = (allItemCount - 1) / DisplayTableCount + 1;
 
             // This check uses the index as passed, before a target node can reset it to 0 below.
             if (targetPageIndex < 0 || targetPageIndex >= maxPageIndex)
@@ -286,11 +286,11 @@ namespace Privizo.Function.KisoTankaSentaku.ViewModel
             var countFrom = 1;
             // The From and To counts are 1-based for display: page 2 of 250 items shows 201 to
             // 250.
-            var countTo = Math.Min(allItemCount, 100);
+            var countTo = Math.Min(allItemCount, DisplayTableCount);
             if (targetPageIndex != 0)
             {
-                countFrom = (targetPageIndex * 100) + 1;
-                countTo = Math.Min(allItemCount, (targetPageIndex + 1) * 100);
+                countFrom = (targetPageIndex * DisplayTableCount) + 1;
+                countTo = Math.Min(allItemCount, (targetPageIndex + 1) * DisplayTableCount);
             }
             else if (targetNode != 0)
             {
@@ -300,9 +300,9 @@ namespace Privizo.Function.KisoTankaSentaku.ViewModel
                 if (node.x != null)
                 {
                     // An item at position 150 lands on page 150 / 100 = 1, shown as 101 to 200.
-                    targetPageIndex = node.i / 100;
-                    countFrom = (targetPageIndex * 100) + 1;
-                    countTo = Math.Min(allItemCount, (targetPageIndex + 1) * 100);
+                    targetPageIndex = node.i / DisplayTableCount;
+                    countFrom = (targetPageIndex * DisplayTableCount) + 1;
+                    countTo = Math.Min(allItemCount, (targetPageIndex + 1) * DisplayTableCount);
                 }
                 else
                 {
@@ -315,9 +315,9 @@ namespace Privizo.Function.KisoTankaSentaku.ViewModel
             this.RpBasicUnitPriceCountFrom.Value = countFrom;
             this.RpBasicUnitPriceCountTo.Value = countTo;
             // Counts are 1-based, so any page after the first starts above 100.
-            this.RpHasPreviousList.Value = countFrom > 100;
+            this.RpHasPreviousList.Value = countFrom > DisplayTableCount;
             this.RpHasNextList.Value = countTo < allItemCount;
-            this.RpDisplayBasicUnitPrices.Value = orderedItems.Skip(targetPageIndex * 100).Take(100).Select(x => new BasicUnitPriceDataModel(x)).ToArray();
+            this.RpDisplayBasicUnitPrices.Value = orderedItems.Skip(targetPageIndex * DisplayTableCount).Take(DisplayTableCount).Select(x => new BasicUnitPriceDataModel(x)).ToArray();
             SetIsUnusedRegistrationBasicUnitPriceParam();
 
             if (targetNode != 0)
