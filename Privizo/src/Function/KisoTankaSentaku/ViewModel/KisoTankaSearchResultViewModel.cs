@@ -236,7 +236,7 @@ namespace Privizo.Function.KisoTankaSentaku.ViewModel
 		/// Example: 250 results give maxPageIndex (249/100)+1 = 3. Page 2 shows rows 201–250 with
 		/// previous enabled and next disabled, while page 0 shows rows 1–100.
 		/// </summary>
-		protected override void SetPage(int targetPageIndex = 0, long a = 0)
+		protected override void SetPage(int targetPageIndex = 0, long targetNode = 0)
 		{
 			if (this.RpBasicUnitPrices.Value == null || !this.RpBasicUnitPrices.Value.Any())
 			{
