@@ -91,7 +91,7 @@ namespace Privizo.Common.Calculator.Factors
 			// LazyFactor内の要素（）を完全に逆ポーランドに分割（再帰）する。
 			ReversePolishNotationFormulaSplitter lazyReversePolishNotationFormulaSplitter = new ReversePolishNotationFormulaSplitter(formulaElement);
 			// 正規表現で逆ポーランド分割した式をListに格納する。
-			List<string> resultList = lazyReversePolishNotationFormulaSplitter.FormulaSplitResult.FormulaParts.Select(x => (x.Formula as StringValueBaseElement).Value).ToList();
+			List<string> resultList = lazyReversePolishNotationFormulaSplitter.FormulaSplitResult.FormulaParts.Select(x => x.Formula.Value).ToList();
 			// 計算式算出用Factorに分割済みの逆ポーランド数式をセット
 			Evaluator lazyFactorEvalFactor = new Evaluator(resultList);
 

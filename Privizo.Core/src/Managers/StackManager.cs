@@ -153,7 +153,7 @@ namespace Privizo.Core.Managers {
         /// <returns>レベル.</returns>
         public int GetLevel(StackIdElement stackId)
         {
-            var item = this.Construction.StackNodes.FirstOrDefault(x => x.Stack.StackId.Value == stackId.Value) as StackNodeEntity;
+            var item = this.Construction.StackNodes.FirstOrDefault(x => x.Stack.StackId.Value == stackId.Value);
             // An unknown id gives level 0 instead of an exception.
             if (item == null)
             {

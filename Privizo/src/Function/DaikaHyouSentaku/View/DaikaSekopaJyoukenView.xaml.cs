@@ -157,7 +157,7 @@ namespace Privizo.Function.DaikaHyouSentaku.View
                         {
                             Items = items,
                         };
-                        (sledLb as UIElement).SetValue(Grid.ColumnProperty, this.gdLowerConditions.ColumnDefinitions.Count - 2);
+                        sledLb.SetValue(Grid.ColumnProperty, this.gdLowerConditions.ColumnDefinitions.Count - 2);
 
                         // コントロールの選択された項目と
                         //　viewModelの選択された項目をバインドする

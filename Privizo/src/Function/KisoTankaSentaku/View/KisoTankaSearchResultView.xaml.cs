@@ -317,7 +317,7 @@ namespace Privizo.Function.KisoTankaSentaku.View
 		{
 			// Takes the first Grid inside the content, then the first TextBox among that grid's
 			// direct children; a TextBox nested deeper is not found.
-			TextBox textBox = ( (Panel)CtlSearchTextControl.TryFindChild<Grid>() ).Children.OfType<TextBox>().FirstOrDefault();
+			TextBox textBox = CtlSearchTextControl.TryFindChild<Grid>().Children.OfType<TextBox>().FirstOrDefault();
 
 			if( textBox != null)
 			{

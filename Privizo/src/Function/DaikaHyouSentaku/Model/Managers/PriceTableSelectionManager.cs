@@ -345,7 +345,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Managers
 
             var (code, type) = GetCodeAndType(source);
 
-            return CreateNewPriceTable(new PriceTableStandardEntity(standard), standardCategory, code, type, isApplyLearning: source.PDFSource is null, branch: (Core.Interfaces.Stack.IBranchStack)source, isUseOriginalMaterial: true);
+            return CreateNewPriceTable(new PriceTableStandardEntity(standard), standardCategory, code, type, isApplyLearning: source.PDFSource is null, branch: source, isUseOriginalMaterial: true);
         }
 
         /// <summary>

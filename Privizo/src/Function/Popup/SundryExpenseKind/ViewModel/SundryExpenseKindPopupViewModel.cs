@@ -210,7 +210,7 @@ namespace Privizo.Function.Popup.SundryExpenseKind.ViewModel
             InitialNumber = sundryExpense != null ? sundryExpense.SundryExpenseNumber.Value : 0;
 
             this.SetSundryExpenseKindItems();
-            ((ISundryExpenseNumberVMObject)this).SetSundryExpenseExpenseNumbersItems();
+            this.SetSundryExpenseExpenseNumbersItems();
 
         }
 

@@ -142,7 +142,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Calculator.SystemUnitPrice
                 // Supplied goods are never counted, but they do not end the scan.
                 if (!sibling.IsSuppliedGoodsTarget)
                 {
-                    targets.Add((IStack)sibling);
+                    targets.Add(sibling);
                 }
             }
             return targets;
