@@ -332,7 +332,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Managers
 
         /// <summary>
         /// Used after a condition edit. Learning is applied only when the source has no PDFSource,
-        /// and the source itself is passed as the branch, so its cast to IBranchStack must succeed.
+        /// and the source itself is passed as the branch.
         /// </summary>
         public PriceTableDetailNodeEntity CreateNewPriceTableWithApplingConditionsDueToConditionEdit(Core.Interfaces.Stack.IPriceTableStack source)
         {

@@ -125,8 +125,7 @@ namespace Privizo.Function.DaikaHyouSentaku.Model.Calculator.SystemUnitPrice
             var sundryExpense = Information.SystemUnitPrice as SundryExpensePriceTableSelectionEntity
                 ?? throw new Exception("諸雑費でないものを諸雑費計算した");
             var targets = new List<IStack>();
-            // The explicit cast in foreach throws if a sibling is not a PriceTableSelectionEntity,
-            // and the later IStack cast throws likewise.
+            // The explicit cast in foreach throws if a sibling is not a PriceTableSelectionEntity.
             foreach (PriceTableSelectionEntity sibling in Information.Siblings)
             {
                 // Stops the scan at the first sibling whose sequence is not below this line's. For
