@@ -107,5 +107,18 @@ namespace Privizo.Core.Tests
             Assert.Equal(new[] { "A01", "A01" }, prices.Select(x => x.BasicUnitPriceAggregateCategoryCode).ToArray());
             Assert.Equal(new[] { (3, " <単位> を入力してください。") }, errors.ToArray());
         }
+
+        [SQLiteFact]
+        public void AnEmptyFileIsReportedAsEmpty()
+        {
+            Prepare();
+            var path = Path.GetFullPath("SQLiteTestData/empty.csv");
+            File.WriteAllBytes(path, new byte[0]);
+
+            var (prices, errors) = new OriginalDataCaptureManager().LoadOriginalBasicUnitPriceFile(path, 0).Result;
+
+            Assert.Empty(prices);
+            Assert.Equal(new[] { (0, " 指定したファイルにデータがありません。") }, errors.ToArray());
+        }
     }
 }

@@ -210,10 +210,10 @@ namespace Privizo.Core.Managers
                 parser.TrimWhiteSpace = false;
 
                 // The first record is the header. It is used only to reject an empty file or one
-                // whose column count does not match.
+                // whose column count does not match; a file with no record gives null.
                 var values = await Task.Run(parser.ReadFields);
                 LineCount++;
-                if (string.IsNullOrEmpty(string.Join(string.Empty, values)))
+                if (values == null || string.IsNullOrEmpty(string.Join(string.Empty, values)))
                 {
                     return (entities.ToArray(), new[] { (0, EmptyFileErrorMessage) });
                 }
