@@ -136,14 +136,14 @@ namespace Privizo.Core.StackData
         {
             if (construction == null || construction.UnitPriceKind == null || construction.RegistrationBasicUnitPrices == null || construction.UnitPriceKind.BasicUnitPrices == null || !construction.UnitPriceKind.BasicUnitPrices.Any()) { throw new ArgumentNullException(); }
 
-            // With no price-kind database nothing is started or changed, so the key and tasks of
-            // any earlier run are kept.
-            if (!construction.ExistsUnitPriceKindDB.Value) { return; }
+            // With no price-kind database a run of the same key is kept; for another key the run
+            // below leaves every list empty.
+            if (!construction.ExistsUnitPriceKindDB.Value && IsEqualUnitPriceKind(construction)) { return; }
 
-            if (IsEqualUnitPriceKind(construction))
+            if (IsEqualUnitPriceKind(construction) && ExistsUnitPriceKindDB)
             {
-                // A matching key alone is not enough: a task still running or one that ended
-                // cancelled makes the whole run start over.
+                // A matching key alone is not enough: a run made without the database, a task
+                // still running or one that ended cancelled makes the whole run start over.
                 if (CreateBasicUnitPriceDataTask?.Status == TaskStatus.RanToCompletion && CreateRegistrationBasicUnitPriceDataTask?.Status == TaskStatus.RanToCompletion && CreateOriginalBasicUnitPriceDataTask?.Status == TaskStatus.RanToCompletion)
                 {
                     return;

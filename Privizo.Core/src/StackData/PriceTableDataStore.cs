@@ -171,13 +171,14 @@ namespace Privizo.Core.StackData
             {
                 throw new ArgumentNullException();
             }
-            // When the kind database does not exist, it returns early, leaving the stored kind,
-            // task and lists as they were.
-            if (!construction.ExistsUnitPriceKindDB.Value)
+            // When the kind database does not exist, a build of the same kind is kept; for another
+            // kind the build below leaves every list empty.
+            if (!construction.ExistsUnitPriceKindDB.Value && IsEqualUnitPriceKind(construction))
             {
                 return;
             }
-            if (IsEqualUnitPriceKind(construction))
+            // A build of the same kind made without the database is started over.
+            if (IsEqualUnitPriceKind(construction) && ExistsUnitPriceKindDB)
             {
                 if (CreateDataTask?.Status == TaskStatus.RanToCompletion)
                 {
