@@ -1,6 +1,7 @@
 using Privizo.Core.Elements;
 using Privizo.Core.Entities;
 using Privizo.Core.Entities.Expenses;
+using Privizo.Core.Entities.RoundSetting;
 using Privizo.Core.Entities.Stack;
 using Privizo.Types;
 using System.Linq;
@@ -53,6 +54,25 @@ namespace Privizo.Core.Tests
             Assert.Equal(1600m, formwork.Price.ToDecimal());
             Assert.Equal(900m, sundry.Price.ToDecimal());
             Assert.Equal(8500m, heading.TotalPrice.ToDecimal());
+        }
+
+        [Fact]
+        public void APackageInTheFloatedTreeIsRecalculatedThere()
+        {
+            var manager = ConstructionFixture.Open(ConstructionFixture.NewConstruction());
+            var stacks = manager.StackManager;
+            var heading = new ClassificationStackEntity(manager.Construction.RoundSetting.Classification, Enumerable.Empty<ExpenseKindAggregateEntity>());
+            stacks.AddPDFFloatedStackNodes(manager.Construction.PDFFloatedStackNodes.RootStackId, heading);
+            // A package without detail rows, holding an old price.
+            var package = new ConstructionPackageStackEntity(Enumerable.Empty<ConstructionPackageRoundSettingEntity>(), StackType.ConstructionPackage);
+            package.SurveyUnitPrice.Value = "500";
+            package.SourceQuantity.Value = "2";
+            package.Price.Value = "1000";
+            stacks.AddPDFFloatedStackNodes(heading.StackId, package);
+
+            stacks.CalculateUpper(package.StackId, true);
+
+            Assert.Equal(new[] { 0m, 0m, 0m }, new[] { package.SurveyUnitPrice.ToDecimal(), package.Price.ToDecimal(), heading.TotalPrice.ToDecimal() });
         }
 
         [Fact]

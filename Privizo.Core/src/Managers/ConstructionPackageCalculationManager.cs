@@ -3,9 +3,9 @@
  * work runs inside the constructor. It resolves the package header, following a special package's
  * source when it has one, and loads that header's formula set and the node's own round settings.
  * With no child rows, or for a temporary package, it writes zero and stops. Otherwise it prices
- * each estimate-area detail, writes expense-kind aggregates to it, aggregates below it and
- * collects supplied-goods prices. It then passes the per-type detail values to the estimate unit
- * price model and writes that result to the branch stack.
+ * each estimate-area detail, writes expense-kind aggregates to it, aggregates below it (in the
+ * main tree only) and collects supplied-goods prices. It then passes the per-type detail values
+ * to the estimate unit price model and writes that result to the branch stack.
  */
 using System;
 using System.Collections.Generic;
@@ -34,6 +34,11 @@ namespace Privizo.Core.Managers
     {
         private StackManager StackManager { get; }
         private StackNodeEntity TargetStackNode { get; }
+        /// <summary>
+        /// True when the target is in the PDF floated tree; its detail rows are then read from
+        /// that tree, and no expense-kind aggregation runs, as for other floated nodes.
+        /// </summary>
+        private bool IsFloatStack { get; }
 
         /// <summary>
         /// Round settings held on the target stack itself; every calculation data object receives
@@ -45,17 +50,18 @@ namespace Privizo.Core.Managers
         /// </summary>
         private ConstructionPackageFormulaSet FormulaSet { get; }
 
-        public ConstructionPackageCalculationManager(StackManager stackManager, StackNodeEntity stackNode)
+        public ConstructionPackageCalculationManager(StackManager stackManager, StackNodeEntity stackNode, bool isFloatStack = false)
         {
             // Both guards throw ArgumentNullException without a parameter name.
             StackManager = stackManager ?? throw new ArgumentNullException();
             TargetStackNode = stackNode ?? throw new ArgumentNullException();
+            IsFloatStack = isFloatStack;
             // Throws NotSupportedException unless the target is a regular or special construction
             // package stack.
             var header = GetHeader();
             var headerStack = header.headerStack;
             var isTemporary = header.isTemporary;
-            var children = StackManager.Construction.StackNodes.GetChildStackNodes(TargetStackNode.Stack.StackId);
+            var children = (IsFloatStack ? StackManager.Construction.PDFFloatedStackNodes : StackManager.Construction.StackNodes).GetChildStackNodes(TargetStackNode.Stack.StackId);
             // The header passed here is the source package when a special package has one, so the
             // formulas come from that source.
             FormulaSet = stackManager.Construction.DynamicMasterData.ConstructionPackageMasterData.GetConstructionPackageFormulaSet(headerStack);
@@ -103,13 +109,16 @@ namespace Privizo.Core.Managers
                 SetStackExpenseKindAggregates(detail, price);
 
                 // Only details flagged as supplied-goods targets add to the sum; every detail
-                // still gets its aggregates and lower aggregation.
+                // still gets its aggregates, and in the main tree its lower aggregation.
                 if(detail.IsSuppliedGoodsTarget)
                 {
                     suppliedGoodsTargetValues.Add(price);
                 }
 
-                StackManager.AggregateLower(detail.StackId);
+                if (!IsFloatStack)
+                {
+                    StackManager.AggregateLower(detail.StackId);
+                }
             }
 
             // Stays null when no detail is a supplied-goods target, and that null selects the
@@ -198,7 +207,7 @@ namespace Privizo.Core.Managers
         {
             if (stackNode.Stack is IConstructionPackageDetailEstimateAreaUnitPriceStack estimate)
             {
-                if (StackManager.Construction.StackNodes.GetChildStacks(estimate.StackId).FirstOrDefault() is StackEntity entity)
+                if ((IsFloatStack ? StackManager.Construction.PDFFloatedStackNodes : StackManager.Construction.StackNodes).GetChildStacks(estimate.StackId).FirstOrDefault() is StackEntity entity)
                 {
                     return (estimate, entity);
                 }

@@ -404,12 +404,12 @@ namespace Privizo.Core.Managers
             CalculatePrice(stackId, isFloatStack);
         }
         /// <summary>
-        /// The node is always looked up in the main tree, whatever isFloatStack says; the flag is
-        /// passed on to the later steps unchanged.
+        /// The node is looked up in the tree that isFloatStack selects, and the flag is passed on
+        /// to the package calculation and the later steps.
         /// </summary>
         private void RecalculationConstructionPackage(StackIdElement stackId, bool isFloatStack)
         {
-            StackNodeEntity selfStackNode = Construction.StackNodes.GetStackNode(stackId);
+            StackNodeEntity selfStackNode = isFloatStack ? Construction.PDFFloatedStackNodes.GetStackNode(stackId) : Construction.StackNodes.GetStackNode(stackId);
             IBranchStack branchStack = selfStackNode.Stack as IBranchStack;
             if (branchStack != null)
             {
@@ -422,7 +422,7 @@ namespace Privizo.Core.Managers
             }
             // The calculation manager is created only for the work its constructor does; the
             // instance itself is discarded.
-            _ = new ConstructionPackageCalculationManager(this, selfStackNode);
+            _ = new ConstructionPackageCalculationManager(this, selfStackNode, isFloatStack);
             SetUnitPrice(stackId, isFloatStack);
             CalculateQuantity(stackId, isFloatStack);
             CalculateUnitPrice(stackId, isFloatStack);
