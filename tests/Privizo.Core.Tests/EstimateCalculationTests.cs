@@ -76,6 +76,27 @@ namespace Privizo.Core.Tests
         }
 
         [Fact]
+        public void APackageWithAUserEnteredUnitPriceIsRepricedWhenItsQuantityChanges()
+        {
+            var manager = ConstructionFixture.Open(ConstructionFixture.NewConstruction());
+            var stacks = manager.StackManager;
+            var heading = new ClassificationStackEntity(manager.Construction.RoundSetting.Classification, Enumerable.Empty<ExpenseKindAggregateEntity>());
+            stacks.Add(manager.Construction.StackNodes.RootStackId, heading);
+            var package = new ConstructionPackageStackEntity(Enumerable.Empty<ConstructionPackageRoundSettingEntity>(), StackType.ConstructionPackage);
+            package.SourceSurveyUnitPrice.Value = "1200";
+            package.SurveyUnitPrice.Value = "1200";
+            package.IsUserInputUnitPrice.Value = true;
+            package.SourceQuantity.Value = "3";
+            stacks.Add(heading.StackId, package);
+
+            stacks.CalculateUpper(package.StackId);
+            Assert.Equal(new[] { 3600m, 3600m }, new[] { package.Price.ToDecimal(), heading.TotalPrice.ToDecimal() });
+            package.SourceQuantity.Value = "5";
+            stacks.CalculateUpper(package.StackId);
+            Assert.Equal(new[] { 1200m, 6000m, 6000m }, new[] { package.SurveyUnitPrice.ToDecimal(), package.Price.ToDecimal(), heading.TotalPrice.ToDecimal() });
+        }
+
+        [Fact]
         public void AnAggregatePriceInputIsTotalledUpEveryLevelAndUndone()
         {
             UndoRedo.UndoRedo.UndoRedoInitialize(DocumentViewType.Stack, null, null);

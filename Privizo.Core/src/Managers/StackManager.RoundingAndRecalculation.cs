@@ -411,18 +411,14 @@ namespace Privizo.Core.Managers
         {
             StackNodeEntity selfStackNode = isFloatStack ? Construction.PDFFloatedStackNodes.GetStackNode(stackId) : Construction.StackNodes.GetStackNode(stackId);
             IBranchStack branchStack = selfStackNode.Stack as IBranchStack;
-            if (branchStack != null)
+            // A user-entered unit price keeps the survey unit price the user gave, so only the
+            // calculation from the detail rows is skipped; quantity and price still follow.
+            if (branchStack == null || !branchStack.IsUserInputUnitPrice.Value)
             {
-                // A user-entered unit price stops the whole recalculation of this package,
-                // including quantity and price.
-                if (branchStack.IsUserInputUnitPrice.Value)
-                {
-                    return;
-                }
+                // The calculation manager is created only for the work its constructor does; the
+                // instance itself is discarded.
+                _ = new ConstructionPackageCalculationManager(this, selfStackNode, isFloatStack);
             }
-            // The calculation manager is created only for the work its constructor does; the
-            // instance itself is discarded.
-            _ = new ConstructionPackageCalculationManager(this, selfStackNode, isFloatStack);
             SetUnitPrice(stackId, isFloatStack);
             CalculateQuantity(stackId, isFloatStack);
             CalculateUnitPrice(stackId, isFloatStack);
