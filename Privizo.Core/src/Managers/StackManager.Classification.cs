@@ -448,10 +448,10 @@ namespace Privizo.Core.Managers
                     // 再割当て必要
                     if (changeStackGroup.GroupBy(x => x.SundryExpenseNumber.Value).Max(x => x.Count()) > 1) {
                         // The inner GroupBy buffers its groups when the loop starts, so
-                        // renumbering inside it does not move items between groups. Only items
-                        // whose number is 0 are handled: the first keeps its number, and each
-                        // later one gets a value from GetUsableSundryExpenseNumber.
-                        foreach (var changeStacks in changeStackGroup.GroupBy(x => x.SundryExpenseNumber.Value).Where(x => x.Key == 0)) {
+                        // renumbering inside it does not move items between groups. In each set
+                        // of items sharing a number, the first keeps its number, and each later
+                        // one gets a value from GetUsableSundryExpenseNumber.
+                        foreach (var changeStacks in changeStackGroup.GroupBy(x => x.SundryExpenseNumber.Value).Where(x => x.Count() > 1)) {
                             for (int i = 0; i < changeStacks.Count(); i++) {
                                 if (i != 0) {
                                     // The old number is read before it is overwritten, because
@@ -459,7 +459,7 @@ namespace Privizo.Core.Managers
                                     var srcSundryExpenseNumber = changeStacks.ToArray()[i].SundryExpenseNumber.Value;
 
                                     // どの雑兵数値を割り当てるべきかを取得する。
-                                    var newSundryExpenseNumber = GetUsableSundryExpenseNumber(parentRegistrationBasicUnitPriceCode, changeStacks.ToArray()[i].StackId);
+                                    var newSundryExpenseNumber = GetUsableSundryExpenseNumber(parentRegistrationBasicUnitPriceCode, changeStacks.ToArray()[i].StackId, isFloatStack);
 
                                     // どの雑兵数値を割り当てるか
                                     changeStacks.ToArray()[i].SundryExpenseNumber.Value = newSundryExpenseNumber;

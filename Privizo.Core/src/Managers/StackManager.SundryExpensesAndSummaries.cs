@@ -72,13 +72,14 @@ namespace Privizo.Core.Managers
         /// </summary>
         /// <param name="parentStackId">親になる積み上げのID。</param>
         /// <param name="selfId">自身の積み上げのID。</param>
+        /// <param name="isFloatStack">フロート積上時に真</param>
         /// <returns>親の積み上げの階層で、まだ使用されていない最小の雑費番号。</returns>
-        public int GetUsableSundryExpenseNumber(StackIdElement parentStackId, StackIdElement selfId = null)
+        public int GetUsableSundryExpenseNumber(StackIdElement parentStackId, StackIdElement selfId = null, bool isFloatStack = false)
         {
             // The stack given by selfId is left out, so a stack being renumbered does not block
             // its own current number. Only SystemUnitPriceCalculateStackEntity children are kept,
             // so other stack kinds never reserve a number.
-            var calculationStacks = Construction.StackNodes.GetChildStacks(parentStackId)
+            var calculationStacks = (isFloatStack ? Construction.PDFFloatedStackNodes : Construction.StackNodes).GetChildStacks(parentStackId)
                 .Where(x => selfId == null || x.StackId.Value != selfId.Value)
                 .ToArray()
                 .OfType<SystemUnitPriceCalculateStackEntity>()
