@@ -200,8 +200,11 @@ namespace Privizo.Updater
                         throw;
                     }
 
+                    // コミットが完了するまでは処理は完了しない
+                    await Task.Run(tran.Commit);
+
                     // This is the same rebuild condition as at the start; reaching it means the
-                    // update succeeded, so the backup is removed before the commit runs.
+                    // update was committed, so the backup is removed only now.
                     if (File.Exists(dbPath) && (this.Mode == UpdateMode.RemakeFile || (this.Mode == UpdateMode.InsertOnly && this.config.IsForceRemakeFile)))
                     {
                         // DBが存在しており、
@@ -211,9 +214,6 @@ namespace Privizo.Updater
                         // のいずれか(テンプレートからのコピーを除く)
                         DeleteBackup(dbPath);
                     }
-
-                    // コミットが完了するまでは処理は完了しない
-                    await Task.Run(tran.Commit);
 
                     tran.Dispose();
                     con.Close();

@@ -122,6 +122,46 @@ namespace Privizo.Updater.Tests
         }
 
         [SQLiteFact]
+        public async Task ARebuildWhoseCommitFailsKeepsTheBackupOfTheOldFile()
+        {
+            var path = Path.Combine(root, DBFilePath.GetMaster());
+            File.WriteAllText(path, Marker);
+            var updater = new ReadDuringRebuildUpdater(Configuration());
+            try
+            {
+                await Assert.ThrowsAsync<SQLiteException>(() => updater.Update(CancellationToken.None));
+            }
+            finally
+            {
+                updater.Reader?.Dispose();
+            }
+
+            Assert.Equal(Marker, File.ReadAllText(path.Replace(".sqlite3", "_BK.sqlite3")));
+        }
+
+        /// <summary>A rebuild of the master file that another connection reads until the commit, which then finds the file locked.</summary>
+        private sealed class ReadDuringRebuildUpdater : UpdaterBase
+        {
+            public SQLiteConnection Reader;
+
+            public ReadDuringRebuildUpdater(UpdaterConfiguration config) : base(config) { }
+
+            protected override string RelativeDatabasePath => DBFilePath.GetMaster();
+
+            protected override UpdateMode Mode => UpdateMode.RemakeFile;
+
+            protected override Task Update(SQLiteConnection connection, SQLiteTransaction transaction, CancellationToken cancellationToken)
+            {
+                connection.DefaultTimeout = 1;
+                new SQLiteCommand("INSERT INTO M_Units VALUES ('m', 1)", connection, transaction).ExecuteNonQuery();
+                Reader = new SQLiteConnection("Data Source=" + connection.FileName);
+                Reader.Open();
+                new SQLiteCommand("SELECT name FROM sqlite_master", Reader).ExecuteReader().Read();
+                return Task.CompletedTask;
+            }
+        }
+
+        [SQLiteFact]
         public async Task TheUnitPriceYearsToDownloadOfTheAutoDownloadDistrictsAreWritten()
         {
             using (var connection = server.OpenMasterDatabase())
