@@ -13,6 +13,15 @@ namespace XMLParserLibrary.Tests
 
         static string DataPath(string name) => Path.Combine(Path.GetDirectoryName(typeof(ParserTests).Assembly.Location), "Data", name);
 
+        // Writes an edited copy of a data file, with its style file, to a new folder and returns its path.
+        static string EditedCopy(string name, System.Func<string, string> edit)
+        {
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            File.Copy(DataPath(name + "_style.xml"), Path.Combine(dir, name + "_style.xml"));
+            File.WriteAllText(Path.Combine(dir, name + ".xml"), edit(File.ReadAllText(DataPath(name + ".xml"))));
+            return Path.Combine(dir, name + ".xml");
+        }
+
         [Fact]
         public void DocumentOfNoKnownFormatScoresZero()
         {
@@ -122,6 +131,17 @@ namespace XMLParserLibrary.Tests
             Assert.Equal("生コンクリート", unitPrice.Name);
             Assert.Equal("18-8-40", unitPrice.Standard);
             Assert.Equal(15000, unitPrice.UnitPrice.Value);
+        }
+
+        [Theory]
+        [InlineData("トンネル", "管理区:U")]
+        [InlineData("管材費", "管理区:H")]
+        public void LorrimexKendoUnitPriceGetsTheManagementClassOfItsCategory(string category, string expected)
+        {
+            var parser = new AHPDFXMLParser("lk.pdf", EditedCopy("lk", x => x.Replace(">K1</run>", ">" + category + "</run>")), AllKinds);
+
+            var unitPrice = Assert.Single(parser.TourokutankaDatas);
+            Assert.Equal(expected, Assert.Single(unitPrice.AttachKanrikuInformations).Information);
         }
 
         [Fact]

@@ -319,14 +319,14 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendo.Converter
             //管理区指定CUが部分一致するものが含まれていたら
             else if (ConverterConf.ManagementCostCategory_U.Any(x => Regex.IsMatch(individualUnitPriceGridDocument.ManagementCostCategory, x)))
             {
-                //管理費対象情報に管理区：H要素追加
-                kanrikuInformations.Add(new AttachKanrikuInformationEntity(true, "管理区:H"));
+                //管理費対象情報に管理区：U要素追加
+                kanrikuInformations.Add(new AttachKanrikuInformationEntity(true, "管理区:U"));
             }
             //管理区指定CHが部分一致するものが含まれていたら
             else if (ConverterConf.ManagementCostCategory_H.Any(x => Regex.IsMatch(individualUnitPriceGridDocument.ManagementCostCategory, x)))
             {
-                //管理費対象情報に管理区：U要素追加
-                kanrikuInformations.Add(new AttachKanrikuInformationEntity(true, "管理区:U"));
+                //管理費対象情報に管理区：H要素追加
+                kanrikuInformations.Add(new AttachKanrikuInformationEntity(true, "管理区:H"));
             }
 
             //管理費対象情報の結果を戻す
