@@ -199,6 +199,21 @@ namespace XMLParserLibrary.Tests
         }
 
         [Fact]
+        public void MimenixDobokuItakuExpensePagesAllKeepTheirRows()
+        {
+            // A second expense page, differing only in its area, follows page 3.
+            var path = EditedCopy("mdi", x =>
+            {
+                var page = System.Text.RegularExpressions.Regex.Match(x, "<page a:page-no=\"3\".*?</page>", System.Text.RegularExpressions.RegexOptions.Singleline).Value;
+                return x.Replace(page, page + page.Replace("page-no=\"3\"", "page-no=\"8\"").Replace("市街地", "山間部"));
+            });
+            var parser = new AHPDFXMLParser("mdi.pdf", path, AllKinds);
+
+            var expense = Assert.Single(parser.Expenses);
+            Assert.Equal(new[] { "市街地", "山間部" }, expense.ExpenseKindRootConditions.Where(x => x.RootText == "施工地域・工事場所区分").Select(x => x.Conditions.Single()));
+        }
+
+        [Fact]
         public void MimenixDobokuItakuSuidoDocumentGivesEstimateData()
         {
             var parser = new AHPDFXMLParser("suido.pdf", DataPath("suido.xml"), AllKinds);

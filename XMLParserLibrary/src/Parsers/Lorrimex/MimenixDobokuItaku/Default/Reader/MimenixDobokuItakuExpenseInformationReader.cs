@@ -1,8 +1,8 @@
 /*
  * Reads expense-breakdown label and amount pairs from every table on each page. For each table
  * row, the cell with the smallest left coordinate is taken as the label, and the cell to its right
- * gives the amount. A fresh list is built per page and wrapped in a new entity, so the returned
- * entity holds only the last page's rows.
+ * gives the amount. One list gathers the rows of all pages in page order, and the returned entity
+ * holds them all.
  */
 using System.Collections.Generic;
 using System.Linq;
@@ -40,13 +40,13 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Reader
             if (expenseInformationPagesXElements == null || expenseInformationPagesXElements.Count() < 1)
                 return null;
 
-            // The list is created inside the page loop, so rows from earlier pages are not carried
+            // 経費内訳Listの作成
+            // The list is created once, before the page loop, so rows from every page are carried
             // into the result.
+            var experisegridlines = new List<ExpenseGridConditionEntity>();
+
             foreach (XElement page in expenseInformationPagesXElements)
             {
-                // 経費内訳Listの作成
-                var experisegridlines = new List<ExpenseGridConditionEntity>();
-
                 // InnerPageIndexの取得
                 AHPDFXMLReaderCore.GetXElementPage(page);
 
@@ -84,7 +84,8 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Reader
                     }
                 }
 
-                // Each page replaces the stored entity with one built from that page's list.
+                // Each page replaces the stored entity with one over the shared list, so the last
+                // one holds the rows of all pages read so far.
                 MimenixDobokuITakuExpenseInformationDocument = new MimenixDobokuITakuExpenseInformationDocumentEntity(experisegridlines);
             }
 
