@@ -211,7 +211,7 @@ namespace XMLParserLibrary.Parsers.Lorrimex.LorrimexKendoKigyotyo.Converter
                                         beforeData.SuccessReadPage,
                                         correctionFlg,
                                         false,
-                                        new PDFStringElement(),
+                                        constructionNumber,
                                         new PDFStringElement(),
                                         new PDFNullableIntElement(),
                                         new PDFStringElement(),
