@@ -22,6 +22,33 @@ namespace Privizo.Tests
             return container.Resolve<UserDatabaseMigration>();
         }
 
+        /// <summary>
+        /// The original price tables in the old layout: a price table whose constitutions were
+        /// a package (type 50, no code yet) and a named reference (type 60), and a package rate
+        /// item with a standard-area price.
+        /// </summary>
+        const string OldPriceTables = @"
+            CREATE TABLE M_OriginalConstructionPackageContitutionRateItems(PriceTableCode TEXT, ConstitutionItemKey TEXT, ReferenceType TEXT, ConstitutionDisplayCode TEXT, MachineLaborMaterialConstitutionRate TEXT, EstimateAreaReferenceCodeFormula TEXT, EstimateAreaUnitPriceFormula TEXT, EstimateAreaUnitPriceRoundFormula TEXT, RepresentativeMachineLaborMaterialStandardName TEXT, AdjustmentNumerator TEXT, AdjustmentDenominator TEXT, StandardAreaReferenceCodeFormula TEXT);
+            INSERT INTO M_OriginalConstructionPackageContitutionRateItems VALUES('P1', 'K1', '60', 'A1', '0.5', '', '', '', '', '1', '1', 'S1');
+            CREATE TABLE M_OriginalConstructionPackageContitutionRateTables(PriceTableCode TEXT, StandardUnitPrice TEXT, AdjustmentNumerator TEXT, AdjustmentDenominator TEXT, Remarks TEXT, DisplayOrder INTEGER);
+            CREATE TABLE M_OriginalConstructionPackageFormulaAddresses(PriceTableCode TEXT, ConstructionPackageYear TEXT, ConstructionPackageMonth TEXT, ConstructionPackageRevision INTEGER, ConstructionPackageOrdererCategoryCode TEXT, ConstructionPackageStandardCategoryCode TEXT);
+            INSERT INTO M_OriginalConstructionPackageFormulaAddresses VALUES('P1', '2020', '04', 1, 'O1', 'S1');
+            CREATE TABLE M_OriginalConstructionPackageStandardAreaBasicUnitPrices(StandardBasicUnitPrice TEXT, StandardBasicUnitPriceCode TEXT);
+            INSERT INTO M_OriginalConstructionPackageStandardAreaBasicUnitPrices VALUES('3500', 'S1');
+            CREATE TABLE M_OriginalPriceTableHierarchies(StandardCategoryCode TEXT, Node INTEGER, ParentNode INTEGER, ElementType INTEGER, CategoryCode TEXT, CategoryName TEXT, PriceTableCode TEXT, DisplayOrder INTEGER);
+            CREATE TABLE M_OriginalPriceTables(PriceTableCode TEXT, PriceTableDisplayCode TEXT, PriceTableName TEXT, PriceTableStandardName TEXT, PriceTableType INTEGER, ElementType INTEGER, Unit TEXT, UnitPriceRoundFormula TEXT, PriceRoundFormula TEXT, QuantitySurveyFormula TEXT, UpdateDate TEXT, Remarks TEXT, DisplayOrder INTEGER);
+            CREATE TABLE M_OriginalPriceTableUnitPriceTableConstitutionAggregates(PriceTableCode TEXT, ConstitutionAggregateSequence INTEGER, ConstitutionSequence INTEGER);
+            CREATE TABLE M_OriginalPriceTableUnitPriceTables(PriceTableCode TEXT);
+            CREATE TABLE M_OriginalUnitPriceTableConstitutionPrices(PriceTableCode TEXT, ConstitutionSequence INTEGER, Formula TEXT, InputType TEXT, RoundFormula TEXT);
+            CREATE TABLE M_OriginalUnitPriceTableConstitutionQuantities(PriceTableCode TEXT, ConstitutionSequence INTEGER, InputType TEXT, Formula TEXT, RoundFormula TEXT);
+            CREATE TABLE M_OriginalUnitPriceTableConstitutionRates(PriceTableCode TEXT, ConstitutionSequence INTEGER, Formula TEXT, InputType TEXT, RoundFormula TEXT);
+            CREATE TABLE M_OriginalUnitPriceTableConstitutions(PriceTableCode TEXT, ConstitutionSequence INTEGER, ConstitutionDisplayCode TEXT, ConstitutionName TEXT, ConstitutionStandardName TEXT, Unit TEXT, Quantity TEXT, Summary TEXT, ReferenceType TEXT, ReferenceCodeFormula TEXT);
+            INSERT INTO M_OriginalUnitPriceTableConstitutions VALUES('P1', 3, '', '舗装工', '', 'm2', '1', '', '50', '');
+            INSERT INTO M_OriginalUnitPriceTableConstitutions VALUES('P1', 7, 'B2', '砕石', '', 'm3', '2', '', '60', 'B2');
+            CREATE TABLE M_OriginalUnitPriceTableConstitutionUnitPrices(PriceTableCode TEXT, ConstitutionSequence INTEGER, Formula TEXT, InputType TEXT, RoundFormula TEXT);
+            CREATE TABLE M_OriginalUnitPriceTableConstitutionYears(PriceTableCode TEXT, ConstitutionSequence INTEGER, Year TEXT, Month TEXT, Revision INTEGER, BasicUnitPriceCategoryCode TEXT, OrderCategoryCode TEXT, StandardCategoryCode TEXT);
+            CREATE TABLE M_OriginalUnitPriceTableSpecialConstitutions(PriceTableCode TEXT, ConstitutionSequence INTEGER, BasicUnitPriceType TEXT, BasicUnitPriceAggregateCategoryCode TEXT);";
+
         [SQLiteFact]
         public void OldLayoutUserFilesAreUpgradedOnce()
         {
@@ -44,30 +71,7 @@ namespace Privizo.Tests
                 CREATE TABLE M_BasicUnitPriceAggregates(BasicUnitPriceAggregateCategoryCode TEXT, BasicUnitPriceType INTEGER);
                 INSERT INTO M_BasicUnitPriceAggregates VALUES('A01', 3);");
 
-            // The original price tables in the old layout: a price table whose constitutions were
-            // a package (type 50, no code yet) and a named reference (type 60), and a package rate
-            // item with a standard-area price.
-            TestFolder.Execute(User("OriginalPriceTable.sqlite3"), @"
-                CREATE TABLE M_OriginalConstructionPackageContitutionRateItems(PriceTableCode TEXT, ConstitutionItemKey TEXT, ReferenceType TEXT, ConstitutionDisplayCode TEXT, MachineLaborMaterialConstitutionRate TEXT, EstimateAreaReferenceCodeFormula TEXT, EstimateAreaUnitPriceFormula TEXT, EstimateAreaUnitPriceRoundFormula TEXT, RepresentativeMachineLaborMaterialStandardName TEXT, AdjustmentNumerator TEXT, AdjustmentDenominator TEXT, StandardAreaReferenceCodeFormula TEXT);
-                INSERT INTO M_OriginalConstructionPackageContitutionRateItems VALUES('P1', 'K1', '60', 'A1', '0.5', '', '', '', '', '1', '1', 'S1');
-                CREATE TABLE M_OriginalConstructionPackageContitutionRateTables(PriceTableCode TEXT, StandardUnitPrice TEXT, AdjustmentNumerator TEXT, AdjustmentDenominator TEXT, Remarks TEXT, DisplayOrder INTEGER);
-                CREATE TABLE M_OriginalConstructionPackageFormulaAddresses(PriceTableCode TEXT, ConstructionPackageYear TEXT, ConstructionPackageMonth TEXT, ConstructionPackageRevision INTEGER, ConstructionPackageOrdererCategoryCode TEXT, ConstructionPackageStandardCategoryCode TEXT);
-                INSERT INTO M_OriginalConstructionPackageFormulaAddresses VALUES('P1', '2020', '04', 1, 'O1', 'S1');
-                CREATE TABLE M_OriginalConstructionPackageStandardAreaBasicUnitPrices(StandardBasicUnitPrice TEXT, StandardBasicUnitPriceCode TEXT);
-                INSERT INTO M_OriginalConstructionPackageStandardAreaBasicUnitPrices VALUES('3500', 'S1');
-                CREATE TABLE M_OriginalPriceTableHierarchies(StandardCategoryCode TEXT, Node INTEGER, ParentNode INTEGER, ElementType INTEGER, CategoryCode TEXT, CategoryName TEXT, PriceTableCode TEXT, DisplayOrder INTEGER);
-                CREATE TABLE M_OriginalPriceTables(PriceTableCode TEXT, PriceTableDisplayCode TEXT, PriceTableName TEXT, PriceTableStandardName TEXT, PriceTableType INTEGER, ElementType INTEGER, Unit TEXT, UnitPriceRoundFormula TEXT, PriceRoundFormula TEXT, QuantitySurveyFormula TEXT, UpdateDate TEXT, Remarks TEXT, DisplayOrder INTEGER);
-                CREATE TABLE M_OriginalPriceTableUnitPriceTableConstitutionAggregates(PriceTableCode TEXT, ConstitutionAggregateSequence INTEGER, ConstitutionSequence INTEGER);
-                CREATE TABLE M_OriginalPriceTableUnitPriceTables(PriceTableCode TEXT);
-                CREATE TABLE M_OriginalUnitPriceTableConstitutionPrices(PriceTableCode TEXT, ConstitutionSequence INTEGER, Formula TEXT, InputType TEXT, RoundFormula TEXT);
-                CREATE TABLE M_OriginalUnitPriceTableConstitutionQuantities(PriceTableCode TEXT, ConstitutionSequence INTEGER, InputType TEXT, Formula TEXT, RoundFormula TEXT);
-                CREATE TABLE M_OriginalUnitPriceTableConstitutionRates(PriceTableCode TEXT, ConstitutionSequence INTEGER, Formula TEXT, InputType TEXT, RoundFormula TEXT);
-                CREATE TABLE M_OriginalUnitPriceTableConstitutions(PriceTableCode TEXT, ConstitutionSequence INTEGER, ConstitutionDisplayCode TEXT, ConstitutionName TEXT, ConstitutionStandardName TEXT, Unit TEXT, Quantity TEXT, Summary TEXT, ReferenceType TEXT, ReferenceCodeFormula TEXT);
-                INSERT INTO M_OriginalUnitPriceTableConstitutions VALUES('P1', 3, '', '舗装工', '', 'm2', '1', '', '50', '');
-                INSERT INTO M_OriginalUnitPriceTableConstitutions VALUES('P1', 7, 'B2', '砕石', '', 'm3', '2', '', '60', 'B2');
-                CREATE TABLE M_OriginalUnitPriceTableConstitutionUnitPrices(PriceTableCode TEXT, ConstitutionSequence INTEGER, Formula TEXT, InputType TEXT, RoundFormula TEXT);
-                CREATE TABLE M_OriginalUnitPriceTableConstitutionYears(PriceTableCode TEXT, ConstitutionSequence INTEGER, Year TEXT, Month TEXT, Revision INTEGER, BasicUnitPriceCategoryCode TEXT, OrderCategoryCode TEXT, StandardCategoryCode TEXT);
-                CREATE TABLE M_OriginalUnitPriceTableSpecialConstitutions(PriceTableCode TEXT, ConstitutionSequence INTEGER, BasicUnitPriceType TEXT, BasicUnitPriceAggregateCategoryCode TEXT);");
+            TestFolder.Execute(User("OriginalPriceTable.sqlite3"), OldPriceTables);
 
             Resolve().Execute();
             Resolve().Execute();
@@ -88,6 +92,22 @@ namespace Privizo.Tests
             Assert.Equal("1|||2||B2", TestFolder.Scalar(priceTables, "SELECT group_concat(DisplayOrder || '|' || ConstitutionDisplayCode || '|' || ConstitutionNotationCode, '|') FROM (SELECT * FROM M_OriginalUnitPriceTableConstitutions ORDER BY ConstitutionSequence)"));
             Assert.NotEqual("", TestFolder.Scalar(priceTables, "SELECT ReferenceCodeFormula FROM M_OriginalUnitPriceTableConstitutions WHERE ConstitutionSequence = 3"));
             Assert.NotEqual(0L, TestFolder.Scalar(priceTables, "SELECT COUNT(*) FROM M_OriginalConstructionPackageFormulas WHERE ConstructionPackageYear = '2020' AND ConstructionPackageStandardCategoryCode = 'S1'"));
+        }
+
+        /// <summary>
+        /// An old price-table file whose constitutions repeat a sequence cannot be upgraded: the
+        /// start stops and the file keeps its old layout, so the upgrade runs again next time.
+        /// </summary>
+        [SQLiteFact]
+        public void AFailedPriceTableUpgradeLeavesTheOldLayout()
+        {
+            TestFolder.Reset();
+            var priceTables = User("OriginalPriceTable.sqlite3");
+            TestFolder.Execute(priceTables, OldPriceTables + "INSERT INTO M_OriginalUnitPriceTableConstitutions VALUES('P1', 7, 'B3', '砂', '', 'm3', '1', '', '60', 'B3');");
+
+            Assert.Throws<InitializeException>(() => Resolve().Execute());
+
+            Assert.Equal(1L, TestFolder.Scalar(priceTables, "SELECT COUNT(*) FROM sqlite_master WHERE name = 'M_OriginalConstructionPackageStandardAreaBasicUnitPrices'"));
         }
 
         /// <summary>

@@ -6,8 +6,8 @@
  * INSERT…SELECT statements that reshape codes and formulas, and partly by reading rows and adding
  * Entity Framework entities. Standard formula rows and formula-type rows, built once in the
  * constructor, are stamped onto every distinct package period found in the old address table.
- * Finally the _TMP tables are dropped, the transaction is committed, the tracked entities are
- * saved and Vacuum is called, in that order.
+ * Finally the _TMP tables are dropped, the tracked entities are saved, the transaction is
+ * committed and Vacuum is called, in that order.
  */
 using Privizo.Core;
 using Privizo.Core.Entities;
@@ -459,13 +459,12 @@ namespace Privizo.Files {
 								dbContext.ExecuteSql(@"DROP TABLE M_OriginalUnitPriceTableConstitutionUnitPrices_TMP;");
 								dbContext.ExecuteSql(@"DROP TABLE M_OriginalUnitPriceTableConstitutionYears_TMP;");
 								dbContext.ExecuteSql(@"DROP TABLE M_OriginalUnitPriceTableSpecialConstitutions_TMP;");
-								// Commit ends the SQL transaction before SaveChanges runs. The
-								// tracked formula, formula-type and constitution entities are
-								// therefore written only after the renames, copies and drops are
-								// already committed.
-								transaction.Commit();
+								// SaveChanges writes the tracked formula, formula-type and
+								// constitution entities inside the same transaction, so a failed
+								// save leaves the renames, copies and drops uncommitted too.
 								dbContext.SaveChanges();
-								// Vacuum is called last, after both the commit and the save.
+								transaction.Commit();
+								// Vacuum is called last, after both the save and the commit.
 								dbContext.Vacuum();
 							}
 						}
