@@ -162,7 +162,7 @@ namespace Privizo.Function.KisoTankaSentaku.ViewModel
         /// <summary>
         /// Registers the current selection and records one undo entry holding the stack view before
         /// and after. Only AddStack and ReplaceStack results are recorded; an empty result adds no
-        /// recent item and no undo entry.
+        /// recent item and no undo entry, and closes the step unrecorded.
         /// </summary>
         protected void Entry()
         {
@@ -198,10 +198,15 @@ namespace Privizo.Function.KisoTankaSentaku.ViewModel
                 }
                 else
                 {
-                    // Any other reason from Register is not turned into an undo entry and fails
-                    // here.
+                    // Any other reason from Register is not turned into an undo entry; the step
+                    // is closed unrecorded and it fails here.
+                    UndoRedo.BreakTransactionMode();
                     throw new NotSupportedException();
                 }
+            }
+            else
+            {
+                UndoRedo.BreakTransactionMode();
             }
         }
 
