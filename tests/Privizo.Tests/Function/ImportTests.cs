@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -15,6 +16,7 @@ using Privizo.SQLite.Configurations;
 using Privizo.SQLite.DBFiles;
 using Privizo.SQLite.SqliteTemplates;
 using Reactive.Bindings;
+using XMLParserLibrary.Entities;
 using Xunit;
 
 namespace Privizo.Tests.Function
@@ -87,10 +89,23 @@ namespace Privizo.Tests.Function
         }
 
         /// <summary>
+        /// A breakdown whose top row is missing: its rows come in as a floated heading holding
+        /// the row below it, once (the price table, which no row in the estimate links to, floats
+        /// on its own as above).
+        /// </summary>
+        [SQLiteFact]
+        public void BreakdownRowsWithoutTheirTopRowAreFloatedOnce()
+        {
+            var rows = Rows(Import(false, rows: x => x.RemoveAt(0)).Construction.PDFFloatedStackNodes);
+            Assert.Equal(new[] { "Classification 舗装工 式 1", "Classification 表層工 m2 100" }, rows.Take(2));
+            Assert.Single(rows, "Classification 表層工 m2 100");
+        }
+
+        /// <summary>
         /// Runs the steps of ToTsumiageDataAsync that build stack nodes, after the file has been
         /// parsed as ToXMLDataAsync parses it, into a new estimate.
         /// </summary>
-        static ConstructionManager Import(bool unitEmptyToMemo, bool lineWithoutUnit = false, string dataFile = "rentarix.xml", Action<XDocument> edit = null)
+        static ConstructionManager Import(bool unitEmptyToMemo, bool lineWithoutUnit = false, string dataFile = "rentarix.xml", Action<XDocument> edit = null, Action<List<UchiwakeEntity>> rows = null)
         {
             TestFolder.Reset();
             var manager = Estimate.Open();
@@ -125,6 +140,7 @@ namespace Privizo.Tests.Function
                 File.Copy(style, path.Replace(".xml", "_style.xml"), true);
             var parse = new XMLExcelParse(new OriginalToParseTargetFile(path).PDFExcelImportPath, new[] { 1, 2, 3, 4, 5, 6 });
             var data = new MergedXMLPurseData(new[] { parse });
+            rows?.Invoke((List<UchiwakeEntity>)data.UchiwakeDatas);
 
             var model = new NewCreatePDFExcelDialogModel();
             model.RpIsUnitEmptyToMemo.Value = unitEmptyToMemo;

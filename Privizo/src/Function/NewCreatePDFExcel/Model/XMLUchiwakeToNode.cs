@@ -70,9 +70,9 @@ namespace Privizo.Function.NewCreatePDFExcel.Model
 			// 浮いている積算書を作成する。
 			var rootFloatStack = constructionManager.StackManager.Construction.PDFFloatedStackNodes.RootNode.Stack.StackId;
 			// The field initializer for usedUchiwakeDatas runs before this constructor body, so
-			// the list is already filled by the main pass. Any unused row, whatever its level,
-			// starts its own entry under the floating root.
-			foreach ( var uchiwakeData in this.uchiwakeDatas.Where( x => !this.usedUchiwakeDatas.Contains( x ) ).ToArray() )
+			// the list is already filled by the main pass. Any row still unused when the loop
+			// reaches it, whatever its level, starts its own entry under the floating root.
+			foreach ( var uchiwakeData in this.uchiwakeDatas.Where( x => !this.usedUchiwakeDatas.Contains( x ) ) )
 			{
 				token.ThrowIfCancellationRequested();
 
@@ -111,7 +111,7 @@ namespace Privizo.Function.NewCreatePDFExcel.Model
 		}
 
 		/// <summary>
-		/// Filled only by main-tree rows. The floating pass reads it to find leftovers.
+		/// Filled by every row built. The floating pass reads it to find leftovers.
 		/// </summary>
 		readonly List<XMLParserLibrary.Entities.UchiwakeEntity> usedUchiwakeDatas = new List<XMLParserLibrary.Entities.UchiwakeEntity>();
 
@@ -121,12 +121,9 @@ namespace Privizo.Function.NewCreatePDFExcel.Model
 		IStack AddClassificationStack( StackIdElement parentStackId, XMLParserLibrary.Entities.UchiwakeEntity xmlData, bool isFloatStack )
 		{
 			// 使用したものとして登録する。
-			if ( !isFloatStack )
-			{
-				// Floating rows are never marked, so building them does not change the set that
-				// the second pass is iterating.
-				this.usedUchiwakeDatas.Add( xmlData );
-			}
+			// Floating rows are marked too, so a row built as a floating row's child is not
+			// built again as an entry of its own.
+			this.usedUchiwakeDatas.Add( xmlData );
 
 			// Memo rows get no quantity defaults, corrections or area settings.
 			if ( xmlData.LineInformation.LineInformationType == XMLParserLibrary.Entities.LineInformationType.Memogyo )
