@@ -47,7 +47,7 @@ namespace Privizo.Function.PropertyPanel.Kisotanka.ViewModel
         public ReactivePropertySlim<UnitViewModel> RpSelectdUnit { get; }
         /// <summary>
         /// Factor that Convert stores; it starts from the selected row's factor but is its own
-        /// property, so the value it holds when redo runs is the one written.
+        /// property, so the value it holds when Convert runs is the one written.
         /// </summary>
         public ReactivePropertySlim<decimal> RpFactor { get; }
 
@@ -97,17 +97,20 @@ namespace Privizo.Function.PropertyPanel.Kisotanka.ViewModel
                 var beforeIsUnitConvertedValue = stack.IsUnitConverted.Clone().Value;
                 var beforeUnitConversionFactorValue = stack.UnitConversionFactor.Clone().Value;
                 var beforeUnitConversionRoundFormulaValue = stack.UnitConversionRoundFormula.Clone().Value;
+                var afterUnitValue = this.RpSelectdUnit.Value.Unit;
+                var afterUnitConversionFactorValue = this.RpFactor.Value;
+                var afterUnitConversionRoundFormulaValue = this.RpSelectdUnit.Value.RoundFormula;
 
                 UndoRedo.AddUndo(
                     redo: new RecordableAction(() =>
                     {
-                        // The selected row and factor are read when this action runs, not when it
-                        // is registered; e.g. a row with factor 1000 sets IsUnitConverted to true
-                        // and stores 1000 as UnitConversionFactor.
-                        stack.Unit.Value = this.RpSelectdUnit.Value.Unit;
+                        // The selected row and factor are read when this action is registered, so
+                        // a later redo writes the same ones; e.g. a row with factor 1000 sets
+                        // IsUnitConverted to true and stores 1000 as UnitConversionFactor.
+                        stack.Unit.Value = afterUnitValue;
                         stack.IsUnitConverted.Value = true;
-                        stack.UnitConversionFactor.Value = this.RpFactor.Value;
-                        stack.UnitConversionRoundFormula.Value = this.RpSelectdUnit.Value.RoundFormula;
+                        stack.UnitConversionFactor.Value = afterUnitConversionFactorValue;
+                        stack.UnitConversionRoundFormula.Value = afterUnitConversionRoundFormulaValue;
 
                         // Called after all four fields are written, in redo and undo alike, so the
                         // recalculation sees them changed together.
