@@ -159,9 +159,15 @@ namespace Privizo.Pages.Stack.Common
             // Numeric input is normalized first, so the no-change check compares oldValue with the
             // normalized text rather than the raw input.
             var regulatedNewValue = isModifyingNumeric ? newValue.DecimalToString() : newValue;
-            // When the value is unchanged, no replacement, modifier or undo entry is made. For
-            // text fields the comparison is ordinal and case-sensitive.
-            if (oldValue == regulatedNewValue) return;
+            // When the value is unchanged, no replacement, modifier or undo entry is made; the
+            // empty transaction is closed and the report flag cleared as at the end. For text
+            // fields the comparison is ordinal and case-sensitive.
+            if (oldValue == regulatedNewValue)
+            {
+                UndoRedo.ExitTransactionMode(undoRedoId, AddUndoStackReasonType.None, null);
+                if (isReport) { UndoRedo.IsNotAddUndoMode = false; }
+                return;
+            }
 
             (SpecialStackReplaceReasonType specialReason, AddUndoStackReasonType addUndoReason) = modifyType switch
             {
