@@ -264,7 +264,7 @@ namespace Privizo.Panels.InverseCalculationPanel.ViewModel
         /// <summary>
         /// Init, ExpenseKindSetting and NeedRecalculate hold no result to invalidate, so they
         /// ignore changes. The result-viewing modes check only after a completed run. Calculation
-        /// cancels the running job and then still goes on to the comparison.
+        /// cancels the running job and then goes on to the comparison once a baseline exists.
         /// </summary>
         private void CheckSiteClosingCorrectionChanged()
         {
@@ -282,6 +282,8 @@ namespace Privizo.Panels.InverseCalculationPanel.ViewModel
                     break;
                 case InverseCalculationOperationMode.Calculation:
                     this.CancelCalculate();
+                    if (this.SiteClosingCorrectionState == null)
+                        return;
                     break;
                 default:
                     break;
