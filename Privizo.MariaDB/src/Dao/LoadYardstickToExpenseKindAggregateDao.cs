@@ -52,16 +52,13 @@ namespace Privizo.MariaDB.Dao {
             //テンポラリテーブル作成処理実行
             CreateTemporaryTable();
 
-            try
-            {
+            try {
                 //LOAD DATA LOCAL INFILE処理実行
                 LoadDataLocalInFile();
 
                 //本テーブル登録処理実行
                 Insert();
-            }
-            finally
-            {
+            } finally {
                 //テンポラリテーブル削除処理実行
                 DropTemporaryTable();
             }
