@@ -104,7 +104,7 @@ namespace Privizo.Common.Calculator.Factors
                 stack.Push(lazy);
                 return true;
             }
-            if (result is Factor)
+            if (result != null)
             {
                 stack.Push(result);
                 return true;
