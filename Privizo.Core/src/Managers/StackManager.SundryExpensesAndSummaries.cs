@@ -72,7 +72,7 @@ namespace Privizo.Core.Managers
         /// </summary>
         /// <param name="parentStackId">親になる積み上げのID。</param>
         /// <param name="selfId">自身の積み上げのID。</param>
-        /// <param name="isFloatStack">フロート積上時に真</param>
+        /// <param name="isFloatStack">指定のスタック情報がPDF情報表示要素なら<see langword="true"/>。</param>
         /// <returns>親の積み上げの階層で、まだ使用されていない最小の雑費番号。</returns>
         public int GetUsableSundryExpenseNumber(StackIdElement parentStackId, StackIdElement selfId = null, bool isFloatStack = false)
         {
