@@ -36,7 +36,7 @@ namespace Privizo.Core.Managers
         private StackNodeEntity TargetStackNode { get; }
         /// <summary>
         /// True when the target is in the PDF floated tree; its detail rows are then read from
-        /// that tree, and no expense-kind aggregation runs, as for other floated nodes.
+        /// that tree, and AggregateLower, which works on the main tree, is skipped.
         /// </summary>
         private bool IsFloatStack { get; }
 
