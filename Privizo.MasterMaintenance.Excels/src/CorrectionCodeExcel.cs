@@ -189,12 +189,13 @@ namespace Privizo.MasterMaintenance.Excels
                         DataErrors.Add("補正名称正規表現エラー：" + correctionNameRegex + " 補正コードマスタ");
                     }
 
+                    var priorityOrderString = worksheet.Cell(row, 8).Value.ToString();
                     var priorityOrder = 0;
-                    if (!string.IsNullOrEmpty(worksheet.Cell(row, 8).Value.ToString())
-                        && !int.TryParse(worksheet.Cell(row, 8).Value.ToString(), out priorityOrder))
+                    if (!string.IsNullOrEmpty(priorityOrderString)
+                        && !int.TryParse(priorityOrderString, out priorityOrder))
                     {
                         DataErrors.Add(string.Format("補正優先順位は整数で入力してください。 [補正コードマスタ]シート, {0}行目, 入力値：{1}"
-                            , row, worksheet.Cell(row, 8).Value.ToString()));
+                            , row, priorityOrderString));
                     }
 
                     var correctionCodeStruct = new CorrectionCodeStruct
