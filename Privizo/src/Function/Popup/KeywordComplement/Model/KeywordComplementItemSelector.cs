@@ -126,8 +126,8 @@ namespace Privizo.Function.Popup.KeywordComplement.Model
                 return KeywordComplementSearchResult.Empty;
             }
 
-            // Items load once and are reused by every later search until Dispose clears them.
             var sequence = ++this.selectSequence;
+            // Items load once and are reused by every later search until Dispose clears them.
             if (this.KeywordItems == null)
             {
                 this.KeywordItems = await CreateData(this.construction, cancellationToken);
