@@ -214,7 +214,7 @@ namespace Privizo.Function.StackSetting.ViewModel
                 return Categories.Any(category => !stored.Any(x =>
                     x.BasicUnitPriceAggregateCategoryCode == category.AggregateCategoryCode
                     && x.BasicUnitPriceAggregateCategoryName == category.RpName.Value
-                    && Equals(x.BasicUnitPriceType, category.RpBasicUnitPriceType.Value)));
+                    && x.BasicUnitPriceType == category.RpBasicUnitPriceType.Value));
             }
         }
 
