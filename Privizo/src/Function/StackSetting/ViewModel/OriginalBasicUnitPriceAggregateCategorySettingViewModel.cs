@@ -2,10 +2,10 @@
  * Maintains the user's own base unit price categories: it loads them from the local database into
  * an observable list, lets entries be added with newly numbered codes and removed, and writes the
  * whole list back in one bulk call. Additions are tracked in RegistTargetList and removals in
- * DeleteCodeList. Together these lists decide whether a save is needed and which rows are
- * inserted, updated or deleted. Both are emptied only after a successful write. After saving, the
- * current construction is notified, the original base unit price data is rebuilt and the main
- * window's selection tree is redrawn.
+ * DeleteCodeList. These lists, and any change to a stored row's name or type, decide whether a
+ * save is needed; the lists decide which rows are inserted, updated or deleted. Both are emptied
+ * only after a successful write. After saving, the current construction is notified, the original
+ * base unit price data is rebuilt and the main window's selection tree is redrawn.
  */
 using System.Reactive.Linq;
 using System.Collections.ObjectModel;
