@@ -1445,7 +1445,7 @@ namespace Privizo.Function.UnitPriceKindSetting.Model
         /// </summary>
         private bool IsInPDFFloatedStackNodes(IStack stack)
         {
-            return PDFFloatedStackNodes.Any(x => x.Stack.StackId.Value == stack.StackId.Value);
+            return PDFFloatedStackNodes.GetStackNode(stack.StackId) != null;
         }
 
         /// <summary>
