@@ -926,7 +926,7 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel
             var afterSignificantDigitsMethodValue = RpTitleSyozappiRitsuMarumeYuukouketaRoundType.Value;
             var afterRoundLengthValue = RpTitleSyozappiRitsuMarumeMarumeRoundPosition.Value;
             var afterRoundMethodValue = RpTitleSyozappiRitsuMarumeMarumeRoundType.Value;
-            // The apply action reads the SyozappiRitsu properties and the restore action writes
+            // The apply action writes the copied SyozappiRitsu values and the restore action writes
             // the snapshots. Both target TitleSundryExpenseRateRoundRoundSetting.
             Core.UndoRedo.UndoRedo.AddUndo(new Core.UndoRedo.UndoRedoHistoryAction.RecordableAction(() =>
             {
