@@ -322,7 +322,8 @@ namespace Privizo.Pages.ReportExpenseDetails.ViewModel
                             }
 
                             // The row is matched on this column's sequence and its cell is taken
-                            // from this column; a sequence number absent from this column is skipped.
+                            // from this column; a sequence number absent from this column is
+                            // skipped.
                             var row = adjustmentItems.FirstOrDefault(x => x.ExpenseItems[expenseItemsIndex].ConstructionPriceAdjustmentSequence == i);
                             if (row == null)
                             {

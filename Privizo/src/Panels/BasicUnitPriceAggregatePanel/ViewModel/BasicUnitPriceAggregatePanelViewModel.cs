@@ -411,8 +411,8 @@ namespace Privizo.Panels.BasicUnitPriceAggregatePanel.ViewModel
         {
             Application.Current.Dispatcher.BeginInvoke(new Action(async () =>
             {
-                // Dropping the timer here makes the next notification go through the creation branch
-                // of BeginEvTimer.
+                // Dropping the timer here makes the next notification go through the creation
+                // branch of BeginEvTimer.
                 if (ReferenceEquals(EvTimerStackNodes, sender))
                 {
                     EvTimerStackNodes.Stop();

@@ -320,8 +320,8 @@ namespace Privizo.Panels.ExpenseKindSettingPanel.ViewModel
         {
             // Initialize must run before any other member, because the target areas, the year
             // list, the category-code lookup and Dispose all read this stored expense. It rebuilds
-            // the year list and stores UnitPriceExpenseKinds, which UnitPriceExpenseKindCategoryCode
-            // reads, before rebuilding the areas, which also selects one area.
+            // the year list and stores UnitPriceExpenseKinds (UnitPriceExpenseKindCategoryCode
+            // reads it) before rebuilding the areas, which also selects one area.
             this.expense = expense;
 
             //経費区分年度リスト

@@ -1,8 +1,8 @@
 /*
  * Shows a grid of package classification rows whose selection the view model can ask to restore.
- * Each user selection change is cached in instance fields. A view model that becomes the DataContext
- * receives a callback that replays the cached event. The replay selects the grid item whose
- * StackId matches the currently selected stack. Enter commits the grid's pending edit.
+ * Each user selection change is cached in instance fields. A view model that becomes the
+ * DataContext receives a callback that replays the cached event. The replay selects the grid item
+ * whose StackId matches the currently selected stack. Enter commits the grid's pending edit.
  */
 using ActiproSoftware.Windows.Controls.DataGrid;
 using Privizo.Core;
@@ -20,8 +20,8 @@ namespace Privizo.Pages.Stack.ClassificationTypeForConstructionPackage.View
     public partial class ClassificationTypeForConstructionPackageView : UserControl
     {
         /// <summary>
-        /// Each instance of this view keeps its own last cached selection
-        /// event, and both stay null until the first user selection.
+        /// Each instance of this view keeps its own last cached selection event, and both stay
+        /// null until the first user selection.
         /// </summary>
         object tempSender;
         SelectionChangedEventArgs selectionChangedEventArgs;

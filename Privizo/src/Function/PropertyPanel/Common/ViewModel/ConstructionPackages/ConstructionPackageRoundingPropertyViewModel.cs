@@ -4,10 +4,10 @@
  * setting in a RoundingItem keyed by ConstructionPackageRoundingType, and then selects P.
  * SetViewValues copies the chosen setting into the Rp properties while the change handlers are
  * detached, so loading records nothing. Each of the nine handlers opens an undo transaction, saves
- * the prior and new values of one field, and registers an action pair. One action writes the new value to
- * the entity and the other writes back the saved value; each then rebuilds that item's summary
- * string and calls UpdateLowerAndUpper. RpSelectItemType is the state shared by all of them and
- * decides which setting a change edits.
+ * the prior and new values of one field, and registers an action pair. One action writes the new
+ * value to the entity and the other writes back the saved value; each then rebuilds that item's
+ * summary string and calls UpdateLowerAndUpper. RpSelectItemType is the state shared by all of them
+ * and decides which setting a change edits.
  */
 using Reactive.Bindings;
 using Privizo.Common;
@@ -192,9 +192,9 @@ namespace Privizo.Function.PropertyPanel.Common.ViewModel.ConstructionPackages
                new RecordableAction(
                    () =>
                    {
-                       // Writes the value chosen at edit time to the entity, then rebuilds the summary
-                       // and notifies the owner. The rebuild must follow the write, or the summary
-                       // would still describe the old setting.
+                       // Writes the value chosen at edit time to the entity, then rebuilds the
+                       // summary and notifies the owner. The rebuild must follow the write, or the
+                       // summary would still describe the old setting.
                        target.IsIndividualRoundSetting.Value = afterIsIndividualRoundSettingValue;
                        setRoundSettingStringTargetItem.SetRoundSettingString();
                        UpdateLowerAndUpper?.Invoke();
