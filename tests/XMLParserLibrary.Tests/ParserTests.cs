@@ -266,5 +266,15 @@ namespace XMLParserLibrary.Tests
             Assert.Equal("生コンクリート", unitPrice.Name);
             Assert.Equal(15000, unitPrice.UnitPrice.Value);
         }
+
+        [Fact]
+        public void MimenixDobokuUnreadableUnitPriceRowGivesZero()
+        {
+            // The only row becomes the unit-price row, its price column holding text.
+            var path = EditedCopy("md", x => x.Replace(">10,000</run>", ">当り</run>").Replace(">120,000</run>", ">不明</run>"));
+            var parser = new AHPDFXMLParser("md.pdf", path, AllKinds);
+
+            Assert.Equal(0, Assert.Single(parser.DaikahyouDatas).PriceTableTitleEntity.TitleTanka);
+        }
     }
 }

@@ -305,8 +305,8 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDoboku.Converter
                     if (!string.IsNullOrEmpty(gridContentsCoreElement.Price))
                     {
                         //数量、単価、単位金額は全部含んだ単価となる想定のため単価をそのまま格納する
-                        //数値変換失敗はありえないためそのまま変換
-                        titleTanka = double.Parse(gridContentsCoreElement.Price.VBReplaceNarrow());
+                        //数値変換できない場合は0とする
+                        titleTanka = double.TryParse(gridContentsCoreElement.Price.VBReplaceNarrow(), out double tankaTmp) ? tankaTmp : 0;
                         //変換ポイント+1
                         SuccessConvertPoint++;
                     }
