@@ -214,6 +214,16 @@ namespace XMLParserLibrary.Tests
         }
 
         [Fact]
+        public void MimenixDobokuItakuUnreadableUnitPriceRowGivesZero()
+        {
+            // The second row becomes the unit-price row, its price column holding text.
+            var path = EditedCopy("mdi", x => new System.Text.RegularExpressions.Regex(">20,000</run>").Replace(x, ">当り</run>", 1).Replace(">20,000</run>", ">不明</run>"));
+            var parser = new AHPDFXMLParser("mdi.pdf", path, AllKinds);
+
+            Assert.Equal(0, Assert.Single(parser.DaikahyouDatas).PriceTableTitleEntity.TitleTanka);
+        }
+
+        [Fact]
         public void MimenixDobokuItakuSuidoDocumentGivesEstimateData()
         {
             var parser = new AHPDFXMLParser("suido.pdf", DataPath("suido.xml"), AllKinds);

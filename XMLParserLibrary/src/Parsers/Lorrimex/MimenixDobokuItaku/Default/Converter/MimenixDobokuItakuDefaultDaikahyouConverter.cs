@@ -234,11 +234,9 @@ namespace XMLParserLibrary.Parsers.Lorrimex.MimenixDobokuItaku.Default.Converter
                         // price leaves presetTankaValue null and counts no point.
                         if (!string.IsNullOrEmpty(gridContentsElement.Price))
                         {
-                            // Unlike the TryParse calls elsewhere, double.Parse throws
-                            // FormatException on text it cannot read, which aborts the whole
-                            // constructor. A later matching row in the same document overwrites
-                            // the value.
-                            presetTankaValue = new double?(double.Parse(PrivizoFormating.VBReplaceNarrow(gridContentsElement.Price)));
+                            // Text that does not parse becomes 0, as in the other columns. A
+                            // later matching row in the same document overwrites the value.
+                            presetTankaValue = new double?(double.TryParse(PrivizoFormating.VBReplaceNarrow(gridContentsElement.Price), out double tankaOut) ? tankaOut : 0);
                             SuccessConvertPoint++;
                         }
                     }
