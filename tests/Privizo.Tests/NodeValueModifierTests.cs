@@ -25,5 +25,25 @@ namespace Privizo.Tests
             Assert.Equal(AddUndoStackReasonType.Name, UndoRedo.Undo());
             Assert.Equal("土工", heading.Name.Value);
         }
+
+        /// <summary>
+        /// "砕石" at 1200 changed from 3 to 5 in the estimate, then the heading renamed in the report
+        /// copy: undoing the quantity works the estimate's price out again as 3 at 1200.
+        /// </summary>
+        [Fact]
+        public void UndoingAnEstimateEditAfterAReportEditRecalculatesTheEstimate()
+        {
+            var construction = Estimate.Open().Construction;
+            App.InitReportConstruction();
+            var heading = construction.StackNodes.Select(x => x.Stack).OfType<ClassificationStackEntity>().Single();
+            var price = construction.StackNodes.Select(x => x.Stack).OfType<BasicUnitPriceStackEntity>().Single();
+            price.SourceUnitPrice.Value = "1200";
+
+            NodeValueModifier.ModifyQuantity(price.StackId, "3", "5", false);
+            NodeValueModifier.ModifyName(heading.StackId, "土工", "舗装工", true);
+
+            Assert.Equal(AddUndoStackReasonType.Quantity, UndoRedo.Undo());
+            Assert.Equal("3600", price.Price.Value);
+        }
     }
 }

@@ -26,8 +26,9 @@ namespace Privizo.Pages.Stack.Common
     {
         /// <summary>
         /// Shared by every call: ModifyCommon sets it on entry, and Construction and StackManager
-        /// read it. The recorded actions reach StackManager through that property when they run, so
-        /// they use the context picked by the most recent ModifyCommon call.
+        /// read it. A report call records no actions and clears it again at its end, so the
+        /// recorded actions, which reach StackManager through that property when undone or redone,
+        /// use the main context.
         /// </summary>
         static private bool IsReport;
         /// <summary>
@@ -147,7 +148,7 @@ namespace Privizo.Pages.Stack.Common
         static private void ModifyCommon(ModifyType modifyType, bool isModifyingNumeric, bool isModifyingWithSpecializing, StackIdElement targetId, string oldValue, string newValue, bool isReport)
         {
             // In report mode the undo system is put into IsNotAddUndoMode for the whole call
-            // before the transaction starts; the flag is cleared again at the end.
+            // before the transaction starts; the flag and IsReport are cleared again at the end.
             if (isReport) { UndoRedo.IsNotAddUndoMode = true; }
             // Every AddUndo issued by the modifiers below joins this transaction until
             // ExitTransactionMode closes it with the real reason.
@@ -160,12 +161,12 @@ namespace Privizo.Pages.Stack.Common
             // normalized text rather than the raw input.
             var regulatedNewValue = isModifyingNumeric ? newValue.DecimalToString() : newValue;
             // When the value is unchanged, no replacement, modifier or undo entry is made; the
-            // empty transaction is closed and the report flag cleared as at the end. For text
+            // empty transaction is closed and the report flags cleared as at the end. For text
             // fields the comparison is ordinal and case-sensitive.
             if (oldValue == regulatedNewValue)
             {
                 UndoRedo.ExitTransactionMode(undoRedoId, AddUndoStackReasonType.None, null);
-                if (isReport) { UndoRedo.IsNotAddUndoMode = false; }
+                if (isReport) { UndoRedo.IsNotAddUndoMode = false; IsReport = false; }
                 return;
             }
 
@@ -254,7 +255,7 @@ namespace Privizo.Pages.Stack.Common
             // each made with reason None, appear under this one reason. The view state saved with
             // it is the current document view type.
             UndoRedo.ExitTransactionMode(undoRedoId, addUndoReason, new UndoRedoStackView(App.RpConstructionManager.Value.Construction.DocumentViewType.DocumentViewType.Value));
-            if (isReport) { UndoRedo.IsNotAddUndoMode = false; }
+            if (isReport) { UndoRedo.IsNotAddUndoMode = false; IsReport = false; }
         }
 
         /// <summary>
