@@ -439,9 +439,9 @@ namespace Privizo.Function.DaikaHyouSentaku.View
                         }
 
                         // シングルビューのとき、二番目以降はセットしない
-                        var second = (EditListBox)gdLowerConditions.Children[0];
                         if (gdLowerConditions.Children .Count > 0)
                         {
+                            var second = (EditListBox)gdLowerConditions.Children[0];
                             if (second.listBox.SelectedIndex == -1)
                             {
                                 SetFocusOnListBoxItem(second.listBox, 0);
