@@ -1,8 +1,10 @@
 using System;
 using System.Linq;
+using Privizo.Common;
 using Privizo.Core.Elements;
 using Privizo.Core.Entities;
 using Privizo.Core.Entities.Expenses;
+using Privizo.Core.Entities.Master.Corrections;
 using Privizo.Core.Entities.RoundSetting;
 using Privizo.Core.Entities.Stack;
 using Privizo.Core.UndoRedo;
@@ -94,6 +96,27 @@ namespace Privizo.Tests
 
             var shown = package.RoundSettings.Single(x => x.ConstitutionItemKey.Value == ConstructionPackageRoundingType.P.GetKey());
             Assert.Equal(2, shown.ConstitutionItemRoundSetting.RoundLength.Value);
+        }
+
+        /// <summary>
+        /// The property panel's conversion to a special unit price on a row below another basic
+        /// unit price: the row is converted and the price above it, which holds it, is rewrapped
+        /// as a special basic unit price too.
+        /// </summary>
+        [Fact]
+        public void ConvertingARowBelowABasicUnitPriceRewrapsThatPrice()
+        {
+            var manager = Estimate.Open();
+            var construction = manager.Construction;
+            construction.DynamicMasterData.CorrectionMasterData.Corrections = new Correction[0];
+            var upper = construction.StackNodes.Select(x => x.Stack).OfType<BasicUnitPriceStackEntity>().Single();
+            var row = new BasicUnitPriceStackEntity(BasicUnitPriceType.Material);
+            manager.StackManager.Add(upper.StackId, row);
+
+            ConvertSpecialUnitPriceCommandSingleton.Instance.Execute(construction.StackNodes.GetStackNode(row.StackId));
+
+            Assert.IsType<SpecialBasicUnitPriceStackEntity>(construction.StackNodes.GetStack(upper.StackId));
+            Assert.IsType<SpecialBasicUnitPriceStackEntity>(construction.StackNodes.GetStack(row.StackId));
         }
     }
 }

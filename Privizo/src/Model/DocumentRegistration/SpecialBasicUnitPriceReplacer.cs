@@ -240,10 +240,11 @@ namespace Privizo.Model.DocumentRegistration
 
         /// <summary>
         /// Builds the replacement for one collected item. Convert gives a SpecialBasicUnitPrice.
-        /// Effect clones a standard or Original table into its Special* wrapper, and reuses a table
-        /// that is already special unchanged. In both cases corrections, expense categories and
-        /// overhead flags are then carried over. The RegistrationInheritence is created from the
-        /// old item before any of these changes are made.
+        /// Effect clones a basic unit price, or a standard or Original table, into its Special*
+        /// wrapper, and reuses a table that is already special unchanged. In both cases
+        /// corrections, expense categories and overhead flags are then carried over. The
+        /// RegistrationInheritence is created from the old item before any of these changes are
+        /// made.
         /// </summary>
         private BaseStackEntity CreateSpecialStack(BaseStackEntity targetStack, EnumReason targetStackReplaceReason)
         {
@@ -282,6 +283,12 @@ namespace Privizo.Model.DocumentRegistration
             {
                 switch (targetStackType)
                 {
+                    case StackType.BasicUnitPrice:
+                    case StackType.OriginalBasicUnitPrice:
+                    case StackType.RegistrationBasicUnitPrice:
+                        specialStack = new SpecialBasicUnitPriceStackEntity(((BasicUnitPriceStackEntity)targetStack).Clone());
+                        break;
+
                     case StackType.Yardstick:
                     case StackType.OriginalYardstick:
                         specialStack = new SpecialYardstickStackEntity(((YardstickStackEntity)targetStack).Clone());
