@@ -1,4 +1,6 @@
 using System.Linq;
+using Privizo.Core.Entities.Master.Corrections;
+using Privizo.Core.Entities.RoundSetting;
 using Privizo.Core.Entities.Stack;
 using Privizo.Core.UndoRedo;
 using Privizo.Pages.Stack.Common;
@@ -44,6 +46,33 @@ namespace Privizo.Tests
 
             Assert.Equal(AddUndoStackReasonType.Quantity, UndoRedo.Undo());
             Assert.Equal("3600", price.Price.Value);
+        }
+
+        /// <summary>
+        /// A unit price edited in the report copy on a yardstick whose conditions are linked to a
+        /// second yardstick: the edited yardstick is specialised and leaves the link, so the
+        /// report's second yardstick is released, and the estimate's link stays as it was.
+        /// </summary>
+        [Fact]
+        public void AReportEditReleasesTheReportsConditionLink()
+        {
+            var manager = Estimate.Open();
+            var construction = manager.Construction;
+            construction.DynamicMasterData.CorrectionMasterData.Corrections = new Correction[0];
+            var heading = construction.StackNodes.Select(x => x.Stack).OfType<ClassificationStackEntity>().Single();
+            var first = new YardstickStackEntity(new YardstickRoundSettingEntity(), StackType.Yardstick);
+            var second = new YardstickStackEntity(new YardstickRoundSettingEntity(), StackType.Yardstick);
+            manager.StackManager.Add(heading.StackId, first);
+            manager.StackManager.Add(heading.StackId, second);
+            first.UpdateConditionLinkSource();
+            second.SetConditionLinkSource(first);
+            App.InitReportConstruction();
+
+            NodeValueModifier.ModifyUnitPrice(first.StackId, first.UnitPrice.Value, "1100", true);
+
+            var report = App.RpReportConstructionManager.Value.Construction;
+            Assert.False(((PriceTableStackEntity)report.StackNodes.GetStack(second.StackId)).IsConditionLink());
+            Assert.True(second.IsConditionLink());
         }
     }
 }

@@ -557,7 +557,7 @@ namespace Privizo.Model.DocumentRegistration
             RestoreOriginalValue(beforeStack, targetStackReplaceReason);
 
             // 条件付きリンクは元ノードで取得する
-            var conditionLinkManager = new ConditionLinkManager(CoreContext.StackManager);
+            var conditionLinkManager = new ConditionLinkManager(this.StackManager);
             // Links are removed from the old stack while it is still in the tree, before the same
             // ID is given to the new stack.
             conditionLinkManager.RemoveLink(beforeStack);
