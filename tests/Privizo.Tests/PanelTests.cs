@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Privizo.Common;
 using Privizo.Core.Elements;
@@ -7,14 +8,20 @@ using Privizo.Core.Entities.Expenses;
 using Privizo.Core.Entities.Master.Corrections;
 using Privizo.Core.Entities.RoundSetting;
 using Privizo.Core.Entities.Stack;
+using Privizo.Core.Entities.UnitPriceKind;
 using Privizo.Core.UndoRedo;
 using Privizo.Function.HasuuSettei.Model;
 using Privizo.Function.PropertyPanel.Common.ViewModel.ConstructionPackages;
+using Privizo.Model.Notifiers;
 using Privizo.Panels.ClassificationTreePanel.ViewModel;
 using Privizo.Panels.ExpenseKindSettingPanel.Entities;
 using Privizo.Panels.ExpenseKindSettingPanel.Managers;
+using Privizo.Panels.SimulationPanel.ViewModel;
 using Privizo.SQLite.DBEntities;
+using Privizo.SQLite.DBFiles;
+using Privizo.SQLite.SqliteTemplates;
 using Privizo.Types;
+using NLog;
 using Xunit;
 
 namespace Privizo.Tests
@@ -117,6 +124,45 @@ namespace Privizo.Tests
 
             Assert.IsType<SpecialBasicUnitPriceStackEntity>(construction.StackNodes.GetStack(upper.StackId));
             Assert.IsType<SpecialBasicUnitPriceStackEntity>(construction.StackNodes.GetStack(row.StackId));
+        }
+
+        /// <summary>
+        /// The simulation panel opened a second time on an estimate whose site-closing correction
+        /// was on at the import, its area set: a settings notice with nothing changed keeps the
+        /// results.
+        /// </summary>
+        [SQLiteFact]
+        public void SimulationPanelOpenedAgainKeepsItsResultsWhileTheCorrectionIsUnchanged()
+        {
+            TestFolder.Reset();
+            var construction = Estimate.Open().Construction;
+            construction.UnitPriceKind.StackArea = new StackAreaUnitPriceKindEntity(new StackAreaYearElement("2024"), new StackAreaMonthElement("04"), new StackAreaRevisionElement(1), new StackAreaOrdererCategoryCodeElement("01"));
+            construction.UnitPriceKind.ExpenseKinds = new[] { new ExpenseKindUnitPriceKindEntity(new ExpenseKindYearElement("2024"), new ExpenseKindMonthElement("04"), new ExpenseKindRevisionElement(1), new ExpenseKindCategoryCodeElement("01")) };
+            var stackAreas = new StackAreaDBFile("2024", "04", 1, "01").DatabaseFilePath;
+            foreach (var path in new[] { stackAreas, new ExpenseKindDBFile("2024", "04", 1, "01").DatabaseFilePath })
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                using (var file = File.Create(path))
+                    new SqliteTemplateLoader().Load(path).CopyTo(file);
+            }
+            TestFolder.Execute(stackAreas, "INSERT INTO M_StackAreas VALUES('01', '直接工事費', 1); INSERT INTO M_StackAreaHierarchies VALUES(1, 0, '01', 1);");
+            construction.SiteClosingCorrectionState.IsTarget.Value = true;
+            new SimulationPanelViewModel(LogManager.GetLogger("logfile")).Dispose();
+            var panel = new SimulationPanelViewModel(LogManager.GetLogger("logfile"));
+            var notifier = new SiteClosingCorrectionSettingNotifier();
+            try
+            {
+                panel.RpSelectedExpenseTargetArea.Value.RpExpenseTargetAreaStatusType.Value = ExpenseTargetAreaStatusType.Normal;
+
+                notifier.Notify();
+
+                Assert.Equal(SimulationOperationMode.Result, panel.RpOperationMode.Value);
+            }
+            finally
+            {
+                notifier.Dispose();
+                panel.Dispose();
+            }
         }
     }
 }

@@ -103,8 +103,10 @@ namespace Privizo.Panels.SimulationPanel.ViewModel
 
         /// <summary>
         /// 現場閉め補正設定
+        /// Static, so that a panel opened again, which reuses the simulation expense without
+        /// importing, compares with the settings of the last import.
         /// </summary>
-        SiteClosingCorrectionStateEntity SiteClosingCorrectionState { get; set; } = new SiteClosingCorrectionStateEntity();
+        static SiteClosingCorrectionStateEntity SiteClosingCorrectionState { get; set; } = new SiteClosingCorrectionStateEntity();
 
         /// <summary>
         /// 現場閉め補正設定変更時に発生するイベントの発火を担うインスタンス
