@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Privizo.Common;
@@ -13,9 +14,11 @@ using Privizo.Core.UndoRedo;
 using Privizo.Function.HasuuSettei.Model;
 using Privizo.Function.PropertyPanel.Common.ViewModel.ConstructionPackages;
 using Privizo.Model.Notifiers;
+using Privizo.Model.Notifiers.Singletons;
 using Privizo.Panels.ClassificationTreePanel.ViewModel;
 using Privizo.Panels.ExpenseKindSettingPanel.Entities;
 using Privizo.Panels.ExpenseKindSettingPanel.Managers;
+using Privizo.Panels.InverseCalculationPanel.ViewModel;
 using Privizo.Panels.SimulationPanel.ViewModel;
 using Privizo.SQLite.DBEntities;
 using Privizo.SQLite.DBFiles;
@@ -31,8 +34,8 @@ namespace Privizo.Tests
         /// <summary>
         /// The classification tree panel of an opened estimate, made as its view makes it: it
         /// lists the heading, selected as the estimate's selected row, and shows a heading added to
-        /// the estimate at once. (The basic-unit-price aggregate and inverse calculation panels
-        /// take WPF types in their constructors, which Mono lacks.)
+        /// the estimate at once. (The basic-unit-price aggregate panel takes WPF types in its
+        /// constructor, which Mono lacks.)
         /// </summary>
         [Fact]
         public void ClassificationTreeListsTheHeadingsAsTheyAreAdded()
@@ -161,6 +164,31 @@ namespace Privizo.Tests
             finally
             {
                 notifier.Dispose();
+                panel.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// The inverse calculation panel after an undo: the combine type it offers is made anew,
+        /// and the view is told so that it binds to the new one.
+        /// </summary>
+        [Fact]
+        public void InverseCalculationPanelAfterAnUndoTellsOfItsNewCombineType()
+        {
+            Estimate.Open();
+            var panel = new InverseCalculationPanelViewModel();
+            var changed = new List<string>();
+            panel.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
+            try
+            {
+                // As the main window undoes: references dropped, the undo, then the refresh.
+                UndoRedoNotifierSingleton.Instance.RemoveReference();
+                UndoRedoNotifierSingleton.Instance.Refresh(UndoRedo.Undo());
+
+                Assert.Contains(nameof(panel.RpCombineType), changed);
+            }
+            finally
+            {
                 panel.Dispose();
             }
         }

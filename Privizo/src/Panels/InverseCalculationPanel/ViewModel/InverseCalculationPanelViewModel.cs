@@ -498,8 +498,9 @@ namespace Privizo.Panels.InverseCalculationPanel.ViewModel
             CoreContext.StackManager.Calculated += this.OnStackManagerCalculated;
             CoreContext.Construction.Expense.ExpenseTargetAreasReseted += this.Expense_ExpenseTargetAreasReset;
             // A new property synchronized with the current CombineType takes the place of the
-            // disposed one.
+            // disposed one, and bindings are told to move to it.
             this.RpCombineType = CoreContext.Construction.Expense.CombineType.ToReactivePropertyAsSynchronized(x => x.Value);
+            this.RaisePropertyChanged(nameof(this.RpCombineType));
             this.SelectedExpenseTargetArea.ExpenseKindChanged += this.OnExpenseTargetAreaExpenseKindChanged;
             
             this.InitializeExpenseTargetArea();
