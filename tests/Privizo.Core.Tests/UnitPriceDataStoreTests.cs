@@ -54,5 +54,32 @@ namespace Privizo.Core.Tests
 
             Assert.Empty(construction.PriceTableAccessor.OriginalYardstickGroups);
         }
+
+        [SQLiteFact]
+        public void AKindWithoutItsDatabaseGivesNoPriceTablesOfTheKindReadBefore()
+        {
+            // The first estimate's kind has its standard-category catalogues, empty.
+            Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+            SQLiteConnection.ClearAllPools();
+            if (Directory.Exists("SQLiteTestData"))
+            {
+                Directory.Delete("SQLiteTestData", true);
+            }
+            foreach (var path in new[] { new PriceTableStandardCategoryDBFile("2024", "04", 1, "01").DatabaseFilePath, new YardstickStandardCategoryDBFile("2024", "04", 1, "01").DatabaseFilePath, new MachineOperationStandardCategoryDBFile("2024", "04", 1, "01").DatabaseFilePath, new ConstructionPackageStandardCategoryDBFile("2024", "04", 1, "01").DatabaseFilePath })
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                using (var file = File.Create(path)) { new SqliteTemplateLoader().Load(path).CopyTo(file); }
+            }
+            var before = ConstructionFixture.NewConstruction();
+            before.ExistsUnitPriceKindDB.Value = true;
+            before.PriceTableAccessor.Create();
+            Assert.Single(before.PriceTableAccessor.OriginalYardstickGroups);
+
+            // Another estimate, on a kind whose database is not here, without a reset between.
+            var other = ConstructionFixture.NewConstruction();
+            other.UnitPriceDistrictCode.Value = "02";
+
+            Assert.Empty(other.PriceTableAccessor.OriginalYardstickGroups);
+        }
     }
 }
