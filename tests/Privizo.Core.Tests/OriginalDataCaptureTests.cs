@@ -86,6 +86,30 @@ namespace Privizo.Core.Tests
         }
 
         [SQLiteFact]
+        public void APriceGivenByAFormulaIsImportedAsItsValue()
+        {
+            Prepare();
+            var path = Path.GetFullPath("SQLiteTestData/formula.xlsx");
+            using (var workbook = new XSSFWorkbook())
+            {
+                var sheet = workbook.CreateSheet("基礎単価");
+                var header = sheet.CreateRow(0);
+                for (var c = 0; c < Header.Length; c++) { header.CreateCell(c).SetCellValue(Header[c]); }
+                var row = sheet.CreateRow(1);
+                foreach (var (c, value) in new[] { (0, "M-1"), (1, "砕石"), (3, "m3"), (5, "材料") }) { row.CreateCell(c).SetCellValue(value); }
+                row.CreateCell(4).SetCellFormula("1000+2500");
+                // Saved with the formula's value, as the spreadsheet program saves it.
+                workbook.GetCreationHelper().CreateFormulaEvaluator().EvaluateAll();
+                using (var file = File.Create(path)) { workbook.Write(file); }
+            }
+
+            var (prices, errors) = new OriginalDataCaptureManager().LoadOriginalBasicUnitPriceFile(path, 0).Result;
+
+            Assert.Empty(errors);
+            Assert.Equal(3500m, Assert.Single(prices).UnitPrice);
+        }
+
+        [SQLiteFact]
         public void OwnBasicUnitPricesAreImportedFromACsvAndAMissingUnitIsReported()
         {
             Prepare();

@@ -157,7 +157,8 @@ namespace Privizo.Core.Managers
                         continue;
                     }
 
-                    switch (cell.CellType)
+                    // A formula cell is read by the type of the result the workbook saved with it.
+                    switch (cell.CellType == CellType.Formula ? cell.CachedFormulaResultType : cell.CellType)
                     {
                         // A numeric cell such as 1500 becomes the text "1500", so the price check
                         // later parses it the same way as CSV text.
