@@ -50,5 +50,13 @@ namespace Privizo.Common.Calculator.Tests
             Assert.True(value != null);
             Assert.False(value == null);
         }
+
+        [Fact]
+        public void EqualValuesOfAnotherScaleFindEachOtherInASet()
+        {
+            var set = new System.Collections.Generic.HashSet<BigDecimalGm> { N("2.5") * N("2") };
+
+            Assert.Contains(new BigDecimalGm(5), set);
+        }
     }
 }
