@@ -225,13 +225,12 @@ namespace Privizo.Common.Calculator.Types
         }
 
         /// <summary>
-        /// Hashes the value that Equals compares, written without the fraction's trailing zeros,
-        /// so 2.50 and 2.5 hash alike.
+        /// Hashes the value that Equals compares, read back through Init, which drops the
+        /// fraction's trailing zeros, so 2.50 and 2.5 hash alike.
         /// </summary>
         public override int GetHashCode()
         {
-            var text = ParseBigDecimal(this).ToPlainString();
-            return (text.Contains(".") ? text.TrimEnd('0').TrimEnd('.') : text).GetHashCode();
+            return Init(ParseBigDecimal(this).ToPlainString()).GetHashCode();
         }
 
         #endregion
