@@ -15,21 +15,29 @@ namespace Privizo.Core.Tests
     [Collection("CoreContext")]
     public class UnitPriceDataStoreTests
     {
-        [SQLiteFact]
-        public void AKindWithoutItsDatabaseGivesNoUnitPricesOfTheKindReadBefore()
+        /// <summary>
+        /// A test folder holding only these master databases, empty, copied from their templates.
+        /// </summary>
+        private static void Masters(params string[] paths)
         {
-            // The first estimate's kind has its catalogue, empty, and one registered price.
             Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
             SQLiteConnection.ClearAllPools();
             if (Directory.Exists("SQLiteTestData"))
             {
                 Directory.Delete("SQLiteTestData", true);
             }
-            foreach (var path in new[] { new BasicUnitPriceCategoryDBFile("2024", "04", 1).DatabaseFilePath, new BasicUnitPriceDBFile("2024", "04", 1, "01").DatabaseFilePath })
+            foreach (var path in paths)
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(path));
                 using (var file = File.Create(path)) { new SqliteTemplateLoader().Load(path).CopyTo(file); }
             }
+        }
+
+        [SQLiteFact]
+        public void AKindWithoutItsDatabaseGivesNoUnitPricesOfTheKindReadBefore()
+        {
+            // The first estimate's kind has its catalogue, empty, and one registered price.
+            Masters(new BasicUnitPriceCategoryDBFile("2024", "04", 1).DatabaseFilePath, new BasicUnitPriceDBFile("2024", "04", 1, "01").DatabaseFilePath);
             var before = ConstructionFixture.NewConstruction();
             before.ExistsUnitPriceKindDB.Value = true;
             var registered = new BasicUnitPriceStackEntity(BasicUnitPriceType.Material, StackType.RegistrationBasicUnitPrice);
@@ -59,17 +67,7 @@ namespace Privizo.Core.Tests
         public void AKindWithoutItsDatabaseGivesNoPriceTablesOfTheKindReadBefore()
         {
             // The first estimate's kind has its standard-category catalogues, empty.
-            Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
-            SQLiteConnection.ClearAllPools();
-            if (Directory.Exists("SQLiteTestData"))
-            {
-                Directory.Delete("SQLiteTestData", true);
-            }
-            foreach (var path in new[] { new PriceTableStandardCategoryDBFile("2024", "04", 1, "01").DatabaseFilePath, new YardstickStandardCategoryDBFile("2024", "04", 1, "01").DatabaseFilePath, new MachineOperationStandardCategoryDBFile("2024", "04", 1, "01").DatabaseFilePath, new ConstructionPackageStandardCategoryDBFile("2024", "04", 1, "01").DatabaseFilePath })
-            {
-                Directory.CreateDirectory(Path.GetDirectoryName(path));
-                using (var file = File.Create(path)) { new SqliteTemplateLoader().Load(path).CopyTo(file); }
-            }
+            Masters(new PriceTableStandardCategoryDBFile("2024", "04", 1, "01").DatabaseFilePath, new YardstickStandardCategoryDBFile("2024", "04", 1, "01").DatabaseFilePath, new MachineOperationStandardCategoryDBFile("2024", "04", 1, "01").DatabaseFilePath, new ConstructionPackageStandardCategoryDBFile("2024", "04", 1, "01").DatabaseFilePath);
             var before = ConstructionFixture.NewConstruction();
             before.ExistsUnitPriceKindDB.Value = true;
             before.PriceTableAccessor.Create();
