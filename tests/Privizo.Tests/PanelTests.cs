@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Privizo.Common;
 using Privizo.Core.Elements;
@@ -22,7 +21,6 @@ using Privizo.Panels.InverseCalculationPanel.ViewModel;
 using Privizo.Panels.SimulationPanel.ViewModel;
 using Privizo.SQLite.DBEntities;
 using Privizo.SQLite.DBFiles;
-using Privizo.SQLite.SqliteTemplates;
 using Privizo.Types;
 using NLog;
 using Xunit;
@@ -141,14 +139,8 @@ namespace Privizo.Tests
             var construction = Estimate.Open().Construction;
             construction.UnitPriceKind.StackArea = new StackAreaUnitPriceKindEntity(new StackAreaYearElement("2024"), new StackAreaMonthElement("04"), new StackAreaRevisionElement(1), new StackAreaOrdererCategoryCodeElement("01"));
             construction.UnitPriceKind.ExpenseKinds = new[] { new ExpenseKindUnitPriceKindEntity(new ExpenseKindYearElement("2024"), new ExpenseKindMonthElement("04"), new ExpenseKindRevisionElement(1), new ExpenseKindCategoryCodeElement("01")) };
-            var stackAreas = new StackAreaDBFile("2024", "04", 1, "01").DatabaseFilePath;
-            foreach (var path in new[] { stackAreas, new ExpenseKindDBFile("2024", "04", 1, "01").DatabaseFilePath })
-            {
-                Directory.CreateDirectory(Path.GetDirectoryName(path));
-                using (var file = File.Create(path))
-                    new SqliteTemplateLoader().Load(path).CopyTo(file);
-            }
-            TestFolder.Execute(stackAreas, "INSERT INTO M_StackAreas VALUES('01', '直接工事費', 1); INSERT INTO M_StackAreaHierarchies VALUES(1, 0, '01', 1);");
+            TestFolder.Master(new ExpenseKindDBFile("2024", "04", 1, "01").DatabaseFilePath);
+            TestFolder.Execute(TestFolder.Master(new StackAreaDBFile("2024", "04", 1, "01").DatabaseFilePath), "INSERT INTO M_StackAreas VALUES('01', '直接工事費', 1); INSERT INTO M_StackAreaHierarchies VALUES(1, 0, '01', 1);");
             construction.SiteClosingCorrectionState.IsTarget.Value = true;
             new SimulationPanelViewModel(LogManager.GetLogger("logfile")).Dispose();
             var panel = new SimulationPanelViewModel(LogManager.GetLogger("logfile"));

@@ -3,6 +3,7 @@ using System.Data.SQLite;
 using System.IO;
 using Privizo.SQLite.CodeFirst.DBContexts;
 using Privizo.SQLite.Configurations;
+using Privizo.SQLite.SqliteTemplates;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -40,6 +41,17 @@ namespace Privizo.Tests
                     store.Database.Initialize(true);
                 }
             }
+        }
+
+        /// <summary>
+        /// An empty master database at the path, copied from its template; returns the path.
+        /// </summary>
+        public static string Master(string path)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            using (var file = File.Create(path))
+                new SqliteTemplateLoader().Load(path).CopyTo(file);
+            return path;
         }
 
         public static void Execute(string path, string sql)

@@ -14,7 +14,6 @@ using Privizo.Function.NewCreatePDFExcel.Model;
 using Privizo.Pages.Start.ViewModel;
 using Privizo.SQLite.Configurations;
 using Privizo.SQLite.DBFiles;
-using Privizo.SQLite.SqliteTemplates;
 using Reactive.Bindings;
 using XMLParserLibrary.Entities;
 using Xunit;
@@ -114,15 +113,15 @@ namespace Privizo.Tests.Function
             // direct construction cost area; no corrections.
             manager.StackManager.Remove(construction.StackNodes.GetChildStacks(construction.StackNodes.RootStackId).Single().StackId);
             construction.UnitPriceKind.StackArea = new StackAreaUnitPriceKindEntity(new StackAreaYearElement("2024"), new StackAreaMonthElement("04"), new StackAreaRevisionElement(1), new StackAreaOrdererCategoryCodeElement("01"));
-            Master(new BasicUnitPriceCategoryDBFile("2024", "04", 1).DatabaseFilePath);
-            Master(new BasicUnitPriceDBFile("2024", "04", 1, "01").DatabaseFilePath);
+            TestFolder.Master(new BasicUnitPriceCategoryDBFile("2024", "04", 1).DatabaseFilePath);
+            TestFolder.Master(new BasicUnitPriceDBFile("2024", "04", 1, "01").DatabaseFilePath);
             // The price-table kinds' category lists, which the price-table search reads first.
             foreach (var file in new[] { DBFilePath.GetPriceTableStandardCategory("2024", "04", 1, "01"), DBFilePath.GetYardstickStandardCategory("2024", "04", 1, "01"),
                 DBFilePath.GetMachineOperationStandardCategory("2024", "04", 1, "01"), DBFilePath.GetConstructionPackageStandardCategory("2024", "04", 1, "01") })
             {
-                Master(Path.Combine(SQLiteConfiguration.InitialDirectory, file));
+                TestFolder.Master(Path.Combine(SQLiteConfiguration.InitialDirectory, file));
             }
-            TestFolder.Execute(Master(new StackAreaDBFile("2024", "04", 1, "01").DatabaseFilePath),
+            TestFolder.Execute(TestFolder.Master(new StackAreaDBFile("2024", "04", 1, "01").DatabaseFilePath),
                 "INSERT INTO M_StackAreas VALUES('01', '直接工事費', 1); INSERT INTO M_StackAreaHierarchies VALUES(1, 0, '01', 1);");
             construction.Expense.LoadStackArea(construction.UnitPriceKind);
             construction.ExistsUnitPriceKindDB.Value = true;
@@ -169,14 +168,6 @@ namespace Privizo.Tests.Function
             remarks.Add(text);
             if (lineWithoutUnit)
                 Cell(document, "普通作業員", 2).RemoveNodes();
-        }
-
-        static string Master(string path)
-        {
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            using (var file = File.Create(path))
-                new SqliteTemplateLoader().Load(path).CopyTo(file);
-            return path;
         }
 
         static string[] Rows(StackNodeCollection nodes) =>
