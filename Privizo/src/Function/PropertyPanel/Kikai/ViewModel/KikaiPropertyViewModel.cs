@@ -362,14 +362,14 @@ namespace Privizo.Function.PropertyPanel.Kikai.ViewModel
             int beforeRoundOtherLengthValue = this.RoundSetting.DetailsQuantityOtherRoundSetting.RoundLength.Clone().Value;
             RoundMethodType beforeRoundOtherMethodValue = this.RoundSetting.DetailsQuantityOtherRoundSetting.RoundMethod.Clone().Value;
 
-            var afterSonryoPosition = this.RpMeisaiSuuryoMarumeRoundPosition_Sonryo.Value;
-            var afterSonryoType = this.RpMeisaiSuuryoMarumeRoundType_Sonryo.Value;
-            var afterSonmouPosition = this.RpMeisaiSuuryoMarumeRoundPosition_Sonmou.Value;
-            var afterSonmouType = this.RpMeisaiSuuryoMarumeRoundType_Sonmou.Value;
-            var afterRoumuPosition = this.RpMeisaiSuuryoMarumeRoundPosition_Roumu.Value;
-            var afterRoumuType = this.RpMeisaiSuuryoMarumeRoundType_Roumu.Value;
-            var afterSonotaPosition = this.RpMeisaiSuuryoMarumeRoundPosition_Sonota.Value;
-            var afterSonotaType = this.RpMeisaiSuuryoMarumeRoundType_Sonota.Value;
+            int afterSonryoPosition = this.RpMeisaiSuuryoMarumeRoundPosition_Sonryo.Value;
+            HasuuSuuryoMarumeType afterSonryoType = this.RpMeisaiSuuryoMarumeRoundType_Sonryo.Value;
+            int afterSonmouPosition = this.RpMeisaiSuuryoMarumeRoundPosition_Sonmou.Value;
+            HasuuSuuryoMarumeType afterSonmouType = this.RpMeisaiSuuryoMarumeRoundType_Sonmou.Value;
+            int afterRoumuPosition = this.RpMeisaiSuuryoMarumeRoundPosition_Roumu.Value;
+            HasuuSuuryoMarumeType afterRoumuType = this.RpMeisaiSuuryoMarumeRoundType_Roumu.Value;
+            int afterSonotaPosition = this.RpMeisaiSuuryoMarumeRoundPosition_Sonota.Value;
+            HasuuSuuryoMarumeType afterSonotaType = this.RpMeisaiSuuryoMarumeRoundType_Sonota.Value;
 
             // The first action writes all four categories as the panel held them at the edit, and
             // the second restores the eight snapshot values.
