@@ -272,7 +272,7 @@ namespace Privizo.Function.StackSetting.ViewModel
             }
 
             // Clearing happens only after a successful write, so IsUpdateTarget stays false until
-            // the next add or delete.
+            // the next add, delete or edit of a stored row.
             RegistTargetList.Clear();
             DeleteCodeList.Clear();
 
