@@ -186,7 +186,6 @@ namespace Privizo.Model.ExpenseOutput
                     // *******以下は出力する帳票*******
 
                     using (var st = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(templateFIleName))
-
                     // The report is disposed when output ends, on every path including the early
                     // return after a print failure.
                     using (var report = new PageReport())
